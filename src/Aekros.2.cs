@@ -125,9 +125,9 @@ namespace kitty
 				{
 					maxduplicate = 1f;
 				}
-				if (GetGraphicMode() == GraphicMode.Performance || crackpercent > 0f)
+				if (GetGraphicMode() == GraphicMode.Ugly || crackpercent > 0f)
 				{
-					// Performance mode, or any cracking, leaves no echoes once the intro glow is
+					// Ugly mode, or any cracking, leaves no echoes once the intro glow is
 					// over.
 					maxduplicate = 0f;
 				}
@@ -296,7 +296,7 @@ namespace kitty
 								coreshake = AngleToVector(shakeangle) * 20f * a;
 							}
 						}
-						if (GetGraphicMode() != GraphicMode.Performance)
+						if (GetGraphicMode() != GraphicMode.Ugly)
 						{
 							// main body
 							spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
@@ -435,7 +435,7 @@ namespace kitty
 					device.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
 					// forwards lines
 					int scanline = 3;
-					if (GetGraphicMode() == GraphicMode.Performance)
+					if (GetGraphicMode() == GraphicMode.Ugly)
 					{
 						scanline = 4;
 					}

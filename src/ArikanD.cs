@@ -41,7 +41,7 @@ namespace kitty
                     {
                         if (player.enemycontrolling != null && (player.enemycontrolling is Virs || player.enemycontrolling is Dengrahx))
                         {
-                            DialogueBox z = new DialogueBox("Even in the face of this...", font, new Vector2(400, 150), 400, "Arikan");
+                            DialogueBox z = new DialogueBox("Even in the face of this...", font, new Vector2(400, 150), 400, "Arikan", 1);
                             z.fontEffect = FontEffect.Shake;
                             Cutscene.NonStoppingDialogue(z);
                         }
@@ -256,7 +256,7 @@ namespace kitty
                                     // saving is allowed with InfAmmo and Flip ignored.
                                     if (Cheats.AllowSave(new List<Cheat>() { Cheat.InfAmmo, Cheat.Flip }, false) && hardmode && player.enemycontrolling == null)
                                     {
-                                        DialogueBox dialogue = new DialogueBox("I feel... content...", font, new Vector2(400 + Math.Sign(position.X - screenwidth / 2) * 100, 180), 400, "Arikan");
+                                        DialogueBox dialogue = new DialogueBox("I feel... content...", font, new Vector2(400 + Math.Sign(position.X - screenwidth / 2) * 100, 180), 400, "Arikan", 1);
                                         dialogue.textspeed *= 3;
                                         Cutscene.NonStoppingDialogue(dialogue);
                                     }

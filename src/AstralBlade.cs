@@ -960,7 +960,7 @@ namespace kitty
                         if (dashslicetime < 10)
                             player.frame = 2;
 
-                        if (player.animation == (int)Player.Animations.Dash)
+                        if (player.animation == 3) //dash
                             player.animspeed = .7f;
                     }
 

@@ -1,5 +1,4 @@
 using System;
-using ExtensionMethods;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -367,7 +366,7 @@ namespace kitty
 											for (int i = 0; i < 10; i++)
 											{
 												float angle2 = RandAngle();
-												new Particle(position + AngleToVector(angle2 + 1.57f) * rand.Next(20, 30), AngleToVector(angle2) * (rand.NextDouble() + 1) * 3, 0, 1.7f, 0, bg.circuitcolor, Color.White, 0, rand.Next(20, brickheight), new Vector2(1, 0.15f), new Vector2(1, 0.15f), angle2);
+												new Particle(position + AngleToVector(angle2 + 1.57f) * rand.Next(20, 30), AngleToVector(angle2) * (float)(rand.NextDouble() + 1) * 3, 0, 1.7f, 0, bg.circuitcolor, Color.White, 0, rand.Next(20, brickheight), new Vector2(1, 0.15f), new Vector2(1, 0.15f), angle2);
 											}
 											Sound.Play("shot2", 0.4f, 1, true, position);
 										}

@@ -48,7 +48,7 @@ namespace kitty
 						// 0.
 						if (inwallframes % 10 == 0)
                         {
-							if (OnScreen(position, 10))
+							if (Main.OnScreen(position, 10))
 							{
 								playedsound = true;
 								Sound.Play("explode2", 0.5f, 1f, true, position);

@@ -10,11 +10,8 @@ namespace kitty
 {
     public partial class Main
     {
-        public class FluffNapalm : EnemyShot
+        public partial class FluffNapalm : EnemyShot
         {
-            int time = 0;
-            int inairtime = 0;
-            int passthroughlandtime = 0;
             public override void Update()
             {
                 new Particle(position, Main.AngleToVector(Main.RandAngle()) * 1, 2, 2, 0, Color.White, Color.Black, Main.RandUnit() * 3, 10);
@@ -419,10 +416,6 @@ namespace kitty
                 }
             }
             int delayanimation = 0;
-            /// <summary>
-            /// Only the length, 6, is used for the collision shift while turning.
-            /// </summary>
-            static int[] turnanim = new int[] { 105, 120, 120, 126, 120, 105 };
             public Rectangle GetCollRect1()
             {
                 float turnanimationmod = direction;

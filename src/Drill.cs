@@ -155,7 +155,7 @@ namespace kitty
 							{
 								RockChunkP rock = new RockChunkP(this.position + AngleToVector(RandAngle()) * RandUnit() * 10, 
 								-angle * (float)rand.Next(5, 8) 
-								+ AngleToVector(RandAngle()) * RandUnit() * 3, angle / 15, rand.Next(10, 25), originalshottypes);
+								+ AngleToVector(RandAngle()) * RandUnit() * 3, angle / 15, rand.Next(10, 25), originalshottypes, false);
 								rock.shotid = shotid;
 								rock.damage = damage * 2;
                             }
@@ -197,7 +197,7 @@ namespace kitty
 				// flags depend on typesb[0].
 				Main.DeleteShotsInCircle(position + AngleToVector(angle) * 20, 30, false, typesb[0], true, typesb[0]);
 				Main.DeleteShotsInCircle(position + AngleToVector(angle) * -30, 55, false, typesb[0], true, typesb[0]);
-				Main.DestroyPlatforms(35, position);
+				Main.DestroyPlatforms(35, position, 1, true);
 				if (typesb[9])
 				{
 					// The three CombinedShotSavant constructors change player.shotdelay, so it is
@@ -353,12 +353,12 @@ namespace kitty
 				{
 					if (frame == 0)
 					{
-						sound = Main.Sound.Play("drillstart", 0.4f, GetPitch());
+						sound = Sound.Play("drillstart", 0.4f, GetPitch());
 					    Main.PlaySoundsSavant(new int[2] { 1, 5 }, 1f);
 					}
 					else
 					{
-						sound = Main.Sound.Play("drill", 0.2f, GetPitch());
+						sound = Sound.Play("drill", 0.2f, GetPitch());
 					}
 				}
 				frame++;

@@ -14,20 +14,13 @@ namespace kitty
 	using Microsoft.Xna.Framework.Media;
 	#endregion
 
-	public class Main : Microsoft.Xna.Framework.Game
+	public partial class Main : Microsoft.Xna.Framework.Game
 	{
-		public class Eadrarm : Enemy
+		public partial class Eadrarm : Enemy
 		{
-			float angle;
 
-			bool isHead;
-			List<Eadrarm> segments;
-			Eadrarm head;
 
-			int[] weapons;
-			int currentcolor;
 
-			bool exploded, destroyed;
 
 			float GetAimRating()
 			{
@@ -61,7 +54,6 @@ namespace kitty
 					Math.Abs((int)c1.B - (int)c2.B) < 100;
 			}
 
-			float speedaddpercent;
 
 			public Eadrarm(Eadrarm head)
 			{

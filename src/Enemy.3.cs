@@ -522,7 +522,7 @@ namespace kitty
                                         secondwave[i] = true;
                                         for (int i1 = 0; i1 < 4; i1++)
                                         {
-                                            new ParticleFireExplosion(position, Vector2.Zero, (40 + i1 * 10) * multiplier, 1, 5 + i1 / 2, new Color(firstwave[0] ? 255 : 0, firstwave[1] ? 255 : 0, firstwave[2] ? 255 : 0), new Color(secondwave[0] ? 255 : 0, secondwave[1] ? 255 : 0, secondwave[2] ? 255 : 0));
+                                            new ParticleFireExplosion(position, Vector2.Zero, (40 + i1 * 10) * multiplier, 1, 5 + i1 / 2, new Color(firstwave[0] ? 255 : 0, firstwave[1] ? 255 : 0, firstwave[2] ? 255 : 0), new Color(secondwave[0] ? 255 : 0, secondwave[1] ? 255 : 0, secondwave[2] ? 255 : 0), Color.White, false);
                                         }
                                     }
                                     if (deatheffectrandomseed == 4)

@@ -51,7 +51,7 @@ namespace kitty
 			// example, cursor 25 with numpercolumn 5 and numperrow 4 gives 25/5-4/2 = 3. With
 			// integer operands this is integer division.
 			float targetcampos = cursor/numpercolumn-numperrow/2;
-			if(currentmenu == EnemyInfoMenu.Title)
+			if(currentmenu == EnemyInfoMenu.Type)
 			{
 				targetcampos = 0;
 			}
@@ -98,7 +98,7 @@ namespace kitty
 				// slots.
 				percentages[i] += Math.Sign(percentagetargets[i] - percentages[i]);
 			}
-			if(currentmenu == EnemyInfoMenu.Title)
+			if(currentmenu == EnemyInfoMenu.Type)
 			{
 				pictureopacity-=0.1f;
 				if(pictureopacity < 0)

@@ -23,7 +23,7 @@ namespace kitty
             // so this check is true only in the first 30 frames of that window.
             if (timesincespawn < 30)
             {
-                Main.CollisionRadiusEnemy(new Vector2(-100, 0), 10000, 10000);
+                Main.CollisionRadiusEnemy(new Vector2(-100, 0), 10000, 10000, -1, new int[] { });
             }
 
             // The subtype is wrapped into the range 0 to 2. This assumes it is not negative,
@@ -50,7 +50,7 @@ namespace kitty
             if (newenemy is Main.Pokkaf && subtype == 1)
             {
                 // Deals 1 damage right after spawning, for subtype 1 only.
-                newenemy.Damage(newenemy.position, 1);
+                newenemy.Damage(newenemy.position, 1, -1, new int[0]);
             }
 
             // An odd version here means a non-boss variant. The stored version is halved, so for

@@ -11,37 +11,20 @@ namespace kitty
 	{
 		static int frame = 0;
 		static int enemytospawn = 0;
-		public static List<Vector3> enemykills;
-		public static List<Vector3> enemyversions;
-		public static List<Vector3> enemykilledby;
-		public static List<Vector2> enemyviewed;
-		public static List<string> encyclopediaviewed; //Encyclopedia pages viewed
 		static Vector2 playerpos;
-		static Random rand;
 		static int timesincespawn = 120;
-		enum EnemyInfoMenu
-		{
-			Type,
-			Details,
-			Closing
-		}
 		static EnemyInfoMenu currentmenu;
 		static int cursor = 0;
 		static float camera = 0f;
 		static float cameray = 0f;
-		static int detailspage = 0;
-		static int lastpage = 0;
 		public static EnemyInfoEntry[] dataenemies;
 		public static EnemyInfoEntry[] datamisc;
 		public static EnemyInfoEntry[] datacurrent;
 		static int[] percentages;
 		static int[] percentagetargets;
-		static int transitiontime = 0;
 		static float pictureopacity = 1f;
 		static Texture2D picture;
 		static int picturetype = 0;
-		static int numpercolumn = 4;
-		static int numperrow = 13;
 		static bool exiting = false;
 		static float playheightsmooth;
 		static bool hiddentext;
@@ -50,10 +33,6 @@ namespace kitty
 		static float matteheight;
 		static float matteheighttarget;
 		static float detailspagefloat = 0f;
-		public static string[,] enemydatabase;
-		public static string[,] enemydatabaseredirectstrings;
-		public static int[,] enemydatabaseredirects;
-		public static string[,] enemydescriptions;
 		static float detailspagemovefactor
 		{
 			get { return 1f; }

@@ -30,7 +30,7 @@ namespace kitty
             {
 
             }
-            public ExchikkeHomingShot(int type, Vector2 spawnposition, Vector2 spawnspeed, Enemy Owner, bool IsShadow)
+            public ExchikkeHomingShot(int type, Vector2 spawnposition, Vector2 spawnspeed, Enemy Owner, bool IsShadow = false)
             {
                 isShadow = IsShadow;
                 owner = Owner;

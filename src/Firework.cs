@@ -52,8 +52,8 @@ namespace kitty
             }
             public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture)
             {
-                // The tapered 4-segment tail is only drawn in normal graphics mode.
-                if (GetGraphicMode() != GraphicMode.Normal) return;
+                // The tapered 4-segment tail is only drawn in Ugly graphics mode.
+                if (GetGraphicMode() != GraphicMode.Ugly) return;
                 for (int i = 0; i < 4; i++)
                 {
                     DrawBasicLooped(spriteBatch, whitepixel, position - AngleToVector(angle) * i * 8, new Rectangle(0, 0, 1, 1), angle, new Vector2(8, 6 * (1 - percent) * (1 - i / 4.0f)), color);

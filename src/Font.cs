@@ -71,7 +71,7 @@ namespace kitty {
             return DrawString(list, id, str, position, color, fontsize, fontsize, effect, letterdelay, permanenteffect);
         }
 
-        public List<Letter> DrawStringCenter(int list, int id, string str, Vector2 position, Color color, int fontsizex, int fontsizey, AppearEffect effect, float letterdelay, FontEffect permanenteffect) {
+        public List<Letter> DrawStringCenter(int list, int id, string str, Vector2 position, Color color, int fontsizex, int fontsizey, AppearEffect effect = AppearEffect.None, float letterdelay = 0, FontEffect permanenteffect = FontEffect.None) {
 
             int width = GetStringWidth(str, fontsizex);
 
@@ -1030,7 +1030,7 @@ namespace kitty {
         /// that already have an erase effect are skipped unless effect is 0. type -1 repeats this
         /// for lists 0 to 3.
         /// </summary>
-        public void EraseStrings(int type, int id, AppearEffect effect, float delay) {
+        public void EraseStrings(int type, int id = -1, AppearEffect effect = AppearEffect.None, float delay = 0) {
             if (type == -1) {
                 for (int i = 0; i < 4; i++) {
                     EraseStrings(i, id, effect, delay);

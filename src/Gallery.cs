@@ -121,7 +121,7 @@ namespace kitty {
 				for (int i = 0; i < lines.Count(); i++)
 				{
 					font.DrawString(2, 0, lines[i],
-						new Vector2(Main.screenwidth / 2 - 65 - 310, 520 + (i * 24)), Color.White, 26, 26, AppearEffect.StretchVertical, 0.2f);
+						new Vector2(Main.screenwidth / 2 - 65 - 310, 520 + (i * 24)), Color.White, 26, 26, AppearEffect.StretchVertical, 0.2f, FontEffect.None);
 				}
 				//load in screenshots
 				thread = new System.Threading.Thread(LoadScreenshotThread);

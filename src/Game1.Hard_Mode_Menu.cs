@@ -15,13 +15,15 @@ namespace kitty
 {
     public partial class Main : Microsoft.Xna.Framework.Game
     {
+        /// <summary>
+        /// When set, intros and hints also play in marathon mode.
+        /// </summary>
         public static bool marathonmodedialogueoptions = false;
 
         public static int currentCharacter = 0;
 
         public static bool waterIsLava = false;
         
-        public static int version = 0;
 
         static Input input = new Input();
 
@@ -29,12 +31,10 @@ namespace kitty
 
         Texture2D score;
         
-        public static Player player;
 
         public static float silhouettepercent = 0.0f;
 
         public static int gravity;
-        public static int mission;
 
         // marathon current score and amount of deaths
         public static int marathonscore = 0;
@@ -42,8 +42,6 @@ namespace kitty
 
         public static bool hardmode = false;
 
-        int[] availableweapons;
-        int[] availableweaponsotherdifficulty;
         public static bool settinghardmodeweapons = false;
 
         public static byte hardweather = 0;
@@ -53,13 +51,13 @@ namespace kitty
 
         int editmenu = 0;
         int editmenulast = 0;
-        static int editpage = 0;
+        static int editpage = 0; //101 is the weapon menu.
 
         public static bool settinghardbg = false;
 
         public static int maxammo = 0;
 
-        public static Timer endlesstimer = new Timer(0, 1, 0, 0, 4, 0);
+        public static Timer endlesstimer = new Timer(new int[] { 0, 1, 0, 0, 4, 0 });
         public WeatherEffect[] weathersinmissionhard = { WeatherEffect.None, WeatherEffect.Blizzard, WeatherEffect.Rain, WeatherEffect.Wind, WeatherEffect.Storm, WeatherEffect.Shinyweather, WeatherEffect.HarderStill, WeatherEffect.Melee, WeatherEffect.SlidingBlocks, WeatherEffect.Warmwind, WeatherEffect.HarderMove, WeatherEffect.BlurryVision, WeatherEffect.Upsidedown, WeatherEffect.HarderLowGravity, WeatherEffect.GhostBusters, WeatherEffect.EnemyProjectileEnforcer, WeatherEffect.SuperSlow, WeatherEffect.SloCom, WeatherEffect.DestructiveBunnies, WeatherEffect.BeMyValentine };
 
         public static List<WeatherInstance> weather = new List<WeatherInstance>();
@@ -70,7 +68,6 @@ namespace kitty
         string[,] hardoptionstrings = { { "Conveyor", "Flippy platforms are flipped" }, { "Gehli", "Jungleroos are Gehlies" }, { "Element", "There are no kons bullets" }, { "NoTasb", "You can only swim up" }, { "NoKons", "You can't use the kons" }, { "VineDead", "Sprouts kill directly" }, { "WaterLava", "Water is hot" }, { "Weapons", "Customize weapons!" }, { "A/B", "Visual options..." } };
         public static List<string> hardoptions = new List<string>();
 
-        public static List<Enemy> enemies = new List<Enemy>();
         
         public static Background bg;
         public static Background normalbg;
@@ -603,7 +600,7 @@ namespace kitty
                 hardmode = reader.ReadBoolean();
                 mission = reader.ReadInt32();
 
-                endlesstimer = new Timer(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
+                endlesstimer = new Timer(new int[] { reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32() });
 
                 marathonscore = reader.ReadInt32();
 				// The running score is restored along with the marathon score.

@@ -251,7 +251,7 @@ namespace kitty
                                 Point pt = new Point(x - Main.camera + GetInsideRect().Center.X, y + GetInsideRect().Center.Y);
                                 if (pt.X >= 0 && pt.X < terrainmap.GetLength(0) && pt.Y >= 0 && pt.Y < terrainmap.GetLength(1))
                                 {
-                                    terrainmap[pt.X, pt.Y] = (int)GroundType.Passable;
+                                    terrainmap[pt.X, pt.Y] = 0;
                                 }
                             }
                         }
@@ -339,14 +339,14 @@ namespace kitty
                     {
                         if (screenspaceposition >= 0 && screenspaceposition < terrainmap.GetLength(0) && pt.Y >= 0 && pt.Y < terrainmap.GetLength(1))
                         {
-                            // During a cutscene cleared cells become Empty instead of Passable.
+                            // Cleared cells become empty (0), in a cutscene or not.
                             if (Cutscene.inCutscene)
                             {
-                                terrainmap[screenspaceposition, pt.Y] = (int)GroundType.Empty;
+                                terrainmap[screenspaceposition, pt.Y] = 0;
                             }
                             else
                             {
-                                terrainmap[screenspaceposition, pt.Y] = (int)GroundType.Passable;
+                                terrainmap[screenspaceposition, pt.Y] = 0;
                             }
                         }
                         pt.X += dir.X;
@@ -603,7 +603,7 @@ namespace kitty
                             {
                                 frame = 0;
                                 insidefade = true;
-                                Sound.MusicPlay((int)MusicState.Epilogue, 2, 1, true, 400);
+                                Sound.MusicPlay(6, 2, 1, true, 400);
                             }
                         }
                     }
@@ -672,8 +672,8 @@ namespace kitty
                 else if (spawntype == 2)
                 {
                     e = new Gehligrukai(0, 0, pos, false, false);
-                    e.weapondrop = (int)Weapon.Fireball;
-                    e.weapondrop2 = (int)Weapon.None;
+                    e.weapondrop = 4;
+                    e.weapondrop2 = -1;
                     e.knockback = speed * 20;
                     e.spawnframe = 19;
                 }
@@ -689,15 +689,15 @@ namespace kitty
                     }
                     e.hitthisframe = true;
                     e.spawnframe = 19;
-                    e.weapondrop = (int)Weapon.Pistol;
+                    e.weapondrop = 9;
                 }
                 else if (spawntype == 4)
                 {
                     nextversion = 0;
                     e = new Indmai(0, 0, pos, false);
                     e.SetOptionNum(2);
-                    e.weapondrop = (int)Weapon.SMG;
-                    e.weapondrop2 = (int)Weapon.None;
+                    e.weapondrop = 2;
+                    e.weapondrop2 = -1;
                     e.speed = speed * 10;
                 }
                 e.ammodrop /= 2; //easier

@@ -84,7 +84,7 @@ namespace kitty
                     // From zero onward, a huge radius hit is applied every frame. It clears every
                     // other enemy on screen for as long as the countdown continues.
                     if (explodetimer <= 0)
-                        CollisionRadiusEnemy(this.position, 100000, 10000, NewShotID());
+                        CollisionRadiusEnemy(this.position, 100000, 10000, NewShotID(), new int[0]);
                     // About 600 frames after the explosion the round ends. The player's result
                     // differs by who controls the boss.
                     if (explodetimer == -600)
@@ -93,13 +93,13 @@ namespace kitty
                         // hard-mode achievement and stop all looping boss sounds.
                         if (player.enemycontrolling != this)
                         {
-                            EnemyInfo.AddEnemyKill(44);
+                            EnemyInfo.AddEnemyKill(44, 0, 1, version);
                             killsthisround = 2;
                             totalenemies = 2;
                             Checkpoint.Clear();
                             if (hardmode)
                             {
-                                achievements.Add("bokiclear");
+                                achievements.Add("bokiclear", 1);
                             }
                             // skipnextdelete is set before the stop loop. The empty catch swallows
                             // any failure from stopping instances that may already be disposed.
@@ -857,7 +857,7 @@ namespace kitty
                             {
                                 ShakeScreen(20, 15);
                                 FreezeForFrames(3);
-                                BigExplosion(start, 20, 0.2f);
+                                BigExplosion(start, 20, 0.2f, 0.2f, Color.White);
                                 Sound.Play("shing");
                                 Sound.Play("explode2");
                                 Sound.Play("explode2", 1, 0.5f);
@@ -967,13 +967,13 @@ namespace kitty
                         {
                             if (player.enemycontrolling == this)
                             {
-                                EnemyInfo.AddEnemyKill(46);
+                                EnemyInfo.AddEnemyKill(46, 0, 1, version);
                                 killsthisround = 2;
                                 totalenemies = 2;
                                 Checkpoint.Clear();
                                 if (hardmode)
                                 {
-                                    achievements.Add("savantclear");
+                                    achievements.Add("savantclear", 1);
                                 }
                                 Sound.skipnextdelete = true;
                                 try
@@ -1606,7 +1606,7 @@ namespace kitty
                             int chainsize2 = 15;
                             if (version == 0 && fortress != null)
                                 chainsize2 = 25;
-                            hit = CollisionRadiusPlayer(chains[i].positions[chains[i].positions.Length - 1], 50, chainsize2) == 2;
+                            hit = CollisionRadiusPlayer(chains[i].positions[chains[i].positions.Length - 1], 50, chainsize2, this) == 2;
                         }
 
                         // Frame 4 is the bite. It strikes once on entering the frame. In later
@@ -1619,7 +1619,7 @@ namespace kitty
                             int shotid = NewShotID();
                             if (ridable)
                             {
-                                hit = CollisionRadiusEnemy(chains[i].positions[chains[i].positions.Length - 1], 70, 30, shotid) != DamageRet.Miss;
+                                hit = CollisionRadiusEnemy(chains[i].positions[chains[i].positions.Length - 1], 70, 30, shotid, new int[0]) != DamageRet.Miss;
                             }
                             if (version > 0)
                             {

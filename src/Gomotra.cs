@@ -11,7 +11,7 @@ namespace kitty
 {
     public partial class Main : Game
     {
-        public class Gomotra : Enemy
+        public partial class Gomotra : Enemy
         {
             Vector2 split1 = Vector2.Zero;
             Vector2 split2 = Vector2.Zero;

@@ -1369,7 +1369,7 @@ namespace kitty
         {
             keyoverrides.Add(name);
         }
-        public string GetKeyName(string name, bool includekey)
+        public string GetKeyName(string name, bool includekey = false)
         {
             if (name == "Select")
             {
@@ -1730,7 +1730,7 @@ namespace kitty
         /// no filename, the first free numbered slot is used, or the oldest one when all ten are
         /// taken.
         /// </summary>
-        public void SaveReplay(Random2 rand, DateTime date, Timer time, bool beaten, string filename, string username)
+        public void SaveReplay(Random2 rand, DateTime date, Timer time, bool beaten = false, string filename = "", string username = "")
         {
             if (replayinitializationdata.continued || replayinitializationdata.filename == "temporary" || Main.marathonmode)
             {

@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Storage;
 
 namespace kitty
 {
-    class Items
+    public class Items
     {
         public static List<Pickup> itempickups;
 
@@ -154,6 +154,24 @@ namespace kitty
         /// numpowerups entries in the same order, or lookups in MiscPickup will misalign or throw.
         /// </summary>
         public static int numpowerups = 10;
+
+        /// <summary>
+        /// Power-up ids, in the order of powerupnames; they index Player.powerups.
+        /// </summary>
+        public enum Powerups { PowerKick, SuperSpeed, Shield, HellfireCircle, ShadowMetal, SpaceJump, Buzzsaw, FreezeTalisman, FlameTalisman, OmegaWeapon }
+
+        /// <summary>
+        /// Weapon ids named by the code: 2 is the rocket, 16 the thunder, 17 the fighting moves
+        /// (hadoken and shoryuken), 18 the Astral Blade, 19 the Underworld Fire, 25 the pentacle
+        /// (free under the LightDark cheat), and 26 to 28 the holy weapons.
+        /// </summary>
+        public enum Weapons { BioMissile = 2, Thunderholt = 16, Boku = 17, Sword = 18, Kamaitachi = 19, Light_Dark = 25, Druid = 26, Mlo = 27, Pyryn = 28 }
+
+        /// <summary>
+        /// Bounds of the special weapon ids, from the first evil weapon (19) to the last holy one
+        /// (28).
+        /// </summary>
+        public enum Ids { DEMONIC = 19, COSMIC = 28 }
         public static string[] powerupnames = new string[] { "Power Kick", "Super Speed", "Shield", "Hellfire Circle", "Shadow Metal", "Space Jump", "Buzzsaw", "Freeze Talisman", "Flame Talisman", "Omega Weapon" };
         /// <summary>
         /// Frame counts for a full-strength power-up; these are both the amount added at 100% and
@@ -752,7 +770,7 @@ namespace kitty
             public float astralconfigurepercent;
             public int astralframe;
 
-            public WeaponPickup(Vector2 newposition, int newtype, int newammo, bool playerdrop)
+            public WeaponPickup(Vector2 newposition, int newtype, int newammo, bool playerdrop = false)
             {
                 Init(newposition, newtype, newammo, playerdrop, 0);
             }
@@ -1911,7 +1929,7 @@ namespace kitty
             public void Init(Vector2 newposition, int newtype, int newpercentage)
             {
                 // The OmegaWeapon power-up is never spawned in Mission mode.
-                if (newtype == (byte)Main.Powerup.OmegaWeapon && Main.gamemode == Main.GameMode.Mission)
+                if (newtype == (byte)Items.Powerups.OmegaWeapon && Main.gamemode == Main.GameMode.Mission)
                     return;
 
                 Init(newposition);
@@ -1921,7 +1939,7 @@ namespace kitty
 
                 size = 1;
 
-                if (newtype == (byte)Main.Powerup.HellfireCircle || newtype == (byte)Main.Powerup.OmegaWeapon)
+                if (newtype == (byte)Items.Powerups.HellfireCircle || newtype == (byte)Items.Powerups.OmegaWeapon)
                     size = 2;
 
                 // Power-up icons start at atlas row 5, 8 per row.
@@ -1948,8 +1966,8 @@ namespace kitty
                 PickUpEffect(Items.powerupnames[type], c1, c2);
                 // Shield collected while the Hellfire Circle is active extends the Hellfire Circle
                 // instead. The name shown is still taken before this switch.
-                if (type == (byte)Main.Powerup.Shield && Main.player.powerups[(byte)Main.Powerup.HellfireCircle] > 0)
-                    type = (byte)Main.Powerup.HellfireCircle;
+                if (type == (byte)Items.Powerups.Shield && Main.player.powerups[(byte)Items.Powerups.HellfireCircle] > 0)
+                    type = (byte)Items.Powerups.HellfireCircle;
 
                 // Adds a share of the full duration; 50% of Shield's 1600 gives 800 frames, and
                 // the total is capped at 1600.
@@ -1960,8 +1978,8 @@ namespace kitty
 
                 // The Hellfire Circle and Shield are exclusive; gaining the circle clears any
                 // Shield time.
-                if (type == (byte)Main.Powerup.HellfireCircle)
-                    Main.player.powerups[(byte)Main.Powerup.Shield] = 0;
+                if (type == (byte)Items.Powerups.HellfireCircle)
+                    Main.player.powerups[(byte)Items.Powerups.Shield] = 0;
             }
 
             public override bool Update()

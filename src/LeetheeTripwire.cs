@@ -12,27 +12,9 @@ namespace kitty
         /// Electrified line between pos and pos2 that hurts whatever side it does not belong to,
         /// then expires when its timer runs out or it has been too short for too long.
         /// </summary>
-        public class LeetheeTripwire : EnemyShot
+        public partial class LeetheeTripwire : EnemyShot
         {
-            public Vector2 pos;
-            public Vector2 pos2;
 
-            /// <summary>
-            /// Three colour passes (red, black, yellow) times three horizontal copies: centre,
-            /// shifted right by playwidth, shifted left by playwidth.
-            /// </summary>
-            int numlightning = 9;
-            public bool disableend;
-            public List<ParticleSp> lightnings = new List<ParticleSp>();
-            public List<ParticleSp> sublightnings = new List<ParticleSp>();
-            public int timer;
-            public int timesincelastset;
-            public bool autodelete;
-            public float width = 1;
-
-            public int collradius = 2;
-
-            public bool enabled;
 
             public override void Init()
             {
@@ -211,7 +193,7 @@ namespace kitty
                         }
                         if (isPlayerControlled)
                         {
-                            if (CollisionRadiusEnemy(checkpos, 5, reflectdamage, shotid, shottypes) != HurtResult.None)
+                            if (CollisionRadiusEnemy(checkpos, 5, reflectdamage, shotid, shottypes) != DamageRet.Miss)
                             {
                                 this.delete = true;
                             }

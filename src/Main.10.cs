@@ -752,9 +752,9 @@ namespace kitty
 
             if (gotoscreen == 1)
             {
-                // In normal graphic mode the pixel trail target is cleared and shot blurs are
+                // In Ugly graphic mode the pixel trail target is cleared and shot blurs are
                 // redrawn, so stale trails do not show on resume.
-                if (GetGraphicMode() == GraphicMode.Normal)
+                if (GetGraphicMode() == GraphicMode.Ugly)
                 {
                     clearpixeltrailtarget = true;
                     DrawShotBlurs(false);

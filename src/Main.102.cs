@@ -234,7 +234,7 @@ namespace kitty
             }
         }
 
-        public class Penguin : Enemy
+        public partial class Penguin : Enemy
         {
             int graphicdirection;
             float frame;

@@ -350,7 +350,7 @@ namespace kitty
 						}
 						// The rider jumps on release. The AI jumps at 80 % charge, which gives
 						// about -14.4.
-						if ((ControlledJump() == Main.input.none && IsControlled()) || (jumptimer > 0.8f && !IsControlled()))
+						if ((ControlledJump() == 0 && IsControlled()) || (jumptimer > 0.8f && !IsControlled()))
 						{
 							Sound.Play("explode", jumptimer, 0.5f, true, position);
 							Sound.Play("explode", jumptimer, 1f, true, position);
@@ -1017,7 +1017,7 @@ namespace kitty
 						}
 						// Releasing the charge button early (between 0.25 and about 0.87 charge)
 						// cancels a rider's super shot.
-						if (ControlledShot4() == Main.input.none && supershottimer * 1.15f < 1f && supershottimer > 0.25f && IsControlled())
+						if (ControlledShot4() == 0 && supershottimer * 1.15f < 1f && supershottimer > 0.25f && IsControlled())
 						{
 							supershottimer = 0f;
 						}

@@ -557,7 +557,7 @@ namespace kitty
             
 
             if (!editmode)
-                DrawShotBlurs();
+                DrawShotBlurs(false);
 
             frame++;
             totalframes++;
@@ -566,7 +566,7 @@ namespace kitty
 
             UpdateTerrainFade();
 
-            UpdateBackgrounds();
+            UpdateBackgrounds(false);
             
             bool reloadhealthbar = false;
             // The boss titles are rebuilt only when either of the two health-bar slots points at a
@@ -757,7 +757,7 @@ namespace kitty
                                         particle.acceleration.Y = .1f;
                                         if (GetGraphicMode() == GraphicMode.Shiny)
                                             particle.draw = true;
-                                        if (GetGraphicMode() == GraphicMode.Fast)
+                                        if (GetGraphicMode() == GraphicMode.Ugly)
                                             particle.draw = false;
                                     }
                             }
@@ -782,7 +782,7 @@ namespace kitty
                             particle.acceleration.Y = .1f;
                             if (GetGraphicMode() == GraphicMode.Shiny)
                                 particle.draw = true;
-                            if (GetGraphicMode() == GraphicMode.Fast)
+                            if (GetGraphicMode() == GraphicMode.Ugly)
                                 particle.draw = false;
                         }
                     }

@@ -138,7 +138,7 @@ namespace kitty
                 }
                 return base.Damage(hitposition, damage, shotid, shottype, piercedefense, hitintensity, hitdistort, hitknockback, knockbackdir, hitboxid);
             }
-            public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Main.Font font)
+            public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
                 if (ridable)
                     if (!IsControlled())

@@ -382,7 +382,7 @@ namespace kitty
                                             }
                                             speed.X = player.xspeed * direction;
                                             player.dodgerolltime = 1;
-                                            player.SetPlayerAnim(Player.PlayerAnimation.dodgeroll);
+                                            player.SetPlayerAnim(44); //dodge roll
                                             player.noinputframes = 10;
                                         }
                                         if (player.enemycontrolling != null && player.enemycontrolling is Dengrahx)
@@ -482,7 +482,7 @@ namespace kitty
                                 {
                                     newpos.Y += 1;
                                 }
-                                new Items.WeaponPickup(newpos, (int)Weapon.astral, maxammo, false).thresholdy = position.Y;
+                                new Items.WeaponPickup(newpos, 18, maxammo, false).thresholdy = position.Y;
                             }
                             if (player.control && player.enemycontrolling != null)
                             {
@@ -490,7 +490,7 @@ namespace kitty
                                 // Find the first astral weapon pickup. If the player touches it
                                 // while controlling an enemy, the sword is broken and removed.
                                 while (aspick < Items.itempickups.Count() && (!(Items.itempickups[aspick] is Items.WeaponPickup)
-                                       || (Items.itempickups[aspick] as Items.WeaponPickup).type != (int)Weapon.astral))
+                                       || (Items.itempickups[aspick] as Items.WeaponPickup).type != 18))
                                 {
                                     aspick++;
                                 }
@@ -567,9 +567,9 @@ namespace kitty
                             }
                             // Picking up the astral weapon ends the pre-fight pose (animation 12)
                             // and starts the battle music.
-                            if (player.weapon[0] == (int)Weapon.astral
-                             || player.weapon[1] == (int)Weapon.astral
-                             || player.weapon[2] == (int)Weapon.astral)
+                            if (player.weapon[0] == 18
+                             || player.weapon[1] == 18
+                             || player.weapon[2] == 18)
                             {
                                 if (animation == 12)
                                 {
@@ -593,7 +593,7 @@ namespace kitty
                             int ints = 0;
                             // Assumes an astral pickup exists when this trigger fires; there is no
                             // bounds check on ints.
-                            while (!(Items.itempickups[ints] is Items.WeaponPickup) || (Items.itempickups[ints] as Items.WeaponPickup).type != (int)Weapon.astral)
+                            while (!(Items.itempickups[ints] is Items.WeaponPickup) || (Items.itempickups[ints] as Items.WeaponPickup).type != 18)
                             {
                                 ints++;
                             }

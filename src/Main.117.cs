@@ -325,11 +325,11 @@ namespace kitty
                     waitingtime = 60 * 20 + 1; 
                     
                     if (CheckCollisionInfo("stomp") > 0)
-                        Cutscene.NonStoppingDialogue(new DialogueBox("You immature little creature, I am not a trampoline!", font, new Vector2(200, 200), 400, "Arikan", MonsterBook.Arikan));
+                        Cutscene.NonStoppingDialogue(new DialogueBox("You immature little creature, I am not a trampoline!", font, new Vector2(200, 200), 400, "Arikan", 1));
                     else if (CheckCollisionInfo("kick") > 0)
-                        Cutscene.NonStoppingDialogue(new DialogueBox("Hmph, so you wish to fight with your own two feet? Be warned, for I shall still hold nothing back!", font, new Vector2(200, 150), 400, "Arikan", MonsterBook.Arikan));
+                        Cutscene.NonStoppingDialogue(new DialogueBox("Hmph, so you wish to fight with your own two feet? Be warned, for I shall still hold nothing back!", font, new Vector2(200, 150), 400, "Arikan", 1));
                     else if(player.enemycontrolling == null)
-                        Cutscene.NonStoppingDialogue(new DialogueBox("Hmph, so you wish to fight with your own two hands? Be warned, for I shall still hold nothing back!", font, new Vector2(200, 150), 400, "Arikan", MonsterBook.Arikan));
+                        Cutscene.NonStoppingDialogue(new DialogueBox("Hmph, so you wish to fight with your own two hands? Be warned, for I shall still hold nothing back!", font, new Vector2(200, 150), 400, "Arikan", 1));
                 }
 
                 return base.Damage(hitposition, damage, shotid, shottype, piercedefense, hitintensity, hitdistort, hitknockback, knockbackdir, hitboxid);
@@ -537,7 +537,7 @@ namespace kitty
                         }
                     }
 
-                    Cutscene.NonStoppingDialogue(new DialogueBox(dialogues[rand.Next(0, dialogues.Count)], font, new Vector2(400, 200), 500, "Arikan", MonsterBook.Arikan));
+                    Cutscene.NonStoppingDialogue(new DialogueBox(dialogues[rand.Next(0, dialogues.Count)], font, new Vector2(400, 200), 500, "Arikan", 1));
 
                     playedCutscene = true;
 

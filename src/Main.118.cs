@@ -23,31 +23,10 @@ namespace kitty
 		/// minions through portals, takes damage from a reflected laser, and shows a status report
 		/// when it defeats the player.
 		/// </summary>
-		public class BurstKrijyl : Enemy
+		public partial class BurstKrijyl : Enemy
 		{
-			Texture2D tex;
-			float spinanimation;
-			Color flashcolor;
-			float flashtimer;
-			bool flash;
-			Vector2 movetarget;
-			float angle;
-			int laserfiretime;
-			int laserreflectedtime;
-			int numlasersfired;
-			float cutscenecameraoffset;
-			bool showreticle, showbigreticle;
-			List<Particle> stars;
-			float teleportanimation;
-			int spawntype;
-			int laserstep;
 			
-			public List<Particle> positiveparticles;
-			public List<ParticleSp> positivelightning, negativelightning;
-			Font font;
 
-			bool bunnydrop;
-			bool playedCutscene;
 			public override void OnCameraChange(int move)
 			{
 				// A move target, once set, must shift with the camera, or the boss would head for
@@ -56,7 +35,6 @@ namespace kitty
 				base.OnCameraChange(move);
 			}
 			
-            float sizemult;
             
 			/// <summary>
 			/// Rotates by the boss angle and scales. The scale blends from sizemult at cutscene
@@ -258,7 +236,7 @@ namespace kitty
 					// Tries up to 100 random points on a circle of radius 200 around the boss. The
 					// first try always runs. If none lands on the level, the last try is used
 					// anyway.
-					for (spawntries = 0; spawntries == 0 || (!OnLevel(spawnpos) && spawntries < 100); spawntries++) { spawnpos = position + AngleToVector(RandAngle()) * 200; }
+					for (spawntries = 0; spawntries == 0 || (!OnLevel(spawnpos, 0) && spawntries < 100); spawntries++) { spawnpos = position + AngleToVector(RandAngle()) * 200; }
 					Enemy e;
 					if (spawntype == 1)
 					{
@@ -287,7 +265,7 @@ namespace kitty
                     // taken away from the world position.
                     q.position = spawnpos - new Vector2(camera, 0);
                     enemyqueue.Add(q);
-                    Portal p = CreatePortal(new Rectangle((int)(spawnpos.X) - camera - 50, (int)(spawnpos.Y) - 50, 100, 100), null); p.platformtype = 2;
+                    SpecialTile p = CreatePortal(new Rectangle((int)(spawnpos.X) - camera - 50, (int)(spawnpos.Y) - 50, 100, 100), null); p.platformtype = 2;
                     SetEnemyQueuePortalStatus();
                     Sound.Play("teleport", 0.5f);
 				}
@@ -485,7 +463,7 @@ namespace kitty
 		/// <summary>
 		/// Laser shot fired by the boss. An optional guide line shows first, then the beam itself.
 		/// </summary>
-		public class KrijylLaser : EnemyShot
+		public partial class KrijylLaser : EnemyShot
 		{
 			int timer;
 			ParticleSp laser, laserguide;

@@ -359,7 +359,7 @@ namespace kitty
                             defense = 0;
                             spawnframe = 0;
                             new ParticleGuard(position + new Vector2(0, 30), 1, ParticleGuard.PType.Critical);
-                            ShakeScreen(10);
+                            ShakeScreen(10, 10);
                             FreezeForFrames(2);
                             Sound.Play("glass2", 1, 0.5f, true, position);
                             Sound.Play("glass2", 1, -0.1f, true, position);

@@ -233,7 +233,7 @@ namespace kitty
                                 // Lava cells are snapped to the lava grid in level space, which is
                                 // why the camera offset is subtracted first. Each cell is six lava
                                 // rows tall.
-                                Lava l = CreateLava(new Point(0, 0), new Point(0, 0), new Rectangle((int)((position.X + rand.Next(-10, 10) - camera) / lavawidth) * lavawidth, (int)((position.Y + rand.Next(-10, 10)) / lavaheight) * lavaheight, lavawidth, lavaheight * 6));
+                                SpecialTile l = CreateLava(new Point(0, 0), new Point(0, 0), new Rectangle((int)((position.X + rand.Next(-10, 10) - camera) / lavawidth) * lavawidth, (int)((position.Y + rand.Next(-10, 10)) / lavaheight) * lavaheight, lavawidth, lavaheight * 6));
                                 l.lavacolor = 4;
                             }
                         }

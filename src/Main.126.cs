@@ -5,9 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using GetAwayFromMeCruelWorld;
-using GetAwayFromMeCruelWorld.Misc;
-using GetAwayFromMeCruelWorld.Particles;
 namespace kitty
 {
     public partial class Main

@@ -201,7 +201,7 @@ namespace kitty
                                 new Particle(position, Vector2.Zero, 1, 5f, 10f, GetDistortionColor((float)Math.PI / -2f, 0.5f), Color.Black, -2f, 20);
                                 BigExplosion(position, 20, 0.1f, 0.2f, Color.Purple);
                                 ShakeScreen(30, 5f);
-                                new Items.WeaponPickup(position, 9, maxammo / 2, groundplaced: false);
+                                new Items.WeaponPickup(position, 9, maxammo / 2, false);
                                 Sound.Play("gravity");
                             }
                         }
@@ -231,7 +231,7 @@ namespace kitty
                             {
                                 nextversion = 0;
                             }
-                            Konthet konthet = new Konthet(1, 0, position);
+                            Konthet konthet = new Konthet(1, 0, position, false);
                             konthet.type = 27;
                             konthet.SetEnemyToProtect(this);
                             konthet.spawnspeed = vector5;
@@ -619,8 +619,8 @@ namespace kitty
                         base.Death();
                         if (gamemode != GameMode.Mission)
                         {
-                            nabbel.CreateHealthBar("Nabbel " + Font.Greek(3) + " Head", writename: false, 1);
-                            nabbel2.CreateHealthBar("Nabbel " + Font.Greek(3) + " Pants", writename: false, 0);
+                            nabbel.CreateHealthBar("Nabbel " + Font.Greek(3) + " Head", hasOmega: false, 1);
+                            nabbel2.CreateHealthBar("Nabbel " + Font.Greek(3) + " Pants", hasOmega: false, 0);
                         }
                         // At version 3, outside missions, each half gets max hitpoints / 1.8 and
                         // its own health bar. Loot is turned off for both.
@@ -720,16 +720,16 @@ namespace kitty
                             }
                             if (isHead && isPants)
                             {
-                                new NabbelShot(position + new Vector2(30f, -50f), new Vector2(1f, -1f) * 3f, version, num2, this, right: true);
-                                new NabbelShot(position + new Vector2(-30f, -50f), new Vector2(-1f, -1f) * 3f, version, num2, this, right: false);
+                                new NabbelShot(position + new Vector2(30f, -50f), new Vector2(1f, -1f) * 3f, version, num2, this, sound: true);
+                                new NabbelShot(position + new Vector2(-30f, -50f), new Vector2(-1f, -1f) * 3f, version, num2, this, sound: false);
                             }
                             else if (isHead)
                             {
-                                new NabbelShot(position + new Vector2(0f, 20f), new Vector2(0f, 1f) * 3f, version, num2, this, right: true);
+                                new NabbelShot(position + new Vector2(0f, 20f), new Vector2(0f, 1f) * 3f, version, num2, this, sound: true);
                             }
                             else if (isPants)
                             {
-                                new NabbelShot(position + new Vector2(0f, -20f), new Vector2(0f, -1f) * 3f, version, num2, this, right: true);
+                                new NabbelShot(position + new Vector2(0f, -20f), new Vector2(0f, -1f) * 3f, version, num2, this, sound: true);
                             }
                         }
                         else
@@ -741,16 +741,16 @@ namespace kitty
                             }
                             if (isHead && isPants)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(30f, -50f), AngleTo(Vector2.Zero, new Vector2(1f, -1f)), right: false);
-                                PandemoniumShot(0, num3, position + new Vector2(-30f, -50f), AngleTo(Vector2.Zero, new Vector2(-1f, -1f)), right: true);
+                                PandemoniumShot(0, num3, position + new Vector2(30f, -50f), AngleTo(Vector2.Zero, new Vector2(1f, -1f)), sound: false);
+                                PandemoniumShot(0, num3, position + new Vector2(-30f, -50f), AngleTo(Vector2.Zero, new Vector2(-1f, -1f)), sound: true);
                             }
                             else if (isHead)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(0f, 20f), (float)Math.PI / 2f, right: true);
+                                PandemoniumShot(0, num3, position + new Vector2(0f, 20f), (float)Math.PI / 2f, sound: true);
                             }
                             else if (isPants)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(0f, -20f), -(float)Math.PI / 2f, right: true);
+                                PandemoniumShot(0, num3, position + new Vector2(0f, -20f), -(float)Math.PI / 2f, sound: true);
                             }
                         }
                     }

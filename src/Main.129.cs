@@ -96,7 +96,7 @@ namespace kitty
 
                 if (type == 1)
                 {
-                    weapondroplist = new int[] { (int)WeaponType.OrzinavScythe };
+                    weapondroplist = new int[] { 23 };
                     replacedshots = new int[0];
                 }
                 Init();
@@ -321,7 +321,7 @@ namespace kitty
 
                 if (!docile)
                 {
-                    weapondroplist = new int[] { (int)WeaponType.Lightning };
+                    weapondroplist = new int[] { 17 };
                 }
 
                 Init();

@@ -54,7 +54,7 @@ namespace kitty
                 {
                     platformtime--;
                 }
-                if (action == Action.Sync && !hixantExists)
+                if (action == Action.Opening && !hixantExists)
                 {
                     for (int k = 0; k < 8; k++)
                     {

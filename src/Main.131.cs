@@ -1,4 +1,3 @@
-using Common;
 using System.Linq;
 using System;
 using Microsoft.Xna.Framework;

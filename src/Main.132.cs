@@ -15,8 +15,8 @@ namespace kitty
 
 			private enum FillingType
 			{
-				Solid,
 				Barrier,
+				Solid,
 				Wire
 			}
 

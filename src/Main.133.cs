@@ -815,7 +815,7 @@ namespace kitty {
                     }
 
                     SetUpEndlessBossShotUnique(0);
-                    SetUpEndlessBossShot(indices, 1);
+                    SetUpEndlessBossShot(indices, 1, false, false);
                 }
 
                 if (extype == ExType.Shadow) {

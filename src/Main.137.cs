@@ -77,11 +77,11 @@ namespace kitty
 					{
 						if(weapondrop < 100)
 						{
-							Items.Item item = new Items.WeaponPickup(FindSpawnPoint(position), weapondrop, maxammo / 2, false, weapondropsub);
+							Items.Pickup item = new Items.WeaponPickup(FindSpawnPoint(position), weapondrop, maxammo / 2, false, weapondropsub);
 						}
 						else
 						{
-							Items.Item item = new Items.MiscPickup(FindSpawnPoint(position), weapondrop - 100, 50);
+							Items.Pickup item = new Items.MiscPickup(FindSpawnPoint(position), weapondrop - 100, 50);
 						}
 					}
 
@@ -847,29 +847,16 @@ namespace kitty
 
 		public partial class Aekros : Enemy
 		{
-			public Texture2D tex;
-			public Texture2D texspell;
-			public Texture2D texcrack;
-			public Effect fx;
-			public Effect fxspell;
-			public Effect fxcrack;
-			public Effect fxexplode;
 
-			List<Ulsev> ulsevs;
 
 			public float crackpercent;
 			public float destroypercent;
-			float shakeangle;
 			public bool drawingTopLayer;
 
-			SoundEffect[] sounds;
-			public bool secondform;
 
-			Font font;
 
 			int numsincehealthdrop;
 
-			int timesincethrone;
 
 			public List<DeathParticle> deathparticles;
 			int despawnframe;
@@ -878,27 +865,17 @@ namespace kitty
 			float movespeed;
 			bool playershoot;
 
-			public CoreAction coreaction;
 			CoreAttack coreattack;
 			int coreattackvariation;
 			float coreattackpower;
 
-			int coretimer;
 
-			float fadeout;
 			float whitefade;
 
-			public float chargemeter;
-			public float maxchargemeter;
-			public float chargeflash;
-			public float chargemeterlast;
-			public float chargemeterchunkdisplay;
 
-			public bool finisheractivated;
 
 			public bool clashing;
 
-			public bool fullcharge;
 
 			public SoundEffectInstance clashsound;
 			public float clashsoundvolume;
@@ -908,8 +885,6 @@ namespace kitty
 			public float buttonpresstimer;
 			public int framessincelastbutton;
 
-			float superchargebarwidthtop;
-			float superchargebarwidthbottom;
 
 			public static void SetBackground(ContentManager content)
 			{

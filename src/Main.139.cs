@@ -785,7 +785,7 @@ namespace kitty
 
             public override int[,] GetComponentTypes()
             {
-                return new int [,] {{(Int32)ObjectTex.YoloDrillC, 0}, { (Int32)ObjectTex.YoloDrillC, 0}, { (Int32)ObjectTex.YoloReg, 2 } };
+                return new int [,] {{49, 0}, {49, 0}, {9, 2 } };
             }
 
             public override string[] GetAttackNames()

@@ -185,7 +185,7 @@ namespace kitty
 				shader.End();
 				spriteBatch.End();
 			}
-			if (waterIsLava && GetGraphicMode() != GraphicMode.VerySimple && !inBackground)
+			if (waterIsLava && GetGraphicMode() != GraphicMode.Ugly && !inBackground)
 			{
 				shader.Parameters["softness"].SetValue(.05f);
 				shader.Parameters["softness2"].SetValue(.2f);

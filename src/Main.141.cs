@@ -344,13 +344,13 @@ namespace kitty {
                     // below 10.
                     if (lightningtype >= 0)
                         tetratypes[lightningtype] = true;
-                    tetratypes[(int)ElementType.Electric] = true;
-                    if (lightningtype != (int)ElementType.Wind && lightningtype != (int)ElementType.Plasma)
+                    tetratypes[0] = true;
+                    if (lightningtype != 6 && lightningtype != 9)
                         tetratypes[5] = true;
                     Color c = Color.Yellow;
                     if (tetratypes[2])
                         c = Color.White;
-                    if (tetratypes[(int)ElementType.Fire])
+                    if (tetratypes[8])
                     {
                         if (rand.Next(0, 2) == 0)
                             c = new Color((byte)255, (byte)200, (byte)128);
@@ -358,7 +358,7 @@ namespace kitty {
                             c = new Color((byte)128, (byte)200, (byte)255);
                     }
                     // Type 9 never throws sparks, and the Ice type only does after it has bounced.
-                    if (lightningtype != 9 && (lightningtype != (int)ElementType.Ice || numbounces > 0))
+                    if (lightningtype != 9 && (lightningtype != 2 || numbounces > 0))
                         AddSparklesSavant(position + thisoffset, new int[] { lightningtype }, lightningtype >= 0 ? 2 : 1, rand.Next(0, 6), 1, tetratypes, c);
                     speed = Vector2.Zero;
                     // Drift is applied after all hits, so the hits use this frame's position.

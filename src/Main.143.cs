@@ -433,6 +433,13 @@ namespace kitty
             Top, 
             Bottom
         }
+        /// <summary>
+        /// Catvert subtypes, for Types.Catvert.
+        /// </summary>
+        public enum CatvertTypes : int
+        {
+            Droop
+        }
         public enum ContrastMode : int
         {
             Low, 
@@ -460,6 +467,29 @@ namespace kitty
             Features, 
             Weather, 
             Info
+        }
+        /// <summary>
+        /// Enemy kinds of the hard-mode delta table. No enemy in this game is one of them (SpawnAuto
+        /// knows types 0 to 65), so they are numbered after the last type and match none.
+        /// </summary>
+        public enum EnemyType : int
+        {
+            FairyZako = 66,
+            RoyalKnightZako,
+            FairyAdv,
+            Enkidu,
+            HeavenZako,
+            HeavenBird,
+            HeavenFish,
+            HeavenAdv2,
+            HeavenAdv,
+            Nocturne,
+            TemperedAngel,
+            DevilFlower,
+            HighOrc,
+            Elf,
+            SaberMan,
+            RallalogueCarala
         }
         public enum ForegroundType : int
         {
@@ -530,6 +560,17 @@ namespace kitty
             Wind, 
             PlasmaWind
         }
+        /// <summary>
+        /// Cells of the particle sheet (a Particle's graphic), for the particles named by kind.
+        /// </summary>
+        public enum ParticleType : int
+        {
+            Smoke = 0,
+            Distortion = 1,
+            AstralShrink = 2,
+            UnderpartBee = 3,
+            Pow = 5
+        }
         public struct ShapeData
         {
             public Microsoft.Xna.Framework.Vector2 position;
@@ -557,10 +598,39 @@ namespace kitty
             Ocean, 
             Random
         }
+        /// <summary>
+        /// Special shot types beside the numbered ones (-1 to -7), numbered below them so that
+        /// none stands for another kind.
+        /// </summary>
+        public enum ShotType : int
+        {
+            allenemies = -8,
+            willa = -9,
+            kitty3 = -10,
+            invincible = -11,
+            LilYolky = -12,
+            Meteor = -13,
+            GBCWChain = -14
+        }
         public enum TimeStepSetting : int
         {
             Fixed, 
             Variable
+        }
+        /// <summary>
+        /// Enemy kinds that the mission start screen sets apart. No enemy in this game is one of
+        /// them (SpawnAuto knows types 0 to 65), so they are numbered after the last type.
+        /// </summary>
+        public enum Types : int
+        {
+            MechGhost = 66,
+            Hirecopter,
+            Hedron,
+            HangGlidingKitty,
+            Pterro,
+            DemoCrystal,
+            Ony,
+            Catvert
         }
         public enum VSyncSetting : int
         {

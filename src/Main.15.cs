@@ -22,13 +22,13 @@ namespace kitty
 				return 0;
 
 			// Sine of session time scaled by groundshake. With groundshake 6 at a peak this is 6,
-			// then divided to 1 in the database, 2 in Full mode and 3 in Simple mode. Integer
+			// then divided to 1 in the database, 2 in Ugly mode and 3 in Simple mode. Integer
 			// division truncates toward zero.
 			int output = (int)Math.Round(Math.Sin((timethissession.Get(0) * 0.8f)) * groundshake);
 			
 			if (inDatabase)
 				output = output / 4;
-			else if (Main.GetGraphicMode() == GraphicMode.Full)
+			else if (Main.GetGraphicMode() == GraphicMode.Ugly)
 				output = output / 3;
 			else if (Main.GetGraphicMode() == GraphicMode.Simple)
 				output = output / 2;
@@ -231,10 +231,6 @@ namespace kitty
 
 		#region terraineditstuff
 
-		void SetDataPath()
-		{
-			levelpath = Storage.GetPath("Data", "Levels");
-		}
 
 		#endregion
 

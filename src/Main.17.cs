@@ -442,7 +442,7 @@ namespace kitty
                             if(Scoring.missionsplayed == 0 && Scoring.endlessplayed == 0 && !Achievements.HasAchievement("tutorial"))
                             {
                                 MainMenuInit(gameTime, false, false, false);
-                                Sound.MusicPlay(0, (int)MusicVariation.chipper, 5, false, 1);
+                                Sound.MusicPlay(0, 2, 5, false, 1);
                                 gamemode = GameMode.Training;
                                 nextmode = GameMode.Training;
                                 loadingscreentype = -1;
@@ -518,7 +518,7 @@ namespace kitty
                                             loadingscreentypeslast[i] = loadingscreentypeslast[i + 1];
                                         loadingscreentypeslast[loadingscreentypeslast.Length - 1] = loadingscreentype;
 
-                                        String databasename = "database\\" + EnemyInfo.enemydatabase[loadingscreentype, (int)ED.NAME] + EnemyInfo.enemydatabase[loadingscreentype, (int)ED.SUBNAME];
+                                        String databasename = "database\\" + EnemyInfo.enemydatabase[loadingscreentype, 1] + EnemyInfo.enemydatabase[loadingscreentype, 2];
                                         // Removes spaces and hyphens from the name, walking
                                         // backwards so removing a character doesn't shift indices
                                         // not yet visited.
@@ -861,7 +861,7 @@ namespace kitty
 
                                 if (replaytoload != null)
                                 {
-                                    Sound.MusicPlay(0, (int)MusicVariation.chipper, brickheight, true, brickheight);
+                                    Sound.MusicPlay(0, 2, brickheight, true, brickheight);
                                     MainMenuExit();
                                     nextmode = GameMode.ReplayMenu;
                                     font.EraseStrings(0, -1, AppearEffect.None, 0);
@@ -1139,7 +1139,7 @@ namespace kitty
                                     {
                                         for (int i = 0; i < 3; i++)
                                         {
-                                            if (ammo[i] > maxammo / 3 && weapon[i] != (int)WeaponType.WillSword)
+                                            if (ammo[i] > maxammo / 3 && weapon[i] != 22)
                                                 ammo[i] = maxammo / 3;
                                         }
                                     }
@@ -1294,7 +1294,7 @@ namespace kitty
                                     if (training || inDatabase)
                                         missionStartScreen.End();
                                     else if(editmode)
-                                        Sound.MusicPlay(0, (int)MusicVariation.correct, 120, true, 120);
+                                        Sound.MusicPlay(0, 3, 120, true, 120);
                                     else if(replaytoload == null)
                                         Scoring.missionsplayed++;
                                 }

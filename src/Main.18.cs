@@ -245,7 +245,7 @@ namespace kitty
 		}
 
 		public void DrawShotBlurs(bool onlycheatlasers) {
-			if (Main.GetGraphicMode() == GraphicMode.Normal && !Main.clearpixeltrailtarget) {
+			if (Main.GetGraphicMode() == GraphicMode.Ugly && !Main.clearpixeltrailtarget) {
 				return;
 			}
 			// The depth buffer is detached so it doesn't have to match the trail target's size. It

@@ -629,7 +629,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			new ParticleFireExplosion(pos, speed, frames, size1, size2, c3s, c3f, angle, 2, under);
 		}
 		
-		public ParticleFireExplosion(Vector2 pos, Vector2 speed, int frames, float size1, float size2, Color c1s, Color c2s, Color c3s, bool under)
+		public ParticleFireExplosion(Vector2 pos, Vector2 speed, int frames, float size1, float size2, Color c1s, Color c2s, Color c3s, bool under = false)
 		{
 			if (fireColor && iceColor == false)
 			{

@@ -24,7 +24,7 @@ namespace kitty
             base.OnExiting(sender, args);
         }
 
-        public static bool OnScreen(Vector2 position, int threshold)
+        public static bool OnScreen(Vector2 position, int threshold = 0)
         {
             if (position.X < -threshold)
                 return false;
@@ -397,7 +397,7 @@ namespace kitty
         /// <summary>
         /// Here the second argument is passed on as donotsetdata, with clearall always true.
         /// </summary>
-        public void UpdateTerrainGraphics(bool full, bool isemptylevel)
+        public void UpdateTerrainGraphics(bool full = false, bool isemptylevel = false)
         {
             UpdateTerrainGraphics(full, true, isemptylevel);
         }
@@ -887,7 +887,7 @@ namespace kitty
             }
         }
 
-        public static int DestroyTerrainCircle(Vector2 center, int explosionsize, float variation, int numlayers)
+        public static int DestroyTerrainCircle(Vector2 center, int explosionsize, float variation = 10, int numlayers = 2)
         {
             return DestroyTerrainCircle(center, explosionsize, variation, numlayers, false);
         }

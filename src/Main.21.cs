@@ -814,7 +814,7 @@ namespace kitty
         /// fades in, and musicvolume sets the new track's target volume. This does nothing while
         /// the sound test has locked the audio.
         /// </summary>
-        public static void FadeMusicType(int newtrack, int time, float volume)
+        public static void FadeMusicType(int newtrack, int time, float volume = 1)
         {
             if (SoundTest.soundlocked && !SoundTest.active)
             {
@@ -858,7 +858,7 @@ namespace kitty
         /// apart, shifted by 0.5, clamped, and then raised by 20%. The result is close to HSV but
         /// not exact.
         /// </summary>
-        public static Microsoft.Xna.Framework.Graphics.Color HSV(float hue, float saturation, float value, float alpha)
+        public static Microsoft.Xna.Framework.Graphics.Color HSV(float hue, float saturation = 1, float value = 1, float alpha = 1)
         {
             hue = MathHelper.ToRadians(hue * 360 + 39); //39 IS THE MAGIC OFFSET -- I HAVE RUN THE NUMBERS MULTIPLE TIMES
             saturation = MathHelper.Clamp(saturation, 0, 1);

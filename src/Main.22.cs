@@ -187,7 +187,7 @@ namespace kitty
             }
             return value;
         }
-        public static Rectangle GetPowerupRect(int index, bool light)
+        public static Rectangle GetPowerupRect(int index, bool light = true)
         {
             Rectangle rect;
             if (index < 0)
@@ -223,7 +223,7 @@ namespace kitty
         {
             BigExplosion(center, frames, size, intensity, color, false, false);
         }
-        public static void BigExplosion(Vector2 center, int frames, float size, float intensity, Color color, bool outwards, bool lessenedintensityoffscreen)
+        public static void BigExplosion(Vector2 center, int frames, float size, float intensity, Color color, bool outwards, bool lessenedintensityoffscreen = false)
         {
             // Intensity is scaled by the sound volume multiplier at the centre. If the result is 0
             // or less, nothing changes and any running explosion keeps going.
@@ -243,7 +243,7 @@ namespace kitty
             bigexplosionintensity = intensity;
             bigexplosionoutwards = outwards;
         }
-        public static void InvertExplosion(float percent, int frames)
+        public static void InvertExplosion(float percent = 0.5f, int frames = 20)
         {
             if (Cheats.Active(Cheat.RainbowVision)) return;
             invertpercent = percent;
@@ -251,7 +251,7 @@ namespace kitty
             // RainbowVision cheat on, it never starts.
             invertadd = -percent / frames;
         }
-        public static void ScreenFlash(float intensity, int time)
+        public static void ScreenFlash(float intensity = 1, int time = 30)
         {
             screenflash = intensity;
             screenflashtime = time;
@@ -382,7 +382,7 @@ namespace kitty
             float angle = (float)Math.Atan2(direction.Y, direction.X);
             return angle;
         }
-        public static float YOnLineFromX(Vector2 point1, Vector2 point2, float x3, float defaultvalue)
+        public static float YOnLineFromX(Vector2 point1, Vector2 point2, float x3, float defaultvalue = 0)
         {
             float yslope = point2.Y - point1.Y;
             float xslope = point2.X - point1.X;
@@ -515,7 +515,7 @@ namespace kitty
         {
             return new Rectangle(rect.Right - width, rect.Top, width, rect.Height);
         }
-        public static Microsoft.Xna.Framework.Graphics.Color GetDistortionColor(float angle, float brightness)
+        public static Microsoft.Xna.Framework.Graphics.Color GetDistortionColor(float angle, float brightness = 1)
         {
             Microsoft.Xna.Framework.Graphics.Color color;
             // One full turn covers 8 colour segments, so 45 degrees equals 1 segment. Negative

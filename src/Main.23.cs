@@ -539,7 +539,7 @@ namespace kitty
 		/// Skips level entries that start with '/' or are "empty". Stops at the end of the list, so
 		/// the value it returns may be one past the last level.
 		/// </summary>
-		public static int GetNextMission(int mission)
+		public static int GetNextMission(int mission = 0)
 		{
 			mission++;
 			while (mission != 0 && mission - 1 < levelsboki.Length && (levelsboki[mission - 1][0] == '/' || levelsboki[mission - 1] == "empty"))

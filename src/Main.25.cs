@@ -14,17 +14,10 @@ namespace kitty
 {
     public partial class Main : Microsoft.Xna.Framework.Game
     {
-        public static string[] levels;
-        public static List<String> files;
-        public static int currentCharacter;
         public static Texture2D[] bokigraphics;
-        public static bool waterIsLava;
-        static Input input;
         Font font;
         public static GameMode nextmode;
-        public static ulong totalframes;
         public static float textscroll;
-        public static bool training;
         public static bool inDatabase;
 
         SpriteBatch spriteBatch;
@@ -46,10 +39,8 @@ namespace kitty
         public static float camerazoom;
         public static float hixantpercent;
 
-        public static int mission;
 
         public static bool customlevel;
-        public static bool hardmode;
         bool validlevel;
         public static string textfilepath;
 
@@ -61,35 +52,23 @@ namespace kitty
 
         int[] availableweapons;
         int[] availableweaponsotherdifficulty;
-        public static bool settinghardmodeweapons;
 
         public static MissionStartScreen missionStartScreen;
 
-        public static string datapath;
-        public static string levelpath;
 
         public static bool editmode;
         static bool edithardview;
-        int editmenu;
 
-        int editmenulast;
-        static int editpage; //101 is the weapon menu.
         int editmultiply;
         bool editnoinput;
         string errormessage;
         int errormessagetime;
 
-        public static bool settinghardbg;
 
         public UndoData[] undodata;
 
         //Menu options.
-        int cursor;
         string[] visualoptions2;
-        string[,] hardoptionstrings;
-        public static List<string> hardoptions;
-        public static Background bg;
-        public static bool customhardbg;
         #endregion
 
         

@@ -16,10 +16,6 @@ namespace kitty
 	/// </summary>
 	public partial class Main : Microsoft.Xna.Framework.Game
 	{
-		/// <summary>
-		/// When set, intros and hints also play in marathon mode.
-		/// </summary>
-		public static bool marathonmodedialogueoptions;
 		
 		
 		#region Helper Functions
@@ -537,14 +533,11 @@ namespace kitty
         #endregion
 
 
-        private static Input input;
 		public static WeaponBar weaponbar;
-		public static Player player;
 		/// <summary>
 		/// lastmission is compared with mission to tell a first start of a mission from a retry.
 		/// </summary>
-		public static int mission, lastmission;
-		public static bool marathonmode, hardmode, editmode;
+		public static int lastmission;
 		/// <summary>
 		/// Counters read by the hint rules; each rule matches one exact value, so a hint plays at
 		/// one count only and not at the counts after it.

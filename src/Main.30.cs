@@ -13,7 +13,7 @@ namespace kitty
     /// </summary>
     public partial class Main : Microsoft.Xna.Framework.Game
     {
-        public void UpdatePlayerShots(bool onlyupdatecheatlasers, int numupdate)
+        public void UpdatePlayerShots(bool onlyupdatecheatlasers, int numupdate = 0)
         {
             updatingprojectiles = true;
             PlayerShot.playedsound = false;

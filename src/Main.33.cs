@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Serialization;
-using kittyClient;
-using MyClasses;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Windows.Forms;
 
@@ -64,8 +62,8 @@ namespace kitty
                         bg.particlecolor.R = 100;
                     }
                 
-                    if(!bg.fgeffect.Contains(BackgroundEffect.ERUPTION))
-                        bg.fgeffect.Add(BackgroundEffect.ERUPTION);
+                    if(!bg.fgeffect.Contains(9))
+                        bg.fgeffect.Add(9);
 
 
                     SetMidground(MidgroundType.HexagonOneColor, bg.midgroundseed);
@@ -178,9 +176,9 @@ namespace kitty
             }
             if (terrainType == TerrainType.Space)
             {
-                // This needs numbgfx to offer at least one effect other than CIRCUITBOARD, or the
+                // This needs numbgfx to offer at least one effect other than 3, or the
                 // loop never ends.
-                while (bg.bgeffect == BackgroundEffect.CIRCUITBOARD)
+                while (bg.bgeffect == 3)
                     bg.bgeffect = rand.Next(0, numbgfx);
                 bg.backgroundType = BackgroundType.Sky;
                 bg.bgcurve = BackgroundCurveType.Planet;
@@ -223,7 +221,7 @@ namespace kitty
                 bg.bgeffectx1 = 0;
                 bg.bgeffecty1 = 2;
 
-                bg.fgeffect.Add(BackgroundEffect.PLANET);
+                bg.fgeffect.Add(5);
             }
             if (terrainType == TerrainType.Forest)
             {

@@ -1182,7 +1182,7 @@ namespace kitty{
                                             if(GetGraphicMode() == GraphicMode.Shiny){
                                                 newweather.draw = true;
                                             }
-                                            if(GetGraphicMode() == GraphicMode.Fast){
+                                            if(GetGraphicMode() == GraphicMode.Ugly){
                                                 newweather.draw = false;
                                             }
                                         }
@@ -1477,23 +1477,23 @@ namespace kitty{
                             Rectangle damagebox;
                             damagebox = player.GetDamageHitbox();
                             damagebox.X -= camera;
-                            // Only columns taller than four lava cells hurt, and fire or
-                            // extra-item powerups prevent it.
+                            // Only columns taller than four lava cells hurt, and the Hellfire
+                            // Circle or Shield powerups prevent it.
                             if (player.invincibilityframes == 0 &&
                                 specialobjectsacid[i].rect.Height > lavaheight * 4 &&
                                 specialobjectsacid[i].rect.Intersects(damagebox) &&
-                                !player.Powerup((int)PowerupIndex.Fire) &&
-                                !player.Powerup((int)PowerupIndex.ExtraItem))
+                                !player.Powerup((int)Items.Powerups.HellfireCircle) &&
+                                !player.Powerup((int)Items.Powerups.Shield))
                             {
                                 if (player.enemycontrolling == null || !player.enemycontrolling.acidimmune)
                                 {
                                     int hitpoints = player.hitpoints;
-                                    bool dodamage = DamagePlayer(player.positioncenter(), 0.2f, -1, damagetype: (int)DamageType.Unnamed);
+                                    bool dodamage = DamagePlayer(player.positioncenter(), 0.2f, -1, 0, false);
                                     // A hit taking the last hitpoint is followed by a heavy one so
                                     // the tick damage can finish the player.
                                     if (dodamage && hitpoints == 1 && player.enemycontrolling == null)
                                     {
-                                        DamagePlayer(player.positioncenter(), 2, -1, damagetype: (int)DamageType.Unnamed);
+                                        DamagePlayer(player.positioncenter(), 2, -1, 0, false);
                                     }
                                 }
                             }

@@ -378,7 +378,7 @@ namespace kitty
             specialobjects.RemoveAt(id);
         }
 
-        public static void ClearTerrainUnderMetalGround(int id, byte newvalue)
+        public static void ClearTerrainUnderMetalGround(int id, byte newvalue = 0)
         {
             int tmpx;
             bool update;

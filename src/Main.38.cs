@@ -1170,10 +1170,10 @@ namespace kitty
                 float scaleddown = -0.35f;
                 int targetlength = 30;
                 // Vine segment target length depends on graphics mode: brickheight in Simple mode,
-                // 90 in Fancy mode and 30 otherwise.
+                // 90 in Shiny mode and 30 otherwise.
                 if (GetGraphicMode() == GraphicMode.Simple)
                     targetlength = brickheight;
-                if (GetGraphicMode() == GraphicMode.Fancy)
+                if (GetGraphicMode() == GraphicMode.Shiny)
                     targetlength = 90;
                 for (int l = 0; l < specialobjects.Count(); l++)
                 {
@@ -1551,7 +1551,7 @@ namespace kitty
                                         {
                                             cangle += (float)Math.PI * (rand.Next(0, 2) * 2 + 1) / 4;
                                         }
-                                        if (GetGraphicMode() != GraphicMode.Fancy && u == 1)
+                                        if (GetGraphicMode() != GraphicMode.Shiny && u == 1)
                                             cangle += (float)Math.Sin(rand.NextDouble() * 3.1415 * 2 + totalframes / (float)40) * 0.2f;
                                         if (u == 0)
                                         {

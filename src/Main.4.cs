@@ -13,7 +13,6 @@ namespace kitty
 {
     public partial class Main : Microsoft.Xna.Framework.Game
     {
-        const int brickheight = 60;
         public static string[] levels;
         public static int[] musicnums;
         public static int firstbonusworld;
@@ -27,18 +26,12 @@ namespace kitty
         public string[] missionmenuoptionsmarathon = { "Start marathon!", "Start marathon!*", "Load a marathon", "Currently not available", "Main menu" }; //The asterisk signifies Hard Mode.
         public string[] missionmenuoptionsmarathon2 = { "Yes", "No", "Cancel" };
 
-        public static bool marathonmodedialogueoptions;
-        public static int currentCharacter;
         private int levelinfopage = 0;
         public static List<string> files;
 
-        Font font;
-        public static GraphicsDevice device;
-        public static int screenwidth, screenheight;
 
         public static int mission;
-        public static bool marathonmode, hardmode;
-        public static string textfilepath;
+        public static bool marathonmode;
         public static string levelpath;
         bool isnewlevel;
         public static List<bool> levelsbeatenb;

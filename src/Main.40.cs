@@ -13,29 +13,12 @@ namespace kitty
 {
     public partial class Main : Microsoft.Xna.Framework.Game
     {
-		private const int brickheight = 60;
-        public static kitty.Main.Enemy CutsceneMaster;
-        public static kitty.Main.GameMode gamemode;
-        public static ulong totalframes;
-        private Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch;
-        public static Microsoft.Xna.Framework.Graphics.Texture2D whitepixel;
         private Microsoft.Xna.Framework.Graphics.Texture2D specialtiles;
         private Microsoft.Xna.Framework.Matrix cameramatrix;
-        public static int screenwidth;
-        public static int screenheight;
-        public static int playwidth;
         public static float terrainfadepercent;
-        public static int camera;
-        public static int cameray;
-        public static float camerazoom;
-        public static float hixantpercent;
-        public static bool hardmode;
-        public static bool editmode;
         private static int lavaheight;
-        public static System.Collections.Generic.List<kitty.Main.SpecialTile> specialobjects;
         public static System.Collections.Generic.List<kitty.Main.SpecialTile> specialobjectsacid;
         public static System.Collections.Generic.List<kitty.Main.SpecialTile> specialobjectsdecorations;
-        public static kitty.Main.Background bg;
         /// <summary>
         /// Builds one terrain edge vertex. It takes a world position, an outward offset in 15-unit
         /// steps and a side index, and returns the vertex in normalized screen space with the

@@ -77,7 +77,7 @@ namespace kitty
             Vector2 pos1, pos2;
             float checkradius;
             foreach (var item in specialobjects) {
-                if (item.type == (int)SpecialTileType.Platform && !item.broken) {
+                if (item.type == SpecialTile.platform && !item.broken) {
                     if (item.platformtype == 1 || item.platformtype == 3 || !onlyvines) {
                         checkradius = radius;
                         if (item.platformtype == 1) {
@@ -277,7 +277,7 @@ namespace kitty
             foreach (var t in specialobjects) {
                 // A platform already burning (positive time) is skipped. So is one with more than
                 // 30 units of half-width burned away.
-                if (t.type == (int)SpecialTileType.Platform && t.vineburntime <= 0 && t.vineburntime >= -30) {
+                if (t.type == SpecialTile.platform && t.vineburntime <= 0 && t.vineburntime >= -30) {
                     if (t.platformtype == 1 || t.platformtype == 2 || t.platformtype == 3) {
                         if (!t.broken) {
                             Vector2 pos1 = Vector2.Zero, pos2; //platformpos1 and platformpos2 but camera
@@ -337,13 +337,13 @@ namespace kitty
                 // the cost is spread over calls.
                 for (int a = rand.Next(0, 4); a < specialobjectsdecorations.Count(); a += 4) {
                     var t = specialobjectsdecorations[a];
-                    if (t.type == (int)SpecialTileType.Crystal_Green || t.type == (int)SpecialTileType.Crystal_Purple ||
-                        t.type == (int)SpecialTileType.Crystal_Yellow) {
-                        // Crystals are flared only if not broken, not already flaring, and with
+                    if (t.type == (int)DecorationType.Grass + 100 || t.type == (int)DecorationType.Flowers + 100 ||
+                        t.type == (int)DecorationType.DeadGrass + 100) {
+                        // Plants are flared only if not broken, not already flaring, and with
                         // animation3 above 0.5.
                         if (!t.broken && t.animation4 == 0 && t.animation3 > 0.5f) {
                             Vector2 pos2 = new Vector2(t.pos2.X + camera, t.pos2.Y);
-                            // Crystals wrap only horizontally, to within 50 units beyond the
+                            // Plants wrap only horizontally, to within 50 units beyond the
                             // radius.
                             while (pos2.X < position.X - 50 - radius) { pos2.X += playwidth; }
                             while (pos2.X > position.X + 50 + radius) { pos2.X -= playwidth; }

@@ -444,8 +444,8 @@ namespace kitty
                                             // rises from 0 to 1 across the values 1 to 10.
                                             if ((int)(specialobjects[i].platformtype) > 10)
                                                 specialobjects[i].platformtype = 1;
-                                            Main.Sound.Play("beep", 1f, MathHelper.Lerp(0f, 1f, ((int)(specialobjects[i].platformtype) - 1) / 9f));
-                                            Main.Sound.Play("beep", 1f, MathHelper.Lerp(0f, 1f, ((int)(specialobjects[i].platformtype) - 1) / 9f));
+                                            Sound.Play("beep", 1f, MathHelper.Lerp(0f, 1f, ((int)(specialobjects[i].platformtype) - 1) / 9f));
+                                            Sound.Play("beep", 1f, MathHelper.Lerp(0f, 1f, ((int)(specialobjects[i].platformtype) - 1) / 9f));
                                         }
                                         else
                                             metalblocklocking = specialobjects[i];

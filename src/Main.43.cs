@@ -151,7 +151,7 @@ namespace kitty
                 }
             }
         }
-        public static void PlaceDecorationTiles(bool skipanimation, DecorationType type, bool full, int xpos)
+        public static void PlaceDecorationTiles(bool skipanimation, DecorationType type, bool full, int xpos = 0)
         {
             // Only a full pass of the current decoration type clears the old ones first; a partial
             // column pass adds to what is there.

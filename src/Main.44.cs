@@ -12,13 +12,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Xna.Framework.Storage;
-using Containers = Microsoft.Xna.Framework.GamerServices.Containers;
 using Form = System.Windows.Forms.Form;
 using Cursors = System.Windows.Forms.Cursors;
 using System.Runtime.CompilerServices;
-using kitty.Graphics;
-using kitty.Copilot;
-using kitty.Input;
 
 
 namespace kitty

@@ -54,7 +54,7 @@ namespace kitty {
                 // While Info text is being entered, every row is drawn pink and keeps its arrows.
                 // Rows that skip this branch are left out of the scroll bounds.
                 if (menuname == "Info" && input.enteringstring) {
-                    em.Update(editmenu, selected, input, EditMenuString(em.index, menuname), true, Color.Pink);
+                    em.Update(editmenu, selected, input, EditMenuString(em.index, menuname), true, Color.Pink, AppearEffect.Point, FontEffect.Flame);
                 } else {
                     em.arrows = EditMenuArrows(em.index, menuname);
                     em.Update(editmenu, selected, input, EditMenuString(em.index, menuname));

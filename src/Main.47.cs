@@ -145,7 +145,7 @@ namespace kitty {
 
                                     // This check comes after InitBoss, so even a skipped boss gets
                                     // initialised in the extra pass.
-                                    if (doubles && (!enemies[j].isEnemy || enemies[j].isBullet || enemies[j].type == (int)Enemy.EnemyType.Boss || enemies[j].dead)) continue;
+                                    if (doubles && (!enemies[j].isEnemy || enemies[j].isBullet || enemies[j].isBoss || enemies[j].dead)) continue;
 
                                     // A basespeed of 0 means the enemy updates on every other
                                     // frame, giving half speed. Inside a time field with speed
@@ -711,8 +711,8 @@ namespace kitty {
 
             return false;
         }
-        public static DamageRet CollisionRadiusEnemy(Vector2 position, int radius, int damage, int shotid, int[] shottype, bool piercedefense,
-            float knockback, Vector2 knockbackdir)
+        public static DamageRet CollisionRadiusEnemy(Vector2 position, int radius, int damage, int shotid, int[] shottype, bool piercedefense = false,
+            float knockback = 1, Vector2 knockbackdir = default(Vector2))
         {
             // These overloads fill in defaults: hit intensity 1, hit distortion on, and no source
             // enemy or type.
@@ -724,7 +724,7 @@ namespace kitty {
             return CollisionRadiusEnemy(position, radius, damage, shotid, shottype, piercedefense, knockback, knockbackdir, 1, true, source);
         }
         public static DamageRet CollisionRadiusEnemy(Vector2 position, int radius, int damage, int shotid, int[] shottype, bool piercedefense, 
-            float knockback, Vector2 knockbackdir, float hitintensity, bool hitdistort)
+            float knockback, Vector2 knockbackdir, float hitintensity, bool hitdistort = true)
         {
             return CollisionRadiusEnemy(position, radius, damage, shotid, shottype, piercedefense, knockback, knockbackdir, hitintensity, hitdistort, (Enemy)null);
         }

@@ -14,7 +14,6 @@ using System.Net.Sockets;
 using System.Security;
 using System.Windows.Forms;
 
-using KittyLib.Menu;
 using System.Security.Cryptography;
 using static kitty.Main;
 

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using ICSharpCode.SharpZipLib;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Diagnostics;
 using System.Linq;
@@ -51,7 +50,7 @@ namespace kitty
         /// FortressVirs or GigaDengrahx. Returns false when the hit is ignored entirely. Damage may
         /// be fractional; values between 0 and 1 build up in partialdamagepercent.
         /// </summary>
-        public static bool DamagePlayer(Vector2 position, float damage, int knockbackoverride, int knockbackdir, bool damagewhilerolling, Enemy cause = null)
+        public static bool DamagePlayer(Vector2 position, float damage, int knockbackoverride = 0, int knockbackdir = 0, bool damagewhilerolling = false, Enemy cause = null)
         {
             // No damage at all while a boss warning or boss spawn is in progress.
             if (bosswarning != null || bossspawner != null)
@@ -107,7 +106,7 @@ namespace kitty
             {
                 damagewhilerolling = true;
             }
-            bool invincible = player.Powerup(POW.Invincible) || Cheats.Active(Cheat.Invincible);
+            bool invincible = player.Powerup((int)Items.Powerups.ShadowMetal) || Cheats.Active(Cheat.Invincible);
             if (player.enemycontrolling != null)
             {
                 if (player.enemycontrolling.shadowmetal)
@@ -215,7 +214,7 @@ namespace kitty
                                     return false;
                                 }
                             }
-                            if (player.Powerup(POW.SlowRecharge) || player.Powerup(POW.FastRecharge))
+                            if (player.Powerup((int)Items.Powerups.Shield) || player.Powerup((int)Items.Powerups.HellfireCircle))
                             {
                                 damage /= 2;
                             }
@@ -264,9 +263,9 @@ namespace kitty
                         }
                         else
                         {
-                            // Either recharge powerup halves all incoming damage. Example: 10
+                            // Either shield powerup halves all incoming damage. Example: 10
                             // becomes 5.
-                            if (player.Powerup(POW.SlowRecharge) || player.Powerup(POW.FastRecharge))
+                            if (player.Powerup((int)Items.Powerups.Shield) || player.Powerup((int)Items.Powerups.HellfireCircle))
                             {
                                 damage /= 2;
                             }
@@ -476,7 +475,7 @@ namespace kitty
                                     p.isHitEffect = true;
                                     p.draw = true;
                                 }
-                                if (!player.Powerup(POW.ShieldCarrier))
+                                if (!player.Powerup((int)Items.Powerups.Shield))
                                 {
                                     player.stuntype = 0;
                                     if (!player.onground)
@@ -545,7 +544,7 @@ namespace kitty
                                 {
                                     player.invincframesadd = 70;
                                 }
-                                if (!player.Powerup(POW.ShieldCarrier))
+                                if (!player.Powerup((int)Items.Powerups.Shield))
                                 {
                                     if (player is Boki)
                                     {
@@ -595,7 +594,7 @@ namespace kitty
                                 }
                                 if (knockbackoverride != 0)
                                 {
-                                    if (!player.Powerup(POW.ShieldCarrier))
+                                    if (!player.Powerup((int)Items.Powerups.Shield))
                                     {
                                         // Override 2 or damage of 20 or more gives a launch stun.
                                         // Override 1 gives a fixed high hop instead. When no
@@ -813,7 +812,7 @@ namespace kitty
         /// true, the circle belongs to an enemy and blocks the player's shots. When it is false, it
         /// blocks enemy shots. Loops run backwards so deletions cannot shift unvisited indices.
         /// </summary>
-        public static int DeleteShotsInCircle(Vector2 position, float radius, bool isEnemy, bool displayring, bool displayguard, bool reflect, bool ignorepiercing)
+        public static int DeleteShotsInCircle(Vector2 position, float radius, bool isEnemy, bool displayring, bool displayguard, bool reflect = false, bool ignorepiercing = false)
         {
             if (displayring)
             {

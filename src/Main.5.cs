@@ -20,7 +20,7 @@ namespace kitty
     /// </summary>
     public partial class Main : Microsoft.Xna.Framework.Game
     {
-        public void DrawLevelInfo(int page, int difficulty)
+        public void DrawLevelInfo(int page = 0, int difficulty = 0)
         {
             string[] flushRecords = new string[0];
             string[] perfectRecords = new string[0];

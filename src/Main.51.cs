@@ -61,7 +61,7 @@ namespace kitty
 				opacity = 0.95f;
 				if(GetGraphicMode() == GraphicMode.Simple)
 					opacity *= 0.9f;
-				else if(GetGraphicMode() == GraphicMode.Minimal)
+				else if(GetGraphicMode() == GraphicMode.Ugly)
 					opacity *= 0.8f;
 				opacity *= GetContrast();
 				if(IsWeather(WeatherEffect.Sunny))
@@ -71,7 +71,7 @@ namespace kitty
 			{
 				if(GetGraphicMode() == GraphicMode.Simple)
 					opacity *= 0.9f;
-				else if(GetGraphicMode() == GraphicMode.Minimal)
+				else if(GetGraphicMode() == GraphicMode.Ugly)
 					opacity *= 0.8f;
 					opacity *= GetContrast() * GetContrast() ;
 			}
@@ -85,7 +85,7 @@ namespace kitty
 					opacity *= 0.8f;
 				if(GetGraphicMode() == GraphicMode.Simple)
 					opacity *= 0.9f;
-				else if(GetGraphicMode() == GraphicMode.Minimal)
+				else if(GetGraphicMode() == GraphicMode.Ugly)
 					opacity *= 0.8f;
 				opacity *= GetContrast() * GetContrast();
 			}
@@ -132,7 +132,7 @@ namespace kitty
                         float xmod = 1;
                         SpriteEffects e = 0;
                         Vector2 origin = new Vector2(1, 0);
-                        if (bg.BGCurve() == BackgroundCurveType.Double && GetGraphicMode() != GraphicMode.Minimal)
+                        if (bg.BGCurve() == BackgroundCurveType.Double && GetGraphicMode() != GraphicMode.Ugly)
                         { //plateau of gradient
                             xmod = (screenwidth / 2 - xpos) / 800;
                         }
@@ -165,7 +165,7 @@ namespace kitty
                     if (!(CutsceneMaster is Orzinav))
                     {
                         spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
-                        if (GetGraphicMode() != GraphicMode.Minimal)
+                        if (GetGraphicMode() != GraphicMode.Ugly)
                         {
                             for (int i = 0; i < 2; i++)
                             {

@@ -23,10 +23,10 @@ namespace kitty
             float speedmultiplier = 1;
             if (GetGraphicMode() == GraphicMode.Simple)
                 speedmultiplier = 0.5f;
-            if (GetGraphicMode() == GraphicMode.Vintage)
+            if (GetGraphicMode() == GraphicMode.Ugly)
                 speedmultiplier = 0.15f;
             // The intro speed of 0.3 replaces the mode multiplier rather than scaling it, so
-            // Simple and Vintage modes also run at 0.3 while the intro is showing.
+            // Simple and Ugly modes also run at 0.3 while the intro is showing.
             if (!firstframe)
                 if (gamemode == GameMode.Mission || gamemode == GameMode.Endless)
                     if (!missionStartScreen.IsDone())
@@ -439,7 +439,7 @@ namespace kitty
                 TileImage(background2, new Vector2(tempcamera - screenwidth, -(cameray % 160) / 2f), Vector2.One * 80, new Rectangle(80 * (bg.bgpattern2 % 10), 80 * (bg.bgpattern2 / 10), 80, 80), partcolor1, 21, 10, false, Math.Abs(terrainfadepercent));
             }
 
-            if (GetGraphicMode() != GraphicMode.Vintage)
+            if (GetGraphicMode() != GraphicMode.Ugly)
             {
                 if (gamemode != GameMode.Mission && gamemode != GameMode.Endless || missionStartScreen.IsDone())
                 {
@@ -461,7 +461,7 @@ namespace kitty
         {
             if (gamemode != GameMode.Mission && gamemode != GameMode.Endless || missionStartScreen.IsDone())
             {
-                if (bg.bgeffect >= 0 && GetGraphicMode() != GraphicMode.Vintage)
+                if (bg.bgeffect >= 0 && GetGraphicMode() != GraphicMode.Ugly)
                 {
                     spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
                     foreach (MenuParticle m in bg.fgparticles)
@@ -527,7 +527,7 @@ namespace kitty
                     V.Z = temp.X;
                     V.X = temp.Y;
                     //camera modification
-                    if (bg.BGCurve() != BackgroundCurveType.Double || GetGraphicMode() == GraphicMode.Vintage)
+                    if (bg.BGCurve() != BackgroundCurveType.Double || GetGraphicMode() == GraphicMode.Ugly)
                     {
                         temp = new Vector2(V.Z, V.Y);
                         temp = RotateVectorAroundPoint(temp, Vector2.Zero, cameray / -200.0f);
@@ -562,7 +562,7 @@ namespace kitty
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
             
-            if (GetGraphicMode() != GraphicMode.Vintage)
+            if (GetGraphicMode() != GraphicMode.Ugly)
             {
                 if (gamemode != GameMode.Mission && gamemode != GameMode.Endless || missionStartScreen.IsDone())
                 {

@@ -31,7 +31,7 @@ namespace kitty
 			// would subtract too.
 			device.RenderState.BlendFunction = BlendFunction.Add;
 
-			if (GetGraphicMode() != GraphicMode.Low){ //draws foreground background thing
+			if (GetGraphicMode() != GraphicMode.Ugly){ //draws foreground background thing
                 // Outside Mission and Endless the effects always draw. In those two modes they
                 // wait until the start screen is done.
                 if (gamemode != Main.GameMode.Mission
@@ -135,7 +135,7 @@ namespace kitty
 				spriteBatch.End ();
 			}
 			spriteBatch.Begin (SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
-			if (GetGraphicMode() != GraphicMode.Low){ //draws lines and shapes on foreground
+			if (GetGraphicMode() != GraphicMode.Ugly){ //draws lines and shapes on foreground
                 if (gamemode != Main.GameMode.Mission
                     && gamemode != Main.GameMode.Endless
                     || missionStartScreen.IsDone())
@@ -171,7 +171,7 @@ namespace kitty
 			}
 			spriteBatch.End ();
 			device.RenderState.BlendFunction = BlendFunction.Add;
-			if (GetGraphicMode() != GraphicMode.Low){ //draws foreground background thing
+			if (GetGraphicMode() != GraphicMode.Ugly){ //draws foreground background thing
                 if (gamemode != Main.GameMode.Mission
                     && gamemode != Main.GameMode.Endless
                     || missionStartScreen.IsDone())
@@ -202,10 +202,10 @@ namespace kitty
 			if (c == BackgroundCurveType.Flat || bg.backgroundType == BackgroundType.Angel){ //angel don't need no curves
 				return 0;
 			}
-			// Double only curves at Low. At any other setting it falls back to flat, and at Low it
+			// Double only curves at Ugly. At any other setting it falls back to flat, and at Ugly it
 			// goes on to return -1.
-			if (c == BackgroundCurveType.Double){ //double is low only
-				if (GetGraphicMode() != GraphicMode.Low){
+			if (c == BackgroundCurveType.Double){ //double is ugly only
+				if (GetGraphicMode() != GraphicMode.Ugly){
 					return 0;
 				}
 			}

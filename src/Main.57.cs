@@ -160,7 +160,7 @@ namespace kitty
                 }
             }
 
-            public bool IsBeatenOnHard(bool includecheats)
+            public bool IsBeatenOnHard(bool includecheats = false)
             {
                 int num = 0;
                 // This is true only when the ID ends in "/savant", which is 7 characters long.
@@ -212,7 +212,7 @@ namespace kitty
                 return this.timeH.Get(0) == -2;
             }
 
-            public bool IsPerfect(int i, bool normal, bool hard, bool includeOther)
+            public bool IsPerfect(int i = -1, bool normal = true, bool hard = true, bool includeOther = false)
             {
                 // The hard argument is overwritten, so perfect checks only ever look at normal
                 // mode.
@@ -637,27 +637,18 @@ namespace kitty
                 return m;
             }
 
-            public List<int> numrandomshots;
 
-            public List<int> randomshotdelay;
 
-            public List<Vector2> randomshotposition;
 
-            public List<float> randomshotangle;
 
-            public List<float> randomshotpower;
 
-            public List<int> randomshotid;
 
-            public List<int> randomshotshotid;
 
-            public List<bool> randomshotsound;
 
             private byte virsshotnum;
 
             public bool israndomsuper;
 
-            public List<int> bossshotids;
 
             public int typesub;
 

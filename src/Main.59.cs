@@ -146,7 +146,7 @@ namespace kitty
                             // `numshots` is fixed at 1, so only the 7-speed tornado is spawned.
                             for (int i = 0; i < numshots; i++)
                             {
-                                new ExchikkeTornado(1, position, AngleToVector(angle) * (7 - i * 2), this) { shotfreq = shotdelay };
+                                new ExchikkeTornado(1, position, AngleToVector(angle) * (7 - i * 2), this, false) { shotfreq = shotdelay };
                             }
                         }
                         break;

@@ -1,5 +1,4 @@
 using System;
-using Obsidian;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -126,21 +125,21 @@ namespace kitty
                     // infinite-ammo look. That makes weapon 10 read as 11 from here on, and the EX
                     // tables are indexed by weaponnum - 11.
                     weaponnum++;
-                    if (Powerup(PowerupType.InfiniteAmmo))
+                    if (Powerup((int)Items.Powerups.OmegaWeapon))
                     {
                         weaponnum = 0;
                     }
                     // The rings override is applied after the infinite-ammo reset, so 27 wins when
-                    // both are active. A Key or Gem powerup still takes priority, because it is
+                    // both are active. A Freeze or Flame Talisman still takes priority, because it is
                     // tested next.
                     if (allaekrosrings)
                     {
                         weaponnum = 27;
                     }
-                    if (Powerup(PowerupType.Key) || Powerup(PowerupType.Gem))
+                    if (Powerup((int)Items.Powerups.FreezeTalisman) || Powerup((int)Items.Powerups.FlameTalisman))
                     {
-                        bool both = Powerup(PowerupType.Key) && Powerup(PowerupType.Gem);
-                        bool gem = Powerup(PowerupType.Gem);
+                        bool both = Powerup((int)Items.Powerups.FreezeTalisman) && Powerup((int)Items.Powerups.FlameTalisman);
+                        bool gem = Powerup((int)Items.Powerups.FlameTalisman);
                         // A sine of astralanimation remapped from -1..1 to 0..1. With a factor of
                         // 20, it completes a cycle each time astralanimation grows by 0.1.
                         float percent = (float)Math.Sin(astralanimation * MathHelper.Pi * 20) * 0.5f + 0.5f;
@@ -156,9 +155,9 @@ namespace kitty
 
                         percent = (float)Math.Sin(astralanimation * MathHelper.Pi * 24) * 0.5f + 0.5f;
 
-                        // When both powerups are held, the second and third colours use the gem
-                        // palette, while the first colour uses the key palette. Only the gem alone
-                        // gives the gem palette on all three.
+                        // When both powerups are held, the second and third colours use the Flame
+                        // palette, while the first colour uses the Freeze palette. Only the Flame alone
+                        // gives the Flame palette on all three.
                         if (gem || both)
                         {
                             // The green channel is percent * 2, which reaches 2 at the peak. The
@@ -191,7 +190,7 @@ namespace kitty
                             color1target = weaponcolors[weaponnum];
                             color2target = weaponcolors2[weaponnum];
                             color3target = weaponcolors3[weaponnum];
-                            if (weaponnum == 0 && (Powerup(PowerupType.InfiniteAmmo) || Cheats.Active(Cheat.Buster)) && gamemode != GameMode.MainMenu)
+                            if (weaponnum == 0 && (Powerup((int)Items.Powerups.OmegaWeapon) || Cheats.Active(Cheat.Buster)) && gamemode != GameMode.MainMenu)
                             {
                                 // Pulse with a 40-frame period, remapped to 0..1. A value of
                                 // totalframes % 40 = 10 gives sin(pi/2), so percent = 1 and the

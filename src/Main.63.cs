@@ -14,7 +14,6 @@ namespace kitty
     {
 		public partial class Player
         {
-			public float invincanim;
 
 			public void KillPlayer(Vector2 pos, Enemy cause)
             {

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 
-using InputReaderHardware;
 
 namespace kitty
 {
@@ -16,6 +15,11 @@ namespace kitty
     {
         public partial class Player
         {
+            /// <summary>
+            /// The columns of savantanimation: start, length, next and speed.
+            /// </summary>
+            enum SAC { start, length, next, speed }
+
             /// <summary>
             /// Runs once per frame. It returns false early while an enemy is being controlled,
             /// which skips the water, shield, animation and input work below. Otherwise it returns
@@ -438,7 +442,7 @@ namespace kitty
                         int amount = rand.Next(1, 4);
                         for (int a = 0; a < amount; a++)
                         {
-                                new ParticleBubble(mouthposition, 1, new Color(255, 255, 255, 200));
+                                new ParticleBubble(mouthposition, 1, new Color(255, 255, 255, 200), brickheight);
                         }
                     }
                 }
@@ -542,7 +546,7 @@ namespace kitty
                 }
                 if (Cheats.Active(Cheat.Invincible) && missionStartScreen != null && missionStartScreen.IsDone())
                 {
-                    powerups[(int)Items.Powerups.Invincibility] = Items.poweruptimes[(int)Items.Powerups.Invincibility];
+                    powerups[(int)Items.Powerups.ShadowMetal] = Items.poweruptimes[(int)Items.Powerups.ShadowMetal];
                 }
                 // Shield sizes ease 10% per frame toward 120 when the powerup is on, or toward 0
                 // when it is off.
@@ -582,7 +586,7 @@ namespace kitty
                     {
                         // Shield 2 also damages nearby enemies, but only every 6th frame. The
                         // fireColor flag is set just around that call.
-                        Main.GehligrukaiShield.Fire((int)shield2, 50, positioncenter(), (int)(totalframes % 600));
+                        Main.GehligrukaiShield.Fire((int)shield2, 50, positioncenter(), (int)(totalframes % 600), false);
                         if (totalframes % 6 == 0)
                         {
                             Particle.fireColor = true;
@@ -616,7 +620,7 @@ namespace kitty
                             // frames.
                             if (invincibilityframes == 0)
                             {
-                                powerups[(int)Items.Powerups.Guard] = Math.Max(powerups[(int)Items.Powerups.Guard] - enemyshot.reflectdamage * 2, 0);
+                                powerups[(int)Items.Powerups.Shield] = Math.Max(powerups[(int)Items.Powerups.Shield] - enemyshot.reflectdamage * 2, 0);
                                 invincibilityframes = 5;
                                 noinvinceffect = true;
                             }
@@ -652,7 +656,7 @@ namespace kitty
                     {
                         opagu = 128;
                     }
-                    if (GetGraphicMode() == GraphicMode.Mononoke)
+                    if (GetGraphicMode() == GraphicMode.Ugly)
                     {
                         opagu = 0;
                     }

@@ -787,12 +787,12 @@ namespace kitty
 				{
 					divide2 = 15;
 				}
-				if (GetGraphicMode() == GraphicMode.Single)
+				if (GetGraphicMode() == GraphicMode.Ugly)
 				{
 					divide2 = 10;
 				}
 				// The shot count is divided as integers, so it steps up once every 15 shots (every
-				// 10 in Single mode). E.g. 30 shots in a non-Shiny mode give 1.5 + 2 = 3.5, a
+				// 10 in Ugly mode). E.g. 30 shots in a non-Shiny mode give 1.5 + 2 = 3.5, a
 				// multiplier of about 0.29.
 				divider += playershots.Count() / divide2;
 				// The cap keeps the multiplier at 0.25 or more.

@@ -932,7 +932,7 @@ namespace kitty
             /// playedsound is set before the loop, so each shot plays its firing sound once;
             /// volumemult of zero or below plays nothing.
             /// </summary>
-            public void PlaySoundsBoki(int[] types, float volumemult)
+            public void PlaySoundsBoki(int[] types, float volumemult = 1)
             {
                 if (nosound)
                 {
@@ -1088,7 +1088,7 @@ namespace kitty
                 }
             }
 
-            public void PlaySoundsSavant(int[] types, float volumemult)
+            public void PlaySoundsSavant(int[] types, float volumemult = 1)
             {
                 if (nosound)
                 {
@@ -1216,7 +1216,7 @@ namespace kitty
             /// <summary>
             /// As with the remote throw sound, playedsound is read here but not set.
             /// </summary>
-            public void PlaySplitSplitSound(float volumemult)
+            public void PlaySplitSplitSound(float volumemult = 1)
             {
                 if (volumemult > 0f && !playedsound)
                 {

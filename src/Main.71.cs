@@ -85,7 +85,7 @@ namespace kitty
                 {
                     // Any nonzero result from the enemy collision consumes a player shot, and
                     // shots of its own type are passed as the exception list.
-                    if (CollisionRadiusEnemy(position, 40, 30, shotid, new int[]{(int)Shottype.AstralPowershot}, false) != 0)
+                    if (CollisionRadiusEnemy(position, 40, 30, shotid, new int[]{19}, false) != 0)
                         delete = true;
                 }
                 else
@@ -150,7 +150,7 @@ namespace kitty
                 this.player = player;
                 this.shotid = shotid;
                 Sound.Play("bow", 1, (float)Main.rand.NextDouble() - 1, true, position);
-                this.shottypes = new int[] { (int)Shottype.AstralPowershot };
+                this.shottypes = new int[] { 19 };
                 this.owner = owner;
                 this.position = position;
                 targetangle = angle;
@@ -245,7 +245,7 @@ namespace kitty
                             // that probe.
                             collisioninfo.Add("slice:1");
 
-                            CollisionRadiusEnemy(position + Main.AngleToVector(angle) * length * (float)i / 4, 16, 15 + powerlevel * 5, shotid, new int[] { (int)Shottype.AstralPowershot }, true);
+                            CollisionRadiusEnemy(position + Main.AngleToVector(angle) * length * (float)i / 4, 16, 15 + powerlevel * 5, shotid, new int[] { 19 }, true);
                         }
                     }
                     else

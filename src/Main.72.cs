@@ -416,7 +416,7 @@ namespace kitty
 					player.stunframes = 18;
 					player.stunpar = 0;
 					player.stuntype = 1;
-					player.SetPlayerAnim((int)Boki.PlayerAnims.Slide);
+					player.SetPlayerAnim(55); //slide
 				}
 				if (e == null && player is Savant)
 				{
@@ -688,7 +688,7 @@ namespace kitty
 
 				if(e == null && player is Boki)
                 {
-					player.SetPlayerAnim((int)Boki.PlayerAnims.CrouchStartup);
+					player.SetPlayerAnim(45); //crouch startup
 					player.resetanimtimer = 10;
 				}
 

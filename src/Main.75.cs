@@ -585,7 +585,7 @@ namespace kitty
                 laser = new Particle3D[4];
                 for (int i = 0; i < 4; i++)
                 {
-                    laser[i] = new Particle3D(spellcircles, PrimitiveType.TriangleStrip, SpriteBlendMode.Additive, 0, Color.White);
+                    laser[i] = new Particle3D(spellcircles, PrimitiveType.TriangleStrip, SpriteBlendMode.Additive, 0, Color.White, false);
                 }
                 spellcircleangle = 0;
                 step = Step.chargeup;

@@ -710,7 +710,7 @@ namespace kitty
                                     throbbing = Main.rand.Next(-500, 2000);
                                 float cult = RandUnit() * beanbag * (asd ? 20 : 1);
                                 Vector2 fartbutt = position + AngleToVector(angle) * throbbing + AngleToVector(angle + MathHelper.PiOver2) * cult;
-                                if (OnScreen(fartbutt, 10) || asd)
+                                if (Main.OnScreen(fartbutt, 10) || asd)
                                 {
                                     collisioninfo.Add("godlaser:1");
                                     CollisionRadiusEnemy(fartbutt, asd ? 150 : 50, 128, shotid, new int[1] { -1 }, true, 2, AngleToVector(angle), 1, true, null, typeof(Aekros));
@@ -857,10 +857,10 @@ namespace kitty
                                                                                 if (step == Step.laser3 && isFinishingBlow)
                                                                                     guys *= MathHelper.Lerp(.2f, 1, MathHelper.Clamp(yourself.buttonpresstimer, 0f, 1f));
                                                                                 Vector2 lord = player.positioncenter() + AngleToVector(angle) * sixteen;
-                                                                                if (twothousand < 2 && OnScreen(lord, brickheight))
+                                                                                if (twothousand < 2 && Main.OnScreen(lord, brickheight))
                                                                                     new Particle(lord, Vector2.Zero, 3, 1f, 3f, two, Color.TransparentWhite, 0f, 15, new Vector2(1f + RandUnit() * 1.1f, 0f), new Vector2(0.5f + RandUnit() * 0.1f, guys / 30f), angle).wrap = false;
                                                                                 lord = player.positioncenter() + AngleToVector(angle) * sixteen;
-                                                                                if (OnScreen(lord, brickheight))
+                                                                                if (Main.OnScreen(lord, brickheight))
                                                                                 {
                                                                                     Vector2 gay = AngleToVector(RandAngle()) * (guys + 20f);
                                                                                     new Particle(lord + gay * 0.7f, AngleToVector(angle) * (float)rand.NextDouble() * guys * -0.5f + gay * 0.3f / 10f, 4, laserwidthtotal, guys / 50f, Color.White, two, 0f, 10, new Vector2(1f, 0.3f), new Vector2(guys / 30f, 0f), angle).wrap = false;

@@ -171,7 +171,7 @@ namespace kitty {
             public bool refresh;
 
             public EditMenuItem(int Layer, int Index, string Name, int XOffset, int YOffset, bool Arrows,
-                Color InactiveColor, Color ActiveColor, Font Font, FontEffect effect) {
+                Color InactiveColor, Color ActiveColor, Font Font, FontEffect effect = FontEffect.None) {
                 active = false;
                 middleeffect = effect;
                 font = Font;

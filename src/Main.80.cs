@@ -612,7 +612,7 @@ namespace kitty
                                 new Particle(position, Vector2.Zero, 3, 0, (float)rand.NextDouble() * 4 + 4, new Color((byte)255, (byte)rand.Next(100, 255), (byte)100), Color.Black, 0, rand.Next(10, 30), scale, scale, angle);
                             }
                         }
-                        PlaySoundsBoki(types, 1, 1);
+                        PlaySoundsBoki(types, 1);
                         // These are working copies for the sub-shots. Type 7 is removed as in the
                         // spawner split, and type 6 is removed further down once its tornado has
                         // spawned.

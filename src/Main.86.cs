@@ -583,7 +583,7 @@ namespace kitty
             public float fadepercent;
 
             public bool customlasercolor;
-            public Color colorstart;
+            public Color colorstart = new Color(255, 255, 255);
             public Color colortarget;
             private float colorsubtract;
 

@@ -3,10 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
-using Slik;
 using ICSharpCode.SharpZipLib.Zip;
-using Kitty.Drawing;
-using kitty.Languages;
 using System.Xml.Serialization;
 
 namespace kitty

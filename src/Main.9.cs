@@ -40,7 +40,7 @@ namespace kitty
                     num = player.invincanim / 2;
 
                 effect = savantEffectCustom;
-                if (input.savantclothesinvert && !player.Powerup(PowerupType.Invincibility) &&
+                if (input.savantclothesinvert && !player.Powerup((int)Items.Powerups.ShadowMetal) &&
                     !Cheats.Active(Cheat.Invincible) && Cheats.Active(Cheat.SavantOutfit))
                 {
                     // An invert value of 2.1 turns the inversion fully on, and -0.1 turns it fully
@@ -125,16 +125,14 @@ namespace kitty
             // air brake. It is switched off for wall slides and sword animations, and it shrinks
             // with squish.
             float yadd = (float)Math.Sin(totalframes / 30f) * 3;
-            if (player.animation == Player.WALKJUMP)
+            if (player.animation == 25) //idle to moving
                 yadd *= 1f - player.frame / Player.savantanimation[player.animation, 1];
 
-            if (player.animation == Player.WALLSLIDE)
+            if (player.animation == 30) //skid
                 yadd = 0;
-            if (player.animation == Player.SWORDOFF || player.animation == Player.SWORDON ||
-                player.animation == Player.SWORDAIROFF || player.animation == Player.SWORDAIRON ||
-                player.animation == Player.SWORDAIR)
+            if ((player.animation >= 3 && player.animation <= 5) || (player.animation >= 17 && player.animation <= 20)) //kicks and shots
                 yadd = 0;
-            if (player.animation == Player.AIRBRAKE)
+            if (player.animation == 23) //moving to idle
                 yadd *= player.frame / Player.savantanimation[player.animation, 1];
 
             yadd *= 1 - player.squishpercent;
@@ -553,7 +551,7 @@ namespace kitty
 
             // Invincibility replaces the normal step sounds with two pitch-shifted layers of
             // another sound.
-            if (player.Powerup(PowerupType.Invincibility))
+            if (player.Powerup((int)Items.Powerups.ShadowMetal))
             {
                 Sound.Play("yolomowalk", 0.3f, -0.5f, true, player.positioncenter());
                 Sound.Play("yolomowalk", 0.3f, 0f, true, player.positioncenter());

@@ -590,7 +590,7 @@ namespace kitty
                     {
                         displayangle = 0;
                         if (animframe == 2 && animtimer == 0 && !HixantExists())
-                            Main.Sound.Play("flame", 0.8f, 1, true, position);
+                            Sound.Play("flame", 0.8f, 1, true, position);
 
                         // A visual kick is spawned on impact frame 2 and on the first tick of
                         // frame 3. The hit check runs only on that first tick of frame 3.
@@ -679,12 +679,12 @@ namespace kitty
                                 // Terrain is carved at the hit point and halfway back to the body.
                                 if (DestroyTerrainCircle(targetloc, 50, 10, 5) > 0)
                                 {
-                                    Main.Sound.Play("explode2", 0.5f, 0, false, Vector2.Zero);
+                                    Sound.Play("explode2", 0.5f, 0, false, Vector2.Zero);
                                     Main.ShakeScreen(10, 8);
                                 }
                                 if (DestroyTerrainCircle(Vector2.Lerp(targetloc, position, 0.5f), 40, 10, 5) > 0)
                                 {
-                                    Main.Sound.Play("explode2", 0.5f, 0, false, Vector2.Zero);
+                                    Sound.Play("explode2", 0.5f, 0, false, Vector2.Zero);
                                     Main.ShakeScreen(10, 8);
                                 }
                             }
@@ -918,7 +918,7 @@ namespace kitty
                             {
                                 if (!Randomized || IsControlled())
                                 {
-                                    var yolomoshot = new YolomoShot(20, particlepos, particlespeed / 2, this, scalemul: 1);
+                                    var yolomoshot = new YolomoShot(20, particlepos, particlespeed / 2, this, 1, true);
                                     if (IsControlled())
                                         yolomoshot.isPlayerControlled = true;
                                 }
@@ -1042,7 +1042,7 @@ namespace kitty
                             particlepos.Y += (float)Math.Sin(angle) * distance;
                             if (frame % 3 == 0 && !HixantExists())
                             {
-                                var yolomoshot = new YolomoShot(20, particlepos, particlespeed / 2, this, scalemul: 1);
+                                var yolomoshot = new YolomoShot(20, particlepos, particlespeed / 2, this, 1, true);
                             
                                 if (IsControlled())
                                     yolomoshot.isPlayerControlled = true;
@@ -1522,7 +1522,7 @@ namespace kitty
 
                                 for (int i = 0; i < 20; i++)
                                 {
-                                var yolomoshot = new YolomoShot(5, player.positioncenter() + new Vector2(Main.rand.Next(-20, 20), Main.rand.Next(-80, 80)), Vector2.Zero,this, scalemul: 4);
+                                var yolomoshot = new YolomoShot(5, player.positioncenter() + new Vector2(Main.rand.Next(-20, 20), Main.rand.Next(-80, 80)), Vector2.Zero,this, 4, true);
                                 yolomoshot.invincibleoverride = true;
                                     
                                 }

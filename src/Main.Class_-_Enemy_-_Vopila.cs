@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using ICSharpCode.SharpZipLib.Zip;
-using Color = Microsoft.Xna.Framework.Color;
 
 namespace kitty
 {

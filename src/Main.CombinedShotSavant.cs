@@ -720,7 +720,7 @@ namespace kitty
 						{
 							particlelife = 15;
 						}
-						if (GetGraphicMode() == GraphicMode.Ultra)
+						if (GetGraphicMode() == GraphicMode.Ugly)
 						{
 							particlelife = 10;
 						}

@@ -527,7 +527,7 @@ namespace kitty
 				else
 					CreateHealthBar(Name, false, 0);
 			}
-			public void CreateHealthBar(string Name, bool hasOmega, int slot)
+			public void CreateHealthBar(string Name, bool hasOmega, int slot = 0)
 			{
 				if (player.enemycontrolling != null)
 				{

@@ -11,6 +11,10 @@ namespace kitty
     {
         public partial class Pokkaf : Enemy
         {
+			/// <summary>
+			/// The versions: Beta is the electric sheep, Gamma the fire one, Delta both.
+			/// </summary>
+			enum Types { Normal, Electric, Fire, Pandemonium }
 			public static Rectangle collrect1 = new Rectangle(-12, -30, 24, 80);
 			public static Rectangle collrect2 = new Rectangle(-45, -30, 90, 60);
 
@@ -914,7 +918,7 @@ namespace kitty
 					scolor = GetDefaultColor();
 				}
 				// Spawn scale grows in width and shrinks in height as spawnframe counts toward 20.
-				DrawBasic(spriteBatch, texture[(int)Sprite.Fluffellum], position + r, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), s, new Vector2(spawnframe / 20.0f, 8 - spawnframe / 20.0f * 7), scolor, animdirection > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
+				DrawBasic(spriteBatch, texture[34], position + r, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), s, new Vector2(spawnframe / 20.0f, 8 - spawnframe / 20.0f * 7), scolor, animdirection > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
 			}
 
 			public override void DrawSpecial(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Matrix cameramatrix, bool isInBackground)
@@ -965,7 +969,7 @@ namespace kitty
                 
 				if (version == (int)Types.Normal || version == (int)Types.Electric)
 				{
-					DrawBasic(spriteBatch, texture[(int)Sprite.Fluffellum], position, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), 0, Vector2.One * size, version == (int)Types.Electric ? new Color(0, 1, 0, GetColorChangeAlpha()) : GetDefaultColor(), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
+					DrawBasic(spriteBatch, texture[34], position, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), 0, Vector2.One * size, version == (int)Types.Electric ? new Color(0, 1, 0, GetColorChangeAlpha()) : GetDefaultColor(), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
 				}
 
 				if (version == 1 || version == (int)Types.Fire || version == (int)Types.Pandemonium)
@@ -1001,7 +1005,7 @@ namespace kitty
 					drawtoscreenalongterrain.Begin();
 					drawtoscreenalongterrain.CurrentTechnique.Passes[0].Begin();
 
-					DrawBasic(spriteBatch, texture[(int)Sprite.Fluffellum], position, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), 0, Vector2.One * size, version == 1 ? new Color(0, 1, 0, 1) : GetDefaultColor(), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
+					DrawBasic(spriteBatch, texture[34], position, new Rectangle(texframe % 4 * 256, texframe / 4 * 128, 256, 128), 0, Vector2.One * size, version == 1 ? new Color(0, 1, 0, 1) : GetDefaultColor(), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
 
 					drawtoscreenalongterrain.CurrentTechnique.Passes[0].End();
 					drawtoscreenalongterrain.End();

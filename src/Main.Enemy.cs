@@ -13,7 +13,7 @@ namespace kitty {
             /// happen before any state changes, but fullhitdamage is set before the sucking check,
             /// so that path still records the damage.
             /// </summary>
-            public virtual DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid) {
+            public virtual DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense = false, float hitintensity = 1f, bool hitdistort = false, float hitknockback = 0f, Vector2 knockbackdir = default(Vector2), int hitboxid = -1) {
                 if (training && Training.inlastarea && shottype.Length < 2) {
                     damage /= 2;
                     hitintensity /= 2;

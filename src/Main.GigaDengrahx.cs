@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using Items;
+using static kitty.Items;
 
 namespace kitty {
     public partial class Main:Microsoft.Xna.Framework.Game {
@@ -153,8 +153,8 @@ namespace kitty {
 
                             player.yspeed = 10;
 
-                            new HealthPickup(new Vector2(GetInsideRect().Center.X - 100, GetInsideRect().Center.Y-140), 35);
-                            new HealthPickup(new Vector2(GetInsideRect().Center.X + 100, GetInsideRect().Center.Y - 140), 35);
+                            new Items.HealthPickup(new Vector2(GetInsideRect().Center.X - 100, GetInsideRect().Center.Y-140), 35);
+                            new Items.HealthPickup(new Vector2(GetInsideRect().Center.X + 100, GetInsideRect().Center.Y - 140), 35);
                         } else {
                             Sound.Play("clang", 0.5f * hitintensity, RandUnit() * 0.1f + 0.7f, true, hitposition);
                         }

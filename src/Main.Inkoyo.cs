@@ -11,6 +11,10 @@ namespace kitty
 	{
 		public partial class Inkoyo : Enemy
 		{
+			/// <summary>
+			/// Enemy types that GetComponentTypes offers to a boss fusion.
+			/// </summary>
+			enum Actualbosscomponents { Projectile, Internal, Core }
             /// <summary>
             /// Runs once per frame for both the master core and each satellite; the isMaster flag
             /// picks which half of the logic applies.
@@ -513,7 +517,7 @@ namespace kitty
                     // after End so later draws are not affected.
                     device.RenderState.BlendFunction = BlendFunction.ReverseSubtract; 
                     int layers = 2;
-                    if (weapons[num] == (int)Items.ORPink)
+                    if (weapons[num] == 100 + (int)Items.Powerups.FlameTalisman)
                     {
                         layers = 4;
                     }

@@ -9,36 +9,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static kitty.Main;
-using static kitty.Main.Obstacle;
 
 namespace kitty
 {
     public partial class Main
     {
-        public class Hixant : Enemy
+        public partial class Hixant : Enemy
         {
-            float animation;
-            float fusedelay;
-            float fusepercent;
-            float fusepercent2;
-            public bool sucking;
-            Vector2 positionunlooped;
-            Vector2 positiontarget;
-            public bool enemyoverride;
-            public int enemyoverridetype;
-            public int enemyoverridesubtype;
-            public int enemyoverrideversion;
-            public int enemyoverridehitpointadd;
-            public int enemyoverridedeltalevel;
-            public float shieldsize;
-            public string backgroundchange;
-            public bool isOverclock;
-            public bool isInvert;
-            float animspeed;
-            int flashscreenframes;
-            public List<Enemy> fusedenemies;
-            public List<Enemy> fusingenemies;
-            public List<SoundEffectInstance> sounds;
             /// <summary>
             /// Returns true for enemies the vortex must leave alone: they are neither pulled in nor
             /// deleted when it fuses. The Yolomacho check reads h.fusingenemies, so h must be

@@ -18,7 +18,7 @@ namespace kitty
 				if (homingtime > 0)
 				{
 					var turnspeed = 0.012f;
-					if (drilltype == Terebryll.DrillType.Normal)
+					if (drilltype == Terebryll.DrillType.Red)
 					{
 						turnspeed *= 1.3f;
 					}
@@ -36,7 +36,7 @@ namespace kitty
 						turnamount = PlayerShot.HomingAngle(position, angle, 1f, 150f, shotid);
 					}
 
-					// This caps the turn per frame. The base is 0.012 rad, and Normal drills get
+					// This caps the turn per frame. The base is 0.012 rad, and Red drills get
 					// 0.012 × 1.3 = 0.0156 rad. A turn of about 180° therefore takes roughly 200
 					// frames.
 					turnamount = MathHelper.Clamp(turnamount, -turnspeed, turnspeed);
@@ -44,7 +44,7 @@ namespace kitty
 					homingtime--;
 				}
 
-				if (drilltype == Terebryll.DrillType.Normal)
+				if (drilltype == Terebryll.DrillType.Red)
 				{
 					var particlepos = RotateVectorAroundPoint(new Vector2(-16, RandUnit() * 12f), Vector2.Zero, angle) + position;
 					var fire = new ParticleSp(ParticleSpType.Fire);
@@ -112,7 +112,7 @@ namespace kitty
 				// ever reaching it exactly.
 				appearpercent += (1f - appearpercent) / 10f;
 				float size = 1f;
-				if (drilltype == Terebryll.DrillType.Normal)
+				if (drilltype == Terebryll.DrillType.Red)
 				{
 					size = 1.3f;
 				}
@@ -150,7 +150,7 @@ namespace kitty
 				// speed2 trails speed and covers 1/15 of the difference each frame.
 				speed2 += (speed - speed2)/15f;
 
-				if (drilltype == Terebryll.DrillType.Normal)
+				if (drilltype == Terebryll.DrillType.Red)
 				{
 					// A radius-5 probe counts the terrain it removes. More than 2 particles means
 					// the tip has hit solid terrain. That triggers the explosion and a wider
@@ -185,7 +185,7 @@ namespace kitty
 				}
 
 				explodetime++;
-				if (willexplode && drilltype == Terebryll.DrillType.Normal)
+				if (willexplode && drilltype == Terebryll.DrillType.Red)
 				{
 					float mag = 80;
 					var particles = 30;
@@ -227,7 +227,7 @@ namespace kitty
 			public override void DrawSpecial(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Matrix cameramatrix)
 			{
 				float scale = 1;
-				if (drilltype == Terebryll.DrillType.Normal)
+				if (drilltype == Terebryll.DrillType.Red)
 				{
 					scale = 1.3f;
 				}

@@ -272,11 +272,11 @@ public partial class Main : Microsoft.Xna.Framework.Game
 				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - radius, (int)enemycontrolling.position.Y - radius, radius * 2, radius * 2);
 			}
 			Microsoft.Xna.Framework.Rectangle r;
-			if (crouched == (int)Common.crouch.none)
+			if (crouched == 0)
 			{
 				r = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitbox.X, (int)position.Y + damagehitbox.Y, damagehitbox.Width, damagehitbox.Height);
 			}
-			else if (crouched == (int)Common.crouch.crouched)
+			else if (crouched == 1)
 			{
 				r = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitboxcrouched.X + 5 * direction, (int)position.Y + damagehitboxcrouched.Y + 5, damagehitboxcrouched.Width, damagehitboxcrouched.Height);
 			}
@@ -693,14 +693,14 @@ public partial class Main : Microsoft.Xna.Framework.Game
 				ammo[0] = maxammo;
 				ammo[1] = maxammo;
 				ammo[2] = maxammo;
-				SetPlayerWeapon(0, (int)Weapons.Sword, 0);
-				SetPlayerWeapon(1, (int)Weapons.Thunderholt, 0);
-				SetPlayerWeapon(2, (int)Weapons.Boku, 0);
+				SetPlayerWeapon(0, (int)Items.Weapons.Sword, 0);
+				SetPlayerWeapon(1, (int)Items.Weapons.Thunderholt, 0);
+				SetPlayerWeapon(2, (int)Items.Weapons.Boku, 0);
 			}
 			if (Cheats.Active(Cheat.LightDark))
 			{
 				ammo[0] = maxammo;
-				SetPlayerWeapon(0, (int)Weapons.Light_Dark, 0);
+				SetPlayerWeapon(0, (int)Items.Weapons.Light_Dark, 0);
 			}
 			weaponchangepercent = 0;
 			weapondisplaytime = -60;
@@ -717,7 +717,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			noinputframes = 0;
 			stunpar = 0;
 			stunframes = 0;
-			stuntype = (int)Common.stuntypes.none;
+			stuntype = 0;
 			numkicks = 0;
 			// These writes go through player rather than this, so they reset this instance only
 			// when it is player; the assignments of color1 to color1target further down cover the
@@ -745,15 +745,15 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			rapidfireactive = false;
 			if (this is Boki)
 			{
-				animation = (int)Common.p2animation.bokistand;
+				animation = 0;
 				// Boki's starting crouch state comes from its stand animation table rather than
 				// being none.
 				crouched = (int)bokianimation[0, tinyhitbox];
 			}
 			else
 			{
-				animation = (int)Common.p2animation.stand;
-				crouched = (int)Common.crouch.none;
+				animation = 0;
+				crouched = 0;
 			}
 			firstframe = 0;
 			frame = 0;

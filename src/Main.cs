@@ -305,7 +305,7 @@ namespace kitty
             {
                 // This placeholder is always replaced by one of the two ending-level names below.
                 string text = Main.levelsboki[0];
-                if (Training.endingtype == EndingType.Arikan)
+                if (Training.endingtype == Training.EndingType.Arikan)
                 {
                     text = "*arikan";
                 }

@@ -882,7 +882,7 @@ namespace kitty
                                 hiteffects.Add(new Particle(new Vector2(screenwidth / 2, screenheight / 2 + cameray), Vector2.Zero, 5, 50, 50, new Color(255, 0, 0, 255), Color.TransparentBlack, 0, 40, 5));
                                 // The barrier boost or the invincibility cheat turns the grab into
                                 // a plain 15 damage hit.
-                                if (player.Powerup(Data.Powerup.BarrierAegisBoost) || Cheats.Active(Cheat.Invincible))
+                                if (player.Powerup((int)Items.Powerups.Shield) || Cheats.Active(Cheat.Invincible))
                                 {
                                     DamagePlayer(player.positioncenter() + AngleToVector(AngleTo(player.positioncenter(), scythecenter)) * 50, 15, 0, direction, true, this);
                                 }

@@ -497,14 +497,5 @@ namespace kitty
 		}
 	}
 
-	public partial class PirhibytShot : EnemyShot
-	{
-        private float angle;
-		private float wavepercent;
-		private float waveoffset;
-		private float size;
-		private Particle particle;
-		private int shotcolor;
-    }
 }
 }

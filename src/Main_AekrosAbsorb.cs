@@ -73,7 +73,7 @@ namespace kitty
                 {
                     // A reflected shot that hits an enemy explodes. speed is reversed before
                     // ShotEffect, so the effect points back along the path it came from.
-                    if (CollisionRadiusEnemy(position, (int)(size * 30), 10, shotid, new int[0], true, 2f, Vector2.Zero) != CoreResult.NONE)
+                    if (CollisionRadiusEnemy(position, (int)(size * 30), 10, shotid, new int[0], true, 2f, Vector2.Zero) != DamageRet.Miss)
                     {
                         Sound.Play("explode2", 0.7f, 1f, true, position);
                         delete = true;
@@ -279,8 +279,8 @@ namespace kitty
                 float speedset = 10;
                 if (oldschoolExplosion)
                     speedset = 20;
-                // Low graphics mode halves the number of overlay copies.
-                if (GetGraphicMode() == GraphicMode.LOW)
+                // Ugly graphics mode halves the number of overlay copies.
+                if (GetGraphicMode() == GraphicMode.Ugly)
                     speedset *= 0.5f;
                 for (int i = 0; i < speedset; i++)
                 {
@@ -659,19 +659,6 @@ namespace kitty
                 base.Init();
             }
 
-            enum DrillAI
-            {
-                Stand,
-                Missile,
-                Drill
-            }
-
-            public enum DrillType
-            {
-                Red,
-                Blue,
-                Yellow
-            }
 
             public override void InitBoss()
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Xact;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -26,7 +25,7 @@ namespace kitty
             {
                 // Outside Super form a LilYolky shot misses outright while any shield is fully up,
                 // meaning its block timer has run out and it is not breaking.
-                if (shottype.Length > 0 && shottype[0] == (int)Shot.ShotType.LilYolky && form != Forms.Super)
+                if (shottype.Length > 0 && shottype[0] == (int)ShotType.LilYolky && form != Forms.Super)
                 {
                     for (int a = 0; a < shieldblocktime.Count(); a++)
                         if (shieldblocktime[a] <= 0 && shieldbreaking[a] == 0)
@@ -34,7 +33,7 @@ namespace kitty
                 }
                 // A lone Meteor shot does only 1 damage once the boss has left Normal form, so it
                 // usually ends up at or below defense and clangs.
-                if (shottype.Length == 1 && shottype[0] == (int)Shot.ShotType.Meteor && form != Forms.Normal)
+                if (shottype.Length == 1 && shottype[0] == (int)ShotType.Meteor && form != Forms.Normal)
                     damage = 1;
                 // At 1 hitpoint defense is dropped so that any hit of 1 or more can finish the
                 // boss rather than clang forever.
@@ -43,7 +42,7 @@ namespace kitty
                 // Damage from 1 up to defense is blocked, and a GBCWChain is always blocked unless
                 // the boss is on its last hitpoint. A damage of 0 or less skips this and goes to
                 // the base handler.
-                if (damage <= defense && damage >= 1 || shottype.Length > 0 && shottype[0] == (int)Shot.ShotType.GBCWChain && hitpoints > 1)
+                if (damage <= defense && damage >= 1 || shottype.Length > 0 && shottype[0] == (int)ShotType.GBCWChain && hitpoints > 1)
                 {
                     Sound.Play("clang", 0.2f, 1, true, position);
                     new ParticleGuard(hitposition + AngleToVector(RandAngle()) * RandUnit() * 10, 1, ParticleGuard.PType.Immune);
@@ -55,7 +54,7 @@ namespace kitty
                 }
                 // A damaging LilYolky hit is the shield breaker. With the boss on its last
                 // hitpoint it is just a normal hit.
-                if (shottype.Length > 0 && shottype[0] == (int)Shot.ShotType.LilYolky && damage > 0 && hitpoints > 1)
+                if (shottype.Length > 0 && shottype[0] == (int)ShotType.LilYolky && damage > 0 && hitpoints > 1)
                 {
                     if (form == Forms.Super)
                     {
@@ -142,7 +141,7 @@ namespace kitty
                     if (wtype == ExchikkaliburWeapon.WType.Lance || wtype == ExchikkaliburWeapon.WType.Sword && version > 0)
                         hitpoints = 100;
                     willdropweapon = true;
-                    weapondrop = (int)Item.ShopIcon.ExchikkaliburWeapon;
+                    weapondrop = 22;
                     weapondropsub = subtype;
                     // Dark drops sit 5 subtypes after the plain ones, so a dark Sword drops
                     // subtype + 5.

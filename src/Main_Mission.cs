@@ -9,7 +9,7 @@ namespace kitty
     using System.Linq;
     using System.Windows.Forms;
     using ICSharpCode.SharpZipLib.Zip;
-    using SoundTest;
+    using static SoundTest;
     using Microsoft.Xna.Framework.Audio;
 
     public partial class Main
@@ -1056,18 +1056,18 @@ namespace kitty
                         }
                         else if (edittype == EditType.Features && !edithardview)
                         {
-                            if (featuretype == Feature.MetalBlock)
-                                MetalBlockPlaceLogic(MetalBlockType.Default);
-                            else if (featuretype == Feature.Spike)
+                            if (featuretype == (int)Feature.MetalBlock)
+                                MetalBlockPlaceLogic(SpecialTile.metalblock);
+                            else if (featuretype == (int)Feature.Spike)
                                 SpikePlaceLogic();
-                            else if (featuretype == Feature.Barrier)
+                            else if (featuretype == (int)Feature.Barrier)
                                 BarrierPlaceLogic();
-                            else if (featuretype == Feature.Lava)
+                            else if (featuretype == (int)Feature.Lava)
                                 LavaPlaceLogic();
-                            else if (featuretype == Feature.Platform)
+                            else if (featuretype == (int)Feature.Platform)
                                 PlatformPlaceLogic();
-                            else if (featuretype == Feature.ShadowTiles)
-                                MetalBlockPlaceLogic(MetalBlockType.LockableDark);
+                            else if (featuretype == (int)Feature.ShadowTiles)
+                                MetalBlockPlaceLogic(SpecialTile.portal);
                         }
 
                         if (input.Undo() == input.push && !edithardview) Undo(false);
@@ -1182,7 +1182,7 @@ namespace kitty
                                 {
                                     featuresubtype = 0;
                                     // Menu rows 1 to 6 map onto Feature values 0 to 5.
-                                    if (editmenu >= 1 && editmenu <= 6) featuretype = (Feature)editmenu - 1;
+                                    if (editmenu >= 1 && editmenu <= 6) featuretype = (int)((Feature)editmenu - 1);
                                     if (editmenu == 1)
                                     {
                                         editpage = 3;
@@ -1262,7 +1262,7 @@ namespace kitty
                                             // The track selection wraps in both directions and
                                             // skips spoiler tracks.
                                             musictype = (musictype + addmusic + Sound.musicchoicesmain.Length) % Sound.musicchoicesmain.Length;
-                                            while (SoundTestEntry.IsSpoilers(Sound.musicchoicesmain[musictype], Sound.musicchoicesvars[musictype]))
+                                            while (SoundTest.SoundTestEntry.IsSpoilers(Sound.musicchoicesmain[musictype], Sound.musicchoicesvars[musictype]))
                                             {
                                                 musictype = (musictype + addmusic + Sound.musicchoicesmain.Length) % Sound.musicchoicesmain.Length;
                                             }

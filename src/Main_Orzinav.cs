@@ -17,6 +17,15 @@ namespace kitty
 		public partial class Orzinav : Enemy
 		{
 			/// <summary>
+			/// The enemytype values: 0 the Orzinav, 1 the Harvester.
+			/// </summary>
+			enum EnemyType { Orzinav, Harvester }
+			/// <summary>
+			/// Weapon ids an absorbed pickup can carry (powerupnum). 19 and above are the rare ones
+			/// an absorb can turn into, and 23 is the Harvester's scythe, the drop it gives.
+			/// </summary>
+			enum DropItem { Empty, PlusEnergy, FireSpeed, Speed, Health, LightningCore, FireBoost, Counter, Ice, EnergyCore, PinkJellyBoost = 19, Harvester = 23, Orzinav }
+			/// <summary>
 			/// Hardens the enemy into its transformed state: double aura, 215 max HP refilled to
 			/// full, score multiplied by 5. The score multiply is not guarded, so calling this
 			/// twice multiplies the score twice.
@@ -325,15 +334,15 @@ namespace kitty
 			{
 				if (chain != null)
 				{
-					chain.particle.texture = texture[(int)Tex.TentacleA_Tex1];
+					chain.particle.texture = texture[40];
 				}
 				if (flamebg != null)
 				{
-					flamebg.texture = texture[(int)Tex.TentacleA_Tex1];
+					flamebg.texture = texture[40];
 				}
 				if (flamefg != null)
 				{
-					flamefg.texture = texture[(int)Tex.TentacleA_Tex1];
+					flamefg.texture = texture[40];
 				}
 
 				float fwd = GetDirection();
@@ -353,16 +362,16 @@ namespace kitty
 								// While dead, the lantern scale is eased 70% of the way toward 1.
 								scale = MathHelper.Lerp(scale, 1, 0.7f);
 							}
-							DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + lanternpos - AngleToVector(lanternangle) * 24, new Rectangle(512 - 256 + 51, 440, 512 - 469, 50), lanternangle - (float)Math.PI / 2, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * scale, new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(21, 4));
+							DrawBasic(spriteBatch, texture[40], position + lanternpos - AngleToVector(lanternangle) * 24, new Rectangle(512 - 256 + 51, 440, 512 - 469, 50), lanternangle - (float)Math.PI / 2, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * scale, new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(21, 4));
 						}
 						else
 						{
-							DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + lanternpos - AngleToVector(lanternangle) * 24, new Rectangle(512 - 256 + 103 - 256 + 256, 460, 512 - 492, 33), lanternangle - (float)Math.PI / 2, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * chain.width, new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(10, 7));
+							DrawBasic(spriteBatch, texture[40], position + lanternpos - AngleToVector(lanternangle) * 24, new Rectangle(512 - 256 + 103 - 256 + 256, 460, 512 - 492, 33), lanternangle - (float)Math.PI / 2, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * chain.width, new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(10, 7));
 						}
 					}
 					if (enemytype == (int)EnemyType.Orzinav)
 					{
-						DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], armpos, new Rectangle(512 - 256 + 54, 390, 577 - 510, 26), angle, new Vector2(1, 1 - deathpercent * 4), new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(64, 13));
+						DrawBasic(spriteBatch, texture[40], armpos, new Rectangle(512 - 256 + 54, 390, 577 - 510, 26), angle, new Vector2(1, 1 - deathpercent * 4), new Color(1, 0, 0, GetColorChangeAlpha()), 0, new Vector2(64, 13));
 					}
 					else
 					{
@@ -413,7 +422,7 @@ namespace kitty
 								// Rotation is scaled by |direction|, so the scythe flattens when
 								// facing forward.
 								rot *= Math.Abs(fwd);
-								DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], 
+								DrawBasic(spriteBatch, texture[40], 
 									armpos + new Vector2(0, (1 - scytheshowpct) * 50) + randomTurbulence,
 									new Rectangle(128 * sytheid, 776 , 128, 150), rot * sign,
 									new Vector2(1, 1 - deathpercent * 4) * powerupsize, new Color(1, 0, 0, GetColorChangeAlpha()), fwd < 0 ? SpriteEffects.FlipHorizontally : 0, new Vector2(64 + -50 * sign, 71));
@@ -449,18 +458,18 @@ namespace kitty
 					if (spawning) { wframe = 0; }
 					// As transformpercent goes to 1, the body moves from the facing-based offset
 					// toward (0, 45) and grows from half to full size.
-					DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + Vector2.Lerp(new Vector2(fwd * -10, -20) * size, new Vector2(0, 45), transformpercent), new Rectangle(wframe % 8 * 128, wframe / 8 * 128, 128, 128), vel + 0.2f, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (0.5f + transformpercent * 0.5f) * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, new Color(c, GetColorChangeAlpha()), 0, new Vector2(50, 20));
+					DrawBasic(spriteBatch, texture[40], position + Vector2.Lerp(new Vector2(fwd * -10, -20) * size, new Vector2(0, 45), transformpercent), new Rectangle(wframe % 8 * 128, wframe / 8 * 128, 128, 128), vel + 0.2f, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (0.5f + transformpercent * 0.5f) * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, new Color(c, GetColorChangeAlpha()), 0, new Vector2(50, 20));
 				}
 				else
 				{
 					float spin = -(float)frame / 60;
 					if (spawning) { spin = 0; }
-					DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + new Vector2(fwd * -10 * (1 - transformpercent), 10 + transformpercent * 30), new Rectangle(67, 714, 58, 56), spin * 1.4f, Vector2.One * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, Color.White);
-					DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + new Vector2(10 * transformpercent + -20 * fwd * (1 - transformpercent), 20 + transformpercent * 30), new Rectangle(9, 671, 43, 42), -spin, Vector2.One * 0.7f * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, Color.White);
+					DrawBasic(spriteBatch, texture[40], position + new Vector2(fwd * -10 * (1 - transformpercent), 10 + transformpercent * 30), new Rectangle(67, 714, 58, 56), spin * 1.4f, Vector2.One * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, Color.White);
+					DrawBasic(spriteBatch, texture[40], position + new Vector2(10 * transformpercent + -20 * fwd * (1 - transformpercent), 20 + transformpercent * 30), new Rectangle(9, 671, 43, 42), -spin, Vector2.One * 0.7f * spawnpercent * Math.Max(1f - deathpercent * 4, 0) * size, Color.White);
 					if (transformed)
 					{
-						DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + new Vector2(-10, 55), new Rectangle(3, 714, 58, 56), spin, Vector2.One * 0.5f * spawnpercent * Math.Max(1f - deathpercent * 4, 0), Color.White);
-						DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + new Vector2(-2, 40), new Rectangle(9, 671, 43, 42), -spin * 2, Vector2.One * 0.7f * spawnpercent * Math.Max(1f - deathpercent * 4, 0), Color.White);
+						DrawBasic(spriteBatch, texture[40], position + new Vector2(-10, 55), new Rectangle(3, 714, 58, 56), spin, Vector2.One * 0.5f * spawnpercent * Math.Max(1f - deathpercent * 4, 0), Color.White);
+						DrawBasic(spriteBatch, texture[40], position + new Vector2(-2, 40), new Rectangle(9, 671, 43, 42), -spin * 2, Vector2.One * 0.7f * spawnpercent * Math.Max(1f - deathpercent * 4, 0), Color.White);
 					}
 				}
 
@@ -494,7 +503,7 @@ namespace kitty
 					}
 					// Each enemy type uses its own 128-pixel row, and the source height grows 22
 					// pixels per type index.
-					DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1],
+					DrawBasic(spriteBatch, texture[40],
 						position,
 						new Rectangle(forwardframe * 128, 512 + 1 + 128 * enemytype + 0, 128, 128 + 128 - 128 + -2 + enemytype * 22), 0,
 						new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * .9f * alpha * spawnpercent * size,
@@ -529,7 +538,7 @@ namespace kitty
 						// Fragments stay at full size until deathpercent is 0.2, then shrink to 0
 						// by 0.7.
 						float scale = alpha * spawnpercent * MathHelper.Clamp(1.4f - deathpercent * 2, 0, 1) * 1f;
-						DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], GetDeathPos(i),
+						DrawBasic(spriteBatch, texture[40], GetDeathPos(i),
 							source,
 							addspin,
 							new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * scale,
@@ -580,7 +589,7 @@ namespace kitty
 					int sign = Math.Sign(GetDirection());
 					// The side glow fades as the enemy faces forward, and the front glow below
 					// takes its place, so their alphas always sum to 1.
-					DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1], position + new Vector2(sign * 54, -22) * scale, new Rectangle(0, 1024 - 512 + 0, 256, 640 - 512), 0, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * 0.9f * scale, new Color(1, 1, 1, Math.Max(0, Math.Abs(GetDirection()))), sign < 0 ? SpriteEffects.FlipHorizontally : 0);
+					DrawBasic(spriteBatch, texture[40], position + new Vector2(sign * 54, -22) * scale, new Rectangle(0, 1024 - 512 + 0, 256, 640 - 512), 0, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * 0.9f * scale, new Color(1, 1, 1, Math.Max(0, Math.Abs(GetDirection()))), sign < 0 ? SpriteEffects.FlipHorizontally : 0);
 					DrawBasic(spriteBatch, particlegraphics, position + new Vector2(0, -22) * scale, new Rectangle(256 + 0 + 1, 0 + 0 + 1, 318 + 1 - 1 - 256, 318 - 256), 0, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * 0.9f * scale * 3, new Color(1, 1, 1, Math.Max(0, 1 - Math.Abs(GetDirection()))));
 					spriteBatch.End();
 				}
@@ -598,7 +607,7 @@ namespace kitty
 					device.RenderState.BlendFunction = BlendFunction.ReverseSubtract;
 					for (int i = 0; i < 3; i++)
 					{
-						DrawBasic(spriteBatch, texture[(int)Tex.TentacleA_Tex1],
+						DrawBasic(spriteBatch, texture[40],
 							position + AngleToVector(i * (float)Math.PI * 2 / 3 + frame / 20f) * 15,
 							new Rectangle(forwardframe * 128, 512 + 1 + 128 * enemytype + 0, 128, 128 + 128 - 128 + -2 + enemytype * 22), 0,
 							new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * .9f * scale * spawnpercent,

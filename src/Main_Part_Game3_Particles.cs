@@ -11,40 +11,12 @@ namespace kitty
     public partial class Main : Microsoft.Xna.Framework.Game
     {
         
-        public class ParticleSp : Particle
+        public partial class ParticleSp : Particle
         {
             public enum FireColor { Orange, Purple, Green, Gold, Blue }
             public enum WaterColor { Blue, Purple, Orange }
 
-            public Vector2 position2;
-            public Vector2 speed2;
-            public Vector2 scaleadd;
-            public int deletetime;
-            public ParticleSpType type;
-            public int frame = 0;
-            public bool fade;
-            public bool noflash = false;
-            public float fadepercent = 0f;
-            public bool customlasercolor;
-            public Color colorstart = new Color(255, 255, 255);
-            public Color colortarget;
-            float colorsubtract;
-            public int lasercolor;
-            public float laserwidthadd;
-            public int laserwidthaddframes = 0;
-            public bool squareparticles;
-            public Rectangle graphics;
-            public float basescale;
-            public float minlaserwidth = 0f;
-            bool savefirecolor;
-            bool saveicecolor;
-            public float deletespeed;
-            public float laserwidth = 1f;
-            public bool endparticle;
-            public float particlepercent = 1f;
-            public int layer = 0;
 
-            bool updatedforelement = false;
             public override void Update()
             {
                 // Element recolouring runs once, on the first Update, because savefirecolor and
@@ -515,7 +487,7 @@ namespace kitty
                 color.B = (byte)(color.B + Main.rand.Next(-50, 51));
                 return color;
             }
-            public void Draw(SpriteBatch spriteBatch, Texture2D particlegraphics, Vector2 positionadd)
+            public void Draw(SpriteBatch spriteBatch, Texture2D particlegraphics, Vector2 positionadd = default(Vector2))
             {
                 if (delete)
                     return;
@@ -697,7 +669,7 @@ namespace kitty
             }
         }
 
-        public class Particle3D
+        public partial class Particle3D
         {
             public Texture2D texture;
             public PrimitiveType primitivetype;

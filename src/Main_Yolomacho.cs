@@ -26,13 +26,6 @@ namespace kitty
 			/// <summary>
 			/// The attack currently chosen; it works together with actiontimer.
 			/// </summary>
-			enum Action
-			{
-				GrabShoot1,
-				GrabShoot2,
-				Fan,
-				ChargedShot,
-			}
 			Action action;
 			int actiontimer;
 			int runtimer;

@@ -379,7 +379,7 @@ namespace kitty
 					{
 						return player.positioncenter() + shootvector * 30;
 					}
-					if (!OnScreen(position, -30))
+					if (!Main.OnScreen(position, -30))
 					{
 						if (!deleting)
 						{

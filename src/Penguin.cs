@@ -180,7 +180,7 @@ namespace kitty
                 base.Delete();
             }
 
-            public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Main.Font font)
+            public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
                 SpriteEffects spriteeffect = SpriteEffects.None;
                 if (graphicdirection > 0)

@@ -114,7 +114,7 @@ namespace kitty
                             SpecialTile bar = CreateBarrier(position + new Vector2(-camera, 0), position + new Vector2(-camera, 0));
                             // The platformtype is marked when the partner node is a platform,
                             // which sets these barrier tiles apart from a barrier-to-barrier link.
-                            if (connections[i].fillingtype == FillingType.Platform)
+                            if (connections[i].fillingtype == FillingType.Solid)
                             {
                                 bar.platformtype = 1;
                             }
@@ -126,7 +126,7 @@ namespace kitty
                 // Only platform nodes run the collision and particle code below. Pairs closer than
                 // 2 pixels (a squared distance of 4) are skipped, which also keeps the divisions
                 // and normalization that follow safe.
-                if (fillingtype == FillingType.Platform)
+                if (fillingtype == FillingType.Solid)
                 {
                     for (int i = 0; i < connections.Count(); i++)
                     {
@@ -873,7 +873,7 @@ namespace kitty
             public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
                 int type = 0;
-                if (fillingtype == FillingType.Platform)
+                if (fillingtype == FillingType.Solid)
                 {
                     type = 1;
                 }

@@ -539,7 +539,7 @@ namespace kitty
                                 raypos.X += (int)(rayspeed.X);
                                 raypos.Y += (int)(rayspeed.Y);
                             }
-                            Lava lav = CreateLava(new Point(0, 0), new Point(0, 0), new Rectangle(raypos.X / lavawidth * lavawidth, raypos.Y / lavaheight * lavaheight, lavawidth, lavaheight * 6));
+                            SpecialTile lav = CreateLava(new Point(0, 0), new Point(0, 0), new Rectangle(raypos.X / lavawidth * lavawidth, raypos.Y / lavaheight * lavaheight, lavawidth, lavaheight * 6));
                             lav.lavacolor = 5;
                         }
                     }
@@ -649,14 +649,6 @@ namespace kitty
         }
         public partial class Perbeg : Enemy
         {
-            enum FillingType
-            {
-                Eye,
-                Wire,
-                Fire,
-                Poison,
-                Barrier
-            }
             FillingType fillingtype;
             int fliptype = -1;
             Vector2 move;
@@ -685,8 +677,8 @@ namespace kitty
                     editorscrolltimer = 0;
                 }
                 enemytype = type;
-                // The enemy type value maps straight to a filling kind (0 Eye to 4 Barrier). A
-                // value outside 0 to 4 gives an unnamed kind that falls into all the non-Wire
+                // The enemy type value maps straight to a filling kind (0 Barrier, 1 Solid, 2 Wire). A
+                // value outside 0 to 2 gives an unnamed kind that falls into all the non-Wire
                 // branches.
                 fillingtype = (FillingType)type;
                 position = spawnposition;

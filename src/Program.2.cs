@@ -564,8 +564,8 @@ namespace kitty
                         if (enemy is Penguin)
                         {
                             // Penguin option numbers are applied only when they fall below
-                            // PenguinTypes.Length.
-                            if (enemyqueue[i].miscoption < (int)PenguinTypes.Length)
+                            // the number of its options.
+                            if (enemyqueue[i].miscoption < enemy.GetOptionStrings().Length)
                             {
                                 enemy.SetOptionNum(enemyqueue[i].miscoption);
                             }
@@ -654,7 +654,7 @@ namespace kitty
                 {
                     if (enemyqueue[i].Update())
                     {
-                        if (enemyqueue[i].enemy is Konthet && enemyqueue[i].enemy.enemytype == (int)Types.Kont)
+                        if (enemyqueue[i].enemy is Konthet && enemyqueue[i].enemy.enemytype == 1)
                         {
                             konthetenemylistremoval.Add(enemyqueue[i]);
                         }
@@ -723,11 +723,11 @@ namespace kitty
                 editposlastframe = player.position;
                 editpaused = true;
                 currenteditmenu = "";
-                editmenu = (int)EditMenus.Main;
+                editmenu = 0;
                 edittype = EditType.Terrain;
                 editpage = 0;
                 editmenuoptions = new int[editoptionslength[1]];
-                editmenuoptions[(int)EditMenus.Stuff] = -1;
+                editmenuoptions[1] = -1;
                 // Enemy.nextupgrade is read from editmenuoptions, so these menu values must be set
                 // before the selected enemy is spawned.
                 editmenuoptions[2] = 4;
@@ -738,7 +738,7 @@ namespace kitty
                 infoalpha = 1;
                 infoalphatarget = 1;
                 Enemy.nextversion = 0;
-                Enemy.nextupgrade = editmenuoptions[(int)EditMenus.Upgrade];
+                Enemy.nextupgrade = editmenuoptions[5];
                 currentlyselected = Enemy.SpawnAuto(
                     enemytypes[editmenuoptions[0]],
                     enemysubtypes[editmenuoptions[0]], 0);
@@ -797,7 +797,7 @@ namespace kitty
                     }
                     else
                     {
-                        if (nextmusic == (int)Music.WorldFreedom && nextmusicvariation == 1 && hardmode)
+                        if (nextmusic == 3 && nextmusicvariation == 1 && hardmode)
                         {
                             nextmusicvariation++;
                         }
@@ -912,7 +912,7 @@ namespace kitty
                 // Special objects
                 for (int i = specialobjects.Count() - 1; i >= 0; i--)
                 {
-                    if (specialobjects[i].type == (int)SpecialTypes.Acid)
+                    if (specialobjects[i].type == (int)SpecialTile.Type.Lava)
                     {
                         specialobjectsacid.Add(specialobjects[i]);
                         specialobjects.RemoveAt(i);

@@ -221,10 +221,10 @@ namespace kitty
 											device.Clear(ClearOptions.Target, Color.White, 1, 0);
 											spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None, cameramatrix);
 											spriteBatch.Draw(cavelight, player.positioncenter(), null, new Color(0f, 0f, 0f, .5f), -flip, Vector2.One * 128, 3.5f, SpriteEffects.None, 0);
-											// The Machine graphics mode skips the second light
+											// The Ugly graphics mode skips the second light
 											// sprite to save fill rate. The same rule is used
 											// throughout this method.
-											if (GetGraphicMode() != GraphicMode.Machine)
+											if (GetGraphicMode() != GraphicMode.Ugly)
 												spriteBatch.Draw(cavelight, player.positioncenter(), null, new Color(0f, 0f, 0f, .5f), -flip, Vector2.One * 128, 2.8f, SpriteEffects.None, 0);
 
 											for (int i = 0; i < enemies.Count(); i++)
@@ -232,7 +232,7 @@ namespace kitty
 												{
 													float shatpercent = (1 - ((FortressVirsCrystal)enemies[i]).shatterpercent);
 													spriteBatch.Draw(cavelight, enemies[i].position, null, new Color(0f, 0f, 0f, .5f * shatpercent), flip, Vector2.One * 128, 2.2f, SpriteEffects.None, 0);
-													if (GetGraphicMode() != GraphicMode.Machine)
+													if (GetGraphicMode() != GraphicMode.Ugly)
 														spriteBatch.Draw(cavelight, enemies[i].position, null, new Color(0f, 1f, 1f, shatpercent), -flip, Vector2.One * 128, 2.5f, SpriteEffects.FlipHorizontally, 0);
 												}
 											spriteBatch.End();
@@ -303,7 +303,7 @@ namespace kitty
 											{
 												spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None, cameramatrix);
 												spriteBatch.Draw(cavelight, player.positioncenter(), null, new Color(0f, 0f, 0f, 1), flip, Vector2.One * 128, 2.5f, SpriteEffects.None, 0);
-												if (GetGraphicMode() != GraphicMode.Machine)
+												if (GetGraphicMode() != GraphicMode.Ugly)
 													spriteBatch.Draw(cavelight, player.positioncenter(), null, new Color(1f, 1, 0f, brightness), -flip, Vector2.One * 128, 2.8f, SpriteEffects.FlipHorizontally, 0);
 												spriteBatch.End();
 											}
@@ -340,9 +340,9 @@ namespace kitty
 								else
 								{
 									// Double-curve backgrounds go through the corridor shader
-									// instead of the distort shader, except in Machine mode, where
+									// instead of the distort shader, except in Ugly mode, where
 									// they take the flat path below.
-									if (bg.BGCurve() == BackgroundCurveType.Double && GetGraphicMode() != GraphicMode.Machine)
+									if (bg.BGCurve() == BackgroundCurveType.Double && GetGraphicMode() != GraphicMode.Ugly)
 									{
 										device.Clear(ClearOptions.Target, Color.Black, 1, 0);
 
@@ -404,7 +404,7 @@ namespace kitty
 										spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
 										//Distort effect for curvy backgrounds
-										if (GetGraphicMode() != GraphicMode.Machine)
+										if (GetGraphicMode() != GraphicMode.Ugly)
 										{
 											distortEffect.Parameters["scalepercent"].SetValue(1.8f * GetBGCurve(bg.BGCurve()));
 											// Texture slot 3 gives the distort shader the offset
@@ -418,7 +418,7 @@ namespace kitty
 
 										spriteBatch.Draw(bgtarget.GetTexture(), Vector2.Zero, Color.White);
 
-										if (GetGraphicMode() != GraphicMode.Machine)
+										if (GetGraphicMode() != GraphicMode.Ugly)
 										{
 											distortEffect.CurrentTechnique.Passes[0].End();
 											distortEffect.End();
@@ -514,7 +514,7 @@ namespace kitty
 
 									if (graphicmode == GraphicMode.Simple)
 										colorcomp = 0.4f;
-									if (graphicmode == GraphicMode.Machine)
+									if (graphicmode == GraphicMode.Ugly)
 										colorcomp = 0.2f;
 
 									if (inDatabase)
@@ -586,12 +586,12 @@ namespace kitty
 								if (player.alive && player.superpowerpercent > 0 && !bigtransitionactive && !Cheats.Active(Cheat.Ninja))
 								{
 									// The superpower halo alpha scales with its percent, is
-									// reduced in Simple and Machine modes, and is boosted four
+									// reduced in Simple and Ugly modes, and is boosted four
 									// times by the Particles cheat.
 									float alpha2 = .2f * player.superpowerpercent;
 									if (GetGraphicMode() == GraphicMode.Simple)
 										alpha2 *= .5f;
-									if (GetGraphicMode() == GraphicMode.Machine)
+									if (GetGraphicMode() == GraphicMode.Ugly)
 										alpha2 *= .25f;
 									if (Cheats.Active(Cheat.Particles))
 										alpha2 *= 4f;
@@ -733,7 +733,7 @@ namespace kitty
 										circuitEffectUgly.Parameters["color2"].SetValue((bg.backgroundType == BackgroundType.Shadow) ? Vector3.Zero :
 											((GetContrast() == 1) ? bg.circuitcolor2.ToVector3() : Color.Lerp(bg.circuitcolor, bg.circuitcolor2, GetContrast()).ToVector3()));
 
-										if (GetGraphicMode() != GraphicMode.Machine)
+										if (GetGraphicMode() != GraphicMode.Ugly)
 										{
 											circuitEffect.Begin();
 											circuitEffect.CurrentTechnique.Passes[0].Begin();
@@ -784,7 +784,7 @@ namespace kitty
 												borderswitch = (y + 200) % 2;
 
 												Effect sfx;
-												if (GetGraphicMode() != GraphicMode.Machine)
+												if (GetGraphicMode() != GraphicMode.Ugly)
 													sfx = circuitEffect;
 												else
 													sfx = circuitEffectUgly;
@@ -875,7 +875,7 @@ namespace kitty
 									}
 									else
 									{
-										if (GetGraphicMode() != GraphicMode.Machine)
+										if (GetGraphicMode() != GraphicMode.Ugly)
 										{
 											circuitEffect.CurrentTechnique.Passes[0].End();
 											circuitEffect.End();
@@ -1010,7 +1010,7 @@ namespace kitty
 						EndHixantEffect();
 						spriteBatch.End();
 
-						if (GetGraphicMode() != GraphicMode.Machine && !editmode && !(CutsceneMaster is Orzinav))
+						if (GetGraphicMode() != GraphicMode.Ugly && !editmode && !(CutsceneMaster is Orzinav))
 						{
 							spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
 
@@ -1774,8 +1774,8 @@ namespace kitty
 						//wind
 						if (IsWeather(WeatherEffect.Wind) && !missionStartEffect)
 						{
-							// In Machine mode, wind is not drawn on top of a sandstorm.
-							if (GetGraphicMode() != GraphicMode.Machine || !IsWeather(WeatherEffect.Sandstorm))
+							// In Ugly mode, wind is not drawn on top of a sandstorm.
+							if (GetGraphicMode() != GraphicMode.Ugly || !IsWeather(WeatherEffect.Sandstorm))
 							{
 								bool top = screenbottomthreshold <= 0 || (waterlevel < playheight && !IsWaterFlippedVertically());
 
@@ -2190,7 +2190,7 @@ namespace kitty
 						spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
 
 						device.Clear(ClearOptions.Target, Color.TransparentBlack, 1, 0);
-						if (GetGraphicMode() != GraphicMode.Machine)
+						if (GetGraphicMode() != GraphicMode.Ugly)
 							DrawParticles(spriteBatch, particleshockwave, false);
 
 						spriteBatch.End();
@@ -2323,7 +2323,7 @@ namespace kitty
 								new Color(Color.White, 0.8f), i * 3.14f * 2, new Vector2(screenwidth / 2, screenheight / 2), 1, SpriteEffects.None, 0);
 						spriteBatch.End();
 					}
-					if (bigexplosionpercent > 0 && GetGraphicMode() != GraphicMode.Machine && bg.backgroundType != BackgroundType.Shadow)
+					if (bigexplosionpercent > 0 && GetGraphicMode() != GraphicMode.Ugly && bg.backgroundType != BackgroundType.Shadow)
 					{
 						//Big explosion effect
 						bool doBEG = true;

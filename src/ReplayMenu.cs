@@ -61,7 +61,7 @@ namespace kitty
 			Main.editmode = false;
 			Main.marathonmode = false;
 			Main.paused = false;
-			font.EraseStrings(GlyphSet.SmallBlackFont,-1,AppearEffect.None,0);
+			font.EraseStrings(2,-1,AppearEffect.None,0);
 			Sound.DeleteAll();
 			Main.player.hitpoints = Main.player.GetMaxHP();
 			// Only files ending in ".replaykitty" (12 characters) are kept; the list index becomes
@@ -94,7 +94,7 @@ namespace kitty
 			List<string> replayfolderpath = Font.SplitString("Replay folder path: "+Main.datapath+"replays\\", Main.screenwidth-180, 26);
 			for(int i=0; i<replayfolderpath.Count(); i++)
 			{
-				font.DrawString(GlyphSet.SmallBlackFont, TextBox.NormalText, replayfolderpath[i], new Vector2(Main.screenwidth/2-65-310, 530+i*24),Color.White, 26, 26, AppearEffect.StretchVertical,0.2f,FontEffect.Outline);
+				font.DrawString(2, 0, replayfolderpath[i], new Vector2(Main.screenwidth/2-65-310, 530+i*24),Color.White, 26, 26, AppearEffect.StretchVertical,0.2f,FontEffect.Outline);
 			}
 			LoadReplaysThread(input);
 			// When returning from playback, moves the cursor forward until it reaches the order of
@@ -275,7 +275,7 @@ namespace kitty
 				}
 				else{
 					Main.missionmenupage = -1;
-					font.EraseStrings(GlyphSet.SmallBlackFont,0,AppearEffect.StretchVertical,1);
+					font.EraseStrings(2,0,AppearEffect.StretchVertical,1);
 					Main.nextmode = Main.GameMode.MainMenu;
 					if(thread != null)
 					{
@@ -340,9 +340,9 @@ namespace kitty
 					{
 						if(submenucursor == 0)
 						{
-							font.DrawStringCenter(GlyphSet.MenuFont, TextBox.MenuText, "Replay system is still being worked on!", new Vector2(400,270), Color.Yellow, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
-							font.DrawStringCenter(GlyphSet.MenuFont, TextBox.MenuText, "Some replays might desynch or play back wrong.", new Vector2(400,300), Color.White, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
-							font.DrawStringCenter(GlyphSet.MenuFont, TextBox.MenuText, "It will be fixed eventually!", new Vector2(400,330), Color.White, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
+							font.DrawStringCenter(0, 1, "Replay system is still being worked on!", new Vector2(400,270), Color.Yellow, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
+							font.DrawStringCenter(0, 1, "Some replays might desynch or play back wrong.", new Vector2(400,300), Color.White, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
+							font.DrawStringCenter(0, 1, "It will be fixed eventually!", new Vector2(400,330), Color.White, 32, 32, AppearEffect.StretchVertical,0,FontEffect.None);
 							submenucursor = 1;
 						}
 					}
@@ -499,7 +499,7 @@ namespace kitty
 						{
 							Sound.Play("menuselect");
 							EraseMenuStrings(font);
-							font.EraseStrings(GlyphSet.SmallBlackFont,0,AppearEffect.StretchVertical,1);
+							font.EraseStrings(2,0,AppearEffect.StretchVertical,1);
 							int savedreplaynumber = 0;
 							while(replays[savedreplaynumber].order != menuy)
 								savedreplaynumber++;
@@ -543,7 +543,7 @@ namespace kitty
 								if(File.Exists(replaytoerase))
 									File.Delete(replaytoerase);
 								Sound.Play("explode2", 0.8f);
-								font.EraseStrings(GlyphSet.SmallBlackFont,0,AppearEffect.StretchVertical,1);
+								font.EraseStrings(2,0,AppearEffect.StretchVertical,1);
 								Main.nextmode = Main.GameMode.MainMenu;
 								if(thread != null)
 								{
@@ -701,7 +701,7 @@ namespace kitty
 		{
 			// Slot 1+position keeps each submenu row in its own text box, so redrawing one row
 			// does not erase the others.
-			font.EraseStrings(GlyphSet.MenuFont, 1+position, effect, letterdelay > 0 ? 0.5f : 0);
+			font.EraseStrings(0, 1+position, effect, letterdelay > 0 ? 0.5f : 0);
 			Color color;
 			FontEffect fonteffect = FontEffect.None;
 			if(isTextEntry)
@@ -755,12 +755,12 @@ namespace kitty
 			}
 			// The total letter delay is divided by the text length, so every row takes the same
 			// time to appear whatever its length.
-			font.DrawStringCenter(GlyphSet.MenuFont, TextBox.MenuText + position, str, new Vector2(400,300+(position-1)*30 + pos*10), color, 32, 32, effect, letterdelay/str.Length,fonteffect);
+			font.DrawStringCenter(0, 1 + position, str, new Vector2(400,300+(position-1)*30 + pos*10), color, 32, 32, effect, letterdelay/str.Length,fonteffect);
 		}
 		static void EraseMenuStrings(Font font)
 		{
 			for(int i=0; i<4; i++)
-				font.EraseStrings(GlyphSet.MenuFont, i, AppearEffect.StretchVertical,1);
+				font.EraseStrings(0, i, AppearEffect.StretchVertical,1);
 		}
 		public static void Draw(SpriteBatch spriteBatch, Input input, Font font, Effect textEffect, Texture2D textbg, Texture2D happyfunmedal)
 		{
@@ -784,7 +784,7 @@ namespace kitty
 			spriteBatch.Begin();
 			textEffect.Begin();
 			textEffect.CurrentTechnique.Passes[0].Begin();
-			font.DrawAllStrings(GlyphSet.SmallBlackFont);
+			font.DrawAllStrings(2);
 			//Draw each text for autoreplays
 			font.DrawStringOneFrame("Last 10 Games", new Vector2(menucamerax - 150+5,Main.screenheight/2+130+5), new Color(0,0,0,200), 64, 64, MathHelper.ToRadians(-90));
 			font.DrawStringOneFrame("Last 10 Games", new Vector2(menucamerax - 150,Main.screenheight/2+130), Color.White, 64, 64, MathHelper.ToRadians(-90));
@@ -825,7 +825,7 @@ namespace kitty
 			textEffect.Begin();
 			textEffect.CurrentTechnique.Passes[0].Begin();
 			
-			font.DrawAllStrings(GlyphSet.MenuFont);
+			font.DrawAllStrings(0);
 			textEffect.CurrentTechnique.Passes[0].End();
 			textEffect.End();
 			spriteBatch.End();

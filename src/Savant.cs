@@ -13,6 +13,40 @@ namespace kitty
         public partial class Savant : Player{
 
             /// <summary>
+            /// Dodge energy from 0 to 1: a dodge needs 0.5, costs 0.1, and sets its speed and length.
+            /// </summary>
+            public float dodgespeed = 1;
+            /// <summary>
+            /// Speed enforced while the current dodge lasts.
+            /// </summary>
+            public Vector2 dodgedir;
+            public int savantkickdelay;
+            /// <summary>
+            /// Shot angle saved by the last aimed press; OnShot fires along it.
+            /// </summary>
+            public int lastshotdirection;
+            /// <summary>
+            /// Set while shots are fired, cleared 15 frames after the last one; SavantWindows stay
+            /// open while it is set.
+            /// </summary>
+            public bool shooting;
+            /// <summary>
+            /// Set once the spawn has lifted Savant off the ground; cleared at every spawn.
+            /// </summary>
+            public bool spawnpositionadjusted;
+
+            public override void SpawnPlayer(float delay, bool createspawn, Input input)
+            {
+                base.SpawnPlayer(delay, createspawn, input);
+                dodgespeed = 1;
+                dodgedir = Vector2.Zero;
+                savantkickdelay = 0;
+                lastshotdirection = shootangle;
+                shooting = false;
+                spawnpositionadjusted = false;
+            }
+
+            /// <summary>
             /// Runs once per frame. Rolling is cleared at the start and set again only by an active
             /// dodge, so it lasts exactly as long as dodgerolltime stays at or above 0.1 or a dodge
             /// starts this frame.
@@ -97,26 +131,26 @@ namespace kitty
                     // moveDir.X is set to 1 for either horizontal direction, not -1. The sign is
                     // carried by direction, and facing is flipped below, so speed is always
                     // measured along the facing.
-                    if ((control && (input.Left() == Input.MoveAction.push || input.Left() == Input.MoveAction.hold) && !victory) || computerxdir < 0)
+                    if ((control && (input.Left() == input.push || input.Left() == input.hold) && !victory) || computerxdir < 0)
                     {
                         moveDir.X = 1;
                         newdirection = -1;
                         xdirection = -1;
                     }
 
-                    if ((control && (input.Right() == Input.MoveAction.push || input.Right() == Input.MoveAction.hold) && !victory) || computerxdir > 0)
+                    if ((control && (input.Right() == input.push || input.Right() == input.hold) && !victory) || computerxdir > 0)
                     {
                         moveDir.X = 1;
                         newdirection = 1;
                         xdirection = 1;
                     }
 
-                    if ((control && (input.Up() == Input.MoveAction.push || input.Up() == Input.MoveAction.hold)) || computerydir < 0)
+                    if ((control && (input.Up() == input.push || input.Up() == input.hold)) || computerydir < 0)
                     {
                         moveDir.Y = -1;
                     }
 
-                    if ((control && (input.Down() == Input.MoveAction.push || input.Down() == Input.MoveAction.hold)) || computerydir > 0)
+                    if ((control && (input.Down() == input.push || input.Down() == input.hold)) || computerydir > 0)
                     {
                         moveDir.Y = 1;
                     }
@@ -141,12 +175,12 @@ namespace kitty
                     // vMoveDir is the dodge direction relative to facing. Holding the direction
                     // opposite to the facing gives a negative X, which makes a backward dodge.
                     Vector2 vMoveDir = moveDir;
-                    if (input.Left() == Input.MoveAction.push || input.Left() == Input.MoveAction.hold)
+                    if (input.Left() == input.push || input.Left() == input.hold)
                     {
                         if (direction > 0)
                             vMoveDir.X = -Math.Abs(vMoveDir.X);
                     }
-                    if (input.Right() == Input.MoveAction.push || input.Right() == Input.MoveAction.hold)
+                    if (input.Right() == input.push || input.Right() == input.hold)
                     {
                         if (direction < 0)
                             vMoveDir.X = -Math.Abs(vMoveDir.X);
@@ -170,18 +204,18 @@ namespace kitty
                     }
                     // A melee press first tries to use a kick pickup item. Only when that fails
                     // does the normal kick below run, so one press never does both.
-                    if (control && input.Melee() == Input.MoveAction.push && input.pickuptype == Input.PickupType.Kick && Main.item.PickUpItems(3, true, input.AutoSwitch()))
+                    if (control && input.Melee() == input.push && input.pickuptype == Input.PickupType.Kick && Main.item.PickUpItems(3, true, input.AutoSwitch()))
                     {
 
                     }
-                    else if (control && input.Melee() == Input.MoveAction.push && dodgerolltime == 0 && !victory && savantkickdelay == 0)
+                    else if (control && input.Melee() == input.push && dodgerolltime == 0 && !victory && savantkickdelay == 0)
                     {
                         const int kicksize = 64;
 
                         int ydir = 0;
-                        if (input.Up() == Input.MoveAction.hold)
+                        if (input.Up() == input.hold)
                             ydir = -1;
-                        if (input.Down() == Input.MoveAction.hold)
+                        if (input.Down() == input.hold)
                             ydir = 1;
                         bool savantaudio = false;
                         // Pass 0 is the kick in front of the player. Pass 1 copies the kick at the
@@ -286,12 +320,12 @@ namespace kitty
 
                     if (control)
                     {
-                        if (input.Jump() == Input.MoveAction.push || input.Dodge() == Input.MoveAction.push)
+                        if (input.Jump() == input.push || input.Dodge() == input.push)
                         {
                             //jumping
                             if (dodgespeed >= 0.5f && !victory)
                             {
-                                if (input.Dodge() == Input.MoveAction.push)
+                                if (input.Dodge() == input.push)
                                     vMoveDir = Vector2.Zero;
 
                                 if (Powerup(5))
@@ -701,14 +735,14 @@ namespace kitty
             {
                 int ang = 0;
 
-                if (input.Left() == Input.MoveAction.hold || input.Left() == Input.MoveAction.push)
+                if (input.Left() == input.hold || input.Left() == input.push)
                     shootangle = -90;
-                else if (input.Right() == Input.MoveAction.hold || input.Right() == Input.MoveAction.push)
+                else if (input.Right() == input.hold || input.Right() == input.push)
                     shootangle = 90;
                 else
                     shootangle = direction * 90;
 
-                if (input.Up() == Input.MoveAction.hold)
+                if (input.Up() == input.hold)
                 {
                     if (directionpressed != 0)
                     {
@@ -721,7 +755,7 @@ namespace kitty
                         shootangle = 0;
                     }
                 }
-                else if (input.Down() == Input.MoveAction.hold)
+                else if (input.Down() == input.hold)
                 {
                     if (directionpressed != 0)
                     {

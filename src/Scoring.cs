@@ -214,7 +214,7 @@ namespace kitty
             }
 		}
 
-		public static void Update( Font font, int wavenum, bool updateall )
+		public static void Update( Font font, int wavenum = 0, bool updateall = false )
 		{
             // Draining only happens once the terrain fade is nearly complete and nothing has
             // paused it. stopcombodrain holds only for the current frame and is cleared right

@@ -38,7 +38,7 @@ namespace kitty
 
                 if (player is Boki)
                 {
-                    player.SetPlayerAnim((int)Player.Anim.Smuppercut);
+                    player.SetPlayerAnim(34); //uppercut
                     player.frame = 1;
                     player.PlayerGraphicsHandling();
                 }

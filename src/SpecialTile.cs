@@ -64,6 +64,13 @@ namespace kitty
 
 			public static int minmetalsize = 32;
 
+			/// <summary>
+			/// The type numbers, as CreateSpecialTile builds them: 0 metal block, 1 energy barrier,
+			/// 2 spike, 3 lava (acid), 4 platform (conveyor when conveyordirection is set), 5 portal.
+			/// </summary>
+			public enum Type { MetalGround, Barrier, Spike, Lava, Platform, Portal }
+			public const int metalblock = (int)Type.MetalGround, energybarrier = (int)Type.Barrier, spike = (int)Type.Spike, platform = (int)Type.Platform, portal = (int)Type.Portal;
+
 			public SpecialTile(int Type, Point Pos1, Point Pos2, Rectangle Rect)
 			{
 				// Each tile takes a fresh shot id; the static field holds the last one handed out.

@@ -149,7 +149,7 @@ namespace kitty
 							if (willdropweapon && weapondrop == 104 && size == 1f)
 							{
 								DrawPart(spriteBatch, texture, 23, 11, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 13, (0f - vector2) / 2f + position2, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 13, (-vector2) / 2f + position2, 0f, scale);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 50f, new Vector2(0.3f) * value, Color.TransparentBlack);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 40f, new Vector2(0.3f + (float)Math.Sin((int)frame / 40f) * 0.05f) * value, Color.White);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 30f, new Vector2(0.2f) * value, Color.White);
@@ -163,7 +163,7 @@ namespace kitty
 									num3 = 1.5f;
 								}
 								DrawPart(spriteBatch, texture, 23, 11 - num, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 13 - num, (0f - vector2) / 2f + position2, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 13 - num, (-vector2) / 2f + position2, 0f, scale);
 								// Moves the health icon down 5 units before it is scaled, so it
 								// sits lower in the body.
 								position2.Y += 5f;
@@ -175,7 +175,7 @@ namespace kitty
 							else
 							{
 								DrawPart(spriteBatch, texture, 23, 10 + num, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 12 + num, (0f - vector2) / 2f + position2, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 12 + num, (-vector2) / 2f + position2, 0f, scale);
 							}
 						}
 						else
@@ -223,7 +223,7 @@ namespace kitty
 							{
 								// The body hides the item it will drop, drawn three times with
 								// black first as an outline.
-								Rectangle powerupRect = GetPowerupRect(num4, big: true);
+								Rectangle powerupRect = GetPowerupRect(num4, light: true);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.Black);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.White);
 								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.White);

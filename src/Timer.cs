@@ -158,7 +158,7 @@ namespace kitty {
 			string str = NumericTime();
 			return str.Remove(str.Length - 3, 3);
 		}
-		public bool LessThan(Timer other, bool allowequal) {
+		public bool LessThan(Timer other, bool allowequal = true) {
 			// Compares from the largest unit down; equal times return allowequal.
 			for (int i = 5; i >= 0; i--) {
 				if (time[i] < other.time[i])

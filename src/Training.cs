@@ -1688,7 +1688,7 @@ namespace kitty
                             new Main.Particle(new Vector2(rand.Next(0, 100) * 8, rand.Next(-50, 100) * 8), new Vector2(0, (float)rand.NextDouble() * 2), 5,
                                 1, 1, new Color(0f, 0f, 0f, 1f), Color.Black, 0f, 180, new Vector2(1, rand.Next(1, 5)), new Vector2(1, rand.Next(1, 5)));
                         }
-                        Main.UpdateParticles(false);
+                        Main.UpdateParticles(false, false);
                     }
                     Sound.Play("shutdown2", 1, 0f);
                     Sound.Play("shutdown2", 1, -1f);

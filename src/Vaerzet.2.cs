@@ -12,7 +12,7 @@ namespace kitty
 {
     public partial class Main : Game
     {
-        public class Vaerzet : Enemy
+        public partial class Vaerzet : Enemy
         {
             public override void Update()
             {

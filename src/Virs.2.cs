@@ -106,13 +106,13 @@ namespace kitty
                         DrawVirs(spriteBatch, texture, shottexture, position, 1, spawnframe, 0, new Microsoft.Xna.Framework.Graphics.Color(1f, 0, 0, GetDefaultAlpha()));
                     }
                     // The number of trail copies drops with the graphics mode: 10 normally, 8 in
-                    // Simple and 3 in Low.
+                    // Simple and 3 in Ugly.
                     float t = 10;
                     if (GetGraphicMode() == GraphicMode.Simple)
                     {
                         t = 8;
                     }
-                    if (GetGraphicMode() == GraphicMode.Low)
+                    if (GetGraphicMode() == GraphicMode.Ugly)
                     {
                         t = 3;
                     }

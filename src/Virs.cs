@@ -167,10 +167,10 @@ namespace kitty
                 Brick();
                 if (!nodeatheffect)
                 {
-                    Main.Sound.Play("explode2", 1f, 1f, true, position);
-                    Main.Sound.Play("explode2", 1f, 0f, true, position);
-                    Main.Sound.Play("explode2", 1f, -1f, true, position);
-                    Main.Sound.Play("enemyexplode", 1f, -1f, true, position);
+                    Sound.Play("explode2", 1f, 1f, true, position);
+                    Sound.Play("explode2", 1f, 0f, true, position);
+                    Sound.Play("explode2", 1f, -1f, true, position);
+                    Sound.Play("enemyexplode", 1f, -1f, true, position);
                 }
                 for (int i = 0; i < 20; i++)
                 {

@@ -173,12 +173,12 @@ namespace kitty
                 if (!isPlayerControlled)
                     DrawBasic(spriteBatch, shottexture, position,
                         new Rectangle(224, 64, 32, 32),
-                        0f);
+                        0f, Vector2.One, Color.White);
 
                 else
                     DrawBasic(spriteBatch, shottexture, position,
                         new Rectangle(224, 0, 32, 32),
-                        0f);
+                        0f, Vector2.One, Color.White);
             }
 
             /// <summary>

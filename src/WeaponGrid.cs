@@ -149,7 +149,7 @@ namespace kitty
                     Main.achievements.Add("drill", 1);
                 if (!Achievements.HasAchievement("firewhip") &&
                     nnums.Contains((int)Projectile.Type.Whip1) &&
-                    player.Powerup(Powerup.Type.Fire))
+                    player.Powerup((int)Items.Powerups.FlameTalisman))
                     Main.achievements.Add("firewhip", 1);
                 if (!Achievements.HasAchievement("diabolicportal") &&
                     nnums.Contains((int)Projectile.Type.Gear) &&

@@ -10,6 +10,12 @@ namespace kitty
     {
         public partial class Yinimro : Enemy
         {
+            /// <summary>
+            /// The enemytype values: 0 the gear Yinimro, 1 the Paradox one (Planara), 2 the shadow
+            /// clone.
+            /// </summary>
+            enum EnemyType { Yinimro, Planara, YinimroShadow }
+
             public override void Update()
             {
                 if (enemytype == (int)EnemyType.YinimroShadow)

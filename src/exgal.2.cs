@@ -378,7 +378,7 @@ namespace kitty
                                     else if (frame / spawndelay % attacktype == 3)
                                     {
                                         nextversion = 2;
-                                        enemy = new Gehligrukai(2, 0, pos, true);
+                                        enemy = new Gehligrukai(2, 0, pos, true, false);
                                         enemy.willdropweapon = false;
                                         // Integer halving rounds down; an odd maximum loses one
                                         // point.

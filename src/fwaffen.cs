@@ -53,11 +53,11 @@ namespace kitty
                 aurasize *= 1.6f;
 
                 replacedshots = new int[]{};
-                weapondroplist = new int[]{ (int)WeaponType.Rocket, (int)WeaponType.Snow };
-                weapondrop = (int)WeaponType.Rocket;
+                weapondroplist = new int[]{ (int)Items.Weapons.BioMissile, 24 };
+                weapondrop = (int)Items.Weapons.BioMissile;
                 if (rand.Next(0, 2) == 0)
                 {
-                    weapondrop = (int)WeaponType.Snow;
+                    weapondrop = 24;
                 }
                 dropchance = 30;
 
@@ -380,7 +380,7 @@ namespace kitty
                     Vector2 randpos = AngleToVector(RandAngle()) * new Vector2(30, 30) * RandUnit();
                     Vector2 vel = randpos / 20;
                     int duration = rand.Next(20, 40);
-                    Particle particle = new Particle(spawnpos, vel, 10, 2, 0, Color.White, Color.White, RandUnit() * 5, duration, (int)PlayerGraphic.Dashsmoke);
+                    Particle particle = new Particle(spawnpos, vel, 10, 2, 0, Color.White, Color.White, RandUnit() * 5, duration, 4);
                     particle.acceleration = (new Vector2(0, -2) - vel) / duration;
                 }
                 // A spawn point inside terrain is stepped up to 10 pixels against gravity to free

@@ -658,7 +658,7 @@ namespace kitty
                             // Effects
                             new Particle(position, Vector2.Zero, 1, 5, 10, GetDistortionColor((float)(-Math.PI / 2), 0.5f), Color.Black, -2.0f, 20, 7);
                             ShakeScreen(30, 5);
-                            new Items.WeaponPickup(position, Items.Weapon.BioMissile, maxammo / 4);
+                            new Items.WeaponPickup(position, (int)Items.Weapons.BioMissile, maxammo / 4, false);
                             
                             Sound.Play("gravity");
 

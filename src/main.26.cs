@@ -21,7 +21,7 @@ namespace kitty
         /// leave the saved flag and previous path untouched. Returns true only when both files were
         /// written without an IOException.
         /// </summary>
-        public bool SaveEdits(bool temporary, bool skipchecks)
+        public bool SaveEdits(bool temporary = false, bool skipchecks = false)
         {
             // Portal membership counts come from inPortal and currentportal, which
             // SetEnemyQueuePortalStatus recomputes; they are only meaningful if that ran after the
@@ -269,11 +269,11 @@ namespace kitty
                         string addinfo = "0,0";
                         // addinfo always holds two comma-separated fields so every ME4 line has
                         // the same column count.
-                        if (specialobjects[i].type == (int)SpecialTileType.metal && specialobjects[i].crystalid > 0)
+                        if (specialobjects[i].type == SpecialTile.metalblock && specialobjects[i].crystalid > 0)
                             addinfo = "1,0";
-                        if (specialobjects[i].type == (int)SpecialTileType.platform)
+                        if (specialobjects[i].type == SpecialTile.platform)
                             addinfo = "0," + specialobjects[i].platformtype;
-                        if (specialobjects[i].type == (int)SpecialTileType.conveyor)
+                        if (specialobjects[i].type == SpecialTile.platform)
                             addinfo = specialobjects[i].conveyordirection + "," + specialobjects[i].platformtype;
                         streamWriter.WriteLine("ME4," + specialobjects[i].type + "," + specialobjects[i].pos1.X + "," + specialobjects[i].pos1.Y + "," + specialobjects[i].pos2.X + "," +
                                             specialobjects[i].pos2.Y + "," + specialobjects[i].rect.X + "," + specialobjects[i].rect.Y + "," + specialobjects[i].rect.Width + "," + specialobjects[i].rect.Height + "," + enemyqueueindex + ","
@@ -451,7 +451,7 @@ namespace kitty
         public static void UpdateHardModeOnlyMetalBlocks()
         {
             for (int j = 0; j < specialobjects.Count(); j++)
-                if (specialobjects[j].type == (int)SpecialTileType.metal)
+                if (specialobjects[j].type == SpecialTile.metalblock)
                 {
                     bool hardOnly = specialobjects[j].hardmodeonly;
                     if (editmode)

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using ICSharpCode.SharpZipLib.Checksums;
 using System.Windows.Forms;
 
 namespace kitty
@@ -586,7 +585,7 @@ namespace kitty
                         float highlight = (mg.hasHighlight) ? 1 : 0;
                         if (mg.hasHighlight == false && Main.GetGraphicMode() == Main.GraphicMode.Shiny)
                             highlight = ((float)Math.Sin((double)((float)j / 20f + bgframe / 20f)) * 2.0f - 1.0f);
-                        if (Main.GetGraphicMode() == Main.GraphicMode.Broken || midgrounddestroyednum > 0)
+                        if (Main.GetGraphicMode() == Main.GraphicMode.Ugly || midgrounddestroyednum > 0)
                             highlight = 0;
                         Color col;
 
@@ -734,7 +733,7 @@ namespace kitty
                         while (yshift < 0)
                             yshift += 256;
 
-                        if (Main.GetGraphicMode() == Main.GraphicMode.Broken && bg.backgroundType != BackgroundType.Shadow)
+                        if (Main.GetGraphicMode() == Main.GraphicMode.Ugly && bg.backgroundType != BackgroundType.Shadow)
                             col.B = (byte)0;
 
                         if (Main.GetGraphicMode() == Main.GraphicMode.Simple && bg.backgroundType != BackgroundType.Shadow)
@@ -846,7 +845,7 @@ namespace kitty
                             float highlight = (mg.hasHighlight) ? 1 : 0;
                             if (mg.hasHighlight == false && Main.GetGraphicMode() == Main.GraphicMode.Shiny)
                                 highlight = ((float)Math.Sin((double)((float)j / 20f + bgframe / 20f)) * 2.0f - 1.0f);
-                            if (Main.GetGraphicMode() == Main.GraphicMode.Broken || midgrounddestroyednum > 0)
+                            if (Main.GetGraphicMode() == Main.GraphicMode.Ugly || midgrounddestroyednum > 0)
                                 highlight = 0;
                             if (bg.backgroundType == BackgroundType.Shadow)
                             {

@@ -159,9 +159,9 @@ namespace kitty
                 currentframe = 0;
                 maxtime = life;
                 rect = new Rectangle(0, 0, 64, 64);
-                // At the lowest graphics mode the bubble still updates and still takes part in the
+                // At the Ugly graphics mode the bubble still updates and still takes part in the
                 // particle list, but it is never drawn.
-                if (GetGraphicMode() == GraphicMode.Lowest)
+                if (GetGraphicMode() == GraphicMode.Ugly)
                 {
                     draw = false;
                 }

@@ -361,7 +361,7 @@ namespace kitty
 				if (level == 2)
 					shrink = 0.9f + (float)Math.Sin(timer / 2f) / 2;
 				// The sprite cycles through three 32-px rows, advancing every two frames.
-				DrawBasic(spriteBatch, shottexture, position - AngleToVector(angle) * shrink * 15, new Rectangle(0, (timer / 2 % 3) * 32, 64, 32), angle, new Vector2(2f, 2.5f) * shrink);
+				DrawBasic(spriteBatch, shottexture, position - AngleToVector(angle) * shrink * 15, new Rectangle(0, (timer / 2 % 3) * 32, 64, 32), angle, new Vector2(2f, 2.5f) * shrink, Color.White);
 				float shadowalpha = 0.7f;
 				if (level == 0)
 					shadowalpha = 0.3f;

@@ -15,11 +15,6 @@ namespace kitty
         {
             List<ParticleFollow> follow = new List<ParticleFollow>();
 
-            struct ParticleFollow
-            {
-                public Particle p;
-                public float percent;
-            }
 
 
             public override void Update()

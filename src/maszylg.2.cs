@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Dynamic;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib;
 
 namespace kitty

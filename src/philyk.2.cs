@@ -36,7 +36,7 @@ namespace kitty
                     {
                         if (tube != null)
                         {
-                            tube.particle.texture = texture[(int)TextureName.Philyk];
+                            tube.particle.texture = texture[43];
                         }
                     }
                 }
@@ -91,7 +91,7 @@ namespace kitty
                     // The sheet is 9 frames wide with 112-pixel cells. For example, frame 20 is
                     // column 2 and row 2, at (224, 224). The scale runs from (0, 8) at spawnframe
                     // 0 to (1, 1) at 20, so the sprite grows from a tall thin line.
-                    DrawBasic(spriteBatch, texture[(int)TextureName.Philyk], TruncVector(position), new Rectangle((drawnframe % 9) * 112, (drawnframe / 9) * 112, 112, 112),
+                    DrawBasic(spriteBatch, texture[43], TruncVector(position), new Rectangle((drawnframe % 9) * 112, (drawnframe / 9) * 112, 112, 112),
                         angle + (float)Math.PI / 2, new Vector2(spawnframe / 20f, (8 - (spawnframe / 20f) * 7)), new Color(lightningcolor, i == 0 ? GetColorChangeAlpha() : 1), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
                     effect.CurrentTechnique.Passes[0].End();
                     effect.End();
@@ -154,7 +154,7 @@ namespace kitty
                     i = 78;
                 }
 
-                DrawBasic(spriteBatch, texture[(int)TextureName.Philyk], TruncVector(position), new Rectangle(i % 9 * 112, i / 9 * 112, 112, 112), 0,
+                DrawBasic(spriteBatch, texture[43], TruncVector(position), new Rectangle(i % 9 * 112, i / 9 * 112, 112, 112), 0,
                     Vector2.One * size, version == 1 ? new Color(0f, 1f, 1f) : new Color(1f, 0f, 0f), direction > 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
             }
         }

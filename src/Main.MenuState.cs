@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace kitty
+{
+	public partial class Main : Game
+	{
+		// Title, main menu, character select and exit screen state.
+		public static List<MenuMessage> menumessages = new List<MenuMessage>();
+		public static float menupercent;
+		public static int menuframe;
+		public static float menumessagepercent;
+		public static float mainmenuspeed = 1f;
+		public static string[] menuoptions;
+		public static int menunum;
+		public static float cloudscroll;
+		public static float characterSelectPercent;
+		public static float menudarken;
+		public static float titlefadepercent;
+		public static float menuframe2;
+		public static float titlesize = 1f;
+		public static bool baremenu = false;
+		public static bool exitinggame;
+		public static List<string> lastexits = new List<string>();
+		public static SavantKick exitingsavantblip;
+		public static AppearEffect menueffect;
+		public static bool menuinvisible;
+		public static bool characterSelectExit;
+		public static float logoalpha;
+		public static int menumessagetime;
+		public static List<Vector2> oldcursorpositions = new List<Vector2>();
+		public static float faceflash;
+		public static bool characterSelectActive;
+		public static float exitgamepercent;
+		public static bool characterSelectConfirmed;
+		public static float menudarkentarget;
+		public static float logoframe;
+		public static List<MenuParticle> particlesmenu = new List<MenuParticle>();
+		public static bool drawCharacterSelect;
+		public static float cloudscroll2;
+		public static float exitgamecenteralpha;
+		public static List<MenuLine> lines2 = new List<MenuLine>();
+		public static int exitgameframe;
+		public static int characterselectframe;
+		public static int secretnum;
+		public static int currenttitlebackground;
+		public static bool watchedplugmessage;
+		public static bool reloadtitleimage;
+		public static long[] minimumwaveforoptions = new long[] { 0, 0, 11, 21, 31 };
+		public static float mousetrailpercent;
+		public static int cursortraillength = 10;
+		public static bool watchedpiracymessage;
+		public static Keys[] secret = new Keys[] { Keys.Up, Keys.Up, Keys.Down, Keys.Down, Keys.Left, Keys.Right, Keys.Left, Keys.Right, Keys.B, Keys.A };
+	}
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace kitty
+{
+	public partial class Main : Game
+	{
+		// General game state shared by the game loop, enemies and menus.
+		public static List<string> collisioninfo = new List<string>();
+		public static Enemy collidedid;
+		public static List<DialogueBox> dialogue;
+		public static bool bigtransitionactive;
+		public static float pi = (float)Math.PI;
+		public static Replay replaytoload;
+		public static int gamespeed;
+		public static float transitionalpha;
+		public static bool inEnemyCutscene;
+		public static Input inputbackup;
+		public static string levelname = "";
+		public int frame;
+		public static int deadtimer;
+		public static int slowmotion;
+		public static Enemy lasttarget;
+		public static bool takescreenshot;
+		public static Vector2 hixantcenter;
+		public static List<Timeshift> timeshifts = new List<Timeshift>();
+		public SaveLoad saveload = new SaveLoad();
+		public static float bigexplosionpercent;
+		public static bool displayhitboxes;
+		public static bool firedshot;
+		public static int bigtransitionframe;
+		public static float invertpercent;
+		public static float letterboxpercent;
+		public static bool disableui;
+		public static string screenshotpath;
+		public static List<string> enemyappearances;
+		internal static Items item = new Items();
+		public static int disableinputtime;
+		public static int freezeframes;
+		public static bool marathondied;
+		public static float transitionalpha2;
+		public static bool marathoncontinued;
+		public static float screenflash;
+		public static float Pi = (float)Math.PI;
+		public static bool debugmode;
+		public static float invertadd;
+		public static bool quit;
+		public static bool isactive;
+		public static bool updatingprojectiles;
+		public static Vector2 bigexplosioncenter;
+		public static GameMode lastmodeplayed;
+		public static int numcheats;
+		public static bool newincheats;
+		public static bool noarrows;
+		public static bool marathonfulldeath;
+		public static int hixantdirection;
+		public static bool showdialogueboxesinmission;
+		public static float[] healthbarpercent = new float[2];
+		public static List<Vector4> hitboxes = new List<Vector4>();
+		public static List<Rectangle> hitboxesrect = new List<Rectangle>();
+		public static int freezeuntildraw;
+		public static Timer playtime = new Timer();
+		public static int marathonhp;
+		public static bool newinenemyinfo;
+		public static string versionstring { get { return "v" + version; } }
+		public static float bigexplosionintensity;
+		public static int framesskipped;
+		public static bool giftracking = false;
+		public static Timer timethissession = new Timer();
+		public static bool isDrawing;
+		public static bool NoStartUntilBackspace;
+		public static float fps;
+		public static int fpsframe;
+		public static int numsaviors;
+		public static bool firstplay;
+		public static bool freezeframelayerpriority;
+		public static float bigexplosionadd;
+		public static bool otherframe;
+		public static int updategame;
+		public static int slowmotimer;
+		public static int endtransitiondelay;
+		public static int drawfps;
+		public static float bigexplosionsize;
+		public static float targetsoutsideportals;
+		public static bool newingallery;
+		public static int levelstarttimer;
+		public static int screenflashtime;
+		public static bool flashwindow;
+		public static int begingamedelay;
+		public static GameMode lastmode;
+		public static int drawfpssave;
+		public static Color bigexplosioncolor;
+		public static bool bigexplosionoutwards;
+		public static TimeSpan lastcheckedtime;
+		public static int maxframeskip = 1;
+		public static GameMode defaultgamemode = GameMode.MainMenu;
+		public static int[,] maxgroup = BuildEnemyTable(4);
+		public static bool giftrackingtitle = false;
+	}
+}
