@@ -462,7 +462,7 @@ namespace kitty
                     enemy.healthchance = 100;
                 }
                 Sound.Play("sun", 0.5f);
-                var portal = new Main.DimensionalPortal(pos, 0, 0.03f, new Vector2(100, 100), Main.portalgfx, Color.White, emitsound: false, type: DimensionalPortal.PortalType.Holy);
+                var portal = new Main.DimensionalPortal(pos, 0, 0.03f, new Vector2(100, 100), Main.portalgfx, Color.White, backLayer: false, type: DimensionalPortal.PortalType.Holy);
                 portal.emitparticles = false;
                 portal.enemytospawn = enemy;
                 portal.autoclosetime = brickheight;

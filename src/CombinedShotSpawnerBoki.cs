@@ -249,9 +249,9 @@ namespace kitty
                             graphic.Y = 192;
                             graphic2.X = 192;
                             graphic2.Y = 224;
-                            // In any graphic mode other than Normal, the first sprite is hidden by
+                            // In any graphic mode other than Ugly, the first sprite is hidden by
                             // giving it zero width.
-                            if (Main.GetGraphicMode() != GameMode.Normal)
+                            if (Main.GetGraphicMode() != GraphicMode.Ugly)
                                 graphic.Width = 0;
                             scale2 = Vector2.One;
                             // The spin direction follows the horizontal throw direction: right or
@@ -707,7 +707,7 @@ namespace kitty
                 }
                 // Cooldown and damage are set on every path, even when this spawner has deleted
                 // itself.
-                cooldown = GetCooldownBoki(typesb);
+                cooldown = GetCooldownBoki(typesb, false);
                 damage = (int)GetDamageBoki(types, typesb);
                 if (typesb[1] && typesb[6] && !typesb[7])
                 {

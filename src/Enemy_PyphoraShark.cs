@@ -384,7 +384,7 @@ namespace kitty
 			if (mode == Mode.Dash)
 			{
 				// The dash shake starts from brickheight divided by 60, not from a fixed number.
-				shakestrength = (this.brickheight - modetimer) / 60f;
+				shakestrength = (brickheight - modetimer) / 60f;
 			}
 			if (shakestrength > 0)
 			{

@@ -370,7 +370,7 @@ namespace kitty
                         // Exchikkalibur kind, taking the modifier modulo 5 so fire variants match.
                         for (int i = 0; i < 3; i++)
                         {
-                            if (player.weapon[i] == (int)Main.WeaponShotType.Exchikkalibur && player.weaponmod[i] % 5 == (int)internaltype)
+                            if (player.weapon[i] == (int)Main.WType.Exchikkalibur && player.weaponmod[i] % 5 == (int)internaltype)
                             {
                                 deleting = false;
                             }

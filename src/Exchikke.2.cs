@@ -12,6 +12,18 @@ namespace kitty
     {
         public partial class Exchikke : Enemy
         {
+            // Versions of an Exchikke, named by the Greek letters the game shows (delta is
+            // Font.Greek(3)).
+            public enum typebotversion { alpha, beta, gamma, delta }
+            // Exchikke kinds (enemytype) with their own upgrade paths: Shadow and Exalted, which
+            // SpawnAuto makes from type 0 subtypes 1 and 2.
+            enum typeid { skitty = 4, exkitty = 5 }
+            // The weapons Shadow and Exalted Exchikkes drop.
+            enum weapontype { skitty = (int)WType.Shadow, exkitty = (int)WType.Lightride }
+            // Elements of the elemental Exchikkes, in the order of their subtypes: fire, water,
+            // wind.
+            enum elementtype { magma, ice, wind }
+
             /// <summary>
             /// The beta version gets fixed fire and water particle colours only when not
             /// randomized; randomized enemies fall through to the base colours.

@@ -41,7 +41,7 @@ namespace kitty
                 Init();
                 if (!isShadow)
                 {
-                    if (underwater && type == (int)typebotversion.gamma)
+                    if (underwater && type == (int)Exchikke.typebotversion.gamma)
                     {
                         speed /= 1.5f;
                     }

@@ -37,7 +37,7 @@ namespace kitty
                 {
                     for (int i = 0; i < 15; i++)
                     {
-                        new Particle(position, Vector2.Zero, 2, rand.Next(20, brickheight) / 10f, 0, Color.TransparentWhite, RandomColorHSV(0.5f,0.6f), rand.Next(0, 7), rand.Next(brickheight, 120));
+                        new Particle(position, Vector2.Zero, 2, rand.Next(20, brickheight) / 10f, 0, Color.TransparentWhite, RandomColorHSV(0.5f,0.6f, 1, 1, 1, 1, 1), rand.Next(0, 7), rand.Next(brickheight, 120));
                     }
                     setbuzzangle = false;
                     attacksounded = false;

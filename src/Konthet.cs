@@ -154,6 +154,8 @@ namespace kitty {
             }
             private float spawnpercent;
             private float despawnanim;
+            // One frame of a second at 60 frames per second; spawn and despawn run on seconds.
+            const float TICK = 1f / 60f;
             private int despawnangle;
             public override void DeSpawning() {
                 // A despawn spin of 0 is rerolled. Rounding RandUnit()*3 can give 0, and this loop

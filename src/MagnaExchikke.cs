@@ -221,7 +221,7 @@ namespace kitty
 							// The random value above is overwritten, so the spin angle follows
 							// frame.
 							radians = frame;
-							ParticleTornado item = new ParticleTornado(position, radians, brickheight, 1.2f, color6, centerspin: true);
+							ParticleTornado item = new ParticleTornado(position, radians, brickheight, 1.2f, color6, true);
 							item.particlewidth *= 0.8f;
 							item.spinwidth = 0.75f;
 							auraparticles.Add(item);

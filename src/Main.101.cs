@@ -329,10 +329,10 @@ namespace kitty
 						// keeps it to one discharge per jump.
 						if (this.animationnum == 5 && this.enemytype != 1 && previousspeedy < 0f && this.speed.Y >= 0f && (Main.Enemy.Randomized || this.version > 1) && !this.isFriendly && this.attackcooldown == 0)
 						{
-							this.attackcooldown = this.brickheight;
+							this.attackcooldown = brickheight;
 							for (int j = 0; j < 5; j++)
 							{
-								new Main.Particle(this.position, Vector2.Zero, 2, (float)(5 + j), 0f, Color.White, Color.TransparentWhite, Main.RandUnit() * 10f, Main.rand.Next(20, this.brickheight));
+								new Main.Particle(this.position, Vector2.Zero, 2, (float)(5 + j), 0f, Color.White, Color.TransparentWhite, Main.RandUnit() * 10f, Main.rand.Next(20, brickheight));
 							}
 							if (Main.Enemy.Randomized && !this.isFriendly && this.version != 3)
 							{
@@ -638,7 +638,7 @@ namespace kitty
 						// Version 1 and above may face the player instead, and version 3 always
 						// does.
 						this.traveltime = Main.rand.Next(40, 90);
-						this.stoppedtime = Main.rand.Next(this.brickheight, 120);
+						this.stoppedtime = Main.rand.Next(brickheight, 120);
 						if (this.version > 0)
 						{
 							this.stoppedtime /= 2;

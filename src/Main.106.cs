@@ -318,7 +318,7 @@ public class KrijylBolt : EnemyShot
                 CollisionRadiusPlayer(position, 8, damage, owner);
             }
             else
-            if(CollisionRadiusEnemy(position, 15, reflectdamage, shotid, shottypes, false, 1, Vector2.Zero, 1, true, (Enemy)null, typeof(FortressVirs)) == Enemy.DamageRet.HitFull)
+            if(CollisionRadiusEnemy(position, 15, reflectdamage, shotid, shottypes, false, 1, Vector2.Zero, 1, true, (Enemy)null, typeof(FortressVirs)) == DamageRet.HitFull)
             {
                 FreezeForFrames(3);
                 ShakeScreen(30, 10);

@@ -211,7 +211,7 @@ namespace kitty
 						{
 							int num = rand.Next(20, 50);
 							for (int o = 0; o < num; o += 2)
-								DestroyTerrainBox(pos + v * o);
+								DestroyTerrainBox(pos + v * o, -5, -5, 5, 5);
 							pos += v * num;
 							angle += RandUnit() * 0.3f;
 							v = AngleToVector(angle);

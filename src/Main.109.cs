@@ -898,7 +898,7 @@ namespace kitty
 										int[] damageTypes = new int[1];
 										damageTypes[0] = 101;
 										var damageRet = Main.CollisionAABBEnemy(clawHitbox, clawHitDamage, clawShotId, damageTypes, true, 1f, true, 7f, new Vector2(0f, 1f), this);
-										if (damageRet != Main.DamageRet.NoHit)
+										if (damageRet != Main.DamageRet.Miss)
 										{
 											Sound.Play("shing", 0.7f, -0.5f, true, position);
 											Sound.Play("explode2", 0.7f, 1f, true, position);

@@ -34,7 +34,7 @@ namespace kitty
                 position += speed * deletepercent;
                 // The vertical push shrinks as totalsize nears 1, so it only acts while the shot
                 // is still growing in.
-                if (!Randomized) position.Y += positionadd * (1f - totalsize) * 8f;
+                if (!Enemy.Randomized) position.Y += positionadd * (1f - totalsize) * 8f;
                 // Walks backwards so RemoveAt(i) does not skip the next beam.
                 for (int i = beams.Count() - 1; i >= 0; i--)
                 {

@@ -720,7 +720,7 @@ namespace kitty
                                         new VirsShot(position + new Vector2(direction * 45, 1),
                                                      RotateVectorAroundPoint(new Vector2(direction, RandUnit() * 0.05f)
                                                      * MathHelper.Lerp(9, 3, phase / 5f), Vector2.Zero, i * 0.3f), col,
-                                                     duration: 5, owner: this);
+                                                     5, 5, this);
                                     }
                                 }
                                 else if (phase > 1)

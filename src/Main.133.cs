@@ -273,7 +273,7 @@ namespace kitty {
                                         {
                                             break;
                                         }
-                                        List<Particle> dg = Main.DustSmall(position + ransideoff + drilldirection * i, 2,false);
+                                        List<Particle> dg = Main.DustSmall(position + ransideoff + drilldirection * i, 2,false, false);
                                         foreach (Particle particle in dg)
                                         {
                                             particle.speed += drilldirection*1;
@@ -346,7 +346,7 @@ namespace kitty {
                                         {
                                             break;
                                         }
-                                        List<Particle> dg = Main.DustSmall(position + ransideoff + drilldirection * i, 1,false);
+                                        List<Particle> dg = Main.DustSmall(position + ransideoff + drilldirection * i, 1,false, false);
                                         foreach (Particle particle in dg)
                                         {
                                             particle.speed = drilldirection*-5f;

@@ -642,7 +642,7 @@ namespace kitty {
         }
 
         public partial class SavantKick : PlayerShot {
-            public SavantKick(Rectangle r, bool damagestuff, int expand, bool silent)
+            public SavantKick(Rectangle r, bool damagestuff, int expand, bool silent = false)
             {
                 rect = r;
                 // The hitbox is wrapped into the play area horizontally, and vertically when

@@ -498,7 +498,10 @@ namespace kitty
             CaveDark, 
             Cave, 
             Brick, 
-            Circuit
+            Circuit,
+            Normal,
+            Circle,
+            Solid
         }
         public enum GameMode : int
         {
@@ -516,7 +519,11 @@ namespace kitty
             Replay, 
             Ending, 
             SoundTest, 
-            AskBoki
+            AskBoki,
+            Startup,
+            Exiting,
+            Null,
+            Story
         }
         public enum GraphicMode : int
         {
@@ -558,7 +565,12 @@ namespace kitty
             Fire, 
             Water, 
             Wind, 
-            PlasmaWind
+            PlasmaWind,
+            Normal,
+            Plasma,
+            ExchikkaliburSmoke,
+            ExchikkaliburSmokeDark,
+            Earth
         }
         /// <summary>
         /// Cells of the particle sheet (a Particle's graphic), for the particles named by kind.
@@ -659,6 +671,23 @@ namespace kitty
             Desert, 
             Rainbow, 
             Null, 
+            Blizzard,
+            Storm,
+            Shinyweather,
+            HarderStill,
+            Melee,
+            SlidingBlocks,
+            Warmwind,
+            HarderMove,
+            BlurryVision,
+            Upsidedown,
+            HarderLowGravity,
+            GhostBusters,
+            EnemyProjectileEnforcer,
+            SuperSlow,
+            SloCom,
+            DestructiveBunnies,
+            BeMyValentine,
             /// <summary>
             /// None is -1, outside the running sequence, so it is not the value after Null.
             /// </summary>

@@ -142,7 +142,8 @@ namespace kitty
 		{
 			base.Initialize();
 
-			gamemode = GameMode.Blank;
+			// The first update after the start screen runs the Startup branch, which picks the first mode.
+			gamemode = GameMode.Startup;
 			nextmode = GameMode.Blank;
 
 			cameramatrix = Matrix.CreateScale(new Vector3(1f, 1f, 1f));

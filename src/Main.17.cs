@@ -1349,7 +1349,7 @@ namespace kitty
                                 Scoring.Init();
                                 editmode = false;
                                 endlesstimer = new Timer();
-                                ResizeLevel(terrainType, (int)size.normal, false);
+                                ResizeLevel(terrainType, 1, false);
                                 bg.groundtexnum = GetGroundType(0, TerrainType.Normal);
                                 GameInit(gameTime, true, true, true);
                                 maxthreat = 30;

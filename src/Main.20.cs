@@ -84,6 +84,10 @@ namespace kitty
         {
             return (float)(Math.Pow(position2.X - position1.X, 2.0) + Math.Pow(position2.Y - position1.Y, 2.0));
         }
+        public static float Sqr(float x)
+        {
+            return x * x;
+        }
         public static float Distance(Vector2 position1, Vector2 position2)
         {
             return (float)Math.Sqrt(Math.Pow(position2.X - position1.X, 2.0) + Math.Pow(position2.Y - position1.Y, 2.0));

@@ -28,6 +28,7 @@ namespace kitty
         public static Texture2D pauseborder;
         Texture2D emptylevel;
         public static Effect enemyEffectF;
+        public static Effect VirsEffect, TankEffect;
         #region Declarations (background, mission, etc.)
 
         //Variables to do with the drawing areas
@@ -59,7 +60,7 @@ namespace kitty
         public static bool editmode;
         static bool edithardview;
 
-        int editmultiply;
+        int editmultiply = 1000; // fixed-point scale of the background offsets and shapes in level files
         bool editnoinput;
         string errormessage;
         int errormessagetime;
@@ -718,28 +719,7 @@ namespace kitty
 
         public static string ReadTextFile(string path, string prefix, string defaultstring)
         {
-            string path2 = path;
-            if (!customlevel)
-            {
-                if (path2.IndexOf("superrobots") >= 0)
-                {
-                    if (currentCharacter == 1)
-                    {
-                        path2 = path2.Insert(path2.Length - 4, "-s");
-                    }
-                    else
-                    {
-                        path2 = path2.Insert(path2.Length - 4, "-b");
-                    }
-                }
-            }
-            if (path2.Length > 0)
-            {
-                if (path2[0] == '\\')
-                {
-                    path2 = path2.Remove(0, 1);
-                }
-            }
+            string path2 = LevelTextFilePath(path);
             if (File.Exists(path2))
             {
                 try

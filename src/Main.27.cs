@@ -148,7 +148,7 @@ namespace kitty
                     cursorcolor = new Color(255, 140, 255);
                 }
             }
-            else if (edittype == EditType.Land)
+            else if (edittype == EditType.Terrain)
             {
                 if (placeplayerspawn)
                 {
@@ -699,7 +699,7 @@ namespace kitty
                     }
                 }
 
-                font.DrawStringOneFrame(text, new Vector2((xpos - enemyselectmenucamera) * 280 + 20, ypos * 31 + 170 + verticaloffset), textcolor);
+                font.DrawStringOneFrame(text, new Vector2((xpos - enemyselectmenucamera) * 280 + 20, ypos * 31 + 170 + verticaloffset), textcolor, 22, 22);
 
             }
 
@@ -736,7 +736,7 @@ namespace kitty
                         textcolor.G /= 2;
                         textcolor.B /= 2;
                     }
-                    font.DrawStringCenterOneFrame(text, new Vector2(screenwidth / 2, screenheight / 2 + (v - 1) * 31 + verticaloffset - 16 + 40), textcolor); ;
+                    font.DrawStringCenterOneFrame(text, new Vector2(screenwidth / 2, screenheight / 2 + (v - 1) * 31 + verticaloffset - 16 + 40), textcolor, 22, 22); ;
                 }
             }
 
@@ -770,7 +770,7 @@ namespace kitty
                         }
                     }
                 }
-                font.DrawStringOneFrame(currentproperties[p].name, new Vector2(propdest.X + propdest.Height + 6, propdest.Y), propvalue?Color.White:Color.DimGray, 22);
+                font.DrawStringOneFrame(currentproperties[p].name, new Vector2(propdest.X + propdest.Height + 6, propdest.Y), propvalue?Color.White:Color.DimGray, 22, 22);
             }
 
 
@@ -784,7 +784,7 @@ namespace kitty
             if (unsortedselection >= 0)
             {
                 string description = EnemyInfo.GetEnemyDescription(EnemyNames[enemytypes[unsortedselection]], EnemyNames2[enemytypes[unsortedselection], enemysubtypes[unsortedselection]], currentselectionenemyversion);
-                font.DrawStringCenterOneFrameShadow(description, new Vector2(screenwidth / 2, startannouncery - 29), Color.LightYellow, Color.Black, 23, 3, 3);
+                font.DrawStringCenterOneFrameShadow(description, new Vector2(screenwidth / 2, startannouncery - 29), Color.LightYellow, Color.Black, 23, 23, 3, 3);
             }
 
             spriteBatch.End();
@@ -799,7 +799,7 @@ namespace kitty
             {
                 if (enemyqueue[q].type == 27 && enemyqueue[q].subtype == 1)
                 {
-                    int nextqueue = GetClosestEnemyQueue(enemyqueue[q]);
+                    int nextqueue = GetClosestEnemyQueue(enemyqueue[q], true);
                     if (nextqueue >= 0)
                     {
                         if (enemyqueue[q].enemy != null)

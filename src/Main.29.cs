@@ -14,7 +14,7 @@ namespace kitty
 {
     public partial class Main : Game
     {
-        public void DisplayResults(string name, string[] strings, string[] answers, Color bgcolor, FontEffect effect, bool[] perfects, bool recalculatenextmission, int mission)
+        public void DisplayResults(string name, string[] strings, string[] answers, Color bgcolor, FontEffect effect, bool[] perfects, bool recalculatenextmission = false, int mission = 0)
         {
             // A replay runs on recorded input. Putting the live input back here lets the player
             // drive the results menu.

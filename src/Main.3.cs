@@ -402,7 +402,7 @@ namespace kitty
 							Sound.Play("error");
 							if (IsExtra(mission - 1) && IsHardLocked(mission, currentCharacter) && currentCharacter == 0)
 							{
-								ExtraHardUnlockString();
+								ExtraHardUnlockString(false);
 							}
 						}
 						else if (cursor == 0 && (NoNormalMode(mission, currentCharacter) || NoCheatsAllowed(mission, false)))
@@ -883,7 +883,7 @@ namespace kitty
                         }
                         else if (missionmenucursorbottom == 0) //marathon mode
                         {
-                            if (MarathonModeUnlocked() && !MarathonModeUnavailable() && selectmode == 0)
+                            if (MarathonModeUnlocked(false) && !MarathonModeUnavailable() && selectmode == 0)
                             {
 								abortLevelLoad = true;
 								while (!levelLoadFinished)
@@ -910,7 +910,7 @@ namespace kitty
                                 // Sets a placeholder that no real message matches, so the next
                                 // redraw always counts the hint as changed.
                                 levelinfostring = "fdbaysygdvfbcda";
-                                DrawMarathonModeOptions();
+                                DrawMarathonModeOptions(0);
                             }
                             else
                                 Sound.Play("error");
@@ -920,7 +920,7 @@ namespace kitty
                             Sound.Play("menumove");
                             missionmenucursorx = 0;
                             missionmenucursory = 0;
-                            InitLevelList();
+                            InitLevelList(false);
                             missionmenupage = missionmenunumbuiltinpages;
                         }
                     }
@@ -1099,7 +1099,7 @@ namespace kitty
                         {
                             Color c1 = new Color(160, 0, 0);
                             Color c2 = new Color(80, 50, 80);
-                            menumessages.Add(new MenuMessage("Extra Missions locked", "Sometimes the strongest opponents are the ones that are impossible to plan for...", "icon-fallen-black", new Rectangle(0, 0, 100, 100), c1, c2));
+                            menumessages.Add(new MenuMessage("Extra Missions locked", "Sometimes the strongest opponents are the ones that are impossible to plan for...", "icon-fallen-black", new Rectangle(0, 0, 100, 100), c1, c2, 4));
                             validlevel = false;
                             dontdraw = true;
                         }

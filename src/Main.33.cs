@@ -491,7 +491,7 @@ namespace kitty
         public void LoadTerrainGraphics()
         {
             
-            if (bg.lightingtype != LightingType.None)
+            if (bg.lightingtype != LightingType.Normal)
             {
                 // The cave light texture is loaded only while some lighting type is active.
                 if (cavelight == null)

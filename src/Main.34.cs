@@ -957,7 +957,7 @@ namespace kitty
 			}
 		}
 
-		public static int GetLoopsInTimeshift(Vector2 position, bool showflash)
+		public static int GetLoopsInTimeshift(Vector2 position, bool showflash = false)
 		{
 			if (!IsWeather(WeatherEffect.Timeshift))
 			{

@@ -1556,7 +1556,7 @@ namespace kitty{
 							FuseLava(i, i + 1);
 							if (offset > 0 || rand.Next(0, 8) == 0)
 							{
-								AttemptSplitLava(i, 1, specialobjectsacid[i].rect.Height / lavaheight / 2);
+								AttemptSplitLava(i, 1, specialobjectsacid[i].rect.Height / lavaheight / 2, false);
 							}
 							else if (rand.Next(0, 20) == 0)
 							{

@@ -14,8 +14,10 @@ namespace kitty
     public partial class Main : Microsoft.Xna.Framework.Game
     {
         public static string[] levels;
-        public static int[] musicnums;
-        public static int firstbonusworld;
+        // One (song, variation, level count) triple per world of levelsbase; PopulateLevelList
+        // fills in the counts.
+        public static int[] musicnums = { 1, 1, 0, 1, 2, 0, 2, 1, 0, 4, 3, 0, 1, 3, 0, 2, 2, 0, 1, 4, 0, 5, 1, 0, 5, 2, 0, 5, 3, 0 };
+        public static int firstbonusworld = 8; // the Extra world in levelsbase
 
         public int missionmenucursorx, missionmenucursory;
         public static int missionmenupage; //Page 0 is the level select, each other page is one with the next 10 missions. Page equal to missionmenunumbuiltinpages is custom levels, page missionmenunumbuiltinpages+1 is extralevels.
@@ -244,7 +246,7 @@ namespace kitty
         /// example, with halfshift -1.5 and spacing 80, entries 0 to 4 sit at -120, -40, 40, 120
         /// and 200 from the centre.
         /// </summary>
-        public void DrawLevelStartMenu(int i, int textid, Color color, Vector2 position, FontEffect effect, AppearEffect appearEffect)
+        public void DrawLevelStartMenu(int i, int textid, Color color, Vector2 position, FontEffect effect = FontEffect.None, AppearEffect appearEffect = AppearEffect.Matrix)
         {
             int spacing = 80;
             string label;

@@ -633,7 +633,7 @@ namespace kitty {
                     if (Main.camerafocustype == CameraFocusType.Bottom) {
                         s += "Focus on bottom";
                     }
-                    if (Main.camerafocustype == CameraFocusType.Default) {
+                    if (Main.camerafocustype == CameraFocusType.Normal) {
                         s += "Normal (recommended)";
                     }
                 } else if (i == 6) {

@@ -19,7 +19,9 @@ namespace kitty
         const int brickheight = 60;
 
         public static Enemy CutsceneMaster;
-        public static int version = 3;
+        // The build number: AddLevelProtection stamps levels with VE 1114 or more, and a level whose VE is
+        // above it is refused as made by a newer version.
+        public static int version = 1114;
         public static GameMode gamemode = GameMode.Debug;
         public static bool training = false;
 

@@ -683,13 +683,13 @@ namespace kitty
                 angeltex = null;
             }
 
-            if (terrainType == TerrainType.SYSTEM)
+            if (terrainType == TerrainType.Normal)
             {
                 if (setshape)
                 {
                     if (bg.backgroundType == BackgroundType.Sky)
                     {
-                        // This check sits inside the SYSTEM check, so terrainType can never be
+                        // This check sits inside the Normal (Cyberspace) check, so terrainType can never be
                         // Space here, and Sky always gets Flat.
                         if (terrainType == TerrainType.Space)
                         {

@@ -209,7 +209,7 @@ namespace kitty
 					return 0;
 				}
 			}
-			if (c == BackgroundCurveType.Inwards){ //true
+			if (c == BackgroundCurveType.Reverse){ //true
 				return 1;
 			}
 			return -1;

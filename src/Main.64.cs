@@ -394,7 +394,7 @@ namespace kitty
                             bool result = DamagePlayer(positioncenter(), 0.1f + 0.1f * amount, 0);
                             if (result && oldhp == 1 && !player.Powerup(4) && !Cheats.Active(Cheat.Invincible))
                             {
-                                KillPlayer(positioncenter());
+                                KillPlayer(positioncenter(), null);
                             }
                         }
                     }

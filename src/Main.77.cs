@@ -428,7 +428,7 @@ namespace kitty
                     {
                         collisioninfo.Add("stagehazard:1");
                         // Return value 2 sets the player's lavapercent.
-                        retval = CollisionAABBPlayer(new Rectangle((int)position.X - xdist, yloc, xdist * 2, ylength), 15, false, false, 2, Math.Sign(player.position.X - position.X)); //instakill
+                        retval = CollisionAABBPlayer(new Rectangle((int)position.X - xdist, yloc, xdist * 2, ylength), 15, false, false, 2, Math.Sign(player.position.X - position.X), owner); //instakill
                     }
                     int burnheight;
                     if (IsWaterFlippedVertically())

@@ -834,7 +834,7 @@ namespace kitty
 					{
 						collisioninfo.Add("plasma:1");
 					}
-					if (CollisionRadiusEnemy(position, radius, damage, shotid, originalshottypes, piercedefense, knockback, knockbackdirection) != DamageRet.NotHit)
+					if (CollisionRadiusEnemy(position, radius, damage, shotid, originalshottypes, piercedefense, knockback, knockbackdirection) != DamageRet.Miss)
 					{
 						Collision(true);
 					}

@@ -293,7 +293,7 @@ namespace kitty
                     }
                 }
 
-                UnderwaterCheck();
+                UnderwaterCheck(makesplashes);
             }
 
             /// <summary>
@@ -477,7 +477,7 @@ namespace kitty
                 timer--;
                 if (element == 0)
                 {
-                    BurnVines(position);
+                    BurnVines(position, 15);
                 }
                 // Only fire is stopped by terrain. Water and energy run until their timer ends.
                 if (((element == 0 && TerrainCheckCamera(position)) || timer < 0))
@@ -542,7 +542,7 @@ namespace kitty
                             Color color;
                             if(owner is Exchikke)
                             {
-                                color = ((Exchikke)owner).ElementColor();
+                                color = ((Exchikke)owner).ElementColor(1);
                             }
                             else
                             {
@@ -611,7 +611,7 @@ namespace kitty
                 {
                     fire.position = position;
                 }
-                UnderwaterCheck();
+                UnderwaterCheck(makesplashes);
                 if (underwater && !(wasunderwater))
                 {
                     if ((!(waterIsLava) && element == 0) || (waterIsLava && element == 1))

@@ -193,7 +193,7 @@ namespace kitty
                 if (IsUnderWater(position) && speed.Y > 0 && !waterIsLava)
                 {
                     delete = true;
-                    CreatePlatformOnWater(4, 1);
+                    CreatePlatformOnWater(4, 1, 20);
                 }
                 if (!isPlayerControlled)
                 {

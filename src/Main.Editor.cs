@@ -81,5 +81,6 @@ namespace kitty
 		public static int maxundos = 30;
 		public static string currenteditmenu = "";
 		public string[] groundmodestrings = new string[] { "Polygon", "Rectangle", "Freehand" };
+		public int[] visualoptionsoffset = new int[3];
 	}
 }

@@ -7,9 +7,11 @@ namespace kitty
 {
 	public partial class Main : Game
 	{
-		// Enemy tables indexed [type, subtype] for the 35 named enemy types (EnemyNames), three
-		// subtypes each.
-		const int numenemytabletypes = 35;
+		// Enemy tables indexed [type, subtype], three subtypes per type. The editor and debug
+		// lists cover the 35 named types (EnemyNames).
+		const int numenemynames = 35;
+		// SpawnAuto knows enemy types 0 to 65.
+		const int numenemytabletypes = 66;
 
 		/// <summary>
 		/// Every type/subtype pair of the named enemy types, in type order: the list the editor and
@@ -17,7 +19,7 @@ namespace kitty
 		/// </summary>
 		static int[] BuildEnemyList(bool types)
 		{
-			int[] list = new int[numenemytabletypes * 3];
+			int[] list = new int[numenemynames * 3];
 			for (int i = 0; i < list.Length; i++)
 				list[i] = types ? i / 3 : i % 3;
 			return list;
@@ -25,7 +27,8 @@ namespace kitty
 
 		/// <summary>
 		/// kind 1: threat of one enemy, 2: spawn weight (rarity), 3: first wave it may appear in,
-		/// 4: largest group spawned at once. Higher subtypes are stronger and come later.
+		/// 4: largest group spawned at once, 5: base score. Higher subtypes are stronger and come
+		/// later.
 		/// </summary>
 		static int[,] BuildEnemyTable(int kind)
 		{
@@ -40,6 +43,8 @@ namespace kitty
 						table[t, s] = 1 + s * 10;
 					else if (kind == 4)
 						table[t, s] = 3 - s;
+					else if (kind == 5)
+						table[t, s] = 20 * (s + 1);
 				}
 			}
 			if (kind == 2)

@@ -22,5 +22,7 @@ namespace kitty
 		public static int levelloadfail;
 		public static Thread levelLoadThread;
 		public static bool doneloadingloadingimage;
+		public string loadingscreen1 = "";
+		public string loadingscreen2 = "";
 	}
 }

@@ -27,7 +27,7 @@ namespace kitty
 		public static float titlesize = 1f;
 		public static bool baremenu = false;
 		public static bool exitinggame;
-		public static List<string> lastexits = new List<string>();
+		public static string[] lastexits = new string[5];
 		public static SavantKick exitingsavantblip;
 		public static AppearEffect menueffect;
 		public static bool menuinvisible;

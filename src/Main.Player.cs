@@ -541,7 +541,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			// front or behind.
 			return (float)Math.Sin((num + astralanimation * 10) * Microsoft.Xna.Framework.MathHelper.ToRadians(72));
 		}
-		public void DrawGems(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Vector2 position, Microsoft.Xna.Framework.Graphics.Texture2D particlegraphics, bool layer, float astralpercent, float[] astralpower, float astralanimation, int gemgraphicset)
+		public void DrawGems(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Vector2 position, Microsoft.Xna.Framework.Graphics.Texture2D particlegraphics, bool layer, float astralpercent, float[] astralpower, float astralanimation, int gemgraphicset = 1)
 		{
 			if (astralpercent > 0.1f)
 			{

@@ -102,5 +102,10 @@ namespace kitty
 		public static GameMode defaultgamemode = GameMode.MainMenu;
 		public static int[,] maxgroup = BuildEnemyTable(4);
 		public static bool giftrackingtitle = false;
+		public static int shotdamage;
+		public static float PI = (float)Math.PI;
+		public static float PIf = (float)Math.PI;
+		public static float Pi2 = MathHelper.TwoPi;
+		public static float tau = MathHelper.TwoPi;
 	}
 }

@@ -56,5 +56,6 @@ namespace kitty
 		public static int enemyprocessradiusvert = 200;
 		public static int finalenemies;
 		public static int[] enemytypes = BuildEnemyList(true);
+		public static int[,] enemyscores = BuildEnemyTable(5);
 	}
 }

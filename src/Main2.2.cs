@@ -194,7 +194,7 @@ namespace kitty
 				this.Init();
 				this.position = spawnposition;
 				// The first shot delay is random between brickheight and 120 frames.
-				this.shottimer = Main.rand.Next(base.brickheight, 120);
+				this.shottimer = Main.rand.Next(brickheight, 120);
 				this.graphicoffset = 3;
 				this.animspeed = 2;
 				if (layer)
@@ -356,7 +356,7 @@ namespace kitty
 					}
 				}
 				this.TransformEffect();
-				new Main.Particle(this.position, Vector2.Zero, 3, 0f, 5f, new Color(0, 255, 0, 90), Color.Black, 1f, base.brickheight, 1);
+				new Main.Particle(this.position, Vector2.Zero, 3, 0f, 5f, new Color(0, 255, 0, 90), Color.Black, 1f, brickheight, 1);
 			}
 			public override void Delete()
 			{
@@ -651,7 +651,7 @@ namespace kitty
 				this.hitpoints = 35 + this.version * 10;
 				// The travel direction is either -1 or 1.
 				this.traveldirection = Main.rand.Next(0, 2) * 2 - 1;
-				this.traveltime = Main.rand.Next(base.brickheight, 180);
+				this.traveltime = Main.rand.Next(brickheight, 180);
 				this.diesfromtop = true;
 				this.diesfrombottom = true;
 				this.breakspikes = true;
@@ -668,7 +668,7 @@ namespace kitty
 				}
 				if (this.enemytype == 0)
 				{
-					this.weapondrop = base.brickwidth;
+					this.weapondrop = brickwidth;
 				}
 				else
 				{
@@ -714,7 +714,7 @@ namespace kitty
 					{
 						this.weapondroplist = new int[]
 						{
-							base.brickwidth,
+							brickwidth,
 							17,
 							6,
 							100
@@ -724,7 +724,7 @@ namespace kitty
 					{
 						this.weapondroplist = new int[]
 						{
-							base.brickwidth,
+							brickwidth,
 							17,
 							6
 						};

@@ -537,7 +537,7 @@ namespace kitty
                 Microsoft.Xna.Framework.Vector2[] positions = new Microsoft.Xna.Framework.Vector2[5];
                 // Aim offsets come back relative to aimpos. A zero-length offset (squared length
                 // at most 1) is taken as an empty slot.
-                positions = AimRemoteAtEnemy(aimpos, positions, 250, 5);
+                positions = AimRemoteAtEnemy(aimpos, positions, 250, 5, false);
                 List<Microsoft.Xna.Framework.Vector2> goodpositions = new List<Microsoft.Xna.Framework.Vector2>();
                 for (int i = 0; i < positions.Length; i++) {
                     if (DistanceSq(Microsoft.Xna.Framework.Vector2.Zero, positions[i]) > 1) {

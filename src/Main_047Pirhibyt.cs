@@ -80,7 +80,7 @@ namespace kitty
 
 			public override void Init()
 			{
-				this.dropchance = this.brickheight;
+				this.dropchance = brickheight;
 				this.weapondrop = 4;
 				if (rand.Next(0, 2) == 0)
 				{

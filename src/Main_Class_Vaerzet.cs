@@ -496,8 +496,8 @@ namespace kitty
 						// Skips the glow copies once the death animation has fully finished.
 						if (deadpercent != 1)
 						{
-							Main.DrawBasic(spriteBatch, tex[0], position + add + deadoff, new Rectangle(bodyFrame % 8 * 256, bodyFrame / 8 * 128, 256, 128), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7), col555, effect, new Vector2(128, 80));
-							Main.DrawBasic(spriteBatch, tex[0], position + Main.RotateVectorAroundPoint(headpos, Vector2.Zero, angle) + add + deadoff3, new Rectangle(headFrame % 8 * 256, headFrame / 8 * 170 + 256, 256, 170), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * 0.9f, col555, effect, new Vector2(128 + dirfloat * 50, 120));
+							DrawBasic(spriteBatch, tex[0], position + add + deadoff, new Rectangle(bodyFrame % 8 * 256, bodyFrame / 8 * 128, 256, 128), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7), col555, effect, new Vector2(128, 80));
+							DrawBasic(spriteBatch, tex[0], position + Main.RotateVectorAroundPoint(headpos, Vector2.Zero, angle) + add + deadoff3, new Rectangle(headFrame % 8 * 256, headFrame / 8 * 170 + 256, 256, 170), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * 0.9f, col555, effect, new Vector2(128 + dirfloat * 50, 120));
 						}
 					}
 				}
@@ -508,7 +508,7 @@ namespace kitty
 					col222 = new Color(0, 0, 0, 1 - blackpercent);
 				}
 
-				Main.DrawBasic(spriteBatch, tex[0], position + deadoff, new Rectangle(bodyFrame % 8 * 256, bodyFrame / 8 * 128, 256, 128), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7), col222, effect, new Vector2(128, 80));
+				DrawBasic(spriteBatch, tex[0], position + deadoff, new Rectangle(bodyFrame % 8 * 256, bodyFrame / 8 * 128, 256, 128), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7), col222, effect, new Vector2(128, 80));
 				
 				// While dashing, the sprite batch and enemyEffect are closed so the dash tail can
 				// render with effect3d between the body and the head, then both are reopened.
@@ -552,7 +552,7 @@ namespace kitty
 				}
 
 				
-				Main.DrawBasic(spriteBatch, tex[0], position + Main.RotateVectorAroundPoint(headpos, Vector2.Zero, angle) + deadoff3, new Rectangle(headFrame % 8 * 256, headFrame / 8 * 170 + 256, 256, 170), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * 0.9f, col222, effect, new Vector2(128 + dirfloat * 50, 120));
+				DrawBasic(spriteBatch, tex[0], position + Main.RotateVectorAroundPoint(headpos, Vector2.Zero, angle) + deadoff3, new Rectangle(headFrame % 8 * 256, headFrame / 8 * 170 + 256, 256, 170), angle, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * 0.9f, col222, effect, new Vector2(128 + dirfloat * 50, 120));
 
 
 				// Orb alpha drops as orbhitflash rises; with the 1.2 / 255 factor, a flash of
@@ -578,7 +578,7 @@ namespace kitty
 
 				// Subtracting deadoffOrig twice moves the orb against the body's wobble, so it
 				// sways opposite the body instead of following it.
-				Main.DrawBasic(spriteBatch, tex[0], position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle) + deadoff - deadoffOrig * 2, new Rectangle(orbFrame * 155, 596, 155, 150), orbangle - (float)Math.PI / 2 + angle + 2.1f, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * (regenScaleOrb * 1), col3, SpriteEffects.None, new Vector2(77, 83));
+				DrawBasic(spriteBatch, tex[0], position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle) + deadoff - deadoffOrig * 2, new Rectangle(orbFrame * 155, 596, 155, 150), orbangle - (float)Math.PI / 2 + angle + 2.1f, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * (regenScaleOrb * 1), col3, SpriteEffects.None, new Vector2(77, 83));
 
 				enemyEffect.CurrentTechnique.Passes[0].End();
 				enemyEffect.End();

@@ -575,7 +575,7 @@ namespace kitty
                             enemy.SetOptionNum(enemyqueue[i].miscoption);
                         }
 
-                        enemy.direction = direction.Left;
+                        enemy.direction = -1;
                         startscreenenemies.Add(enemy);
                     }
                 }

@@ -34,7 +34,7 @@ namespace kitty
 				{
 					// Lighting is turned off while the mission start screen is still running, so
 					// that screen is not darkened by the cave light.
-					bool hasLighting = (bg.lightingtype != LightingType.None);
+					bool hasLighting = (bg.lightingtype != LightingType.Normal);
 					if (missionStartScreen != null && !missionStartScreen.IsDone())
 						hasLighting = false;
 

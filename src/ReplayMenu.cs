@@ -185,7 +185,7 @@ namespace kitty
 				lock(replays[i]){
 					string[] months = new string[]{"","Jan","Feb","Mar","Apr","May","June","July","Aug","Sep","Oct","Nov","Dec"};
 					Input.LoadReplayError status = input.LoadReplay(replays[i].replayname, true);
-					if(status == Input.LoadReplayError.NoError)
+					if(status == Input.LoadReplayError.None)
 					{
 						replays[i].username = input.replayinitializationdata.username;
 						replays[i].levelname = input.replayinitializationdata.levelname;
@@ -683,7 +683,7 @@ namespace kitty
 			// just loaded. The date and time are passed in so they stay those of the original run,
 			// not the time of saving.
 			Input.LoadReplayError status = input.LoadReplay(replays[i].replayname, false);
-			if(status == Input.LoadReplayError.NoError)
+			if(status == Input.LoadReplayError.None)
 			{
 				Scoring.score = input.replayinitializationdata.score;
 				input.SaveReplay(new Random2(), new DateTime(replays[i].year, replays[i].month, replays[i].day), replays[i].time, replays[i].beaten, fileName, userName);

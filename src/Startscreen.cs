@@ -134,7 +134,7 @@ namespace kitty
 					graphics.PreferredBackBufferWidth = Main.screenwidthd + 2 * Main.sideborder;
 					graphics.PreferredBackBufferHeight = Main.screenheightd;
 					graphics.IsFullScreen = false;
-					if (Main.vsync == Main.VSyncSetting.Variable || Main.vsync == Main.VSyncSetting.On)
+					if (Main.vsync == Main.VSyncSetting.Auto || Main.vsync == Main.VSyncSetting.On)
 						graphics.SynchronizeWithVerticalRetrace = true;
 					else graphics.SynchronizeWithVerticalRetrace = false;
 					graphics.ApplyChanges();
@@ -167,7 +167,7 @@ namespace kitty
 					// In full screen, vsync is on unless the setting is Off, or it is Variable
 					// while the time step is fixed. Windowed mode instead turns vsync on for both
 					// Variable and On.
-					if (Main.vsync == Main.VSyncSetting.Off || (Main.vsync == Main.VSyncSetting.Variable && Main.timestep != Main.TimeStepSetting.Variable))
+					if (Main.vsync == Main.VSyncSetting.Off || (Main.vsync == Main.VSyncSetting.Auto && Main.timestep != Main.TimeStepSetting.Variable))
 						graphics.SynchronizeWithVerticalRetrace = false;
 					else graphics.SynchronizeWithVerticalRetrace = true;
 					graphics.ApplyChanges();

@@ -14,6 +14,9 @@ namespace kitty
     {
         public partial class Vaerzet : Enemy
         {
+            // Frames per second of the game's fixed step; timings below are written in seconds.
+            const int FPS = 60;
+
             public override void Update()
             {
                 tplayer = GetNearestPlayerObject(position);
@@ -206,7 +209,7 @@ namespace kitty
                     complete = true;
                     if (brain != null)
                     {
-                        complete = brain.MoveToTarget(RotateVectorAroundPoint(orbpos + new Vector2(5, 0), Vector2.Zero, angle) + position, orbangle + angle + 0.5f);
+                        complete = brain.MoveToTarget(RotateVectorAroundPoint(orbpos + new Vector2(5, 0), Vector2.Zero, angle) + position, orbangle + angle + 0.5f, 0);
                     }
                     if (DistanceSq(Vector2.Zero, speed) < 0.01f)
                     {
@@ -1034,7 +1037,7 @@ namespace kitty
                 Vector2 avg = Vector2.Zero;
                 for (int i = 0; i < collisions.Count(); i++)
                 {
-                    Vector2 ato = AngleToVector(GetWallAngle(position + collisions[i]));
+                    Vector2 ato = AngleToVector(GetWallAngle(position + collisions[i], 5));
                     avg += ato;
                 }
                 if (regenstarted)

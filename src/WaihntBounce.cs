@@ -33,7 +33,7 @@ namespace kitty
                 position = spawnposition;
 
                 reflectdamage = 15;
-                if (Randomized)
+                if (Enemy.Randomized)
                 {
                     // Randomized mode limits the shot to two rebounds.
                     bounces = 2;

@@ -159,7 +159,7 @@ namespace kitty
                            t.bgeffect + "," + (int)(t.bgoffsetx * editmultiply) + "," + (int)(t.bgoffsety * editmultiply) + "," + (int)(t.bgeffectx1 * editmultiply) + "," + (int)(t.bgeffecty1 * editmultiply) + "," +
                            (int)(t.bgoffsetx2 * editmultiply) + "," + (int)(t.bgoffsety2 * editmultiply) + "," + (int)(t.bgeffectx2 * editmultiply) + "," + (int)(t.bgeffecty2 * editmultiply) + "," +
                            (int)(t.distortspeed.X * editmultiply) + "," + (int)(t.distortspeed.Y * editmultiply) + "," + (int)(t.distortproportion.X * editmultiply) + "," + (int)(t.distortproportion.Y * editmultiply) + ","
-                           + (rotatedistorttexture ? 1 : 0));
+                           + (t.rotatedistorttexture ? 1 : 0));
                     streamWriter.WriteLine();
                     streamWriter.Write("AC," + t.acidcolor);
                     streamWriter.WriteLine();

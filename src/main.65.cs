@@ -280,6 +280,13 @@ namespace kitty
                 nextID++;
             }
 
+            // An empty entry, filled in by the caller (e.g. a summoned enemy set as overrideenemy).
+            public EnemyQueue()
+            {
+                enemyID = nextID;
+                nextID++;
+            }
+
             //Used for creating a copy of an enemyqueue that can be modified separately. (Used for undoing queue changes)
             public EnemyQueue(EnemyQueue other)
             {

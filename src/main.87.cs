@@ -781,11 +781,11 @@ namespace kitty
                 {
                     if (version == 0)
                     {
-                        ExplodeDespawning(out_effect: true, Color.Red, ParticleSp.FireColor.Orange, 110f, -2);
+                        ExplodeDespawning(isExploderExchikke: true, Color.Red, ParticleSp.FireColor.Orange, 110f, -2);
                     }
                     else
                     {
-                        ExplodeDespawning(out_effect: true, Color.White, ParticleSp.FireColor.Green, 110f, -2);
+                        ExplodeDespawning(isExploderExchikke: true, Color.White, ParticleSp.FireColor.Green, 110f, -2);
                     }
                 }
                 else if (isDayelo || shadow || exalted)

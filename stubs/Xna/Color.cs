@@ -24,11 +24,12 @@ namespace Microsoft.Xna.Framework.Graphics
 		public Color(Color rgb, byte a) : this(rgb.R, rgb.G, rgb.B, a) { }
 		public Color(Color rgb, float a) : this(rgb.R, rgb.G, rgb.B, Pack(a)) { }
 
-		// 0..1 to 0..255, clamped and rounded as XNA does.
+		// 0..1 to 0..255, clamped and rounded as XNA does (NaN gives 0).
 		private static byte Pack(float value)
 		{
-			value = MathHelper.Clamp(value, 0f, 1f) * 255f;
-			return (byte)Math.Round(value);
+			if (float.IsNaN(value))
+				return 0;
+			return (byte)Math.Round(MathHelper.Clamp(value, 0f, 1f) * 255f);
 		}
 
 		public byte R
@@ -63,7 +64,7 @@ namespace Microsoft.Xna.Framework.Graphics
 		// Amount is clamped to 0..1 and applied in 16.16 fixed point, as XNA 3.1 does.
 		public static Color Lerp(Color value1, Color value2, float amount)
 		{
-			int num = (int)Math.Round(MathHelper.Clamp(amount, 0f, 1f) * 65536f);
+			int num = float.IsNaN(amount) ? 0 : (int)Math.Round(MathHelper.Clamp(amount, 0f, 1f) * 65536f);
 			return new Color(LerpByte(value1.R, value2.R, num), LerpByte(value1.G, value2.G, num), LerpByte(value1.B, value2.B, num), LerpByte(value1.A, value2.A, num));
 		}
 		private static byte LerpByte(byte a, byte b, int num) { return (byte)(a + (((b - a) * num) >> 16)); }

@@ -27,6 +27,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
 	public class Texture2D : Texture
 	{
+		// Allocated on first use, all zero (transparent black) until written.
 		private byte[] pixels;
 
 		public Texture2D(GraphicsDevice graphicsDevice, int width, int height)
@@ -40,7 +41,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			LevelCount = numberLevels < 1 ? 1 : numberLevels;
 			TextureUsage = usage;
 			Format = format;
-			pixels = new byte[width * height * BytesPerPixel(format)];
 		}
 
 		public int Width { get; private set; }
@@ -92,6 +92,8 @@ namespace Microsoft.Xna.Framework.Graphics
 				IntPtr basePtr = handle.AddrOfPinnedObject() + startIndex * elementSize;
 				lock (this)
 				{
+					if (pixels == null)
+						pixels = new byte[Width * Height * bpp];
 					for (int row = 0, done = 0; row < r.Height && done < total; row++)
 					{
 						int count = Math.Min(rowBytes, total - done);
@@ -121,6 +123,7 @@ namespace Microsoft.Xna.Framework.Graphics
 			using (Bitmap bitmap = new Bitmap(textureStream))
 			{
 				Texture2D texture = new Texture2D(graphicsDevice, bitmap.Width, bitmap.Height);
+				texture.pixels = new byte[bitmap.Width * bitmap.Height * 4];
 				BitmapData bits = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 				try
 				{
@@ -142,6 +145,8 @@ namespace Microsoft.Xna.Framework.Graphics
 				byte[] argb = new byte[Width * Height * 4];
 				lock (this)
 				{
+					if (pixels == null)
+						pixels = new byte[Width * Height * BytesPerPixel(Format)];
 					for (int i = 0; i < Width * Height; i++)
 					{
 						switch (Format)
