@@ -22,6 +22,7 @@ namespace kitty
                 FlyAway,
                 Normal,
                 Dead,
+                Intro,
             }
             public enum CoreAttack
             {

@@ -167,20 +167,20 @@ namespace kitty
 				else
 					new Particle(position, AngleToVector(RandAngle()) * 1, 6, (power == 0) ? 2 : 3, 0, Color.Lerp(Color.White, (power == 0) ? Color.DimGray : (ownedbyenemy ? Color.Red : Color.Blue), (float)Math.Sin(frame * 3) * 0.5f + 0.5f), Color.TransparentWhite, RandUnit() * 5, 20);
 				Vector2 pos = position;
-				Vector2 offset = new Vector2(0, (float)Math.Sin(frame * 3));
+				Vector2 partspeed = new Vector2(0, (float)Math.Sin(frame * 3));
 				float rotation = (float)Math.PI / 2;
 				Vector2 scale = Vector2.One;
 				Vector2 origin = new Vector2(0, 1);
 				if (dashslicetime > 0)
 				{
 					rotation = RandAngle();
-					offset = AngleToVector(rotation + (float)Math.PI / 2) * RandUnit() * 5;
+					partspeed = AngleToVector(rotation + (float)Math.PI / 2) * RandUnit() * 5;
 				}
-				Particle part = new Particle(pos, offset, 2, 1, 1, color, Color.White, 0, 50, scale, origin, rotation, 4);
+				Particle part = new Particle(pos, partspeed, 2, 1, 1, color, Color.White, 0, 50, scale, origin, rotation, 4);
 				part.draw = true;
 				part.rect.X = 640;
 				part.rect.Y = 256;
-				part = new Particle(pos, offset, 2, 1, 1, new Color(1f,1f,1f, 0.5f), Color.TransparentWhite, 0, 50, scale, origin, rotation, 4);
+				part = new Particle(pos, partspeed, 2, 1, 1, new Color(1f,1f,1f, 0.5f), Color.TransparentWhite, 0, 50, scale, origin, rotation, 4);
 				part.draw = true;
 				part.rect.X = 640;
 				part.rect.Y = 320;

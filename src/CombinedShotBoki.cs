@@ -241,9 +241,9 @@ namespace kitty
 						}
 					}
 				}
-				new Particle(pos, Vector2.Zero, 3, 0f, 3f, new Color(byte.MaxValue, 128, byte.MaxValue), Color.Black, rand.Next(-20, 21) / 10f, 20, 0, 0.15f, 0f, 0);
-				new Particle(pos, Vector2.Zero, 3, 0f, 1f, new Color(byte.MaxValue, 128, byte.MaxValue), Color.Black, rand.Next(-20, 21) / 10f, 20, 0, 0.15f, 0f, 0);
-				new Particle(pos, Vector2.Zero, 3, 0f, 8f, new Color(75, 0, 150), Color.Black, rand.Next(-20, 21) / 10f, brickheight, 1, 0.15f, 0f, 0);
+				new Particle(pos, Vector2.Zero, 3, 0f, 3f, new Color(byte.MaxValue, 128, byte.MaxValue), Color.Black, rand.Next(-20, 21) / 10f, 20, 0);
+				new Particle(pos, Vector2.Zero, 3, 0f, 1f, new Color(byte.MaxValue, 128, byte.MaxValue), Color.Black, rand.Next(-20, 21) / 10f, 20, 0);
+				new Particle(pos, Vector2.Zero, 3, 0f, 8f, new Color(75, 0, 150), Color.Black, rand.Next(-20, 21) / 10f, brickheight, 1);
 			}
 
 			/// <summary>

@@ -162,6 +162,9 @@ namespace kitty
                 // A line that does not stop play leaves once it has been up long enough to read.
                 else if (dialogueage[i] >= 0 && !dialogue[i].delete && ++dialogueage[i] > ReadingTime(dialogue[i]))
                     dialogue[i].Delete();
+                // A scene's own line left behind by a scene that was stopped from outside.
+                else if (dialogueage[i] < 0 && !inCutscene && !dialogue[i].delete)
+                    dialogue[i].Delete();
             }
 
             // Fading in is instant, fading out eases, as in the training room.

@@ -73,7 +73,7 @@ namespace kitty
                     // The scale stretches the sprite in from spawning. At spawnframe 0 it is (0,
                     // 8) and at 20 it is (1, 1), so the sprite grows from a thin tall line to
                     // normal size.
-                    DrawBasic(spriteBatch, texture[37], i + Rot(new Vector2(direction * 30, 0)), new Rectangle(980, 704, 32, 256), angle,
+                    DrawBasic(spriteBatch, texture[37], i + Rot(new Vector2(direction * 30, 0)), new Rectangle(980, 704, 32, 256), this.angle,
                         new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7f), GetDefaultColor(), hflip);
                     if (chainattack)
                     {

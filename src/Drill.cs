@@ -354,7 +354,7 @@ namespace kitty
 					if (frame == 0)
 					{
 						sound = Sound.Play("drillstart", 0.4f, GetPitch());
-					    Main.PlaySoundsSavant(new int[2] { 1, 5 }, 1f);
+					    PlaySoundsSavant(new int[2] { 1, 5 }, 1f);
 					}
 					else
 					{

@@ -429,7 +429,7 @@ namespace kitty
                             ExchikkaliburWeapon weapon = playershots[i] as ExchikkaliburWeapon;
                             if (weapon.player != null && weapon.attacktimer > 0 && weapon.type != ExchikkaliburWeapon.WType.Bow)
                             {
-                                if (weapon.gtype == ExchikkaliburWeapon.GraphicType.Default || weapon.gtype == ExchikkaliburWeapon.GraphicType.Fire)
+                                if (weapon.gtype == ExchikkaliburWeapon.GraphicType.Normal || weapon.gtype == ExchikkaliburWeapon.GraphicType.Fire)
                                     tennodens.Add(weapon);
                             }
                         }
@@ -437,7 +437,7 @@ namespace kitty
                         if (playershots[i] is ExchikkaliburArrow)
                         {
                             ExchikkaliburArrow arrow = playershots[i] as ExchikkaliburArrow;
-                            if (arrow.graphictype == ExchikkaliburWeapon.GraphicType.Default || arrow.graphictype == ExchikkaliburWeapon.GraphicType.Fire)
+                            if (arrow.graphictype == ExchikkaliburWeapon.GraphicType.Normal || arrow.graphictype == ExchikkaliburWeapon.GraphicType.Fire)
                             {
                                 if (arrow.player != null)
                                     tennodens.Add(arrow);
@@ -513,7 +513,7 @@ namespace kitty
 
                                         if (tennodens2[j] is ExchikkaliburWeapon)
                                         {
-                                            if ((tennodens2[j] as ExchikkaliburWeapon).gtype == ExchikkaliburWeapon.GraphicType.Default || (tennodens2[j] as ExchikkaliburWeapon).gtype == ExchikkaliburWeapon.GraphicType.Fire)
+                                            if ((tennodens2[j] as ExchikkaliburWeapon).gtype == ExchikkaliburWeapon.GraphicType.Normal || (tennodens2[j] as ExchikkaliburWeapon).gtype == ExchikkaliburWeapon.GraphicType.Fire)
                                             {
                                                 (tennodens2[j] as ExchikkaliburWeapon).blocktime = brickheight2;
                                                 shieldblocked[i] = tennodens2[j] as ExchikkaliburWeapon;
@@ -524,7 +524,7 @@ namespace kitty
 
                                         if (tennodens2[j] is ExchikkaliburArrow && (tennodens2[j] as ExchikkaliburArrow).player != null)
                                         {
-                                            if ((tennodens2[j] as ExchikkaliburArrow).graphictype == ExchikkaliburWeapon.GraphicType.Default || (tennodens2[j] as ExchikkaliburArrow).graphictype == ExchikkaliburWeapon.GraphicType.Fire)
+                                            if ((tennodens2[j] as ExchikkaliburArrow).graphictype == ExchikkaliburWeapon.GraphicType.Normal || (tennodens2[j] as ExchikkaliburArrow).graphictype == ExchikkaliburWeapon.GraphicType.Fire)
                                             {
                                                 tennodens2[j].CollisionEnemy();
                                                 shieldblocked[i] = null;

@@ -173,7 +173,7 @@ namespace kitty
                     {
                         if (type == WType.Sword)
                             Sound.Play("shing", 0.7f, 1f, true, position);
-                        if (type == WType.Spear)
+                        if (type == WType.Lance)
                             Sound.Play("swosh", 0.7f, 1f, true, position);
 
                         if (type == WType.Axe || type == WType.Pike)

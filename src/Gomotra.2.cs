@@ -591,7 +591,7 @@ namespace kitty
                     if (enemytype == 1 && version == 0)
                     {
                         if (toplayer)
-                            color = Main.GetDefaultColor();
+                            color = GetDefaultColor();
                     }
                     if (toplayer)
                     {

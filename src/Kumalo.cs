@@ -174,7 +174,7 @@ namespace kitty
                             accumulateddamage += hitdamage;
                             for (int i = 0; i < hitdamage; i++)
                             {
-                                Particle p = CreateLava(new Point(), new Point(), new Rectangle((int)((position.X + rand.Next(-30, 30) - camera) / lavawidth) * lavawidth, (int)((position.Y + rand.Next(-60, brickheight)) / lavaheight) * lavaheight, lavawidth, lavaheight * 6));
+                                SpecialTile p = CreateLava(new Point(), new Point(), new Rectangle((int)((position.X + rand.Next(-30, 30) - camera) / lavawidth) * lavawidth, (int)((position.Y + rand.Next(-60, brickheight)) / lavaheight) * lavaheight, lavawidth, lavaheight * 6));
                                 p.lavacolor = col;
                             }
                         }

@@ -261,7 +261,7 @@ namespace kitty
 						dashpercent = 1f;
 						ShakeScreen(10, 5f);
 						timesincespawn = 0;
-						Sound.Play("laser4", 1f, -1f, loop: true, position);
+						Sound.Play("laser4", 1f, -1f, true, position);
 						Sound.Play("flame", 1f, 0.5f);
 					}
 				}
@@ -302,7 +302,7 @@ namespace kitty
 						{
 							speedraw *= 1.5f;
 						}
-						Sound.Play("charge", 1f, 0.7f, loop: true, position);
+						Sound.Play("charge", 1f, 0.7f, true, position);
 					}
 					else
 					{
@@ -382,7 +382,7 @@ namespace kitty
 								ShakeScreen(70, 15f);
 								dashpercent = 0f;
 								stunpercent = 1f;
-								Sound.Play("crash", 1f, 0f, loop: true, position);
+								Sound.Play("crash", 1f, 0f, true, position);
 								Volcano();
 							}
 							else
@@ -419,7 +419,7 @@ namespace kitty
 				else if (CollisionRadiusEnemy(position, 16, 10, -1, new int[1]
 				{
 					13
-				}, onlyhit: false, 1f, Vector2.Zero) != 0)
+				}, false, 1f, Vector2.Zero) != 0)
 				{
 					hit = true;
 					knockback = -collidedid.knockback;

@@ -11,6 +11,15 @@ namespace kitty
 	{
 		private partial class InensiShot : Main.EnemyShot
 		{
+			// Set by the shooter: whether the shot blows up, whether it plays sounds, and the
+			// offset and count of the follow-up explosions it chains.
+			public bool explode;
+			public bool sound;
+			public Vector2 chainoffset;
+			public int chainexplosions;
+			public int frame;
+			public float sizemult;
+
 			public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture)
 			{
 				// The projectile scale grows linearly to full size over the first 10 frames and

@@ -14,6 +14,16 @@ namespace kitty
 
         public partial class Desouck : Enemy
         {
+            // Home point and how far it may wander from it (option 0: 50, stationary: 0).
+            Vector2 centerpos;
+            int radius = 50;
+            // Drift of each moving part, set by Move, and how far each has gone along it.
+            Vector2[] movetarget = new Vector2[2];
+            float[] movepercent = new float[2];
+            Vector2 shakeoffset;
+            int crackslastframe;
+            float animframe;
+
             /// <summary>
             /// Draws the body in three sprite batches: an additive tube-shaded stem, an additive
             /// glow (only with a camera), then the alpha-blended neck, cracks and colour overlay

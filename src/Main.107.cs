@@ -346,7 +346,7 @@ namespace kitty
 				this.donotspawnitems = true;
 				this.timesinceimpact = 600;
 				// Version 0 gets 500 + 100 = 600 hit points, and version 4 gets 500 + 200 = 700.
-				this.hitpoints = new int?(500 + this.version * 50);
+				this.hitpoints = 500 + this.version * 50;
 				if (this.version == 0)
 				{
 					this.hitpoints = this.hitpoints + 100;

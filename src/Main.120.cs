@@ -335,7 +335,7 @@ namespace kitty
                 onground = true;
                 position.Y -= 1;
             }
-            public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
+            public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense = false, float hitintensity = 1f, bool hitdistort = false, float hitknockback = 0f, Vector2 knockbackdir = default(Vector2), int hitboxid = -1)
             {
                 if (CheckCollisionInfo("stagehazard") > 0 || HixantSucking())
                     return DamageRet.Miss;

@@ -493,7 +493,7 @@ namespace kitty
                         shake = AngleToVector(frame * 123) * lancelightningpercent * 10;
                     // Halving the frame count with integer division makes the shake direction
                     // change every other frame. lanceshake scales it to 10 pixels.
-                    shake += AngleToVector(((totalframes + freezeframes) / 2) * 1.8f) * 10 * lanceshake;
+                    shake += AngleToVector(((totalframes + (ulong)freezeframes) / 2) * 1.8f) * 10 * lanceshake;
                     device.Textures[1] = Main.cloudstwirl;
                     device.Textures[2] = tex[3];
                     if (!isdisintegrating)

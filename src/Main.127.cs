@@ -110,7 +110,7 @@ namespace kitty
                             float num7 = Math.Max(Sound.GetVolumeMultPlayerProximity(vector3, 100f, 300f), Sound.GetVolumeMultPlayerProximity(vector, 100f, 300f) / 2f);
                             if (num7 > 0f)
                             {
-                                Sound.Play("drill", num7, 1f + (float)i * 0.2f, playsimilarsounds: true, vector);
+                                Sound.Play("drill", num7, 1f + (float)i * 0.2f, true, vector);
                             }
                         }
                         if (frame % 3 == 0)
@@ -275,8 +275,8 @@ namespace kitty
                             new KrijylLaser(position, num12, 500f, 80, 10, this);
                         }
                     }
-                    Sound.Play("laser4", 0.8f, 0f, playsimilarsounds: true, position);
-                    Sound.Play("laser4", 0.8f, -1f, playsimilarsounds: true, position);
+                    Sound.Play("laser4", 0.8f, 0f, true, position);
+                    Sound.Play("laser4", 0.8f, -1f, true, position);
                 }
                 if (frame % 3 == 0)
                 {
@@ -756,11 +756,11 @@ namespace kitty
                     }
                     else if (isPants)
                     {
-                        Sound.Play("maraca", 0.7f, 0.7f, playsimilarsounds: true, position);
+                        Sound.Play("maraca", 0.7f, 0.7f, true, position);
                     }
                     else
                     {
-                        Sound.Play("maraca", 0.7f, 1f, playsimilarsounds: true, position);
+                        Sound.Play("maraca", 0.7f, 1f, true, position);
                     }
                 }
                 int num4 = 0;

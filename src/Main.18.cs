@@ -273,9 +273,9 @@ namespace kitty
 				// this runs only on even frames, which makes trails last longer.
 				if (!onlycheatlasers && (this.frame % 2 == 0 || !Cheats.Active(Cheat.Particles))) {
 					Main.device.RenderState.BlendFunction = BlendFunction.Subtract;
-					Main.TileImage(Main.noise, new Vector2((float)(this.frame * 25 % 256 - 256), (float)((this.frame / 5 * 245 % 256) - 256)), new Rectangle?(new Rectangle(0, 0, 256, 256)), Color.Black, 4, 3);
+					TileImage(Main.noise, new Vector2((float)(this.frame * 25 % 256 - 256), (float)((this.frame / 5 * 245 % 256) - 256)), new Rectangle?(new Rectangle(0, 0, 256, 256)), Color.Black, 4, 3);
 					if (Main.GetGraphicMode() != GraphicMode.Shiny && this.frame % 4 == 0) {
-						Main.TileImage(Main.noise, new Vector2((float)(this.frame * 25 % 256 - 256), (float)((this.frame / 5 * 245 + 128) % 256 - 256)), new Rectangle?(new Rectangle(0, 0, 256, 256)), Color.Black, 4, 3);
+						TileImage(Main.noise, new Vector2((float)(this.frame * 25 % 256 - 256), (float)((this.frame / 5 * 245 + 128) % 256 - 256)), new Rectangle?(new Rectangle(0, 0, 256, 256)), Color.Black, 4, 3);
 					}
 				}
 				Main.device.RenderState.BlendFunction = BlendFunction.Add;

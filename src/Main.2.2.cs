@@ -18,6 +18,19 @@ public partial class Main : Microsoft.Xna.Framework.Game
 	public class Particle
 	{
 		//Position, speed, graphic, scale1, scale2, color1, color2, rotationspeed, frames
+
+		// Cells of the particle sheet that some particles are named by (the graphic argument).
+		public static class types
+		{
+			public const int goo = 2;
+			public const int star = 5;
+			public const int ring = 6;
+		}
+		// Draw orders (the draworder argument): 4 is the alpha-blended layer above the tiles.
+		public static class priorities
+		{
+			public const int aboveTiles = 4;
+		}
 		
 		public bool wrap = true;
 		public bool delete;
@@ -68,24 +81,29 @@ public partial class Main : Microsoft.Xna.Framework.Game
 		/// Overloads that take no proportions use Vector2.One; overloads without an angle use a
 		/// random angle; overloads without a type use type 0.
 		/// </summary>
-		public Particle(Vector2 p, Vector2 s, int g, float s1, float s2, Color c1, Color c2, float rs, int f)
+		public Particle(Vector2 position, Vector2 speed, int drawType, float size, float sizediff, Color initialColor, Color initialColor2, float amountToChange, int frames)
 		{
-			InitParticle(p, s, g, s1, s2, c1, c2, rs, f, Vector2.One, Vector2.One, RandAngle(), 0);
+			InitParticle(position, speed, drawType, size, sizediff, initialColor, initialColor2, amountToChange, frames, Vector2.One, Vector2.One, RandAngle(), 0);
 		}
 		
-		public Particle(Vector2 p, Vector2 s, int g, float s1, float s2, Color c1, Color c2, float rs, int f, int type)
+		public Particle(Vector2 position, Vector2 speed, int drawType, float size, float sizediff, Color initialColor, Color initialColor2, float amountToChange, int frames, int draworder)
 		{
-			InitParticle(p, s, g, s1, s2, c1, c2, rs, f, Vector2.One, Vector2.One, RandAngle(), type);
+			InitParticle(position, speed, drawType, size, sizediff, initialColor, initialColor2, amountToChange, frames, Vector2.One, Vector2.One, RandAngle(), draworder);
 		}
 		
-		public Particle(Vector2 p, Vector2 s, int g, float s1, float s2, Color c1, Color c2, float rs, int f, Vector2 prop1, Vector2 prop2, float ang)
+		public Particle(Vector2 position, Vector2 speed, int drawType, float size, float sizediff, Color initialColor, Color initialColor2, float amountToChange, int frames, Vector2 vector, Vector2 vector2)
 		{
-			InitParticle(p, s, g, s1, s2, c1, c2, rs, f, prop1, prop2, ang, 0);
+			InitParticle(position, speed, drawType, size, sizediff, initialColor, initialColor2, amountToChange, frames, vector, vector2, RandAngle(), 0);
 		}
 		
-		public Particle(Vector2 p, Vector2 s, int g, float s1, float s2, Color c1, Color c2, float rs, int f, Vector2 prop1, Vector2 prop2, float ang, int type)
+		public Particle(Vector2 position, Vector2 speed, int drawType, float size, float sizediff, Color initialColor, Color initialColor2, float amountToChange, int frames, Vector2 vector, Vector2 vector2, float angle)
 		{
-			InitParticle(p, s, g, s1, s2, c1, c2, rs, f, prop1, prop2, ang, type);
+			InitParticle(position, speed, drawType, size, sizediff, initialColor, initialColor2, amountToChange, frames, vector, vector2, angle, 0);
+		}
+		
+		public Particle(Vector2 position, Vector2 speed, int drawType, float size, float sizediff, Color initialColor, Color initialColor2, float amountToChange, int frames, Vector2 vector, Vector2 vector2, float angle, int draworder)
+		{
+			InitParticle(position, speed, drawType, size, sizediff, initialColor, initialColor2, amountToChange, frames, vector, vector2, angle, draworder);
 		}
 		
 		public void InitParticle(Vector2 p, Vector2 s, int g, float s1, float s2, Color c1, Color c2, float rs, int f, Vector2 prop1, Vector2 prop2, float ang, int type)

@@ -121,7 +121,7 @@ namespace kitty
                 }
                 else
                 {
-                    enemyversion = Font.Greek(Enemy.nextversion);
+                    enemyversion = Font.Greek(Enemy.nextversion).ToString();
                 }
                 font.DrawStringOneFrameShadow("Enemy: " + enemyspawnname + " " + enemyversion, new Vector2(455, 5),
                     col, col2, 20, 15, 2, 2);
@@ -188,7 +188,7 @@ namespace kitty
             }
         }
 
-        void TileImage(Texture2D texture, Vector2 position, Vector2 size, Rectangle? sourcerect, Color color, int width, int height, bool rotate, float tilepercent)
+        void TileImage(Texture2D texture, Vector2 position, Vector2 size, Rectangle? sourcerect, Color color, int width, int height, bool rotate = false, float tilepercent = 1f)
         {
             Random rand;
             // The seed comes from the source rectangle, so the same tile shows the same pattern

@@ -82,7 +82,7 @@ namespace kitty
                                 for (int l = 0; l < menuoptions.Count(); l++) {
                                         int opt = strings2functions[l];
                                         if ((newinenemyinfo && opt == 0) || (newincheats && opt == 3) || (newingallery && opt == 1) || AskBoki.newunlocks && opt == 7) {
-                                                int width = Font.GetStringWidth(menuoptions[l]) / 2;
+                                                int width = Font.GetStringWidth(menuoptions[l], 50) / 2;
                                                 font.UseAltFont(1);
                                                 string str = '\x1D'.ToString();
                                                 // While the title is fading in (titlefadepercent

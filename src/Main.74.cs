@@ -28,7 +28,8 @@ namespace kitty
                 Normal,
                 Gold,
                 Fire,
-                Shadow
+                Shadow,
+                DarkGold
             }
             public void Attack()
             {

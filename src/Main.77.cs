@@ -275,6 +275,7 @@ namespace kitty
             }
             public enum Step
             {
+                wait,
                 chargeup,
                 laser1,
                 laser2,

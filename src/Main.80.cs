@@ -46,7 +46,7 @@ namespace kitty
                     fire.graphics.Y += 40;
                     // Hitting terrain or an enemy ends the shot. It splits once and is deleted in
                     // the same frame.
-                    if (colliding || CollisionRadiusEnemy(position, 10, 1, shotid, originalshottypes, false, knockback, knockbackdirection) != -1)
+                    if (colliding || CollisionRadiusEnemy(position, 10, 1, shotid, originalshottypes, false, knockback, knockbackdirection) != DamageRet.Miss)
                     {
                         // A fresh shotid makes the split shots count as a new hit, so enemies
                         // already hit by this spawner can be hit by them.
@@ -345,7 +345,7 @@ namespace kitty
                         // stucktimer is a cooldown. After sticking it is set to brickheight and
                         // counts down one per frame. A new stick can only happen once it drops
                         // below 0.
-                        if (stucktimer < 0 && CollisionRadiusEnemy(position, 3, 0, -1, types, false, knockback, knockbackdirection) != -1)
+                        if (stucktimer < 0 && CollisionRadiusEnemy(position, 3, 0, -1, types, false, knockback, knockbackdirection) != DamageRet.Miss)
                         {
                             // Re-sticking to the same enemy is ignored. Only a new enemy moves the
                             // anchor.
@@ -403,7 +403,7 @@ namespace kitty
                         {
                             // Contact detonation sets the timer to 21. That is past the 20-frame
                             // gate below, so the countdown starts this frame.
-                            if (CollisionRadiusEnemy(position, 5, 0, NewShotID(), new int[] { }, true, 0, Vector2.Zero) != -1)
+                            if (CollisionRadiusEnemy(position, 5, 0, NewShotID(), new int[] { }, true, 0, Vector2.Zero) != DamageRet.Miss)
                             {
                                 framesuntildetonation = 0;
                                 grenadetimer = 21;

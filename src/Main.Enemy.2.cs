@@ -229,7 +229,7 @@ namespace kitty
 
 			}
 			#region editres
-			public void DrawInEditorBase(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, Effect enemyEffectH, Effect invincEffect, float size)
+			public void DrawInEditorBase(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, Effect enemyEffectH, Effect invincEffect, float size = 1f)
             {
 				spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 				Effect e = enemyEffect;

@@ -490,7 +490,7 @@ namespace kitty
 				spriteBatch.End();
 			}
 
-			public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
+			public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense = false, float hitintensity = 1f, bool hitdistort = false, float hitknockback = 0f, Vector2 knockbackdir = default(Vector2), int hitboxid = -1)
 			{
 				// Shot type -2 is always guarded when version is above 0. Recording shotid and a
 				// zero time in hitby and hittime stops that same shot from hitting again.

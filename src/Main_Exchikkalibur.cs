@@ -14,7 +14,7 @@ namespace kitty
     {
         public partial class Exchikkalibur : Enemy
         {
-            enum Forms { Normal, Shield, Super}
+            enum Forms { Normal, Shield, Super, Shield1 }
 
             /// <summary>
             /// Decides how a hit lands. Shields and chain shots can turn it into a Miss or
@@ -596,7 +596,7 @@ namespace kitty
                     t = (int)MathHelper.Clamp(9 - attackdelay * 8f / 40, 1, 4);
                 ExchikkaliburWeapon.GraphicType g;
                 if (version > 0)
-                    g = enemytype > 0 ? ExchikkaliburWeapon.GraphicType.DarkGold : ExchikkaliburWeapon.GraphicType.Dark;
+                    g = enemytype > 0 ? ExchikkaliburWeapon.GraphicType.DarkGold : ExchikkaliburWeapon.GraphicType.Shadow;
                 else
                     g = enemytype > 0 ? ExchikkaliburWeapon.GraphicType.Gold : ExchikkaliburWeapon.GraphicType.Normal;
                 if (g == ExchikkaliburWeapon.GraphicType.Normal || g == ExchikkaliburWeapon.GraphicType.Fire)

@@ -80,7 +80,7 @@ namespace kitty
             /// Stomps never hurt the penguin. A kick can hurt it unless it lands on the excluded
             /// hitbox, which is 0, or 1 during a big toss. Any other hit on hitbox 1 misses.
             /// </summary>
-            public override DamageRet Damage(Vector2 hitposition, int damage, Int32 shotid, Int32[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
+            public override DamageRet Damage(Vector2 hitposition, int damage, Int32 shotid, Int32[] shottype, bool piercedefense = false, float hitintensity = 1f, bool hitdistort = false, float hitknockback = 0f, Vector2 knockbackdir = default(Vector2), int hitboxid = -1)
             {
                 if (Main.CheckCollisionInfo("stomp") > 0)
                 {

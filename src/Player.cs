@@ -502,7 +502,7 @@ namespace kitty
 							if (i < 3)
 							{
 								if ((input.pickuptype == Input.PickupType.DShoot && input.Down() == input.hold) ||
-									input.pickuptype == Input.PickupType.Shot)
+									input.pickuptype == Input.PickupType.Shoot)
 								{
 									if (input.Shot(i) == input.push && input.Up() != input.hold)
 									{
@@ -605,7 +605,7 @@ namespace kitty
 						norapidfire = false;
 
 					if ((input.pickuptype == Input.PickupType.DShoot && input.Down() == input.hold) ||
-						input.pickuptype == Input.PickupType.Shot)
+						input.pickuptype == Input.PickupType.Shoot)
 					{
 						if (input.ShotCurrent() == input.push)
 						{

@@ -17,6 +17,7 @@ namespace kitty
             public enum Step
             {
                 chargeup,
+                appear,
                 spellcirclegrowing,
                 spellcircleexpanding,
                 portalexpanding,

@@ -204,7 +204,7 @@ namespace kitty
                     }
                     // A melee press first tries to use a kick pickup item. Only when that fails
                     // does the normal kick below run, so one press never does both.
-                    if (control && input.Melee() == input.push && input.pickuptype == Input.PickupType.Kick && Main.item.PickUpItems(3, true, input.AutoSwitch()))
+                    if (control && input.Melee() == input.push && input.pickuptype == Input.PickupType.Kick && Main.item.PickUpItems(3, true, input.AutoSwitch(), false))
                     {
 
                     }

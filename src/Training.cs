@@ -1988,9 +1988,9 @@ namespace kitty
                     itemdropped = true;
                     ClearDialogue();
                     string pickupbutton = "touch one";
-                    if (input.pickupauto != Input.PickupType.Disabled)
+                    if (input.pickupauto != Input.PickupAuto.All)
                     {
-                        if (input.pickuptype == Input.PickupType.Use)
+                        if (input.pickuptype == Input.PickupType.Shoot)
                             pickupbutton = "use " + input.GetKeyName("Shoot");
                         else if (input.pickuptype == Input.PickupType.DShoot)
                             pickupbutton = "use " + font.D() + input.GetKeyName("Shoot",false);
@@ -2117,7 +2117,7 @@ namespace kitty
                     if (!shootspawnedinarea && lastdialogue != 12)
                     {
                         ClearDialogue();
-                        if(input.pickuptype == Input.PickupType.Use)
+                        if(input.pickuptype == Input.PickupType.Shoot)
                             dialogue.Add(new DialogueBox("Press |" + input.GetKeyName("Shoot") + "| to pick up weapons if all 3 slots are already full", font, new Vector2(Main.screenwidth - 60, 90), 470, "Computer2", 10, -1));
                         else if (input.pickuptype == Input.PickupType.DShoot)
                             dialogue.Add(new DialogueBox("Press |" + font.D()+input.GetKeyName("Shoot",false) + "| to pick up weapons if all 3 slots are already full", font, new Vector2(Main.screenwidth - 60, 90), 470, "Computer2", 10, -1));

@@ -25,7 +25,7 @@ namespace kitty
         {
             // Versions are collapsed in pairs, so only 0, 2 and higher values stay distinct: 1
             // becomes 0 and 3 becomes 2.
-            version = Enemy.GetUpgradeVersion(nextversion);
+            version = GetUpgradeVersion(nextversion);
             if (version == 1) version = 0;
             if (version == 3) version = 2;
 

@@ -151,7 +151,7 @@ namespace kitty
                     if (!inDatabase || spell == 0)
                     {
                         Sound.Play("bossexplode", 1, 1, true, position);
-                        Sound.Play("explode2", 1, loc: position);
+                        Sound.Play("explode2", 1, position: position);
                         FreezeForFrames(10);
                     }
                     float mult = 0.7f;

@@ -14,8 +14,6 @@ namespace Microsoft.Xna.Framework.Audio
 
 	public sealed class SoundEffect : IDisposable
 	{
-		private static float masterVolume = 1f;
-
 		internal SoundEffect(string name, TimeSpan duration)
 		{
 			Name = name;
@@ -25,11 +23,6 @@ namespace Microsoft.Xna.Framework.Audio
 		public string Name { get; private set; }
 		public TimeSpan Duration { get; private set; }
 		public bool IsDisposed { get; private set; }
-		public static float MasterVolume
-		{
-			get { return masterVolume; }
-			set { masterVolume = value; }
-		}
 
 		public SoundEffectInstance Play() { return Play(1f, 0f, 0f, false); }
 		public SoundEffectInstance Play(float volume, float pitch, float pan) { return Play(volume, pitch, pan, false); }
