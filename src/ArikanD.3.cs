@@ -20,7 +20,7 @@ namespace kitty
 			//enums for action types
 			public enum Action
 			{
-				open = 0, stand = 1, dash = 2, attack = 3, stunned = 4, poweringup = 5, dying = 6, taunt = 7, clashing = 8
+				open = 0, stand = 1, dash = 2, attack = 3, stunned = 4, poweringup = 5, dying = 6, taunt = 7, clashing = 8, retreatlight = 9
 			}
 
             public void SetAnimation(int anim)

@@ -416,14 +416,14 @@ namespace kitty
                                         // then pulled back 6 px. This keeps it stuck to the
                                         // surface on curved terrain. Each loop is capped at 10
                                         // steps.
-                                        for (int j = 0; (TerrainCheckCameraPlayer(position) && (j < 10)); j++)
+                                        for (int j = 0; (TerrainCheckCamera(position) && (j < 10)); j++)
                                         {
                                             position -= walldir;
                                         }
                                         int k = 0;
                                         if (platformtime == 0)
                                         {
-                                            while (!TerrainCheckCameraPlayer(position) && (k < 10))
+                                            while (!TerrainCheckCamera(position) && (k < 10))
                                             {
                                                 position += walldir;
                                                 k++;

@@ -19,6 +19,17 @@ namespace kitty
 			public int chainexplosions;
 			public int frame;
 			public float sizemult;
+			public int type;
+
+			public InensiShot(Vector2 position, Vector2 speed, Main.Enemy owner, float sizemult, int type)
+			{
+				this.position = position;
+				this.speed = speed;
+				this.owner = owner;
+				this.sizemult = sizemult;
+				this.type = type;
+				base.Init();
+			}
 
 			public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture)
 			{

@@ -154,7 +154,7 @@ namespace kitty
                     // Where the timeshift speed is below 1, terrain collision runs once before the
                     // loop. At speed 1 or more it runs inside each pass, at line 161, so collision
                     // keeps up with every extra update.
-                    if (this.GetSpeedInTimeshift(player.positioncenter(), false, out speedchange) < 1)
+                    if (Main.GetSpeedInTimeshift(player.positioncenter(), false, out speedchange) < 1)
                     {
                         //player terrain collision
                         player.PlayerTerrainCollision();
@@ -165,7 +165,7 @@ namespace kitty
 
                     // Timeshift can run the player update zero, one or several times in a frame.
                     // Each extra pass must see the input as if a new frame had begun.
-                    for (int i = 0; i < this.GetLoopsInTimeshift(player.positioncenter(), false); i++)
+                    for (int i = 0; i < Main.GetLoopsInTimeshift(player.positioncenter(), false); i++)
                     {
                         if (i > 0)
                         {
@@ -182,7 +182,7 @@ namespace kitty
                             }
                         }
 
-                        if (this.GetSpeedInTimeshift(player.positioncenter(), false, out speedchange) >= 1)
+                        if (Main.GetSpeedInTimeshift(player.positioncenter(), false, out speedchange) >= 1)
                         {
                             //player terrain collision
                             player.PlayerTerrainCollision();
@@ -195,7 +195,7 @@ namespace kitty
                         if (player.ridingtime > 0)
                             player.ongroundlastframe = true;
 
-                        if (player.flamefg != null && player.flamefg.texture == this.whitepixel)
+                        if (player.flamefg != null && player.flamefg.texture == Main.whitepixel)
                         {
                             player.flamefg.texture = this.enemytexture[40];
                             player.flamebg.texture = this.enemytexture[40];
@@ -275,7 +275,7 @@ namespace kitty
                     // When timeshift runs no update this frame, the current keys are overwritten
                     // with the previous ones. This frame's presses are dropped, and no push edge
                     // carries over into the next frame.
-                    if (this.GetLoopsInTimeshift(player.positioncenter(), false) == 0)
+                    if (Main.GetLoopsInTimeshift(player.positioncenter(), false) == 0)
                     {
                         for (int inp = 0; inp < 11; inp++)
                         {
@@ -816,7 +816,7 @@ namespace kitty
                 string temp = textfilepath;
                 textfilepath = Content.RootDirectory + "\\levels\\" + backgroundtochangeto + ".txt";
                 ReadTextFile(true);
-                SetMidground(this.bg.midgroundtype, this.bg.midgroundseed);
+                SetMidground(Main.bg.midgroundtype, Main.bg.midgroundseed);
                 InitBackground(this.Content, false);
                 textfilepath = temp;
                 backgroundtochangeto = "";

@@ -89,7 +89,7 @@ namespace kitty
 				Main.cameramove -= (int)((double)offset * 0.15);
 				Main.player.position.X -= (float)((int)((double)offset * 0.15));
 			}
-			Main.camera = this.AddCameraMovement(Main.camera);
+			Main.camera = Main.AddCameraMovement(Main.camera);
 			// The background scrolls at its own speed factor, giving parallax against the world.
 			Main.camera2 += (float)Main.cameramove * this.GetBGScrollSpeed();
 			Main.cameraunlimited += Main.cameramove;

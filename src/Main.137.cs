@@ -661,10 +661,11 @@ namespace kitty
 
 			public override int[,] GetComponentTypes()
 			{
-				return new int[,]{ {(int)Items.Item.Type.Structure, 0}, 
-								   {(int)Items.Item.Type.Gel, 0}, 
-								   {(int)Items.Item.Type.Pyrite, 0}, 
-								   {(int)Items.Item.Type.Pyrite, 1}, 
+				// Hoagall (11), Konsoob (35) and Gomotra (4), Pinwheel and Golden.
+				return new int[,]{ {11, 0}, 
+								   {35, 0}, 
+								   {4, 0}, 
+								   {4, 1}, 
 								   };
 			}
 

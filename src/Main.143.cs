@@ -556,7 +556,8 @@ namespace kitty
             HexagonTwoColor, 
             Pillar, 
             BrickOneColor, 
-            BrickTwoColor
+            BrickTwoColor,
+            Waterfall
         }
         public enum ParticleSpType : int
         {

@@ -52,13 +52,13 @@ namespace kitty
             string[] featureNames;
             int saveBoxHeight;
             Vector2 closeNext;
-            if (this.editmode)
+            if (Main.editmode)
             {
                 if (this.levelresizing)
                 {
                     this.LevelResizingDraw();
                     this.spriteBatch.End();
-                    if (this.input.mouseactive)
+                    if (Main.input.mouseactive)
                     {
                         this.DrawCursorTrails();
                         this.DrawCursor();
@@ -72,7 +72,7 @@ namespace kitty
                 {
                     this.LevelResizingDraw();
                     this.spriteBatch.End();
-                    if (this.input.mouseactive)
+                    if (Main.input.mouseactive)
                     {
                         this.DrawCursorTrails();
                         this.DrawCursor();
@@ -84,33 +84,33 @@ namespace kitty
                 {
                     // Pages 1, 13 and 14 get no grid, and a grid size of 0 turns it off. The size
                     // indexes gridsizepixels, so it must stay inside that array.
-                    if (this.gridsize > 0 && this.editpage != 1 && this.editpage != 13 && this.editpage != 14)
+                    if (this.gridsize > 0 && Main.editpage != 1 && Main.editpage != 13 && Main.editpage != 14)
                     {
                         // The vertical lines start at the camera offset so they scroll with the
                         // level. A zero step in gridsizepixels would loop forever.
-                        for (gridX = this.camera; gridX < this.playwidth; gridX = gridX + this.gridsizepixels[this.gridsize])
+                        for (gridX = Main.camera; gridX < Main.playwidth; gridX = gridX + this.gridsizepixels[this.gridsize])
                         {
                             // With "||" this test is true for any value, so every line up to
                             // playwidth is drawn, on screen or not.
-                            if (gridX >= 0 || gridX <= this.screenwidth)
+                            if (gridX >= 0 || gridX <= Main.screenwidth)
                             {
-                                this.spriteBatch.Draw(this.whitepixel, new Vector2((float)gridX, 0f), null, new Color(255, 255, 255, 64), 0f, Vector2.Zero, new Vector2(1f, (float)this.screenheight), SpriteEffects.None, 0f);
+                                this.spriteBatch.Draw(Main.whitepixel, new Vector2((float)gridX, 0f), null, new Color(255, 255, 255, 64), 0f, Vector2.Zero, new Vector2(1f, (float)Main.screenheight), SpriteEffects.None, 0f);
                             }
                         }
                         // Steps up from the bottom threshold by whole grid cells until the start
                         // is at or above the top threshold. The horizontal lines then share a
                         // phase with the bottom edge of the play area, not with zero.
-                        gridStart = this.screenheight - this.screenbottomthreshold;
-                        while (gridStart > this.screentopthreshold)
+                        gridStart = Main.screenheight - Main.screenbottomthreshold;
+                        while (gridStart > Main.screentopthreshold)
                         {
                             gridStart = gridStart - this.gridsizepixels[this.gridsize];
                         }
-                        gridY = -this.cameray + gridStart;
-                        while (gridY < this.playheight)
+                        gridY = -Main.cameray + gridStart;
+                        while (gridY < Main.playheight)
                         {
-                            if (gridY >= 0 || gridY <= this.screenheight)
+                            if (gridY >= 0 || gridY <= Main.screenheight)
                             {
-                                this.spriteBatch.Draw(this.whitepixel, new Vector2(0f, (float)gridY), null, new Color(255, 255, 255, 64), 0f, Vector2.Zero, new Vector2((float)this.screenwidth, 1f), SpriteEffects.None, 0f);
+                                this.spriteBatch.Draw(Main.whitepixel, new Vector2(0f, (float)gridY), null, new Color(255, 255, 255, 64), 0f, Vector2.Zero, new Vector2((float)Main.screenwidth, 1f), SpriteEffects.None, 0f);
                             }
                             gridY = gridY + this.gridsizepixels[this.gridsize];
                         }
@@ -118,23 +118,23 @@ namespace kitty
                     // Every queued enemy is moved to its queued spot before any drawing, so the
                     // links drawn below (a Konthet's protecting target, Perbeg layers) read
                     // up-to-date positions on other enemies.
-                    foreach (Main.EnemyQueue queued in this.enemyqueue)
+                    foreach (Main.EnemyQueue queued in Main.enemyqueue)
                     {
                         queued.enemy.position = queued.position;
                     }
-                    foreach (Main.EnemyQueue queued in this.enemyqueue)
+                    foreach (Main.EnemyQueue queued in Main.enemyqueue)
                     {
                         // A Konthet with subtype 1 draws its link from itself to the enemy it
                         // protects. The second vector is a relative offset, not a screen position.
                         if (queued.enemy is Main.Konthet && queued.subtype == 1 && (queued.enemy as Main.Konthet).protecting != null)
                         {
-                            (queued.enemy as Main.Konthet).DrawRadioThing(this.spriteBatch, queued.position - new Vector2((float)(-this.camera), (float)this.cameray), (queued.enemy as Main.Konthet).protecting.position - queued.position, 1f, 30, 5, 0);
+                            (queued.enemy as Main.Konthet).DrawRadioThing(this.spriteBatch, queued.position - new Vector2((float)(-Main.camera), (float)Main.cameray), (queued.enemy as Main.Konthet).protecting.position - queued.position, 1f, 30, 5, 0);
                         }
                         // Perbeg bottom layers are drawn in a pass of their own first, so every
                         // enemy body drawn later sits above them.
                         if (queued.enemy is Main.Perbeg)
                         {
-                            (queued.enemy as Main.Perbeg).DrawInEditorBottomLayer(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2(queued.position.X + (float)this.camera, queued.position.Y - (float)this.cameray), 1f);
+                            (queued.enemy as Main.Perbeg).DrawInEditorBottomLayer(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2(queued.position.X + (float)Main.camera, queued.position.Y - (float)Main.cameray), 1f);
                         }
                     }
                     // The batch is ended because DrawPlayerSpawn is given spriteBatch and manages
@@ -163,19 +163,19 @@ namespace kitty
                     this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
                     // Index of the enemy nearest the cursor. It can be negative, which the check
                     // below tests for before indexing.
-                    closestIndex = this.GetClosestEnemyToCursor();
-                    for (int index = 0; index < (int)this.enemyqueue.Count<Main.EnemyQueue>(); index++)
+                    closestIndex = Main.GetClosestEnemyToCursor();
+                    for (int index = 0; index < (int)Main.enemyqueue.Count<Main.EnemyQueue>(); index++)
                     {
-                        Main.EnemyQueue item = this.enemyqueue[index];
+                        Main.EnemyQueue item = Main.enemyqueue[index];
                         // Skips entries with type -1 and those more than 64 px off the left or
                         // right edge. Only X is culled; the vertical position is not checked.
-                        if (item.type != -1 && (double)((float)this.camera + item.position.X) > -64 && (double)((float)this.camera + item.position.X) < (double)this.screenwidth + 64)
+                        if (item.type != -1 && (double)((float)Main.camera + item.position.X) > -64 && (double)((float)Main.camera + item.position.X) < (double)Main.screenwidth + 64)
                         {
                             bool showInfo = true;
                             // While a Perbeg is being scrolled in the editor and the cursor is on
                             // a Perbeg, the labels of every other Perbeg are hidden so they don't
                             // pile up over the one being edited.
-                            if (Main.Perbeg.editorscrolltimer > 0 && closestIndex >= 0 && this.enemyqueue[closestIndex].enemy is Main.Perbeg && this.enemyqueue[closestIndex] != item && item.enemy is Main.Perbeg)
+                            if (Main.Perbeg.editorscrolltimer > 0 && closestIndex >= 0 && Main.enemyqueue[closestIndex].enemy is Main.Perbeg && Main.enemyqueue[closestIndex] != item && item.enemy is Main.Perbeg)
                             {
                                 showInfo = false;
                             }
@@ -185,23 +185,23 @@ namespace kitty
                                 // 40 of every 80 frames of the enemy's own frame counter.
                                 if (item.IsTarget() && item.iskey && item.enemy.frame % 80 < 40)
                                 {
-                                    this.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)this.camera + item.position.X, item.position.Y - (float)this.cameray), true);
+                                    Main.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)Main.camera + item.position.X, item.position.Y - (float)Main.cameray), true);
                                 }
                                 else if (item.IsTarget())
                                 {
-                                    this.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)this.camera + item.position.X, item.position.Y - (float)this.cameray), false);
+                                    Main.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)Main.camera + item.position.X, item.position.Y - (float)Main.cameray), false);
                                 }
                                 else if (item.iskey)
                                 {
-                                    this.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)this.camera + item.position.X, item.position.Y - (float)this.cameray), true);
+                                    Main.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)Main.camera + item.position.X, item.position.Y - (float)Main.cameray), true);
                                 }
                                 else if (item.target > 0)
                                 {
-                                    this.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)this.camera + item.position.X, item.position.Y - (float)this.cameray), true);
+                                    Main.DrawTarget(this.spriteBatch, item.enemy, new Vector2((float)Main.camera + item.position.X, item.position.Y - (float)Main.cameray), true);
                                 }
                                 if (item.IsInvincible())
                                 {
-                                    item.enemy.DrawAura(this.spriteBatch, this.itemgraphic, item.position + new Vector2((float)this.camera, (float)(-this.cameray)));
+                                    item.enemy.DrawAura(this.spriteBatch, Main.itemgraphic, item.position + new Vector2((float)Main.camera, (float)(-Main.cameray)));
                                 }
                                 // shadowmetal mirrors the invincible flag so the body draw below
                                 // picks the invincible look.
@@ -210,7 +210,7 @@ namespace kitty
                             // The batch is closed around DrawInEditorBase, which takes the effects
                             // and begins its own batch, then reopened with the same settings.
                             this.spriteBatch.End();
-                            item.enemy.DrawInEditorBase(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2((float)this.camera + item.position.X, item.position.Y - (float)this.cameray), this.enemyEffectH, this.invincEffectEnemy, 1f);
+                            item.enemy.DrawInEditorBase(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2((float)Main.camera + item.position.X, item.position.Y - (float)Main.cameray), Main.enemyEffectH, Main.invincEffectEnemy, 1f);
                             this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
                             if (showInfo)
                             {
@@ -228,13 +228,13 @@ namespace kitty
                                     // as an outline, and the white copy goes on top. The origin is
                                     // moved by editordropoffset-10 so the icon is lifted above the
                                     // enemy at 0.15 scale.
-                                    this.spriteBatch.Draw(this.itemgraphic, new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y + 1f + (float)item.enemy.editordropoffset - 10f - (float)this.cameray), new Rectangle?(this.GetPowerupRect(weapongraphicrect, true)), Color.Black, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
-                                    this.spriteBatch.Draw(this.itemgraphic, new Vector2(item.position.X + (float)this.camera - 1f, item.position.Y - 1f + (float)item.enemy.editordropoffset - 10f - (float)this.cameray), new Rectangle?(this.GetPowerupRect(weapongraphicrect, true)), Color.Black, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
-                                    this.spriteBatch.Draw(this.itemgraphic, new Vector2(item.position.X + (float)this.camera, item.position.Y + (float)item.enemy.editordropoffset - 10f - (float)this.cameray), new Rectangle?(this.GetPowerupRect(weapongraphicrect, true)), Color.White, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
+                                    this.spriteBatch.Draw(Main.itemgraphic, new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y + 1f + (float)item.enemy.editordropoffset - 10f - (float)Main.cameray), new Rectangle?(Main.GetPowerupRect(weapongraphicrect, true)), Color.Black, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
+                                    this.spriteBatch.Draw(Main.itemgraphic, new Vector2(item.position.X + (float)Main.camera - 1f, item.position.Y - 1f + (float)item.enemy.editordropoffset - 10f - (float)Main.cameray), new Rectangle?(Main.GetPowerupRect(weapongraphicrect, true)), Color.Black, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
+                                    this.spriteBatch.Draw(Main.itemgraphic, new Vector2(item.position.X + (float)Main.camera, item.position.Y + (float)item.enemy.editordropoffset - 10f - (float)Main.cameray), new Rectangle?(Main.GetPowerupRect(weapongraphicrect, true)), Color.White, 0f, new Vector2(0f, (float)(item.enemy.editordropoffset - 10)), 0.15f, SpriteEffects.None, 0f);
                                 }
                                 // item.type indexes EnemyNames directly, so it must be a valid
                                 // index; type -1 was already filtered out above.
-                                name = this.EnemyNames[item.type];
+                                name = Main.EnemyNames[item.type];
                                 // Versions 1 to 3 add a dash and a Greek-letter suffix. Version 0
                                 // and any others keep the plain name.
                                 if (item.enemy.version == 1)
@@ -255,19 +255,19 @@ namespace kitty
                                 // EnemyNames2 only has subtype columns 0 to 2.
                                 if (!(item.enemy is Main.Hixant) && item.subtype < 3)
                                 {
-                                    subName = this.EnemyNames2[item.type, item.subtype];
+                                    subName = Main.EnemyNames2[item.type, item.subtype];
                                     // These two take their subtype name from the enemy's own type
                                     // and typesub, not from the queue entry.
                                     if (item.enemy is Main.Gehligrukai || item.enemy is Main.Yolomo)
                                     {
-                                        subName = this.EnemyNames2[item.enemy.type, item.enemy.typesub];
+                                        subName = Main.EnemyNames2[item.enemy.type, item.enemy.typesub];
                                     }
                                     // In the hard mode view with the "Element" option, Exchikke
                                     // type 16 shows the opposite of subtypes 0 and 1 (1 -
                                     // subtype), to match the swap that option makes.
-                                    if (item.enemy is Main.Exchikke && item.type == 16 && this.InHardModeMenu() && this.hardoptions.Contains("Element") && item.subtype < 2)
+                                    if (item.enemy is Main.Exchikke && item.type == 16 && Main.InHardModeMenu() && Main.hardoptions.Contains("Element") && item.subtype < 2)
                                     {
-                                        subName = this.EnemyNames2[item.type, 1 - item.subtype];
+                                        subName = Main.EnemyNames2[item.type, 1 - item.subtype];
                                     }
                                     // For these state labels the real name moves to the top line
                                     // and the state text takes the middle line. If more than one
@@ -304,9 +304,9 @@ namespace kitty
                                     if (item.enemy is Main.Waihnt && (item.enemy as Main.Waihnt).isBunnyStack)
                                     {
                                         isStackTop = true;
-                                        for (int other = 0; other < (int)this.enemyqueue.Count<Main.EnemyQueue>(); other++)
+                                        for (int other = 0; other < (int)Main.enemyqueue.Count<Main.EnemyQueue>(); other++)
                                         {
-                                            if (this.enemyqueue[other].enemy is Main.Waihnt && (this.enemyqueue[other].enemy as Main.Waihnt).stackedOn == item.enemy)
+                                            if (Main.enemyqueue[other].enemy is Main.Waihnt && (Main.enemyqueue[other].enemy as Main.Waihnt).stackedOn == item.enemy)
                                             {
                                                 isStackTop = false;
                                             }
@@ -328,12 +328,12 @@ namespace kitty
                                 // Three lines are drawn 11 px apart (sub, name, status): first a
                                 // black shadow at +1,+1, then white. Empty strings still draw
                                 // nothing.
-                                this.font.DrawStringCenterOneFrame(subName, new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset - 11f + 1f - (float)this.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
-                                this.font.DrawStringCenterOneFrame(name, new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset + 1f - (float)this.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
-                                this.font.DrawStringCenterOneFrame(statusName, new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset + 11f + 1f - (float)this.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
-                                this.font.DrawStringCenterOneFrame(subName, new Vector2(item.position.X + (float)this.camera, item.position.Y - (float)item.enemy.editornameoffset - 11f - (float)this.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
-                                this.font.DrawStringCenterOneFrame(name, new Vector2(item.position.X + (float)this.camera, item.position.Y - (float)item.enemy.editornameoffset - (float)this.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
-                                this.font.DrawStringCenterOneFrame(statusName, new Vector2(item.position.X + (float)this.camera, item.position.Y - (float)item.enemy.editornameoffset + 11f - (float)this.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(subName, new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset - 11f + 1f - (float)Main.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(name, new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset + 1f - (float)Main.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(statusName, new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y - (float)item.enemy.editornameoffset + 11f + 1f - (float)Main.cameray), new Color(0f, 0f, 0f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(subName, new Vector2(item.position.X + (float)Main.camera, item.position.Y - (float)item.enemy.editornameoffset - 11f - (float)Main.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(name, new Vector2(item.position.X + (float)Main.camera, item.position.Y - (float)item.enemy.editornameoffset - (float)Main.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
+                                this.font.DrawStringCenterOneFrame(statusName, new Vector2(item.position.X + (float)Main.camera, item.position.Y - (float)item.enemy.editornameoffset + 11f - (float)Main.cameray), new Color(1f, 1f, 1f, this.infoalpha), 18, 18);
                                 // Uses the raw item.weapon for the test, but the name shown comes
                                 // from the pickup worked out above.
                                 if (item.weapon >= -2)
@@ -342,30 +342,30 @@ namespace kitty
                                     // In the hard mode view with "Ammo", enemy drops show half
                                     // ammo (integer division, so 75% shows 37%). Pickups 15 and 23
                                     // are left out.
-                                    if (item.enemy.weapondrop >= 0 && weapongraphicrect != 15 && weapongraphicrect != 23 && this.InHardModeMenu() && this.hardoptions.Contains("Ammo"))
+                                    if (item.enemy.weapondrop >= 0 && weapongraphicrect != 15 && weapongraphicrect != 23 && Main.InHardModeMenu() && Main.hardoptions.Contains("Ammo"))
                                     {
                                         ammo = ammo / 2;
                                     }
-                                    this.font.DrawStringRightOneFrame(this.GetWeaponNameShort(weapongraphicrect), new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y + (float)item.enemy.editordropoffset + 1f - (float)this.cameray), new Color(0f, 0f, 0f, this.infoalpha), 16, 16);
-                                    this.font.DrawStringRightOneFrame(string.Concat(ammo, "%"), new Vector2(item.position.X + (float)this.camera + 1f, item.position.Y + (float)item.enemy.editordropoffset + 11f + 1f - (float)this.cameray), new Color(0f, 0f, 0f, this.infoalpha), 16, 16);
-                                    this.font.DrawStringRightOneFrame(this.GetWeaponNameShort(weapongraphicrect), new Vector2(item.position.X + (float)this.camera, item.position.Y + (float)item.enemy.editordropoffset - (float)this.cameray), new Color(1f, 1f, 1f, this.infoalpha), 16, 16);
-                                    this.font.DrawStringRightOneFrame(string.Concat(ammo, "%"), new Vector2(item.position.X + (float)this.camera, item.position.Y + (float)item.enemy.editordropoffset + 11f - (float)this.cameray), new Color(1f, 1f, 1f, this.infoalpha), 16, 16);
+                                    this.font.DrawStringRightOneFrame(Main.GetWeaponNameShort(weapongraphicrect), new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y + (float)item.enemy.editordropoffset + 1f - (float)Main.cameray), new Color(0f, 0f, 0f, this.infoalpha), 16, 16);
+                                    this.font.DrawStringRightOneFrame(string.Concat(ammo, "%"), new Vector2(item.position.X + (float)Main.camera + 1f, item.position.Y + (float)item.enemy.editordropoffset + 11f + 1f - (float)Main.cameray), new Color(0f, 0f, 0f, this.infoalpha), 16, 16);
+                                    this.font.DrawStringRightOneFrame(Main.GetWeaponNameShort(weapongraphicrect), new Vector2(item.position.X + (float)Main.camera, item.position.Y + (float)item.enemy.editordropoffset - (float)Main.cameray), new Color(1f, 1f, 1f, this.infoalpha), 16, 16);
+                                    this.font.DrawStringRightOneFrame(string.Concat(ammo, "%"), new Vector2(item.position.X + (float)Main.camera, item.position.Y + (float)item.enemy.editordropoffset + 11f - (float)Main.cameray), new Color(1f, 1f, 1f, this.infoalpha), 16, 16);
                                 }
                             }
                         }
                     }
                     // The portal preview is drawn only while the Enemy Portals feature (type 5) is
                     // chosen and the editor is not paused.
-                    if (this.editmode && this.edittype == Main.EditType.Features && this.featuretype == 5 && !this.editpaused)
+                    if (Main.editmode && this.edittype == Main.EditType.Features && this.featuretype == 5 && !Main.editpaused)
                     {
                         this.spriteBatch.End();
                         // hardmode is set only for the length of the call so DrawPortals shows the
                         // hard layout, then cleared so the state is left as it was.
-                        if (this.InHardModeMenu())
+                        if (Main.InHardModeMenu())
                         {
-                            this.hardmode = true;
+                            Main.hardmode = true;
                             this.DrawPortals(new List<int>(), true);
-                            this.hardmode = false;
+                            Main.hardmode = false;
                         }
                         else
                         {
@@ -376,14 +376,14 @@ namespace kitty
                     // The bar texture scrolls one pixel per frame. Two 1024-wide copies, one at
                     // the offset and one at offset-1024, cover the width for any offset in
                     // 0..1023.
-                    int barOffset = (int)(this.totalframes % (ulong)1024);
-                    this.spriteBatch.Draw(this.editbar, new Rectangle(barOffset, this.screenheight - this.editbottomborder, 1024, this.editbottomborder), new Rectangle?(new Rectangle(0, 0, 1024, this.editbottomborder)), Color.White);
-                    this.spriteBatch.Draw(this.editbar, new Rectangle(barOffset - 1024, this.screenheight - this.editbottomborder, 1024, this.editbottomborder), new Rectangle?(new Rectangle(0, 0, 1024, this.editbottomborder)), Color.White);
+                    int barOffset = (int)(Main.totalframes % (ulong)1024);
+                    this.spriteBatch.Draw(this.editbar, new Rectangle(barOffset, Main.screenheight - this.editbottomborder, 1024, this.editbottomborder), new Rectangle?(new Rectangle(0, 0, 1024, this.editbottomborder)), Color.White);
+                    this.spriteBatch.Draw(this.editbar, new Rectangle(barOffset - 1024, Main.screenheight - this.editbottomborder, 1024, this.editbottomborder), new Rectangle?(new Rectangle(0, 0, 1024, this.editbottomborder)), Color.White);
                     this.font.DrawStringOneFrameShadow("Edit Mode", new Vector2(5f, 6f), Color.White, Color.Black, 24, 24, 2, 2);
-                    enemyCount = (int)this.enemyqueue.Count<Main.EnemyQueue>();
+                    enemyCount = (int)Main.enemyqueue.Count<Main.EnemyQueue>();
                     // Counts only entries with target exactly 1, even though the highlight above
                     // treats any target > 0 as marked.
-                    targetCount = (int)this.enemyqueue.Count<Main.EnemyQueue>((Main.EnemyQueue p) => p.target == 1);
+                    targetCount = (int)Main.enemyqueue.Count<Main.EnemyQueue>((Main.EnemyQueue p) => p.target == 1);
                     if (this.edittype != Main.EditType.Enemies)
                     {
                         if (this.edittype != Main.EditType.Terrain)
@@ -406,16 +406,16 @@ namespace kitty
                                 {
                                     featureNames[4] = "Vines";
                                 }
-                                this.font.DrawStringRightOneFrame(string.Concat("Mode: ", featureNames[this.featuretype]), new Vector2((float)(this.screenwidth - 5), 6f), Color.White, 24, 24);
+                                this.font.DrawStringRightOneFrame(string.Concat("Mode: ", featureNames[this.featuretype]), new Vector2((float)(Main.screenwidth - 5), 6f), Color.White, 24, 24);
                             }
                         }
                         else if (!this.placeplayerspawn)
                         {
-                            this.font.DrawStringRightOneFrame(string.Concat("Mode: ", (this.createland ? "Create" : "Erase"), " ", this.groundmodestrings[this.groundmode]), new Vector2((float)(this.screenwidth - 5), 6f), Color.White, 24, 24);
+                            this.font.DrawStringRightOneFrame(string.Concat("Mode: ", (this.createland ? "Create" : "Erase"), " ", this.groundmodestrings[this.groundmode]), new Vector2((float)(Main.screenwidth - 5), 6f), Color.White, 24, 24);
                         }
                         else
                         {
-                            this.font.DrawStringRightOneFrame("Mode: Placing Spawn Point", new Vector2((float)(this.screenwidth - 5), 6f), Color.White, 24, 24);
+                            this.font.DrawStringRightOneFrame("Mode: Placing Spawn Point", new Vector2((float)(Main.screenwidth - 5), 6f), Color.White, 24, 24);
                         }
                     }
                     else
@@ -423,36 +423,36 @@ namespace kitty
                         // PluralStringY and PluralString give the endings, for example 1 enemy / 3
                         // enemies and 1 target / 2 targets.
                         parts = new object[] { enemyCount, " enem", Font.PluralStringY(enemyCount), " (", targetCount, " target", Font.PluralString(targetCount), ")" };
-                        this.font.DrawStringRightOneFrame(string.Concat(parts), new Vector2((float)(this.screenwidth - 5), 6f), Color.White, 24, 24);
+                        this.font.DrawStringRightOneFrame(string.Concat(parts), new Vector2((float)(Main.screenwidth - 5), 6f), Color.White, 24, 24);
                     }
                     // The help message is fully visible at time 0 and fades to nothing as
                     // placehelpmessagetime reaches 60.
                     float helpAlpha = 1f - MathHelper.Clamp((float)this.placehelpmessagetime / 60f, 0f, 1f);
                     int helpWidth = Font.GetStringWidth(this.placehelpmessage, 24);
-                    this.spriteBatch.Draw(this.whitepixel, new Rectangle(0, this.screenheight - 96 + 6, helpWidth, 24), new Color(0f, 0f, 0f, helpAlpha));
+                    this.spriteBatch.Draw(Main.whitepixel, new Rectangle(0, Main.screenheight - 96 + 6, helpWidth, 24), new Color(0f, 0f, 0f, helpAlpha));
                     // The gradient is turned 270 degrees to fade off to the right of the black
                     // strip under the help text.
-                    this.spriteBatch.Draw(this.gradienttrans, new Rectangle(helpWidth, this.screenheight - 96 + 6 + 24, 24, 100), null, new Color(0f, 0f, 0f, helpAlpha), 4.712389f, Vector2.Zero, SpriteEffects.None, 0f);
-                    this.font.DrawStringOneFrameShadow(this.placehelpmessage, new Vector2(10f, (float)(this.screenheight - 96 + 6)), new Color(1f, 1f, 1f, helpAlpha), new Color(0f, 0f, 0f, helpAlpha), 24, 24, 2, 2);
-                    if (!this.editpaused)
+                    this.spriteBatch.Draw(Main.gradienttrans, new Rectangle(helpWidth, Main.screenheight - 96 + 6 + 24, 24, 100), null, new Color(0f, 0f, 0f, helpAlpha), 4.712389f, Vector2.Zero, SpriteEffects.None, 0f);
+                    this.font.DrawStringOneFrameShadow(this.placehelpmessage, new Vector2(10f, (float)(Main.screenheight - 96 + 6)), new Color(1f, 1f, 1f, helpAlpha), new Color(0f, 0f, 0f, helpAlpha), 24, 24, 2, 2);
+                    if (!Main.editpaused)
                     {
-                        string selectKey = this.input.GetKeyName("Select", false);
-                        string backKey = this.input.GetKeyName("BackSpecific", false);
-                        string grabKey = this.input.GetKeyName("Grab", false);
-                        string kickKey = this.input.GetKeyName("Kick", false);
+                        string selectKey = Main.input.GetKeyName("Select", false);
+                        string backKey = Main.input.GetKeyName("BackSpecific", false);
+                        string grabKey = Main.input.GetKeyName("Grab", false);
+                        string kickKey = Main.input.GetKeyName("Kick", false);
                         // With the mouse, the bound key names are swapped for click names. kickKey
                         // stays a key because hard view is still held on a key.
-                        if (this.input.mouseactive)
+                        if (Main.input.mouseactive)
                         {
                             selectKey = "L-Click";
                             backKey = "R-Click";
                             grabKey = "Click-drag";
                         }
                         string hint = "";
-                        if (this.edithardview)
+                        if (Main.edithardview)
                         {
-                            this.font.DrawStringOneFrame("Viewing hard mode level (cannot edit directly)", new Vector2(5f, (float)(this.screenheight - 32 + 6 - 20)), Color.White, 24, 24);
-                            if (!this.input.mouseactive)
+                            this.font.DrawStringOneFrame("Viewing hard mode level (cannot edit directly)", new Vector2(5f, (float)(Main.screenheight - 32 + 6 - 20)), Color.White, 24, 24);
+                            if (!Main.input.mouseactive)
                             {
                                 hint = string.Concat("Release ", kickKey, ": normal mode");
                             }
@@ -469,7 +469,7 @@ namespace kitty
                                 {
                                     if (this.featuretype == 0)
                                     {
-                                        if (this.metalblocklocking != null)
+                                        if (Main.metalblocklocking != null)
                                         {
                                             hint = "Select \"key\" enemy...";
                                         }
@@ -506,7 +506,7 @@ namespace kitty
                                         // The Grab action is added only for conveyor (1) and vine
                                         // (2) subtypes. Plain platforms show just place and
                                         // delete.
-                                        parts[4] = (actionText != "" ? string.Concat(this.input.GetKeyName("Grab", false), " (on platform): ", actionText) : "");
+                                        parts[4] = (actionText != "" ? string.Concat(Main.input.GetKeyName("Grab", false), " (on platform): ", actionText) : "");
                                         hint = string.Concat(parts);
                                     }
                                     else if (this.featuretype == 5)
@@ -514,9 +514,9 @@ namespace kitty
                                         // While a lock is being set, a timed platform
                                         // (platformtype not 0) asks for the clock; other types ask
                                         // for the key enemy.
-                                        if (this.metalblocklocking != null)
+                                        if (Main.metalblocklocking != null)
                                         {
-                                            if (this.metalblocklocking.platformtype != 0)
+                                            if (Main.metalblocklocking.platformtype != 0)
                                             {
                                                 hint = "Spin the clock to set the time";
                                             }
@@ -545,13 +545,13 @@ namespace kitty
                                 parts[3] = " land    ";
                                 parts[4] = backKey;
                                 parts[5] = ": delete point    ";
-                                parts[6] = this.input.GetKeyName("Grab", false);
+                                parts[6] = Main.input.GetKeyName("Grab", false);
                                 parts[7] = ": toggle mode";
                                 hint = string.Concat(parts);
                             }
                             else
                             {
-                                hint = string.Concat(selectKey, ": Place player spawn point         ", this.input.GetKeyName("Grab", false), ": Hard mode spawn point");
+                                hint = string.Concat(selectKey, ": Place player spawn point         ", Main.input.GetKeyName("Grab", false), ": Hard mode spawn point");
                             }
                         }
                         else
@@ -566,8 +566,8 @@ namespace kitty
                         {
                             hintSize--;
                         }
-                        this.font.DrawStringOneFrame(hint, new Vector2(5f, (float)(this.screenheight - 32 + 6)), Color.White, hintSize, 24);
-                        if (!this.edithardview)
+                        this.font.DrawStringOneFrame(hint, new Vector2(5f, (float)(Main.screenheight - 32 + 6)), Color.White, hintSize, 24);
+                        if (!Main.edithardview)
                         {
                             // The colors apply to the sections split by '|' in menuHint: menu,
                             // Undo (grey when none left), Redo (grey when none left), then the
@@ -592,23 +592,23 @@ namespace kitty
                             colors.Add(Color.White);
                             string menuHint = "";
                             string clickSuffix = "";
-                            if (this.input.mouseactive)
+                            if (Main.input.mouseactive)
                             {
                                 menuHint = "R-Click (hold): scroll    ";
                                 clickSuffix = " / R-Click";
                             }
                             this.font.EnableColorSwitch(colors);
-                            string menuKey = string.Concat(this.input.GetKeyName("Pause", false), " / ", this.input.GetKeyName("Drop Weapon", false));
+                            string menuKey = string.Concat(Main.input.GetKeyName("Pause", false), " / ", Main.input.GetKeyName("Drop Weapon", false));
                             // When the last controller used is type 1, one EditMenu binding takes
                             // the place of the Pause / Drop Weapon pair.
-                            if (this.input.lastcontroller == 1)
+                            if (Main.input.lastcontroller == 1)
                             {
-                                menuKey = this.input.GetKeyName("EditMenu", false);
+                                menuKey = Main.input.GetKeyName("EditMenu", false);
                             }
-                            parts = new object[] { menuKey, clickSuffix, ": menu    |", this.input.GetKeyName("Undo", false), ": Undo    |", this.input.GetKeyName("Redo", false), ": Redo    |", menuHint };
+                            parts = new object[] { menuKey, clickSuffix, ": menu    |", Main.input.GetKeyName("Undo", false), ": Undo    |", Main.input.GetKeyName("Redo", false), ": Redo    |", menuHint };
                             menuHint = string.Concat(parts);
                             // Always true here, as this block sits inside !editpaused.
-                            if (!this.editpaused)
+                            if (!Main.editpaused)
                             {
                                 menuHint = string.Concat(menuHint, kickKey, ": hard mode");
                             }
@@ -617,74 +617,74 @@ namespace kitty
                             {
                                 menuHintSize--;
                             }
-                            this.font.DrawStringOneFrame(menuHint, new Vector2(5f, (float)(this.screenheight - 32 + 6 - 20)), Color.White, menuHintSize, 24);
+                            this.font.DrawStringOneFrame(menuHint, new Vector2(5f, (float)(Main.screenheight - 32 + 6 - 20)), Color.White, menuHintSize, 24);
                         }
                     }
-                    else if (this.editpage != 101)
+                    else if (Main.editpage != 101)
                     {
-                        if (this.input.mouseactive)
+                        if (Main.input.mouseactive)
                         {
                             menuText = "L-Click: Select     R-Click: Exit menu";
                         }
                         else
                         {
-                            menuText = string.Concat(this.input.GetKeyName("Select", false), ": Select      ", this.input.GetKeyName("Back", false), ": Exit menu");
+                            menuText = string.Concat(Main.input.GetKeyName("Select", false), ": Select      ", Main.input.GetKeyName("Back", false), ": Exit menu");
                         }
-                        if (this.input.enteringstring)
+                        if (Main.input.enteringstring)
                         {
                             menuText = "Enter: confirm";
                         }
-                        this.font.DrawStringOneFrame(menuText, new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
-                        if (this.editmenu == 1 && this.edittype == Main.EditType.Info && !this.input.enteringstring && this.editpage != 100)
+                        this.font.DrawStringOneFrame(menuText, new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
+                        if (this.editmenu == 1 && this.edittype == Main.EditType.Info && !Main.input.enteringstring && Main.editpage != 100)
                         {
-                            this.font.DrawStringOneFrame(string.Concat(this.input.GetKeyName("Grab", false), ": Randomize Name"), new Vector2(5f, (float)(this.screenheight - 32 + 4 - 20)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame(string.Concat(Main.input.GetKeyName("Grab", false), ": Randomize Name"), new Vector2(5f, (float)(Main.screenheight - 32 + 4 - 20)), Color.White, 28, 28);
                         }
-                        if (this.input.enteringstring)
+                        if (Main.input.enteringstring)
                         {
-                            this.font.DrawStringOneFrame("Keyboard: type", new Vector2(5f, (float)(this.screenheight - 32 + 4 - 20)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame("Keyboard: type", new Vector2(5f, (float)(Main.screenheight - 32 + 4 - 20)), Color.White, 28, 28);
                         }
                         // The note shows when the effective graphic mode is Shiny but the setting
                         // is not, or when contrast is exactly 1 with no Shadow background and no
                         // High contrast mode.
-                        if (this.GetGraphicMode() == Main.GraphicMode.Shiny && this.graphicmode != Main.GraphicMode.Shiny || this.GetContrast() == 1f && (this.bg.backgroundType != Main.BackgroundType.Shadow && this.contrastmode != Main.ContrastMode.High))
+                        if (Main.GetGraphicMode() == Main.GraphicMode.Shiny && Main.graphicmode != Main.GraphicMode.Shiny || Main.GetContrast() == 1f && (Main.bg.backgroundType != Main.BackgroundType.Shadow && Main.contrastmode != Main.ContrastMode.High))
                         {
-                            this.font.DrawStringOneFrame("  *Graphic effects", new Vector2(5f, (float)(this.screenheight - 32 + 4 - 90)), Color.White, 28, 28);
-                            this.font.DrawStringOneFrame("    and background", new Vector2(5f, (float)(this.screenheight - 32 + 4 - 70)), Color.White, 28, 28);
-                            this.font.DrawStringOneFrame("     set to max", new Vector2(5f, (float)(this.screenheight - 32 + 4 - 50)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame("  *Graphic effects", new Vector2(5f, (float)(Main.screenheight - 32 + 4 - 90)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame("    and background", new Vector2(5f, (float)(Main.screenheight - 32 + 4 - 70)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame("     set to max", new Vector2(5f, (float)(Main.screenheight - 32 + 4 - 50)), Color.White, 28, 28);
                         }
                     }
                     else
                     {
-                        if (this.input.mouseactive)
+                        if (Main.input.mouseactive)
                         {
                             selectPrefix = "L-Click: ";
                             backPrefix = "R-Click: ";
                         }
                         else
                         {
-                            selectPrefix = string.Concat(this.input.GetKeyName("Select", false), ": ");
-                            backPrefix = string.Concat(this.input.GetKeyName("Back", false), ": ");
+                            selectPrefix = string.Concat(Main.input.GetKeyName("Select", false), ": ");
+                            backPrefix = string.Concat(Main.input.GetKeyName("Back", false), ": ");
                         }
                         // With the mouse over the left or right scroll area, the scroll hint is
                         // shown. Otherwise the hint depends on the selected row, and with the
                         // mouse active it shows only when the cursor is on area 0.
-                        if (!this.input.mouseactive || !this.GetWeaponMenuClickArea(-1).Contains(this.input.MouseX(), this.input.MouseY()))
+                        if (!Main.input.mouseactive || !this.GetWeaponMenuClickArea(-1).Contains(Main.input.MouseX(), Main.input.MouseY()))
                         {
-                            if (!this.input.mouseactive || !this.GetWeaponMenuClickArea(1).Contains(this.input.MouseX(), this.input.MouseY()))
+                            if (!Main.input.mouseactive || !this.GetWeaponMenuClickArea(1).Contains(Main.input.MouseX(), Main.input.MouseY()))
                             {
-                                if (!this.input.mouseactive || this.GetWeaponMenuClickArea(0).Contains(this.input.MouseX(), this.input.MouseY()))
+                                if (!Main.input.mouseactive || this.GetWeaponMenuClickArea(0).Contains(Main.input.MouseX(), Main.input.MouseY()))
                                 {
                                     // With "Weapons" on, row 0 switches difficulty. Without it,
                                     // row 0 confirms, and row 1 confirms when weapons are on.
-                                    if (this.editmenu != 0 || !this.hardoptions.Contains("Weapons"))
+                                    if (this.editmenu != 0 || !Main.hardoptions.Contains("Weapons"))
                                     {
-                                        if (this.editmenu == 0 && !this.hardoptions.Contains("Weapons") || this.editmenu == 1 && this.hardoptions.Contains("Weapons"))
+                                        if (this.editmenu == 0 && !Main.hardoptions.Contains("Weapons") || this.editmenu == 1 && Main.hardoptions.Contains("Weapons"))
                                         {
-                                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Confirm and go back to menu"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Confirm and go back to menu"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                                         }
-                                        else if (this.editmenu == 1 && !this.hardoptions.Contains("Weapons") || this.editmenu == 1 && this.hardoptions.Contains("Weapons"))
+                                        else if (this.editmenu == 1 && !Main.hardoptions.Contains("Weapons") || this.editmenu == 1 && Main.hardoptions.Contains("Weapons"))
                                         {
-                                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Add new weapon"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Add new weapon"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                                         }
                                         else if (this.availableweapons[this.editmenu] != -1)
                                         {
@@ -692,76 +692,76 @@ namespace kitty
                                             {
                                                 Font font = this.font;
                                                 parts = new object[] { this.font.U(), "/", this.font.D(), ": Change weapon    ", backPrefix, "Delete weapon" };
-                                                font.DrawStringOneFrame(string.Concat(parts), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                                font.DrawStringOneFrame(string.Concat(parts), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                                             }
                                         }
                                         else
                                         {
-                                            this.font.DrawStringOneFrame(string.Concat(backPrefix, "Delete weapon"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                            this.font.DrawStringOneFrame(string.Concat(backPrefix, "Delete weapon"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                                         }
                                     }
                                     else
                                     {
-                                        this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Switch to other difficulty"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                        this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Switch to other difficulty"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                                     }
                                 }
                             }
                             else
                             {
-                                this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Scroll Right"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                                this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Scroll Right"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                             }
                         }
                         else
                         {
-                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Scroll left"), new Vector2(5f, (float)(this.screenheight - 32 + 4)), Color.White, 28, 28);
+                            this.font.DrawStringOneFrame(string.Concat(selectPrefix, "Scroll left"), new Vector2(5f, (float)(Main.screenheight - 32 + 4)), Color.White, 28, 28);
                         }
                     }
                     // Crosshair at the snapped edit position. It is 50 px wide and tall, with a
                     // faint 3 px band under a 1 px white line.
-                    if (!this.editpaused && this.gridsize > 0 && !this.editgrabbing)
+                    if (!Main.editpaused && this.gridsize > 0 && !this.editgrabbing)
                     {
-                        this.spriteBatch.Draw(this.whitepixel, this.editpos2 + new Vector2(0f, (float)(-this.cameray - 1)), null, new Color(255, 255, 255, 64), 0f, new Vector2(0.5f, 0f), new Vector2(50f, 3f), SpriteEffects.None, 0f);
-                        this.spriteBatch.Draw(this.whitepixel, this.editpos2 + new Vector2(-1f, (float)(-this.cameray)), null, new Color(255, 255, 255, 64), 0f, new Vector2(0f, 0.5f), new Vector2(3f, 50f), SpriteEffects.None, 0f);
-                        this.spriteBatch.Draw(this.whitepixel, this.editpos2 + new Vector2(0f, (float)(-this.cameray)), null, Color.White, 0f, new Vector2(0.5f, 0f), new Vector2(50f, 1f), SpriteEffects.None, 0f);
-                        this.spriteBatch.Draw(this.whitepixel, this.editpos2 + new Vector2(0f, (float)(-this.cameray)), null, Color.White, 0f, new Vector2(0f, 0.5f), new Vector2(1f, 50f), SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(Main.whitepixel, Main.editpos2 + new Vector2(0f, (float)(-Main.cameray - 1)), null, new Color(255, 255, 255, 64), 0f, new Vector2(0.5f, 0f), new Vector2(50f, 3f), SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(Main.whitepixel, Main.editpos2 + new Vector2(-1f, (float)(-Main.cameray)), null, new Color(255, 255, 255, 64), 0f, new Vector2(0f, 0.5f), new Vector2(3f, 50f), SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(Main.whitepixel, Main.editpos2 + new Vector2(0f, (float)(-Main.cameray)), null, Color.White, 0f, new Vector2(0.5f, 0f), new Vector2(50f, 1f), SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(Main.whitepixel, Main.editpos2 + new Vector2(0f, (float)(-Main.cameray)), null, Color.White, 0f, new Vector2(0f, 0.5f), new Vector2(1f, 50f), SpriteEffects.None, 0f);
                     }
                     // Holding Melee hides the pause box, presumably so the level under it can be
                     // seen.
-                    if (this.editpaused && this.input.Melee() != this.input.hold)
+                    if (Main.editpaused && Main.input.Melee() != Main.input.hold)
                     {
                         boxWidth = 180;
                         boxHeight = 125;
                         boxOffset = 0;
-                        if (this.editpage == 0)
+                        if (Main.editpage == 0)
                         {
                             boxHeight = 138;
                         }
-                        else if (this.editpage == 1)
+                        else if (Main.editpage == 1)
                         {
                             boxHeight = 155;
                             boxOffset = 0;
                         }
-                        else if (this.editpage == 101)
+                        else if (Main.editpage == 101)
                         {
                             boxHeight = 100;
                             boxWidth = 250;
                         }
-                        else if (this.editpage == 4)
+                        else if (Main.editpage == 4)
                         {
                             boxHeight = 90;
                         }
-                        else if (this.editpage == 13)
+                        else if (Main.editpage == 13)
                         {
                             // The terrain and hard-option lists grow 13 px per row plus 17 px of
                             // padding. For example, 10 rows give 147.
                             boxHeight = this.numterraintypes * 13 + 17;
                             boxWidth = 150;
                         }
-                        else if (this.editpage == 14)
+                        else if (Main.editpage == 14)
                         {
                             boxHeight = (int)this.hardoptionstrings.GetLength(0) * 13 + 17;
                         }
-                        else if (this.editpage != 12)
+                        else if (Main.editpage != 12)
                         {
                             boxHeight = 50;
                         }
@@ -771,49 +771,49 @@ namespace kitty
                         }
                         // boxWidth and boxHeight are half sizes around the screen centre, so the
                         // full box is twice each.
-                        this.DrawBorderRainbow(this.spriteBatch, this.whitepixel, this.gradienttrans, this.gradientmirror, this.textscroll % 1f, 1f, 1f, 2, this.screenwidth / 2, this.screenheight / 2 + boxOffset, boxWidth * 2, boxHeight * 2);
+                        Main.DrawBorderRainbow(this.spriteBatch, Main.whitepixel, Main.gradienttrans, Main.gradientmirror, Main.textscroll % 1f, 1f, 1f, 2, Main.screenwidth / 2, Main.screenheight / 2 + boxOffset, boxWidth * 2, boxHeight * 2);
                         // Pages 1 and 13 get only shaded gradient edges so the terrain stays
                         // visible. The four draws turn the gradient 0, 180, 90 and 270 degrees,
                         // one per side.
-                        if (this.editpage == 1 || this.editpage == 13)
+                        if (Main.editpage == 1 || Main.editpage == 13)
                         {
                             Color shadeColor = new Color(0, 0, 0, 180);
-                            int shadeSize = this.brickheight;
-                            this.spriteBatch.Draw(this.gradienttrans, new Rectangle(this.screenwidth / 2 - boxWidth, this.screenheight / 2 - boxHeight + boxOffset, boxWidth * 2, shadeSize), null, shadeColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
-                            this.spriteBatch.Draw(this.gradienttrans, new Rectangle(this.screenwidth / 2 + boxWidth, this.screenheight / 2 + boxHeight + boxOffset, boxWidth * 2, shadeSize), null, shadeColor, 3.141593f, Vector2.Zero, SpriteEffects.None, 0f);
-                            this.spriteBatch.Draw(this.gradienttrans, new Rectangle(this.screenwidth / 2 + boxWidth, this.screenheight / 2 - boxHeight + boxOffset, boxHeight * 2, shadeSize), null, shadeColor, 1.570796f, Vector2.Zero, SpriteEffects.None, 0f);
-                            this.spriteBatch.Draw(this.gradienttrans, new Rectangle(this.screenwidth / 2 - boxWidth, this.screenheight / 2 + boxHeight + boxOffset, boxHeight * 2, shadeSize), null, shadeColor, 4.712389f, Vector2.Zero, SpriteEffects.None, 0f);
+                            int shadeSize = Main.brickheight;
+                            this.spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 - boxWidth, Main.screenheight / 2 - boxHeight + boxOffset, boxWidth * 2, shadeSize), null, shadeColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 + boxWidth, Main.screenheight / 2 + boxHeight + boxOffset, boxWidth * 2, shadeSize), null, shadeColor, 3.141593f, Vector2.Zero, SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 + boxWidth, Main.screenheight / 2 - boxHeight + boxOffset, boxHeight * 2, shadeSize), null, shadeColor, 1.570796f, Vector2.Zero, SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 - boxWidth, Main.screenheight / 2 + boxHeight + boxOffset, boxHeight * 2, shadeSize), null, shadeColor, 4.712389f, Vector2.Zero, SpriteEffects.None, 0f);
                         }
                         else
                         {
-                            this.spriteBatch.Draw(this.whitepixel, new Rectangle(this.screenwidth / 2 - boxWidth, this.screenheight / 2 - boxHeight, boxWidth * 2, boxHeight * 2), null, new Color(0, 0, 0, 255), 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.whitepixel, new Rectangle(Main.screenwidth / 2 - boxWidth, Main.screenheight / 2 - boxHeight, boxWidth * 2, boxHeight * 2), null, new Color(0, 0, 0, 255), 0f, Vector2.Zero, SpriteEffects.None, 0f);
                             this.spriteBatch.End();
                             // The window shader samples texture slots 1 and 2. They are cleared
                             // after the pass so later draws don't pick them up.
-                            this.device.Textures[1] = this.transition;
-                            this.device.Textures[2] = this.clouds;
-                            this.windowEffect.Parameters["texturescroll"].SetValue(this.textscroll);
+                            Main.device.Textures[1] = Main.transition;
+                            Main.device.Textures[2] = Main.clouds;
+                            Main.windowEffect.Parameters["texturescroll"].SetValue(Main.textscroll);
                             // ystretch is the box's width-to-height ratio, which keeps the shader
                             // pattern in proportion for any box size.
-                            this.windowEffect.Parameters["ystretch"].SetValue((float)boxWidth / (float)boxHeight);
-                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
-                            this.windowEffect.Begin();
-                            this.windowEffect.CurrentTechnique.Passes[0].Begin();
-                            this.spriteBatch.Draw(this.gradient, new Rectangle(this.screenwidth / 2 - boxWidth, this.screenheight / 2 - boxHeight, boxWidth * 2, boxHeight * 2), null, new Color(0, 100, 180, 210), 0f, Vector2.Zero, SpriteEffects.None, 0f);
-                            this.windowEffect.CurrentTechnique.Passes[0].End();
-                            this.windowEffect.End();
+                            Main.windowEffect.Parameters["ystretch"].SetValue((float)boxWidth / (float)boxHeight);
+                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
+                            Main.windowEffect.Begin();
+                            Main.windowEffect.CurrentTechnique.Passes[0].Begin();
+                            this.spriteBatch.Draw(Main.gradient, new Rectangle(Main.screenwidth / 2 - boxWidth, Main.screenheight / 2 - boxHeight, boxWidth * 2, boxHeight * 2), null, new Color(0, 100, 180, 210), 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                            Main.windowEffect.CurrentTechnique.Passes[0].End();
+                            Main.windowEffect.End();
                             this.spriteBatch.End();
-                            this.device.Textures[1] = null;
-                            this.device.Textures[2] = null;
-                            if (this.editpage == 101)
+                            Main.device.Textures[1] = null;
+                            Main.device.Textures[2] = null;
+                            if (Main.editpage == 101)
                             {
                                 // Drawn between batches because missionStartScreen.Draw takes the
                                 // spriteBatch and a matrix and runs its own batch.
-                                this.missionStartScreen.Draw(this.spriteBatch, this.itemgraphic, this.happyfunmedal, this.font, this.cameramatrix, new Vector2(0f, -70f));
+                                Main.missionStartScreen.Draw(this.spriteBatch, Main.itemgraphic, this.happyfunmedal, this.font, this.cameramatrix, new Vector2(0f, -70f));
                             }
-                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                         }
-                        if (this.editpage == 0 && this.edittype == Main.EditType.Enemies)
+                        if (Main.editpage == 0 && this.edittype == Main.EditType.Enemies)
                         {
                             // Preview of the enemy being edited, drawn 32 px inside the top-left
                             // corner of the box at 0.75 scale. spawning is cleared first so it
@@ -822,16 +822,16 @@ namespace kitty
                             this.currentlyselected.spawning = false;
                             if (this.currentlyselected.shadowmetal)
                             {
-                                this.currentlyselected.DrawAura(this.spriteBatch, this.itemgraphic, new Vector2((float)(this.screenwidth / 2 - boxWidth + 32), (float)(this.screenheight / 2 - boxHeight + 32)));
+                                this.currentlyselected.DrawAura(this.spriteBatch, Main.itemgraphic, new Vector2((float)(Main.screenwidth / 2 - boxWidth + 32), (float)(Main.screenheight / 2 - boxHeight + 32)));
                             }
                             this.spriteBatch.End();
-                            this.currentlyselected.DrawInEditorBase(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2((float)(this.screenwidth / 2 - boxWidth + 32), (float)(this.screenheight / 2 - boxHeight + 32)), this.enemyEffectH, this.invincEffectEnemy, 0.75f);
-                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                            this.currentlyselected.DrawInEditorBase(this.spriteBatch, this.enemytexture, this.shotgraphics, new Vector2((float)(Main.screenwidth / 2 - boxWidth + 32), (float)(Main.screenheight / 2 - boxHeight + 32)), Main.enemyEffectH, Main.invincEffectEnemy, 0.75f);
+                            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                             // The weapon icon is drawn only when the weapon option is 0 or more.
                             // Its 256 px origin anchors it to the box's top-right corner.
                             if (this.editmenuoptions[1] >= 0)
                             {
-                                this.spriteBatch.Draw(this.itemgraphic, new Vector2((float)(this.screenwidth / 2 + boxWidth), (float)(this.screenheight / 2 - boxHeight)), new Rectangle?(this.GetPowerupRect(weaponAt, true)), Color.White, 0f, new Vector2(256f, 0f), 0.2f, SpriteEffects.None, 0f);
+                                this.spriteBatch.Draw(Main.itemgraphic, new Vector2((float)(Main.screenwidth / 2 + boxWidth), (float)(Main.screenheight / 2 - boxHeight)), new Rectangle?(Main.GetPowerupRect(weaponAt, true)), Color.White, 0f, new Vector2(256f, 0f), 0.2f, SpriteEffects.None, 0f);
                             }
                         }
                     }
@@ -841,43 +841,43 @@ namespace kitty
                         // Inflating by 1 px, then drawing black over white, leaves a 1 px white
                         // border.
                         menuBorder.Inflate(1, 1);
-                        this.spriteBatch.Draw(this.whitepixel, menuBorder, Color.White);
-                        this.spriteBatch.Draw(this.whitepixel, this.rightclickmenu, Color.Black);
+                        this.spriteBatch.Draw(Main.whitepixel, menuBorder, Color.White);
+                        this.spriteBatch.Draw(Main.whitepixel, this.rightclickmenu, Color.Black);
                     }
-                    if (this.editpage == 101)
+                    if (Main.editpage == 101)
                     {
                         this.DrawEditModeWeaponSelectMenu();
                     }
-                    if (!this.editpaused || this.input.mouseactive)
+                    if (!Main.editpaused || Main.input.mouseactive)
                     {
                         this.spriteBatch.End();
                         this.DrawCursorTrails();
-                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                     }
                     // Font layers 2 and 1 are flushed here, above the menus and below the messages
                     // and cursor drawn next. They are held back while the pause box is hidden by
                     // Melee.
-                    if (!this.editpaused || this.input.Melee() != this.input.hold)
+                    if (!Main.editpaused || Main.input.Melee() != Main.input.hold)
                     {
                         this.font.DrawAllStrings(2);
                     }
-                    if (!this.editpaused || this.input.Melee() != this.input.hold)
+                    if (!Main.editpaused || Main.input.Melee() != Main.input.hold)
                     {
                         this.font.DrawAllStrings(1);
                     }
-                    if (this.editmode && this.enemyselectmenuopen)
+                    if (Main.editmode && this.enemyselectmenuopen)
                     {
                         this.spriteBatch.End();
                         this.EnemySelectMenuDraw();
-                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                     }
                     if (this.savemessagetime > 0)
                     {
                         saveBoxWidth = Font.GetStringWidth(this.savemessage, 30) / 2 + 8;
                         saveBoxHeight = 20;
-                        this.spriteBatch.Draw(this.whitepixel, new Rectangle(this.screenwidth / 2 - saveBoxWidth - 2, this.screenheight / 2 - saveBoxHeight - 2, saveBoxWidth * 2 + 4, saveBoxHeight * 2 + 4), Color.White);
-                        this.spriteBatch.Draw(this.whitepixel, new Rectangle(this.screenwidth / 2 - saveBoxWidth, this.screenheight / 2 - saveBoxHeight, saveBoxWidth * 2, saveBoxHeight * 2), Color.Black);
-                        this.font.DrawStringCenterOneFrame(this.savemessage, new Vector2((float)(this.screenwidth / 2), (float)(this.screenheight / 2 - 15)), Color.White, 30, 30);
+                        this.spriteBatch.Draw(Main.whitepixel, new Rectangle(Main.screenwidth / 2 - saveBoxWidth - 2, Main.screenheight / 2 - saveBoxHeight - 2, saveBoxWidth * 2 + 4, saveBoxHeight * 2 + 4), Color.White);
+                        this.spriteBatch.Draw(Main.whitepixel, new Rectangle(Main.screenwidth / 2 - saveBoxWidth, Main.screenheight / 2 - saveBoxHeight, saveBoxWidth * 2, saveBoxHeight * 2), Color.Black);
+                        this.font.DrawStringCenterOneFrame(this.savemessage, new Vector2((float)(Main.screenwidth / 2), (float)(Main.screenheight / 2 - 15)), Color.White, 30, 30);
                     }
                     if (this.errormessagetime > 0)
                     {
@@ -891,27 +891,27 @@ namespace kitty
                             errorWidth = Math.Max(errorWidth, Font.GetStringWidth(errorLines[lineIndex], 28) + 8);
                         }
                         int errorHeight = 28 + 24 * ((int)errorLines.Count<string>() - 1);
-                        Rectangle errorBox = new Rectangle(this.screenwidth / 2 - errorWidth / 2, this.screenheight / 2 - errorHeight / 2, errorWidth, errorHeight);
+                        Rectangle errorBox = new Rectangle(Main.screenwidth / 2 - errorWidth / 2, Main.screenheight / 2 - errorHeight / 2, errorWidth, errorHeight);
                         Rectangle errorBorder = errorBox;
                         errorBorder.Inflate(1, 1);
                         // Drawn without the global offset matrix so the error box stays centred on
                         // the screen, not moved with it.
                         this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-                        this.spriteBatch.Draw(this.whitepixel, errorBorder, Color.White);
-                        this.spriteBatch.Draw(this.whitepixel, errorBox, Color.Black);
-                        this.spriteBatch.Draw(this.gradienttrans, errorBox, Color.Red);
+                        this.spriteBatch.Draw(Main.whitepixel, errorBorder, Color.White);
+                        this.spriteBatch.Draw(Main.whitepixel, errorBox, Color.Black);
+                        this.spriteBatch.Draw(Main.gradienttrans, errorBox, Color.Red);
                         for (int line = 0; line < (int)errorLines.Count<string>(); line++)
                         {
-                            this.font.DrawStringCenterOneFrame(errorLines[line], new Vector2((float)(this.screenwidth / 2), (float)(this.screenheight / 2 - errorHeight / 2 + line * 24)), Color.White, 28, 28);
+                            this.font.DrawStringCenterOneFrame(errorLines[line], new Vector2((float)(Main.screenwidth / 2), (float)(Main.screenheight / 2 - errorHeight / 2 + line * 24)), Color.White, 28, 28);
                         }
                         this.spriteBatch.End();
-                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                     }
-                    if (!this.editpaused || this.input.mouseactive)
+                    if (!Main.editpaused || Main.input.mouseactive)
                     {
                         this.spriteBatch.End();
                         this.DrawCursor();
-                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.globaloffsetmatrix);
+                        this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Main.globaloffsetmatrix);
                     }
                     // Draws the shape being made in camera space, from the placed points to the
                     // cursor. coloradd and the line colour show the mode: blue/red terrain, orange
@@ -942,7 +942,7 @@ namespace kitty
                         }
                         // The animation value grows with frame scaled by 255/brickheight, so
                         // brickheight must not be 0.
-                        this.gradientEffect.Parameters["animation"].SetValue(this.frame * 255 / this.brickheight);
+                        this.gradientEffect.Parameters["animation"].SetValue(this.frame * 255 / Main.brickheight);
                         this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.cameramatrix);
                         this.gradientEffect.Begin();
                         this.gradientEffect.CurrentTechnique.Passes[0].Begin();
@@ -955,7 +955,7 @@ namespace kitty
                             // editpos2 is in screen space. Subtracting camera puts it in the same
                             // level X as the stored points, and camera is added back when each
                             // point is drawn.
-                            cursorPos = this.editpos2 + new Vector2((float)(-this.camera), 0f);
+                            cursorPos = Main.editpos2 + new Vector2((float)(-Main.camera), 0f);
                             outline = new List<Vector2>();
                             outline.Add(cursorPos);
                             outline.Add(new Vector2(cursorPos.X, this.editterrainpolygon[0].Y));
@@ -973,21 +973,21 @@ namespace kitty
                             // corner.
                             if (pointIndex >= outline.Count - 1)
                             {
-                                nextPoint = this.editpos2 + new Vector2((float)(-this.camera), 0f);
+                                nextPoint = Main.editpos2 + new Vector2((float)(-Main.camera), 0f);
                             }
                             else
                             {
                                 nextPoint = outline[pointIndex + 1];
                             }
-                            angle = this.AngleTo(outline[pointIndex], nextPoint);
-                            float length = (float)Math.Sqrt((double)this.DistanceSq(outline[pointIndex], nextPoint));
+                            angle = Main.AngleTo(outline[pointIndex], nextPoint);
+                            float length = (float)Math.Sqrt((double)Main.DistanceSq(outline[pointIndex], nextPoint));
                             // A transparent 5 px line is drawn under each gradient line; it adds
                             // nothing to colour and draws in the shader pass.
-                            this.spriteBatch.Draw(this.whitepixel, outline[pointIndex] + new Vector2((float)this.camera, 0f), null, Color.TransparentBlack, angle, new Vector2(0f, 0.5f), new Vector2(length, 5f), SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.whitepixel, outline[pointIndex] + new Vector2((float)Main.camera, 0f), null, Color.TransparentBlack, angle, new Vector2(0f, 0.5f), new Vector2(length, 5f), SpriteEffects.None, 0f);
                             // The gradient texture is 1024 px long, so the Y scale length/1024
                             // stretches it over the segment. The -90 degrees lines the texture's
                             // long axis up with the segment.
-                            this.spriteBatch.Draw(this.gradient, outline[pointIndex] + new Vector2((float)this.camera, 0f), null, lineColor, angle + MathHelper.ToRadians(-90f), new Vector2(0.5f, 0f), new Vector2(2f, length / 1024f), SpriteEffects.None, 0f);
+                            this.spriteBatch.Draw(Main.gradient, outline[pointIndex] + new Vector2((float)Main.camera, 0f), null, lineColor, angle + MathHelper.ToRadians(-90f), new Vector2(0.5f, 0f), new Vector2(2f, length / 1024f), SpriteEffects.None, 0f);
                         }
                         this.gradientEffect.CurrentTechnique.Passes[0].End();
                         this.gradientEffect.End();
@@ -1002,35 +1002,35 @@ namespace kitty
                             {
                                 if (closeIndex >= outline.Count - 1)
                                 {
-                                    closeNext = this.editpos2 + new Vector2((float)(-this.camera), 0f);
+                                    closeNext = Main.editpos2 + new Vector2((float)(-Main.camera), 0f);
                                 }
                                 else
                                 {
                                     closeNext = outline[closeIndex + 1];
                                 }
-                                closeAngle = this.AngleTo(outline[closeIndex], closeNext);
-                                float closeLength = (float)Math.Sqrt((double)this.DistanceSq(outline[closeIndex], closeNext));
+                                closeAngle = Main.AngleTo(outline[closeIndex], closeNext);
+                                float closeLength = (float)Math.Sqrt((double)Main.DistanceSq(outline[closeIndex], closeNext));
                                 if (this.edittype == Main.EditType.Features)
                                 {
-                                    this.spriteBatch.Draw(this.whitepixel, outline[closeIndex] + new Vector2((float)this.camera, 0f), null, new Color(1f, 1f, 1f, 0.5f), closeAngle, new Vector2(0f, 0.5f), new Vector2(closeLength, 2f), SpriteEffects.None, 0f);
+                                    this.spriteBatch.Draw(Main.whitepixel, outline[closeIndex] + new Vector2((float)Main.camera, 0f), null, new Color(1f, 1f, 1f, 0.5f), closeAngle, new Vector2(0f, 0.5f), new Vector2(closeLength, 2f), SpriteEffects.None, 0f);
                                 }
                                 else
                                 {
-                                    this.spriteBatch.Draw(this.whitepixel, outline[closeIndex] + new Vector2((float)this.camera, 0f), null, new Color(1f, 1f, 1f, 0.5f + (float)Math.Sin((double)((float)this.frame / 2f)) * 0.5f), closeAngle, new Vector2(0f, 0.5f), new Vector2(closeLength, 2f), SpriteEffects.None, 0f);
+                                    this.spriteBatch.Draw(Main.whitepixel, outline[closeIndex] + new Vector2((float)Main.camera, 0f), null, new Color(1f, 1f, 1f, 0.5f + (float)Math.Sin((double)((float)this.frame / 2f)) * 0.5f), closeAngle, new Vector2(0f, 0.5f), new Vector2(closeLength, 2f), SpriteEffects.None, 0f);
                                 }
                             }
                         }
                     }
                 }
             }
-            else if (this.missionStartScreen.IsDone() && this.player.control && !this.inEnemyCutscene)
+            else if (Main.missionStartScreen.IsDone() && Main.player.control && !Main.inEnemyCutscene)
             {
                 // Arrows point to live hostile enemies marked for arrows. The two large boss types
                 // and shadowmetal enemies are left out, and targets and bosses are shown as
                 // highlighted.
-                if (!this.noarrows)
+                if (!Main.noarrows)
                 {
-                    foreach (Main.Enemy enemy in this.enemies)
+                    foreach (Main.Enemy enemy in Main.enemies)
                     {
                         if (!enemy.delete && !enemy.isFriendly && enemy.isEnemy && !(enemy is Main.FortressVirs) && !(enemy is Main.GigaDengrahx) && !enemy.shadowmetal && enemy.arrow)
                         {
@@ -1040,7 +1040,7 @@ namespace kitty
                 }
                 // The timer is drawn bottom-right, only while the player has control after the
                 // start screen and outside enemy cutscenes.
-                this.font.DrawStringRightOneFrame(this.endlesstimer.NumericTime(), new Vector2((float)(this.screenwidth - 5), (float)(this.screenheight - 20 - 6)), Color.White, 40, 24);
+                this.font.DrawStringRightOneFrame(Main.endlesstimer.NumericTime(), new Vector2((float)(Main.screenwidth - 5), (float)(Main.screenheight - 20 - 6)), Color.White, 40, 24);
                 return;
             }
         }

@@ -32,8 +32,8 @@ namespace kitty
         #region Declarations (background, mission, etc.)
 
         //Variables to do with the drawing areas
-        public static int screenwidth;
-        public static int screenheight;
+        public static int screenwidth = 800;
+        public static int screenheight = 600;
 
         public static int camera; //The horizontal scroll of the game.
         public static int cameray;
@@ -189,7 +189,7 @@ namespace kitty
                     return true;
                 }
             }
-            if (bg.midgroundtype == Background.Midground.Waterfall)
+            if (bg.midgroundtype == MidgroundType.Waterfall)
             {
                 if (index == 19 || index == 20 || index == 21)
                 {

@@ -214,7 +214,7 @@ namespace kitty
             {
                 if (cameramove != 0 || cameramovey != 0)
                 {
-                    angle = this.AngleTo(Vector2.Zero, new Vector2(cameramove, cameramovey));
+                    angle = Main.AngleTo(Vector2.Zero, new Vector2(cameramove, cameramovey));
                     angle += MathHelper.ToRadians(-69);
                 }
             }
@@ -250,7 +250,7 @@ namespace kitty
             {
                 if (cameramove != 0 || cameramovey != 0)
                 {
-                    angle = this.AngleTo(Vector2.Zero, new Vector2(cameramove, cameramovey));
+                    angle = Main.AngleTo(Vector2.Zero, new Vector2(cameramove, cameramovey));
                     angle += MathHelper.ToRadians(-69);
                 }
             }

@@ -509,7 +509,7 @@ namespace kitty
             }
             else if (Training.active && Training.gameEndCutscene == false)
             {
-                if (this.player is Savant && Scoring.savanttutorialplayed == false)
+                if (Main.player is Savant && Scoring.savanttutorialplayed == false)
                 {
                     Scoring.savanttutorialplayed = true;
                     InitMenuNum(2, true);

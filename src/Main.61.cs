@@ -274,7 +274,7 @@ namespace kitty
                             // While ArikanD is in its light-retreat action, each ground pixel it
                             // stands on has its tile damage reset to 0. The X is made
                             // camera-relative and rounded to find the tile.
-                            if (this is ArikanD && (this as ArikanD).action == ArikanD.ArikanDAction.ActionRetreatLight)
+                            if (this is ArikanD && (this as ArikanD).action == ArikanD.Action.retreatlight)
                             {
                                 Vector2 ii = position + new Vector2(i, rect.Bottom);
                                 byte woiw = TerrainCheckSpecific(new Vector2((float)Math.Round(ii.X - camera), ii.Y));

@@ -87,7 +87,7 @@ namespace kitty
                 }
                 else
                 {
-                    if (animation == (int)Anim.FTSneaking || (animation > (int)Anim.BrollyKneeldownslide && animation < (int)Anim.BossLand) || (Training.active && Training.transitionpercent == 0))
+                    if (animation == 45 || (animation > 79 && animation < 89) || (Training.active && Training.transitionpercent == 0)) //45 cast pose, 80-88 cutscene poses
                     {
                         shouldfadein = false;
                     }
@@ -324,7 +324,7 @@ namespace kitty
                     if (!enemies.Contains(enemycontrolling))
                     {
                         enemycontrolling = null;
-                        SetPlayerAnim((int)Anim.Fall);
+                        SetPlayerAnim(4);
                     }
                     // Returning here means none of the following per-frame logic runs for the
                     // player while possessing.
@@ -733,12 +733,12 @@ namespace kitty
                                 div = 1;
                             }
                             // Grounded kicks skip from frame 0 to frame 2.
-                            if (bokianimation[animation, shot] == 3 && (int)frame == 0 && onground && animation != (int)Anim.SBZSwordKickUp) //don't skip frame 1 for this kick
+                            if (bokianimation[animation, shot] == 3 && (int)frame == 0 && onground && animation != 21) //don't skip frame 1 for this kick
                             {
                                 frame += 2;
                             }
 
-                            if (animation == (int)Anim.ItuloSlide || animation == (int)Anim.ItuloSlideKickokay || animation == (int)Anim.ItuloSlideKicknot)
+                            if (animation == 18 || animation == 89 || animation == 19) //run starts
                             {
                                 if ((int)frame == 4)
                                 {
@@ -746,14 +746,14 @@ namespace kitty
                                 }
                             }
 
-                            if (animation == (int)Anim.Run || animation == (int)Anim.Runkick)
+                            if (animation == 1 || animation == 47)
                             {
                                 if (IsWeather(WeatherEffect.Wind))
                                 {
                                     anima *= 1.3f;
                                 }
                             }
-                            if (animation == (int)Anim.Run || animation == (int)Anim.Runkick)
+                            if (animation == 1 || animation == 47)
                             {
                                 if (Powerup(1))
                                 {
@@ -783,7 +783,7 @@ namespace kitty
                     #region walking sound stuff
                     if (this is Boki)
                     {
-                        if (animation == (int)Anim.ItuloSlide || animation == (int)Anim.ItuloSlideKickokay || animation == (int)Anim.ItuloSlideKicknot)
+                        if (animation == 18 || animation == 89 || animation == 19)
                         {
                             if ((int)frame == 5)
                             {
@@ -813,7 +813,7 @@ namespace kitty
                                 walksound = false;
                             }
                         }
-                        else if (animation == (int)Anim.FTSneaking && (int)frame % 3 == 0)
+                        else if (animation == 45 && (int)frame % 3 == 0)
                         {
                             if (!walksound)
                             {
@@ -825,7 +825,7 @@ namespace kitty
                         {
                             if ((int)frame == 4 || (int)frame == 14)
                             {
-                                if (animation == (int)Anim.Run)
+                                if (animation == 1)
                                 {
                                     if (!walksound)
                                     {
@@ -926,7 +926,7 @@ namespace kitty
                                 {
                                     if (bokianimation[animation, next] >= 0)
                                     {
-                                        if (animation == (int)Anim.Turn)
+                                        if (animation == 48) //jump squat
                                         {
                                             byte type = TerrainCheckSpecific(position + new Vector2(-camera, 4));
                                             JumpFromGroundEffect(this, type);
@@ -945,30 +945,30 @@ namespace kitty
 
                             if (this is Savant && frame >= savantanimation[animation, (int)SAC.length])
                             {
-                                if (animation == (int)Anim.Fall || ((animation == (int)Anim.Climb || animation == (int)Anim.Edgegrabbed) && (!Training.active && !victory)))
+                                if (animation == 4 || ((animation == 8 || animation == 9) && (!Training.active && !victory))) //kick end; victory pose
                                 {
-                                    SetPlayerAnim((int)Anim.SavantInair);
+                                    SetPlayerAnim(2);
                                 }
-                                else if (animation == (int)Anim.AbyssExplosion && graphicdirection != direction)
+                                else if (animation == 5 && graphicdirection != direction)
                                 {
                                     // This plays the animation backward, then switches to
                                     // reverseto once the frame goes below zero.
                                     reverseanim = true;
-                                    reverseto = (int)Anim.NAsagi;
+                                    reverseto = 2;
                                     graphicdirection = direction;
                                 }
-                                else if (animation == (int)Anim.AbyssSlashUp)
+                                else if (animation == 19)
                                 {
                                     reverseanim = true;
-                                    reverseto = (int)Anim.NAsagi;
+                                    reverseto = 2;
                                     // Halving animspeed makes the reverse playback run at half
                                     // speed.
                                     animspeed /= 2;
                                     frame--;
                                 }
-                                else if (animation == (int)Anim.AbyssBlinkup || animation == (int)Anim.AbyssBlinkdown)
+                                else if (animation == 17 || animation == 18)
                                 {
-                                    SetPlayerAnim((int)Anim.AbyssDash);
+                                    SetPlayerAnim(2);
                                 }
                                 else if ((int)savantanimation[animation, (int)SAC.next] == animation)
                                 {

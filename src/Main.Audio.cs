@@ -13,6 +13,7 @@ namespace kitty
 	{
 		// Music layers and ambient sounds.
 		public static SoundEffectInstance rainsound;
+		// Music layers of the current song; layer 0 plays at first.
 		public static float[] musicfadepercent = new float[] { 1f, 0f, 0f, 0f };
 		public static int musictype;
 		public static bool[] musicfade = new bool[4];

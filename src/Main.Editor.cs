@@ -26,6 +26,7 @@ namespace kitty
 		public Enemy currentlyselected;
 		public bool createland;
 		public List<Vector2> spawnpoints = new List<Vector2>();
+		// Option rows per edit type (Terrain, Enemies, Features, Weather, Info) between the title row and Grid/Save/Test/Exit.
 		public static int[] editoptionslength = new int[] { 5, 6, 6, 5, 5 };
 		public static int enemyselectmenu2;
 		public static int levelresizecursory;
@@ -52,6 +53,7 @@ namespace kitty
 		public int groundmode;
 		public static bool removingspikes;
 		public bool levelresizing;
+		// Editor grid steps; 1 is no grid.
 		public int[] gridsizepixels = new int[] { 1, 5, 10, 20, 40 };
 		public bool enemyselectmenuopen;
 		public static int levelresizingexit;
@@ -78,7 +80,7 @@ namespace kitty
 		public float infoalpha;
 		public static bool lockedenemies = false;
 		public static List<SpecialTile> specialobjectsbeforegrab;
-		public static int maxundos = 30;
+		public const int maxundos = 30;
 		public static string currenteditmenu = "";
 		public string[] groundmodestrings = new string[] { "Polygon", "Rectangle", "Freehand" };
 		public int[] visualoptionsoffset = new int[3];

@@ -67,7 +67,8 @@ namespace kitty
 		public static Effect transitionEffect;
 		public static Texture2D titlebackground;
 		public static Texture2D binary;
-		public static int maxbgpattern = 10;
+		// Background pattern cells: one row of the 10-cell-wide pattern grid.
+		public const int maxbgpattern = 10;
 		public float midgroundgraphicpercent;
 		public static Texture2D fontgraphicalt;
 		public static Texture2D dialoguebox;
@@ -81,8 +82,10 @@ namespace kitty
 		public static Texture2D charselect1;
 		public static Texture2D charselect2;
 		public static Texture2D[] bokigraphics2;
-		public static int numbgfx = 6;
-		public static int maxgroundtex = 9;
+		// Background effects bgfx1..N: the code sets bgeffect up to 5.
+		public const int numbgfx = 6;
+		// Ground textures ground1..N / groundtop1..N: the code indexes up to groundtexture[8].
+		public const int maxgroundtex = 9;
 		public Texture2D happyfunmedal;
 		public static Effect menuLightningEffect;
 		public static Effect healthBarEffect;
@@ -101,7 +104,8 @@ namespace kitty
 		public static Texture2D mggraphic;
 		public static Texture2D portalgfx;
 		public static Effect invincEffect;
-		public static bool[] groundtexunlock = Enumerable.Range(0, 9).Select(i => i == 0).ToArray();
+		// Ground textures the editor may pick; the first is always open.
+		public static bool[] groundtexunlock = Enumerable.Range(0, maxgroundtex).Select(i => i == 0).ToArray();
 		public static Effect distortEffect;
 		public static Effect portalEffect;
 		public RenderTarget2D pixeltrailtarget;
@@ -126,8 +130,10 @@ namespace kitty
 		public static Texture2D watergfx;
 		public static Effect enemyEffectNoRandom;
 		public static Texture2D lavagfx;
-		public static int numbokigraphics = 13;
-		public static int numsavantgraphics = 3;
+		// Player sheets player-a/-b1..N, 80 frames a sheet: the animation table reaches frame 1004.
+		public const int numbokigraphics = 13;
+		// Savant sheets savant-a/-b1..N: the animation table reaches frame 230.
+		public const int numsavantgraphics = 3;
 		public static Texture2D grid;
 		public static Texture2D groundcolormap;
 		public static Texture2D superrainbow;
@@ -138,7 +144,8 @@ namespace kitty
 		public static RenderTarget2D watertarget;
 		public static Texture2D fontgraphicrunes;
 		public static Texture2D[] groundtexturetop;
-		public static int numdistorttexture = 5;
+		// Distortion textures distort1..N: the code reads bgdistorttexture[4].
+		public const int numdistorttexture = 5;
 		public static Texture2D noise;
 		public static Texture2D loading;
 		public static Texture2D rainrainbow;
@@ -152,7 +159,8 @@ namespace kitty
 		public static Texture2D enemyparts;
 		public static Effect waterEffect;
 		public static Texture2D hpgraphics;
-		public static int numenemytexture = 45;
+		// Enemy sheets enemies1..N: at least 16 (enemies16 is loaded first); enemies read texture[44].
+		public const int numenemytexture = 45;
 		public static Texture2D groundcolormapchess;
 		public static Texture2D imgnew;
 		public static Texture2D spherecolors;
@@ -164,8 +172,8 @@ namespace kitty
 		public static DepthStencilBuffer finalbuffer;
 		public static int noiserandom;
 		public DepthStencilBuffer oldbuffer;
-		public static int[] groundanimspeeds = Enumerable.Repeat(2, 9).ToArray();
-		public static int[] groundanimspeedsslow = Enumerable.Repeat(1, 9).ToArray();
+		public static int[] groundanimspeeds = Enumerable.Repeat(2, maxgroundtex).ToArray();
+		public static int[] groundanimspeedsslow = Enumerable.Repeat(1, maxgroundtex).ToArray();
 		public static Texture2D background1;
 		public static Texture2D bigexplosion;
 		public Texture2D editbar;
@@ -173,8 +181,8 @@ namespace kitty
 		public Effect missionStartEffect;
 		public static RenderTarget2D rtarget2;
 		public static string[] effecttexturenames;
-		public static Vector3[] groundmincolor = Enumerable.Repeat(new Vector3(0.1f, 0.1f, 0.1f), 9).ToArray();
-		public static Vector3[] groundcolormult = Enumerable.Repeat(Vector3.One, 9).ToArray();
-		public static Vector3[] groundcoloradd = Enumerable.Repeat(Vector3.Zero, 9).ToArray();
+		public static Vector3[] groundmincolor = Enumerable.Repeat(new Vector3(0.1f, 0.1f, 0.1f), maxgroundtex).ToArray();
+		public static Vector3[] groundcolormult = Enumerable.Repeat(Vector3.One, maxgroundtex).ToArray();
+		public static Vector3[] groundcoloradd = Enumerable.Repeat(Vector3.Zero, maxgroundtex).ToArray();
 	}
 }

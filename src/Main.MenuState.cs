@@ -24,9 +24,11 @@ namespace kitty
 		public static float menudarken;
 		public static float titlefadepercent;
 		public static float menuframe2;
+		// Title size and place: 1 is full size at the corner spot.
 		public static float titlesize = 1f;
 		public static bool baremenu = false;
 		public static bool exitinggame;
+		// The shutdown cutscenes played last, oldest first.
 		public static string[] lastexits = new string[5];
 		public static SavantKick exitingsavantblip;
 		public static AppearEffect menueffect;
@@ -52,10 +54,12 @@ namespace kitty
 		public static int currenttitlebackground;
 		public static bool watchedplugmessage;
 		public static bool reloadtitleimage;
+		// Best wave needed for each further starting-weapon option.
 		public static long[] minimumwaveforoptions = new long[] { 0, 0, 11, 21, 31 };
 		public static float mousetrailpercent;
-		public static int cursortraillength = 10;
+		public const int cursortraillength = 10;
 		public static bool watchedpiracymessage;
+		// Key sequence of the secret in the endless menu.
 		public static Keys[] secret = new Keys[] { Keys.Up, Keys.Up, Keys.Down, Keys.Down, Keys.Left, Keys.Right, Keys.Left, Keys.Right, Keys.B, Keys.A };
 	}
 }

@@ -12,6 +12,7 @@ namespace kitty
 	public partial class Main : Game
 	{
 		// Mission menu, level lists and level packs.
+		// Mission menu grid: icons per row and rows per page, their size and spacing on the 800 x 600 screen.
 		public static int missionmenuperrow = 5;
 		public static List<MissionIcon> icons = new List<MissionIcon>();
 		public static int missionmenupercolumn = 4;
@@ -41,6 +42,7 @@ namespace kitty
 		public static int missionmenuwidth = 120;
 		public static string[] levelssavant;
 		public static bool taglocals;
+		// Index of the first Extra mission, found on first use (-1 until then).
 		public static int firstextramission = -1;
 		public static int numcustomlevels;
 		public static bool refreshing;

@@ -23,6 +23,7 @@ namespace kitty
 		public static TimeStepSetting timestep;
 		public static bool usenativeres;
 		public static int defaultresolution = 1;
+		// Windowed resolutions offered on the start screen; defaultresolution is 800 x 600.
 		public static int[] resolutionsx = new int[] { 640, 800, 1024, 1280, 1600 };
 		public static int[] resolutionsy = new int[] { 480, 600, 768, 960, 1200 };
 		public static int delaytofixresolutionoptionbug;

@@ -28,6 +28,7 @@ namespace kitty
 		public static int wavetimer;
 		public static int enemyspawndelay;
 		public static int numbertospawn;
+		// Midboss spawns of endless mode: type, subtype, first wave.
 		public static int[,] deltaspawns = new int[,] { { 23, 0, 0 } };
 		public static int[] typesspawned;
 		public static int[,] enemythreat = BuildEnemyTable(1);
@@ -37,6 +38,7 @@ namespace kitty
 		public static List<int> previousbosses = new List<int>();
 		public static int[,] minwave = BuildEnemyTable(3);
 		public static int lastenemies;
+		// Endless-mode spawn tables, indexed [type, subtype].
 		public static int[,] rarity = BuildEnemyTable(2);
 		public static float threatmod = 1f;
 		public static bool randomizationfinished;
@@ -55,6 +57,7 @@ namespace kitty
 		public static Keys[] numpads = new Keys[] { Keys.NumPad0, Keys.NumPad1, Keys.NumPad2, Keys.NumPad3, Keys.NumPad4, Keys.NumPad5, Keys.NumPad6, Keys.NumPad7, Keys.NumPad8, Keys.NumPad9 };
 		public static int enemyprocessradiusvert = 200;
 		public static int finalenemies;
+		// Every type/subtype pair of the named enemies, for the editor and debug spawner.
 		public static int[] enemytypes = BuildEnemyList(true);
 		public static int[,] enemyscores = BuildEnemyTable(5);
 	}

@@ -563,7 +563,7 @@ namespace kitty
                 }
 
                 if (this.frame % 5 == 0 && vol != 0)
-                    Sound.Play("explode", vol, -1 + (float)this.rand.NextDouble() * 0.5f, true, position);
+                    Sound.Play("explode", vol, -1 + (float)rand.NextDouble() * 0.5f, true, position);
 
                 // While the boss rises after a slam, a smoke column that widens over time hurts
                 // the player below it.

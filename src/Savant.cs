@@ -514,7 +514,7 @@ namespace kitty
                             moveDir.Y += 1;
                         // Gravity only pulls on the player in mission mode while a BurstKrijyl
                         // enemy is alive.
-                        if (gravity != Main.Gravity.None && gamemode == GameMode.Mission)
+                        if (gravity != 0 && gamemode == GameMode.Mission)
                         {
                             bool burstskrijlpresent = false;
                             for (int i = 0; i < enemies.Count(); i++)

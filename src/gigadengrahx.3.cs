@@ -845,18 +845,19 @@ namespace kitty
 
             public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
             {
-                // Shots that are not Bullshot do 0.375 of their damage while the player is on
-                // foot, so 10 damage becomes 3. Bullshot, or any shot while controlling an enemy,
-                // does 0.75, and a SpaceLaser among them does 0.5.
+                // Shots that are not enemy attacks (type -1, such as rams and flames) do 0.375
+                // of their damage while the player is on foot, so 10 damage becomes 3. An enemy
+                // attack, or any shot while controlling an enemy, does 0.75, and an eye laser
+                // (type -4) among them does 0.5.
                 float damagemult = 0.75f;
-                if (!shottype.Contains(Main.ShotType.Bullshot) && player.enemycontrolling == null)
+                if (!shottype.Contains(-1) && player.enemycontrolling == null)
                 {
                     damagemult /= 2;
                     hitintensity /= 2;
                 }
                 else 
                 {
-                    if (shottype.Contains(Main.ShotType.SpaceLaser))
+                    if (shottype.Contains(-4))
                     {
                         damagemult /= 1.5f;
                     }

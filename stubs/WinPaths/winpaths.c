@@ -1,8 +1,10 @@
-/* Stands in for Windows' path rules (and the MONO_IOMAP=all that Mono no longer has):
- * preloaded into mono (LD_PRELOAD), it catches the libc file calls of Mono's runtime,
- * libmono-native (System.Native) and libgdiplus, and turns every '\' of a path into '/'
+/* Stands in for Windows' path rules where MONO_IOMAP=all falls short in Mono 6.8 (System.Native calls):
+ * preloaded into mono (LD_PRELOAD), it catches the libc file calls that Mono's runtime,
+ * libmono-native (System.Native) and libgdiplus import (nm -D), and turns every '\' of a path into '/'
  * before passing it on, so the game's "\\levels\\" style paths work on Linux.
- * Build: make -C stubs/WinPaths   Use: LD_PRELOAD=$PWD/stubs/WinPaths/libwinpaths.so mono kitty.exe */
+ * Build: make -C stubs/WinPaths
+ * Use (with MONO_IOMAP=all, which makes Path.* treat '\' as a separator):
+ *   MONO_IOMAP=all LD_PRELOAD=$PWD/stubs/WinPaths/libwinpaths.so mono kitty.exe */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
@@ -34,10 +36,7 @@ static const char *fix(const char *p, char *buf)
 	ret name params { REAL(name); char buf[PATH_MAX]; path = fix(path, buf); return real args; }
 HOOK1(int, stat, (const char *path, struct stat *st), (path, st))
 HOOK1(int, lstat, (const char *path, struct stat *st), (path, st))
-HOOK1(int, stat64, (const char *path, struct stat64 *st), (path, st))
-HOOK1(int, lstat64, (const char *path, struct stat64 *st), (path, st))
 HOOK1(int, access, (const char *path, int mode), (path, mode))
-HOOK1(int, mkdir, (const char *path, mode_t mode), (path, mode))
 HOOK1(int, rmdir, (const char *path), (path))
 HOOK1(int, unlink, (const char *path), (path))
 HOOK1(int, chmod, (const char *path, mode_t mode), (path, mode))
@@ -48,14 +47,18 @@ HOOK1(DIR *, opendir, (const char *path), (path))
 HOOK1(char *, realpath, (const char *path, char *out), (path, out))
 HOOK1(ssize_t, readlink, (const char *path, char *out, size_t n), (path, out, n))
 HOOK1(FILE *, fopen, (const char *path, const char *mode), (path, mode))
-HOOK1(FILE *, fopen64, (const char *path, const char *mode), (path, mode))
-HOOK1(int, creat, (const char *path, mode_t mode), (path, mode))
-HOOK1(int, creat64, (const char *path, mode_t mode), (path, mode))
 
-/* the same, with a directory fd before the path */
-HOOK1(int, fstatat, (int fd, const char *path, struct stat *st, int fl), (fd, path, st, fl))
-HOOK1(int, fstatat64, (int fd, const char *path, struct stat64 *st, int fl), (fd, path, st, fl))
-HOOK1(int, utimensat, (int fd, const char *path, const struct timespec t[2], int fl), (fd, path, t, fl))
+/* Mono sees "a\\b" as one name, so Directory.CreateDirectory does not make "a" first: do it here */
+int mkdir(const char *path, mode_t mode)
+{
+	REAL(mkdir); char buf[PATH_MAX]; const char *p = fix(path, buf);
+	int r = real(p, mode);
+	if (r && errno == ENOENT && p == buf) {
+		for (char *s = buf + 1; (s = strchr(s, '/')) && s[1]; s++) { *s = 0; real(buf, mode); *s = '/'; }
+		r = real(buf, mode);
+	}
+	return r;
+}
 
 /* calls with two paths */
 #define HOOK2(name) \
@@ -65,12 +68,9 @@ HOOK2(link)
 HOOK2(symlink)
 
 /* open takes a mode only when it creates */
-#define MODE(flags) mode_t mode = 0; if (flags & (O_CREAT | O_TMPFILE)) { va_list ap; va_start(ap, flags); mode = va_arg(ap, mode_t); va_end(ap); }
-#define HOOKOPEN(name) \
-	int name(const char *path, int flags, ...) { REAL(name); char buf[PATH_MAX]; MODE(flags) return real(fix(path, buf), flags, mode); }
-#define HOOKOPENAT(name) \
-	int name(int fd, const char *path, int flags, ...) { REAL(name); char buf[PATH_MAX]; MODE(flags) return real(fd, fix(path, buf), flags, mode); }
-HOOKOPEN(open)
-HOOKOPEN(open64)
-HOOKOPENAT(openat)
-HOOKOPENAT(openat64)
+int open(const char *path, int flags, ...)
+{
+	REAL(open); char buf[PATH_MAX]; mode_t mode = 0;
+	if ((flags & O_CREAT) || (flags & O_TMPFILE) == O_TMPFILE) { va_list ap; va_start(ap, flags); mode = va_arg(ap, mode_t); va_end(ap); }
+	return real(fix(path, buf), flags, mode);
+}
