@@ -978,7 +978,7 @@ namespace kitty
                         {
                             if (Main.player.position.X != arikan.position.X)
                                 arikan.direction = Math.Sign(Main.player.position.X - arikan.position.X);
-                            arikan.SetAnimation((int)ArikanS.Animations.DownstabBack);
+                            arikan.SetAnimation(14); // the row ArikanS plays for its downward strike
                         }
 
                         delete = true;

@@ -41,7 +41,8 @@ namespace kitty
         public static string[] EnemyNames = new string[35] { "Win", "Inensi", "Caenops", "Churok", "Kykan", "Hixant", "Zoctohed", "Zoctorev", "Zerynex", "Greljant",
             "Sewchul", "Thoshiane", "Lakuno", "Perbeg", "Nokragn", "Pyphora", "ZoctonevEnd", "Rised", "Teegerd", "Tharnish", "Appaluse", "Yyhaxe", "Dreadnought", "Eadrarm",
             "FortressVirs", "GigaDengrahx", "FortressVirsCrystal", "GigaDengrahxCrystal", "Voskian", "Fuddleseek", "Clyff", "Ribuhl", "Kazaader", "Tasbeht", "Jibatec" };
-        public static string[,] EnemyNames2;
+        // Subtype names, [type, subtype]: the variant names the enemy database lists for each name.
+        public static string[,] EnemyNames2 = BuildEnemyNames2();
 
         public static List<Enemy> enemies = new List<Enemy>();
         public static List<EnemyShot> enemyshots = new List<EnemyShot>();

@@ -26,6 +26,27 @@ namespace kitty
 		}
 
 		/// <summary>
+		/// Three subtype names for each of EnemyNames: the variant names that the enemy database
+		/// lists under that name, in its order ("" where it lists fewer).
+		/// </summary>
+		static string[,] BuildEnemyNames2()
+		{
+			string[,] names = new string[EnemyNames.Length, 3];
+			for (int t = 0; t < EnemyNames.Length; t++)
+			{
+				List<string> subnames = new List<string>();
+				for (int i = 0; i < EnemyInfo.enemydatabase.GetLength(0); i++)
+				{
+					if (EnemyInfo.enemydatabase[i, 1] == EnemyNames[t] && !subnames.Contains(EnemyInfo.enemydatabase[i, 2]))
+						subnames.Add(EnemyInfo.enemydatabase[i, 2]);
+				}
+				for (int s = 0; s < 3; s++)
+					names[t, s] = s < subnames.Count ? subnames[s] : "";
+			}
+			return names;
+		}
+
+		/// <summary>
 		/// kind 1: threat of one enemy, 2: spawn weight (rarity), 3: first wave it may appear in,
 		/// 4: largest group spawned at once, 5: base score. Higher subtypes are stronger and come
 		/// later.

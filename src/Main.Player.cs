@@ -110,7 +110,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 		public int[] lastshotpress;
 		public float xmomentum;
 		public bool xmomentumdamage;
-		public int[] powerups;
+		public int[] powerups = new int[Items.numpowerups];
 		public int lookinguptime;
 		public int lookingdowntime;
 		public int standstilltime;

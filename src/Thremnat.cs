@@ -71,6 +71,18 @@ namespace kitty
             float xoscillate = 0;
             float yoscillate = 0;
 
+            /// <summary>
+            /// Animation tables indexed by animationnum: 0 stand, 1 start walking, 2 walk, 3 stop,
+            /// 4 raise the cannon, 5 aim, 6 fire, 7 lower the cannon (then a new walk starts), 8
+            /// death, 9 ground sword combo, 10 jump, 11 rising sword leap, 12 blade held, 13 blade
+            /// retract. Frame counts, ticks per frame, the animation that follows, and whether the
+            /// frontal shield is up (1). All four must keep the same length.
+            /// </summary>
+            static int[] maxanimframe = new int[] { 1, 2, 8, 2, 3, 1, 3, 3, 1, 12, 4, 8, 1, 5 };
+            static int[] animspeed = new int[] { 4, 4, 4, 4, 3, 4, 2, 3, 4, 2, 4, 2, 4, 3 };
+            static int[] nextanim = new int[] { 0, 2, 2, 0, 5, 5, 5, 0, 8, 0, 0, 12, 12, 0 };
+            static int[] animshield = new int[] { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0 };
+
 
             /// <summary>
             /// Type 1 becomes type 0 at version 2 or higher. Version 1 is folded into 0, so type 0
@@ -585,6 +597,117 @@ namespace kitty
                         new Particle(position, Vector2.Zero, 1, 0f, 15f, new Color(255, 0, 0, 100), Color.Black, 0, 100, 1);
                     }
                 }
+            }
+
+            /// <summary>
+            /// The Gunner's flight; Update leaves everything else to it. Until the blaster has
+            /// appeared (jetpackappeartime counts seconds up to 2) the robot stands where it
+            /// landed. Then it flies, bobbing around one spot and never turning round, and every
+            /// 150 to 249 frames charges and fires a laser along its facing, which pushes it back.
+            /// </summary>
+            void JetpackUpdate()
+            {
+                // Under the spike timer the normal Update path moves and finishes the robot.
+                if (spiketimer > 0)
+                {
+                    return;
+                }
+                // A spawner that sets direction chooses the facing.
+                if (direction != 0)
+                {
+                    traveldirection = direction;
+                }
+                if (jetpackappeartime < 2)
+                {
+                    jetpackappeartime += 1 / 60f;
+                }
+                if (!IsControlled())
+                {
+                    CollisionRadiusPlayer(position, 25, 5f, this);
+                }
+
+                if (jetpackmode == 0)
+                {
+                    speed = Vector2.Zero;
+                    if (jetpackappeartime >= 2)
+                    {
+                        jetpackmode = 1;
+                        animframe = 17;
+                        shoottimer = rand.Next(200, 300);
+                        xoscillate = (float)rand.NextDouble();
+                        yoscillate = (float)rand.NextDouble();
+                        Sound.Play("explode2", 0.5f, 1f, true, position);
+                    }
+                }
+                else
+                {
+                    // The phases are in turns. The speeds are cosines of them, so the robot swings
+                    // about 48 px sideways (300-frame period) and 29 px up and down (180 frames).
+                    xoscillate += 1 / 300f;
+                    yoscillate += 1 / 180f;
+                    speed = new Vector2((float)Math.Cos(xoscillate * MathHelper.TwoPi), (float)Math.Cos(yoscillate * MathHelper.TwoPi));
+                    // Thrust lifts it off any ground below.
+                    if (TerrainCheckCamera(position + new Vector2(0, 60)))
+                    {
+                        speed.Y = -2;
+                    }
+                    angle = (speed.X + knockback.X) * 0.08f * traveldirection;
+
+                    if (frame % 2 == 0)
+                    {
+                        CreateFlame(new Vector2(rand.Next(20, 80), 150) - new Vector2(242, 124), new Vector2(RandUnit() * 0.3f, 1), (float)rand.NextDouble() * 2 + 3, 1);
+                    }
+
+                    if (jetpackappeartime >= 2)
+                    {
+                        shoottimer--;
+                    }
+                    Vector2 forward = AngleToVector(angle) * new Vector2(traveldirection, 1);
+                    Vector2 muzzle = position + forward * 58;
+                    if (shoottimer == 40)
+                    {
+                        Sound.Play("charge", 1, -0.4f, true, position);
+                    }
+                    if (shoottimer < 40 && frame % 2 == 0)
+                    {
+                        Vector2 unitvector = AngleToVector(RandAngle());
+                        ParticleSp particle = new ParticleSp(ParticleSpType.Lightning);
+                        particle.position = muzzle;
+                        particle.position2 = muzzle + unitvector * 80;
+                        particle.speed2 = -unitvector * 4f;
+                        particle.customlasercolor = true;
+                        particle.colortarget = new Color(255, 100, 255);
+                        particle.deletetime = 1;
+                    }
+                    if (shoottimer <= 0)
+                    {
+                        new ReallyBigLaser(muzzle, forward * 8, this, true).isPlayerControlled = IsControlled();
+                        knockback = -forward * 6;
+                        shoottimer = rand.Next(150, 250);
+                    }
+                }
+
+                knockbackdecay = 0.03f;
+                position += knockback;
+                base.Update();
+            }
+
+            /// <summary>
+            /// One flame of the jetpack. offset is a point on the jetpack sprite measured from the
+            /// robot's centre, mirrored with the facing and turned with the tilt; direction is the
+            /// flame's direction on screen.
+            /// </summary>
+            void CreateFlame(Vector2 offset, Vector2 direction, float flamespeed, int layer)
+            {
+                offset.X *= traveldirection;
+                ParticleSp flame = new ParticleSp(ParticleSpType.Fire);
+                flame.position = position + RotateVectorAroundPoint(offset, Vector2.Zero, angle);
+                flame.speed = direction * flamespeed;
+                flame.angle = AngleTo(Vector2.Zero, flame.speed);
+                flame.scale = new Vector2((float)rand.NextDouble() + 0.5f);
+                flame.deletetime = rand.Next(10, 30);
+                flame.scaleadd = flame.scale / -flame.deletetime;
+                flame.layer = layer;
             }
         }
     }

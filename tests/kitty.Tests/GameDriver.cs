@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Threading;
+using Microsoft.Xna.Framework.Input;
+using kitty;
+using WinKeys = System.Windows.Forms.Keys;
+
+namespace kitty.Tests
+{
+	// Runs the game as Program.Main does, on its own thread, once per test run: the tests press keys
+	// in its window and read what the game keeps.
+	public static class GameDriver
+	{
+		public static Main Game;
+		public static string SavesFolder;
+		static Thread thread;
+		static Exception crash;
+		static DateTime started;
+
+		public static void Start()
+		{
+			if (thread != null)
+				return;
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+			started = DateTime.Now.AddSeconds(-1);
+			// A first run: the game's data folder (two folders above the program) starts empty.
+			string up = System.Windows.Forms.Application.StartupPath.TrimEnd('/', '\\');
+			for (int i = 0; i < 2; i++)
+				up = up.Substring(0, up.LastIndexOfAny(new[] { '/', '\\' }));
+			SavesFolder = Path.Combine(up, "Saves");
+			if (Directory.Exists(SavesFolder))
+				Directory.Delete(SavesFolder, true);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+			{
+				Game.Exit();
+				thread.Join(10000);
+			};
+			thread = new Thread(() =>
+			{
+				try
+				{
+					using (Main game = new Main())
+					{
+						Game = game;
+						game.Run();
+					}
+				}
+				catch (Exception e)
+				{
+					crash = e;
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.IsBackground = true;
+			thread.Start();
+			WaitUntil(() => Game != null && Game.IsActive, 60);
+			Frames(10);
+		}
+
+		// Presses a key for a few frames, then lets go and waits a few frames.
+		public static void Press(WinKeys key, int frames = 3)
+		{
+			Keyboard.SetKey(key, true);
+			Frames(frames);
+			Keyboard.SetKey(key, false);
+			Frames(frames);
+		}
+
+		public static void Frames(int n)
+		{
+			Thread.Sleep(n * 17 + 5);
+		}
+
+		public static void WaitUntil(Func<bool> condition, double seconds)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!condition())
+			{
+				if (crash != null)
+					throw new Exception("The game stopped", crash);
+				string log = Main.datapath == null ? null : Main.datapath + "errorlog.txt";
+				if (log != null && File.Exists(log) && File.GetLastWriteTime(log) > started)
+				{
+					Thread.Sleep(500);
+					throw new Exception("The game failed: " + File.ReadAllText(log));
+				}
+				if (DateTime.Now > end)
+					throw new TimeoutException("Timed out; mode " + Main.gamemode + ", next " + Main.nextmode);
+				Thread.Sleep(20);
+			}
+		}
+	}
+}
