@@ -14,7 +14,7 @@ namespace kitty
 			// Set by the shooter: whether the shot blows up, whether it plays sounds, and the
 			// offset and count of the follow-up explosions it chains.
 			public bool explode;
-			public bool sound;
+			public bool sound = true;
 			public Vector2 chainoffset;
 			public int chainexplosions;
 			public int frame;
@@ -28,6 +28,8 @@ namespace kitty
 				this.owner = owner;
 				this.sizemult = sizemult;
 				this.type = type;
+				// Dropped and lobbed bombs fall under gravity.
+				this.acceleration = new Vector2(0f, 0.15f);
 				base.Init();
 			}
 

@@ -215,7 +215,7 @@ namespace kitty
             // 0..1 lerp weight.
             if (hpwobble < 0)
                 hpwobble = 0;
-            // Assigned each update and not read anywhere in this file.
+            // A random phase for the health bar's shake in DrawNormal.
             shaketimer = rand.Next(0, 10000);
             // About a third of the frames, once the previous split has lasted two updates, pick a
             // new row where flickering digits are cut. One half shifts sideways by -1, 0 or 1
@@ -283,6 +283,107 @@ namespace kitty
             else
             {
                 DrawBasic(spriteBatch, font, input, inweaponmenu);
+            }
+        }
+        /// <summary>
+        /// Layouts 0 to 3 (displaytypeoverride, when set, stands in for displaytype). The three
+        /// weapon slots sit on a ring turned by rotation, the current one at the front, each with
+        /// its ammo and name. Layouts 0 and 2 add the health bar with its number, the air or fuel
+        /// left, the combo name and the switch keys; 2 puts the health bar above the slots. 1
+        /// shows only the slots, and 3 lines them up in a row.
+        /// </summary>
+        public void DrawNormal(SpriteBatch spriteBatch, Font font, Input input, bool inweaponmenu)
+        {
+            int type = displaytypeoverride >= 0 ? displaytypeoverride : displaytype;
+            bool full = type == 0 || type == 2;
+            scaleresolution = 0.5f;
+            float s = scale * scaleresolution;
+            int[] storeweapons = new int[] { };
+            // As in DrawBasic, the random-weapon effect shows its weapons only while drawing.
+            if (Main.player.weaponrandomtime > 0)
+            {
+                storeweapons = (int[])Main.player.weapon.Clone();
+                Main.player.weapon = Main.player.weaponrandom;
+            }
+            float rotation2 = MathHelper.ToRadians(-90);
+            float barper = 1;
+            if (Main.player.enemycontrolling != null || Main.CutsceneMaster is Main.ArikanD)
+                barper = .2f;
+            if (Cheats.Active(Cheat.Jump))
+                barper = 0;
+            Vector2 slots = position + new Vector2(60, type == 2 ? 140 : 50) * s;
+            // The back slots are drawn first so the front one covers them.
+            for (int k = 0; k < 3; k++)
+            {
+                int i = (rotationround + 1 + k) % 3;
+                float angle = (i - rotation) * MathHelper.TwoPi / 3;
+                float depth = (float)Math.Cos(angle);
+                Vector2 pos = slots + new Vector2(0, (1 - depth) * 40) * s + new Vector2((float)Math.Sin(angle) * 120, 0) * s;
+                if (type == 3)
+                    pos = slots + new Vector2(i * 300, 0) * s;
+                float slotscale = type == 3 ? s : s * (0.75f + 0.25f * depth);
+                float alpha = barper * (type == 3 || i == Main.player.currentweapon ? 1 : 0.6f);
+                int weapon = Main.player.weapon[i];
+                int ammo = 256 * Main.player.ammo[i] / Main.maxammo;
+                spriteBatch.Draw(graphic, pos, new Rectangle(384, 256, 32, 256), new Color(1, 1, 1, alpha), rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                Color color = new Color(GetBarColor(weapon), alpha);
+                Color color2 = new Color(GetBarColor2(weapon), alpha);
+                spriteBatch.Draw(graphic, pos, new Rectangle(384, 0, 32, ammo), color, rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                spriteBatch.Draw(graphic, pos, new Rectangle(GetBarX(weapon), GetBarY(weapon) - 256, 32, ammo), color2, rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                if (weapon >= 0)
+                {
+                    font.UseAltFont(4);
+                    font.DrawStringCenterOneFrameShadow(Main.GetWeaponNameOnBar(weapon, Main.player.weaponmod[i]), pos + new Vector2(128, -32) * slotscale, new Color(1f, 1f, 1f, alpha), new Color(0f, 0f, 0f, alpha), (int)(33 * slotscale), (int)(30 * slotscale), 1, 1);
+                    font.UseAltFont(0);
+                }
+                if (DoesWeaponCombine(i) && full)
+                {
+                    spriteBatch.Draw(graphic, pos, new Rectangle(288, 225, 32, 32), new Color(1, 1, 1, alpha * (0.5f + 0.5f * (float)Math.Sin(flashtimer * Math.PI * 4))), rotation2, new Vector2(0, -320), slotscale, SpriteEffects.None, 0);
+                }
+                DrawNumberBasic(pos + new Vector2(288, -16) * slotscale, (int)Math.Ceiling(Main.player.ammo[i] * 100.0 / Main.maxammo), spriteBatch, false, alpha);
+            }
+            if (full)
+            {
+                int hitpoints = GetHitpoints();
+                // While refilling, the bar and number rise with the wobble, as in DrawBasic.
+                if (hitpoints > barhitpoints)
+                    hitpoints = (int)MathHelper.Lerp(hitpoints, barhitpoints, hpwobble);
+                if (!Main.player.alive)
+                    hitpoints = 0;
+                Vector2 hpos = position + new Vector2(60, type == 2 ? 50 : 330) * s + new Vector2((float)Math.Sin(shaketimer) * hpshake * 5, 0);
+                int barhp = (int)(512 * Math.Min((float)hitpoints / GetMaxHitpoints(), 1));
+                int trail = (int)(512 * Math.Min(barhitpoints / GetMaxHitpoints(), 1));
+                spriteBatch.Draw(graphic2, hpos, new Rectangle(0, 64, 512, 64), Color.White, 0, Vector2.Zero, s, SpriteEffects.None, 0);
+                if (trail > barhp)
+                    spriteBatch.Draw(graphic2, hpos + new Vector2(barhp, 0) * s, new Rectangle(barhp, 0, trail - barhp, 64), new Color(255, 255, 255, 128), 0, Vector2.Zero, s, SpriteEffects.None, 0);
+                Color barcolor = Main.player is Main.Savant ? new Color(255, 100, 255) : new Color(255, 10, 10);
+                if ((Main.player.Powerup(4) || Cheats.Active(Cheat.Invincible)) && animtimer % 4 < 2)
+                    barcolor = new Color(10, 255, 255);
+                spriteBatch.Draw(graphic2, hpos, new Rectangle(0, 0, barhp, 64), barcolor, 0, Vector2.Zero, s, SpriteEffects.None, 0);
+                DrawNumberBasic(0, (int)((hpos.Y - position.Y) / s), hitpoints, spriteBatch, hitpoints == 1);
+
+                float airpercent = -1;
+                if (Main.player.airdisplaytime > 0 && Main.player.enemycontrolling == null)
+                    airpercent = Main.player.airpercent;
+                if (Main.player.enemycontrolling is Main.Dengrahx)
+                    airpercent = (Main.player.enemycontrolling as Main.Dengrahx).fuel;
+                if (Main.player.enemycontrolling is Main.GigaDengrahx)
+                    airpercent = (Main.player.enemycontrolling as Main.GigaDengrahx).fuel;
+                if (airpercent >= 0)
+                {
+                    Color aircolor = animtimer % 4 < 2 && airpercent < .25f ? Color.Red : Color.Aqua;
+                    spriteBatch.Draw(graphic2, hpos + new Vector2(0, 70) * s, new Rectangle(0, 128, (int)(512 * airpercent), 32), aircolor, 0, Vector2.Zero, s, SpriteEffects.None, 0);
+                }
+                if (!string.IsNullOrEmpty(Main.player.comboweaponname))
+                    font.DrawStringOneFrameShadow(Main.player.comboweaponname, hpos + new Vector2(0, 110) * s, Color.White, Color.Black, (int)(40 * s), (int)(40 * s), 1, 1);
+                if (!inweaponmenu)
+                {
+                    font.DrawStringOneFrameShadow(input.GetKeyName("Switch L") + " / " + input.GetKeyName("Switch R"), slots + new Vector2(-40, 200) * s, new Color(1f, 1f, 1f, barper), new Color(0f, 0f, 0f, barper), (int)(30 * s), (int)(30 * s), 1, 1);
+                }
+            }
+            if (Main.player.weaponrandomtime > 0)
+            {
+                Main.player.weapon = storeweapons;
             }
         }
         public void DrawBasic(SpriteBatch spriteBatch, Font font, Input input, bool inweaponmenu)
