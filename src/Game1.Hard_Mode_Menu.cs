@@ -69,7 +69,7 @@ namespace kitty
         public static List<string> hardoptions = new List<string>();
 
         
-        public static Background bg;
+        public static Background bg = new Background();
         public static Background normalbg;
         public static Background hardbg;
         public static bool customhardbg = false; //if true, background gets saved over.

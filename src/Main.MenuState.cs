@@ -51,7 +51,8 @@ namespace kitty
 		public static int exitgameframe;
 		public static int characterselectframe;
 		public static int secretnum;
-		public static int currenttitlebackground;
+		// No title image is loaded at first, so the first LoadTitleImage loads one.
+		public static int currenttitlebackground = -1;
 		public static bool watchedplugmessage;
 		public static bool reloadtitleimage;
 		// Best wave needed for each further starting-weapon option.

@@ -3,7 +3,11 @@ using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using kitty;
+using Xunit;
 using WinKeys = System.Windows.Forms.Keys;
+
+// One game runs for the whole test run, so the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace kitty.Tests
 {
@@ -17,6 +21,8 @@ namespace kitty.Tests
 		static Exception crash;
 		static DateTime started;
 
+		// Starts the game on a first run (no save), picks "Start Windowed" on the start screen and
+		// waits for the first mode.
 		public static void Start()
 		{
 			if (thread != null)
@@ -30,11 +36,6 @@ namespace kitty.Tests
 			SavesFolder = Path.Combine(up, "Saves");
 			if (Directory.Exists(SavesFolder))
 				Directory.Delete(SavesFolder, true);
-			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
-			{
-				Game.Exit();
-				thread.Join(10000);
-			};
 			thread = new Thread(() =>
 			{
 				try
@@ -53,8 +54,41 @@ namespace kitty.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
 			thread.Start();
+			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+			{
+				Game.Exit();
+				thread.Join(10000);
+			};
 			WaitUntil(() => Game != null && Game.IsActive, 60);
 			Frames(10);
+			Press(WinKeys.Enter);
+			WaitUntil(() => Startscreen.done, 60);
+			WaitUntil(() => Main.gamemode != Main.GameMode.Startup && Main.gamemode != Main.GameMode.Blank, 60);
+		}
+
+		// Runs an action on the game's thread, between two frames.
+		public static void OnGameThread(Action action)
+		{
+			Exception error = null;
+			Game.Window.Invoke(() =>
+			{
+				try { action(); }
+				catch (Exception e) { error = e; }
+			});
+			if (error != null)
+				throw new Exception("On the game thread", error);
+		}
+
+		// Goes back to the main menu, as leaving a screen does, and waits until it is up.
+		public static void ToMainMenu()
+		{
+			Start();
+			if (Main.gamemode != Main.GameMode.MainMenu)
+			{
+				OnGameThread(() => Main.nextmode = Main.GameMode.MainMenu);
+				WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.nextmode == Main.GameMode.MainMenu, 60);
+			}
+			Frames(20);
 		}
 
 		// Presses a key for a few frames, then lets go and waits a few frames.
