@@ -55,7 +55,7 @@ namespace kitty
 
         public static bool settinghardbg = false;
 
-        public static int maxammo = 0;
+        public static int maxammo = 1000;
 
         public static Timer endlesstimer = new Timer(new int[] { 0, 1, 0, 0, 4, 0 });
         public WeatherEffect[] weathersinmissionhard = { WeatherEffect.None, WeatherEffect.Blizzard, WeatherEffect.Rain, WeatherEffect.Wind, WeatherEffect.Storm, WeatherEffect.Shinyweather, WeatherEffect.HarderStill, WeatherEffect.Melee, WeatherEffect.SlidingBlocks, WeatherEffect.Warmwind, WeatherEffect.HarderMove, WeatherEffect.BlurryVision, WeatherEffect.Upsidedown, WeatherEffect.HarderLowGravity, WeatherEffect.GhostBusters, WeatherEffect.EnemyProjectileEnforcer, WeatherEffect.SuperSlow, WeatherEffect.SloCom, WeatherEffect.DestructiveBunnies, WeatherEffect.BeMyValentine };

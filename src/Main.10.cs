@@ -672,12 +672,12 @@ namespace kitty
                     descstring2 = "";
                     Sound.Play("unpause");
 
+                    bool incheatsb4 = newincheats;
                     newincheats = false;
 
                     saveload.Save(input);
                     UpdateGraphicModifiers();
 
-                    bool incheatsb4 = newincheats;
                     newincheats = Cheats.CheckForUnlocks(false);
 
                     if (incheatsb4 && !newincheats)

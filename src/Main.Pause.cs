@@ -14,8 +14,8 @@ namespace kitty
 		// Pause menu state.
 		public PauseMenu pause;
 		public static float pausepercent;
-		public static string descstring1;
-		public static string descstring2;
+		public static string descstring1 = "";
+		public static string descstring2 = "";
 		public static bool paused;
 		public static float pausepercent2;
 		public static float scrollarrowframe;
@@ -26,8 +26,8 @@ namespace kitty
 		public static float scrollarrowltarget;
 		public static Help help = new Help();
 		public static int pausetimer;
-		public static string descstring2b;
-		public static string descstring1b;
+		public static string descstring2b = "";
+		public static string descstring1b = "";
 		public static bool pausetransition;
 	}
 }

@@ -46,7 +46,7 @@ namespace kitty
             int dot = 0;
             for (int i = 0; i < this.replayname.Length; i++)
             {
-                if (this.replayname[i] == '\\')
+                if (this.replayname[i] == '\\' || this.replayname[i] == '/')
                 {
                     firstslash = i;
                 }
@@ -57,9 +57,9 @@ namespace kitty
             }
             if (firstslash > 0 && dot > 0)
             {
-                // Keeps only the text between the last backslash and the last dot. Example:
+                // Keeps only the text between the last separator (\ or /) and the last dot. Example:
                 // "replays\run.rpl" gives slash 7, dot 11, so Substring(8, 3) is "run". A name
-                // with no backslash, or one at index 0, is kept whole.
+                // with no separator, or one only at index 0, is kept whole.
                 this.replayname = this.replayname.Substring(firstslash + 1, dot - firstslash - 1);
             }
             this.isAuto = IsAuto;

@@ -132,7 +132,7 @@ namespace kitty
 				{
 					// Substring(Length - 13) and (Length - 14) assume a full path; a name shorter
 					// than 14 characters would throw.
-					if(replaynames[i].Substring(replaynames[i].Length - 13) == j + ".replaykitty" && replaynames[i].Substring(replaynames[i].Length - 14, 1) == "\\")
+					if(replaynames[i].Substring(replaynames[i].Length - 13) == j + ".replaykitty" && (replaynames[i].Substring(replaynames[i].Length - 14, 1) == "\\" || replaynames[i].Substring(replaynames[i].Length - 14, 1) == "/"))
 					{
 						numautoreplays ++;
 						flag = true;

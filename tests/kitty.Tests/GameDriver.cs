@@ -17,6 +17,8 @@ namespace kitty.Tests
 	{
 		public static Main Game;
 		public static string SavesFolder;
+		// The mode the game went into from the start screen.
+		public static Main.GameMode FirstMode;
 		static Thread thread;
 		static Exception crash;
 		static DateTime started;
@@ -64,6 +66,7 @@ namespace kitty.Tests
 			Press(WinKeys.Enter);
 			WaitUntil(() => Startscreen.done, 60);
 			WaitUntil(() => Main.gamemode != Main.GameMode.Startup && Main.gamemode != Main.GameMode.Blank, 60);
+			FirstMode = Main.gamemode;
 		}
 
 		// Runs an action on the game's thread, between two frames.

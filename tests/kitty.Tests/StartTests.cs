@@ -9,7 +9,7 @@ namespace kitty.Tests
 		public void FirstRunGoesFromTheStartScreenIntoTraining()
 		{
 			GameDriver.Start();
-			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Training || Main.training, 30);
+			Assert.Equal(Main.GameMode.Training, GameDriver.FirstMode);
 		}
 
 		[Fact]
