@@ -132,16 +132,13 @@ namespace Microsoft.Xna.Framework.Input
 		private static readonly HashSet<Keys> pressedSinceFrame = new HashSet<Keys>();
 		private static readonly HashSet<Keys> tappedThisFrame = new HashSet<Keys>();
 
+		// The keys as they stood when the frame began: every read in one frame sees the same keys.
+		private static KeyboardState frameState = new KeyboardState(new Keys[0]);
+
 		public static KeyboardState GetState()
 		{
 			lock (down)
-			{
-				HashSet<Keys> keys = new HashSet<Keys>(down);
-				keys.UnionWith(tappedThisFrame);
-				Keys[] array = new Keys[keys.Count];
-				keys.CopyTo(array);
-				return new KeyboardState(array);
-			}
+				return frameState;
 		}
 		public static KeyboardState GetState(PlayerIndex playerIndex) { return GetState(); }
 
@@ -153,6 +150,11 @@ namespace Microsoft.Xna.Framework.Input
 				tappedThisFrame.Clear();
 				tappedThisFrame.UnionWith(pressedSinceFrame);
 				pressedSinceFrame.Clear();
+				HashSet<Keys> keys = new HashSet<Keys>(down);
+				keys.UnionWith(tappedThisFrame);
+				Keys[] array = new Keys[keys.Count];
+				keys.CopyTo(array);
+				frameState = new KeyboardState(array);
 			}
 		}
 
@@ -188,6 +190,7 @@ namespace Microsoft.Xna.Framework.Input
 				down.Clear();
 				pressedSinceFrame.Clear();
 				tappedThisFrame.Clear();
+				frameState = new KeyboardState(new Keys[0]);
 			}
 		}
 	}
