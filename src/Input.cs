@@ -2126,6 +2126,8 @@ namespace kitty
                 savanttrailcolor = (SavantTrailColor)replayinitializationdata.savanttrailcolor;
                 Main.Gehligrukai.SetTransformChance(replayinitializationdata.unlockedExtras);
                 Main.numtimesdied = replayinitializationdata.numtimesdied;
+                Main.cheatsbackup = Cheats.enabled;
+                Cheats.enabled = replayinitializationdata.cheats;
                 if (Main.nextmode == Main.GameMode.Endless)
                 {
                     Main.Enemy.Randomized = replayinitializationdata.enemyrandomized;

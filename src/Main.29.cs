@@ -22,6 +22,7 @@ namespace kitty
             {
                 input = inputbackup;
                 inputbackup = null;
+                Cheats.enabled = cheatsbackup;
             }
 
             Sound.DeleteAll();

@@ -22,9 +22,11 @@ namespace kitty
         public int missionmenucursorx, missionmenucursory;
         public static int missionmenupage; //Page 0 is the level select, each other page is one with the next 10 missions. Page equal to missionmenunumbuiltinpages is custom levels, page missionmenunumbuiltinpages+1 is extralevels.
         public static int missionmenunumbuiltinpages = 5; //There are missionmenunumbuiltinpages+1 pages that are not the level select.
-        public string[] missionmenuoptions = { "Read story", "Read hints", "Play contest level", "Play best replay", "Compare to your replay", "Multi-colony controls", "Restart character's level", "Main Menu" }; //The first two are in regular programs, unless the mission is custom.
-        public string[] missionmenuoptionscopyable = { "Check replay", "Copy level", "Leave level" };
-        public string[] missionmenuoptionscustom = { "Check replay", "Leave level" };
+        // The level start choices, one label per cursor position: 2 is Back for levels that can't
+        // be copied, and Copy (built-in) or Edit (custom) for those that can, with Back at 3.
+        public string[] missionmenuoptions = { "Normal", "Hard", "Back" };
+        public string[] missionmenuoptionscopyable = { "Normal", "Hard", "Copy", "Back" };
+        public string[] missionmenuoptionscustom = { "Normal", "Hard", "Edit", "Back" };
         public string[] missionmenuoptionsmarathon = { "Start marathon!", "Start marathon!*", "Load a marathon", "Currently not available", "Main menu" }; //The asterisk signifies Hard Mode.
         public string[] missionmenuoptionsmarathon2 = { "Yes", "No", "Cancel" };
 

@@ -247,6 +247,7 @@ namespace kitty
                         } else {
                                 // A replaced input source is swapped back in once the freeze ends.
                                 if (inputbackup != null) {
+                                        if (input.isReplay) Cheats.enabled = cheatsbackup;
                                         input = inputbackup;
                                         inputbackup = null;
                                 }

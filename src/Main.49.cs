@@ -38,11 +38,31 @@ namespace kitty
         public static int damagethisround = 0;
         public static Texture2D crusher;
 
-        public static string[] EnemyNames = new string[35] { "Win", "Inensi", "Caenops", "Churok", "Kykan", "Hixant", "Zoctohed", "Zoctorev", "Zerynex", "Greljant",
-            "Sewchul", "Thoshiane", "Lakuno", "Perbeg", "Nokragn", "Pyphora", "ZoctonevEnd", "Rised", "Teegerd", "Tharnish", "Appaluse", "Yyhaxe", "Dreadnought", "Eadrarm",
-            "FortressVirs", "GigaDengrahx", "FortressVirsCrystal", "GigaDengrahxCrystal", "Voskian", "Fuddleseek", "Clyff", "Ribuhl", "Kazaader", "Tasbeht", "Jibatec" };
-        // Subtype names, [type, subtype]: the variant names the enemy database lists for each name.
-        public static string[,] EnemyNames2 = BuildEnemyNames2();
+        // Indexed by the enemy type number that SpawnAuto takes; 12 and 43 have no enemy of their own
+        // and spawn a Disaro. The names are spelled as the enemy database lists them.
+        public static string[] EnemyNames = new string[66] { "Exchikke", "Exchikke", "Waihnt", "Leethee", "Gomotra", "Gehligrukai", "Dayelo", "Dayelo", "Dayelo", "Yolomo",
+            "Yinimro", "Hoagall", "Disaro", "Uwk", "Inensi", "Leethee", "Exchikke", "Disaro", "Pirhibyt", "Penguin",
+            "Thremnat", "Desouck", "Vopila", "Hixant", "Krijyl", "Tasbeht", "Magna Exchikke", "Konthet", "Maszylg", "Virs",
+            "Gertar", "Indmai", "Zerynex", "Arikan", "Krijyl", "Konsoob", "Kumalo", "Exgal", "Ulsev", "Lexem",
+            "Pokkaf", "Dengrahx", "Exchikkalibur", "Disaro", "Virs", "Nabbel", "Dengrahx", "Nebwaht", "Orzinav", "Yolomacho",
+            "Philyk", "Fwaffen", "Vaerzet", "Perbeg", "Greljant", "Kazaader", "Exchikke", "Gehligrukai", "Inkoyo", "Pyphora",
+            "Eadrarm", "Krijyl", "Aekros", "Terebryll", "Ghemzaw", "Desibon" };
+        // Variant names, [type, enemytype % 3], as the enemy database and descriptions list them.
+        public static string[,] EnemyNames2 = new string[66, 3] {
+            { "Drone", "Shadow", "Exalted" }, { "Slave", "Elemental", "Exploder" }, { "Bouncy", "Meanie", "" }, { "Blue Diamond", "Wire Spinner", "Mirror Diamond" }, { "Pinwheel", "Golden", "" },
+            { "Guardian", "Valkyrie", "Fallen" }, { "3-Arms", "1-Arm", "" }, { "5-Arms", "", "" }, { "7-Arms", "", "" }, { "Heat", "Frigid", "" },
+            { "Gear", "Paradox", "" }, { "Grinning", "Rabbit", "Battery" }, { "", "", "" }, { "", "", "" }, { "Scaler", "Flier", "" },
+            { "Laser", "", "" }, { "Elemental Fire", "Elemental Water", "Elemental Wind" }, { "Charge", "Supercharge", "" }, { "", "", "" }, { "", "", "" },
+            { "Soldier", "", "Gunner" }, { "", "", "" }, { "", "", "" }, { "Tuner", "Overclock", "" }, { "Dynamo", "", "" },
+            { "Bullseye", "Infinity", "Sign" }, { "", "", "" }, { "Observer", "Satellite", "" }, { "Obliterator", "", "" }, { "Sun", "", "" },
+            { "Boom", "Thorn", "" }, { "Blast", "Volt", "" }, { "", "", "" }, { "Blade", "Drill", "" }, { "Burst", "", "" },
+            { "", "", "" }, { "", "", "" }, { "", "", "" }, { "", "", "" }, { "", "", "" },
+            { "", "", "" }, { "", "", "" }, { "", "", "" }, { "", "", "" }, { "Fortress", "", "" },
+            { "", "", "" }, { "Giga", "", "" }, { "", "Docile", "" }, { "Seeker", "Harvester", "" }, { "", "", "" },
+            { "", "", "" }, { "", "", "" }, { "Symbiotic", "", "" }, { "Barrier", "Quarantine", "Shock" }, { "", "", "" },
+            { "", "", "" }, { "Jumbo", "", "" }, { "Throne", "", "" }, { "", "", "" }, { "", "", "" },
+            { "", "", "" }, { "Ancient", "", "" }, { "", "", "" }, { "", "", "" }, { "", "", "" },
+            { "", "", "" } };
 
         public static List<Enemy> enemies = new List<Enemy>();
         public static List<EnemyShot> enemyshots = new List<EnemyShot>();
@@ -1044,7 +1064,7 @@ namespace kitty
             return pops;
         }
         /// <summary>
-        /// enemytype indexes EnemyNames, which has 35 entries, and together with enemysubtype
+        /// enemytype indexes EnemyNames, which has 66 entries, and together with enemysubtype
         /// indexes EnemyNames2. Values out of range throw.
         /// </summary>
         public static bool EnemyIsFlying(int enemytype, int enemysubtype)

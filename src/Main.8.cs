@@ -351,6 +351,7 @@ namespace kitty
             if (input.isReplay)
             {
                 input = inputbackup;
+                Cheats.enabled = cheatsbackup;
             }
             Cutscene.ClearDialogue();
             SoundTest.soundlocked = false;

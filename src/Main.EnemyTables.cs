@@ -7,43 +7,20 @@ namespace kitty
 {
 	public partial class Main : Game
 	{
-		// Enemy tables indexed [type, subtype], three subtypes per type. The editor and debug
-		// lists cover the 35 named types (EnemyNames).
-		const int numenemynames = 35;
-		// SpawnAuto knows enemy types 0 to 65.
+		// Enemy tables indexed [type, subtype], three subtypes per type. SpawnAuto knows enemy
+		// types 0 to 65, one for each of EnemyNames.
 		const int numenemytabletypes = 66;
 
 		/// <summary>
-		/// Every type/subtype pair of the named enemy types, in type order: the list the editor and
+		/// Every type/subtype pair of the enemy types, in type order: the list the editor and
 		/// the debug spawner step through. types selects the type column, otherwise the subtype.
 		/// </summary>
 		static int[] BuildEnemyList(bool types)
 		{
-			int[] list = new int[numenemynames * 3];
+			int[] list = new int[numenemytabletypes * 3];
 			for (int i = 0; i < list.Length; i++)
 				list[i] = types ? i / 3 : i % 3;
 			return list;
-		}
-
-		/// <summary>
-		/// Three subtype names for each of EnemyNames: the variant names that the enemy database
-		/// lists under that name, in its order ("" where it lists fewer).
-		/// </summary>
-		static string[,] BuildEnemyNames2()
-		{
-			string[,] names = new string[EnemyNames.Length, 3];
-			for (int t = 0; t < EnemyNames.Length; t++)
-			{
-				List<string> subnames = new List<string>();
-				for (int i = 0; i < EnemyInfo.enemydatabase.GetLength(0); i++)
-				{
-					if (EnemyInfo.enemydatabase[i, 1] == EnemyNames[t] && !subnames.Contains(EnemyInfo.enemydatabase[i, 2]))
-						subnames.Add(EnemyInfo.enemydatabase[i, 2]);
-				}
-				for (int s = 0; s < 3; s++)
-					names[t, s] = s < subnames.Count ? subnames[s] : "";
-			}
-			return names;
 		}
 
 		/// <summary>

@@ -62,6 +62,8 @@ namespace kitty
         {
             if (isnewlevel && !onlyBG)
             {
+                // The background MissionInit randomized is the new level's normal one.
+                normalbg = bg;
                 return true;
             }
             string path = LevelTextFilePath(textfilepath);

@@ -22,6 +22,8 @@ namespace kitty
 		public static float transitionalpha;
 		public static bool inEnemyCutscene;
 		public static Input inputbackup;
+		// The player's own cheats while a replay plays with the ones it recorded.
+		public static bool[] cheatsbackup;
 		public static string levelname = "";
 		public int frame;
 		public static int deadtimer;

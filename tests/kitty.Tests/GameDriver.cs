@@ -92,6 +92,12 @@ namespace kitty.Tests
 				WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.nextmode == Main.GameMode.MainMenu, 60);
 			}
 			Frames(20);
+			// The top menu, as a user reaches it with Back from a submenu.
+			if (Main.menunum != 0)
+			{
+				OnGameThread(() => Game.InitMenuNum(0, false));
+				Frames(20);
+			}
 		}
 
 		// Presses a key for a few frames, then lets go and waits a few frames.
