@@ -2126,6 +2126,7 @@ namespace kitty
                 savanttrailcolor = (SavantTrailColor)replayinitializationdata.savanttrailcolor;
                 Main.Gehligrukai.SetTransformChance(replayinitializationdata.unlockedExtras);
                 Main.numtimesdied = replayinitializationdata.numtimesdied;
+                // The recorded cheats too, until the player's own input is put back.
                 Main.cheatsbackup = Cheats.enabled;
                 Cheats.enabled = replayinitializationdata.cheats;
                 if (Main.nextmode == Main.GameMode.Endless)

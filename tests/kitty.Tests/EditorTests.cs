@@ -1,0 +1,362 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework.Graphics;
+using kitty;
+using Xunit;
+using Keys = System.Windows.Forms.Keys;
+
+namespace kitty.Tests
+{
+	// The level editor and the custom-level page: new/edit level, editor Save/Test/Exit, copy,
+	// delete, folders, and the level-pack rules (tags, zip-slip guard, edit lock).
+	public class EditorTests
+	{
+		static Main Game { get { return GameDriver.Game; } }
+		static string Levels { get { return Path.Combine(GameDriver.SavesFolder, "levels"); } }
+
+		static object F(string name)
+		{
+			FieldInfo f = typeof(Main).GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
+			return f.GetValue(f.IsStatic ? null : Game);
+		}
+
+		static void Set(string name, object value)
+		{
+			FieldInfo f = typeof(Main).GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
+			f.SetValue(f.IsStatic ? null : Game, value);
+		}
+
+		// Leaves the editor the way its Exit does, then goes to the main menu. The real
+		// "whitepixel" is 1x1: the content stand-in gives every texture 64x64, and the mission
+		// menu's bottom buttons then draw an image they never set.
+		static void Menu()
+		{
+			GameDriver.Start();
+			since = DateTime.Now.AddSeconds(-1);
+			GameDriver.OnGameThread(() =>
+			{
+				if (Main.whitepixel.Width != 1)
+				{
+					Texture2D t = new Texture2D(Game.GraphicsDevice, 1, 1);
+					t.SetData(new[] { Color.White });
+					Main.whitepixel = t;
+				}
+				if (Main.editmode && Main.gamemode == Main.GameMode.Mission)
+					Game.EndEditMode();
+			});
+			GameDriver.ToMainMenu();
+			for (int i = 0; i < 6 && Main.menunum != 0; i++)
+				GameDriver.Press(Keys.Escape, 6);
+			GameDriver.WaitUntil(() => Main.menunum == 0 && Main.missionmenupercent == 0, 10);
+		}
+
+		// A custom level as a player drops it into the level folder: a built-in pair, renamed.
+		static string AddLevel(string sub, string file, string name, string extra = "")
+		{
+			GameDriver.Start();
+			string dir = Path.Combine(Levels, sub);
+			Directory.CreateDirectory(dir);
+			string src = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content", "levels", "AirshipAssault");
+			string txt = File.ReadAllText(src + ".txt").Replace("NA,Airship Assault", "NA," + name) + extra;
+			File.WriteAllText(Path.Combine(dir, file + ".txt"), txt);
+			File.Copy(src + ".png", Path.Combine(dir, file + ".png"), true);
+			return Path.Combine(dir, file);
+		}
+
+		static void WaitPage()
+		{
+			GameDriver.WaitUntil(() => Main.missionmenulastpage == Main.missionmenupage && Main.missionmenutransitionpercent == 0 && Main.levelLoadFinished, 20);
+			GameDriver.Frames(5);
+		}
+
+		// Main menu → Mission → Boki → mission menu, with keys.
+		static void MissionMenu()
+		{
+			Menu();
+			int row = Game.IsMenuReversed() ? 2 : 1;
+			for (int i = 0; i < 7 && (int)F("cursor") != row; i++)
+				GameDriver.Press((int)F("cursor") > row ? Keys.Up : Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.characterSelectActive, 10);
+			GameDriver.Frames(10);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.menunum == 2 && Main.missionmenupercent == 1 && !Main.characterSelectActive, 20);
+			WaitPage();
+		}
+
+		// The mission menu's bottom button "Custom Levels".
+		static void CustomLevels()
+		{
+			MissionMenu();
+			Bottom(1);
+			GameDriver.WaitUntil(() => Main.missionmenupage == Main.missionmenunumbuiltinpages, 5);
+			WaitPage();
+		}
+
+		// Moves down to the bottom row and across to button b (on the custom page 0-2 are
+		// Delete/New/Copy and 3-5 Pack/Import/Folder), then presses it.
+		static void Bottom(int b)
+		{
+			for (int i = 0; i < 8 && Game.missionmenucursory < Main.missionmenupercolumn; i++)
+				GameDriver.Press(Keys.Down);
+			if (b >= 3 && Main.missionmenucursorbottom < 3)
+				GameDriver.Press(Keys.Down);
+			for (int i = 0; i < 6 && Main.missionmenucursorbottom != b; i++)
+				GameDriver.Press(Main.missionmenucursorbottom > b ? Keys.Left : Keys.Right);
+			Assert.Equal(b, Main.missionmenucursorbottom);
+			GameDriver.Press(Keys.Enter);
+		}
+
+		// Moves the grid cursor from the top left of the page to the entry whose path ends so, and
+		// presses it.
+		static void Pick(string end)
+		{
+			int per = Main.missionmenuperrow * Main.missionmenupercolumn;
+			int i = Main.files.FindIndex(f => f.EndsWith(end)) - Main.missionmenupage * per;
+			Assert.InRange(i, 0, per - 1);
+			while (Game.missionmenucursory > 0)
+				GameDriver.Press(Keys.Up);
+			while (Game.missionmenucursorx > 0)
+				GameDriver.Press(Keys.Left);
+			for (int k = 0; k < i / Main.missionmenuperrow; k++)
+				GameDriver.Press(Keys.Down);
+			for (int k = 0; k < i % Main.missionmenuperrow; k++)
+				GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Enter);
+		}
+
+		static DateTime since;
+
+		// Fails with the game's error log if the game stopped on an error since the test began.
+		static void NoError()
+		{
+			string log = Main.datapath + "errorlog.txt";
+			if (File.Exists(log) && File.GetLastWriteTime(log) > since)
+				throw new Exception("The game failed: " + File.ReadAllText(log));
+		}
+
+		static void WaitEditor()
+		{
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Mission && Main.nextmode == Main.GameMode.Mission && Main.editmode, 30);
+			GameDriver.Frames(20);
+			NoError();
+		}
+
+		// Opens the custom level in the editor: pick it, then the level start menu's third choice.
+		static void EditLevel(string file)
+		{
+			CustomLevels();
+			Pick(file + ".png");
+			GameDriver.WaitUntil(() => Main.missionmenulevelselected, 10);
+			GameDriver.Frames(5);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Enter);
+			WaitEditor();
+		}
+
+		const int Save = 2, Test = 3, Exit = 4;
+
+		// The editor's menu (open when the editor starts; Escape toggles it): its last rows are
+		// grid, Save, Test and Exit after the edit type's own options. Moves there and picks it.
+		static void EditorMenu(int row)
+		{
+			if (!(bool)F("editpaused"))
+				GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => (bool)F("editpaused"), 5);
+			row += Main.editoptionslength[(int)F("edittype")];
+			for (int i = 0; i < 12 && (int)F("editmenu") != row; i++)
+				GameDriver.Press((int)F("editmenu") > row ? Keys.Up : Keys.Down);
+			GameDriver.Press(Keys.Enter);
+		}
+
+		[Fact]
+		public void NewLevelOpensTheEditorOnAnEmptyTerrain()
+		{
+			CustomLevels();
+			Bottom(1);
+			WaitEditor();
+			Assert.Equal(-1, Main.mission);
+			Assert.False(string.IsNullOrEmpty(Main.levelname));
+			Assert.Empty(Main.enemyqueue);
+			Menu();
+		}
+
+		[Fact]
+		public void EditingACustomLevelOpensItAndSaveWritesTheRenamedPair()
+		{
+			string old = AddLevel("", "dropped", "Edit Me");
+			EditLevel("dropped");
+			Assert.Equal("Edit Me", Main.levelname);
+			Assert.Equal(3, Main.enemyqueue.Count(e => e.target == 1));
+			EditorMenu(Save);
+			string saved = Path.Combine(Levels, "EditMe");
+			GameDriver.WaitUntil(() => File.Exists(saved + ".png") && Main.textfilepath.EndsWith("EditMe.txt"), 10);
+			Assert.Equal("Save successful!", Game.savemessage);
+			string[] lines = File.ReadAllLines(saved + ".txt");
+			Assert.Equal("NA,Edit Me", lines[0]);
+			Assert.Contains("VE," + (Main.version - 1), lines);
+			Assert.Equal(3, lines.Count(l => l.StartsWith("EN5,") && l.Split(',')[7] == "1"));
+			// The edit-lock digit (third of AR) is odd: the saved level stays editable.
+			Assert.Contains(lines.Single(l => l.StartsWith("AR,"))[5], "13579");
+			// The level took its name's file: the dropped pair is gone.
+			Assert.False(File.Exists(old + ".txt") || File.Exists(old + ".png"));
+			// Exit after saving goes straight back to the custom levels page.
+			EditorMenu(Exit);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.menunum == 2, 20);
+			WaitPage();
+			Assert.Equal(Main.missionmenunumbuiltinpages, Main.missionmenupage);
+			Assert.Contains(Main.files, f => f.EndsWith("EditMe.png"));
+		}
+
+		[Fact]
+		public void TestPlaysTheEditedLevelFromTheTemporaryPairAndBackReturnsToTheEditor()
+		{
+			AddLevel("", "tryme", "Try Me");
+			EditLevel("tryme");
+			EditorMenu(Test);
+			GameDriver.WaitUntil(() => (int)F("editpage") == 4, 5);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Mission && Main.nextmode == Main.GameMode.Mission && !Main.editmode, 30);
+			NoError();
+			Assert.EndsWith("temporary.txt", Main.textfilepath);
+			Assert.Contains("NA,Try Me", File.ReadAllLines(Path.Combine(GameDriver.SavesFolder, "temporary.txt")));
+			Assert.True(File.Exists(Path.Combine(GameDriver.SavesFolder, "temporary.png")));
+			Assert.Equal(3, Main.enemyqueue.Count(e => e.target == 1));
+			// Leaving the test run for the menu (as the pause menu's quit does) reopens the editor.
+			GameDriver.OnGameThread(() => Main.nextmode = Main.GameMode.MainMenu);
+			WaitEditor();
+			Assert.Equal("Try Me", Main.levelname);
+			// Unsaved: Exit asks "Quit without saving?" on No; Up picks Yes.
+			EditorMenu(Exit);
+			GameDriver.WaitUntil(() => (int)F("editpage") == 2, 5);
+			Assert.Equal(Main.GameMode.Mission, Main.nextmode);
+			GameDriver.Press(Keys.Up);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.menunum == 2, 20);
+			Assert.True(File.Exists(Path.Combine(Levels, "tryme.txt")));
+		}
+
+		// Answers the Delete/Copy confirmation: it opens on No, Down moves to Yes.
+		static void Confirm()
+		{
+			GameDriver.WaitUntil(() => Main.confirmationwindow, 5);
+			GameDriver.Press(Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => !Main.confirmationwindow, 5);
+			WaitPage();
+		}
+
+
+		[Fact]
+		public void CopyAndDeleteOnTheCustomPage()
+		{
+			AddLevel("", "mine", "Mine");
+			string inner = AddLevel("old", "last", "Last");
+			CustomLevels();
+			// Copy mode, then the level: a "Copy" pair beside it.
+			Bottom(2);
+			Assert.Equal(1, Main.selectmode);
+			Pick("mine.png");
+			Confirm();
+			Assert.True(File.Exists(Path.Combine(Levels, "mineCopy.txt")) && File.Exists(Path.Combine(Levels, "mineCopy.png")));
+			Assert.Contains(Main.files, f => f.EndsWith("mineCopy.png"));
+			// Delete mode, then the copy: both files go.
+			Bottom(0);
+			Assert.Equal(-1, Main.selectmode);
+			Pick("mineCopy.png");
+			Confirm();
+			Assert.False(File.Exists(Path.Combine(Levels, "mineCopy.txt")) || File.Exists(Path.Combine(Levels, "mineCopy.png")));
+			Assert.DoesNotContain(Main.files, f => f.EndsWith("mineCopy.png"));
+			Assert.True(File.Exists(Path.Combine(Levels, "mine.txt")));
+			// Deleting the last level of a folder removes the folder and goes back to the top.
+			Pick("old\\");
+			GameDriver.WaitUntil(() => Main.levelsubdirectory.EndsWith("old\\"), 5);
+			WaitPage();
+			Pick("last.png");
+			Confirm();
+			Assert.False(Directory.Exists(Path.GetDirectoryName(inner)));
+			Assert.Equal("", Main.levelsubdirectory);
+		}
+
+		[Fact]
+		public void CustomLevelListShowsFoldersAndTagGroupsAndHidesLockedLevels()
+		{
+			AddLevel("", "plain", "Plain");
+			AddLevel("", "tagged", "Tagged", "TAG,Pack\n");
+			// A level pack's edit-locked level (VE at least 1114, even third AR digit) is not listed.
+			File.WriteAllText(AddLevel("", "sealed", "Sealed") + ".txt", "NA,Sealed\nVE,1114\nAR,1020\n");
+			AddLevel("sub", "deep", "Deep");
+			CustomLevels();
+			int first = Main.missionmenunumbuiltinpages * Main.missionmenuperrow * Main.missionmenupercolumn;
+			Assert.Equal(">", Main.files[first]);
+			Assert.EndsWith("sub\\", Main.files[first + 1]);
+			int tagged = Main.files.FindIndex(f => f.EndsWith("tagged.png"));
+			Assert.StartsWith("pack    ", Main.files[tagged]);
+			Assert.True(tagged < Main.files.FindIndex(f => f.EndsWith("plain.png")));
+			Assert.DoesNotContain(Main.files, f => f.EndsWith("sealed.png") || f.EndsWith("deep.png"));
+			// Into the folder and back out with Back.
+			Pick("sub\\");
+			GameDriver.WaitUntil(() => Main.levelsubdirectory.EndsWith("sub\\"), 5);
+			WaitPage();
+			Assert.Contains(Main.files, f => f.EndsWith("deep.png"));
+			Assert.DoesNotContain(Main.files, f => f.EndsWith("plain.png"));
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.levelsubdirectory == "", 5);
+			WaitPage();
+			Assert.Contains(Main.files, f => f.EndsWith("plain.png"));
+		}
+
+		// The level-pack export and import open Windows file dialogs (and the import a Yes/No box)
+		// on their own thread before any zip work, so a test can't answer them; these are the rules
+		// both sides stand on.
+		[Fact]
+		public void PackRulesTagsZipSlipGuardAndEditLock()
+		{
+			GameDriver.Start();
+			string dir = Path.Combine(GameDriver.SavesFolder, "packrules");
+			Directory.CreateDirectory(dir);
+			string a = Path.Combine(dir, "a.txt"), b = Path.Combine(dir, "b.txt");
+			// ReplaceTag: a TAG line goes in as the third line, or replaces the first TAG (later
+			// ones dropped); rewriting in place leaves no temporary file behind.
+			File.WriteAllLines(a, new[] { "NA,A", "CR,me", "TSC,0", "VE,2" });
+			SaveLoad.ReplaceTag(a, b, "new");
+			Assert.Equal(new[] { "NA,A", "CR,me", "TAG,new", "TSC,0", "VE,2" }, File.ReadAllLines(b));
+			File.WriteAllLines(a, new[] { "NA,A", "TAG,old", "VE,2", "TAG,two" });
+			SaveLoad.ReplaceTag(a, a, "new");
+			Assert.Equal(new[] { "NA,A", "TAG,new", "VE,2" }, File.ReadAllLines(a));
+			Assert.Equal(2, Directory.GetFiles(dir).Length);
+			// StaysInFolder: the import's guard against entries that climb out of the pack folder.
+			MethodInfo stays = typeof(SaveLoad).GetMethod("StaysInFolder", BindingFlags.NonPublic | BindingFlags.Static);
+			Func<string, bool> inside = entry => (bool)stays.Invoke(null, new object[] { dir + "/pack/", dir + "/pack/" + entry });
+			Assert.True(inside("level.txt"));
+			Assert.False(inside("../level.txt"));
+			Assert.False(inside("../pack2/level.txt"));
+			Assert.False(inside("..\\..\\level.txt"));
+			// AddLevelProtection / IsLevelLocked: the third AR digit's parity is the edit lock, from
+			// VE 1114 on (raised to it, never lowered); a missing AR goes in before PL.
+			for (int i = 0; i < 10; i++)
+				foreach (bool locked in new[] { true, false })
+				{
+					File.WriteAllLines(a, new[] { "NA,A", "VE,1200", "SP,1,1", "PL,1", "AR,1111" });
+					SaveLoad.AddLevelProtection(a, locked);
+					Assert.Equal(locked, SaveLoad.IsLevelLocked(a, !locked));
+					File.WriteAllLines(b, new[] { "NA,B", "VE,2", "PL,1" });
+					SaveLoad.AddLevelProtection(b, locked);
+					string[] lines = File.ReadAllLines(b);
+					Assert.Equal("VE,1114", lines[1]);
+					Assert.StartsWith("AR,", lines[2]);
+					Assert.Equal(locked, SaveLoad.IsLevelLocked(b, !locked));
+				}
+			Assert.Contains("VE,1200", File.ReadAllLines(a));
+			// Below VE 1114 nothing is locked; without AR the default decides.
+			File.WriteAllLines(a, new[] { "NA,A", "VE,1113", "AR,0000" });
+			Assert.False(SaveLoad.IsLevelLocked(a, true));
+			File.WriteAllLines(a, new[] { "NA,A", "VE,1114" });
+			Assert.True(SaveLoad.IsLevelLocked(a, true));
+			Assert.False(SaveLoad.IsLevelLocked(a, false));
+		}
+	}
+}
