@@ -22,12 +22,6 @@ namespace kitty.Tests
 			return f.GetValue(f.IsStatic ? null : Game);
 		}
 
-		static void Set(string name, object value)
-		{
-			FieldInfo f = typeof(Main).GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
-			f.SetValue(f.IsStatic ? null : Game, value);
-		}
-
 		// Leaves the editor the way its Exit does, then goes to the main menu. The real
 		// "whitepixel" is 1x1: the content stand-in gives every texture 64x64, and the mission
 		// menu's bottom buttons then draw an image they never set.
@@ -173,7 +167,7 @@ namespace kitty.Tests
 		}
 
 		[Fact]
-		public void NewLevelOpensTheEditorOnAnEmptyTerrain()
+		public void NewLevelOpensTheEditorAndNeedsATargetToSaveOrTest()
 		{
 			CustomLevels();
 			Bottom(1);
@@ -181,7 +175,17 @@ namespace kitty.Tests
 			Assert.Equal(-1, Main.mission);
 			Assert.False(string.IsNullOrEmpty(Main.levelname));
 			Assert.Empty(Main.enemyqueue);
-			Menu();
+			// With no target enemy, Save and Test refuse and write nothing.
+			EditorMenu(Save);
+			GameDriver.WaitUntil(() => Game.savemessage == "Save failed: at least one enemy needs to be a target.", 5);
+			EditorMenu(Test);
+			GameDriver.WaitUntil(() => Game.savemessage == "At least one enemy needs to be a target.", 5);
+			Assert.Equal(0, (int)F("editpage"));
+			Assert.False(Directory.GetFiles(Levels).Any(f => f.EndsWith(Main.CreateFileName(0, Main.levelname) + ".txt")));
+			Assert.False(File.Exists(Path.Combine(GameDriver.SavesFolder, "temporary.txt")));
+			// Nothing changed: Exit leaves at once.
+			EditorMenu(Exit);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.menunum == 2, 20);
 		}
 
 		[Fact]
@@ -249,6 +253,38 @@ namespace kitty.Tests
 			WaitPage();
 		}
 
+		[Fact]
+		public void CopyingABuiltInLevelMakesAnUnlockedCustomLevel()
+		{
+			// The first mission page's second level (open on a new save), once beaten, can be
+			// copied; the cursor is put there as the arrows do.
+			MissionMenu();
+			int mission = Main.missionmenunumindexpages * Main.missionmenuperrow * Main.missionmenupercolumn + 2;
+			string name = Main.files[mission - 1].Substring(1);
+			GameDriver.OnGameThread(() =>
+			{
+				Main.levelsbeatenb[mission - 1] = true;
+				Main.missionmenupage = Main.missionmenunumindexpages;
+				Game.missionmenucursorx = 1;
+				Game.missionmenucursory = 0;
+			});
+			WaitPage();
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.missionmenulevelselected, 10);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Enter);
+			Confirm();
+			string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content", "levels", name);
+			string levelname = File.ReadAllLines(source + ".txt")[0].Substring(3);
+			string copy = Path.Combine(Levels, Main.CreateFileName(0, levelname));
+			Assert.True(File.Exists(copy + ".png"));
+			string[] lines = File.ReadAllLines(copy + ".txt");
+			Assert.True(int.Parse(lines.Single(l => l.StartsWith("VE,")).Substring(3)) >= 1114);
+			Assert.False(Locked(copy + ".txt", true));
+			Assert.Equal(Main.missionmenunumbuiltinpages, Main.missionmenupage);
+			Assert.Contains(Main.files, f => f.EndsWith(Path.GetFileName(copy) + ".png"));
+		}
 
 		[Fact]
 		public void CopyAndDeleteOnTheCustomPage()
@@ -309,18 +345,26 @@ namespace kitty.Tests
 			Assert.Contains(Main.files, f => f.EndsWith("plain.png"));
 		}
 
+		// IsLevelLocked reads through Main.textfilepath, which the game thread also moves: asked there.
+		static bool Locked(string path, bool whenNoAR)
+		{
+			bool locked = false;
+			GameDriver.OnGameThread(() => locked = SaveLoad.IsLevelLocked(path, whenNoAR));
+			return locked;
+		}
+
 		// The level-pack export and import open Windows file dialogs (and the import a Yes/No box)
 		// on their own thread before any zip work, so a test can't answer them; these are the rules
-		// both sides stand on.
+		// both sides stand on: the pack tag and the import's zip-slip guard.
 		[Fact]
-		public void PackRulesTagsZipSlipGuardAndEditLock()
+		public void PackTagIsRewrittenAndImportEntriesStayInThePackFolder()
 		{
 			GameDriver.Start();
-			string dir = Path.Combine(GameDriver.SavesFolder, "packrules");
+			string dir = Path.Combine(GameDriver.SavesFolder, "packtag");
 			Directory.CreateDirectory(dir);
 			string a = Path.Combine(dir, "a.txt"), b = Path.Combine(dir, "b.txt");
-			// ReplaceTag: a TAG line goes in as the third line, or replaces the first TAG (later
-			// ones dropped); rewriting in place leaves no temporary file behind.
+			// A TAG line goes in as the third line, or replaces the first TAG (later ones dropped);
+			// rewriting in place leaves no temporary file behind.
 			File.WriteAllLines(a, new[] { "NA,A", "CR,me", "TSC,0", "VE,2" });
 			SaveLoad.ReplaceTag(a, b, "new");
 			Assert.Equal(new[] { "NA,A", "CR,me", "TAG,new", "TSC,0", "VE,2" }, File.ReadAllLines(b));
@@ -328,35 +372,40 @@ namespace kitty.Tests
 			SaveLoad.ReplaceTag(a, a, "new");
 			Assert.Equal(new[] { "NA,A", "TAG,new", "VE,2" }, File.ReadAllLines(a));
 			Assert.Equal(2, Directory.GetFiles(dir).Length);
-			// StaysInFolder: the import's guard against entries that climb out of the pack folder.
 			MethodInfo stays = typeof(SaveLoad).GetMethod("StaysInFolder", BindingFlags.NonPublic | BindingFlags.Static);
 			Func<string, bool> inside = entry => (bool)stays.Invoke(null, new object[] { dir + "/pack/", dir + "/pack/" + entry });
 			Assert.True(inside("level.txt"));
 			Assert.False(inside("../level.txt"));
 			Assert.False(inside("../pack2/level.txt"));
 			Assert.False(inside("..\\..\\level.txt"));
-			// AddLevelProtection / IsLevelLocked: the third AR digit's parity is the edit lock, from
-			// VE 1114 on (raised to it, never lowered); a missing AR goes in before PL.
+		}
+
+		// The edit lock is the parity of AR's third digit, counted from VE 1114 on;
+		// AddLevelProtection raises VE to 1114 (never lowers it) and puts a missing AR before PL.
+		[Fact]
+		public void EditLockIsTheParityOfTheThirdARDigitFromVersion1114()
+		{
+			GameDriver.Start();
+			string a = Path.Combine(GameDriver.SavesFolder, "lock-a.txt"), b = Path.Combine(GameDriver.SavesFolder, "lock-b.txt");
 			for (int i = 0; i < 10; i++)
 				foreach (bool locked in new[] { true, false })
 				{
 					File.WriteAllLines(a, new[] { "NA,A", "VE,1200", "SP,1,1", "PL,1", "AR,1111" });
 					SaveLoad.AddLevelProtection(a, locked);
-					Assert.Equal(locked, SaveLoad.IsLevelLocked(a, !locked));
+					Assert.Equal(locked, Locked(a, !locked));
 					File.WriteAllLines(b, new[] { "NA,B", "VE,2", "PL,1" });
 					SaveLoad.AddLevelProtection(b, locked);
-					string[] lines = File.ReadAllLines(b);
-					Assert.Equal("VE,1114", lines[1]);
-					Assert.StartsWith("AR,", lines[2]);
-					Assert.Equal(locked, SaveLoad.IsLevelLocked(b, !locked));
+					Assert.Equal(new[] { "NA,B", "VE,1114" }, File.ReadAllLines(b).Take(2));
+					Assert.StartsWith("AR,", File.ReadAllLines(b)[2]);
+					Assert.Equal(locked, Locked(b, !locked));
 				}
 			Assert.Contains("VE,1200", File.ReadAllLines(a));
-			// Below VE 1114 nothing is locked; without AR the default decides.
+			// Below VE 1114 nothing is locked; without AR the caller's default decides.
 			File.WriteAllLines(a, new[] { "NA,A", "VE,1113", "AR,0000" });
-			Assert.False(SaveLoad.IsLevelLocked(a, true));
+			Assert.False(Locked(a, true));
 			File.WriteAllLines(a, new[] { "NA,A", "VE,1114" });
-			Assert.True(SaveLoad.IsLevelLocked(a, true));
-			Assert.False(SaveLoad.IsLevelLocked(a, false));
+			Assert.True(Locked(a, true));
+			Assert.False(Locked(a, false));
 		}
 	}
 }

@@ -171,6 +171,31 @@ namespace kitty.Tests
 
 		// Job 6 (and Job 21, the automatic recording): a run from the Endless menu spawns a wave;
 		// quitting ends it with the results, the replay "/endless" and the save with the best wave.
+		[Fact]
+		public void EndlessRunSpawnsWavesAndItsEndWritesReplayAndSave()
+		{
+			OpenEndlessMenu();
+			DateTime started = DateTime.Now.AddSeconds(-2);
+			StartRun();
+			Assert.Equal(1, Main.wavenum);
+			Assert.True(Main.enemies.Count > 0);
+			QuitRun();
+			Assert.Equal(new[] { "OK" }, Main.resultsstrings);
+			string replay = NewestReplay();
+			Assert.True(File.GetLastWriteTime(replay) > started);
+			Input.LoadReplayError status;
+			Input header = Header(Path.GetFileNameWithoutExtension(replay), out status);
+			Assert.Equal(Input.LoadReplayError.None, status);
+			Assert.Equal("/endless", header.replayinitializationdata.filename);
+			Assert.Equal("Endless 1 to " + Main.wavenum, header.replayinitializationdata.levelname);
+			Assert.Equal((int)Main.GameMode.Endless, header.replayinitializationdata.gamemode);
+			LeaveResults(Main.GameMode.MainMenu);
+			string save = Main.datapath + "kittysave-" + Main.version + ".sav";
+			Assert.True(File.GetLastWriteTime(save) > started);
+			long best = 0;
+			GameDriver.OnGameThread(() => { Scoring.highestwavenormal = 0; GameDriver.Game.saveload.Load(new Input()); best = Scoring.highestwavenormal; });
+			Assert.True(best >= 1);
+		}
 
 		// The start wave steps by five up to the best wave of the chosen mode and wraps around;
 		// switching to Pandemonium clamps it to that mode's best.

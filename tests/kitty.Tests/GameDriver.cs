@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using kitty;
@@ -30,7 +33,6 @@ namespace kitty.Tests
 			if (thread != null)
 				return;
 			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-			started = DateTime.Now.AddSeconds(-1);
 			// A first run: the game's data folder (two folders above the program) starts empty.
 			string up = System.Windows.Forms.Application.StartupPath.TrimEnd('/', '\\');
 			for (int i = 0; i < 2; i++)
@@ -38,6 +40,49 @@ namespace kitty.Tests
 			SavesFolder = Path.Combine(up, "Saves");
 			if (Directory.Exists(SavesFolder))
 				Directory.Delete(SavesFolder, true);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+			{
+				Game.Exit();
+				thread.Join(10000);
+			};
+			Run(null);
+		}
+
+		// Closes the game as its window's close does, then starts it again as a new process would,
+		// with its data folder kept: every static of the game starts from its initial value. The
+		// start screen shows with the choices saved on Exit; pressKeys answers it (no keys: Enter).
+		public static void Restart(Action pressKeys = null)
+		{
+			Start();
+			Game.Exit();
+			if (!thread.Join(30000))
+				throw new TimeoutException("The game did not close");
+			foreach (Type type in typeof(Main).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+					continue;
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+			// A static initializer that reads another type's statics runs again once those are set.
+			List<Type> types = typeof(Main).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t.TypeInitializer != null).ToList();
+			for (int pass = 0; types.Count > 0; pass++)
+				foreach (Type type in types.ToList())
+					try
+					{
+						type.TypeInitializer.Invoke(null, null);
+						types.Remove(type);
+					}
+					catch (TargetInvocationException) when (pass < 5) { }
+			Game = null;
+			crash = null;
+			Run(pressKeys);
+		}
+
+		static void Run(Action pressKeys)
+		{
+			started = DateTime.Now.AddSeconds(-1);
 			thread = new Thread(() =>
 			{
 				try
@@ -56,14 +101,9 @@ namespace kitty.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
 			thread.Start();
-			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
-			{
-				Game.Exit();
-				thread.Join(10000);
-			};
 			WaitUntil(() => Game != null && Game.IsActive, 60);
 			Frames(10);
-			Press(WinKeys.Enter);
+			(pressKeys ?? (() => Press(WinKeys.Enter)))();
 			WaitUntil(() => Startscreen.done, 60);
 			WaitUntil(() => Main.gamemode != Main.GameMode.Startup && Main.gamemode != Main.GameMode.Blank, 60);
 			FirstMode = Main.gamemode;

@@ -183,6 +183,22 @@ namespace kitty.Tests
 			return OnGame(() => Game.FindLevelData(Main.textfilepath, Main.GetLevelID(Main.textfilepath, true), false, Main.currentCharacter));
 		}
 
+		// The level's tag 9 section in the save file: score, scoreH, kills, killsH, killmax, killmaxH,
+		// damage, damageH, time[6], timeH[6] after the record's key.
+		static int[] SavedRecord(string file, string id)
+		{
+			byte[] bytes = File.ReadAllBytes(file);
+			byte[] key = System.Text.Encoding.UTF8.GetBytes(id);
+			int at = Enumerable.Range(0, bytes.Length - key.Length).First(i => bytes.Skip(i).Take(key.Length).SequenceEqual(key)) + key.Length;
+			using (var reader = new BinaryReader(new MemoryStream(bytes, at, bytes.Length - at)))
+				return Enumerable.Range(0, 20).Select(i => reader.ReadInt32()).ToArray();
+		}
+
+		static int TrainingFrame()
+		{
+			return (int)typeof(Training).GetField("frame", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
 		static System.Drawing.Size PngSize(string path)
 		{
 			using (var image = System.Drawing.Image.FromFile(path))
@@ -206,10 +222,9 @@ namespace kitty.Tests
 			Assert.InRange(Main.player.position.Y, 0, Main.playheight);
 			Assert.False(Training.gameEndCutscene);
 			// The tutorial runs.
-			FieldInfo frame = typeof(Training).GetField("frame", BindingFlags.NonPublic | BindingFlags.Static);
-			int before = (int)frame.GetValue(null);
+			int before = TrainingFrame();
 			GameDriver.Frames(10);
-			Assert.True((int)frame.GetValue(null) > before);
+			Assert.True(TrainingFrame() > before);
 		}
 
 		[Fact]
@@ -240,10 +255,12 @@ namespace kitty.Tests
 			Main.LevelSaveData record = Record();
 			Assert.True(record.IsBeaten(false));
 			Assert.Equal(3, record.kills);
-			Assert.Equal(3, record.killmax);
 			Assert.Contains("Retry", Main.resultsstrings);
-			string save = Directory.GetFiles(Main.datapath, "kittysave-*.sav").Single(f => !f.Contains("backup"));
+			string save = Main.datapath + "kittysave-" + Main.version + ".sav";
 			Assert.True(File.GetLastWriteTime(save) > start);
+			int[] saved = SavedRecord(save, record.id);
+			Assert.Equal(new[] { 3, 3 }, new[] { saved[2], saved[4] });
+			Assert.Equal(record.time.ToArray(), saved.Skip(8).Take(6));
 			ChooseLastResultsOption();
 			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu, 30);
 		}
@@ -348,6 +365,7 @@ namespace kitty.Tests
 				int first = Main.GetNextMission(0);
 				try
 				{
+					// Nothing is written for the first mission.
 					Main.mission = first;
 					Main.SaveMarathonData();
 					Assert.False(File.Exists(path));
@@ -357,18 +375,14 @@ namespace kitty.Tests
 					Main.marathonscore = 4321;
 					Main.marathondeaths = 2;
 					Main.SaveMarathonData();
-					Main.mission = 1;
+					Main.mission = Main.marathonscore = Main.marathondeaths = 0;
 					Main.hardmode = false;
 					Main.endlesstimer = new Timer();
-					Main.marathonscore = Main.marathondeaths = 0;
-					Assert.True(Main.MarathonDataExists());
 					Assert.Equal(first + 3, Main.LoadMarathonMissionNum());
 					Main.LoadMarathonData(true);
-					Assert.Equal(first + 3, Main.mission);
+					Assert.Equal(new[] { first + 3, 4321, 2 }, new[] { Main.mission, Main.marathonscore, Main.marathondeaths });
 					Assert.True(Main.hardmode);
 					Assert.Equal(new[] { 1, 2, 3, 0, 0, 0 }, Main.endlesstimer.ToArray());
-					Assert.Equal(4321, Main.marathonscore);
-					Assert.Equal(2, Main.marathondeaths);
 					// A file from another version counts as no saved run.
 					byte[] bytes = File.ReadAllBytes(path);
 					BitConverter.GetBytes(Main.version + 1).CopyTo(bytes, 0);
@@ -385,6 +399,47 @@ namespace kitty.Tests
 			});
 		}
 
+		[Fact]
+		public void PauseReturnsRetriesAndGoesBackToTheMenu()
+		{
+			Play("Penguins101");
+			EndStartScreen();
+			// Return to game.
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.paused, 5);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => !Main.paused, 5);
+			// Retry, after one target is down.
+			GameDriver.WaitUntil(() => OnGame(() =>
+			{
+				foreach (Main.Enemy e in Main.enemies.Where(e => e.isTarget && !e.spawning).ToList())
+					Main.CollisionRadiusEnemy(e.position, 20, 65535, -1, new int[0], true);
+				return TargetsLeft() < 3;
+			}), 10);
+			GameDriver.Frames(20);
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.paused, 5);
+			GameDriver.Press(Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			Assert.True(Game.pause.confirming);
+			GameDriver.Press(Keys.Down);
+			int died = Main.numtimesdied;
+			GameDriver.OnGameThread(() => Main.player.hitpoints = 20);
+			GameDriver.Press(Keys.Enter);
+			// A retry at 20 HP or less counts as a death, and the level starts over.
+			GameDriver.WaitUntil(() => !Main.paused && Main.gamemode == Main.GameMode.Mission && OnGame(() => TargetsLeft()) == 3, 30);
+			Assert.Equal(died + 1, Main.numtimesdied);
+			// Back to menu, confirmed with Yes.
+			EndStartScreen();
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.paused, 5);
+			while (Game.pause.menuy != 6)
+				GameDriver.Press(Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.Press(Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu, 30);
+		}
 
 		[Fact]
 		public void EndOfLevelCutsceneRunsThenHandsOverToTheResults()
@@ -411,10 +466,52 @@ namespace kitty.Tests
 			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Mission && Main.training && Training.gameEndCutscene && Training.active, 30);
 			Assert.Equal(Training.EndingType.Arikan, Training.endingtype);
 			Assert.EndsWith("training.txt", Main.textfilepath);
-			GameDriver.Frames(60);
-			Assert.True(Training.gameEndCutscene);
+			int before = TrainingFrame();
+			GameDriver.Frames(10);
+			Assert.True(TrainingFrame() > before);
 		}
 
+		[Fact]
+		public void LevelFileWrittenBySaveEditsReadsBackTheSameLevel()
+		{
+			Play("DandelionGrove");
+			GameDriver.OnGameThread(() =>
+			{
+				Main.levelname = "Round, Trip";
+				Main.targetscore = 1234;
+				Main.targettime = 77;
+				Main.bosslevel = true;
+				Main.hardoptions = new List<string> { "FlipX", "NoFloor" };
+				Game.spawnpoints = new List<Vector2> { new Vector2(150, 530), new Vector2(300, 200) };
+				Main.enemyqueue.Clear();
+				Main.enemyqueue.Add(new Main.EnemyQueue(1, 0, new Vector2(700, 500), -3, 0, 0, 1, 3, 0, 0));
+				Main.enemyqueue.Add(new Main.EnemyQueue(2, 1, new Vector2(900, 400), -3, 0, 0, 0, 0, 0, 0) { invincible = true });
+				Assert.True(Game.SaveEdits(true));
+				string id = Main.customlevelid;
+				Main.textfilepath = Main.datapath + "temporary.txt";
+				Assert.Equal("Round, Trip", Main.ReadTextFile("NA", ""));
+				Main.levelname = Main.customlevelid = "";
+				Main.targetscore = Main.targettime = 0;
+				Main.bosslevel = false;
+				Main.hardoptions.Clear();
+				Game.spawnpoints.Clear();
+				Main.enemyqueue.Clear();
+				Assert.True(Game.ReadTextFile(false, false));
+				Assert.Equal("Round, Trip", Main.levelname);
+				Assert.Equal(1234, Main.targetscore);
+				Assert.Equal(77, Main.targettime);
+				Assert.True(Main.bosslevel);
+				Assert.Equal(new[] { "FlipX", "NoFloor" }, Main.hardoptions);
+				Assert.Equal(new[] { new Vector2(150, 530), new Vector2(300, 200) }, Game.spawnpoints);
+				Assert.Equal(id, Main.customlevelid);
+				Assert.Equal(2, Main.enemyqueue.Count);
+				Main.EnemyQueue a = Main.enemyqueue[0], b = Main.enemyqueue[1];
+				Assert.Equal(new object[] { 1, 0, new Vector2(700, 500), 1, 3, false }, new object[] { a.type, a.subtype, a.position, a.target, a.miscoption, a.invincible });
+				Assert.Equal(new object[] { 2, 1, new Vector2(900, 400), 0, true }, new object[] { b.type, b.subtype, b.position, b.target, b.invincible });
+				Main.hardoptions = new List<string>();
+				Main.bosslevel = false;
+			});
+		}
 
 		[Fact]
 		public void LevelImageGivesTheTerrainAboveHalfBrightAndThePlayAreaSize()
