@@ -20,7 +20,7 @@ namespace kitty
         public static int firstbonusworld = 8; // the Extra world in levelsbase
 
         public int missionmenucursorx, missionmenucursory;
-        public static int missionmenupage; //Page 0 is the level select, each other page is one with the next 10 missions. Page equal to missionmenunumbuiltinpages is custom levels, page missionmenunumbuiltinpages+1 is extralevels.
+        public static int missionmenupage = -1; //Page 0 is the level select, each other page is one with the next 10 missions. Page equal to missionmenunumbuiltinpages is custom levels, page missionmenunumbuiltinpages+1 is extralevels.
         public static int missionmenunumbuiltinpages = 5; //There are missionmenunumbuiltinpages+1 pages that are not the level select.
         // The level start choices, one label per cursor position: 2 is Back for levels that can't
         // be copied, and Copy (built-in) or Edit (custom) for those that can, with Back at 3.

@@ -12,7 +12,7 @@ namespace kitty
 	public partial class Main : Game
 	{
 		// Level and loading-screen state.
-		public static int loadingscreentype;
+		public static int loadingscreentype = -2;
 		public Texture2D loadingenemy;
 		public static bool abortLevelLoad;
 		public static bool levelLoadFinished;

@@ -1,7 +1,8 @@
 // Stand-in for the XNA 3.1 content pipeline (Microsoft.Xna.Framework.Content): ContentManager and
 // ContentLoadException. The game's compiled art, effects and sounds (.xnb) are not part of the
-// project, so Load<T> gives a blank placeholder of the asked type for every name: a 64x64
-// transparent Texture2D, an Effect that takes any parameter, a silent one-second SoundEffect.
+// project, so Load<T> gives a blank placeholder of the asked type for every name: the project's
+// RootDirectory/<name>.png where it ships one (for art whose size the code needs), else a 64x64
+// transparent Texture2D; an Effect that takes any parameter, a silent one-second SoundEffect.
 // Like XNA it keeps one asset per name until Unload.
 using System;
 using System.Collections.Generic;
@@ -56,6 +57,9 @@ namespace Microsoft.Xna.Framework.Content
 		private object CreatePlaceholder(Type type, string assetName)
 		{
 			GraphicsDevice device = GetDevice();
+			string png = System.IO.Path.Combine(RootDirectory, assetName.Replace('\\', '/') + ".png");
+			if ((type == typeof(Texture2D) || type == typeof(Texture)) && System.IO.File.Exists(png))
+				return Texture2D.FromFile(device, png);
 			if (type == typeof(Texture2D) || type == typeof(Texture))
 				return new Texture2D(device, PlaceholderSize, PlaceholderSize) { Name = assetName };
 			if (type == typeof(Effect))

@@ -22,21 +22,13 @@ namespace kitty.Tests
 			return f.GetValue(f.IsStatic ? null : Game);
 		}
 
-		// Leaves the editor the way its Exit does, then goes to the main menu. The real
-		// "whitepixel" is 1x1: the content stand-in gives every texture 64x64, and the mission
-		// menu's bottom buttons then draw an image they never set.
+		// Leaves the editor the way its Exit does, then goes to the main menu.
 		static void Menu()
 		{
 			GameDriver.Start();
 			since = DateTime.Now.AddSeconds(-1);
 			GameDriver.OnGameThread(() =>
 			{
-				if (Main.whitepixel.Width != 1)
-				{
-					Texture2D t = new Texture2D(Game.GraphicsDevice, 1, 1);
-					t.SetData(new[] { Color.White });
-					Main.whitepixel = t;
-				}
 				if (Main.editmode && Main.gamemode == Main.GameMode.Mission)
 					Game.EndEditMode();
 			});

@@ -110,7 +110,7 @@ namespace kitty.Tests
 		}
 
 		// Records a quick Endless run (start, first wave, quit) and returns its replay file.
-		static string RecordRun()
+		internal static string RecordRun()
 		{
 			OpenEndlessMenu();
 			StartRun();

@@ -45,13 +45,14 @@ namespace kitty.Tests
 				Game.Exit();
 				thread.Join(10000);
 			};
-			Run(null);
+			FirstMode = Run(null);
 		}
 
 		// Closes the game as its window's close does, then starts it again as a new process would,
 		// with its data folder kept: every static of the game starts from its initial value. The
 		// start screen shows with the choices saved on Exit; pressKeys answers it (no keys: Enter).
-		public static void Restart(Action pressKeys = null)
+		// Gives the mode it went into from the start screen.
+		public static Main.GameMode Restart(Action pressKeys = null)
 		{
 			Start();
 			Game.Exit();
@@ -77,10 +78,10 @@ namespace kitty.Tests
 					catch (TargetInvocationException) when (pass < 5) { }
 			Game = null;
 			crash = null;
-			Run(pressKeys);
+			return Run(pressKeys);
 		}
 
-		static void Run(Action pressKeys)
+		static Main.GameMode Run(Action pressKeys)
 		{
 			started = DateTime.Now.AddSeconds(-1);
 			thread = new Thread(() =>
@@ -106,7 +107,7 @@ namespace kitty.Tests
 			(pressKeys ?? (() => Press(WinKeys.Enter)))();
 			WaitUntil(() => Startscreen.done, 60);
 			WaitUntil(() => Main.gamemode != Main.GameMode.Startup && Main.gamemode != Main.GameMode.Blank, 60);
-			FirstMode = Main.gamemode;
+			return Main.gamemode;
 		}
 
 		// Runs an action on the game's thread, between two frames.

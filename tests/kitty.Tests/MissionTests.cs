@@ -30,19 +30,8 @@ namespace kitty.Tests
 			return value;
 		}
 
-		// The main menu, with the real 1x1 "whitepixel": the content stand-in gives every texture
-		// 64x64, and the mission menu's bottom buttons then draw an image they never set.
 		static void Menu()
 		{
-			GameDriver.Start();
-			GameDriver.OnGameThread(() =>
-			{
-				if (Main.whitepixel.Width == 1)
-					return;
-				Texture2D t = new Texture2D(Game.GraphicsDevice, 1, 1);
-				t.SetData(new[] { Color.White });
-				Main.whitepixel = t;
-			});
 			GameDriver.ToMainMenu();
 			// Coming back from a level reopens the mission menu; Back leaves it.
 			for (int i = 0; i < 6 && Main.menunum != 0; i++)
