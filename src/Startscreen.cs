@@ -234,7 +234,7 @@ namespace kitty
 			}
 
 			byte resolutiontoset = by;
-			if (input.Right() == input.push)
+			if (input.Right() == input.push || input.keystate.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.Right) && !input.prevkeystate.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.Right))
 			{
 				if (adjust)
 				{
@@ -243,7 +243,7 @@ namespace kitty
 					resolutiontoset++;
 				}
 			}
-			if (input.Left() == input.push)
+			if (input.Left() == input.push || input.keystate.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.Left) && !input.prevkeystate.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.Left))
 			{
 				if (adjust)
 				{
