@@ -1,7 +1,7 @@
 // Stand-in for the XNA 3.1 application model (Microsoft.Xna.Framework): Game with its Windows
 // Forms window and fixed/variable time-step loop, GameTime, GameWindow, GraphicsDeviceManager,
 // GameServiceContainer and PlayerIndex. Run() creates the device, calls Initialize, shows the
-// window, then calls Update and Draw (60 times a second while IsFixedTimeStep) and pumps the
+// window, then calls Update and Draw (60 times a second while IsFixedTimeStep or vsync is on) and pumps the
 // window's messages until Exit() or the window closes. The window's KeyDown/KeyUp feed Keyboard.
 using System;
 using System.Collections.Generic;
@@ -255,6 +255,12 @@ namespace Microsoft.Xna.Framework
 				}
 				else
 				{
+					// With vsync the device waits for the display's next refresh, 60 times a second.
+					if (graphicsDeviceManager != null && graphicsDeviceManager.SynchronizeWithVerticalRetrace && elapsedReal.Ticks < 166667)
+					{
+						Thread.Sleep(1);
+						continue;
+					}
 					lastTime = now;
 					accumulated = TimeSpan.Zero;
 					totalGameTime += elapsedReal;
