@@ -17,40 +17,58 @@ namespace kitty.Tests
 	public class OptionsTests
 	{
 		[Fact]
-		public void StartScreenChoiceIsAppliedToTheWindow()
+		public void StartScreenChoicesAreAppliedSavedAndComeBack()
 		{
-			GameDriver.ToMainMenu();
-			// The driver picked "Start Windowed": the window has the windowed resolution.
-			Assert.Equal(0, Startscreen.selection);
-			Assert.False(Main.graphics.IsFullScreen);
-			Assert.Equal(Main.resolutionsx[Main.resolution] + 2 * Main.sideborder, GameDriver.Game.Window.ClientBounds.Width);
-			Assert.Equal(Main.resolutionsy[Main.resolution], GameDriver.Game.Window.ClientBounds.Height);
-			// "Start Full Screen" goes through the same step: native 800x600, or 4:3 fitted to the monitor.
-			int border = Main.sideborder;
-			bool nativeres = Main.usenativeres;
-			GameDriver.OnGameThread(() => { Main.vsync = Main.VSyncSetting.Auto; Main.timestep = Main.TimeStepSetting.Fixed; });
 			try
 			{
-				Apply(1, true);
+				// Right on every row (Graphics, then the advanced page's four), then "Start Windowed".
+				GameDriver.Restart(() => Presses(WinKeys.Down, WinKeys.Down, WinKeys.Right, WinKeys.Down, WinKeys.Enter, WinKeys.Right, WinKeys.Down, WinKeys.Right,
+					WinKeys.Down, WinKeys.Right, WinKeys.Down, WinKeys.Right, WinKeys.Down, WinKeys.Enter, WinKeys.Up, WinKeys.Up, WinKeys.Up, WinKeys.Enter));
+				AssertChosen();
+				Assert.False(Main.graphics.IsFullScreen);
+				Assert.Equal(1024, GameDriver.Game.Window.ClientBounds.Width);
+				Assert.Equal(768, GameDriver.Game.Window.ClientBounds.Height);
+				Assert.False(GameDriver.Game.IsFixedTimeStep);
+				Assert.True(Main.graphics.SynchronizeWithVerticalRetrace);
+				// Variable time step with vsync: the display's 60 refreshes a second pace the updates.
+				GameDriver.ToMainMenu();
+				int first = Main.menuframe;
+				GameDriver.Frames(60);
+				Assert.InRange(Main.menuframe - first, 45, 75);
+				// Saved on Exit and read at the next start, the cursor on the last start chosen; "Start Full Screen" at the native 800x600.
+				GameDriver.Restart(() => { AssertChosen(); Assert.Equal(0, Startscreen.selection); Presses(WinKeys.Down, WinKeys.Enter); });
 				Assert.True(Main.graphics.IsFullScreen);
 				Assert.Equal(800, GameDriver.Game.Window.ClientBounds.Width);
-				Assert.False(Main.graphics.SynchronizeWithVerticalRetrace);
-				Apply(1, false);
-				var mode = Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
-				Assert.Equal((int)(mode.Height * 4f / 3f), Main.screenwidthd);
-				Assert.Equal((mode.Width - Main.screenwidthd) / 2, Main.sideborder);
-				Assert.Equal(Main.screenwidthd + 2 * Main.sideborder, GameDriver.Game.Window.ClientBounds.Width);
 			}
 			finally
 			{
-				GameDriver.OnGameThread(() => Main.sideborder = border);
-				Apply(0, nativeres);
-				// Leaving the start screen cleared the menu text: the menu is drawn again.
-				GameDriver.OnGameThread(() => Main.refreshing = true);
-				GameDriver.WaitUntil(() => !Main.refreshing, 20);
+				// From "Start Full Screen", Left on every row back to the defaults, then "Start Windowed".
+				GameDriver.Restart(() => Presses(WinKeys.Up, WinKeys.Down, WinKeys.Down, WinKeys.Left, WinKeys.Down, WinKeys.Enter, WinKeys.Left, WinKeys.Down, WinKeys.Left,
+					WinKeys.Down, WinKeys.Left, WinKeys.Down, WinKeys.Left, WinKeys.Down, WinKeys.Enter, WinKeys.Up, WinKeys.Up, WinKeys.Up, WinKeys.Enter));
 			}
+			Assert.Equal(Main.GraphicMode.Simple, Main.graphicmode);
+			Assert.Equal(Main.defaultresolution, Main.resolution);
+			Assert.False(Main.usenativeres);
+			Assert.Equal(Main.VSyncSetting.Auto, Main.vsync);
+			Assert.Equal(Main.TimeStepSetting.Fixed, Main.timestep);
 			Assert.False(Main.graphics.IsFullScreen);
-			Assert.Equal(Main.resolutionsx[Main.resolution], GameDriver.Game.Window.ClientBounds.Width - 2 * Main.sideborder);
+			Assert.Equal(800, GameDriver.Game.Window.ClientBounds.Width);
+			Assert.True(GameDriver.Game.IsFixedTimeStep);
+		}
+
+		static void AssertChosen()
+		{
+			Assert.Equal(Main.GraphicMode.Shiny, Main.graphicmode);
+			Assert.Equal(2, Main.resolution);
+			Assert.True(Main.usenativeres);
+			Assert.Equal(Main.VSyncSetting.On, Main.vsync);
+			Assert.Equal(Main.TimeStepSetting.Variable, Main.timestep);
+		}
+
+		static void Presses(params WinKeys[] keys)
+		{
+			foreach (WinKeys key in keys)
+				GameDriver.Press(key);
 		}
 
 		[Fact]
@@ -284,17 +302,6 @@ namespace kitty.Tests
 				Main.usenativeres = false;
 				Main.contrastmode = Main.ContrastMode.Low;
 				GameInput.commanddodge = !GameInput.commanddodge;
-			});
-		}
-
-		// Runs the start screen's last step again: applies the display choice for the given row.
-		static void Apply(int selection, bool nativeres)
-		{
-			GameDriver.OnGameThread(() =>
-			{
-				Startscreen.selection = selection;
-				Main.usenativeres = nativeres;
-				Startscreen.Update(GameInput);
 			});
 		}
 
