@@ -271,7 +271,7 @@ namespace kitty.Tests
 			finally
 			{
 				File.Move(older, SaveFile);
-				GameDriver.OnGameThread(() => { Main.ResetOptions(); GameDriver.Game.saveload.Save(GameInput); });
+				GameDriver.OnGameThread(() => { Main.ResetOptions(); Main.usenativeres = false; GameDriver.Game.saveload.Save(GameInput); });
 			}
 		}
 
