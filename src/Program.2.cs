@@ -443,12 +443,13 @@ namespace kitty
                 }
             }
             // Outside the editor, both stored backgrounds are dropped once one has been chosen for
-            // play.
+            // play, and the chosen character is made anew at the difficulty's spawn point.
             if (!editmode)
             {
                 normalbg = null;
                 hardbg = null;
 
+                player = currentCharacter == 1 ? (Player)new Savant() : new Boki();
                 if (!hardmode)
                 {
                     player.position = spawnpoints[0];
@@ -457,6 +458,7 @@ namespace kitty
                 {
                     player.position = spawnpoints[1];
                 }
+                player.SpawnPlayer(4, false, input);
             }
 
             // The water override runs after the level file has been read, because the file is what
