@@ -58,6 +58,9 @@ namespace kitty.Tests
 			Game.Exit();
 			if (!thread.Join(30000))
 				throw new TimeoutException("The game did not close");
+			// A new process has no threads left from the last one: the mission menu's level loading
+			// ends first.
+			Main.levelLoadThread?.Join();
 			foreach (Type type in typeof(Main).Assembly.GetTypes())
 			{
 				if (type.ContainsGenericParameters)

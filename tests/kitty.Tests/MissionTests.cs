@@ -538,5 +538,104 @@ namespace kitty.Tests
 			});
 			File.Delete(png);
 		}
+
+		// Main menu row → character select → Savant.
+		static void PickRowAsSavant(int row)
+		{
+			while ((int)F("cursor") != row)
+				GameDriver.Press((int)F("cursor") > row ? Keys.Up : Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => Main.characterSelectActive, 10);
+			GameDriver.Frames(10);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Enter);
+		}
+
+		static void PressUntil(Keys key, Func<bool> condition, double seconds)
+		{
+			GameDriver.WaitUntil(() =>
+			{
+				if (condition())
+					return true;
+				GameDriver.Press(key, 15);
+				return false;
+			}, seconds);
+		}
+
+		// The tutorial opens with a talk that Enter goes through until the player has control.
+		static void WaitForTraining()
+		{
+			GameDriver.WaitUntil(() => OnGame(() => Main.gamemode == Main.GameMode.Mission && Main.training && Training.active), 30);
+			PressUntil(Keys.Enter, () => Main.player.control, 60);
+		}
+
+		[Fact]
+		public void TrainingAsBokiStartsOnTheFirstLessonAndGoesOnByPlay()
+		{
+			Menu();
+			PickRowAsBoki(0);
+			WaitForTraining();
+			Assert.IsType<Main.Boki>(Main.player);
+			// "Jump with Z"; walking right comes to "Shoot with X".
+			GameDriver.WaitUntil(() => Training.lastdialogue == 0, 5);
+			PressUntil(Keys.Right, () => Training.lastdialogue == 1, 30);
+		}
+
+		[Fact]
+		public void SavantTrainingPlaysAsSavantAndOpensSavantMissionsAfterARestart()
+		{
+			Menu();
+			PickRowAsSavant(0);
+			WaitForTraining();
+			Assert.IsType<Main.Savant>(Main.player);
+			Assert.EndsWith("training2.txt", Main.textfilepath);
+			// Back to menu from the pause menu, confirmed with Yes.
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.paused, 5);
+			PressUntil(Keys.Down, () => Game.pause.menuy == 5, 10);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.Press(Keys.Down);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => OnGame(() => Main.gamemode == Main.GameMode.MainMenu), 30);
+			Assert.True(Scoring.savanttutorialplayed);
+			GameDriver.Restart();
+			Assert.True(Scoring.savanttutorialplayed);
+			Menu();
+			PickRowAsSavant(Game.IsMenuReversed() ? 2 : 1);
+			GameDriver.WaitUntil(() => Main.menunum == 2 && Main.missionmenupercent == 1 && Main.levelLoadFinished && !Main.characterSelectActive, 20);
+			SelectLevel("Penguins101");
+			GameDriver.Press(Keys.Enter);
+			WaitForMission();
+			Assert.IsType<Main.Savant>(Main.player);
+			Assert.True(Main.player.alive);
+		}
+
+		[Fact]
+		public void RetryAfterADeathStartsAliveWithTheEnemiesBack()
+		{
+			Play("Penguins101");
+			EndStartScreen();
+			GameDriver.OnGameThread(() => Main.player.KillPlayer(Main.player.position, null));
+			WaitForResults();
+			PressUntil(Keys.Right, () => Main.resultsstrings[Main.resultsmenux] == "Retry", 5);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.WaitUntil(() => OnGame(() => !Main.refreshing && !Game.resultsactive), 30);
+			Assert.True(Main.player.alive);
+			Assert.Equal(3, OnGame(() => TargetsLeft()));
+			// "Mission Failed!" doesn't come back.
+			EndStartScreen();
+			GameDriver.Frames(240);
+			Assert.False(Game.resultsactive);
+		}
+
+		[Fact]
+		public void AStartAfterARestartGoesIntoTheMission()
+		{
+			// With a mission played, the game starts again at the main menu.
+			Play("Penguins101");
+			GameDriver.Restart();
+			Play("Penguins101");
+			Assert.Equal("Penguins101", Path.GetFileNameWithoutExtension(Main.textfilepath));
+		}
 	}
 }
