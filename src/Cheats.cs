@@ -158,6 +158,7 @@ namespace kitty
         {
             font = mfont;
             font.EraseStrings(1, -1, AppearEffect.StretchVertical, .5f);
+            CheckForUnlocks(true);
             List<int> order = new List<int>();
             for (int i = 0; i < numcheats; i++)
             {
