@@ -517,7 +517,7 @@ namespace kitty
                             {
                                 // The text after the "Pause" marker is read one digit per
                                 // character: the scheme, autoswitch, the pickup type, the pickup
-                                // auto setting, command dodge, a skipped character, and then the
+                                // auto setting, command dodge, the weapon switch menu, and then the
                                 // weapon number.
                                 int index = s.IndexOf("Pause") + "Pause".Length;
                                 controlscheme = s[index] == '1' ? (short)1 : (short)0;
@@ -525,7 +525,7 @@ namespace kitty
                                 pickuptype = (PickupType)int.Parse(s[index + 2].ToString());
                                 pickupauto = (PickupAuto)int.Parse(s[index + 3].ToString());
                                 commanddodge = s[index + 4] == '1';
-                                weaponswitchmenu = (short)int.Parse(s[index + 3].ToString());
+                                weaponswitchmenu = (short)int.Parse(s[index + 5].ToString());
 
                                 int weapon = int.Parse(s[index + 6].ToString());
                                 if (weapon != Main.player.currentweapon)
