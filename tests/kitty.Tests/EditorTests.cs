@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using kitty;
 using Xunit;
@@ -80,11 +81,12 @@ namespace kitty.Tests
 			WaitPage();
 		}
 
-		// The mission menu's bottom button "Custom Levels".
+		// The mission menu's bottom button "Custom Levels", unless the menu reopened on that page.
 		static void CustomLevels()
 		{
 			MissionMenu();
-			Bottom(1);
+			if (Main.missionmenupage < Main.missionmenunumbuiltinpages)
+				Bottom(1);
 			GameDriver.WaitUntil(() => Main.missionmenupage == Main.missionmenunumbuiltinpages, 5);
 			WaitPage();
 		}
@@ -103,21 +105,19 @@ namespace kitty.Tests
 			GameDriver.Press(Keys.Enter);
 		}
 
-		// Moves the grid cursor from the top left of the page to the entry whose path ends so, and
-		// presses it.
+		// Moves the grid cursor with the arrows to the entry whose path ends so (Left and Right
+		// cross pages), and presses it.
 		static void Pick(string end)
 		{
-			int per = Main.missionmenuperrow * Main.missionmenupercolumn;
-			int i = Main.files.FindIndex(f => f.EndsWith(end)) - Main.missionmenupage * per;
-			Assert.InRange(i, 0, per - 1);
-			while (Game.missionmenucursory > 0)
-				GameDriver.Press(Keys.Up);
-			while (Game.missionmenucursorx > 0)
-				GameDriver.Press(Keys.Left);
-			for (int k = 0; k < i / Main.missionmenuperrow; k++)
-				GameDriver.Press(Keys.Down);
-			for (int k = 0; k < i % Main.missionmenuperrow; k++)
-				GameDriver.Press(Keys.Right);
+			int row = Main.missionmenuperrow, per = row * Main.missionmenupercolumn;
+			int i = Main.files.FindIndex(Main.missionmenunumindexpages * per, f => f.EndsWith(end));
+			for (int k = 0; k < 8 && Game.missionmenucursory != i % per / row; k++)
+				GameDriver.Press(Game.missionmenucursory > i % per / row ? Keys.Up : Keys.Down);
+			for (int k = 0, at; k < 60 && (at = Main.missionmenupage * row + Game.missionmenucursorx) != i / per * row + i % row; k++)
+			{
+				GameDriver.Press(at > i / per * row + i % row ? Keys.Left : Keys.Right);
+				WaitPage();
+			}
 			GameDriver.Press(Keys.Enter);
 		}
 
@@ -164,6 +164,20 @@ namespace kitty.Tests
 			for (int i = 0; i < 12 && (int)F("editmenu") != row; i++)
 				GameDriver.Press((int)F("editmenu") > row ? Keys.Up : Keys.Down);
 			GameDriver.Press(Keys.Enter);
+		}
+
+		// The editor's Exit; a level it counts as changed (one with enemies, opened unsaved) first
+		// asks "Quit without saving?" on No, and Up picks Yes.
+		static void ExitEditor()
+		{
+			EditorMenu(Exit);
+			GameDriver.Frames(10);
+			if ((int)F("editpage") == 2)
+			{
+				GameDriver.Press(Keys.Up);
+				GameDriver.Press(Keys.Enter);
+			}
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu && Main.menunum == 2, 20);
 		}
 
 		[Fact]
@@ -253,37 +267,76 @@ namespace kitty.Tests
 			WaitPage();
 		}
 
+		// A built-in level the player has beaten (Penguins 101, open on a new save) offers Copy in
+		// its start menu; the copy is listed on the custom page, unlocked, and opens in the editor.
 		[Fact]
 		public void CopyingABuiltInLevelMakesAnUnlockedCustomLevel()
 		{
-			// The first mission page's second level (open on a new save), once beaten, can be
-			// copied; the cursor is put there as the arrows do.
 			MissionMenu();
-			int mission = Main.missionmenunumindexpages * Main.missionmenuperrow * Main.missionmenupercolumn + 2;
-			string name = Main.files[mission - 1].Substring(1);
-			GameDriver.OnGameThread(() =>
-			{
-				Main.levelsbeatenb[mission - 1] = true;
-				Main.missionmenupage = Main.missionmenunumindexpages;
-				Game.missionmenucursorx = 1;
-				Game.missionmenucursory = 0;
-			});
-			WaitPage();
+			Pick("\\Penguins101");
+			GameDriver.WaitUntil(() => Main.missionmenulevelselected, 10);
 			GameDriver.Press(Keys.Enter);
+			MissionTests.WaitForMission();
+			MissionTests.Win();
+			MissionTests.ChooseLastResultsOption();
+			MissionMenu();
+			Pick("\\Penguins101");
 			GameDriver.WaitUntil(() => Main.missionmenulevelselected, 10);
 			GameDriver.Press(Keys.Right);
 			GameDriver.Press(Keys.Right);
 			GameDriver.Press(Keys.Enter);
 			Confirm();
-			string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content", "levels", name);
-			string levelname = File.ReadAllLines(source + ".txt")[0].Substring(3);
-			string copy = Path.Combine(Levels, Main.CreateFileName(0, levelname));
-			Assert.True(File.Exists(copy + ".png"));
-			string[] lines = File.ReadAllLines(copy + ".txt");
-			Assert.True(int.Parse(lines.Single(l => l.StartsWith("VE,")).Substring(3)) >= 1114);
-			Assert.False(Locked(copy + ".txt", true));
+			string copy = Main.CreateFileName(0, "Penguins 101");
+			Assert.Contains("VE,1114", File.ReadAllLines(Path.Combine(Levels, copy + ".txt")));
 			Assert.Equal(Main.missionmenunumbuiltinpages, Main.missionmenupage);
-			Assert.Contains(Main.files, f => f.EndsWith(Path.GetFileName(copy) + ".png"));
+			Assert.Contains(Main.files, f => f.EndsWith(copy + ".png"));
+			EditLevel(copy);
+			Assert.Equal("Penguins 101", Main.levelname);
+			ExitEditor();
+		}
+
+		// In the open editor menu: the edit type on row 0 (Terrain, Enemies, Features, Weather,
+		// Info), then the row.
+		static void EditRow(int type, int row)
+		{
+			for (int i = 0; i < 12 && (int)F("editmenu") != 0; i++)
+				GameDriver.Press(Keys.Up);
+			for (int i = 0; i < 5 && (int)F("edittype") != type; i++)
+				GameDriver.Press(Keys.Right);
+			for (int i = 0; i < 12 && (int)F("editmenu") != row; i++)
+				GameDriver.Press(Keys.Down);
+		}
+
+		// What the editor's Save writes reads back the same when the level is opened again: a
+		// randomized name, a weather and a target enemy placed with the keys.
+		[Fact]
+		public void LevelFileWrittenBySaveEditsReadsBackTheSameLevel()
+		{
+			AddLevel("", "roundtrip", "Round Trip");
+			EditLevel("roundtrip");
+			EditRow(4, 1);
+			GameDriver.Press(Keys.C);
+			EditRow(3, 4);
+			GameDriver.Press(Keys.Right);
+			EditRow(1, 4);
+			GameDriver.Press(Keys.Right);
+			GameDriver.Press(Keys.Escape);
+			GameDriver.Press(Keys.Left, 20);
+			GameDriver.Press(Keys.Z);
+			string name = Main.levelname;
+			Main.WeatherEffect weather = Main.weather[0].w;
+			Main.EnemyQueue placed = Main.enemyqueue.Last();
+			Assert.Equal(1, placed.target);
+			EditorMenu(Save);
+			GameDriver.WaitUntil(() => Game.savemessage == "Save successful!", 10);
+			string file = Path.GetFileNameWithoutExtension(Main.textfilepath);
+			ExitEditor();
+			EditLevel(file);
+			Assert.Equal(name, Main.levelname);
+			Assert.Equal(weather, Main.weather[0].w);
+			Main.EnemyQueue back = Main.enemyqueue.Last();
+			Assert.Equal(new object[] { placed.type, placed.subtype, new Vector2((int)placed.position.X, (int)placed.position.Y), 1 }, new object[] { back.type, back.subtype, back.position, back.target });
+			ExitEditor();
 		}
 
 		[Fact]

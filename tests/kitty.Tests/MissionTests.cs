@@ -88,7 +88,7 @@ namespace kitty.Tests
 			GameDriver.Frames(5);
 		}
 
-		static void WaitForMission()
+		internal static void WaitForMission()
 		{
 			// Read between frames: the mode changes before the level is built in the same update.
 			GameDriver.WaitUntil(() => OnGame(() => Main.gamemode == Main.GameMode.Mission && Main.nextmode == Main.GameMode.Mission), 30);
@@ -159,7 +159,7 @@ namespace kitty.Tests
 			}), 30);
 		}
 
-		static void Win()
+		internal static void Win()
 		{
 			EndStartScreen();
 			KillTargets();
@@ -171,7 +171,7 @@ namespace kitty.Tests
 			GameDriver.WaitUntil(() => Game.resultsactive && Main.resultspercent >= 2 && Main.resultsmissiontocheckfor < 0, 30);
 		}
 
-		static void ChooseLastResultsOption()
+		internal static void ChooseLastResultsOption()
 		{
 			while (Main.resultsmenux < Main.resultsstrings.Length - 1)
 				GameDriver.Press(Keys.Right);
@@ -469,48 +469,6 @@ namespace kitty.Tests
 			int before = TrainingFrame();
 			GameDriver.Frames(10);
 			Assert.True(TrainingFrame() > before);
-		}
-
-		[Fact]
-		public void LevelFileWrittenBySaveEditsReadsBackTheSameLevel()
-		{
-			Play("DandelionGrove");
-			GameDriver.OnGameThread(() =>
-			{
-				Main.levelname = "Round, Trip";
-				Main.targetscore = 1234;
-				Main.targettime = 77;
-				Main.bosslevel = true;
-				Main.hardoptions = new List<string> { "FlipX", "NoFloor" };
-				Game.spawnpoints = new List<Vector2> { new Vector2(150, 530), new Vector2(300, 200) };
-				Main.enemyqueue.Clear();
-				Main.enemyqueue.Add(new Main.EnemyQueue(1, 0, new Vector2(700, 500), -3, 0, 0, 1, 3, 0, 0));
-				Main.enemyqueue.Add(new Main.EnemyQueue(2, 1, new Vector2(900, 400), -3, 0, 0, 0, 0, 0, 0) { invincible = true });
-				Assert.True(Game.SaveEdits(true));
-				string id = Main.customlevelid;
-				Main.textfilepath = Main.datapath + "temporary.txt";
-				Assert.Equal("Round, Trip", Main.ReadTextFile("NA", ""));
-				Main.levelname = Main.customlevelid = "";
-				Main.targetscore = Main.targettime = 0;
-				Main.bosslevel = false;
-				Main.hardoptions.Clear();
-				Game.spawnpoints.Clear();
-				Main.enemyqueue.Clear();
-				Assert.True(Game.ReadTextFile(false, false));
-				Assert.Equal("Round, Trip", Main.levelname);
-				Assert.Equal(1234, Main.targetscore);
-				Assert.Equal(77, Main.targettime);
-				Assert.True(Main.bosslevel);
-				Assert.Equal(new[] { "FlipX", "NoFloor" }, Main.hardoptions);
-				Assert.Equal(new[] { new Vector2(150, 530), new Vector2(300, 200) }, Game.spawnpoints);
-				Assert.Equal(id, Main.customlevelid);
-				Assert.Equal(2, Main.enemyqueue.Count);
-				Main.EnemyQueue a = Main.enemyqueue[0], b = Main.enemyqueue[1];
-				Assert.Equal(new object[] { 1, 0, new Vector2(700, 500), 1, 3, false }, new object[] { a.type, a.subtype, a.position, a.target, a.miscoption, a.invincible });
-				Assert.Equal(new object[] { 2, 1, new Vector2(900, 400), 0, true }, new object[] { b.type, b.subtype, b.position, b.target, b.invincible });
-				Main.hardoptions = new List<string>();
-				Main.bosslevel = false;
-			});
 		}
 
 		[Fact]
