@@ -43,7 +43,7 @@ namespace kitty
 
         public static bool customlevel;
         bool validlevel;
-        public static string textfilepath;
+        public static string textfilepath = "";
 
         
 
