@@ -192,9 +192,9 @@ namespace kitty.Tests
 			LeaveResults(Main.GameMode.MainMenu);
 			string save = Main.datapath + "kittysave-" + Main.version + ".sav";
 			Assert.True(File.GetLastWriteTime(save) > started);
-			long best = 0;
-			GameDriver.OnGameThread(() => { Scoring.highestwavenormal = 0; GameDriver.Game.saveload.Load(new Input()); best = Scoring.highestwavenormal; });
-			Assert.True(best >= 1);
+			// The next start reads the best wave back from the save.
+			GameDriver.Restart();
+			Assert.True(Scoring.highestwavenormal >= 1);
 		}
 
 		// The start wave steps by five up to the best wave of the chosen mode and wraps around;
@@ -310,6 +310,39 @@ namespace kitty.Tests
 			LeaveResults(Main.GameMode.ReplayMenu);
 			Assert.False(Cheats.enabled[(int)Cheat.Ninja]);
 			LeaveReplayMenu();
+		}
+
+		// A pause in a recorded run that changes the weapon switch menu (controls row 1) and the
+		// auto grab (row 3) is played back with the same settings.
+		[Fact]
+		public void ReplayPlaysBackTheSettingsChangedInAPause()
+		{
+			OpenEndlessMenu();
+			StartRun();
+			GameDriver.Press(Keys.Escape);
+			GameDriver.WaitUntil(() => Main.paused, 5);
+			foreach (Keys k in new[] { Keys.Right, Keys.Right, Keys.Down, Keys.Enter, Keys.Down, Keys.Down, Keys.Enter, Keys.Escape })
+				GameDriver.Press(k);
+			GameDriver.WaitUntil(() => !Main.paused, 5);
+			short menu = GameInput.weaponswitchmenu;
+			Input.PickupAuto auto = GameInput.pickupauto;
+			Assert.Equal(new object[] { (short)0, Input.PickupAuto.ItemsOnly }, new object[] { menu, auto });
+			GameDriver.Frames(20);
+			QuitRun();
+			LeaveResults(Main.GameMode.MainMenu);
+			string replay = Path.GetFileNameWithoutExtension(NewestReplay());
+			OpenReplayMenu();
+			ReplayCursorTo(replay);
+			GameDriver.Press(Keys.Enter);
+			GameDriver.Press(Keys.Enter);
+			// The playback runs on an input of its own; the results give the player's back.
+			Input played = null;
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Endless && (played = GameInput).isReplay && Main.totalframes > 0, 30);
+			GameDriver.WaitUntil(() => (bool)Field("resultsactive"), 60);
+			Assert.Equal(new object[] { menu, auto }, new object[] { played.weaponswitchmenu, played.pickupauto });
+			LeaveResults(Main.GameMode.ReplayMenu);
+			LeaveReplayMenu();
+			GameDriver.OnGameThread(() => { GameInput.weaponswitchmenu = 1; GameInput.pickupauto = Input.PickupAuto.All; });
 		}
 
 		// Job 23: an automatic replay is saved forever under a typed name, then renamed.
