@@ -213,6 +213,30 @@ namespace kitty.Tests
 			GameDriver.OnGameThread(() => { Cheats.enabled[0] = false; Cheats.CheckForUnlocks(false); Cheats.disallowsave = false; });
 		}
 
+		// A challenge earned in the options (a new HUD type, for Rainbow Vision) shows its cheat
+		// unlocked the first time the cheat menu opens after it.
+		[Fact]
+		public void CheatEarnedInTheOptionsShowsUnlockedInTheCheatMenu()
+		{
+			GameDriver.ToMainMenu();
+			SetAchievement("hud", false);
+			GameDriver.OnGameThread(() => Cheats.CheckForUnlocks(false));
+			int hud = Main.weaponbar.displaytype;
+			// Options (row 3), the options column, HUD options (row 2), then the HUD type.
+			DownTo(3);
+			foreach (WinKeys k in new[] { WinKeys.Z, WinKeys.Right, WinKeys.Down, WinKeys.Down, WinKeys.Z, WinKeys.Z, WinKeys.Escape, WinKeys.Escape })
+				GameDriver.Press(k, 5);
+			GameDriver.WaitUntil(() => !Main.paused, 10);
+			Assert.NotEqual(hud, Main.weaponbar.displaytype);
+			OpenExtras(CheatsRow);
+			GameDriver.WaitUntil(() => Cheats.active, 10);
+			Assert.True(Cheats.unlocked[(int)Cheat.RainbowVision]);
+			GameDriver.Frames(50);
+			GameDriver.Press(WinKeys.Escape);
+			GameDriver.WaitUntil(() => !Cheats.active, 10);
+			GameDriver.OnGameThread(() => Main.weaponbar.displaytype = hud);
+		}
+
 		[Fact]
 		public void ViewingANewCheatClearsItsNewMarkInTheExtrasMenu()
 		{
