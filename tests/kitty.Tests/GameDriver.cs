@@ -58,6 +58,9 @@ namespace kitty.Tests
 			Game.Exit();
 			if (!thread.Join(30000))
 				throw new TimeoutException("The game did not close");
+			// A process's threads end with it: the mission menu's level loader is let finish first.
+			if (Main.levelLoadThread != null && !Main.levelLoadThread.Join(30000))
+				throw new TimeoutException("The level loader did not finish");
 			foreach (Type type in typeof(Main).Assembly.GetTypes())
 			{
 				if (type.ContainsGenericParameters)
