@@ -98,11 +98,14 @@ namespace kitty.Tests
 		}
 
 		// Moves the grid cursor with the arrows to the entry whose path ends so (Left and Right
-		// cross pages), and presses it.
-		static void Pick(string end)
+		// cross pages; Back leaves the custom pages for the index page), and presses it.
+		internal static void Pick(string end)
 		{
 			int row = Main.missionmenuperrow, per = row * Main.missionmenupercolumn;
 			int i = Main.files.FindIndex(Main.missionmenunumindexpages * per, f => f.EndsWith(end));
+			if (i < Main.missionmenunumbuiltinpages * per && Main.missionmenupage >= Main.missionmenunumbuiltinpages)
+				GameDriver.Press(Keys.Escape);
+			WaitPage();
 			for (int k = 0; k < 8 && Game.missionmenucursory != i % per / row; k++)
 				GameDriver.Press(Game.missionmenucursory > i % per / row ? Keys.Up : Keys.Down);
 			for (int k = 0, at; k < 60 && (at = Main.missionmenupage * row + Game.missionmenucursorx) != i / per * row + i % row; k++)

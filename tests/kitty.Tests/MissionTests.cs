@@ -58,21 +58,10 @@ namespace kitty.Tests
 			GameDriver.WaitUntil(() => Main.menunum == 2 && Main.missionmenupercent == 1 && Main.levelLoadFinished && !Main.characterSelectActive, 20);
 		}
 
-		// Puts the mission grid cursor on the level, as the arrows do, and picks it.
+		// Moves the mission grid cursor to the level with the arrows and picks it.
 		static void SelectLevel(string name)
 		{
-			int page = 0;
-			GameDriver.OnGameThread(() =>
-			{
-				int perpage = Main.missionmenuperrow * Main.missionmenupercolumn;
-				int i = Main.files.IndexOf("\\" + name, Main.missionmenunumindexpages * perpage);
-				page = i / perpage;
-				Game.missionmenucursory = (i % perpage) / Main.missionmenuperrow;
-				Game.missionmenucursorx = (i % perpage) % Main.missionmenuperrow;
-				Main.missionmenupage = page;
-			});
-			GameDriver.WaitUntil(() => Main.missionmenulastpage == page && Main.missionmenutransitionpercent == 0 && Main.levelLoadFinished, 20);
-			GameDriver.Press(Keys.Enter);
+			EditorTests.Pick("\\" + name);
 			GameDriver.WaitUntil(() => Main.missionmenulevelselected, 10);
 			GameDriver.Frames(5);
 		}
