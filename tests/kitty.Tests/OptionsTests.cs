@@ -195,6 +195,10 @@ namespace kitty.Tests
 				GameDriver.OnGameThread(() => Main.exitinggame = false);
 				Assert.True(Cutscene.inCutscene);
 				Assert.StartsWith("Shutdown", Cutscene.currentScene);
+				// Right after a start, with nothing played yet, the quick farewell is picked and not kept.
+				Assert.Equal(Main.totalframes == ulong.MaxValue, Cutscene.currentScene == "ShutdownFast");
+				if (Cutscene.currentScene == "ShutdownFast")
+					return;
 				Assert.Equal(Cutscene.currentScene, Main.lastexits.Last());
 				GameDriver.OnGameThread(() => GameDriver.Game.saveload.Save(GameInput));
 				Assert.Contains(Cutscene.currentScene, System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(SaveFile)));
