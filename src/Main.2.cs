@@ -861,7 +861,8 @@ namespace kitty
                     {
                         if (icons[i + initialiconcountindex].isdirectory == false)
                         {
-                            icons[i + initialiconcountindex] = new MissionIcon(0, i % missionmenuperrow, i / missionmenuperrow, spriteBatch,  emptylevel, "", "", true, false, new LevelSaveData(), "", currentCharacter);
+                            lock (spriteBatch)
+                                icons[i + initialiconcountindex] = new MissionIcon(0, i % missionmenuperrow, i / missionmenuperrow, spriteBatch,  emptylevel, "", "", true, false, new LevelSaveData(), "", currentCharacter);
                             icons[i + initialiconcountindex].frame = 1;
                         }
                     }
@@ -878,7 +879,8 @@ namespace kitty
                     {
                         if (missionmenupage < missionmenunumindexpages)
                         {
-                            icons[count + initialiconcountindex] = InitWorldMarker(j - 1, count);
+                            lock (spriteBatch)
+                                icons[count + initialiconcountindex] = InitWorldMarker(j - 1, count);
                         }
                     }
                     else
