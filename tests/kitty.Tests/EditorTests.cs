@@ -237,7 +237,8 @@ namespace kitty.Tests
 			Assert.EndsWith("temporary.txt", Main.textfilepath);
 			Assert.Contains("NA,Try Me", File.ReadAllLines(Path.Combine(GameDriver.SavesFolder, "temporary.txt")));
 			Assert.True(File.Exists(Path.Combine(GameDriver.SavesFolder, "temporary.png")));
-			Assert.Equal(3, Main.enemyqueue.Count(e => e.target == 1));
+			// The player is made at the spawn point and the level's targets come in.
+			Assert.Equal(3, Main.enemyqueue.Count(e => e.target == 1) + Main.enemies.Count(e => e.isTarget));
 			// Leaving the test run for the menu (as the pause menu's quit does) reopens the editor.
 			GameDriver.OnGameThread(() => Main.nextmode = Main.GameMode.MainMenu);
 			WaitEditor();
