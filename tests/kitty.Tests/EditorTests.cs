@@ -81,6 +81,9 @@ namespace kitty.Tests
 				Bottom(1);
 			GameDriver.WaitUntil(() => Main.missionmenupage == Main.missionmenunumbuiltinpages, 5);
 			WaitPage();
+			// A copy or delete mode still on from before ends with Back.
+			if (Main.selectmode != 0)
+				GameDriver.Press(Keys.Escape);
 		}
 
 		// Moves down to the bottom row and across to button b (on the custom page 0-2 are
@@ -98,12 +101,13 @@ namespace kitty.Tests
 		}
 
 		// Moves the grid cursor with the arrows to the entry whose path ends so (Left and Right
-		// cross pages; Back leaves the custom pages for the index page), and presses it.
+		// cross pages; for a built-in level, Back ends a copy or delete mode and leaves the custom
+		// pages for the index page), and presses it.
 		internal static void Pick(string end)
 		{
 			int row = Main.missionmenuperrow, per = row * Main.missionmenupercolumn;
 			int i = Main.files.FindIndex(Main.missionmenunumindexpages * per, f => f.EndsWith(end));
-			if (i < Main.missionmenunumbuiltinpages * per && Main.missionmenupage >= Main.missionmenunumbuiltinpages)
+			for (int k = 0; k < 3 && i < Main.missionmenunumbuiltinpages * per && (Main.selectmode != 0 || Main.missionmenupage >= Main.missionmenunumbuiltinpages); k++)
 				GameDriver.Press(Keys.Escape);
 			WaitPage();
 			for (int k = 0; k < 8 && Game.missionmenucursory != i % per / row; k++)
@@ -237,7 +241,9 @@ namespace kitty.Tests
 			Assert.EndsWith("temporary.txt", Main.textfilepath);
 			Assert.Contains("NA,Try Me", File.ReadAllLines(Path.Combine(GameDriver.SavesFolder, "temporary.txt")));
 			Assert.True(File.Exists(Path.Combine(GameDriver.SavesFolder, "temporary.png")));
-			Assert.Equal(3, Main.enemyqueue.Count(e => e.target == 1));
+			// The level is built after the mode changes, and targets in view leave the queue at once.
+			int targets = 0;
+			GameDriver.WaitUntil(() => { GameDriver.OnGameThread(() => targets = MissionTests.TargetsLeft()); return targets == 3; }, 10);
 			// Leaving the test run for the menu (as the pause menu's quit does) reopens the editor.
 			GameDriver.OnGameThread(() => Main.nextmode = Main.GameMode.MainMenu);
 			WaitEditor();

@@ -113,7 +113,7 @@ namespace kitty.Tests
 			GameDriver.Frames(10);
 		}
 
-		static int TargetsLeft()
+		internal static int TargetsLeft()
 		{
 			return Main.enemies.Count(e => e.isTarget && !e.delete && e.isEnemy && !e.noaddtoenemycounter) + Main.enemyqueue.Count(q => q.target == 1);
 		}
