@@ -302,7 +302,8 @@ namespace kitty.Tests
 			ReplayCursorTo(Path.GetFileNameWithoutExtension(replay));
 			GameDriver.Press(Keys.Enter);
 			GameDriver.Press(Keys.Enter);
-			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Endless && GameInput.isReplay && Main.totalframes > 0, 30);
+			// The recording's results stay up until the replay's round starts.
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Endless && GameInput.isReplay && Main.totalframes > 0 && !(bool)Field("resultsactive"), 30);
 			Assert.True(Cheats.enabled[(int)Cheat.Ninja]);
 			GameDriver.WaitUntil(() => (bool)Field("resultsactive"), 60);
 			Assert.Equal(new[] { "Back to Menu" }, Main.resultsstrings);
@@ -337,7 +338,7 @@ namespace kitty.Tests
 			GameDriver.Press(Keys.Enter);
 			// The playback runs on an input of its own; the results give the player's back.
 			Input played = null;
-			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Endless && (played = GameInput).isReplay && Main.totalframes > 0, 30);
+			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Endless && (played = GameInput).isReplay && Main.totalframes > 0 && !(bool)Field("resultsactive"), 30);
 			GameDriver.WaitUntil(() => (bool)Field("resultsactive"), 60);
 			Assert.Equal(new object[] { menu, auto }, new object[] { played.weaponswitchmenu, played.pickupauto });
 			LeaveResults(Main.GameMode.ReplayMenu);
