@@ -42,7 +42,7 @@ namespace kitty
 		public int numterraintypes = Enum.GetValues(typeof(TerrainType)).Length;
 		public static int lavatimer;
 		public static List<HexagonLine> lines = new List<HexagonLine>();
-		public static WeatherEffect[] weathersinmission = (WeatherEffect[])Enum.GetValues(typeof(WeatherEffect));
+		public static WeatherEffect[] weathersinmission = { WeatherEffect.None, WeatherEffect.Rain, WeatherEffect.Thunder, WeatherEffect.Wind, WeatherEffect.Tornado, WeatherEffect.Sunny, WeatherEffect.Clouds, WeatherEffect.Sandstorm, WeatherEffect.AcidRain, WeatherEffect.Meteors, WeatherEffect.Timeshift, WeatherEffect.Portals, WeatherEffect.Snow, WeatherEffect.IonClouds, WeatherEffect.Leaves, WeatherEffect.Manashift, WeatherEffect.LowGravity, WeatherEffect.Desert, WeatherEffect.Rainbow, WeatherEffect.Null };
 		public static float waterwave1;
 		public static float waterwave2;
 		public static int lavafrequency = 60;

@@ -115,7 +115,7 @@ namespace kitty.Tests
 			for (int k = 0, at; k < 60 && (at = Main.missionmenupage * row + Game.missionmenucursorx) != i / per * row + i % row; k++)
 			{
 				GameDriver.Press(at > i / per * row + i % row ? Keys.Left : Keys.Right);
-				WaitPage();
+					WaitPage();
 			}
 			GameDriver.Press(Keys.Enter);
 		}
@@ -308,6 +308,34 @@ namespace kitty.Tests
 				GameDriver.Press(Keys.Down);
 		}
 
+		// The Weather row on a new level: None first, then the environment weathers Rain to Null,
+		// round in both directions; the hard-mode effects are not offered.
+		[Fact]
+		public void WeatherRowGoesFromNoneThroughTheEnvironmentWeathers()
+		{
+			CustomLevels();
+			Bottom(1);
+			WaitEditor();
+			Func<Main.WeatherEffect> current = () => Main.weather.Count == 0 ? Main.WeatherEffect.None : Main.weather[0].w;
+			EditRow(3, 4);
+			Assert.Equal(Main.WeatherEffect.None, current());
+			GameDriver.Press(Keys.Right);
+			Assert.Equal(Main.WeatherEffect.Rain, current());
+			for (int i = 0; i < 18; i++)
+			{
+				GameDriver.Press(Keys.Right);
+				Assert.Equal((Main.WeatherEffect)(i + 1), current());
+			}
+			Assert.Equal(Main.WeatherEffect.Null, current());
+			GameDriver.Press(Keys.Right);
+			Assert.Equal(Main.WeatherEffect.None, current());
+			GameDriver.Press(Keys.Left);
+			Assert.Equal(Main.WeatherEffect.Null, current());
+			GameDriver.Press(Keys.Left);
+			Assert.Equal(Main.WeatherEffect.Rainbow, current());
+			ExitEditor();
+		}
+
 		// What the editor's Save writes reads back the same when the level is opened again: a
 		// randomized name, a weather and a target enemy placed with the keys.
 		[Fact]
@@ -326,11 +354,13 @@ namespace kitty.Tests
 			GameDriver.Press(Keys.Z);
 			string name = Main.levelname;
 			Main.WeatherEffect weather = Main.weather[0].w;
+			Assert.Equal(Main.WeatherEffect.Rain, weather);
 			Main.EnemyQueue placed = Main.enemyqueue.Last();
 			Assert.Equal(1, placed.target);
 			EditorMenu(Save);
-			GameDriver.WaitUntil(() => Game.savemessage == "Save successful!", 10);
-			string file = Path.GetFileNameWithoutExtension(Main.textfilepath);
+			// The message shows before the pair is written and the level takes its name's file.
+			string file = null;
+			GameDriver.WaitUntil(() => Game.savemessage == "Save successful!" && (file = Path.GetFileNameWithoutExtension(Main.textfilepath)).StartsWith(Main.CreateFileName(0, name)), 10);
 			ExitEditor();
 			EditLevel(file);
 			Assert.Equal(name, Main.levelname);
