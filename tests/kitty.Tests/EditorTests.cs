@@ -115,7 +115,7 @@ namespace kitty.Tests
 			for (int k = 0, at; k < 60 && (at = Main.missionmenupage * row + Game.missionmenucursorx) != i / per * row + i % row; k++)
 			{
 				GameDriver.Press(at > i / per * row + i % row ? Keys.Left : Keys.Right);
-					WaitPage();
+				WaitPage();
 			}
 			GameDriver.Press(Keys.Enter);
 		}
@@ -319,14 +319,11 @@ namespace kitty.Tests
 			Func<Main.WeatherEffect> current = () => Main.weather.Count == 0 ? Main.WeatherEffect.None : Main.weather[0].w;
 			EditRow(3, 4);
 			Assert.Equal(Main.WeatherEffect.None, current());
-			GameDriver.Press(Keys.Right);
-			Assert.Equal(Main.WeatherEffect.Rain, current());
-			for (int i = 0; i < 18; i++)
+			for (Main.WeatherEffect w = Main.WeatherEffect.Rain; w <= Main.WeatherEffect.Null; w++)
 			{
 				GameDriver.Press(Keys.Right);
-				Assert.Equal((Main.WeatherEffect)(i + 1), current());
+				Assert.Equal(w, current());
 			}
-			Assert.Equal(Main.WeatherEffect.Null, current());
 			GameDriver.Press(Keys.Right);
 			Assert.Equal(Main.WeatherEffect.None, current());
 			GameDriver.Press(Keys.Left);
