@@ -418,11 +418,11 @@ namespace kitty
 				spriteBatch.End();
 				if (version > 0)
 				{
-					spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+					spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 				}
 				else
 				{
-					spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+					spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 				}
 				Effect flicker = enemyEffectH;
 				flicker.Begin();
@@ -438,9 +438,9 @@ namespace kitty
 					DrawArikan(new Color(1, 0, 0, GetDefaultAlpha()), spriteBatch, Vector2.Zero);
 
 				}
+				spriteBatch.End();
 				flicker.CurrentTechnique.Passes[0].End();
 				flicker.End();
-				spriteBatch.End();
 				spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
 				
 
@@ -515,7 +515,7 @@ namespace kitty
 							darkcolor = Color.Black;
 						}
 						
-						spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+						spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 						
 						// Wrap addressing lets the scrolling source X in the dark strip go beyond
 						// the texture width.
