@@ -270,9 +270,9 @@ namespace kitty
 								Sound.Play("zap", 1f, (float)rand.NextDouble() * 0.5f + 0.5f, true, position);
 								Vector2 p = position + new Vector2(RandUnit() * 30f, RandUnit() * 30f);
 								new Particle(p, Vector2.Zero, 0, 1.7f, 0.7f, Color.White, Color.TransparentWhite, RandUnit() * 2f, 30).rect = new Rectangle(0, 512, 128, 128);
-								KrijylBolt bolt = new KrijylBolt(position, position + AngleToVector(RandAngle()) * 400, brickheight, true, true, false, null);
+								KrijylBolt bolt = new KrijylBolt(position, position + AngleToVector(RandAngle()) * 400, brickheight, true, true, false, arikan);
 								bolt.shotid = shotid;
-								bolt.isPlayerControlled = true;
+								bolt.isPlayerControlled = player != null;
 							}
 						}
 						if (d == DrillType.D)
