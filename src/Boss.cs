@@ -333,12 +333,12 @@ namespace kitty {
                     // Marked attacks lose their marker and are shown in upper case, while plain
                     // ones are shown in lower case.
                     for (int a = bossattacks.Count() - 1; a >= 0; a--) {
-                        if (bossattacks[a][0] == '{') {
+                        if (bossattacks[a].Length > 0 && bossattacks[a][0] == '{') {
                             font.UseAltFont(2);
                             font.DrawStringCenter(3, 198, bossattacks[a].Remove(0, 1).ToUpper(),
                                 new Vector2(400, theight + 55 + a * 20),
                                 new Color(255, 255, 255), 35, 25, AppearEffect.Matrix, 2f, FontEffect.None);
-                        } else if (bossattacks[a][0] == '}') {
+                        } else if (bossattacks[a].Length > 0 && bossattacks[a][0] == '}') {
                             font.UseAltFont(3);
                             font.DrawStringCenter(3, 198, bossattacks[a].Remove(0, 1).ToUpper(),
                                 new Vector2(400, theight + 55 + a * 20),
