@@ -45,9 +45,9 @@ namespace kitty
 				{
 					
 					// Steps 10 px at a time toward the stem until terrain of kind 2 is found, then
-					// backs off one pixel at a time, only while within 10 px of the saw; this loop
-					// never ends if no such terrain lies in that direction.
-					while (TerrainCheckSpecific(goal) != 2)
+					// backs off one pixel at a time, only while within 10 px of the saw; the search
+					// stops past the screen edge if no such terrain lies in that direction.
+					while (TerrainCheckSpecific(goal) != 2 && (stemdirection > 0 ? goal.Y <= playheight : goal.Y >= 0))
 						goal.Y += 10 * stemdirection;
 					while (TerrainCheckSpecific(goal) == 2 && System.Math.Abs(goal.Y - position.Y) < 10)
 						goal.Y -= stemdirection;
