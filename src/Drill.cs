@@ -20,6 +20,7 @@ namespace kitty
 			bool[] typesb;
 			int[] weapontype;
 			int frame;
+			bool offsetapplied;
 			public int splitoffset;
 			public float pitchoverride;
 			/// <summary>
@@ -118,6 +119,7 @@ namespace kitty
 						var = new Vector2((float)rand.Next(-r, r), (float)rand.Next(-r, r));
 					}
 					position = window.position + var + AngleToVector(angle) * 40;
+					offsetapplied = false;
 				}
                 if (!typesb[4])
 				{
@@ -267,7 +269,8 @@ namespace kitty
 				}
 				Vector2 anglev = AngleToVector(angle);
 
-				if (window != null && !window.delete && !typesb[4] && !typesb[1])
+				bool anchored = window != null && !window.delete && !typesb[4] && !typesb[1];
+				if (anchored)
 				{
 					position = window.position + anglev * (70);
 				}
@@ -279,8 +282,9 @@ namespace kitty
 				{
 					position = position + anglev * 10;
 				}
-				if (typesb[3])
+				if (typesb[3] && (anchored || !offsetapplied))
                 {
+					offsetapplied = true;
 					position = position + AngleToVector(angle) * 150 * (1 - Math.Abs(splitoffset) * 0.5f);
 					position = position + AngleToVector(angle + (MathHelper.ToRadians(90))) *
 						100 * splitoffset;
