@@ -408,7 +408,7 @@ namespace kitty
 					{
 						// Any type not listed above, including unused numbers, falls through to
 						// Disaro.
-						result = new Disaro(subtype, 0, usepos ? position : new Vector2(randomposx, rand.Next(0, (int)Microsoft.Xna.Framework.MathHelper.Clamp(randomposy, waterlevel - 50, 0))), false);
+						result = new Disaro(subtype, 0, usepos ? position : new Vector2(randomposx, rand.Next(0, (int)Microsoft.Xna.Framework.MathHelper.Clamp(randomposy, 0, waterlevel - 50))), false);
 					}
 					result.threat = newthreat;
 					result.type = type;
