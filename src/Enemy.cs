@@ -318,7 +318,7 @@ namespace kitty
 
             /// <summary>
             /// Picks a random weapon by name for slot id, rerolling on duplicates with any other
-            /// slot unless allowed. This loop has no attempt cap, unlike the drop-list overload.
+            /// slot unless allowed. It gives up after 20000 tries and leaves -1 in the slot.
             /// </summary>
             public void SetUpEndlessBossShot(List<string> weaponnames, int id, bool allowduplicates)
             {
@@ -330,8 +330,10 @@ namespace kitty
                 int oldtypesub = typesub;
                 typesub = rand.Next(0, 65536);
                 int ret = -1;
-                while (ret == -1)
+                int seccuret = 20000;
+                while (ret == -1 && seccuret > 0)
                 {
+                    seccuret--;
                     typesub += 139;
                     string type = weaponnames[rand.Next(0, weaponnames.Count())];
                     ret = 0;
@@ -362,7 +364,7 @@ namespace kitty
             public bool IsRandomShotThisOne(int id, string name)
             {
                 if (bossshotids == null) { return false; }
-                // A slot equal to Count passes this check, so callers must keep id below Count.
+                // id == Count passes here; outside Randomized mode the last line returns false.
                 if (id > bossshotids.Count()) { return false; }
                 if (Randomized)
                 {
@@ -370,7 +372,7 @@ namespace kitty
                     // directly.
                     return (GetRandShotInfo(GetRandShotId(id, 0f), RandShotInfoType.name) == name);
                 }
-                return (GetRandShotInfo(bossshotids[id], RandShotInfoType.name) == name);
+                return (id < bossshotids.Count() && GetRandShotInfo(bossshotids[id], RandShotInfoType.name) == name);
             }
 
             public static Enemy SpawnAuto(int type, int subtype, int newthreat)
