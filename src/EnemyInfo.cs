@@ -367,7 +367,7 @@ namespace kitty
 						entryold.category = currentcategory;
 						entryold.isSeen = true;
 						names2.Insert(i, entryold);
-						lastcategory = 0;
+						lastcategory = -1;
 					}
 				}
 				currentcategory = names2[i].category;
