@@ -505,14 +505,14 @@ namespace kitty
                 return base.GetUpgradeStrings();
             }
             /// <summary>
-            /// For gamma enemytype 1, upgradenum picks alpha at 0 and beta at 1; any other index
+            /// For gamma enemytype 1, upgradenum picks gamma at 0 and beta at 1; any other index
             /// throws.
             /// </summary>
             public override int GetUpgradeVersionHard(int version, int upgradenum)
             {
                 if (enemytype == 1 && version == (int)typebotversion.gamma)
                 {
-                    return new int[] { (int)typebotversion.alpha, (int)typebotversion.beta }[upgradenum];
+                    return new int[] { (int)typebotversion.gamma, (int)typebotversion.beta }[upgradenum];
                 }
                 return base.GetUpgradeVersionHard(version, upgradenum);
             }
