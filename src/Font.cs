@@ -310,8 +310,20 @@ namespace kitty {
         /// </summary>
         public void DrawStringCenterOneFrameShadow(string str, Vector2 position, Color color, Color color2, int fontsizex, int fontsizey, int shadowx, int shadowy) { //one frame draw string (not stored in a class)
 
-            DrawStringCenterOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-            DrawStringCenterOneFrame(str, position, color, fontsizex, fontsizey);
+            if (colorswitch) { //special case
+                List<Color> listsave = colorswitchlist;
+                colorswitchlist = new List<Color>();
+
+                for (int i = 0; i < listsave.Count; i++) { //fill the list with the right number of times
+                    colorswitchlist.Add(color2);
+                }
+                DrawStringCenterOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
+                EnableColorSwitch(listsave);
+                DrawStringCenterOneFrame(str, position, color, fontsizex, fontsizey);
+            } else {
+                DrawStringCenterOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
+                DrawStringCenterOneFrame(str, position, color, fontsizex, fontsizey);
+            }
         }
 
         public void DrawStringCenterOneFrame(string str, Vector2 position, Color color, int fontsizex, int fontsizey) { //one frame draw string (not stored in a class)
@@ -332,8 +344,20 @@ namespace kitty {
 
         public void DrawStringRightOneFrameShadow(string str, Vector2 position, Color color, Color color2, int fontsizex, int fontsizey, int shadowx, int shadowy) { //one frame draw string (not stored in a class)
 
-            DrawStringRightOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-            DrawStringRightOneFrame(str, position, color, fontsizex, fontsizey);
+            if (colorswitch) { //special case
+                List<Color> listsave = colorswitchlist;
+                colorswitchlist = new List<Color>();
+
+                for (int i = 0; i < listsave.Count; i++) { //fill the list with the right number of times
+                    colorswitchlist.Add(color2);
+                }
+                DrawStringRightOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
+                EnableColorSwitch(listsave);
+                DrawStringRightOneFrame(str, position, color, fontsizex, fontsizey);
+            } else {
+                DrawStringRightOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
+                DrawStringRightOneFrame(str, position, color, fontsizex, fontsizey);
+            }
         }
         public void DrawStringRightOneFrame(string str, Vector2 position, Color color, int fontsizex, int fontsizey) { //one frame draw string (not stored in a class)
             int width;
@@ -387,7 +411,7 @@ namespace kitty {
             int colorswitchnum = 0; //what letter we are on when color switching
 
             for (int i = 0; i < str.Length; i++) {
-                if (colorswitch && str[i] == '|') { //remove the symbol
+                while (colorswitch && i < str.Length && str[i] == '|') { //remove the symbol
                     // Removing the '|' shifts the next character into slot i. That is why the
                     // bounds check follows: a '|' at the end leaves nothing at i.
                     str = str.Remove(i, 1);
