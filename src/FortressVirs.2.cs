@@ -156,9 +156,10 @@ namespace kitty
 					// times the hit points.
 					if (numspawned == num)
 					{
+						bool prevhardmode = hardmode;
 						hardmode = true;
 						enemy.SetUpgradeNum(1);
-						hardmode = false;
+						hardmode = prevhardmode;
 						enemy.hitpoints *= 6;
 						enemy.hitpointmax *= 6;
 					}
@@ -257,7 +258,7 @@ namespace kitty
 					enemy = new Thremnat(2, 0, position2, false);
 					(enemy as Thremnat).jetpackappeartime = 2f;
 					enemy.position.Y = position2.Y;
-					enemy.position.X = vector.X * (400f / camerazoom) * (float)direction;
+					enemy.position.X = vector.X + (400f / camerazoom) * (float)direction;
 					enemy.direction = -direction;
 					enemy.spawning = false;
 					enemy.Spawning();
