@@ -501,6 +501,7 @@ namespace kitty
                 Enemy e;
                 // Enemies follow a cycle of five types; for versions above 0, after the first
                 // three spawns the Thremnat/Virs slot is skipped by counting it as spawned.
+                int spawnnum = enemiesspawned;
                 int n = enemiesspawned % 5;
                 if (n == 1 && version > 0 && enemiesspawned > 2)
                 {
@@ -573,7 +574,7 @@ namespace kitty
                 e.ammochance = 0;
                 e.processoffscreen = true;
                 // Every tenth spawn, starting from the seventh, is sure to drop 30 health.
-                if (enemiesspawned % 10 == 6)
+                if (spawnnum % 10 == 6)
                 {
                     e.healthchance = 100;
                     e.healthdrop = 30;
