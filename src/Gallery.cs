@@ -131,16 +131,17 @@ namespace kitty {
 		}
 		static void CreatePictureList() {
 			pictureobjfade = pictureobj;
-			pictureobj = new Picture[numperpage];
+			Picture[] list = new Picture[numperpage];
 			for (int i = 0; i < numperpage; i++) {
 				int pictureindex = i + menuz * numperpage;
 				if (i + menuz * numperpage < pictures.Count()) {
-					pictureobj[i] = new Picture(pictures[pictureindex], pictureindex, i % numperrow, i / numperrow);
+					list[i] = new Picture(pictures[pictureindex], pictureindex, i % numperrow, i / numperrow);
 				}
 				else {
-					pictureobj[i] = new Picture(i, i % numperrow, i / numperrow);
+					list[i] = new Picture(i, i % numperrow, i / numperrow);
 				}
 			}
+			pictureobj = list;
 			pageturndirection = Math.Sign(menuz - menuzlast);
 			menuzlast = menuz;
 		}
@@ -154,7 +155,15 @@ namespace kitty {
 				{
 					// Screenshots are shown newest first: slot 0 takes the last file of the
 					// directory listing. With 10 files, slot 2 loads screenshotnames[7].
-					pictures[i] = Texture2D.FromFile(Main.device, screenshotnames[numpictures - i - 1]);
+					try
+					{
+						pictures[i] = Texture2D.FromFile(Main.device, screenshotnames[numpictures - i - 1]);
+					}
+					catch (Exception)
+					{
+						screenshotloaded[i] = true;
+						return true;
+					}
 					screenshotloaded[i] = true;
 					// A loaded slot i lands in grid cell i % numperpage, but only if that cell
 					// still holds picture i; after a page turn the cell belongs to another picture
@@ -178,8 +187,8 @@ namespace kitty {
 			while (true)
 			{
 				// This restarts every pass from the cursor's picture. Each pass loads at most one
-				// screenshot, because LoadScreenshot returns true only when it actually loaded
-				// something.
+				// screenshot, because LoadScreenshot returns true only when it handled an unloaded
+				// slot (loaded, or found unreadable).
 				int start = menuz * numperpage + menuy * numperrow + menux;
 				int direction = 1;
 				// The search stops once start reaches the end of the page after the current one.
