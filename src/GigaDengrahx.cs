@@ -76,9 +76,9 @@ namespace kitty
                         ShrapnelExplode();
                         if (IsControlled())
                             this.hitpoints = 0;
-                        // This dereferences fortress without a null check. Reaching zero here
-                        // assumes a fortress exists.
-                        fortress.attack = FortressVirs.Attack.Anglestab;
+                        // The fortress, when one exists, is switched to its stab attack.
+                        if (fortress != null)
+                            fortress.attack = FortressVirs.Attack.Anglestab;
                         healthbardisplay[0] = null;
                     }
                     // From zero onward, a huge radius hit is applied every frame. It clears every

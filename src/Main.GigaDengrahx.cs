@@ -249,7 +249,8 @@ namespace kitty {
                                     fv = enemy as FortressVirs;
                                 }
                             }
-                            fv.attack = FortressVirs.Attack.VictoryHitDelay;
+                            if (fv != null)
+                                fv.attack = FortressVirs.Attack.VictoryHitDelay;
                             explodetimer = 60 * 2;
 
                             Sound.Play("shing", 1, -1);
