@@ -1014,7 +1014,7 @@ namespace kitty
                         // The modifier is copied unless the slot holds the SizzleRedhotMin variant
                         // of SizzleShot, or a pre-SizzleShot weapon already holds a non-Normal
                         // modifier.
-                        if ((type != (byte)Main.WType.SizzleShot || Main.player.weaponmod[newtype] != (byte)Main.WMod.SizzleRedhotMin) && (type >= (byte)Main.WType.SizzleShot || Main.player.weaponmod[newtype] != (byte)Main.WMod.Normal))
+                        if ((type != (byte)Main.WType.SizzleShot || Main.player.weaponmod[newtype] != (byte)Main.WMod.SizzleRedhotMin) && (type >= (byte)Main.WType.SizzleShot || Main.player.weaponmod[newtype] == (byte)Main.WMod.Normal))
                             Main.player.weaponmod[newtype] = type2;
 
                         if (Main.player.ammo[newtype] > Main.maxammo)
