@@ -41,7 +41,7 @@ namespace kitty
                     drilldirection.X = 0;
                     drilldirection.Y = 1;
                     // Drills towards the nearest player, up or down.
-                    if (GetNearestPlayer(position).Y > position.Y)
+                    if (GetNearestPlayer(position).Y < position.Y)
                         drilldirection.Y = -1;
                     if (Randomized)
                     {
