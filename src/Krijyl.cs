@@ -570,10 +570,7 @@ namespace kitty
                                         }
                                         if ((timer % 3 == 0 && count < max) || dospawn)
                                         {
-                                            if (dospawn)
-                                                ds.willdropweapon = false;
-                                            else
-                                                ds.willdropweapon = true;
+                                            ds.willdropweapon = true;
                                             if (version > 0)
                                                 ds.ammodrop = maxammo / 7;
                                             else
