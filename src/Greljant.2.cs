@@ -261,7 +261,7 @@ namespace kitty
                             if (a < 4)
                                 c = Color.Black;
                             else
-                                c = new Color(1, 1, 0);
+                                c = new Color(1f, 1f, 0f);
                             Vector2 o = AngleToVector(a * (float)Math.PI * 2 / 4) * 2;
                             if (a == 4)
                                 o = Vector2.Zero;

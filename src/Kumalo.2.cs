@@ -120,19 +120,19 @@ namespace kitty
                 if(version == 0)
                 {
                     if (isSweepingLaser)
-                        return new Color(0, 1, 0);
+                        return new Color(0f, 1f, 0f);
                     else
-                        return new Color(1, 0, 1);
+                        return new Color(1f, 0f, 1f);
                 }
                 if (subtype == 2)
                 {
                     if (isSweepingLaser)
                         return new Color(1, 0.5f, 0);
                     else
-                        return new Color(1, 0, 0);
+                        return new Color(1f, 0f, 0f);
                 }
                 if (isSweepingLaser)
-                    return new Color(1, 1, 0);
+                    return new Color(1f, 1f, 0f);
                 else
                     return new Color(0f, 0.7f, 1);
             }
@@ -332,7 +332,7 @@ namespace kitty
                         max = playheight * 3 / 4;
                     int lavachange = 1;
                     if (IsWaterFlippedVertically())
-                        waterlevel = MathHelper.Clamp(waterlevel + lavachange, max, playheight / 2);
+                        waterlevel = MathHelper.Clamp(waterlevel + lavachange, 0, max);
                     else
                         waterlevel = MathHelper.Clamp(waterlevel - lavachange, playheight - max, playheight);
                 }
@@ -733,7 +733,7 @@ namespace kitty
                 }
                 if(TerrainCheckCamera(position + normal * d) || subtype == 2)
                 {
-                    new ParticleFireExplosion(position + normal * d, AngleToVector(RandAngle()) * 3, 15, 0.5f, 1.5f, Kumalo.GetColor(false, owner.version, subtype), new Color(0, 1, 0), Color.White, false);
+                    new ParticleFireExplosion(position + normal * d, AngleToVector(RandAngle()) * 3, 15, 0.5f, 1.5f, Kumalo.GetColor(false, owner.version, subtype), new Color(0f, 1f, 0f), Color.White, false);
                 }
                 // The stored length becomes the distance actually travelled, which may be shorter
                 // than requested when terrain stops the beam. Explode relies on this.
@@ -762,7 +762,7 @@ namespace kitty
                         hv.gravity *= -0.5f;
                         hv.speed.X = RandUnit();
                         hv.speed.Y = 1 + RandUnit() / 8;
-                        new ParticleFireExplosion(hv.position, Vector2.Zero, rand.Next(10, brickheight), 0.7f + RandUnit() * 0.4f, 4 + RandUnit(), Color.Red, new Color(0, 1, 0), Color.White, false);
+                        new ParticleFireExplosion(hv.position, Vector2.Zero, rand.Next(10, brickheight), 0.7f + RandUnit() * 0.4f, 4 + RandUnit(), Color.Red, new Color(0f, 1f, 0f), Color.White, false);
                     }
                 }
             }
