@@ -347,7 +347,7 @@ namespace kitty
 				Vector2 vector6 = speed;
 				// Speed is zeroed across base.Update so the base does not move the boss. Movement
 				// happens in the substeps below.
-				vector6 = Vector2.Zero;
+				speed = Vector2.Zero;
 				base.Update();
 				speed = vector6;
 				int num = 3;
