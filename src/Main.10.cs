@@ -360,7 +360,10 @@ namespace kitty
                 {
                     waterlevel = 0;
                 }
-                waterlevel = playheight;
+                else
+                {
+                    waterlevel = playheight;
+                }
 
                 // With flipped water the level is mirrored, e.g. playheight 60 and waterlevel 60
                 // becomes 0.
