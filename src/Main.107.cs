@@ -531,7 +531,7 @@ namespace kitty
 				}
 				else
 				{
-					if (!Main.inDatabase && this.version != 0)
+					if (!Main.inDatabase && this.version == 0)
 					{
 						if (this.deathtimer == 0)
 						{
