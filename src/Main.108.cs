@@ -251,6 +251,7 @@ namespace kitty
 						{
 							Servo();
 							Sound.Play("swosh", 1, 0.3f, true, position);
+							animframe = (float)Math.Floor(animframe * 2) / 2f;
 							attackstep = 2;
 							steptimer = 0;
 						}
