@@ -33,9 +33,9 @@ namespace kitty
                 for (int x = 0; x <= 100; x += 20)
                     for (int y = 0; y <= 100; y += 20)
                     {
-                        returnobj.Add(new Vector2(terraincollisionmain.Left + terraincollisionmain.Width * (x / 100f), terraincollisionmain.Top + terraincollisionmain.Height * (x / 100f)));
-                        returnobj.Add(new Vector2(terraincollisionleftfoot.Left + terraincollisionleftfoot.Width * (x / 100f), terraincollisionleftfoot.Top + terraincollisionleftfoot.Height * (x / 100f)));
-                        returnobj.Add(new Vector2(terraincollisionrightfoot.Left + terraincollisionrightfoot.Width * (x / 100f), terraincollisionmain.Top + terraincollisionmain.Height * (x / 100f)));
+                        returnobj.Add(new Vector2(terraincollisionmain.Left + terraincollisionmain.Width * (x / 100f), terraincollisionmain.Top + terraincollisionmain.Height * (y / 100f)));
+                        returnobj.Add(new Vector2(terraincollisionleftfoot.Left + terraincollisionleftfoot.Width * (x / 100f), terraincollisionleftfoot.Top + terraincollisionleftfoot.Height * (y / 100f)));
+                        returnobj.Add(new Vector2(terraincollisionrightfoot.Left + terraincollisionrightfoot.Width * (x / 100f), terraincollisionrightfoot.Top + terraincollisionrightfoot.Height * (y / 100f)));
                     }
                 return returnobj;
             }
@@ -382,14 +382,14 @@ namespace kitty
                     effect.CurrentTechnique.Passes[0].End();
                     effect.End();
                     spriteBatch.End();
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     VirsEffect.Begin();
                     VirsEffect.CurrentTechnique.Passes[0].Begin();
                     spawnpercent = 1;
                     DrawVirs(spriteBatch, texture, shottexture, position, size, 20, 0, new Color(1f, 1f, 1f, 1f));
+                    spriteBatch.End();
                     VirsEffect.CurrentTechnique.Passes[0].End();
                     VirsEffect.End();
-                    spriteBatch.End();
 
                     // Restarts the batch and the caller's effect in the state the caller expects,
                     // sorted by texture, so later editor draws continue unchanged.
