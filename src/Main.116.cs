@@ -635,7 +635,7 @@ namespace kitty
                     {
                         actiontimer++;
                     }
-                    if (action == Action.attack || action == Action.stand)
+                    if (action == Action.attack)
                     {
                         // Airborne with no dash blade active, the boss hovers with the fall capped
                         // at -0.5 while winding up, and dust particles are emitted.
