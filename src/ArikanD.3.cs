@@ -262,7 +262,7 @@ namespace kitty
 				// Every shot except type 19 has its knockback cut to a third.
 				if (shottype.Length < 1 || shottype[0] != 19)
 				{
-					knockback /= 3;
+					hitknockback /= 3;
 				}
 				//determines the dialogue he says when he's semiinvincible
 				if (semiinvincible && waitingtime < 1200 + 1)

@@ -315,7 +315,7 @@ namespace kitty
                 // Only shot type 19 keeps full knockback; an empty shottype array also gets the
                 // reduced value.
                 if (shottype.Length < 1 || shottype[0] != 19)
-                    knockback /= 3;
+                    hitknockback /= 3;
 
                 // The first hit during the semi-invincible stage pushes waitingtime past 60 * 20,
                 // so this taunt branch runs at most once. Which line plays depends on whether the
