@@ -172,11 +172,11 @@ namespace kitty
                         }
                     }
 
-                    // The camera offset is subtracted here but added when the value is stored, so
-                    // the two sides of this comparison do not use the same frame of reference.
+                    // The camera offset is removed here and when the value is stored, so both
+                    // sides of this comparison are in level space.
                     if (DistanceSq(position + normal * i - new Vector2(camera, 0), LastPos) > 40 * 40)
                     {
-                        LastPos = position + normal * i + new Vector2(camera, 0);
+                        LastPos = position + normal * i - new Vector2(camera, 0);
                     }
                     else
                     {
