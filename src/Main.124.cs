@@ -366,9 +366,9 @@ namespace kitty
                         CollisionRadiusEnemy(defaultheadpos + scale * (i / 10f) * flamethrowerlength, 10, 0, flameshotid, new int[] { -1 }, true, 3, AngleToVector(headangle + RandUnit()));
                     }
                 }
-                if (version > 0 && !outOfFuel && OnScreen((defaultheadpos + scale) / 2, 20))
+                if (version > 0 && !outOfFuel && OnScreen(defaultheadpos + scale * flamethrowerlength / 2, 20))
                 {
-                    BigExplosion(Vector2.Lerp(defaultheadpos, scale, (float)rand.NextDouble()), 10, 0.05f, 0.05f, new Color(1, (float)Math.Sin(frame / 3f) * 0.5f + 0.5f, 0));
+                    BigExplosion(Vector2.Lerp(defaultheadpos, defaultheadpos + scale * flamethrowerlength, (float)rand.NextDouble()), 10, 0.05f, 0.05f, new Color(1, (float)Math.Sin(frame / 3f) * 0.5f + 0.5f, 0));
                 }
 
                 Color parColor = new Color(1, (float)Math.Sin(frame / 10f) * 0.5f + 0.5f, 0);
