@@ -250,7 +250,7 @@ namespace kitty
 			{
 				if (gamemode != GameMode.Mission)
 				{
-					return false;
+					return t1 == t2;
 				}
 
 				return true;
