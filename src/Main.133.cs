@@ -158,6 +158,7 @@ namespace kitty {
                                         drilldirection *= -1;
                                     }
                                 }
+                                drillangle = AngleTo(Vector2.Zero, drilldirection);
                                 speed = Vector2.Zero;
                             }
                         }
