@@ -123,7 +123,10 @@ namespace kitty {
                 // A non-root segment that has used up its range is dropped here, before it can
                 // spawn any children.
                 if (targetdistance <= 0 && !isroot)
+                {
+                    delete = true;
                     return;
+                }
                 if (numbranches > 0)
                 {
                     // Branching stops at terrain. Type 4 ignores this and keeps branching through
