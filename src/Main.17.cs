@@ -725,11 +725,16 @@ namespace kitty
                                         levels = CreateLevelList(replaytoload.character);
                                         // Walks the custom level list until a name matches the
                                         // replay's file name, with or without the level's first
-                                        // character; it has no bound, so a replay whose level is
-                                        // no longer in the list would run past the end of the
-                                        // array.
-                                        while(replaytoload.filename != '/' + levels[mission - 1] && replaytoload.filename != '/' + levels[mission - 1].Substring(1))
+                                        // character; if the replay's level is no longer in the
+                                        // list, the game goes back to the replay menu.
+                                        while(mission <= levels.Length && replaytoload.filename != '/' + levels[mission - 1] && replaytoload.filename != '/' + levels[mission - 1].Substring(1))
                                             mission++;
+                                        if(mission > levels.Length)
+                                        {
+                                            nextmode = GameMode.ReplayMenu;
+                                            ReplayMenu.Init(font, input);
+                                            return;
+                                        }
                                     }
                                     else
                                     {
