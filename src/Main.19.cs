@@ -88,11 +88,10 @@ namespace kitty
 
                     // While a replay records video, nothing is drawn until ten frames before
                     // startborder. For example, with startborder 500, frames 0 to 490 produce no
-                    // picture. The cast to ulong means a startborder below 10 wraps to a very
-                    // large number and suppresses every frame.
+                    // picture. A startborder below 10 suppresses no frames.
                     if (gamemode != GameMode.ReplayMenu && ReplayMenu.replayMode == ReplayMenu.ReplayMode.RecordVideo)
                     {
-                        if (totalframes <= (ulong)(ReplayMenu.startborder - 10))
+                        if (ReplayMenu.startborder >= 10 && totalframes <= (ulong)(ReplayMenu.startborder - 10))
                         {
                             return;
                         }
@@ -912,6 +911,11 @@ namespace kitty
                             { }
 
                             spriteBatch.End();
+
+                            if (menumessages[0].externalmessage && tempimg != whitepixel)
+                            {
+                                tempimg.Dispose();
+                            }
                         }
                     }
 
