@@ -182,7 +182,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 						ParticleSp fire = new ParticleSp(ParticleSpType.Fire);
 						
 						fire.position = position;
-						fire.speed = speed;
+						fire.speed = s;
 						
 						fire.scale = prop1 * s1;
 						fire.deletetime = f;
