@@ -434,6 +434,7 @@ namespace kitty
                             {
                                 levelLoadThread = new System.Threading.Thread(new System.Threading.ThreadStart(LoadLevelThread));
                             }
+                            levelLoadFinished = false;
                             levelLoadThread.Start();
                         }
                     }
@@ -931,8 +932,9 @@ namespace kitty
                             levelname2 = ReadTextFile("NA2", "");
 
                             // The "VE" version field defaults to 0 when absent. A non-numeric
-                            // value makes Convert.ToInt32 throw.
-                            if (Convert.ToInt32(ReadTextFile("VE", "0")) > version)
+                            // value is not treated as a newer version.
+                            int levelversion;
+                            if (int.TryParse(ReadTextFile("VE", "0"), out levelversion) && levelversion > version)
                             {
                                 missionmessage = "Level was created in a newer version. Please update!";
                             }

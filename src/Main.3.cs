@@ -528,6 +528,7 @@ namespace kitty
 						// levelLoadFinished.
 						abortLevelLoad = false;
 						levelLoadThread = new Thread(new ThreadStart(LoadLevelThread));
+						levelLoadFinished = false;
 						levelLoadThread.Start();
 						Sound.Play("menuselect");
 						missionmenulevelselected = false;
@@ -902,7 +903,8 @@ namespace kitty
                                 levelname = ReadTextFile("NA", "Level Name");
                                 if (levelloadfail == mission)
                                     validlevel = false;
-                                if (Convert.ToInt32(ReadTextFile("VE", "0")) > version)
+                                int levelversion1;
+                                if (int.TryParse(ReadTextFile("VE", "0"), out levelversion1) && levelversion1 > version)
                                     validlevel = false;
                                 Sound.Play("menuselect");
                                 missionmenulevelselected = true;
@@ -1058,7 +1060,8 @@ namespace kitty
                         RedrawMissionPreview();
                         if (levelloadfail == mission)
 							validlevel = false;
-						if (Convert.ToInt32(ReadTextFile("VE", "0")) > version)
+						int levelversion2;
+						if (int.TryParse(ReadTextFile("VE", "0"), out levelversion2) && levelversion2 > version)
 							validlevel = false;
 						if (validlevel)
                         {
@@ -1172,7 +1175,8 @@ namespace kitty
                             levelname = ReadTextFile("NA", "Level Name");
                             if (levelloadfail == mission)
                                 validlevel = false;
-                            if (Convert.ToInt32(ReadTextFile("VE", "0")) > version)
+                            int levelversion3;
+                            if (int.TryParse(ReadTextFile("VE", "0"), out levelversion3) && levelversion3 > version)
                                 validlevel = false;
                         }
                         if (!dontdraw)
