@@ -860,7 +860,7 @@ namespace kitty
         /// Carves a disc of radius explosionsize at a screen position. The camera offset is taken
         /// away first, and x wraps outside Mission. Pixels within radius + 2 are queued for a
         /// graphics redraw, while only those inside the radius are cleared (1 becomes 0) or have
-        /// crystals damaged (32 and up). Unbreakable values of 2 or more are never queued.
+        /// crystals damaged (32 and up). Unbreakable values from 2 to 31 are never queued.
         /// </summary>
         public static void DestroyTerrainCircleBasic(Vector2 center, int explosionsize)
         {
@@ -875,7 +875,7 @@ namespace kitty
                         x = ((int)center.X + i - camera + playwidth * 2) % playwidth;
                     y = (int)center.Y + j;
 
-                    if (y >= 0 && y < playheight && x >= 0 && x < playwidth && terrainmap[x, y] < 2
+                    if (y >= 0 && y < playheight && x >= 0 && x < playwidth && (terrainmap[x, y] < 2 || terrainmap[x, y] >= 32)
                         && i * i + j * j < (explosionsize + 2) * (explosionsize + 2))
                     {
                         terrainmapupdates[x / screenwidth].Add(new Vector2(x, y));
