@@ -628,6 +628,8 @@ namespace kitty
                             if (rect.Top >= 0 && rect.Bottom <= playheight && !badrect)
                                 break;
                         } while (tries > 0);
+                        if (rect.Top < 0 || rect.Bottom > playheight || badrect)
+                            okay = false;
                     }
                     else
                     {
