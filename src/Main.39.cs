@@ -119,11 +119,11 @@ namespace kitty
             portalEffect.Parameters["hixantpercent"].SetValue(hixantpercent - silhouettepercent * 0.6f);
             if (bg.backgroundType == BackgroundType.Shadow)
             {
-                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
             }
             else
             {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
             }
             portalEffect.Begin();
             portalEffect.CurrentTechnique.Passes[0].Begin();
