@@ -110,11 +110,12 @@ namespace kitty
                         }
                         // For example, "LevelCopy3" becomes "Level", so its copy is named
                         // "LevelCopy" and not "LevelCopy3Copy".
+                        string basename = shortname;
                         if (trailingdigit.Substring(trailingdigit.Length - 4, 4) == "Copy")
                         {
-                            shortname = trailingdigit.Remove(trailingdigit.Length - 4);
+                            basename = trailingdigit.Remove(trailingdigit.Length - 4);
                         }
-                        string availablename = shortname + "Copy";
+                        string availablename = basename + "Copy";
                         string availablename2 = availablename;
                         int addcopy = 1;
                         while (System.IO.File.Exists(availablename2 + ".txt") || System.IO.File.Exists(availablename2 + ".png"))
