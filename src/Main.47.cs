@@ -426,10 +426,11 @@ namespace kitty {
                         if (loopvertically)
                         {
                             float storex = enemyshots[i].position.X;
+                            float storey = enemyshots[i].position.Y;
                             enemyshots[i].position = Loop(enemyshots[i].position);
                             enemyshots[i].position.X = storex;
-                            enemyshots[i].positionabsolute.Y += enemyshots[i].position.Y - storex;
-                            enemyshots[i].positionabsolutelastframe.Y += enemyshots[i].position.Y - storex;
+                            enemyshots[i].positionabsolute.Y += enemyshots[i].position.Y - storey;
+                            enemyshots[i].positionabsolutelastframe.Y += enemyshots[i].position.Y - storey;
                         }
                         #endregion
                     }
