@@ -357,7 +357,7 @@ namespace kitty
 		}
 		static int CollisionAABBPlayer(Rectangle rect, float damage, bool pierceinvincibility, bool piercerolling, Enemy cause)
 		{
-			return CollisionAABBPlayer(rect, damage, false, false, -1, 0, cause);
+			return CollisionAABBPlayer(rect, damage, pierceinvincibility, piercerolling, -1, 0, cause);
 		}
 		/// <summary>
 		/// Same return codes as the circle version. The player is hit only when invincibilityframes
