@@ -258,6 +258,7 @@ namespace kitty
                                         if (CheckCollisionInfo("drowning") == 0)
                                         {
                                             DamagePlayer(position, 1, knockbackoverride, knockbackdir, damagewhilerolling, cause);
+                                            originalhealth = player.hitpoints;
                                             goto loc2;
                                         }
                                     }
