@@ -285,7 +285,7 @@ namespace kitty
             if (bg.bgeffect < 0 && (gamemode != GameMode.Mission && gamemode != GameMode.Endless || missionStartScreen.IsDone()))
                 terraincolor = Color.Black;
                 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, globaloffsetmatrix);
 
             device.Clear(ClearOptions.Target, Color.TransparentBlack, 1, 0);
 
