@@ -153,7 +153,7 @@ namespace kitty
 			spriteBatch.End ();
 		}
 		private void DrawBackgroundFrontAngel(){
-			spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None); //main background texture
+			spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None); //main background texture
 			// Wrap addressing lets the scrolling source rectangle, which moves with bgframe, run
 			// past the texture's bottom edge and tile.
 			device.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
