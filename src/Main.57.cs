@@ -368,9 +368,8 @@ namespace kitty
 
             public bool UpdateTimeH(Timer newtime)
             {
-                // Unlike UpdateTime, this does not reject a zero time, and a zero is accepted
-                // whenever the stored time is zero or below.
-                if (newtime.AllRemaining(0) < this.timeH.AllRemaining(0) || this.timeH.AllRemaining(0) <= 0L)
+                // As in UpdateTime, a zero time is never stored.
+                if (newtime.AllRemaining(0) != 0L && (newtime.AllRemaining(0) < this.timeH.AllRemaining(0) || this.timeH.AllRemaining(0) <= 0L))
                 {
                     this.timeH = newtime;
                     return true;
