@@ -1228,7 +1228,7 @@ namespace kitty
             // changing, while the pack dialog is open, or while the pack confirmation is shown.
             for (int j = 0; j < missionmenuperrow; j++)
                 for (int k = 0; k < missionmenupercolumn; k++)
-                    if (k * missionmenuperrow + j < icons.Count())
+                    if (k * missionmenuperrow + j + numbottombuttons < icons.Count())
                         icons[k * missionmenuperrow + j + numbottombuttons].Update(j == missionmenucursorx && k == missionmenucursory && missionmenupage == missionmenulastpage && packmenu == 0 && !(confirmationwindow && creatingpack));
             for (int j = 0; j < numbottombuttons; j++)
                     icons[j].Update(missionmenucursory == missionmenupercolumn && missionmenucursorbottom == j && packmenu == 0 && !(confirmationwindow && creatingpack));

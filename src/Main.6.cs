@@ -458,7 +458,7 @@ namespace kitty
                 {
                     for (int col = 0; col < missionmenupercolumn; col++)
                     {
-                        if (col * missionmenuperrow + row < icons.Count())
+                        if (col * missionmenuperrow + row + numbottombuttons < icons.Count())
                         {
                             // menudarken 0 gives full brightness (255). menudarken 1 gives black.
                             icons[col * missionmenuperrow + row + numbottombuttons].DrawLayer1(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(255 - menudarken * 255));
@@ -483,7 +483,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count())
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count())
                                 {
                                     // A focused world marker gets an unfocused draw here, followed
                                     // by the normal draw. The rainbow pass below adds another
@@ -530,7 +530,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count() && icons[col * missionmenuperrow + row + numbottombuttons].isworldmarker && icons[col * missionmenuperrow + row + numbottombuttons].focused)
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count() && icons[col * missionmenuperrow + row + numbottombuttons].isworldmarker && icons[col * missionmenuperrow + row + numbottombuttons].focused)
                                 {
                                     icons[col * missionmenuperrow + row + numbottombuttons].DrawLayer2(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(255 - menudarken * 255), false);
                                 }
@@ -561,7 +561,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count())
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count())
                                 {
                                     // The final argument true selects the gradient variant of
                                     // layer 2. The threshold passes above pass false.
@@ -591,7 +591,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count() && icons[col * missionmenuperrow + row + numbottombuttons].isdirectory)
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count() && icons[col * missionmenuperrow + row + numbottombuttons].isdirectory)
                                 {
                                     icons[col * missionmenuperrow + row + numbottombuttons].DrawDirectory(spriteBatch, whitepixel, gradienttrans, gradientmirror, happyfunmedal, font, (byte)(255 - menudarken * 255));
                                 }
@@ -604,7 +604,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count())
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count())
                                 {
                                     icons[col * missionmenuperrow + row + numbottombuttons].DrawLayer3(spriteBatch, whitepixel, gradienttrans, gradientmirror, happyfunmedal, font, (byte)(255 - menudarken * 255));
                                 }
@@ -621,7 +621,7 @@ namespace kitty
                         {
                             for (int col = 0; col < missionmenupercolumn; col++)
                             {
-                                if (col * missionmenuperrow + row < icons.Count())
+                                if (col * missionmenuperrow + row + numbottombuttons < icons.Count())
                                 {
                                     icons[col * missionmenuperrow + row + numbottombuttons].DrawErrorMessage(spriteBatch, font, whitepixel, gradienttrans);
                                 }
