@@ -149,6 +149,7 @@ namespace kitty
             {
                 this.player = player;
                 this.shotid = shotid;
+                this.powerlevel = powerlevel;
                 Sound.Play("bow", 1, (float)Main.rand.NextDouble() - 1, true, position);
                 this.shottypes = new int[] { 19 };
                 this.owner = owner;
