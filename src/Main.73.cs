@@ -129,6 +129,7 @@ namespace kitty
                     }
                     sb.End();
                 }
+                sb.Dispose();
 
                 // Sampler slots 1 and 2 are cleared so later drawing does not pick up the
                 // transition and cloud textures.

@@ -79,6 +79,7 @@ namespace kitty
                             vlasatime.Draw(gradient, new Rectangle(isis, -((int)(apophis + frame * horus) % screenheight) + a * screenheight, 2, screenheight), new Rectangle(0, 0, 1, 2048), anubis, 0f, Vector2.Zero, SpriteEffects.None, 0f);
                     }
                     vlasatime.End();
+                    vlasatime.Dispose();
                     // Texture slots 1 and 2 are cleared and the blend function is reset before
                     // going back to the default target, so later draws don't pick up state left by
                     // this pass.
