@@ -165,7 +165,7 @@ namespace kitty {
 				effect.Parameters["scroll"].SetValue(scroll);
 				effect.Parameters["yoffset"].SetValue((totalframes % 8600) / 860.0f);
 				
-				spriteBatch.Begin(SpriteBlendMode.Additive);
+				spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None);
 				
 				effect.Begin();
 				effect.CurrentTechnique.Passes[0].Begin();
@@ -200,10 +200,10 @@ namespace kitty {
 					}
 				}
 				
+				spriteBatch.End();
+				
 				effect.CurrentTechnique.Passes[0].End();
 				effect.End();
-				
-				spriteBatch.End();
 			}
 		}
 		/// <summary>
