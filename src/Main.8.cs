@@ -133,7 +133,7 @@ namespace kitty
             DepthStencilBuffer savedbuffer = device.DepthStencilBuffer;
             device.DepthStencilBuffer = new DepthStencilBuffer(device, levelwidth, levelheight, DepthFormat.Depth16);
             device.SetRenderTarget(0, newlevelshape);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             // The threshold effect wraps every tile draw, so the rebuilt collision texture is made
             // from terrain shaded by this pass.

@@ -303,7 +303,7 @@ namespace kitty
                 // restored afterwards.
                 device.DepthStencilBuffer = new DepthStencilBuffer(device, playwidth, playheight, DepthFormat.Depth16);
                 device.SetRenderTarget(0, texturecopy);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 thresholdEffect.Begin();
                 thresholdEffect.CurrentTechnique.Passes[0].Begin();
                 device.Clear(ClearOptions.Target, Color.Black, 1f, 0);
