@@ -1321,7 +1321,7 @@ namespace kitty
                     if (animationnum == 9 || shoryukentimer < 0.8f)
                     {
                         // Projectiles fire once, on the tick that crosses 0.8.
-                        if (oldshoryukentimer >= 0.8f && enemytype == 0)
+                        if (oldshoryukentimer >= 0.8f && shoryukentimer < 0.8f && enemytype == 0)
                         {
                             Sound.Play("flame", 0.8f, 1);
                             if (Randomized && !IsControlled() && version >= 2)
