@@ -633,7 +633,7 @@ namespace kitty
                             // Launches 130 units toward the nearest player over 80 frames.
                             // timeuntilspike of 240 makes the next dive come sooner than the
                             // initial 300.
-                            Move(AngleToVector(AngleTo(GetNearestPlayer(position), position)) * 130, 80);
+                            Move(AngleToVector(AngleTo(position, GetNearestPlayer(position))) * 130, 80);
                         }
                     }
                     // Damage player
