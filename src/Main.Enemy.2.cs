@@ -581,10 +581,10 @@ namespace kitty
 			{
 				if (gamemode == GameMode.Mission)
 				{
-					// Only Mission clamps horizontally, relative to the camera. The upper clamp
-					// adds the camera offset but the lower one does not.
+					// Only Mission clamps horizontally, relative to the camera. Both clamps add
+					// the camera offset.
 					if ((position.X - camera) < threshold)
-						position.X = threshold;
+						position.X = threshold + camera;
 					if ((position.X - camera) > playwidth - threshold)
 						position.X = playwidth - threshold + camera;
 				}
