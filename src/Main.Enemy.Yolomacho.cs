@@ -600,7 +600,7 @@ namespace kitty
 						hitpoints += 70;
 						// Recursive call. hitboxid -1 skips the critical branch (needs 2) and the
 						// reflect branch (needs >= 0), so this damage is never deflected.
-						Damage(sparticlePos, 70, NewShotID(), shottype, true, 5f, true, hitknockback, knockbackdir, -1);
+						Damage(sparticlePos, (shottype.Length > 0 && shottype[0] == 10) ? 140 : 70, NewShotID(), shottype, true, 5f, true, hitknockback, knockbackdir, -1);
 						BigExplosion(sparticlePos, 10, 0.3f, 0.3f, Color.White);
 						FreezeForFrames(10);
 						for (int i = 0; i < 40; i++)
