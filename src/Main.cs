@@ -93,7 +93,7 @@ namespace kitty
                             "Gamma",
                             "Delta"
                         }[(int) MathHelper.Clamp(counts[l].Z, 0f, 3f)];
-                        entry = entry + " x" + (int)(counts[l].Z + 1f);
+                        entry = entry + " x" + (int)counts[l].W;
                         entry += "  ";
                         if (!known)
                         {
