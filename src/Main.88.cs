@@ -885,6 +885,7 @@ namespace kitty
                 speedpercent = -1;
                 reflectdamage = 30;
                 angle = AngleTo(Vector2.Zero, speed);
+                this.owner = owner;
                 Init();
             }
         }

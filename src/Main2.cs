@@ -597,6 +597,7 @@ namespace kitty
                 this.palette = palette;
                 reflectdamage = playerdamage;
                 damage = enemydamage;
+                this.owner = owner;
                 reflectable = false;
                 unbreakable = true;
                 piercing = true;
