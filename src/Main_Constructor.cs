@@ -115,7 +115,7 @@ namespace kitty
 			if(Main.NoHardMode(missionnum,character)){
 				return true;
 			}
-			if(missionnum>levels.Length){
+			if(missionnum>levels.Length||missionnum<0){
 				return false;
 			}
 
@@ -162,7 +162,7 @@ namespace kitty
 			// clears and each later one needs one more.
 			int nonroommissions=missionnum;
 			for(int i=missionnum-1;i>=0;i--){
-				if(Main.levelsboki[i][0]=='/' || Main.levelsboki[i]=="empty"){
+				if(Main.levelsboki[i].Length==0 || Main.levelsboki[i][0]=='/' || Main.levelsboki[i]=="empty"){
 					nonroommissions--;
 				}
 			}
