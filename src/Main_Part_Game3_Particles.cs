@@ -296,13 +296,11 @@ namespace kitty
                             }
                             else
                             {
-                                // Unlike the other branches, NextDouble() is multiplied by 255
-                                // here, so each channel is pushed to 0 unless its target channel
-                                // is 255 or the random draw is very small; the byte cast also
-                                // wraps rather than clamps.
-                                this.color = new Color((byte)(255 - (255 - this.colortarget.R) * (float)Main.rand.NextDouble() * 255f),
-                                                        (byte)(255 - (255 - this.colortarget.G) * (float)Main.rand.NextDouble() * 255f),
-                                                        (byte)(255 - (255 - this.colortarget.B) * (float)Main.rand.NextDouble() * 255f),
+                                // Each channel is drawn at random between its target channel
+                                // and 255.
+                                this.color = new Color((byte)(255 - (255 - this.colortarget.R) * (float)Main.rand.NextDouble()),
+                                                        (byte)(255 - (255 - this.colortarget.G) * (float)Main.rand.NextDouble()),
+                                                        (byte)(255 - (255 - this.colortarget.B) * (float)Main.rand.NextDouble()),
                                                         this.colortarget.A);
                             }
                             // The width is random between minlaserwidth and 1, shrinks linearly as
