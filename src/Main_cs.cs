@@ -1135,10 +1135,18 @@ namespace kitty
 							{
 								screenoffsetx[1] = -playwidth;
 							}
+							else
+							{
+								screenoffsetx[1] = 0;
+							}
 
 							if (particle.wrap && particle.position.X - (particle.scale.X * 32) < 0)
 							{
 								screenoffsetx[2] = playwidth;
+							}
+							else
+							{
+								screenoffsetx[2] = 0;
 							}
 						}
 
@@ -1201,7 +1209,7 @@ namespace kitty
 
 				if (type >= 0)
 				{
-					execute = typezfound[type];
+					execute = (type == 0 && particle.isDayelo) || (type == 1 && !particle.isDayelo && particle.huechange) || (type == 2 && !particle.isDayelo && !particle.huechange && particle.isFriendly);
 				}
 
 				if (execute)
