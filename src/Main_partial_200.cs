@@ -118,7 +118,7 @@ namespace kitty
                     Rectangle snrect = new Rectangle((brbcoords % 8 * Main.brickheight), ((brbcoords / 8) * 50 * 5 + grrspeed * 50), Main.brickheight, 50);
                     Main.hixantEffect.Parameters["additive"].SetValue(false);
                     Main.hixantEffect.Parameters["hixantpercent"].SetValue(Main.hixantpercent - Main.silhouettepercent);
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameraMatrix);
+                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameraMatrix);
                     Main.hixantEffect.Begin();
                     Main.hixantEffect.CurrentTechnique.Passes[0].Begin();
                     int w;
