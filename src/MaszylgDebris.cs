@@ -163,7 +163,7 @@ namespace kitty
 
 			public override void DrawSpecial(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Microsoft.Xna.Framework.Matrix cameramatrix, bool isInBackground)
 			{
-				spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+				spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 				enemyEffect.Begin();
 				enemyEffect.CurrentTechnique.Passes[0].Begin();
 
