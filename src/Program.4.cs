@@ -844,6 +844,7 @@ namespace kitty
 				if (mirrored || bg.backgroundType == BackgroundType.Shadow)
 				{
 					spriteBatch.End();
+					device.RenderState.BlendFunction = Microsoft.Xna.Framework.Graphics.BlendFunction.Add;
 					spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, cameramatrix);
 					enemyEffectS.Begin();
 					enemyEffectS.CurrentTechnique.Passes[0].Begin();
