@@ -281,7 +281,7 @@ namespace kitty
                 }
                 spriteBatch.End();
                 Color color2 = new Color(1f, 1f, 1f, 0.5f);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 Main.enemyEffect.Begin();
                 Main.enemyEffect.CurrentTechnique.Passes[0].Begin();
                 // Eight copies offset 1.5 pixels around the medal, drawn through enemyEffect, make
@@ -301,7 +301,7 @@ namespace kitty
             }
             if (!this.loaded)
             {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 textEffect.Begin();
                 textEffect.CurrentTechnique.Passes[0].Begin();
                 string text = "";
@@ -345,7 +345,7 @@ namespace kitty
                 return;
             }
             center.Y -= 2f;
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             textEffect.Begin();
             textEffect.CurrentTechnique.Passes[0].Begin();
             Color white = Color.White;
