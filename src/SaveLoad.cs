@@ -1278,7 +1278,7 @@ namespace kitty
                                         int size = 0;
                                         do
                                         {
-                                            size = zipintake.Read(data, (int)ze.Offset, data.Length);
+                                            size = zipintake.Read(data, 0, data.Length);
                                             sr.Write(data, 0, size);
                                         }
                                         while (size > 0);
