@@ -304,7 +304,7 @@ namespace kitty
                         {
                             for (int n = 0; n <= numempty; n++)
                             {
-                                Main.terrainmap[(x + i + Main.playwidth) % Main.screenwidth, y - n] = 0;
+                                Main.terrainmap[(x + i + Main.playwidth) % Main.playwidth, y - n] = 0;
                             }
                         }
 
@@ -312,7 +312,7 @@ namespace kitty
                     }
                     else
                     {
-                        numempty = 0;
+                        numempty++;
                         if (numsolid < 20 / 2)
                         {
                             for (int n = 0; n <= numsolid; n++)
