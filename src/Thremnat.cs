@@ -130,7 +130,7 @@ namespace kitty
                     ammodrop = maxammo / 2;
                     weapondroplist = new int[] { weapondrop };
 
-                    version = GetUpgradeVersion(nextversion);
+                    version = nextversion;
                 }
                 else if (enemytype == 0 && nextversion >= 2)
                 {
