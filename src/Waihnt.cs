@@ -989,7 +989,7 @@ namespace kitty
 
                 if (DistanceSq(Vector2.Zero, speed) > 4)
                 {
-                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 4;
+                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 2;
                 }
 
                 AdjustSpin();
@@ -1010,7 +1010,7 @@ namespace kitty
 
                 if (DistanceSq(Vector2.Zero, speed) > 4)
                 {
-                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 4;
+                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 2;
                 }
 
                 AdjustSpin();
@@ -1036,7 +1036,7 @@ namespace kitty
 
                 if (DistanceSq(Vector2.Zero, speed) > 4)
                 {
-                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 4;
+                    speed = AngleToVector(AngleTo(Vector2.Zero, speed)) * 2;
                 }
 
                 AdjustSpin();
