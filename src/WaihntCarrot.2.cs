@@ -21,6 +21,7 @@ namespace kitty
                 {
                     delay--;
                     if (delay == 0) Sound.Play("shing", 0.8f, 1, true, position);
+                    return;
                 }
                 // Without vertical looping the shot is removed once it falls 50 below the play
                 // area; with looping it is removed only when it leaves the screen by more than a
@@ -151,7 +152,8 @@ namespace kitty
                             }
                             // The blast damages within the full radius but cuts terrain 10 less,
                             // 40 units, so the crater is smaller than the hit area.
-                            CollisionRadiusPlayer(position, (int)radius, 15, owner);
+                            if (isPlayerControlled) CollisionRadiusEnemy(position, (int)radius, 15, shotid, shottypes);
+                            else CollisionRadiusPlayer(position, (int)radius, 15, owner);
                             DestroyTerrainCircle(position, (int)radius - 10, 10, 3);
                             CheckIfExplosionCreatesLavaPillar(position);
                             Sound.Play("explode2", 0.8f, -0.5f, true, position);
