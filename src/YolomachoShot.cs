@@ -324,7 +324,7 @@ namespace kitty
 
                 for (int i = 0; i < 40; i++)
                 {
-                    Vector2 pspeed = AngleToVector(RandAngle()) * (float)rand.NextDouble() * 70 * (size / 95f);
+                    Vector2 pspeed = AngleToVector(RandAngle()) * (float)rand.NextDouble() * 70 * (explosionradius / 95f);
 
                     new Particle(position + pspeed, pspeed / 5, 2, 10 * (explosionradius / 95f), 0, Color.Yellow, Color.Red, rand.Next(-10, 10), rand.Next(5, 30));
                 }
