@@ -35,9 +35,9 @@ namespace kitty
                 float xspeed = MathHelper.Clamp((target.X - gertarpos.X) / 30, -5, 5);
                 float dist = target.X - gertarpos.X;
                 float gravity = 0.2f;
-                // If the target sits at the same X, xspeed and dist are both zero and t is NaN,
-                // and the clamp below does not repair a NaN.
-                float t = dist / xspeed;
+                // If the target sits at the same X, xspeed and dist are both zero, so t takes the
+                // unclamped value of 30 frames instead of dividing zero by zero.
+                float t = xspeed != 0 ? dist / xspeed : 30;
                 float h = target.Y - gertarpos.Y;
                 // Solves h = v*t + 0.5*g*t*t for v. With dist 90, xspeed 3 and t 30, a target 20
                 // above gives (-20 - 90) / 30, about -3.67.
