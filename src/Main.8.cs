@@ -131,7 +131,8 @@ namespace kitty
             // swapped in while drawing to the new target. The saved buffer must be restored after
             // the default target is set again.
             DepthStencilBuffer savedbuffer = device.DepthStencilBuffer;
-            device.DepthStencilBuffer = new DepthStencilBuffer(device, levelwidth, levelheight, DepthFormat.Depth16);
+            DepthStencilBuffer tempbuffer = new DepthStencilBuffer(device, levelwidth, levelheight, DepthFormat.Depth16);
+            device.DepthStencilBuffer = tempbuffer;
             device.SetRenderTarget(0, newlevelshape);
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
@@ -158,6 +159,7 @@ namespace kitty
 
             SetDefaultTarget(device);
             device.DepthStencilBuffer = savedbuffer;
+            tempbuffer.Dispose();
 
             // The collision texture is read back only after the default target is restored. The
             // texture slot is cleared so the render target is no longer bound when it is used as a

@@ -301,7 +301,8 @@ namespace kitty
                 DepthStencilBuffer oldbuffer = device.DepthStencilBuffer;
                 // A depth buffer matching the render target size is swapped in and the old one
                 // restored afterwards.
-                device.DepthStencilBuffer = new DepthStencilBuffer(device, playwidth, playheight, DepthFormat.Depth16);
+                DepthStencilBuffer tempbuffer = new DepthStencilBuffer(device, playwidth, playheight, DepthFormat.Depth16);
+                device.DepthStencilBuffer = tempbuffer;
                 device.SetRenderTarget(0, texturecopy);
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 thresholdEffect.Begin();
@@ -326,6 +327,8 @@ namespace kitty
                 texturecopytexture.Save(filename + "png", ImageFileFormat.Png);
                 // Unbinds the render target texture from sampler 0 after saving.
                 device.Textures[0] = null; // 'fix' the buffer again
+                tempbuffer.Dispose();
+                texturecopy.Dispose();
                 worked = true;
             }
             catch (IOException e)
