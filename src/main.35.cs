@@ -523,7 +523,7 @@ namespace kitty
                         // The effect is begun after spriteBatch.Begin so that its pass replaces
                         // the default sprite shader for the whole batch. Shadow backgrounds skip
                         // the effect and use plain sprite drawing.
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 
                         mgeffect.Begin();
                         mgeffect.CurrentTechnique.Passes[0].Begin();
@@ -646,8 +646,8 @@ namespace kitty
 
                     if (bg.backgroundType != BackgroundType.Shadow)
                     {
-                        // The pass and effect must end before spriteBatch.End so that the batch's
-                        // deferred sprites are flushed with the effect still applied.
+                        // The batch runs in immediate mode, so its sprites are drawn with the
+                        // effect applied before the pass and effect end here.
                         mgeffect.CurrentTechnique.Passes[0].End();
                         mgeffect.End();
                     }
@@ -670,7 +670,7 @@ namespace kitty
                         mgeffect.Parameters["color2"].SetValue(bg.mgcolor2.ToVector3());
                         mgeffect.Parameters["animation"].SetValue(bgframe / 300f);
 
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 
                         mgeffect.Begin();
                         mgeffect.CurrentTechnique.Passes[0].Begin();
@@ -790,7 +790,7 @@ namespace kitty
                             mgeffect.Parameters["color2"].SetValue(bg.mgcolor2.ToVector3());
                             mgeffect.Parameters["animation"].SetValue(bgframe / 300f);
 
-                            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
+                            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, cameramatrix);
 
                             mgeffect.Begin();
                             mgeffect.CurrentTechnique.Passes[0].Begin();
