@@ -293,16 +293,7 @@ namespace kitty
                 type = other.type;
                 subtype = other.subtype;
                 position = other.position;
-                // The copy flips the position again. Whether the source is already flipped
-                // therefore decides the result, since two flips restore the original.
-                if (IsLevelFlippedVertically())
-                {
-                    position.Y = playheight - position.Y - 1;
-                }
-                if (IsLevelFlippedHorizontally())
-                {
-                    position.X = playwidth - position.X - 1;
-                }
+                // The source position was already flipped on load, so the copy keeps it as is.
                 weapon = other.weapon;
                 ammopercent = other.ammopercent;
                 minimumx = other.minimumx;
