@@ -182,7 +182,7 @@ namespace kitty
                     if (isAekros)
                     {
                         //yellow explosion for aekros
-                        BigExplosion(position, brickheight, 0.2f, 0.2f, new Color(1, 1, 0));
+                        BigExplosion(position, brickheight, 0.2f, 0.2f, new Color(1f, 1f, 0f));
                     }
 
                     if (!isAekros)
@@ -203,7 +203,7 @@ namespace kitty
                             dp.acceleration = AngleToVector(RandAngle()) * RandUnit() * 1f / spd;
                             dp.Update();
                         }
-                        BigExplosion(position, brickheight, 0.2f, 0.2f, new Color(1, 0, 1));
+                        BigExplosion(position, brickheight, 0.2f, 0.2f, new Color(1f, 0f, 1f));
                     }
 
 
