@@ -371,6 +371,7 @@ namespace kitty.Tests
 		public void CopyAndDeleteOnTheCustomPage()
 		{
 			AddLevel("", "mine", "Mine");
+			AddLevel("", "mineCopy3", "Mine3");
 			string inner = AddLevel("old", "last", "Last");
 			CustomLevels();
 			// Copy mode, then the level: a "Copy" pair beside it.
@@ -396,6 +397,11 @@ namespace kitty.Tests
 			Confirm();
 			Assert.False(Directory.Exists(Path.GetDirectoryName(inner)));
 			Assert.Equal("", Main.levelsubdirectory);
+			// A copy of a copy takes that level's own files, under the first free "Copy" name.
+			Bottom(2);
+			Pick("mineCopy3.png");
+			Confirm();
+			Assert.Contains("NA,Mine3", File.ReadAllText(Path.Combine(Levels, "mineCopy.txt")));
 		}
 
 		[Fact]

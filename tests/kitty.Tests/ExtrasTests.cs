@@ -99,11 +99,15 @@ namespace kitty.Tests
 			GameDriver.ToMainMenu();
 			GameDriver.Press(WinKeys.Home);
 			GameDriver.WaitUntil(() => Directory.Exists(Path.Combine(Main.datapath, "screenshots")) && Directory.GetFiles(Path.Combine(Main.datapath, "screenshots")).Length > 0, 10);
+			// A file in the folder that is no picture shows as a blank one.
+			foreach (string file in Directory.GetFiles(Main.screenshotpath).Skip(1))
+				File.Delete(file);
+			File.WriteAllText(Main.screenshotpath + "notes.txt", "notes");
 			OpenExtras(ScreenshotsRow);
 			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.Gallery && Main.nextmode == Main.GameMode.Gallery, 20);
 			GameDriver.WaitUntil(() => Gallery.isScreenshotMode && Gallery.screenshotnames != null, 10);
 			Assert.Equal(Directory.GetFiles(Main.screenshotpath).Length, Gallery.screenshotnames.Length);
-			GameDriver.WaitUntil(() => Gallery.screenshotloaded[0], 10);
+			GameDriver.WaitUntil(() => Gallery.screenshotloaded.All(loaded => loaded), 10);
 			GameDriver.Press(WinKeys.Escape);
 			GameDriver.WaitUntil(() => Main.gamemode == Main.GameMode.MainMenu, 20);
 		}
