@@ -169,7 +169,7 @@ namespace kitty.Tests
 			}
 		}
 
-		// Job 6 (and Job 21, the automatic recording): a run from the Endless menu spawns a wave;
+		// A run from the Endless menu spawns a wave;
 		// quitting ends it with the results, the replay "/endless" and the save with the best wave.
 		[Fact]
 		public void EndlessRunSpawnsWavesAndItsEndWritesReplayAndSave()
@@ -223,7 +223,7 @@ namespace kitty.Tests
 			GameDriver.Press(Keys.Escape);
 		}
 
-		// Job 7: Pandemonium is switched on in the Endless menu's row 2, and the run then has
+		// Pandemonium is switched on in the Endless menu's row 2, and the run then has
 		// randomized enemies with the enemyfx-random effect; its replay is named after it.
 		[Fact]
 		public void PandemoniumRunHasRandomizedEnemies()
@@ -244,7 +244,7 @@ namespace kitty.Tests
 			LeaveResults(Main.GameMode.MainMenu);
 		}
 
-		// Job 8: the secret key sequence in the Endless menu raises the best wave of both modes to
+		// The secret key sequence in the Endless menu raises the best wave of both modes to
 		// at least 51 (never lowering one); a wrong key starts the sequence over.
 		[Fact]
 		public void SecretSequenceRaisesBestWavesTo51()
@@ -263,7 +263,7 @@ namespace kitty.Tests
 			GameDriver.Press(Keys.Escape);
 		}
 
-		// Job 9: Drop on the Endless row switches it to Debug Mode, which starts the debug sandbox.
+		// Drop on the Endless row switches it to Debug Mode, which starts the debug sandbox.
 		[Fact]
 		public void DropOnEndlessRowStartsDebugMode()
 		{
@@ -288,7 +288,7 @@ namespace kitty.Tests
 			Assert.Equal("Endless Mode", Main.menuoptions[EndlessRow]);
 		}
 
-		// Job 22: a recorded run is watched from Extras → Replays; it plays back in Endless mode on
+		// A recorded run is watched from Extras → Replays; it plays back in Endless mode on
 		// the recorded input, with the recorded cheats, and the player's own cheats come back after.
 		[Fact]
 		public void RecordedReplayPlaysBackWithItsCheats()
@@ -346,7 +346,7 @@ namespace kitty.Tests
 			GameDriver.OnGameThread(() => { GameInput.weaponswitchmenu = 1; GameInput.pickupauto = Input.PickupAuto.All; });
 		}
 
-		// Job 23: an automatic replay is saved forever under a typed name, then renamed.
+		// An automatic replay is saved forever under a typed name, then renamed.
 		[Fact]
 		public void ReplaySavedForeverThenRenamed()
 		{
@@ -381,7 +381,7 @@ namespace kitty.Tests
 			LeaveReplayMenu();
 		}
 
-		// Job 23 and the version check: a replay from another build is outdated; Watch refuses
+		// The version check: a replay from another build is outdated; Watch refuses
 		// it and its second row deletes it.
 		[Fact]
 		public void OutdatedReplayCannotBeWatchedOnlyDeleted()
