@@ -26,13 +26,13 @@ namespace kitty
                 // sounds once and the lists are cleared, so each reflection is heard only once.
                 if (hittimer > 0)
                 {
-                    foreach (Particle component in reflectparticles)
+                    foreach (Particle reflectparticle in reflectparticles)
                     {
-                        component.delete = true;
+                        reflectparticle.delete = true;
                     }
-                    foreach (EnemyShot component2 in reflectshots)
+                    foreach (EnemyShot reflectshot in reflectshots)
                     {
-                        component2.delete = true;
+                        reflectshot.delete = true;
                     }
                     reflectparticles.Clear();
                     reflectshots.Clear();
@@ -68,24 +68,24 @@ namespace kitty
                     // grounded (platformtime > 0). Stage 4 maps to animation 24 and stage 5 maps
                     // to animation 4. At 5*35 = 175 frames the intro ends: the boss enters Stand
                     // and becomes vulnerable.
-                    int num = actiontimer / 35;
-                    if (num == 4)
+                    int introstage = actiontimer / 35;
+                    if (introstage == 4)
                     {
-                        num = 24;
+                        introstage = 24;
                     }
-                    if (num == 5)
+                    if (introstage == 5)
                     {
-                        num = 4;
+                        introstage = 4;
                     }
-                    if (animation != num)
+                    if (animation != introstage)
                     {
                         // Animation 24 turns the boss once and stage 5 turns it back. The net
                         // facing after the intro is therefore unchanged.
-                        if (num == 24)
+                        if (introstage == 24)
                         {
                             direction = -direction;
                         }
-                        if (num == 4)
+                        if (introstage == 4)
                         {
                             direction = -direction;
                             action = Action.Stand;
@@ -102,7 +102,7 @@ namespace kitty
                             ScreenFlash(1f, 15);
                             Main.ShakeScreen(30, 10f);
                         }
-                        animation = num;
+                        animation = introstage;
                         animframe = 0f;
                     }
                 }
@@ -153,7 +153,7 @@ namespace kitty
                         animation = 5;
                         animframe = 0f;
                         // If the player is behind, the boss plays the turn animation starting at
-                        // frame 1 and flips back after num4 frames through temporaryturn.
+                        // frame 1 and flips back after shootlength frames through temporaryturn.
                         if (Math.Sign(player.position.X - position.X) * direction < 0)
                         {
                             temporaryturn = true;
@@ -170,40 +170,40 @@ namespace kitty
                         animframe = 0f;
                     }
                     actiontimer++;
-                    int num2;
-                    int num3;
-                    // num2 is the actiontimer frame for the first projectile burst and num3 is the
-                    // frame for the main shot. With version 0, num2 is -1, which actiontimer never
+                    int burstframe;
+                    int shotframe;
+                    // burstframe is the actiontimer frame for the first projectile burst and shotframe is the
+                    // frame for the main shot. With version 0, burstframe is -1, which actiontimer never
                     // equals, so that burst only fires in later versions.
                     if (version == 0)
                     {
-                        num2 = -1;
-                        num3 = 70;
+                        burstframe = -1;
+                        shotframe = 70;
                     }
                     else
                     {
-                        num2 = 30;
-                        num3 = 100;
+                        burstframe = 30;
+                        shotframe = 100;
                     }
-                    int num4 = 110;
+                    int shootlength = 110;
                     if (version != 0)
                     {
-                        num4 = 170;
+                        shootlength = 170;
                     }
-                    if (animation == 6 && actiontimer == num2)
+                    if (animation == 6 && actiontimer == burstframe)
                     {
                         animation = 30;
                         animframe = 0f;
-                        Vector2 vector = position + new Vector2(170 * direction, 0f);
+                        Vector2 muzzlepos = position + new Vector2(170 * direction, 0f);
                         if (direction < 0)
                         {
-                            new Hadoken(vector, new Vector2(-5f, 0f), 4, true, this);
+                            new Hadoken(muzzlepos, new Vector2(-5f, 0f), 4, true, this);
                         }
                         else
                         {
                             for (int k = -3; k <= 3; k++)
                             {
-                                ExchikkeIcicle exchikkeIcicle = new ExchikkeIcicle(vector, Main.AngleToVector((float)k * 0.2f), 1f / 30f, this);
+                                ExchikkeIcicle exchikkeIcicle = new ExchikkeIcicle(muzzlepos, Main.AngleToVector((float)k * 0.2f), 1f / 30f, this);
                                 // For k from -3 to 3, |k|%4 is at most 1 for k = -1, 0 and 1, so
                                 // those three start with speedpercent 0 and the outer four with 1.
                                 // Odd |k| also gets speedmult 0.7.
@@ -221,13 +221,13 @@ namespace kitty
                                 }
                             }
                             Color distortionColor = GetDistortionColor(0f, 1f);
-                            new Particle(vector, Vector2.Zero, 3, 0f, 5f, distortionColor, Color.Black, 0f, 30, new Vector2(0.3f, 1f), new Vector2(0.3f, 1f), 0f, 7);
-                            new Particle(vector, Vector2.Zero, 3, 0f, 5f, distortionColor, Color.Black, 0f, brickheight, new Vector2(0.3f, 1f), new Vector2(0.3f, 1f), 0f, 7);
+                            new Particle(muzzlepos, Vector2.Zero, 3, 0f, 5f, distortionColor, Color.Black, 0f, 30, new Vector2(0.3f, 1f), new Vector2(0.3f, 1f), 0f, 7);
+                            new Particle(muzzlepos, Vector2.Zero, 3, 0f, 5f, distortionColor, Color.Black, 0f, brickheight, new Vector2(0.3f, 1f), new Vector2(0.3f, 1f), 0f, 7);
                             for (int i = 0; i < 20; i++)
                             {
-                                new Particle(vector, Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 5f, 2, 5f, 3f, Color.White, new Color(0f, (float)Main.rand.NextDouble(), 1f, 0f), Main.RandUnit() * 3f, Main.rand.Next(10, 30));
+                                new Particle(muzzlepos, Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 5f, 2, 5f, 3f, Color.White, new Color(0f, (float)Main.rand.NextDouble(), 1f, 0f), Main.RandUnit() * 3f, Main.rand.Next(10, 30));
                             }
-                            BigExplosion(vector, 10, 0.1f, 0.4f, Color.Blue);
+                            BigExplosion(muzzlepos, 10, 0.1f, 0.4f, Color.Blue);
                             Sound.Play("shot2", 1f, 1f, true, position);
                             Sound.Play("shing", 1f, 1f, true, position);
                             Sound.Play("ninja", 1f, 1f, true, position);
@@ -236,7 +236,7 @@ namespace kitty
                             Main.ShakeScreen(10, 10f);
                         }
                     }
-                    if (animation == 6 && actiontimer == num3)
+                    if (animation == 6 && actiontimer == shotframe)
                     {
                         animation = 7;
                         animframe = 0f;
@@ -249,12 +249,12 @@ namespace kitty
                             yolomachoShot.super = true;
                         }
                     }
-                    if (temporaryturn && actiontimer > num4)
+                    if (temporaryturn && actiontimer > shootlength)
                     {
                         temporaryturn = false;
                         direction = -direction;
                     }
-                    if (animation != 7 && animation != 23 && actiontimer > num4)
+                    if (animation != 7 && animation != 23 && actiontimer > shootlength)
                     {
                         action = Action.Airblast;
                         actiontimer = 0;
@@ -278,24 +278,24 @@ namespace kitty
                         animation = 11;
                         animframe = 0f;
                     }
-                    bool flag = true;
-                    bool flag2 = false;
-                    // flag enables the forward beam (l == 0) and flag2 the upward diagonal beam (l
+                    bool forwardbeam = true;
+                    bool diagonalbeam = false;
+                    // forwardbeam enables the forward beam (l == 0) and diagonalbeam the upward diagonal beam (l
                     // == 1). For a Savant player the two are swapped.
                     if (player is Savant)
                     {
-                        flag = !flag;
-                        flag2 = !flag2;
+                        forwardbeam = !forwardbeam;
+                        diagonalbeam = !diagonalbeam;
                     }
-                    float num7 = 180f;
+                    float beamramp = 180f;
                     if (version > 0)
                     {
-                        num7 = 90f;
+                        beamramp = 90f;
                     }
-                    // Intensity ramps up over num7 frames and fades over the last 60. Example with
-                    // num7 = 180: at 90 it is 0.5, at 370 it is 30/60 = 0.5. It is capped at 1,
+                    // Intensity ramps up over beamramp frames and fades over the last 60. Example with
+                    // beamramp = 180: at 90 it is 0.5, at 370 it is 30/60 = 0.5. It is capped at 1,
                     // then scaled by 0.5 to 1 through beampercent.
-                    beamintensity = Math.Min((float)actiontimer / num7, (400f - (float)actiontimer) / 60f);
+                    beamintensity = Math.Min((float)actiontimer / beamramp, (400f - (float)actiontimer) / 60f);
                     if (beamintensity > 1f)
                     {
                         beamintensity = 1f;
@@ -303,36 +303,36 @@ namespace kitty
                     beamintensity *= MathHelper.Lerp(0.5f, 1f, beampercent);
                     if (version > 0)
                     {
-                        int num9 = 210;
-                        float num10 = 30f;
-                        // Later versions swap beams at timer 210. amount goes from -1 to 1 across
+                        int swapframe = 210;
+                        float swaplength = 30f;
+                        // Later versions swap beams at timer 210. swapblend goes from -1 to 1 across
                         // 180..240, so intensity dips to 0 at 210 and then the other beam grows
                         // back.
-                        float amount = ((float)actiontimer - (float)num9) / num10;
-                        amount = MathHelper.Clamp(amount, -1f, 1f);
-                        if (amount < 0f)
+                        float swapblend = ((float)actiontimer - (float)swapframe) / swaplength;
+                        swapblend = MathHelper.Clamp(swapblend, -1f, 1f);
+                        if (swapblend < 0f)
                         {
-                            beamintensity *= 0f - amount;
+                            beamintensity *= 0f - swapblend;
                         }
                         else
                         {
-                            flag = !flag;
-                            flag2 = !flag2;
-                            beamintensity *= amount;
+                            forwardbeam = !forwardbeam;
+                            diagonalbeam = !diagonalbeam;
+                            beamintensity *= swapblend;
                         }
                     }
                     speed.X = (float)direction * -0.5f * beamintensity;
                     if (beamintensity > 0f)
                     {
-                        // flag3 marks the version-0 leftward-facing beam. It alone damages and
+                        // redbeam marks the version-0 leftward-facing beam. It alone damages and
                         // uses red colours, while the other version-0 beam only pushes and fires
                         // YolomoShots.
-                        bool flag3 = direction < 0 && version == 0;
+                        bool redbeam = direction < 0 && version == 0;
                         if (actiontimer % 7 == 1)
                         {
-                            Sound.Play("drill", 0.2f + beamintensity * 0.45f, -1f + beamintensity * (flag3 ? 1.5f : 1.8f), true, position);
+                            Sound.Play("drill", 0.2f + beamintensity * 0.45f, -1f + beamintensity * (redbeam ? 1.5f : 1.8f), true, position);
                         }
-                        if ((flag3 || version > 0) && actiontimer % 5 == 1)
+                        if ((redbeam || version > 0) && actiontimer % 5 == 1)
                         {
                             Sound.Play("explode", beamintensity * 1f, -1f + beamintensity * (1.7f + Main.RandUnit() * 0.1f), true, position);
                         }
@@ -342,103 +342,103 @@ namespace kitty
                         }
                         for (int l = 0; l < 2; l++)
                         {
-                            if ((l != 0 || flag) && (l != 1 || flag2))
+                            if ((l != 0 || forwardbeam) && (l != 1 || diagonalbeam))
                             {
-                                float num11 = 1f;
-                                Vector2 vector2;
-                                Vector2 vector3;
+                                float beamscale = 1f;
+                                Vector2 beamstart;
+                                Vector2 beamend;
                                 if (l == 0)
                                 {
-                                    vector2 = position + new Vector2(10 * direction, 0f);
-                                    vector3 = position + new Vector2((300f + 700f * beamintensity) * (float)direction, 0f);
+                                    beamstart = position + new Vector2(10 * direction, 0f);
+                                    beamend = position + new Vector2((300f + 700f * beamintensity) * (float)direction, 0f);
                                 }
                                 else
                                 {
-                                    vector2 = position + new Vector2(-20 * direction, -70f);
-                                    Vector2 value = new Vector2(direction, -0.3f);
-                                    value.Normalize();
-                                    vector3 = vector2 + value * (300f + 700f * beamintensity);
+                                    beamstart = position + new Vector2(-20 * direction, -70f);
+                                    Vector2 diagonaldir = new Vector2(direction, -0.3f);
+                                    diagonaldir.Normalize();
+                                    beamend = beamstart + diagonaldir * (300f + 700f * beamintensity);
                                 }
                                 if (frame % 1 == 0)
                                 {
-                                    Vector2 position2 = vector2 + Main.AngleToVector(Main.AngleTo(vector2, vector3)) * 15f;
-                                    Color col;
+                                    Vector2 flarepos = beamstart + Main.AngleToVector(Main.AngleTo(beamstart, beamend)) * 15f;
+                                    Color flarecolor;
                                     if (version > 0)
                                     {
-                                        col = Color.Lerp(new Color(1f, (float)Main.rand.NextDouble(), 0f, 0.8f), new Color(0f, (float)Main.rand.NextDouble(), 1f, 0.8f), (float)(Math.Sin(frame / 8f) * 0.5 + 0.5));
+                                        flarecolor = Color.Lerp(new Color(1f, (float)Main.rand.NextDouble(), 0f, 0.8f), new Color(0f, (float)Main.rand.NextDouble(), 1f, 0.8f), (float)(Math.Sin(frame / 8f) * 0.5 + 0.5));
                                     }
-                                    else if (flag3)
+                                    else if (redbeam)
                                     {
-                                        col = new Color(1f, (float)Main.rand.NextDouble(), 0f, 0.5f);
+                                        flarecolor = new Color(1f, (float)Main.rand.NextDouble(), 0f, 0.5f);
                                     }
                                     else
                                     {
-                                        col = new Color(0f, (float)Main.rand.NextDouble(), 1f, 0.5f);
+                                        flarecolor = new Color(0f, (float)Main.rand.NextDouble(), 1f, 0.5f);
                                     }
-                                    new Particle(position2, Vector2.Zero, 0, 0f, 8f * beamintensity, col, Color.TransparentBlack, Main.RandUnit() * 10f, 7);
+                                    new Particle(flarepos, Vector2.Zero, 0, 0f, 8f * beamintensity, flarecolor, Color.TransparentBlack, Main.RandUnit() * 10f, 7);
                                 }
-                                Vector2 vector4 = vector3 - vector2;
-                                vector4.Normalize();
-                                Vector2 value2 = RotateVectorAroundPoint(vector4, Vector2.Zero, (float)Math.PI / 2f);
-                                // num12 is the player's fraction along the beam in x. Half-width
-                                // peaks at 90*intensity once num12 is at least 1/7 from either
+                                Vector2 beamdir = beamend - beamstart;
+                                beamdir.Normalize();
+                                Vector2 beamnormal = RotateVectorAroundPoint(beamdir, Vector2.Zero, (float)Math.PI / 2f);
+                                // beamfraction is the player's fraction along the beam in x. Half-width
+                                // peaks at 90*intensity once beamfraction is at least 1/7 from either
                                 // end. Example: at 0.5 it is 90, at 0.05 it is 0.35*90, about
                                 // 31.5.
-                                float num12 = (player.position.X - vector2.X) / (vector3.X - vector2.X);
-                                float num13 = (float)Math.Min((0.5 - Math.Abs(0.5f - num12)) * 7.0, 1.0) * 90f * beamintensity * num11;
-                                if (num12 > 0f && num12 < 1f && player.alive && Math.Abs(player.positioncenter().Y - MathHelper.Lerp(vector2.Y, vector3.Y, num12)) < num13)
+                                float beamfraction = (player.position.X - beamstart.X) / (beamend.X - beamstart.X);
+                                float beamhalfwidth = (float)Math.Min((0.5 - Math.Abs(0.5f - beamfraction)) * 7.0, 1.0) * 90f * beamintensity * beamscale;
+                                if (beamfraction > 0f && beamfraction < 1f && player.alive && Math.Abs(player.positioncenter().Y - MathHelper.Lerp(beamstart.Y, beamend.Y, beamfraction)) < beamhalfwidth)
                                 {
-                                    player.position.X += (float)direction * 2f * beamintensity * num11;
-                                    if ((flag3 || version > 0) && !player.Powerup(8) && DamagePlayer(player.positioncenter(), 0.2f * beamintensity, -1, 0, true, this))
+                                    player.position.X += (float)direction * 2f * beamintensity * beamscale;
+                                    if ((redbeam || version > 0) && !player.Powerup(8) && DamagePlayer(player.positioncenter(), 0.2f * beamintensity, -1, 0, true, this))
                                     {
                                         player.lavapercent = Math.Max(player.lavapercent, 1.5f);
                                     }
                                 }
                                 for (int m = 0; m < 4; m++)
                                 {
-                                    num12 = (float)Main.rand.NextDouble();
-                                    num13 = (float)Math.Min((0.5 - Math.Abs(0.5f - num12)) * 7.0, 1.0) * 90f * beamintensity * num11;
+                                    beamfraction = (float)Main.rand.NextDouble();
+                                    beamhalfwidth = (float)Math.Min((0.5 - Math.Abs(0.5f - beamfraction)) * 7.0, 1.0) * 90f * beamintensity * beamscale;
                                     if (version > 0)
                                     {
-                                        float amount2 = (float)Main.rand.NextDouble();
-                                        Particle obj = new Particle(Vector2.Lerp(vector2, vector3, num12) + value2 * Main.RandUnit() * num13, Vector2.Zero, 6, 0f, 4f * beamintensity * num11, new Color(1f, 1f, 0f, beamintensity * num11 * 0.5f), new Color(1f, amount2, amount2, 0f), Main.RandUnit() * 10f, 30);
-                                        obj.acceleration = new Vector2((float)direction * 0.2f, 0f);
+                                        float sparktint = (float)Main.rand.NextDouble();
+                                        Particle spark = new Particle(Vector2.Lerp(beamstart, beamend, beamfraction) + beamnormal * Main.RandUnit() * beamhalfwidth, Vector2.Zero, 6, 0f, 4f * beamintensity * beamscale, new Color(1f, 1f, 0f, beamintensity * beamscale * 0.5f), new Color(1f, sparktint, sparktint, 0f), Main.RandUnit() * 10f, 30);
+                                        spark.acceleration = new Vector2((float)direction * 0.2f, 0f);
                                     }
-                                    if (flag3)
+                                    if (redbeam)
                                     {
-                                        Particle obj2 = new Particle(Vector2.Lerp(vector2, vector3, num12) + value2 * Main.RandUnit() * num13, Vector2.Zero, 0, 0f, 4f * beamintensity * num11, new Color(1f, 1f, 0f, beamintensity * num11), new Color(beamintensity * num11, 0f, 0f, 0f), Main.RandUnit() * 10f, 30);
-                                        obj2.acceleration = new Vector2((float)direction * 0.2f, 0f);
+                                        Particle redspark = new Particle(Vector2.Lerp(beamstart, beamend, beamfraction) + beamnormal * Main.RandUnit() * beamhalfwidth, Vector2.Zero, 0, 0f, 4f * beamintensity * beamscale, new Color(1f, 1f, 0f, beamintensity * beamscale), new Color(beamintensity * beamscale, 0f, 0f, 0f), Main.RandUnit() * 10f, 30);
+                                        redspark.acceleration = new Vector2((float)direction * 0.2f, 0f);
                                     }
-                                    if (!flag3 && m < 3 && beamintensity > 0.2f)
+                                    if (!redbeam && m < 3 && beamintensity > 0.2f)
                                     {
-                                        new YolomoShot((int)(10f * beamintensity), Vector2.Lerp(vector2, vector3, num12) + value2 * Main.RandUnit() * num13, vector4 * 10f, this, (version > 0) ? 0.6f : 0.3f, true);
+                                        new YolomoShot((int)(10f * beamintensity), Vector2.Lerp(beamstart, beamend, beamfraction) + beamnormal * Main.RandUnit() * beamhalfwidth, beamdir * 10f, this, (version > 0) ? 0.6f : 0.3f, true);
                                     }
                                 }
-                                ParticleSp particleSp = new ParticleSp(ParticleSpType.Laser);
-                                particleSp.position = vector2;
-                                particleSp.position2 = vector3;
-                                particleSp.deletetime = 10;
-                                particleSp.laserwidth *= 60f * beamintensity * num11;
-                                particleSp.graphics.Y += 64;
-                                particleSp.graphics.Width--;
-                                particleSp.deletespeed = 0.1f;
-                                particleSp.minlaserwidth = 0.7f;
-                                particleSp.customlasercolor = true;
+                                ParticleSp beamlaser = new ParticleSp(ParticleSpType.Laser);
+                                beamlaser.position = beamstart;
+                                beamlaser.position2 = beamend;
+                                beamlaser.deletetime = 10;
+                                beamlaser.laserwidth *= 60f * beamintensity * beamscale;
+                                beamlaser.graphics.Y += 64;
+                                beamlaser.graphics.Width--;
+                                beamlaser.deletespeed = 0.1f;
+                                beamlaser.minlaserwidth = 0.7f;
+                                beamlaser.customlasercolor = true;
                                 if (version > 0)
                                 {
-                                    particleSp.colortarget = new Color(beamintensity * num11 * 0.8f, beamintensity * num11 * 0.8f, beamintensity * num11 * 0.4f);
+                                    beamlaser.colortarget = new Color(beamintensity * beamscale * 0.8f, beamintensity * beamscale * 0.8f, beamintensity * beamscale * 0.4f);
                                 }
-                                else if (flag3)
+                                else if (redbeam)
                                 {
-                                    particleSp.colortarget = new Color(beamintensity * num11, 0f, 0f);
+                                    beamlaser.colortarget = new Color(beamintensity * beamscale, 0f, 0f);
                                 }
                                 else
                                 {
-                                    particleSp.colortarget = new Color(0f, beamintensity * num11 / 4f, beamintensity * num11);
+                                    beamlaser.colortarget = new Color(0f, beamintensity * beamscale / 4f, beamintensity * beamscale);
                                 }
-                                particleSp.noflash = true;
-                                particleSp.particlepercent = 0f;
-                                particleSp.endparticle = false;
+                                beamlaser.noflash = true;
+                                beamlaser.particlepercent = 0f;
+                                beamlaser.endparticle = false;
                             }
                         }
                     }
@@ -447,10 +447,10 @@ namespace kitty
                 {
                     // Uppercut trigger box, 250 by 150, placed above the boss's feet and shifted
                     // 75 toward the facing side.
-                    Rectangle rectangle = new Rectangle(-125, -200, 250, 150);
-                    rectangle.X += (int)position.X;
-                    rectangle.Y += (int)position.Y;
-                    rectangle.X += direction * 75;
+                    Rectangle uppercutbox = new Rectangle(-125, -200, 250, 150);
+                    uppercutbox.X += (int)position.X;
+                    uppercutbox.Y += (int)position.Y;
+                    uppercutbox.X += direction * 75;
                     if (actiontimer < 0)
                     {
                         actiontimer++;
@@ -458,7 +458,7 @@ namespace kitty
                     // Only triggers while grounded, running faster than 2.5, in the running
                     // animation, and with actiontimer not negative (a cooldown counted up toward
                     // 0).
-                    if (platformtime > 0 && player.alive && Math.Abs(speed.X) > 2.5f && rectangle.Contains((int)player.position.X, (int)player.positioncenter().Y) && actiontimer >= 0 && animation == 12 && !inDatabase)
+                    if (platformtime > 0 && player.alive && Math.Abs(speed.X) > 2.5f && uppercutbox.Contains((int)player.position.X, (int)player.positioncenter().Y) && actiontimer >= 0 && animation == 12 && !inDatabase)
                     {
                         animation = 13;
                         animframe = 0f;
@@ -503,91 +503,91 @@ namespace kitty
                 }
                 else if (action == Action.Uppercut)
                 {
-                    // flag4 selects the fire uppercut (facing right). Later versions always use
+                    // fireuppercut selects the fire uppercut (facing right). Later versions always use
                     // both fire and water.
-                    bool flag4 = direction > 0 || version > 0;
+                    bool fireuppercut = direction > 0 || version > 0;
                     if (actiontimer == 0)
                     {
                         speed.X = 0f;
                         for (int n = 0; n < 15; n++)
                         {
-                            float num14 = (float)Main.rand.NextDouble() * 16f;
-                            new Particle(position + new Vector2(90 * direction, 20f), Vector2.Zero, 4, num14, num14, new Color((byte)20, byte.MaxValue, (byte)Main.rand.Next(20, 255), byte.MaxValue), Color.Black, (float)Main.rand.NextDouble() - 0.5f, Main.rand.Next(15, 25), new Vector2(1f, 0f), new Vector2(1f, 0.02f), MathHelper.ToRadians(Main.rand.Next(0, 360)));
+                            float sparksize = (float)Main.rand.NextDouble() * 16f;
+                            new Particle(position + new Vector2(90 * direction, 20f), Vector2.Zero, 4, sparksize, sparksize, new Color((byte)20, byte.MaxValue, (byte)Main.rand.Next(20, 255), byte.MaxValue), Color.Black, (float)Main.rand.NextDouble() - 0.5f, Main.rand.Next(15, 25), new Vector2(1f, 0f), new Vector2(1f, 0.02f), MathHelper.ToRadians(Main.rand.Next(0, 360)));
                         }
                         Sound.Play("laser5", 0.7f, 0.3f, true, position);
                     }
                     actiontimer++;
-                    int num15 = 30;
+                    int windupframes = 30;
                     if (version > 0)
                     {
-                        num15 = 30;
+                        windupframes = 30;
                     }
-                    if (actiontimer >= num15)
+                    if (actiontimer >= windupframes)
                     {
                         if (animation == 13)
                         {
                             Main.ShakeScreen(10, 10f);
-                            if (flag4 || version > 0)
+                            if (fireuppercut || version > 0)
                             {
                                 Sound.Play("flame", 1f, 0f, true, position);
                             }
-                            if (!flag4 || version > 0)
+                            if (!fireuppercut || version > 0)
                             {
                                 Sound.Play("ninja", 1f, 1f, true, position);
                             }
                             animation = 14;
                             animframe = 0f;
                         }
-                        float num16 = 1f;
+                        float fistprogress = 1f;
                         if (animation == 14)
                         {
                             // The fist point moves from low to high across animation 14, following
                             // the fraction of its frames played.
-                            num16 = animframe / animdata[animation, 1];
+                            fistprogress = animframe / animdata[animation, 1];
                         }
-                        Vector2 vector5 = position + Vector2.Lerp(new Vector2(90 * direction, -40f), new Vector2(96 * direction, -120f), num16);
-                        // num17 runs from 0 to 1 over the 30 frames after the windup. It shrinks
+                        Vector2 fistpos = position + Vector2.Lerp(new Vector2(90 * direction, -40f), new Vector2(96 * direction, -120f), fistprogress);
+                        // hitprogress runs from 0 to 1 over the 30 frames after the windup. It shrinks
                         // the hit radius and the rising speed, and ends the hit window at 1.
-                        float num17 = ((float)actiontimer - (float)num15) / 30f;
-                        if (num17 < 1f)
+                        float hitprogress = ((float)actiontimer - (float)windupframes) / 30f;
+                        if (hitprogress < 1f)
                         {
-                            int num18 = Main.CollisionRadiusPlayer(vector5, (int)(60f * (1f - num17 * 0.5f)), flag4 ? 15 : 10, false, 2, this);
-                            if (num18 == 2 && (!flag4 || version > 0))
+                            int hitresult = Main.CollisionRadiusPlayer(fistpos, (int)(60f * (1f - hitprogress * 0.5f)), fireuppercut ? 15 : 10, false, 2, this);
+                            if (hitresult == 2 && (!fireuppercut || version > 0))
                             {
                                 UppercutHit(player, false);
                             }
-                            if (num18 == 2 && (flag4 || version > 0))
+                            if (hitresult == 2 && (fireuppercut || version > 0))
                             {
                                 UppercutHit(player, true);
                             }
-                            if (num18 == 2)
+                            if (hitresult == 2)
                             {
                                 if (version > 0)
                                 {
-                                    Main.BigExplosion(vector5, 15, 0.2f, 0.6f, Color.White);
+                                    Main.BigExplosion(fistpos, 15, 0.2f, 0.6f, Color.White);
                                 }
-                                else if (flag4)
+                                else if (fireuppercut)
                                 {
-                                    Main.BigExplosion(vector5, 10, 0.1f, 0.6f, Color.Red);
+                                    Main.BigExplosion(fistpos, 10, 0.1f, 0.6f, Color.Red);
                                 }
                                 else
                                 {
-                                    Main.BigExplosion(vector5, 10, 0.1f, 0.6f, Color.Aqua);
+                                    Main.BigExplosion(fistpos, 10, 0.1f, 0.6f, Color.Aqua);
                                 }
                             }
-                            speed.X = (float)direction * 6f * (float)Math.Cos((double)num17 * Math.PI / 2.0);
-                            speed.Y = -15f * (1f - num17);
-                            for (int num19 = 0; num19 < ((version > 0) ? 2 : 1); num19++)
+                            speed.X = (float)direction * 6f * (float)Math.Cos((double)hitprogress * Math.PI / 2.0);
+                            speed.Y = -15f * (1f - hitprogress);
+                            for (int flameindex = 0; flameindex < ((version > 0) ? 2 : 1); flameindex++)
                             {
-                                ParticleSp particleSp = ((!flag4 || num19 != 0) ? new ParticleSp(ParticleSpType.Water) : new ParticleSp(ParticleSpType.Fire));
-                                particleSp.position = vector5;
-                                particleSp.angle = (float)frame / 10f;
-                                particleSp.speed = speed * -1f + Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f;
-                                particleSp.scale = Vector2.One * 5f * (1f - num17);
-                                particleSp.deletetime = 20;
-                                particleSp.scaleadd = -particleSp.scale / (float)particleSp.deletetime;
-                                Color col2 = ((!flag4 || num19 != 0) ? new Color(0f, (float)Main.rand.NextDouble(), 1f) : new Color(1f, (float)Main.rand.NextDouble(), 0f));
-                                new Particle(vector5, speed * -1f + Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f, 0, 5f * (1f - num17), 0f, col2, Color.Black, direction * 10, 10);
+                                ParticleSp fistflame = ((!fireuppercut || flameindex != 0) ? new ParticleSp(ParticleSpType.Water) : new ParticleSp(ParticleSpType.Fire));
+                                fistflame.position = fistpos;
+                                fistflame.angle = (float)frame / 10f;
+                                fistflame.speed = speed * -1f + Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f;
+                                fistflame.scale = Vector2.One * 5f * (1f - hitprogress);
+                                fistflame.deletetime = 20;
+                                fistflame.scaleadd = -fistflame.scale / (float)fistflame.deletetime;
+                                Color fistcolor = ((!fireuppercut || flameindex != 0) ? new Color(0f, (float)Main.rand.NextDouble(), 1f) : new Color(1f, (float)Main.rand.NextDouble(), 0f));
+                                new Particle(fistpos, speed * -1f + Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f, 0, 5f * (1f - hitprogress), 0f, fistcolor, Color.Black, direction * 10, 10);
                             }
                         }
                         else if (animation == 15)
@@ -609,9 +609,9 @@ namespace kitty
                     {
                         animation = 24;
                         animframe = 0f;
-                        for (int num20 = 0; num20 < 5; num20++)
+                        for (int streak = 0; streak < 5; streak++)
                         {
-                            new Particle(position + new Vector2(100 * -direction, -40f), Vector2.Zero, 4, 15f, 15f, Color.White, Color.TransparentWhite, (float)(num20 - 2) / 2f, Main.rand.Next(2, 40), new Vector2(0.03f, 0.1f), new Vector2(0f, 1f), Main.AngleTo(Vector2.Zero, new Vector2(direction, 0.6f)));
+                            new Particle(position + new Vector2(100 * -direction, -40f), Vector2.Zero, 4, 15f, 15f, Color.White, Color.TransparentWhite, (float)(streak - 2) / 2f, Main.rand.Next(2, 40), new Vector2(0.03f, 0.1f), new Vector2(0f, 1f), Main.AngleTo(Vector2.Zero, new Vector2(direction, 0.6f)));
                         }
                         BigExplosion(position + new Vector2(100 * -direction, -40f), 20, 0.7f, 0.2f, Color.White);
                         Sound.Play("shing", 0.8f, 1f, true, position);
@@ -626,20 +626,20 @@ namespace kitty
                         animframe = 0f;
                     }
                 }
-                int num21 = animation;
-                float num22 = animframe;
-                float num23;
+                int prevanimation = animation;
+                float prevanimframe = animframe;
+                float animstep;
                 // The animation is frozen while in running animation 12 with a negative
                 // actiontimer. Later versions play animations up to 9, plus 30 and 12, at double
                 // speed.
                 if (animation != 12 || actiontimer >= 0)
                 {
-                    num23 = 1f;
+                    animstep = 1f;
                     if (version > 0 && (animation <= 9 || animation == 30 || animation == 12))
                     {
-                        num23 = 2f;
+                        animstep = 2f;
                     }
-                    animframe += animdata[animation, 2] * num23;
+                    animframe += animdata[animation, 2] * animstep;
                 }
                 // Column 1 of animdata is the frame count and column 3 is the next animation.
                 // Finishing turn animation 23 flips the facing.
@@ -654,7 +654,7 @@ namespace kitty
                 }
                 // Footstep sound and dust play only when the whole frame index changes, on frames
                 // 0 and 2 of the run.
-                if ((int)num22 != (int)animframe || animation != num21)
+                if ((int)prevanimframe != (int)animframe || animation != prevanimation)
                 {
                     if (animation == 12 && ((int)animframe == 0 || (int)animframe == 2))
                     {
@@ -672,9 +672,9 @@ namespace kitty
                 {
                     speed.Y += 0.2f;
                 }
-                Rectangle located = new Rectangle(-50, -50, 100, 157);
+                Rectangle bodybox = new Rectangle(-50, -50, 100, 157);
                 knockback = Vector2.Zero;
-                StandardCollision(located, 4);
+                StandardCollision(bodybox, 4);
                 base.Update();
                 // Zone 2 is the head. Zones 1 and 0 grow and shift with beam intensity, and zones
                 // 0 and 1 are the ones that hurt the player on contact below.
@@ -684,75 +684,75 @@ namespace kitty
                 collisionoffset[1] = new Vector2(0f, 0f);
                 collisionradius[0] = 50;
                 collisionoffset[0] = new Vector2(-20f * beamintensity * (float)direction, 50f + 10f * beamintensity);
-                for (int num24 = 0; num24 < 2; num24++)
+                for (int stackindex = 0; stackindex < 2; stackindex++)
                 {
-                    ParticleSp particleSp2;
-                    if (num24 == 0)
+                    ParticleSp smoke;
+                    if (stackindex == 0)
                     {
-                        particleSp2 = new ParticleSp(ParticleSpType.Fire);
+                        smoke = new ParticleSp(ParticleSpType.Fire);
                         if (version > 0)
                         {
-                            particleSp2.graphics.Y += 192;
+                            smoke.graphics.Y += 192;
                         }
                     }
                     else
                     {
-                        particleSp2 = new ParticleSp(ParticleSpType.Water);
+                        smoke = new ParticleSp(ParticleSpType.Water);
                         if (version > 0)
                         {
-                            particleSp2.graphics.Y += 76;
+                            smoke.graphics.Y += 76;
                         }
                     }
-                    particleSp2.position = GetSmokestackPos(num24) + position;
-                    particleSp2.scale = Vector2.One;
-                    particleSp2.deletetime = Main.rand.Next(10, 20);
-                    particleSp2.scaleadd = -particleSp2.scale / particleSp2.deletetime;
-                    particleSp2.speed = Main.AngleToVector(Main.RandAngle()) * Main.RandUnit();
-                    particleSp2.angle = Main.RandAngle();
-                    particleSp2.acceleration = new Vector2(0f, -0.3f);
-                    particleSp2.layer = 0;
+                    smoke.position = GetSmokestackPos(stackindex) + position;
+                    smoke.scale = Vector2.One;
+                    smoke.deletetime = Main.rand.Next(10, 20);
+                    smoke.scaleadd = -smoke.scale / smoke.deletetime;
+                    smoke.speed = Main.AngleToVector(Main.RandAngle()) * Main.RandUnit();
+                    smoke.angle = Main.RandAngle();
+                    smoke.acceleration = new Vector2(0f, -0.3f);
+                    smoke.layer = 0;
                 }
-                ParticleSp particleSp3;
+                ParticleSp headflame;
                 if (version > 0)
                 {
-                    particleSp3 = new ParticleSp(ParticleSpType.Fire);
+                    headflame = new ParticleSp(ParticleSpType.Fire);
                     if (version > 0)
                     {
-                        particleSp3.graphics.Y += 232;
+                        headflame.graphics.Y += 232;
                     }
-                    particleSp3.position = GetHeadPos() + position;
-                    particleSp3.scale = Vector2.One * 2f;
-                    particleSp3.deletetime = Main.rand.Next(10, 20);
-                    particleSp3.scaleadd.Y = -particleSp3.scale.Y / (float)particleSp3.deletetime;
-                    particleSp3.scaleadd.X = particleSp3.scale.X / (float)particleSp3.deletetime;
-                    particleSp3.speed = Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f;
-                    particleSp3.acceleration = new Vector2((float)direction * -0.25f, -0.4f);
+                    headflame.position = GetHeadPos() + position;
+                    headflame.scale = Vector2.One * 2f;
+                    headflame.deletetime = Main.rand.Next(10, 20);
+                    headflame.scaleadd.Y = -headflame.scale.Y / (float)headflame.deletetime;
+                    headflame.scaleadd.X = headflame.scale.X / (float)headflame.deletetime;
+                    headflame.speed = Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 3f;
+                    headflame.acceleration = new Vector2((float)direction * -0.25f, -0.4f);
                     if (animation >= 18 && animation <= 21 || animation == 3)
                     {
-                        particleSp3.acceleration.X = 0f;
+                        headflame.acceleration.X = 0f;
                     }
                     if (animation >= 22 && animation <= 24 || animation == 0)
                     {
-                        particleSp3.acceleration.X *= -1f;
+                        headflame.acceleration.X *= -1f;
                     }
                     if (animation == 1 || animation == 2)
                     {
-                        particleSp3.acceleration.X *= 0.2f;
+                        headflame.acceleration.X *= 0.2f;
                     }
                     // The head flame is offset along its drift before the drift is scaled up by
                     // 1.5.
-                    particleSp3.position += particleSp3.acceleration * 20f;
-                    particleSp3.acceleration *= 1.5f;
+                    headflame.position += headflame.acceleration * 20f;
+                    headflame.acceleration *= 1.5f;
                     if (animation == 12)
                     {
-                        particleSp3.position += new Vector2(direction * -5, -15f);
+                        headflame.position += new Vector2(direction * -5, -15f);
                     }
-                    particleSp3.angle = Main.AngleTo(Vector2.Zero, particleSp3.acceleration) + (float)Main.rand.Next(0, 2) * (float)Math.PI + Main.RandUnit() * 0.1f;
-                    particleSp3.layer = 0;
+                    headflame.angle = Main.AngleTo(Vector2.Zero, headflame.acceleration) + (float)Main.rand.Next(0, 2) * (float)Math.PI + Main.RandUnit() * 0.1f;
+                    headflame.layer = 0;
                     if (action != Action.Run && action != Action.Uppercut)
                     {
                         // The head flame only hurts the player outside Run and Uppercut.
-                        CollisionRadiusPlayer(particleSp3.position + particleSp3.acceleration * 60f, 30, 5f, this);
+                        CollisionRadiusPlayer(headflame.position + headflame.acceleration * 60f, 30, 5f, this);
                         CollisionRadiusPlayer(position + GetHeadPos(), 30, 5f, this);
                     }
                 }
@@ -768,46 +768,46 @@ namespace kitty
                             Sound.Play("laser5", 1f - diffx * 0.7f, 1f - diffx * 1f, true, position);
                         }
                     }
-                    for (int num25 = 0; num25 < 3; num25++)
+                    for (int chargespark = 0; chargespark < 3; chargespark++)
                     {
-                        Vector2 vector6 = Main.AngleToVector(Main.RandUnit()) * 100f;
+                        Vector2 chargeoffset = Main.AngleToVector(Main.RandUnit()) * 100f;
                         if (direction < 0)
                         {
-                            vector6.X = 0f - vector6.X;
+                            chargeoffset.X = 0f - chargeoffset.X;
                         }
-                        float angle = Main.AngleTo(Vector2.Zero, vector6);
-                        float num26 = 2f - diffx;
-                        vector6.Y *= 3f - diffx * 2f;
-                        vector6 += new Vector2(0f, 20f);
-                        new Particle(position + vector6, Vector2.Zero, 5, num26, num26, Color.White, color, 0f, (version > 0) ? 40 : 20, new Vector2(0.1f, 1f), new Vector2(0.1f, 0f), angle);
-                        new Particle(position + vector6, new Vector2(-direction, 0f) * (6f - diffx * 4f) * (version > 0 ? 2 : 1), 5, 0.6f * num26, 0.6f * num26, Color.White, color2, 0f, (version > 0) ? 30 : 20, new Vector2(0.1f, 1f), new Vector2(1f, 0f), 0f);
+                        float angle = Main.AngleTo(Vector2.Zero, chargeoffset);
+                        float chargesize = 2f - diffx;
+                        chargeoffset.Y *= 3f - diffx * 2f;
+                        chargeoffset += new Vector2(0f, 20f);
+                        new Particle(position + chargeoffset, Vector2.Zero, 5, chargesize, chargesize, Color.White, color, 0f, (version > 0) ? 40 : 20, new Vector2(0.1f, 1f), new Vector2(0.1f, 0f), angle);
+                        new Particle(position + chargeoffset, new Vector2(-direction, 0f) * (6f - diffx * 4f) * (version > 0 ? 2 : 1), 5, 0.6f * chargesize, 0.6f * chargesize, Color.White, color2, 0f, (version > 0) ? 30 : 20, new Vector2(0.1f, 1f), new Vector2(1f, 0f), 0f);
                     }
                 }
-                for (int num27 = 0; num27 <= 1; num27++)
+                for (int zone = 0; zone <= 1; zone++)
                 {
-                    CollisionRadiusPlayer(position + collisionoffset[num27], collisionradius[num27], 10f, this);
+                    CollisionRadiusPlayer(position + collisionoffset[zone], collisionradius[zone], 10f, this);
                     // A charge hit skips to the uppercut only when diffx > 0 and version > 0 and
                     // the forward-shifted probe returns 2. Every other case continues to the next
                     // zone. Zone order 0 then 1 means both zones can trigger in the same frame.
-                    if (!(diffx > 0f) || CollisionRadiusPlayer(position + collisionoffset[num27] + new Vector2(direction * 30 * diffx, 0f), collisionradius[num27] - 5, 15f, false, version > 0, 2, this) != 2 || version <= 0)
+                    if (!(diffx > 0f) || CollisionRadiusPlayer(position + collisionoffset[zone] + new Vector2(direction * 30 * diffx, 0f), collisionradius[zone] - 5, 15f, false, version > 0, 2, this) != 2 || version <= 0)
                     {
                         continue;
                     }
-                    Vector2 position3 = position;
+                    Vector2 uppercutstart = position;
                     action = Action.Uppercut;
                     actiontimer = 30;
                     animation = 13;
                     animframe = 0f;
                     Sound.Play("explode2", 1f, 1f);
                     Sound.Play("explode2", 1f, 0.4f);
-                    for (int num28 = 0; num28 < 30; num28++)
+                    for (int pass = 0; pass < 30; pass++)
                     {
                         platformtime = 0;
-                        position = position3 + new Vector2(0f, (float)(30 - num28) * 50f / 30f);
+                        position = uppercutstart + new Vector2(0f, (float)(30 - pass) * 50f / 30f);
                         // Re-enters Update recursively 30 times in one frame, while action is
                         // Uppercut with actiontimer 30 and platformtime forced to 0. This plays
                         // out the uppercut rise instantly. Each pass lowers the start point from
-                        // 50 down to about 1.7 pixels below position3. Another charge hit inside
+                        // 50 down to about 1.7 pixels below uppercutstart. Another charge hit inside
                         // these nested calls would recurse again, so the guard conditions on the
                         // collision check matter.
                         Update();
@@ -818,8 +818,8 @@ namespace kitty
                     platformtime = 0;
                     // Restores the original position, nudged 5 up, after the recursive passes.
                     // Animation 15 and actiontimer 35 resume the uppercut past its hit window,
-                    // where num17 is (35-30)/30, about 0.17, and below 1.
-                    position = position3 + new Vector2(0f, -5f);
+                    // where hitprogress is (35-30)/30, about 0.17, and below 1.
+                    position = uppercutstart + new Vector2(0f, -5f);
                     UppercutHit(player, false);
                     UppercutHit(player, true);
                     BigExplosion(player.positioncenter(), 15, 0.2f, 0.6f, Color.White);
