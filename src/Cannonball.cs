@@ -50,22 +50,22 @@ namespace kitty
 					float angle = AngleTo(Vector2.Zero, speed);
 					for (int i = 0; (float)i < 40f * size; i++)
 					{
-						float num = RandUnit();
-						ParticleSp particleSp = new ParticleSp(ParticleSpType.Fire);
-						particleSp.position = position + RotateVectorAroundPoint(new Vector2(0f, num * 40f * size), Vector2.Zero, angle);
-						particleSp.speed = RotateVectorAroundPoint(new Vector2((float)rand.NextDouble() * -10f, num * 3f) * size, Vector2.Zero, angle);
-						particleSp.scale = Vector2.One * 2f * size;
-						particleSp.deletetime = rand.Next(10, 20);
-						particleSp.scaleadd = new Vector2(0f, particleSp.scale.Y / (float)particleSp.deletetime);
-						particleSp.angle = AngleTo(Vector2.Zero, particleSp.speed);
+						float spread = RandUnit();
+						ParticleSp flame = new ParticleSp(ParticleSpType.Fire);
+						flame.position = position + RotateVectorAroundPoint(new Vector2(0f, spread * 40f * size), Vector2.Zero, angle);
+						flame.speed = RotateVectorAroundPoint(new Vector2((float)rand.NextDouble() * -10f, spread * 3f) * size, Vector2.Zero, angle);
+						flame.scale = Vector2.One * 2f * size;
+						flame.deletetime = rand.Next(10, 20);
+						flame.scaleadd = new Vector2(0f, flame.scale.Y / (float)flame.deletetime);
+						flame.angle = AngleTo(Vector2.Zero, flame.speed);
 						if (this.super)
 						{
-							particleSp.graphics.Y += 40;
-							particleSp.color = new Color(byte.MaxValue, (byte)100, (byte)100);
+							flame.graphics.Y += 40;
+							flame.color = new Color(byte.MaxValue, (byte)100, (byte)100);
 						}
 						else if (owner.UseCustomFireColor())
 						{
-							particleSp.SetFireColor(owner.FireColor());
+							flame.SetFireColor(owner.FireColor());
 						}
 					}
 				}
@@ -96,11 +96,11 @@ namespace kitty
 				}
 				// Samples terrain on rings every 10 px out to 60*size. The sample angles rotate
 				// with frame so gaps are covered over time.
-				for (int num = (int)(size * 60f); num > 0; num -= 10)
+				for (int ringradius = (int)(size * 60f); ringradius > 0; ringradius -= 10)
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						if (TerrainCheckCamera(position + AngleToVector((float)i * MathHelper.ToRadians((float)(36 + frame))) * (float)num))
+						if (TerrainCheckCamera(position + AngleToVector((float)i * MathHelper.ToRadians((float)(36 + frame))) * (float)ringradius))
 						{
 							collided = true;
 						}
@@ -141,74 +141,74 @@ namespace kitty
 					}
 					for (int j = 0; j < 3; j++)
 					{
-						ParticleSp particleSp = new ParticleSp(ParticleSpType.Fire);
-						float num2 = RandAngle();
+						ParticleSp trail = new ParticleSp(ParticleSpType.Fire);
+						float trailangle = RandAngle();
 						if (super)
 						{
-							particleSp.position = position;
+							trail.position = position;
 						}
 						else
 						{
-							particleSp.position = position + AngleToVector(num2) * 50f * size;
+							trail.position = position + AngleToVector(trailangle) * 50f * size;
 						}
-						particleSp.speed = AngleToVector(num2) * 1f * size;
-						particleSp.deletetime = rand.Next(30, brickheight);
-						particleSp.scale = new Vector2(1f, 4f) * size;
+						trail.speed = AngleToVector(trailangle) * 1f * size;
+						trail.deletetime = rand.Next(30, brickheight);
+						trail.scale = new Vector2(1f, 4f) * size;
 						// Integer division: 3 / deletetime is 0 for any deletetime of 30 or more,
 						// so this growth term is zero.
-						particleSp.scaleadd = new Vector2(3 / particleSp.deletetime, 0f) * size;
-						particleSp.angle = num2;
-						particleSp.deletetime /= 2;
+						trail.scaleadd = new Vector2(3 / trail.deletetime, 0f) * size;
+						trail.angle = trailangle;
+						trail.deletetime /= 2;
 						if (rand.Next(0, 4) > 0)
 						{
-							particleSp.layer = 0;
+							trail.layer = 0;
 						}
 						else
 						{
-							particleSp.color = Color.Gray;
+							trail.color = Color.Gray;
 						}
 						if (super)
 						{
-							particleSp.graphics.Y += 40;
-							particleSp.color = new Color(byte.MaxValue, (byte)100, (byte)100);
+							trail.graphics.Y += 40;
+							trail.color = new Color(byte.MaxValue, (byte)100, (byte)100);
 						}
 						else if (owner.UseCustomFireColor())
 						{
-							particleSp.SetFireColor(owner.FireColor());
+							trail.SetFireColor(owner.FireColor());
 						}
 					}
 				}
 				if (super && size > 0f)
 				{
-					ParticleSp particleSp2 = new ParticleSp(ParticleSpType.Fire);
+					ParticleSp glow = new ParticleSp(ParticleSpType.Fire);
 					RandAngle();
-					particleSp2.position = position;
-					particleSp2.speed = speed;
+					glow.position = position;
+					glow.speed = speed;
 					if (collided)
 					{
-						particleSp2.deletetime = 10;
+						glow.deletetime = 10;
 					}
 					else
 					{
-						particleSp2.deletetime = 20;
+						glow.deletetime = 20;
 					}
-					particleSp2.deletespeed = 0.2f;
-					particleSp2.scale = new Vector2(5f, 5f) * size;
+					glow.deletespeed = 0.2f;
+					glow.scale = new Vector2(5f, 5f) * size;
 					// Same integer division: 3 / 10 and 3 / 20 both give 0, so only the Y shrink
 					// applies.
-					particleSp2.scaleadd = new Vector2(3 / particleSp2.deletetime, -5f / (float)particleSp2.deletetime) * size;
-					particleSp2.angle = RandAngle();
-					particleSp2.deletetime /= 2;
-					particleSp2.graphics.Y += 40;
+					glow.scaleadd = new Vector2(3 / glow.deletetime, -5f / (float)glow.deletetime) * size;
+					glow.angle = RandAngle();
+					glow.deletetime /= 2;
+					glow.graphics.Y += 40;
 					if (!collided)
 					{
-						particleSp2.color = new Color(100, (byte)100, byte.MaxValue);
-						particleSp2.scale *= 1.2f;
-						particleSp2.scaleadd *= 1.2f;
+						glow.color = new Color(100, (byte)100, byte.MaxValue);
+						glow.scale *= 1.2f;
+						glow.scaleadd *= 1.2f;
 					}
 					else
 					{
-						particleSp2.color = new Color(byte.MaxValue, byte.MaxValue, (byte)100);
+						glow.color = new Color(byte.MaxValue, byte.MaxValue, (byte)100);
 					}
 				}
 				if (collided)
@@ -244,17 +244,17 @@ namespace kitty
 						BigExplosion(position, 30, 0.2f, 0.5f * size, Color.Red);
 						for (int k = 0; k < 20; k++)
 						{
-							ParticleSp particleSp3 = new ParticleSp(ParticleSpType.Fire);
-							float num3 = RandAngle();
-							particleSp3.position = position;
-							particleSp3.deletetime = rand.Next(10, 30);
-							particleSp3.scale = new Vector2((float)rand.NextDouble() * 0.5f + 0.5f, 1f) * 20f * size;
-							particleSp3.scaleadd = new Vector2(-particleSp3.scale.X / (float)particleSp3.deletetime, 0f);
-							particleSp3.angle = num3;
-							particleSp3.deletespeed = 1f / (float)particleSp3.deletetime;
+							ParticleSp blastflame = new ParticleSp(ParticleSpType.Fire);
+							float blastangle = RandAngle();
+							blastflame.position = position;
+							blastflame.deletetime = rand.Next(10, 30);
+							blastflame.scale = new Vector2((float)rand.NextDouble() * 0.5f + 0.5f, 1f) * 20f * size;
+							blastflame.scaleadd = new Vector2(-blastflame.scale.X / (float)blastflame.deletetime, 0f);
+							blastflame.angle = blastangle;
+							blastflame.deletespeed = 1f / (float)blastflame.deletetime;
 							if (owner.UseCustomFireColor())
 							{
-								particleSp3.SetFireColor(owner.FireColor());
+								blastflame.SetFireColor(owner.FireColor());
 							}
 						}
 					}
@@ -284,16 +284,16 @@ namespace kitty
 							BigExplosion(position, 30, 0.2f, 0.5f, Color.Purple);
 							for (int l = 0; l < 20; l++)
 							{
-								ParticleSp particleSp4 = new ParticleSp(ParticleSpType.Fire);
-								float num4 = RandAngle();
-								particleSp4.position = position;
-								particleSp4.deletetime = rand.Next(5, 10);
-								particleSp4.scale = new Vector2((float)rand.NextDouble() * 0.5f + 0.5f, 1f) * 20f;
-								particleSp4.scaleadd = new Vector2(-particleSp4.scale.X / (float)particleSp4.deletetime, 0f);
-								particleSp4.angle = num4;
-								particleSp4.deletespeed = 1f / (float)particleSp4.deletetime;
-								particleSp4.graphics.Y += 40;
-								particleSp4.color = new Color(byte.MaxValue, (byte)100, byte.MaxValue);
+								ParticleSp bloomflame = new ParticleSp(ParticleSpType.Fire);
+								float bloomangle = RandAngle();
+								bloomflame.position = position;
+								bloomflame.deletetime = rand.Next(5, 10);
+								bloomflame.scale = new Vector2((float)rand.NextDouble() * 0.5f + 0.5f, 1f) * 20f;
+								bloomflame.scaleadd = new Vector2(-bloomflame.scale.X / (float)bloomflame.deletetime, 0f);
+								bloomflame.angle = bloomangle;
+								bloomflame.deletespeed = 1f / (float)bloomflame.deletetime;
+								bloomflame.graphics.Y += 40;
+								bloomflame.color = new Color(byte.MaxValue, (byte)100, byte.MaxValue);
 							}
 						}
 						else
@@ -311,9 +311,9 @@ namespace kitty
 							}
 						}
 						frame++;
-						// num5 is the arm phase, starting 30 frames after impact. Arms run while
+						// armphase is the arm phase, starting 30 frames after impact. Arms run while
 						// it is under 90, so the shot is deleted at frame 120.
-						int num5 = frame - 30;
+						int armphase = frame - 30;
 						if (frame < 80)
 						{
 							// Size follows sin over 0..270 degrees plus 1: it rises to 2 at frame
@@ -332,57 +332,57 @@ namespace kitty
 							Sound.Play("lightsaber", 1f, size - 1f, true, position);
 						}
 						// pi/4 offsets the four arms onto the diagonals.
-						float num6 = 0.7853982f;
-						if (num5 >= 0)
+						float armoffset = 0.7853982f;
+						if (armphase >= 0)
 						{
-							// The arm strength ramps smoothly from 0 to 2 over 80 frames of num5.
-							float num7 = (float)Math.Sin((double)MathHelper.ToRadians(180f * Math.Min((float)num5 / 80f, 1f) - 90f)) + 1f;
-							if (num7 > 0f && frame % 6 == 0 && num5 < 80)
+							// The arm strength ramps smoothly from 0 to 2 over 80 frames of armphase.
+							float armstrength = (float)Math.Sin((double)MathHelper.ToRadians(180f * Math.Min((float)armphase / 80f, 1f) - 90f)) + 1f;
+							if (armstrength > 0f && frame % 6 == 0 && armphase < 80)
 							{
-								Sound.Play("explode", num7, (float)num5 / 80f * 2f - 1f, true, position);
+								Sound.Play("explode", armstrength, (float)armphase / 80f * 2f - 1f, true, position);
 							}
 							for (int m = 0; m < 4; m++)
 							{
-								if (num5 < 70)
+								if (armphase < 70)
 								{
-									for (int n = 0; (float)n < num7 * 3f; n++)
+									for (int n = 0; (float)n < armstrength * 3f; n++)
 									{
-										ParticleSp particleSp5 = new ParticleSp(ParticleSpType.Fire);
-										float num8 = RandAngle();
-										particleSp5.position = position + AngleToVector(RandAngle()) * RandUnit() * 20f * num7;
-										particleSp5.speed = new Vector2(0f, -7f * num7);
-										particleSp5.deletetime = 10;
-										particleSp5.scale = new Vector2(3f, 5f);
-										particleSp5.scaleadd = new Vector2(-3 / particleSp5.deletetime, 3 / particleSp5.deletetime) * num7;
-										particleSp5.angle = (float)rand.Next(0, 4) * MathHelper.ToRadians(90f) + num6;
-										particleSp5.scale = RotateVectorAroundPoint(particleSp5.scale, Vector2.Zero, particleSp5.angle + MathHelper.ToRadians((float)(m * 90)));
-										particleSp5.scaleadd = RotateVectorAroundPoint(particleSp5.scaleadd, Vector2.Zero, particleSp5.angle + MathHelper.ToRadians((float)(m * 90)));
-										particleSp5.speed = RotateVectorAroundPoint(particleSp5.speed, Vector2.Zero, MathHelper.ToRadians((float)(m * 90)) + num6);
-										particleSp5.deletetime /= 2;
-										particleSp5.graphics.Y += 40;
-										particleSp5.color = new Color(byte.MaxValue, byte.MaxValue, (byte)100);
+										ParticleSp armflame = new ParticleSp(ParticleSpType.Fire);
+										float randomangle = RandAngle();
+										armflame.position = position + AngleToVector(RandAngle()) * RandUnit() * 20f * armstrength;
+										armflame.speed = new Vector2(0f, -7f * armstrength);
+										armflame.deletetime = 10;
+										armflame.scale = new Vector2(3f, 5f);
+										armflame.scaleadd = new Vector2(-3 / armflame.deletetime, 3 / armflame.deletetime) * armstrength;
+										armflame.angle = (float)rand.Next(0, 4) * MathHelper.ToRadians(90f) + armoffset;
+										armflame.scale = RotateVectorAroundPoint(armflame.scale, Vector2.Zero, armflame.angle + MathHelper.ToRadians((float)(m * 90)));
+										armflame.scaleadd = RotateVectorAroundPoint(armflame.scaleadd, Vector2.Zero, armflame.angle + MathHelper.ToRadians((float)(m * 90)));
+										armflame.speed = RotateVectorAroundPoint(armflame.speed, Vector2.Zero, MathHelper.ToRadians((float)(m * 90)) + armoffset);
+										armflame.deletetime /= 2;
+										armflame.graphics.Y += 40;
+										armflame.color = new Color(byte.MaxValue, byte.MaxValue, (byte)100);
 									}
 								}
-								for (int num9 = (int)(num7 * 4f); num9 < 10; num9++)
+								for (int armstep = (int)(armstrength * 4f); armstep < 10; armstep++)
 								{
 									// Hit points spread outward along each arm; the reach grows
-									// with strength squared and grows further after num5 passes
+									// with strength squared and grows further after armphase passes
 									// 70.
-									Vector2 vector = position + AngleToVector(MathHelper.ToRadians((float)(m * 90)) + num6) * (float)num9 * num7 * num7 * (5f + Math.Max((float)(num5 - 70) / 30f, 0f) * 5f);
+									Vector2 hitpoint = position + AngleToVector(MathHelper.ToRadians((float)(m * 90)) + armoffset) * (float)armstep * armstrength * armstrength * (5f + Math.Max((float)(armphase - 70) / 30f, 0f) * 5f);
 									if (isPlayerControlled)
 									{
-										CollisionRadiusEnemy(vector, 40, 100, shotid, new[]
+										CollisionRadiusEnemy(hitpoint, 40, 100, shotid, new[]
 										{
 											-1
 										}, true, 4f, Vector2.Zero, 1f, true, null, typeof(GigaDengrahx));
 									}
 									else if (player.enemycontrolling == null || !(player.enemycontrolling is GigaDengrahx))
 									{
-										CollisionRadiusPlayer(vector, 30, 15f, false, -1, owner);
+										CollisionRadiusPlayer(hitpoint, 30, 15f, false, -1, owner);
 									}
 								}
 							}
-							if (num5 >= 90)
+							if (armphase >= 90)
 							{
 								delete = true;
 							}
