@@ -33,74 +33,74 @@ namespace kitty
 					huechange = false;
 				}
 				this.position = position;
-				Vector2 position2 = Vector2.Zero;
+				Vector2 bodyoffset = Vector2.Zero;
 				// While dead, the body drifts along offsetangle and eases back as spawnframe
 				// climbs; at spawnframe 30 the offset is 0.5 * 10 = 5 units.
 				if (dead && spawnframe < brickheight)
 				{
-					position2 = AngleToVector(offsetangle) * (1f - (float)spawnframe / 60f) * 10f;
+					bodyoffset = AngleToVector(offsetangle) * (1f - (float)spawnframe / 60f) * 10f;
 				}
-				position2 += hitplayerdirection * hitplayerpercent * 60f;
-				Vector2 value = Vector2.One;
+				bodyoffset += hitplayerdirection * hitplayerpercent * 60f;
+				Vector2 squash = Vector2.One;
 				// Mission spawn-in squash: at spawnframe 10 the scale is (0.5, 2), and at 20 it is
 				// (1, 1).
 				if (!dead && gamemode == GameMode.Mission && !editmode)
 				{
-					value.X *= (float)spawnframe / 20f;
-					value.Y *= 3f - (float)spawnframe / 20f * 2f;
+					squash.X *= (float)spawnframe / 20f;
+					squash.Y *= 3f - (float)spawnframe / 20f * 2f;
 				}
-				int num = 0;
+				int flashcell = 0;
 				if (intangibletimer > 0)
 				{
-					DrawPart(spriteBatch, texture, 24, 0, position2, 0f, scale);
+					DrawPart(spriteBatch, texture, 24, 0, bodyoffset, 0f, scale);
 					// Integer division steps the spin in eighth turns: a timer of 16 gives 2 *
 					// -PI/4 = -PI/2.
 					float angle = intangibletimer / 8 * -(float)Math.PI / 4f;
-					DrawPart(spriteBatch, texture, 24, 9, position2, angle, scale * 0.8f);
+					DrawPart(spriteBatch, texture, 24, 9, bodyoffset, angle, scale * 0.8f);
 				}
 				else
 				{
-					// num selects the alternate colour cell, offsetting the graphic index by one
+					// flashcell selects the alternate colour cell, offsetting the graphic index by one
 					// while the flash window is active.
 					if (enemytype == 2)
 					{
-						num = 1;
+						flashcell = 1;
 					}
 					else if (enemytype == 1)
 					{
 						if (editmode && noaura)
 						{
-							num = 0;
+							flashcell = 0;
 						}
 						else if (colorchangeframe % 120 < brickheight)
 						{
-							num = 1;
+							flashcell = 1;
 						}
 					}
 					else if (colorchangeframe % brickheight < 30)
 					{
-						num = 1;
+						flashcell = 1;
 					}
 					if (enemytype == 2)
 					{
-						DrawPart(spriteBatch, texture, 24, 5, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 24, 5, bodyoffset, 0f, scale);
 					}
 					else if (enemytype == 1)
 					{
 						// Page 24 holds half as many blink cells, so the frame is halved; 8 maps
 						// to cell 5.
-						DrawPart(spriteBatch, texture, 24, blinkframes[(int)blinktimer] / 2 + 1, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 24, blinkframes[(int)blinktimer] / 2 + 1, bodyoffset, 0f, scale);
 					}
 					else if (!dead)
 					{
-						DrawPart(spriteBatch, texture, 23, (int)blinkframes[(int)blinktimer] + num, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 23, (int)blinkframes[(int)blinktimer] + flashcell, bodyoffset, 0f, scale);
 					}
 					else
 					{
 						// The dead body is drawn as two 128-wide halves pushed 64 units apart, so
 						// it looks split open.
-						DrawPart(spriteBatch, texture, 23, 4 + num, position2 + new Vector2(-64f, 0f), 0f, 0, 128, scale, smallrect: false);
-						DrawPart(spriteBatch, texture, 23, 6 + num, position2 + new Vector2(64f, 0f), 0f, 128, 128, scale, smallrect: false);
+						DrawPart(spriteBatch, texture, 23, 4 + flashcell, bodyoffset + new Vector2(-64f, 0f), 0f, 0, 128, scale, smallrect: false);
+						DrawPart(spriteBatch, texture, 23, 6 + flashcell, bodyoffset + new Vector2(64f, 0f), 0f, 128, 128, scale, smallrect: false);
 					}
 					if (enemytype == 2)
 					{
@@ -119,28 +119,28 @@ namespace kitty
 							{
 								radians = (float)Math.PI * 2f - radians;
 							}
-							Vector2 vector = AngleToVector(radians) * 6f;
+							Vector2 arrowoffset = AngleToVector(radians) * 6f;
 							// Every other 30-frame span pulls the arrow back to -0.3 of its
 							// offset, giving a pulse.
 							if (colorchangeframe / 30 % 2 == 0)
 							{
-								vector *= -0.3f;
+								arrowoffset *= -0.3f;
 							}
-							DrawPart(spriteBatch, texture, 24, 0, position2 + vector, radians + (float)Math.PI / 2f, 0, 256, scale * 1.3f, smallrect: true);
+							DrawPart(spriteBatch, texture, 24, 0, bodyoffset + arrowoffset, radians + (float)Math.PI / 2f, 0, 256, scale * 1.3f, smallrect: true);
 						}
 						else
 						{
 							// Options of 8 and above show a fixed icon cell, so option 8 uses cell
 							// 1.
-							DrawPart(spriteBatch, texture, 24, GetOptionNum() - 7, position2, 0f, 0, 256, scale * 1.3f, smallrect: true);
+							DrawPart(spriteBatch, texture, 24, GetOptionNum() - 7, bodyoffset, 0f, 0, 256, scale * 1.3f, smallrect: true);
 						}
 					}
 					else if (enemytype != 1)
 					{
-						Vector2 vector2 = AngleToVector((float)(int)frame / 20f) * 3f;
+						Vector2 wobble = AngleToVector((float)(int)frame / 20f) * 3f;
 						if (editmode)
 						{
-							vector2 = Vector2.Zero;
+							wobble = Vector2.Zero;
 						}
 						if (version == 0)
 						{
@@ -148,115 +148,115 @@ namespace kitty
 							// copies of its icon inside the body.
 							if (willdropweapon && weapondrop == 104 && size == 1f)
 							{
-								DrawPart(spriteBatch, texture, 23, 11, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 13, (-vector2) / 2f + position2, 0f, scale);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 50f, new Vector2(0.3f) * value, Color.TransparentBlack);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 40f, new Vector2(0.3f + (float)Math.Sin((int)frame / 40f) * 0.05f) * value, Color.White);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 30f, new Vector2(0.2f) * value, Color.White);
+								DrawPart(spriteBatch, texture, 23, 11, wobble + bodyoffset, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 13, (-wobble) / 2f + bodyoffset, 0f, scale);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 50f, new Vector2(0.3f) * squash, Color.TransparentBlack);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 40f, new Vector2(0.3f + (float)Math.Sin((int)frame / 40f) * 0.05f) * squash, Color.White);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, GetPowerupRect(104), (float)(int)frame / 30f, new Vector2(0.2f) * squash, Color.White);
 							}
 							else if (healthchance == 100 && healthdrop > 0)
 							{
-								bool num2 = num > 0;
-								float num3 = 0.8f;
+								bool redflash = flashcell > 0;
+								float iconscale = 0.8f;
 								if (GetOptionNum() == 1)
 								{
-									num3 = 1.5f;
+									iconscale = 1.5f;
 								}
-								DrawPart(spriteBatch, texture, 23, 11 - num, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 13 - num, (-vector2) / 2f + position2, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 11 - flashcell, wobble + bodyoffset, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 13 - flashcell, (-wobble) / 2f + bodyoffset, 0f, scale);
 								// Moves the health icon down 5 units before it is scaled, so it
 								// sits lower in the body.
-								position2.Y += 5f;
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * num3 * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.32f) * value * num3, Color.TransparentBlack);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * num3 * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.24f) * value * num3, Color.TransparentBlack);
+								bodyoffset.Y += 5f;
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * iconscale * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.32f) * squash * iconscale, Color.TransparentBlack);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * iconscale * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.24f) * squash * iconscale, Color.TransparentBlack);
 								// During the red flash, the health icon's top layer is tinted red.
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * num3 * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.28f) * value * num3, num2 ? new Color(1f, 0f, 0f, 0f) : new Color(1f, 1f, 1f, 0f));
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * iconscale * scale * 0.4f, GetPowerupRect(-2), 0f, new Vector2(0.28f) * squash * iconscale, redflash ? new Color(1f, 0f, 0f, 0f) : new Color(1f, 1f, 1f, 0f));
 							}
 							else
 							{
-								DrawPart(spriteBatch, texture, 23, 10 + num, vector2 + position2, 0f, scale);
-								DrawPart(spriteBatch, texture, 23, 12 + num, (-vector2) / 2f + position2, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 10 + flashcell, wobble + bodyoffset, 0f, scale);
+								DrawPart(spriteBatch, texture, 23, 12 + flashcell, (-wobble) / 2f + bodyoffset, 0f, scale);
 							}
 						}
 						else
 						{
-							DrawPart(spriteBatch, texture, 24, 13, position2, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
-							DrawPart(spriteBatch, texture, 24, 12, position2, 0f, scale);
+							DrawPart(spriteBatch, texture, 24, 13, bodyoffset, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
+							DrawPart(spriteBatch, texture, 24, 12, bodyoffset, 0f, scale);
 						}
 					}
-					else if (num == 0)
+					else if (flashcell == 0)
 					{
 						if (noaura)
 						{
-							DrawPart(spriteBatch, texture, 24, 10, position2, 0f, scale);
+							DrawPart(spriteBatch, texture, 24, 10, bodyoffset, 0f, scale);
 						}
 						else
 						{
 							// -5 means nothing will be dropped. Health takes priority over ammo,
 							// and ammo over a weapon.
-							int num4 = -5;
+							int dropitem = -5;
 							if (healthchance > 0)
 							{
-								num4 = -2;
+								dropitem = -2;
 							}
 							else if (ammochance > 0)
 							{
-								num4 = -1;
+								dropitem = -1;
 							}
 							else if (willdropweapon)
 							{
-								num4 = weapondrop;
+								dropitem = weapondrop;
 							}
-							if (num4 == -5)
+							if (dropitem == -5)
 							{
 								if (version == 0)
 								{
-									DrawPart(spriteBatch, texture, 24, 8, position2, 0f, scale);
+									DrawPart(spriteBatch, texture, 24, 8, bodyoffset, 0f, scale);
 								}
 								else
 								{
-									DrawPart(spriteBatch, texture, 24, 13, position2, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
-									DrawPart(spriteBatch, texture, 24, 12, position2, 0f, scale);
+									DrawPart(spriteBatch, texture, 24, 13, bodyoffset, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
+									DrawPart(spriteBatch, texture, 24, 12, bodyoffset, 0f, scale);
 								}
 							}
 							else
 							{
 								// The body hides the item it will drop, drawn three times with
 								// black first as an outline.
-								Rectangle powerupRect = GetPowerupRect(num4, light: true);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.Black);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.White);
-								DrawBasic(spriteBatch, itemgraphic, position + position2 * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * value, Color.White);
+								Rectangle powerupRect = GetPowerupRect(dropitem, light: true);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * squash, Color.Black);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * squash, Color.White);
+								DrawBasic(spriteBatch, itemgraphic, position + bodyoffset * size * scale * 0.4f, powerupRect, 0f, new Vector2(0.2f * size * scale) * squash, Color.White);
 							}
 						}
 					}
 					else if (version == 0)
 					{
-						DrawPart(spriteBatch, texture, 24, 8, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 24, 8, bodyoffset, 0f, scale);
 					}
 					else
 					{
-						DrawPart(spriteBatch, texture, 24, 13, position2, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
-						DrawPart(spriteBatch, texture, 24, 12, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 24, 13, bodyoffset, (float)(colorchangeframe / 15) * ((float)Math.PI * 2f) / 3f, scale);
+						DrawPart(spriteBatch, texture, 24, 12, bodyoffset, 0f, scale);
 					}
 					if (enemytype == 3)
 					{
-						font.DrawStringCenterOneFrameShadow(debugdamage.ToString(), position + new Vector2(-2f, -14f) + position2 * size * scale * 0.4f, Color.White, Color.Black, 28, 32, 3, 3);
+						font.DrawStringCenterOneFrameShadow(debugdamage.ToString(), position + new Vector2(-2f, -14f) + bodyoffset * size * scale * 0.4f, Color.White, Color.Black, 28, 32, 3, 3);
 					}
-					int num5 = 0;
+					int togglecell = 0;
 					// Toggles every 5 frames between cells 6 and 7.
 					if (colorchangeframe % 10 < 5)
 					{
-						num5 = 1;
+						togglecell = 1;
 					}
-					DrawPart(spriteBatch, texture, 24, 6 + num5, position2, 0f, scale);
+					DrawPart(spriteBatch, texture, 24, 6 + togglecell, bodyoffset, 0f, scale);
 					if (!dead)
 					{
-						DrawPart(spriteBatch, texture, 23, 14, position2, 0f, scale);
+						DrawPart(spriteBatch, texture, 23, 14, bodyoffset, 0f, scale);
 					}
 					else
 					{
-						DrawPart(spriteBatch, texture, 23, 15, position2, randomangle, scale);
+						DrawPart(spriteBatch, texture, 23, 15, bodyoffset, randomangle, scale);
 					}
 				}
 			}
@@ -268,22 +268,22 @@ namespace kitty
 
 			private void DrawPart(SpriteBatch spriteBatch, Texture2D[] texture, int page, int graphic, Vector2 offset, float angle, int left, int width, float scale, bool smallrect)
 			{
-				Vector2 a = position;
+				Vector2 drawpos = position;
 				if (enemytype == 2 && !editmode)
 				{
 					// For type 2 outside the editor, parts are pulled 10% toward screen centre and
 					// shrunk 3%, a parallax look that puts them behind the play layer.
-					Vector2 b = new Vector2(screenwidth / 2 / camerazoom, screenheight / 2 / camerazoom + cameray);
+					Vector2 screencentre = new Vector2(screenwidth / 2 / camerazoom, screenheight / 2 / camerazoom + cameray);
 					if (questionmark)
 					{
-						b.Y -= cameray;
+						screencentre.Y -= cameray;
 					}
-					a = Vector2.Lerp(b, a, 0.9f);
+					drawpos = Vector2.Lerp(screencentre, drawpos, 0.9f);
 					scale *= 0.97f;
 				}
 				// Parts are authored for a radius of 80, so a radius of 40 draws them at half
 				// scale.
-				float scale2 = (float)collisionradius[0] / 80f * scale;
+				float partscale = (float)collisionradius[0] / 80f * scale;
 				Color defaultColor = GetDefaultColor();
 				if (enemytype == 2)
 				{
@@ -307,28 +307,28 @@ namespace kitty
 				}
 				// Regular cells form a 4-wide grid of 256 px. Small cells form a 2-wide grid of
 				// 128 px that starts at (768, 512).
-				int num = 4;
+				int gridwidth = 4;
 				if (smallrect)
 				{
-					num = 2;
+					gridwidth = 2;
 				}
-				int num2 = graphic % num;
-				int num3 = graphic / num;
-				Vector2 value = Vector2.One;
+				int cellx = graphic % gridwidth;
+				int celly = graphic / gridwidth;
+				Vector2 squash = Vector2.One;
 				if (isDayelo)
 				{
-					value.Y += (float)spawnframe / 15f;
-					value.X -= (float)spawnframe / 20f;
+					squash.Y += (float)spawnframe / 15f;
+					squash.X -= (float)spawnframe / 20f;
 				}
 				if (!dead && gamemode == GameMode.Mission && !editmode)
 				{
-					value.X *= (float)spawnframe / 20f;
-					value.Y *= 3f - (float)spawnframe / 20f * 2f;
+					squash.X *= (float)spawnframe / 20f;
+					squash.Y *= 3f - (float)spawnframe / 20f * 2f;
 					// The sprite fades in from transparent white over the first 20 spawn frames.
 					defaultColor = Color.Lerp(defaultColor, Color.TransparentWhite, 1f - (float)spawnframe / 20f);
 				}
-				Rectangle rectangle = ((!smallrect) ? new Rectangle(num2 * 256 + left, num3 * 256, width, 256) : new Rectangle(768 + num2 * 128, 512 + num3 * 128, 128, 128));
-				DrawBasic(spriteBatch, texture[page], a + offset * scale2, rectangle, angle, new Vector2(scale2) * value, defaultColor);
+				Rectangle cellrect = ((!smallrect) ? new Rectangle(cellx * 256 + left, celly * 256, width, 256) : new Rectangle(768 + cellx * 128, 512 + celly * 128, 128, 128));
+				DrawBasic(spriteBatch, texture[page], drawpos + offset * partscale, cellrect, angle, new Vector2(partscale) * squash, defaultColor);
 			}
 
 			public override string[] GetUpgradeStrings()
