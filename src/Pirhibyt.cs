@@ -139,14 +139,14 @@ namespace kitty
 					}
 					if (gamemode == GameMode.Mission && !inDatabase)
 					{
-						float num = DistanceSq(this.position - new Vector2((float)camera, 0f), this.rangecenter);
-						if (num > this.range * this.range)
+						float homedistsq = DistanceSq(this.position - new Vector2((float)camera, 0f), this.rangecenter);
+						if (homedistsq > this.range * this.range)
 						{
 							// Pull strength runs from 1 up to 2 as the overshoot past range goes
 							// from 0 to 50 pixels, then stays at 2.
-							float num2 = MathHelper.Clamp((float)Math.Sqrt((double)num) - range, 0f, 50f) / 50f + 1f;
-							Vector2 value = kitty.Main.AngleToVector(AngleTo(this.position - new Vector2((float)camera, 0f), rangecenter)) * 2f * num2;
-							this.movetarget[i] += (value - this.movetarget[i]) / 100f;
+							float pullstrength = MathHelper.Clamp((float)Math.Sqrt((double)homedistsq) - range, 0f, 50f) / 50f + 1f;
+							Vector2 homepull = kitty.Main.AngleToVector(AngleTo(this.position - new Vector2((float)camera, 0f), rangecenter)) * 2f * pullstrength;
+							this.movetarget[i] += (homepull - this.movetarget[i]) / 100f;
 						}
 					}
 				}
@@ -212,30 +212,30 @@ namespace kitty
                         Sound.Play("glass", 1f, 1, true, this.position);
 						if (this.version == 3)
 						{
-							int num = 10;
+							int shotcount = 10;
 							if (Randomized)
 							{
-								num = 4;
+								shotcount = 4;
 							}
                             Sound.Play("shot2", 1f, -1, true, this.position);
                             Sound.Play("shot2", 1f, 0, true, this.position);
                             Sound.Play("shot4", 1f, 0, true, this.position);
                             Sound.Play("konthetlaser", 1f, 0, true, this.position);
                             InvertExplosion(0.5f, 30);
-							float num2 = kitty.Main.RandAngle();
-							for (int j = 0; j < num; j++)
+							float burstangle = kitty.Main.RandAngle();
+							for (int j = 0; j < shotcount; j++)
 							{
 								if (Randomized)
 								{
-                                    PandemoniumShot(1, 1f, this.position, (float)j * MathHelper.ToRadians(360f / (float)num) + num2, j == 0);
+                                    PandemoniumShot(1, 1f, this.position, (float)j * MathHelper.ToRadians(360f / (float)shotcount) + burstangle, j == 0);
 								}
 								else
 								{
                                     float speedmult = 1f + deltalevel;
-                                    // Each burst fires 2*num shots, alternating a main ring with a
+                                    // Each burst fires 2*shotcount shots, alternating a main ring with a
                                     // slower ring offset by half a step.
-                                    new PirhibytShot(2, this.position, (float)j * MathHelper.ToRadians(360f / (float)num) + num2, this).speed *= speedmult / 2;
-                                    new PirhibytShot(2, this.position, ((float)j + 0.5f) * MathHelper.ToRadians(360f / (float)num) + num2, this).speed *= speedmult / 3;
+                                    new PirhibytShot(2, this.position, (float)j * MathHelper.ToRadians(360f / (float)shotcount) + burstangle, this).speed *= speedmult / 2;
+                                    new PirhibytShot(2, this.position, ((float)j + 0.5f) * MathHelper.ToRadians(360f / (float)shotcount) + burstangle, this).speed *= speedmult / 3;
 								}
 							}
 						}
@@ -326,12 +326,12 @@ namespace kitty
 
 			public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
 			{
-				int num = 1;
+				int drawcount = 1;
 				if (wasEjectorLeethee)
 				{
-					num = 4;
+					drawcount = 4;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < drawcount; i++)
 				{
 					this.DrawPirhibyt(spriteBatch, texture, shottexture, this.position, 1f, true);
 				}
@@ -347,19 +347,19 @@ namespace kitty
 
 			public void DrawPirhibyt(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 pos, float scale, bool sinewave)
 			{
-				float num = (float)Math.Sin((double)((float)frame / 10f)) * 2f;
+				float bobheight = (float)Math.Sin((double)((float)frame / 10f)) * 2f;
                 if (!sinewave)
                 {
-                    num = 0;
+                    bobheight = 0;
                 }
-				int num2 = (int)Math.Round((double)(this.look.X * 4f));
-				int num3 = (int)Math.Round((double)(-this.look.Y * 4f));
+				int eyex = (int)Math.Round((double)(this.look.X * 4f));
+				int eyey = (int)Math.Round((double)(-this.look.Y * 4f));
 				// look is rounded to a 5x5 grid of eye frames. For example, look (0.5, -0.5) gives
 				// index (2+2)*5 + 4 = 24.
-				int num4 = (num3 + 2) * 5 + (num2 + 2);
-				this.DrawBasic(spriteBatch, texture[12], pos + new Vector2(0f, 8f + num) * scale, new Rectangle(num4 % 20 * 50, 850 + num4 / 20 * 50, 50, 50), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * 0.75f * scale, this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
-				num4 = (int)this.technoframe + 25;
-				this.DrawBasic(spriteBatch, texture[12], pos + new Vector2(0f, 8f + num) * scale, new Rectangle(num4 % 20 * 50, 850 + num4 / 20 * 50, 50, 50), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * 0.75f * scale, this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
+				int spritecell = (eyey + 2) * 5 + (eyex + 2);
+				this.DrawBasic(spriteBatch, texture[12], pos + new Vector2(0f, 8f + bobheight) * scale, new Rectangle(spritecell % 20 * 50, 850 + spritecell / 20 * 50, 50, 50), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * 0.75f * scale, this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
+				spritecell = (int)this.technoframe + 25;
+				this.DrawBasic(spriteBatch, texture[12], pos + new Vector2(0f, 8f + bobheight) * scale, new Rectangle(spritecell % 20 * 50, 850 + spritecell / 20 * 50, 50, 50), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * 0.75f * scale, this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
 				if (!this.breaking)
 				{
 					this.DrawBasic(spriteBatch, texture[14], pos + new Vector2(0f, -3f) * scale, new Rectangle((int)this.animframe % this.numperrow * this.gwidth, (int)this.animframe / this.numperrow * this.gheight, this.gwidth, this.gheight), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * scale, this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
@@ -367,9 +367,9 @@ namespace kitty
 				}
 				// The four shell pieces are pushed outward by graphicscale * 50 pixels in the four
 				// right-angle directions.
-				for (float num5 = 0f; num5 < MathHelper.TwoPi; num5 += MathHelper.PiOver2)
+				for (float shellangle = 0f; shellangle < MathHelper.TwoPi; shellangle += MathHelper.PiOver2)
 				{
-					this.DrawBasic(spriteBatch, texture[14], pos + kitty.Main.AngleToVector(num5) * this.graphicscale * 50f + new Vector2(0f, -3f), new Rectangle((int)this.animframe % this.numperrow * this.gwidth, (int)this.animframe / this.numperrow * this.gheight, this.gwidth, this.gheight), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * (1f + this.graphicscale / 10f), this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
+					this.DrawBasic(spriteBatch, texture[14], pos + kitty.Main.AngleToVector(shellangle) * this.graphicscale * 50f + new Vector2(0f, -3f), new Rectangle((int)this.animframe % this.numperrow * this.gwidth, (int)this.animframe / this.numperrow * this.gheight, this.gwidth, this.gheight), 0f, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f) * (1f + this.graphicscale / 10f), this.GetDefaultColor(), Microsoft.Xna.Framework.Graphics.SpriteEffects.None);
 				}
 			}
 
@@ -418,13 +418,13 @@ namespace kitty
 			this.positions = new List<Vector2>();
 			this.speeds = new List<Vector2>();
 			this.frameandangle = new List<Vector2>();
-			float num = kitty.Main.RandAngle();
+			float shardangle = kitty.Main.RandAngle();
 			for (int i = 0; i < 10; i++)
 			{
 				this.positions.Add(spawnposition);
-				this.speeds.Add(kitty.Main.AngleToVector(num) * (float)kitty.Main.rand.NextDouble() * 7f);
+				this.speeds.Add(kitty.Main.AngleToVector(shardangle) * (float)kitty.Main.rand.NextDouble() * 7f);
 				this.frameandangle.Add(new Vector2(0f, kitty.Main.RandAngle()));
-				num += kitty.Main.RandAngle() / 3f;
+				shardangle += kitty.Main.RandAngle() / 3f;
 			}
 			invincible = true;
 			invisible = true;
@@ -453,12 +453,12 @@ namespace kitty
 			{
 				// Shard speed falls off linearly as the shard ages. Life advances 1/45 per frame,
 				// so each shard lasts 45 frames.
-				Vector2 value = this.positions[i] + this.speeds[i] * (1f - this.frameandangle[i].X);
-				value.X = AddCameraMovement(value.X);
-				this.positions[i] = value;
-				value = this.frameandangle[i];
-				value.X += 0.022222223f;
-				this.frameandangle[i] = value;
+				Vector2 shardentry = this.positions[i] + this.speeds[i] * (1f - this.frameandangle[i].X);
+				shardentry.X = AddCameraMovement(shardentry.X);
+				this.positions[i] = shardentry;
+				shardentry = this.frameandangle[i];
+				shardentry.X += 0.022222223f;
+				this.frameandangle[i] = shardentry;
 			}
 			// All shards age together, so checking the first one is enough.
 			if (this.frameandangle[0].X > 1f)
