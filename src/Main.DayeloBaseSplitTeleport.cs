@@ -615,11 +615,11 @@ namespace kitty
                 // some order.
                 for (int i = 0; i < 4; i++)
                 {
-                    bool flag = true;
+                    bool repeated = true;
 
-                    while (flag)
+                    while (repeated)
                     {
-                        flag = false;
+                        repeated = false;
 
                         anglelist[i] = MathHelper.ToRadians(rand.Next(0, 4) * 90 + 45);
 
@@ -627,7 +627,7 @@ namespace kitty
                         {
                             if (anglelist[i] == anglelist[j])
                             {
-                                flag = true;
+                                repeated = true;
                             }
                         }
                     }
@@ -704,17 +704,17 @@ namespace kitty
 
             void CreateClonesInfinite()
             {
-                int num = 0;
+                int splitcount = 0;
 
-                // Gives num = min(3, maxclones - live count). For example, with 3 alive and
-                // maxclones 5, num is 2.
-                while (num + clonebase.totalclones < maxclones && num < 3)
+                // Gives splitcount = min(3, maxclones - live count). For example, with 3 alive and
+                // maxclones 5, splitcount is 2.
+                while (splitcount + clonebase.totalclones < maxclones && splitcount < 3)
                 {
-                    num++;
+                    splitcount++;
                 }
 
                 // With room for one or none, the enemy does not split; the timer simply resets.
-                if (num > 1)
+                if (splitcount > 1)
                 {
                     Sound.Play("weapon", 1, -0.3f, true, position);
 
@@ -738,7 +738,7 @@ namespace kitty
 
                     new Particle(position, Vector2.Zero, 0, 0, 5, GetDistortionColor(MathHelper.Pi / 2, 1), Color.Black, 0, 40, 7);
 
-                    float[] anglelist = new float[num];
+                    float[] anglelist = new float[splitcount];
 
                     Random rand = new Random(movementseed);
                     for (int i = 0; i < nummoves * 2; i++)
@@ -749,13 +749,13 @@ namespace kitty
                     rand.Next(0, 4);
                     
 
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < splitcount; i++)
                     {
-                        bool flag = true;
+                        bool repeated = true;
 
-                        while (flag)
+                        while (repeated)
                         {
-                            flag = false;
+                            repeated = false;
 
                             anglelist[i] = MathHelper.ToRadians(rand.Next(0, 4) * 90 + 45);
 
@@ -763,7 +763,7 @@ namespace kitty
                             {
                                 if (anglelist[i] == anglelist[j])
                                 {
-                                    flag = true;
+                                    repeated = true;
                                 }
                             }
                         }
@@ -775,13 +775,13 @@ namespace kitty
 
                     // Hit points are shared out among the children. For example, 30 split three
                     // ways gives 10 each, and never less than 1.
-                    int hp = hitpoints / num;
+                    int hp = hitpoints / splitcount;
                     hp = Math.Max(hp, 1);
 
                     // Only one random child carries this enemy's drops.
-                    int randnum = Main.rand.Next(0, num);
+                    int dropchild = Main.rand.Next(0, splitcount);
 
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < splitcount; i++)
                     {
                         nextversion = this.version;
 
@@ -810,7 +810,7 @@ namespace kitty
                         enemy.ammochance = ammochance;
                         enemy.healthchance = healthchance;
                         
-                        if (i == randnum)
+                        if (i == dropchild)
                         {
                             enemy.donotspawnitems = donotspawnitems;
 
