@@ -37,7 +37,7 @@ namespace kitty
                     // end.
                     coordinates[i] += position;
                 }
-                float a;
+                float pointdistsq;
                 foreach (Enemy enemy in Main.enemies)
                 {
                     // Every collision point of an enemy counts on its own, so one large enemy can
@@ -48,14 +48,14 @@ namespace kitty
                         // possessed by the player or marked to ignore homing are never picked.
                         if (!enemy.invincible && !enemy.shadowmetal && (!enemy.spawning && (!enemy.isFriendly && enemy.isEnemy)) && enemy.position.X >= 0f && enemy.position.X < (float)Main.screenwidth && Main.player.enemycontrolling != enemy && !enemy.ignoreHoming && !enemy.donothing)
                         {
-                            a = Math.Abs(Main.DistanceSq(enemy.position + enemy.collisionoffset[j], position));
+                            pointdistsq = Math.Abs(Main.DistanceSq(enemy.position + enemy.collisionoffset[j], position));
                             // Slot 0 holds the farthest of the kept candidates, so a point closer
                             // than it belongs in the list. Example: with num 3 and kept distances
                             // {900, 400, 100}, a new 250 replaces 900 and settles as {400, 250,
                             // 100}.
-                            if (a < actualdistance[0])
+                            if (pointdistsq < actualdistance[0])
                             {
-                                actualdistance[0] = a;
+                                actualdistance[0] = pointdistsq;
                                 coordinates[0] = enemy.position + enemy.collisionoffset[j];
                                 // Only slot 0 is replaced; the pass then bubbles it toward the
                                 // end, so the array stays sorted from farthest to nearest and the
@@ -342,52 +342,52 @@ namespace kitty
                     }
                 }
                 frame++;
-                float angle1 = 0f;
+                float segmentangle = 0f;
                 // 2*sin(30°) is 1, so each segment's scale is about 0.68*radius/32. For example, a
                 // radius of 70 at full size gives about 1.49.
-                float angle2 = 2f * radiuspct * maxradius * (float)Math.Sin(MathHelper.ToRadians(30f));
+                float segmentscale = 2f * radiuspct * maxradius * (float)Math.Sin(MathHelper.ToRadians(30f));
                 float fadespeed = 0.05f;
-                angle2 *= 0.68f;
-                angle2 /= 32f;
+                segmentscale *= 0.68f;
+                segmentscale /= 32f;
                 for (int i2 = 0; i2 < 6; i2++)
                 {
-                    new Particle(position + (Main.AngleToVector(angle1) * radiuspct * maxradius), Vector2.Zero, 5, angle2, angle2, color, Color.TransparentBlack, 0f, 2, new Vector2(fadespeed, 1f), new Vector2(fadespeed, 1f), angle1)
+                    new Particle(position + (Main.AngleToVector(segmentangle) * radiuspct * maxradius), Vector2.Zero, 5, segmentscale, segmentscale, color, Color.TransparentBlack, 0f, 2, new Vector2(fadespeed, 1f), new Vector2(fadespeed, 1f), segmentangle)
                     {
                         draw = true,
                         colorbias = 0.5f
                     };
                     // 1.04719758 radians is 60 degrees, so the six particles make a hexagon.
-                    angle1 += 1.04719758f;
+                    segmentangle += 1.04719758f;
                 }
                 if (firstshot)
                 {
-                    for (int i3 = -6; i3 <= 1; i3++)
+                    for (int ring = -6; ring <= 1; ring++)
                     {
-                        angle1 = 0f;
+                        segmentangle = 0f;
                         // The lerp factor simplifies to 1 - radiuspct. This starts at 0, so every
                         // ring begins at radius 1 and then spreads apart as radiuspct shrinks.
-                        var mult = MathHelper.Lerp(1f, 1f + i3 / 2f, 1 - (radiuspct - 1) - 1f);
-                        if (i3 <= -4)
+                        var mult = MathHelper.Lerp(1f, 1f + ring / 2f, 1 - (radiuspct - 1) - 1f);
+                        if (ring <= -4)
                         {
                             // Rings -6 to -4 grow with the frame count: their multiplier is 3, 2
                             // and 1 times frame/50.
-                            mult = (-i3 - 3) * (frame / 50f);
+                            mult = (-ring - 3) * (frame / 50f);
                         }
                         for (int i4 = 0; i4 < 6; i4++)
                         {
-                            angle2 = 2f * (mult * maxradius) * (float)Math.Sin(MathHelper.ToRadians(30f));
+                            segmentscale = 2f * (mult * maxradius) * (float)Math.Sin(MathHelper.ToRadians(30f));
                             fadespeed = 0.15f * ((radiuspct - 0.5f) * 2f);
-                            if (i3 <= -4)
+                            if (ring <= -4)
                             {
                                 fadespeed *= 3f;
                             }
-                            angle2 *= 0.68f;
-                            angle2 /= 32f;
-                            new Particle(position + (Main.AngleToVector(angle1) * mult * maxradius), Vector2.Zero, 5, angle2, angle2, color, Color.TransparentBlack, 0f, 2, new Vector2(fadespeed, 1f), new Vector2(fadespeed, 1f), angle1)
+                            segmentscale *= 0.68f;
+                            segmentscale /= 32f;
+                            new Particle(position + (Main.AngleToVector(segmentangle) * mult * maxradius), Vector2.Zero, 5, segmentscale, segmentscale, color, Color.TransparentBlack, 0f, 2, new Vector2(fadespeed, 1f), new Vector2(fadespeed, 1f), segmentangle)
                             {
                                 draw = true
                             };
-                            angle1 += 1.04719758f;
+                            segmentangle += 1.04719758f;
                         }
                     }
                 }
@@ -567,16 +567,16 @@ namespace kitty
                 else
                 {
                     base.Init();
-                    float num = Main.AngleToVector(angle).X;
+                    float aimx = Main.AngleToVector(angle).X;
                     // An aim that is nearly vertical (|x| < 0.2) keeps the player's facing, so the
                     // uppercut never gets a direction of zero.
-                    if (Math.Abs(num) < 0.2f)
+                    if (Math.Abs(aimx) < 0.2f)
                     {
                         direction = Main.player.direction;
                     }
                     else
                     {
-                        direction = Math.Sign(num);
+                        direction = Math.Sign(aimx);
                     }
                 }
                 Main.ShakeScreen(5, 10f);
@@ -751,8 +751,8 @@ namespace kitty
                         particle.speed = particlespeed / 4f;
                         particle.wrap = true;
                         particle.scale = Vector2.One * (float)Main.rand.NextDouble();
-                        int num3 = Main.rand.Next(20, 40);
-                        particle.scaleadd = new Vector2(-0.75f / num3, -0.75f / num3);
+                        int shrinktime = Main.rand.Next(20, 40);
+                        particle.scaleadd = new Vector2(-0.75f / shrinktime, -0.75f / shrinktime);
                         if (Particle.fireColor)
                         {
                             particle.scale *= 4f;
@@ -760,14 +760,14 @@ namespace kitty
                         }
                         particle.angle = Main.RandAngle();
                         particle.deletetime = 1;
-                        int num4 = 1;
+                        int burstcount = 1;
                         // The first frame sends out a burst of 10 flame particles; later frames
                         // send one each.
                         if (frame == 0)
                         {
-                            num4 = 10;
+                            burstcount = 10;
                         }
-                        for (int i = 0; i < num4; i++)
+                        for (int i = 0; i < burstcount; i++)
                         {
                             if (Particle.iceColor && !Particle.fireColor)
                             {
@@ -788,8 +788,8 @@ namespace kitty
                             particle.speed = Main.AngleToVector(Main.AngleTo(Vector2.Zero, particlespeed) + Main.RandUnit() * (1f - percent)) * (((float)Main.rand.NextDouble() + 1f) * 3f);
                             particle.wrap = true;
                             particle.scale = new Vector2(1f, 1f);
-                            num3 = Main.rand.Next(20, 40);
-                            particle.scaleadd = new Vector2(0f, -1f / num3);
+                            shrinktime = Main.rand.Next(20, 40);
+                            particle.scaleadd = new Vector2(0f, -1f / shrinktime);
                             particle.angle = Main.AngleTo(Vector2.Zero, particle.speed);
                             particle.deletetime = Main.rand.Next(1, 30);
                             if (Particle.fireColor || Particle.iceColor)
@@ -801,18 +801,18 @@ namespace kitty
                     }
                     else
                     {
-                        Vector2 pos2;
+                        Vector2 sparkpos;
                         if (Main.player is Boki)
                         {
-                            pos2 = Main.player.positioncenter() + Main.RotateVectorAroundPoint(handpos, Vector2.Zero, Main.player.angledraw * -Main.player.direction);
+                            sparkpos = Main.player.positioncenter() + Main.RotateVectorAroundPoint(handpos, Vector2.Zero, Main.player.angledraw * -Main.player.direction);
                         }
                         else
                         {
-                            pos2 = position;
+                            sparkpos = position;
                         }
                         Color particlecolor = new Color((byte)0, (byte)Main.rand.Next(0, 256), (byte)255, (byte)255);
-                        new Particle(pos2, particlespeed, 0, 1f, 0f, Color.White, particlecolor, 30f, Main.rand.Next(20, 25));
-                        new Particle(pos2, Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 7f, 2, 0.9f, 0f, Color.White, particlecolor, -30f, Main.rand.Next(30, 45));
+                        new Particle(sparkpos, particlespeed, 0, 1f, 0f, Color.White, particlecolor, 30f, Main.rand.Next(20, 25));
+                        new Particle(sparkpos, Main.AngleToVector(Main.RandAngle()) * Main.RandUnit() * 7f, 2, 0.9f, 0f, Color.White, particlecolor, -30f, Main.rand.Next(30, 45));
                     }
                 }
                 frame++;
@@ -827,7 +827,7 @@ namespace kitty
                     // alphapct goes from 0 to 1 as percent goes from 1 to 2. This fades the sprite
                     // and moves it through frames 40 to 51.
                     float alphapct = Microsoft.Xna.Framework.MathHelper.Clamp(percent - 1f, 0f, 1f);
-                    int j = (int)(40f + 11f * alphapct);
+                    int spriteframe = (int)(40f + 11f * alphapct);
                     Main.enemyEffectF.Parameters["alpha"].SetValue(1f - alphapct);
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameraMatrix);
                     Main.enemyEffectF.Begin();
@@ -840,7 +840,7 @@ namespace kitty
                         {
                             // Frames are stored 10 to a row in 96×95 cells; for example, frame 43
                             // is the cell at column 3, row 4.
-                            spriteBatch.Draw(enemygraphic[3], position + new Vector2((float)i * Main.screenwidth / Main.camerazoom - 20 * direction, 20f), new Rectangle?(new Rectangle(j % 10 * 96, (j / 10) * 95 + 1, 96, 94)), Color.White, 0f, new Vector2(96f, 96f) / 2f, 1f, (direction > 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
+                            spriteBatch.Draw(enemygraphic[3], position + new Vector2((float)i * Main.screenwidth / Main.camerazoom - 20 * direction, 20f), new Rectangle?(new Rectangle(spriteframe % 10 * 96, (spriteframe / 10) * 95 + 1, 96, 94)), Color.White, 0f, new Vector2(96f, 96f) / 2f, 1f, (direction > 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
                         }
                     }
                     Main.enemyEffectF.CurrentTechnique.Passes[0].End();
