@@ -21,55 +21,55 @@ namespace kitty
             {
                 collided = false;
                 int numcollisionpoints = 8;
-                int num2 = 16;
-                int num3 = 16;
+                int numbodypoints = 16;
+                int numfluffpoints = 16;
                 // Foot centres sit at (-13,16) and (13,16) in body space; the fluff centre moves
                 // up with fatness, e.g. fatpercent 1 gives (0,-60).
-                Vector2 vector = Main.RotateVectorAroundPoint(new Vector2(-13f, 16f), Vector2.Zero, angle);
-                Vector2 vector2 = Main.RotateVectorAroundPoint(new Vector2(13f, 16f), Vector2.Zero, angle);
-                Vector2 vector3 = Main.RotateVectorAroundPoint(new Vector2(0f, -45f - fatpercent * 15f), Vector2.Zero, angle);
-                List<Vector2> list = new List<Vector2>(numcollisionpoints);
-                List<Vector2> list2 = new List<Vector2>(numcollisionpoints);
-                List<Vector2> list3 = new List<Vector2>(num2);
-                List<Vector2> list4 = new List<Vector2>(num3);
+                Vector2 footoffset = Main.RotateVectorAroundPoint(new Vector2(-13f, 16f), Vector2.Zero, angle);
+                Vector2 secondfootoffset = Main.RotateVectorAroundPoint(new Vector2(13f, 16f), Vector2.Zero, angle);
+                Vector2 fluffoffset = Main.RotateVectorAroundPoint(new Vector2(0f, -45f - fatpercent * 15f), Vector2.Zero, angle);
+                List<Vector2> footpoints = new List<Vector2>(numcollisionpoints);
+                List<Vector2> secondfootpoints = new List<Vector2>(numcollisionpoints);
+                List<Vector2> bodypoints = new List<Vector2>(numbodypoints);
+                List<Vector2> fluffpoints = new List<Vector2>(numfluffpoints);
                 for (int i = 0; i < numcollisionpoints; i++)
                 {
                     // Each foot is sampled by 8 points on a radius-8 circle, one every 45 degrees,
                     // rotated with the body.
-                    list.Add(position + vector + Main.RotateVectorAroundPoint(Main.AngleToVector((float)i * 3.14159274f * 2f / (float)numcollisionpoints) * 8f, Vector2.Zero, angle));
+                    footpoints.Add(position + footoffset + Main.RotateVectorAroundPoint(Main.AngleToVector((float)i * 3.14159274f * 2f / (float)numcollisionpoints) * 8f, Vector2.Zero, angle));
                 }
                 for (int j = 0; j < numcollisionpoints; j++)
                 {
-                    list2.Add(position + vector2 + Main.RotateVectorAroundPoint(Main.AngleToVector((float)j * 3.14159274f * 2f / (float)numcollisionpoints) * 8f, Vector2.Zero, angle));
+                    secondfootpoints.Add(position + secondfootoffset + Main.RotateVectorAroundPoint(Main.AngleToVector((float)j * 3.14159274f * 2f / (float)numcollisionpoints) * 8f, Vector2.Zero, angle));
                 }
-                for (int k = 0; k < num2; k++)
+                for (int k = 0; k < numbodypoints; k++)
                 {
                     // The body ring has 16 points on a radius-18 circle centred 7 units above
                     // position.
-                    list3.Add(position + Main.RotateVectorAroundPoint(new Vector2(0f, -7f) + Main.AngleToVector((float)k * 3.14159274f * 2f / (float)num2) * new Vector2(18f, 18f), Vector2.Zero, angle));
+                    bodypoints.Add(position + Main.RotateVectorAroundPoint(new Vector2(0f, -7f) + Main.AngleToVector((float)k * 3.14159274f * 2f / (float)numbodypoints) * new Vector2(18f, 18f), Vector2.Zero, angle));
                 }
-                for (int j = 0; j < num3; j++)
+                for (int j = 0; j < numfluffpoints; j++)
                 {
                     // The fluff ring radius is 25 * fluffcollisionsize * (1 + fatpercent/2), e.g.
                     // 25 * 1 * 1.5 = 37.5 at full size and fatpercent 1.
-                    list4.Add(position + vector3 + Main.RotateVectorAroundPoint(Main.AngleToVector((float)j * 3.14159274f * 2f / (float)num3) * 25f * fluffcollisionsize * (1f + fatpercent * 0.5f), Vector2.Zero, angle));
+                    fluffpoints.Add(position + fluffoffset + Main.RotateVectorAroundPoint(Main.AngleToVector((float)j * 3.14159274f * 2f / (float)numfluffpoints) * 25f * fluffcollisionsize * (1f + fatpercent * 0.5f), Vector2.Zero, angle));
                 }
                 // Platform checks only exist under downward gravity. Index 0 and 1 are the feet,
                 // and 2..17 follow the fluff ring, so index n+2 further down matches fluff point
                 // n.
                 if (gravity.Y > 0f)
                 {
-                    platformCollisionPoint = new Vector2[2 + num3];
-                    platformAdjustYpos = new bool[2 + num3];
+                    platformCollisionPoint = new Vector2[2 + numfluffpoints];
+                    platformAdjustYpos = new bool[2 + numfluffpoints];
                     // The foot points are taken 8 units below each foot centre, at the bottom of
                     // the foot circle.
-                    platformCollisionPoint[0] = vector + new Vector2(0f, 8f);
-                    platformCollisionPoint[1] = vector2 + new Vector2(0f, 8f);
+                    platformCollisionPoint[0] = footoffset + new Vector2(0f, 8f);
+                    platformCollisionPoint[1] = secondfootoffset + new Vector2(0f, 8f);
                     platformAdjustYpos[0] = true;
                     platformAdjustYpos[1] = true;
-                    for (int j = 0; j < num3; j++)
+                    for (int j = 0; j < numfluffpoints; j++)
                     {
-                        platformCollisionPoint[2 + j] = list4[j] - position;
+                        platformCollisionPoint[2 + j] = fluffpoints[j] - position;
                         platformAdjustYpos[2 + j] = false;
                     }
                 }
@@ -91,42 +91,42 @@ namespace kitty
                 }
                 if (displayhitboxes)
                 {
-                    new Particle(position + vector, Vector2.Zero, 5, 0.09f, 0f, Color.Cyan, Color.Cyan, 0f, 2, 4);
-                    new Particle(position + vector2, Vector2.Zero, 5, 0.09f, 0f, Color.Cyan, Color.Cyan, 0f, 2, 4);
-                    for (int l = 0; l < list.Count<Vector2>(); l++)
+                    new Particle(position + footoffset, Vector2.Zero, 5, 0.09f, 0f, Color.Cyan, Color.Cyan, 0f, 2, 4);
+                    new Particle(position + secondfootoffset, Vector2.Zero, 5, 0.09f, 0f, Color.Cyan, Color.Cyan, 0f, 2, 4);
+                    for (int l = 0; l < footpoints.Count<Vector2>(); l++)
                     {
-                        new Particle(list[l], Vector2.Zero, 5, 0.05f, 0f, Color.Red, Color.Red, 0f, 2, 4);
+                        new Particle(footpoints[l], Vector2.Zero, 5, 0.05f, 0f, Color.Red, Color.Red, 0f, 2, 4);
                     }
-                    for (int m = 0; m < list2.Count<Vector2>(); m++)
+                    for (int m = 0; m < secondfootpoints.Count<Vector2>(); m++)
                     {
-                        new Particle(list2[m], Vector2.Zero, 5, 0.05f, 0f, Color.Red, Color.Red, 0f, 2, 4);
+                        new Particle(secondfootpoints[m], Vector2.Zero, 5, 0.05f, 0f, Color.Red, Color.Red, 0f, 2, 4);
                     }
-                    for (int n = 0; n < list3.Count<Vector2>(); n++)
+                    for (int n = 0; n < bodypoints.Count<Vector2>(); n++)
                     {
-                        new Particle(list3[n], Vector2.Zero, 5, 0.05f, 0f, Color.Blue, Color.Blue, 0f, 2, 4);
+                        new Particle(bodypoints[n], Vector2.Zero, 5, 0.05f, 0f, Color.Blue, Color.Blue, 0f, 2, 4);
                     }
-                    for (int num4 = 0; num4 < list4.Count<Vector2>(); num4++)
+                    for (int fluffindex = 0; fluffindex < fluffpoints.Count<Vector2>(); fluffindex++)
                     {
-                        new Particle(list4[num4], Vector2.Zero, 5, 0.05f, 0f, Color.Yellow, Color.Yellow, 0f, 2, 4);
+                        new Particle(fluffpoints[fluffindex], Vector2.Zero, 5, 0.05f, 0f, Color.Yellow, Color.Yellow, 0f, 2, 4);
                     }
                 }
-                // num5 is the upright angle for this gravity: downward gravity (0,0.07) gives 0,
+                // uprightangle is the upright angle for this gravity: downward gravity (0,0.07) gives 0,
                 // so the feet point along gravity.
-                float num5 = Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f;
-                for (int n = 0; n < list3.Count<Vector2>(); n++)
+                float uprightangle = Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f;
+                for (int n = 0; n < bodypoints.Count<Vector2>(); n++)
                 {
                     // Each body point inside terrain pushes the body 1 unit away from that point.
                     // Hits on the side away from gravity also turn the body toward upright.
-                    if (Main.TerrainCheckCamera(list3[n]))
+                    if (Main.TerrainCheckCamera(bodypoints[n]))
                     {
-                        Vector2 vector4 = position - list3[n];
-                        vector4.Normalize();
-                        position += vector4;
+                        Vector2 pushdir = position - bodypoints[n];
+                        pushdir.Normalize();
+                        position += pushdir;
                         collided = true;
-                        if ((vector4.Y < 0f && gravity.Y > 0f) || (vector4.Y > 0f && gravity.Y < 0f) || (vector4.X < 0f && gravity.X > 0f) || (vector4.X > 0f && gravity.X < 0f))
+                        if ((pushdir.Y < 0f && gravity.Y > 0f) || (pushdir.Y > 0f && gravity.Y < 0f) || (pushdir.X < 0f && gravity.X > 0f) || (pushdir.X > 0f && gravity.X < 0f))
                         {
-                            float num6 = MathHelper.WrapAngle(num5 - angle);
-                            angvel += num6 / 2000f;
+                            float angletoupright = MathHelper.WrapAngle(uprightangle - angle);
+                            angvel += angletoupright / 2000f;
                         }
                     }
                 }
@@ -134,18 +134,18 @@ namespace kitty
                 {
                     speed *= 0.97f;
                 }
-                Vector2 vector5 = Vector2.Zero;
-                for (int n = 0; n < list4.Count<Vector2>(); n++)
+                Vector2 fluffpush = Vector2.Zero;
+                for (int n = 0; n < fluffpoints.Count<Vector2>(); n++)
                 {
                     // A fluff hit can come from terrain or from the platform slot shifted by 2.
                     // The Length check skips the platform test when gravity is not downward.
-                    if (Main.TerrainCheckCamera(list4[n]) || (hitplatforms != null && hitplatforms.Length > 0 && hitplatforms[n + 2] != 0f))
+                    if (Main.TerrainCheckCamera(fluffpoints[n]) || (hitplatforms != null && hitplatforms.Length > 0 && hitplatforms[n + 2] != 0f))
                     {
-                        vector5 += position + vector3 - list4[n];
+                        fluffpush += position + fluffoffset - fluffpoints[n];
                         collided = true;
                     }
                 }
-                if (vector5 != Vector2.Zero)
+                if (fluffpush != Vector2.Zero)
                 {
                     // The sounds play only while the fluff is near full size, so it does not keep
                     // sounding while squashed. Each hit halves the size, down to a floor of 0.2: 1
@@ -160,11 +160,11 @@ namespace kitty
                     {
                         fluffcollisionsize = 0.2f;
                     }
-                    vector5.Normalize();
+                    fluffpush.Normalize();
                     // Speed moves 30% of the way toward 3 units along the summed push-out
                     // direction. Spin is pulled toward 0.04 in its current sign; zero spin has no
                     // sign, so it gets a random kick.
-                    speed += (vector5 * 3f - speed) * 0.3f;
+                    speed += (fluffpush * 3f - speed) * 0.3f;
                     angvel += (Math.Sign(angvel) * 0.04f - angvel) * 0.3f;
                     if (angvel == 0f)
                     {
@@ -186,40 +186,40 @@ namespace kitty
                 {
                     consecutivewalltime--;
                 }
-                Vector2 vector6 = Vector2.Zero;
+                Vector2 footnormal = Vector2.Zero;
                 // Two passes: pass 0 uses the first foot, then the lists are swapped so pass 1
                 // uses the second foot. The two feet nudge the spin in opposite directions.
                 for (int n = 0; n < 2; n++)
                 {
-                    Vector2 vector7 = Vector2.Zero;
-                    for (int o = 0; o < list.Count<Vector2>(); o++)
+                    Vector2 footpush = Vector2.Zero;
+                    for (int o = 0; o < footpoints.Count<Vector2>(); o++)
                     {
-                        if (Main.TerrainCheckCamera(list[o]))
+                        if (Main.TerrainCheckCamera(footpoints[o]))
                         {
-                            Vector2 vector8 = Main.AngleToVector(Main.AngleTo(position, list[o]));
-                            position += vector8 * -1f;
-                            vector7 += list[o] - (position + vector);
+                            Vector2 towardpoint = Main.AngleToVector(Main.AngleTo(position, footpoints[o]));
+                            position += towardpoint * -1f;
+                            footpush += footpoints[o] - (position + footoffset);
                         }
                     }
-                    if (vector7 != Vector2.Zero)
+                    if (footpush != Vector2.Zero)
                     {
-                        vector7.Normalize();
-                        vector6 += vector7;
-                        float num7;
+                        footpush.Normalize();
+                        footnormal += footpush;
+                        float spinnudge;
                         if (n == 0)
                         {
-                            num7 = 0.01f;
+                            spinnudge = 0.01f;
                         }
                         else
                         {
-                            num7 = -0.01f;
+                            spinnudge = -0.01f;
                         }
-                        angle += MathHelper.WrapAngle(num5 - angle) / 20f;
+                        angle += MathHelper.WrapAngle(uprightangle - angle) / 20f;
                         angvel *= 0.94f;
-                        angvel += num7;
+                        angvel += spinnudge;
                     }
-                    list = list2;
-                    vector = vector2;
+                    footpoints = secondfootpoints;
+                    footoffset = secondfootoffset;
                 }
                 // Index 0 and 1 are the foot platform hits. Each one lifts the body 1 unit and
                 // turns it toward upright, like a terrain foot contact.
@@ -229,65 +229,65 @@ namespace kitty
                     {
                         speed.Y *= 0.95f;
                         position.Y -= 1f;
-                        angle += MathHelper.WrapAngle(num5 - angle) / 15f;
+                        angle += MathHelper.WrapAngle(uprightangle - angle) / 15f;
                         angvel *= 0.94f;
                         angvel += 0.01f;
-                        vector6 += platformCollisionPoint[0];
+                        footnormal += platformCollisionPoint[0];
                     }
                     if (hitplatforms[1] != 0f)
                     {
                         speed.Y *= 0.95f;
                         position.Y -= 1f;
-                        angle += MathHelper.WrapAngle(num5 - angle) / 15f;
+                        angle += MathHelper.WrapAngle(uprightangle - angle) / 15f;
                         angvel *= 0.94f;
                         angvel -= 0.01f;
-                        vector6 += platformCollisionPoint[1];
+                        footnormal += platformCollisionPoint[1];
                     }
                 }
-                // vector6 is the summed foot-contact normal. With any foot contact the body is
+                // footnormal is the summed foot-contact normal. With any foot contact the body is
                 // driven along the surface at 3 units per step, twice that while burntime > 0.
-                if (vector6 != Vector2.Zero)
+                if (footnormal != Vector2.Zero)
                 {
-                    vector6.Normalize();
+                    footnormal.Normalize();
                     speed += gravity;
-                    float num8 = -0.56f;
+                    float driveturn = -0.56f;
                     // Turning the contact normal by -0.56*pi times traveldirection, about 100
                     // degrees, makes the drive run along the surface, with the sign picking the
                     // side.
-                    Vector2 vector9 = Main.RotateVectorAroundPoint(vector6, Vector2.Zero, traveldirection * 3.14159274f * num8) * 3f;
+                    Vector2 drive = Main.RotateVectorAroundPoint(footnormal, Vector2.Zero, traveldirection * 3.14159274f * driveturn) * 3f;
                     if (burntime > 0)
                     {
-                        vector9 *= 2f;
+                        drive *= 2f;
                     }
                     // The drive is never allowed to point along gravity, so it cannot push into
                     // the floor.
-                    if (gravity.Y > 0f && vector9.Y > 0f)
+                    if (gravity.Y > 0f && drive.Y > 0f)
                     {
-                        vector9.Y = 0f;
+                        drive.Y = 0f;
                     }
-                    if (gravity.Y < 0f && vector9.Y < 0f)
+                    if (gravity.Y < 0f && drive.Y < 0f)
                     {
-                        vector9.Y = 0f;
+                        drive.Y = 0f;
                     }
-                    if (gravity.X > 0f && vector9.X > 0f)
+                    if (gravity.X > 0f && drive.X > 0f)
                     {
-                        vector9.X = 0f;
+                        drive.X = 0f;
                     }
-                    if (gravity.X < 0f && vector9.X < 0f)
+                    if (gravity.X < 0f && drive.X < 0f)
                     {
-                        vector9.X = 0f;
+                        drive.X = 0f;
                     }
                     // How closely speed matches the drive sets the click pitch, and clicks come
                     // faster then: about one every 10 frames at a full match.
-                    float num9 = MathHelper.Clamp(1.5f - Distance(speed, vector9) / 2f, 0f, 1f);
-                    soundpercent += MathHelper.Lerp(num9, 1f, 0.5f) / 10f;
+                    float drivematch = MathHelper.Clamp(1.5f - Distance(speed, drive) / 2f, 0f, 1f);
+                    soundpercent += MathHelper.Lerp(drivematch, 1f, 0.5f) / 10f;
                     if (soundpercent >= 1f)
                     {
-                        Sound.Play("click", Sound.GetVolumeMultPlayerProximity(position, 150f, 700f), num9, true, position);
+                        Sound.Play("click", Sound.GetVolumeMultPlayerProximity(position, 150f, 700f), drivematch, true, position);
                         soundpercent -= 1f;
                     }
-                    speed += (vector9 - speed) / 10f;
-                    position += vector6;
+                    speed += (drive - speed) / 10f;
+                    position += footnormal;
                     collided = true;
                 }
                 angvel = MathHelper.Clamp(angvel, -0.1f, 0.1f);
@@ -304,19 +304,19 @@ namespace kitty
                 {
                     angle += 6.2831855f;
                 }
-                float num10 = angle;
+                float oldangle = angle;
                 angle += angvel;
-                // num11 shifts the angle count by the gravity direction, so a full revolution
+                // turnoffset shifts the angle count by the gravity direction, so a full revolution
                 // measured from the upright pose flips traveldirection.
-                float num11 = Main.AngleTo(Vector2.Zero, gravity) / 3.14159274f / 2f + 0.25f;
-                num11 = 1f - num11;
-                while (num11 < 0f)
+                float turnoffset = Main.AngleTo(Vector2.Zero, gravity) / 3.14159274f / 2f + 0.25f;
+                turnoffset = 1f - turnoffset;
+                while (turnoffset < 0f)
                 {
-                    num11 += 1f;
+                    turnoffset += 1f;
                 }
                 // Truncation counts whole turns, so traveldirection flips whenever the body rolls
                 // through the turn boundary in either direction.
-                if ((int)(angle / 3.1415927f / 2f + num11) != (int)(num10 / 3.1415927f / 2f + num11))
+                if ((int)(angle / 3.1415927f / 2f + turnoffset) != (int)(oldangle / 3.1415927f / 2f + turnoffset))
                 {
                     traveldirection = -traveldirection;
                 }
@@ -332,28 +332,28 @@ namespace kitty
             }
             public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
-                int num = (int)animframe;
+                int feetframe = (int)animframe;
                 // The fluff frame cycles 0-3 every 8 game frames; frames 4-7 are the fat versions.
-                int num2 = frame / 8 % 4;
+                int fluffframe = frame / 8 % 4;
                 if (fatpercent > 0.5f)
                 {
-                    num2 += 4;
+                    fluffframe += 4;
                 }
-                int num3 = sporesscattered;
-                float num4 = 0.8f;
-                // num5 rises from 0 to 1 as sporesscattered goes from 3 to 8.
-                float num5 = MathHelper.Clamp((float)(num3 - 3), 0f, 5f) / 5f;
-                Vector2 vector = Vector2.One + Main.AngleToVector((float)frame / 7f) * 0.1f;
-                vector *= 1f + fatpercent * 0.7f;
+                int sporecount = sporesscattered;
+                float sporescale = 0.8f;
+                // sporefraction rises from 0 to 1 as sporesscattered goes from 3 to 8.
+                float sporefraction = MathHelper.Clamp((float)(sporecount - 3), 0f, 5f) / 5f;
+                Vector2 wobblescale = Vector2.One + Main.AngleToVector((float)frame / 7f) * 0.1f;
+                wobblescale *= 1f + fatpercent * 0.7f;
                 // The spawn scale runs from (0,8) at spawnframe 0 to (1,1) at spawnframe 20, a
                 // stretch-in effect.
-                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -45f - fatpercent * 15f), Vector2.Zero, angle), new Rectangle(num3 * 128, 0, 128, 128), angle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * num4 * vector, GetDefaultColor());
-                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -50f - fatpercent * 25f) + new Vector2(-5f, 10f) * num5, Vector2.Zero, angle), new Rectangle(num2 * 64, 128, 64, 128), Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * 0.7f * (1f - num5 * 0.3f) * (1f + fatpercent * 0.3f), GetDefaultColor(), SpriteEffects.None, new Vector2(32f, 53f));
-                DrawBasic(spriteBatch, texture[42], position, new Rectangle(num * 128, 256, 128, 64), angle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f), GetDefaultColor());
+                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -45f - fatpercent * 15f), Vector2.Zero, angle), new Rectangle(sporecount * 128, 0, 128, 128), angle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * sporescale * wobblescale, GetDefaultColor());
+                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -50f - fatpercent * 25f) + new Vector2(-5f, 10f) * sporefraction, Vector2.Zero, angle), new Rectangle(fluffframe * 64, 128, 64, 128), Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * 0.7f * (1f - sporefraction * 0.3f) * (1f + fatpercent * 0.3f), GetDefaultColor(), SpriteEffects.None, new Vector2(32f, 53f));
+                DrawBasic(spriteBatch, texture[42], position, new Rectangle(feetframe * 128, 256, 128, 64), angle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f), GetDefaultColor());
             }
             public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
             {
-                // A damage of 65530 or more sets sporesscattered to 8, the value at which num5 in
+                // A damage of 65530 or more sets sporesscattered to 8, the value at which sporefraction in
                 // the draw code reaches 1.
                 if (damage >= 65530)
                 {
@@ -370,10 +370,10 @@ namespace kitty
                     for (int i = 0; i < 20; i++)
                     {
                         Vector2 vec = AngleToVector(RandAngle()) * new Vector2(30f, 30f) * RandUnit();
-                        Vector2 vector = vec / 5f;
-                        int num = rand.Next(30, brickheight);
-                        Particle particle = new Particle(position + collisionoffset[1], vector, 10, 2f, 0f, Color.White, Color.White, RandUnit() * 5f, num, 4);
-                        particle.acceleration = (new Vector2(0f, -2f) - vector) / num;
+                        Vector2 particlevel = vec / 5f;
+                        int particlelife = rand.Next(30, brickheight);
+                        Particle particle = new Particle(position + collisionoffset[1], particlevel, 10, 2f, 0f, Color.White, Color.White, RandUnit() * 5f, particlelife, 4);
+                        particle.acceleration = (new Vector2(0f, -2f) - particlevel) / particlelife;
                     }
                     base.hitthisframe = true;
                     hit = true;
@@ -389,19 +389,19 @@ namespace kitty
             }
             public override void DrawInEditor(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, float size, Effect effect)
             {
-                int num = 1;
-                int num2 = 0;
-                int num3 = 0;
-                float num4 = 0.8f;
+                int feetframe = 1;
+                int fluffframe = 0;
+                int sporecount = 0;
+                float sporescale = 0.8f;
                 // The editor always draws the fully spawned scale.
                 spawnframe = 20;
-                float num5 = MathHelper.Clamp((float)(num3 - 3), 0f, 5f) / 5f;
-                float num6 = angle;
-                num6 += traveldirection * 0.1f;
-                Vector2 vector = Vector2.One + Main.AngleToVector((float)frame / 7f) * 0f;
-                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -45f), Vector2.Zero, num6) * size, new Rectangle(num3 * 128, 0, 128, 128), num6, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * num4 * vector * size, GetDefaultColor());
-                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -50f) + new Vector2(-5f, 10f) * num5, Vector2.Zero, num6) * size, new Rectangle(num2 * 64, 128, 64, 128), Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * 0.7f * (1f - num5 * 0.3f) * size, GetDefaultColor(), SpriteEffects.None, new Vector2(32f, 53f));
-                DrawBasic(spriteBatch, texture[42], position, new Rectangle(num * 128, 256, 128, 64), num6, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * size, GetDefaultColor());
+                float sporefraction = MathHelper.Clamp((float)(sporecount - 3), 0f, 5f) / 5f;
+                float editorangle = angle;
+                editorangle += traveldirection * 0.1f;
+                Vector2 wobblescale = Vector2.One + Main.AngleToVector((float)frame / 7f) * 0f;
+                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -45f), Vector2.Zero, editorangle) * size, new Rectangle(sporecount * 128, 0, 128, 128), editorangle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * sporescale * wobblescale * size, GetDefaultColor());
+                DrawBasic(spriteBatch, texture[42], position + Main.RotateVectorAroundPoint(new Vector2(0f, -50f) + new Vector2(-5f, 10f) * sporefraction, Vector2.Zero, editorangle) * size, new Rectangle(fluffframe * 64, 128, 64, 128), Main.AngleTo(Vector2.Zero, gravity) - 1.5707964f, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * 0.7f * (1f - sporefraction * 0.3f) * size, GetDefaultColor(), SpriteEffects.None, new Vector2(32f, 53f));
+                DrawBasic(spriteBatch, texture[42], position, new Rectangle(feetframe * 128, 256, 128, 64), editorangle, new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20f * 7f) * size, GetDefaultColor());
             }
             public override string[] GetOptionStrings()
             {
