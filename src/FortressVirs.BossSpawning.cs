@@ -29,45 +29,45 @@ namespace kitty
 			/// </summary>
 			public static void HandleBossSpawning(float position, int direction, int frame)
 			{
-				int num = 28;
-				int num2 = 22;
-				bool flag = false;
+				int spawnlimit = 28;
+				int spawnspacing = 22;
+				bool penguinmode = false;
 				// The "superpopper" variant turns off the boss flag, spawns twice as far apart (44
 				// instead of 22) and caps the count at 14 instead of 28. It spawns big penguins
 				// only, and stops adding more while over four big ones are alive.
 				if (mission > 0 && mission <= levels.Length && levels[mission - 1] == "superpopper")
 				{
 					bosslevel = false;
-					flag = true;
-					num2 *= 2;
-					num /= 2;
-					totalenemies = num + 1;
-					int num3 = 0;
+					penguinmode = true;
+					spawnspacing *= 2;
+					spawnlimit /= 2;
+					totalenemies = spawnlimit + 1;
+					int bigpenguincount = 0;
 					for (int i = 0; i < enemies.Count(); i++)
 					{
 						if (enemies[i] is Penguin && (enemies[i] as Penguin).isBig)
 						{
-							num3++;
+							bigpenguincount++;
 						}
 					}
-					if (num3 > 4)
+					if (bigpenguincount > 4)
 					{
-						num = 0;
+						spawnlimit = 0;
 					}
 				}
 				if (initspawner)
 				{
-					spawningdelay = num2;
-					if (flag)
+					spawningdelay = spawnspacing;
+					if (penguinmode)
 					{
 						// The first spawn is seeded with a backlog of delay. Normal stages start
 						// 220 units behind (22*10); the penguin variant starts 132 behind (44*3),
 						// so its first spawn comes sooner relative to its spacing.
-						spawninglastpos = position - (float)camera - (float)direction * (float)num2 * 3f;
+						spawninglastpos = position - (float)camera - (float)direction * (float)spawnspacing * 3f;
 					}
 					else
 					{
-						spawninglastpos = position - (float)camera - (float)direction * (float)num2 * 10f;
+						spawninglastpos = position - (float)camera - (float)direction * (float)spawnspacing * 10f;
 					}
 					numspawned = 0;
 					initspawner = false;
@@ -88,63 +88,63 @@ namespace kitty
 					spawningdelay -= Math.Abs(position - (float)camera - spawninglastpos);
 					spawninglastpos = position - (float)camera;
 				}
-				// numspawned > num allows num + 1 spawns (indices 0..num), matching totalenemies =
-				// num + 1 in the penguin variant.
-				if (!(spawningdelay <= 0f) || numspawned > num)
+				// numspawned > spawnlimit allows spawnlimit + 1 spawns (indices 0..spawnlimit), matching totalenemies =
+				// spawnlimit + 1 in the penguin variant.
+				if (!(spawningdelay <= 0f) || numspawned > spawnlimit)
 				{
 					return;
 				}
-				spawningdelay += num2;
-				int num4 = 1;
+				spawningdelay += spawnspacing;
+				int triesleft = 1;
 				// The retry budget for finding a clear spot: penguins get 200 attempts to avoid
 				// overlapping other penguins, while other enemies accept the first spot.
-				if (flag)
+				if (penguinmode)
 				{
-					num4 = 200;
+					triesleft = 200;
 				}
-				bool flag2 = false;
-				Vector2 vector = new Vector2((float)(400 + 300 * direction) / camerazoom, (float)cameray + 300f / camerazoom);
-				Vector2 position2 = Vector2.Zero;
-				int num5;
-				while (!flag2)
+				bool spotok = false;
+				Vector2 aheadpoint = new Vector2((float)(400 + 300 * direction) / camerazoom, (float)cameray + 300f / camerazoom);
+				Vector2 spawnpos = Vector2.Zero;
+				int enemyindex;
+				while (!spotok)
 				{
-					flag2 = true;
+					spotok = true;
 					// X is about 300 px ahead of screen centre in the facing direction, jittered
 					// by ±100. Y is random but clamped inside the playable band with a 40 px
 					// margin.
-					position2 = new Vector2(((float)(400 + 300 * direction) + RandUnit() * 100f) / camerazoom, MathHelper.Clamp((float)(cameray + rand.Next(100, (int)(500f / camerazoom))), screentopthreshold + 40, playheight - screenbottomthreshold - 40));
-					if (position2.X < (float)(200 + camera))
+					spawnpos = new Vector2(((float)(400 + 300 * direction) + RandUnit() * 100f) / camerazoom, MathHelper.Clamp((float)(cameray + rand.Next(100, (int)(500f / camerazoom))), screentopthreshold + 40, playheight - screenbottomthreshold - 40));
+					if (spawnpos.X < (float)(200 + camera))
 					{
-						position2.X = 200 + camera;
+						spawnpos.X = 200 + camera;
 					}
-					if (flag)
+					if (penguinmode)
 					{
-						for (num5 = 0; num5 < enemies.Count(); num5++)
+						for (enemyindex = 0; enemyindex < enemies.Count(); enemyindex++)
 						{
-							if (enemies[num5] is Penguin && Distance(position2, enemies[num5].position) < 192 + enemies[num5].collisionradius[0])
+							if (enemies[enemyindex] is Penguin && Distance(spawnpos, enemies[enemyindex].position) < 192 + enemies[enemyindex].collisionradius[0])
 							{
-								flag2 = false;
+								spotok = false;
 							}
 						}
 					}
-					if (!flag2)
+					if (!spotok)
 					{
-						num4--;
+						triesleft--;
 					}
 					// When the budget runs out, the last candidate is used even if it overlaps.
-					if (num4 <= 0)
+					if (triesleft <= 0)
 					{
-						flag2 = true;
+						spotok = true;
 					}
 				}
 				// Cycles through the 13 roster slots in steps of 4 (0,4,8,12,3,7,...), so
 				// consecutive spawns differ. Values 0..12 are all covered, so the final else
 				// branch is never reached.
-				int num6 = numspawned * 4 % 13;
+				int rosterslot = numspawned * 4 % 13;
 				Enemy enemy;
-				if (flag)
+				if (penguinmode)
 				{
-					enemy = new Penguin(0, 0, position2, true);
+					enemy = new Penguin(0, 0, spawnpos, true);
 					enemy.SetOptionNum(rand.Next(6, 7));
 					enemy.willdropweapon = false;
 					enemy.ammochance = 0;
@@ -154,7 +154,7 @@ namespace kitty
 					enemy.score = 500;
 					// The last penguin is upgraded by briefly setting hardmode, then given six
 					// times the hit points.
-					if (numspawned == num)
+					if (numspawned == spawnlimit)
 					{
 						bool prevhardmode = hardmode;
 						hardmode = true;
@@ -176,7 +176,7 @@ namespace kitty
 				// still created on the same tick.
 				if (numspawned == 6)
 				{
-					enemy = new MagnaExchikke(0, 0, Vector2.Lerp(position2, vector, 0.7f), true);
+					enemy = new MagnaExchikke(0, 0, Vector2.Lerp(spawnpos, aheadpoint, 0.7f), true);
 					enemy.hitpoints /= 3;
 					enemy.hitpointmax /= 3;
 				}
@@ -185,7 +185,7 @@ namespace kitty
 					if (numspawned == 12)
 					{
 						nextversion = 0;
-						enemy = new Kumalo(0, 0, Vector2.Lerp(position2, vector, 0.7f), true);
+						enemy = new Kumalo(0, 0, Vector2.Lerp(spawnpos, aheadpoint, 0.7f), true);
 						enemy.direction = -1;
 						enemy.hitpoints /= 3;
 						enemy.hitpointmax /= 3;
@@ -195,7 +195,7 @@ namespace kitty
 						if (numspawned == 18)
 						{
 							nextversion = 0;
-							enemy = new Zerynex(0, 0, Vector2.Lerp(position2, vector, 0.7f), true);
+							enemy = new Zerynex(0, 0, Vector2.Lerp(spawnpos, aheadpoint, 0.7f), true);
 							enemy.hitpoints /= 3;
 							enemy.hitpointmax /= 3;
 						}
@@ -203,7 +203,7 @@ namespace kitty
 						{
 							if (numspawned == 24)
 							{
-								enemy = new Krijyl(0, 0, Vector2.Lerp(position2, vector, 0.7f), true);
+								enemy = new Krijyl(0, 0, Vector2.Lerp(spawnpos, aheadpoint, 0.7f), true);
 								enemy.hitpoints /= 3;
 								enemy.hitpointmax /= 3;
 							}
@@ -217,74 +217,74 @@ namespace kitty
 				{
 					nextversion = 2;
 				}
-				if (num6 == 0)
+				if (rosterslot == 0)
 				{
-					enemy = new Exchikke(0, 0, position2, true);
+					enemy = new Exchikke(0, 0, spawnpos, true);
 				}
-				else if (num6 == 1)
+				else if (rosterslot == 1)
 				{
-					enemy = new Thremnat(0, 0, position2, true);
+					enemy = new Thremnat(0, 0, spawnpos, true);
 				}
-				else if (num6 == 2)
-				{
-					nextversion = 2;
-					enemy = new Vopila(0, 0, position2, true);
-				}
-				else if (num6 == 3)
-				{
-					enemy = new Gehligrukai(1, 0, position2, true, false);
-				}
-				else if (num6 == 4)
+				else if (rosterslot == 2)
 				{
 					nextversion = 2;
-					enemy = new Thremnat(0, 0, position2, true);
+					enemy = new Vopila(0, 0, spawnpos, true);
 				}
-				else if (num6 == 5)
+				else if (rosterslot == 3)
 				{
-					enemy = new Exchikke(1, 0, position2, false);
+					enemy = new Gehligrukai(1, 0, spawnpos, true, false);
 				}
-				else if (num6 == 6)
+				else if (rosterslot == 4)
 				{
-					enemy = new Exchikke(1, 1, position2, false);
+					nextversion = 2;
+					enemy = new Thremnat(0, 0, spawnpos, true);
 				}
-				else if (num6 == 7)
+				else if (rosterslot == 5)
 				{
-					enemy = new Exchikke(1, 2, position2, false);
+					enemy = new Exchikke(1, 0, spawnpos, false);
 				}
-				else if (num6 == 8)
+				else if (rosterslot == 6)
+				{
+					enemy = new Exchikke(1, 1, spawnpos, false);
+				}
+				else if (rosterslot == 7)
+				{
+					enemy = new Exchikke(1, 2, spawnpos, false);
+				}
+				else if (rosterslot == 8)
 				{
 					// The jetpack variant is placed and run through its spawn routine immediately,
 					// instead of waiting for its own spawning phase.
-					enemy = new Thremnat(2, 0, position2, false);
+					enemy = new Thremnat(2, 0, spawnpos, false);
 					(enemy as Thremnat).jetpackappeartime = 2f;
-					enemy.position.Y = position2.Y;
-					enemy.position.X = vector.X + (400f / camerazoom) * (float)direction;
+					enemy.position.Y = spawnpos.Y;
+					enemy.position.X = aheadpoint.X + (400f / camerazoom) * (float)direction;
 					enemy.direction = -direction;
 					enemy.spawning = false;
 					enemy.Spawning();
 					enemy.Update();
 				}
-				else if (num6 == 9)
+				else if (rosterslot == 9)
 				{
-					enemy = new Gehligrukai(0, 0, position2, false, false);
+					enemy = new Gehligrukai(0, 0, spawnpos, false, false);
 				}
-				else if (num6 == 10)
+				else if (rosterslot == 10)
 				{
-					enemy = new Konthet(0, 0, position2, false);
+					enemy = new Konthet(0, 0, spawnpos, false);
 				}
-				else if (num6 == 11)
+				else if (rosterslot == 11)
 				{
-					enemy = new Konthet(1, 0, position2, false);
+					enemy = new Konthet(1, 0, spawnpos, false);
 				}
-				else if (num6 == 12)
+				else if (rosterslot == 12)
 				{
 					nextversion = 1;
-					enemy = new Vopila(0, 0, position2, true);
+					enemy = new Vopila(0, 0, spawnpos, true);
 				}
 				else
 				{
 					nextversion = 0;
-					enemy = new Indmai(0, 0, position2, false);
+					enemy = new Indmai(0, 0, spawnpos, false);
 					enemy.SetOptionNum(2);
 				}
 				enemy.willdropweapon = false;
