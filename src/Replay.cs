@@ -112,8 +112,8 @@ namespace kitty
                 return false;
             }
 
-            int num = this.creationdate.CompareTo(other.creationdate);
-            return num > 0;
+            int datecompare = this.creationdate.CompareTo(other.creationdate);
+            return datecompare > 0;
         }
 
         public void Update(bool focused)
@@ -200,12 +200,12 @@ namespace kitty
             }
             center.X += (float)Math.Round((double)ReplayMenu.menucamerax);
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-            Color color = Color.Black;
+            Color cardcolor = Color.Black;
             // Green marks loaded entries whose filename does not start with '/'. Red marks loaded
             // ones that were not beaten. Everything else stays black.
             if (this.loaded && this.filename[0] != '/')
             {
-                color = new Color(0f, 0.2f, 0f);
+                cardcolor = new Color(0f, 0.2f, 0f);
             }
             else
             {
@@ -213,11 +213,11 @@ namespace kitty
                 {
                     if (!this.beaten)
                     {
-                        color = new Color(0.3f, 0f, 0f);
+                        cardcolor = new Color(0.3f, 0f, 0f);
                     }
                 }
             }
-            spriteBatch.Draw(Main.whitepixel, center, null, new Color(color, (0.5f + this.focuspercent / 2f) * 0.8f), 0f, Vector2.One/2, new Vector2((float)(hw * 2), 100f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(Main.whitepixel, center, null, new Color(cardcolor, (0.5f + this.focuspercent / 2f) * 0.8f), 0f, Vector2.One/2, new Vector2((float)(hw * 2), 100f), SpriteEffects.None, 0f);
             
             // Film strip strips of 16 pixels line each side. The last piece is cut so the column
             // ends at exactly 100 pixels tall.
@@ -257,8 +257,8 @@ namespace kitty
                 }
                 if (hasCheats)
                 {
-                    int num2 = 55;
-                    spriteBatch.Draw(Main.imgcheat, new Rectangle((int)center.X + hw - num2, (int)center.Y - 50, num2, num2), new Rectangle?(new Rectangle(0, 0, 256, 256)), new Color(1f, 1f, 1f, (0.5f + this.focuspercent / 2f) * 0.5f));
+                    int cheaticonsize = 55;
+                    spriteBatch.Draw(Main.imgcheat, new Rectangle((int)center.X + hw - cheaticonsize, (int)center.Y - 50, cheaticonsize, cheaticonsize), new Rectangle?(new Rectangle(0, 0, 256, 256)), new Color(1f, 1f, 1f, (0.5f + this.focuspercent / 2f) * 0.5f));
                 }
             }
             // This outer border grows with scroll and fades as it grows, which makes a repeating
@@ -270,17 +270,17 @@ namespace kitty
             {
                 // The character picks the row of 64-pixel cells in the medal sheet. Drawn at 0.5
                 // scale, each one is 32 pixels.
-                Rectangle rectangle = new Rectangle(128, this.character * 64, 64, 64);
+                Rectangle medalsource = new Rectangle(128, this.character * 64, 64, 64);
                 Vector2 position = center + new Vector2(-170f, -45f);
                 Main.enemyEffect.Parameters["hixantpercent"].SetValue((1f - this.focuspercent) * -0.4f);
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-                spriteBatch.Draw(happyfunmedal, position + Vector2.One * 4f, new Rectangle?(rectangle), new Color(0, 0, 0, 150), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(happyfunmedal, position + Vector2.One * 4f, new Rectangle?(medalsource), new Color(0, 0, 0, 150), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
                 if (this.hardmode)
                 {
-                    font.DrawStringCenterOneFrame("H", position + new Vector2((float)(rectangle.Width / 4), 25f) + Vector2.One * 4f, new Color(0, 0, 0, 150), 24, 16);
+                    font.DrawStringCenterOneFrame("H", position + new Vector2((float)(medalsource.Width / 4), 25f) + Vector2.One * 4f, new Color(0, 0, 0, 150), 24, 16);
                 }
                 spriteBatch.End();
-                Color color2 = new Color(1f, 1f, 1f, 0.5f);
+                Color medaltint = new Color(1f, 1f, 1f, 0.5f);
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 Main.enemyEffect.Begin();
                 Main.enemyEffect.CurrentTechnique.Passes[0].Begin();
@@ -288,12 +288,12 @@ namespace kitty
                 // its outline before the medal itself goes on top.
                 for (int m = 0; m < 8; m++)
                 {
-                    spriteBatch.Draw(happyfunmedal, position + Main.AngleToVector(MathHelper.ToRadians((float)(m * 45))) * 1.5f, new Rectangle?(rectangle), new Color(0, 0, 0, 0), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(happyfunmedal, position + Main.AngleToVector(MathHelper.ToRadians((float)(m * 45))) * 1.5f, new Rectangle?(medalsource), new Color(0, 0, 0, 0), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
                 }
-                spriteBatch.Draw(happyfunmedal, position, new Rectangle?(rectangle), color2, 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(happyfunmedal, position, new Rectangle?(medalsource), medaltint, 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
                 if (this.hardmode)
                 {
-                    font.DrawStringCenterOneFrame("H", position + new Vector2((float)(rectangle.Width / 4), 25f), color2, 24, 16);
+                    font.DrawStringCenterOneFrame("H", position + new Vector2((float)(medalsource.Width / 4), 25f), medaltint, 24, 16);
                 }
                 Main.enemyEffect.CurrentTechnique.Passes[0].End();
                 Main.enemyEffect.End();
@@ -304,41 +304,41 @@ namespace kitty
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 textEffect.Begin();
                 textEffect.CurrentTechnique.Passes[0].Begin();
-                string text = "";
-                string text2 = "replay failed to load";
+                string errortitle = "";
+                string errordetail = "replay failed to load";
                 // The error checks run in order; an error value not listed keeps the generic
                 // "replay failed to load" text.
                 if (this.error == Input.LoadReplayError.VersionDifference)
                 {
-                    text = "replay from different version:";
-                    text2 = this.levelname;
+                    errortitle = "replay from different version:";
+                    errordetail = this.levelname;
                 }
                 if (this.error == Input.LoadReplayError.FileCorrupted)
                 {
-                    text = "";
-                    text2 = "replay file corrupted";
+                    errortitle = "";
+                    errordetail = "replay file corrupted";
                 }
                 if (this.error == Input.LoadReplayError.CustomLevelNotFound)
                 {
-                    text = "Custom level \"" + this.levelname + "\"";
-                    text2 = "has been deleted or updated";
+                    errortitle = "Custom level \"" + this.levelname + "\"";
+                    errordetail = "has been deleted or updated";
                 }
-                Color color3 = new Color(255, 100, 100);
-                Color color4 = Color.TransparentBlack;
-                int num3 = 22;
+                Color errorcolor = new Color(255, 100, 100);
+                Color errorshadow = Color.TransparentBlack;
+                int errorfontsize = 22;
                 // Shrinks the font size one step at a time until the line fits in 350 pixels. An
                 // empty string exits at once.
-                while (Font.GetStringWidth(text, num3) > 350)
+                while (Font.GetStringWidth(errortitle, errorfontsize) > 350)
                 {
-                    num3--;
+                    errorfontsize--;
                 }
-                font.DrawStringCenterOneFrameShadow(text, center + new Vector2(0f, -24f), new Color(color3, 0.5f + this.focuspercent / 2f), new Color(color4, 0.5f + this.focuspercent / 2f), num3, 22, 3, 3);
-                num3 = 22;
-                while (Font.GetStringWidth(text2, num3) > 350)
+                font.DrawStringCenterOneFrameShadow(errortitle, center + new Vector2(0f, -24f), new Color(errorcolor, 0.5f + this.focuspercent / 2f), new Color(errorshadow, 0.5f + this.focuspercent / 2f), errorfontsize, 22, 3, 3);
+                errorfontsize = 22;
+                while (Font.GetStringWidth(errordetail, errorfontsize) > 350)
                 {
-                    num3--;
+                    errorfontsize--;
                 }
-                font.DrawStringCenterOneFrameShadow(text2, center + new Vector2(0f, -7f), new Color(color3, 0.5f + this.focuspercent / 2f), new Color(color4, 0.5f + this.focuspercent / 2f), num3, 22, 3, 3);
+                font.DrawStringCenterOneFrameShadow(errordetail, center + new Vector2(0f, -7f), new Color(errorcolor, 0.5f + this.focuspercent / 2f), new Color(errorshadow, 0.5f + this.focuspercent / 2f), errorfontsize, 22, 3, 3);
                 textEffect.CurrentTechnique.Passes[0].End();
                 textEffect.End();
                 spriteBatch.End();
@@ -349,7 +349,7 @@ namespace kitty
             textEffect.Begin();
             textEffect.CurrentTechnique.Passes[0].Begin();
             Color white = Color.White;
-            Color color5 = Color.TransparentBlack;
+            Color textshadow = Color.TransparentBlack;
             if (this.isAuto)
             {
                 if (this.filename[0] == '/')
@@ -367,19 +367,19 @@ namespace kitty
                         font.UseAltFont(3);
                     }
                 }
-                int num4 = 28;
-                while (Font.GetStringWidth(this.levelname, num4) > 290)
+                int levelfontsize = 28;
+                while (Font.GetStringWidth(this.levelname, levelfontsize) > 290)
                 {
-                    num4--;
+                    levelfontsize--;
                 }
-                font.DrawStringCenterOneFrameShadow(this.levelname, center + new Vector2(0f, -38f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), num4, 28, 3, 3);
+                font.DrawStringCenterOneFrameShadow(this.levelname, center + new Vector2(0f, -38f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), levelfontsize, 28, 3, 3);
                 // Resets to font 0 so the alternate font does not carry over into the score and
                 // user lines.
                 font.UseAltFont(0);
             }
             else
             {
-                font.DrawStringCenterOneFrameShadow(this.replayname, center + new Vector2(0f, -50f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
+                font.DrawStringCenterOneFrameShadow(this.replayname, center + new Vector2(0f, -50f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
                 if (this.filename[0] == '/')
                 {
                     if (this.levelname.ToLower() == "it will rise")
@@ -394,33 +394,33 @@ namespace kitty
                     }
                 }
                 
-                    int num5 = 28;
-                    while (Font.GetStringWidth(this.levelname, num5) > 290)
+                    int levelfontsize = 28;
+                    while (Font.GetStringWidth(this.levelname, levelfontsize) > 290)
                     {
-                        num5--;
+                        levelfontsize--;
                     }
-                    font.DrawStringCenterOneFrameShadow(this.levelname, center + new Vector2(0f, -26f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), num5, 28, 3, 3);
+                    font.DrawStringCenterOneFrameShadow(this.levelname, center + new Vector2(0f, -26f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), levelfontsize, 28, 3, 3);
                 
                 font.UseAltFont(0);
             }
-            font.DrawStringOneFrameShadow("Score: " + font.Format(this.score.ToString()), center + new Vector2((float)(-hw + 5), -2f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
+            font.DrawStringOneFrameShadow("Score: " + font.Format(this.score.ToString()), center + new Vector2((float)(-hw + 5), -2f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
             if (this.beaten)
             {
-                font.DrawStringOneFrameShadow("Time: " + this.time.NumericTime(), center + new Vector2((float)(-hw + 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
+                font.DrawStringOneFrameShadow("Time: " + this.time.NumericTime(), center + new Vector2((float)(-hw + 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
             }
             else
             {
-                font.DrawStringOneFrameShadow("Time: ---", center + new Vector2((float)(-hw + 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
+                font.DrawStringOneFrameShadow("Time: ---", center + new Vector2((float)(-hw + 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
             }
-            font.DrawStringRightOneFrameShadow(this.date, center + new Vector2((float)(hw - 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
-            int num6 = 28;
+            font.DrawStringRightOneFrameShadow(this.date, center + new Vector2((float)(hw - 5), 22f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), 28, 28, 3, 3);
+            int userfontsize = 28;
             // The user name may take only half the card width, so it does not run into the score
             // on the left.
-            while (Font.GetStringWidth(this.username, num6) > hw)
+            while (Font.GetStringWidth(this.username, userfontsize) > hw)
             {
-                num6--;
+                userfontsize--;
             }
-            font.DrawStringRightOneFrameShadow(this.username, center + new Vector2((float)(hw - 5), -2f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(color5, 0.5f + this.focuspercent / 2f), num6, 28, 3, 3);
+            font.DrawStringRightOneFrameShadow(this.username, center + new Vector2((float)(hw - 5), -2f), new Color(white, 0.5f + this.focuspercent / 2f), new Color(textshadow, 0.5f + this.focuspercent / 2f), userfontsize, 28, 3, 3);
             textEffect.CurrentTechnique.Passes[0].End();
             textEffect.End();
             spriteBatch.End();
