@@ -29,7 +29,7 @@ namespace kitty
             pos *= kitty.Main.camerazoom;
             // The zoomed but un-normalized X is kept here because the texture coordinate below
             // needs world space, not the normalized device X.
-            float num = pos.X;
+            float zoomedx = pos.X;
             pos.X = kitty.Main.Particle3D.NormalizeX(pos.X);
             // The offset is scaled by 15 world units and by zoom before the camera's vertical
             // position is removed, so an offset of 1 at zoom 1 moves the vertex 15 pixels down.
@@ -74,13 +74,13 @@ namespace kitty
             // fixed to the terrain rather than to the screen. Mission mode subtracts the camera
             // before dividing by zoom, and the other modes divide first; with zoom 1 the two
             // agree, for example 300 - 100 = 200.
-            float x = ((float)((double)num - (double)checked((float)kitty.Main.camera)) / kitty.Main.camerazoom);
+            float x = ((float)((double)zoomedx - (double)checked((float)kitty.Main.camera)) / kitty.Main.camerazoom);
             if (kitty.Main.gamemode != kitty.Main.GameMode.Mission)
             {
                 // Outside Mission mode the camera offset is subtracted after unzooming. At zoom 2
-                // with num 400 and camera 50, this gives 400/2 - 50 = 150, while the Mission
+                // with zoomedx 400 and camera 50, this gives 400/2 - 50 = 150, while the Mission
                 // formula gives (400 - 50)/2 = 175.
-                x = ((float)((double)num / (double)kitty.Main.camerazoom - (double)checked((float)kitty.Main.camera)));
+                x = ((float)((double)zoomedx / (double)kitty.Main.camerazoom - (double)checked((float)kitty.Main.camera)));
             }
             if (kitty.Main.bg.fgtype == kitty.Main.ForegroundType.Brick)
             {
@@ -118,7 +118,7 @@ namespace kitty
             this.DrawSpikes(Microsoft.Xna.Framework.Graphics.Color.White, false, inStartScreen);
             // The visible world rectangle starts at x 0, not at the camera, because tile positions
             // below are shifted by the camera before the Intersects test.
-            Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(0, kitty.Main.cameray, (int)((float)kitty.Main.screenwidth / kitty.Main.camerazoom), (int)((float)kitty.Main.screenheight / kitty.Main.camerazoom));
+            Microsoft.Xna.Framework.Rectangle viewrect = new Microsoft.Xna.Framework.Rectangle(0, kitty.Main.cameray, (int)((float)kitty.Main.screenwidth / kitty.Main.camerazoom), (int)((float)kitty.Main.screenheight / kitty.Main.camerazoom));
             if (kitty.Main.bg.backgroundType == kitty.Main.BackgroundType.Shadow)
             {
                 // Shadow backgrounds use additive blending, so the dark translucent acid colour
@@ -131,7 +131,7 @@ namespace kitty
             }
             checked
             {
-                Microsoft.Xna.Framework.Rectangle rectangle2;
+                Microsoft.Xna.Framework.Rectangle tilerect;
                 for (int i = 0; i < System.Linq.Enumerable.Count<kitty.Main.SpecialTile>(kitty.Main.specialobjects); i++)
                 {
                     // On the start screen, a flat, non-conveyor platform (type 4) is drawn as a
@@ -149,23 +149,23 @@ namespace kitty
                                 // colour is (0, 0.5, 0), and the hard-mode colour is (0.5, 0, 0).
                                 for (int k = 12; k >= 0; k -= 4)
                                 {
-                                    Microsoft.Xna.Framework.Graphics.Color color;
+                                    Microsoft.Xna.Framework.Graphics.Color linecolor;
                                     if (kitty.Main.hardmode)
                                     {
-                                        color = new Microsoft.Xna.Framework.Graphics.Color(1f - (float)k / 24f, 1f - (float)k / 12f, 1f - (float)k / 12f, 1f);
+                                        linecolor = new Microsoft.Xna.Framework.Graphics.Color(1f - (float)k / 24f, 1f - (float)k / 12f, 1f - (float)k / 12f, 1f);
                                     }
                                     else
                                     {
-                                        color = new Microsoft.Xna.Framework.Graphics.Color(1f - (float)k / 12f, 1f - (float)k / 24f, 1f - (float)k / 12f, 1f);
+                                        linecolor = new Microsoft.Xna.Framework.Graphics.Color(1f - (float)k / 12f, 1f - (float)k / 24f, 1f - (float)k / 12f, 1f);
                                     }
-                                    Microsoft.Xna.Framework.Vector2 value;
-                                    value = new Microsoft.Xna.Framework.Vector2((float)(kitty.Main.specialobjects[i].pos1.X + checked(kitty.Main.camera + j * kitty.Main.playwidth)), (float)(kitty.Main.specialobjects[i].pos1.Y + k));
-                                    Microsoft.Xna.Framework.Vector2 value2;
-                                    value2 = new Microsoft.Xna.Framework.Vector2((float)(kitty.Main.specialobjects[i].pos2.X + checked(kitty.Main.camera + j * kitty.Main.playwidth)), (float)(kitty.Main.specialobjects[i].pos2.Y + k));
+                                    Microsoft.Xna.Framework.Vector2 linestart;
+                                    linestart = new Microsoft.Xna.Framework.Vector2((float)(kitty.Main.specialobjects[i].pos1.X + checked(kitty.Main.camera + j * kitty.Main.playwidth)), (float)(kitty.Main.specialobjects[i].pos1.Y + k));
+                                    Microsoft.Xna.Framework.Vector2 lineend;
+                                    lineend = new Microsoft.Xna.Framework.Vector2((float)(kitty.Main.specialobjects[i].pos2.X + checked(kitty.Main.camera + j * kitty.Main.playwidth)), (float)(kitty.Main.specialobjects[i].pos2.Y + k));
                                     // The start point slides toward the end point as the fade
                                     // nears 0, so during a fade the line grows out of pos2.
-                                    value = Microsoft.Xna.Framework.Vector2.Lerp(value2, value, System.Math.Abs(kitty.Main.terrainfadepercent));
-                                    kitty.Main.DrawLine(this.spriteBatch, value, value2, color, color);
+                                    linestart = Microsoft.Xna.Framework.Vector2.Lerp(lineend, linestart, System.Math.Abs(kitty.Main.terrainfadepercent));
+                                    kitty.Main.DrawLine(this.spriteBatch, linestart, lineend, linecolor, linecolor);
                                 }
                             }
                         }
@@ -174,40 +174,40 @@ namespace kitty
                     // Hard-mode-only blocks appear only in hard mode.
                     if (inStartScreen && kitty.Main.specialobjects[i].type == 0 && (!kitty.Main.specialobjects[i].hardmodeonly || kitty.Main.hardmode))
                     {
-                        rectangle2 = kitty.Main.specialobjects[i].rect;
-                        rectangle2.Inflate(-4, -4);
-                        rectangle2.Offset(kitty.Main.camera, 0);
-                        this.spriteBatch.Draw(kitty.Main.whitepixel, rectangle2, Microsoft.Xna.Framework.Graphics.Color.Gray);
+                        tilerect = kitty.Main.specialobjects[i].rect;
+                        tilerect.Inflate(-4, -4);
+                        tilerect.Offset(kitty.Main.camera, 0);
+                        this.spriteBatch.Draw(kitty.Main.whitepixel, tilerect, Microsoft.Xna.Framework.Graphics.Color.Gray);
                     }
                 }
                 for (int l = 0; l < System.Linq.Enumerable.Count<kitty.Main.SpecialTile>(kitty.Main.specialobjectsacid); l++)
                 {
                     // Pools are shifted down by lavaheight, so raising or lowering that value
                     // moves every pool together.
-                    rectangle2 = new Microsoft.Xna.Framework.Rectangle(kitty.Main.specialobjectsacid[l].rect.X + kitty.Main.camera, kitty.Main.specialobjectsacid[l].rect.Y + kitty.Main.lavaheight, kitty.Main.specialobjectsacid[l].rect.Width, kitty.Main.specialobjectsacid[l].rect.Height);
+                    tilerect = new Microsoft.Xna.Framework.Rectangle(kitty.Main.specialobjectsacid[l].rect.X + kitty.Main.camera, kitty.Main.specialobjectsacid[l].rect.Y + kitty.Main.lavaheight, kitty.Main.specialobjectsacid[l].rect.Width, kitty.Main.specialobjectsacid[l].rect.Height);
                     // Outside Mission mode, a pool pushed left of 0 by the camera is wrapped by
                     // one screen width (not playwidth) so it stays visible.
-                    if (kitty.Main.gamemode != kitty.Main.GameMode.Mission && rectangle2.X < 0)
+                    if (kitty.Main.gamemode != kitty.Main.GameMode.Mission && tilerect.X < 0)
                     {
-                        rectangle2.X += kitty.Main.screenwidth;
+                        tilerect.X += kitty.Main.screenwidth;
                     }
                     // The top trim is always 0 here, so the two lines below leave the rectangle
                     // unchanged.
-                    int num = 0;
-                    rectangle2.Y += num;
-                    rectangle2.Height -= num;
-                    if (rectangle.Intersects(rectangle2))
+                    int toptrim = 0;
+                    tilerect.Y += toptrim;
+                    tilerect.Height -= toptrim;
+                    if (viewrect.Intersects(tilerect))
                     {
-                        Microsoft.Xna.Framework.Graphics.Color color2;
+                        Microsoft.Xna.Framework.Graphics.Color poolcolor;
                         if (kitty.Main.bg.backgroundType == kitty.Main.BackgroundType.Shadow)
                         {
-                            color2 = new Microsoft.Xna.Framework.Graphics.Color(0f, 0f, 0f, 0.5f);
+                            poolcolor = new Microsoft.Xna.Framework.Graphics.Color(0f, 0f, 0f, 0.5f);
                         }
                         else
                         {
                             if (inStartScreen)
                             {
-                                color2 = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 0f, 0.7f);
+                                poolcolor = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 0f, 0.7f);
                             }
                             else
                             {
@@ -218,7 +218,7 @@ namespace kitty
                                         // Colour 1 cycles between two blue-green tones. The phase
                                         // comes from the pool's X plus a 400-frame counter, and
                                         // one full sine period takes 400 frames.
-                                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(50, 150, 255), new Microsoft.Xna.Framework.Graphics.Color(50, 200, 150), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 2.0) * 0.5 + 0.5));
+                                        poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(50, 150, 255), new Microsoft.Xna.Framework.Graphics.Color(50, 200, 150), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 2.0) * 0.5 + 0.5));
                                     }
                                     else
                                     {
@@ -227,7 +227,7 @@ namespace kitty
                                             // Colour 2 cycles hue, and X counts double, so
                                             // neighbouring pools are further apart in hue than in
                                             // the default acid below.
-                                            color2 = HSV((float)(kitty.Main.specialobjectsacid[l].rect.X * 2 + checked((int)(kitty.Main.totalframes % 400uL))) / 400f, 0.5f, 1f, 0.7f);
+                                            poolcolor = HSV((float)(kitty.Main.specialobjectsacid[l].rect.X * 2 + checked((int)(kitty.Main.totalframes % 400uL))) / 400f, 0.5f, 1f, 0.7f);
                                         }
                                         else
                                         {
@@ -236,13 +236,13 @@ namespace kitty
                                                 // Colours 3 and 4 use a factor of 40 instead of 2,
                                                 // which gives 20 sine periods per 400 frames, so
                                                 // they flicker quickly.
-                                                color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(163, 53, 201), new Microsoft.Xna.Framework.Graphics.Color(100, 100, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 40.0) * 0.5 + 0.5));
+                                                poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(163, 53, 201), new Microsoft.Xna.Framework.Graphics.Color(100, 100, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 40.0) * 0.5 + 0.5));
                                             }
                                             else
                                             {
                                                 if (kitty.Main.specialobjectsacid[l].lavacolor == 4)
                                                 {
-                                                    color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(128, 255, 128), new Microsoft.Xna.Framework.Graphics.Color(200, 255, 128), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 40.0) * 0.5 + 0.5));
+                                                    poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(128, 255, 128), new Microsoft.Xna.Framework.Graphics.Color(200, 255, 128), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL)))) / 400.0 * 3.1415926535897931 * 40.0) * 0.5 + 0.5));
                                                 }
                                                 else
                                                 {
@@ -252,23 +252,23 @@ namespace kitty
                                                         // white toward a tint, with 25 periods per 300-frame
                                                         // cycle. Every unlisted value falls back to the blue
                                                         // tint.
-                                                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(150, 200, 250), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
+                                                        poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(150, 200, 250), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
                                                     }
                                                     else
                                                     {
                                                         if (kitty.Main.specialobjectsacid[l].lavacolor == 6)
                                                         {
-                                                            color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(255, 255, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
+                                                            poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(255, 255, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
                                                         }
                                                         else
                                                         {
                                                             if (kitty.Main.specialobjectsacid[l].lavacolor == 7)
                                                             {
-                                                                color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(255, 100, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
+                                                                poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(255, 100, 100), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
                                                             }
                                                             else
                                                             {
-                                                                color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(100, 100, 255), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
+                                                                poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255), new Microsoft.Xna.Framework.Graphics.Color(100, 100, 255), (float)(System.Math.Sin((double)((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 300uL)))) / 300.0 * 3.1415926535897931 * 50.0) * 0.5 + 0.5));
                                                             }
                                                         }
                                                     }
@@ -284,25 +284,25 @@ namespace kitty
                                     // other value gives a cycling hue.
                                     if (kitty.Main.bg.acidcolor == 3)
                                     {
-                                        color2 = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 1f, 0.7f);
+                                        poolcolor = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 1f, 0.7f);
                                     }
                                     else
                                     {
-                                        color2 = HSV((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL))) / 400f, 0.5f, 1f, 0.7f);
+                                        poolcolor = HSV((float)(kitty.Main.specialobjectsacid[l].rect.X + checked((int)(kitty.Main.totalframes % 400uL))) / 400f, 0.5f, 1f, 0.7f);
                                         // For acid colours 0, 1 and 2, one channel is forced to
                                         // full so the cycling hue keeps a red, green or blue cast.
                                         // Other values keep the raw hue.
                                         if (kitty.Main.bg.acidcolor == 0)
                                         {
-                                            color2.R = 255;
+                                            poolcolor.R = 255;
                                         }
                                         if (kitty.Main.bg.acidcolor == 1)
                                         {
-                                            color2.G = 255;
+                                            poolcolor.G = 255;
                                         }
                                         if (kitty.Main.bg.acidcolor == 2)
                                         {
-                                            color2.B = 255;
+                                            poolcolor.B = 255;
                                         }
                                     }
                                 }
@@ -310,20 +310,20 @@ namespace kitty
                         }
                         // A positive hixantpercent fades pools to transparent. Lerp clamps, so a
                         // negative value has no effect here.
-                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent);
+                        poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(poolcolor, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent);
                         // animation1 tints the pool blue and animation2 tints it red. The red tint
                         // is applied last, so it wins when both are set.
                         if (kitty.Main.specialobjectsacid[l].animation1 > 0f)
                         {
-                            color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.Blue, kitty.Main.specialobjectsacid[l].animation1);
+                            poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(poolcolor, Microsoft.Xna.Framework.Graphics.Color.Blue, kitty.Main.specialobjectsacid[l].animation1);
                         }
                         if (kitty.Main.specialobjectsacid[l].animation2 > 0f)
                         {
-                            color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.Red, kitty.Main.specialobjectsacid[l].animation2);
+                            poolcolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(poolcolor, Microsoft.Xna.Framework.Graphics.Color.Red, kitty.Main.specialobjectsacid[l].animation2);
                         }
                         // The origin is given in source-texture units of the 1×1 white pixel, so
                         // (0.5, 0) moves the scaled rectangle left by half its width.
-                        this.spriteBatch.Draw(kitty.Main.whitepixel, rectangle2, default(System.Nullable<Microsoft.Xna.Framework.Rectangle>), color2, 0f, new Microsoft.Xna.Framework.Vector2(0.5f, 0f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(kitty.Main.whitepixel, tilerect, default(System.Nullable<Microsoft.Xna.Framework.Rectangle>), poolcolor, 0f, new Microsoft.Xna.Framework.Vector2(0.5f, 0f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
                     }
                 }
                 this.spriteBatch.End();
@@ -355,16 +355,16 @@ namespace kitty
                 {
                     BeginHixantEffect(false);
                 }
-                Microsoft.Xna.Framework.Graphics.Color color = Microsoft.Xna.Framework.Graphics.Color.White;
-                Microsoft.Xna.Framework.Graphics.Color color2 = new Microsoft.Xna.Framework.Graphics.Color(1f, 0.6f, 0.2f);
-                Microsoft.Xna.Framework.Graphics.Color color3 = new Microsoft.Xna.Framework.Graphics.Color(255, 128, 64);
-                Microsoft.Xna.Framework.Graphics.Color color4 = new Microsoft.Xna.Framework.Graphics.Color(200, 64, 64);
+                Microsoft.Xna.Framework.Graphics.Color basecolor = Microsoft.Xna.Framework.Graphics.Color.White;
+                Microsoft.Xna.Framework.Graphics.Color backcolor101 = new Microsoft.Xna.Framework.Graphics.Color(1f, 0.6f, 0.2f);
+                Microsoft.Xna.Framework.Graphics.Color frontcolor104 = new Microsoft.Xna.Framework.Graphics.Color(255, 128, 64);
+                Microsoft.Xna.Framework.Graphics.Color backcolor104 = new Microsoft.Xna.Framework.Graphics.Color(200, 64, 64);
                 if (kitty.Main.bg.backgroundType == kitty.Main.BackgroundType.Shadow)
                 {
-                    color = Microsoft.Xna.Framework.Graphics.Color.Black;
-                    color2 = Microsoft.Xna.Framework.Graphics.Color.Black;
-                    color3 = Microsoft.Xna.Framework.Graphics.Color.Black;
-                    color4 = Microsoft.Xna.Framework.Graphics.Color.Black;
+                    basecolor = Microsoft.Xna.Framework.Graphics.Color.Black;
+                    backcolor101 = Microsoft.Xna.Framework.Graphics.Color.Black;
+                    frontcolor104 = Microsoft.Xna.Framework.Graphics.Color.Black;
+                    backcolor104 = Microsoft.Xna.Framework.Graphics.Color.Black;
                 }
                 checked
                 {
@@ -373,26 +373,26 @@ namespace kitty
                     // each step to [0, 1].
                     if (kitty.Main.hixantpercent > 0f)
                     {
-                        color = Microsoft.Xna.Framework.Graphics.Color.Lerp(color, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
-                        color = Microsoft.Xna.Framework.Graphics.Color.Lerp(color, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
-                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
-                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
-                        color3 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color3, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
-                        color3 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color3, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
-                        color4 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color4, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
-                        color4 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color4, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
+                        basecolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(basecolor, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
+                        basecolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(basecolor, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
+                        backcolor101 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor101, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
+                        backcolor101 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor101, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
+                        frontcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(frontcolor104, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
+                        frontcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(frontcolor104, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
+                        backcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor104, Microsoft.Xna.Framework.Graphics.Color.Black, kitty.Main.hixantpercent * 2f);
+                        backcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor104, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, kitty.Main.hixantpercent * 2f - 1f);
                     }
                     // A negative hixant fades straight to transparent and reaches it at -0.5.
                     if (kitty.Main.hixantpercent < 0f)
                     {
                         float amount = -kitty.Main.hixantpercent;
-                        color = Microsoft.Xna.Framework.Graphics.Color.Lerp(color, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
-                        color2 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color2, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
-                        color3 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color3, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
-                        color4 = Microsoft.Xna.Framework.Graphics.Color.Lerp(color4, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
+                        basecolor = Microsoft.Xna.Framework.Graphics.Color.Lerp(basecolor, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
+                        backcolor101 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor101, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
+                        frontcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(frontcolor104, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
+                        backcolor104 = Microsoft.Xna.Framework.Graphics.Color.Lerp(backcolor104, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, amount * 2f);
                     }
-                    int num = 1;
-                    for (int i = 0; i < System.Linq.Enumerable.Count<kitty.Main.SpecialTile>(kitty.Main.specialobjectsdecorations); i += num)
+                    int stride = 1;
+                    for (int i = 0; i < System.Linq.Enumerable.Count<kitty.Main.SpecialTile>(kitty.Main.specialobjectsdecorations); i += stride)
                     {
                         // Decorations whose animation3 is negative are hidden. animation3 also
                         // drives growth below, and at 1 the plant is fully grown.
@@ -406,7 +406,7 @@ namespace kitty
                             }
                             Microsoft.Xna.Framework.Vector2 origin;
                             float rotation;
-                            Microsoft.Xna.Framework.Rectangle value;
+                            Microsoft.Xna.Framework.Rectangle sourcerect;
                             Microsoft.Xna.Framework.Graphics.SpriteEffects effects = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
                             Microsoft.Xna.Framework.Vector2 scale = Microsoft.Xna.Framework.Vector2.One;
                             if (kitty.Main.specialobjectsdecorations[i].type == 102)
@@ -419,7 +419,7 @@ namespace kitty
                                 rotation = kitty.Main.specialobjectsdecorations[i].animation1;
                                 // Each platformtype picks the next 12-pixel-wide frame in the
                                 // sprite sheet.
-                                value = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype * 12, 369, 10, 23);
+                                sourcerect = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype * 12, 369, 10, 23);
                                 // The parity of X flips every other decoration, so a row of them
                                 // does not look identical. Growth also leans the plant left on
                                 // even X and right on odd X.
@@ -441,7 +441,7 @@ namespace kitty
                                     // Sprites of types 101, 103 and 104 are drawn on their side,
                                     // so a quarter turn makes them stand upright.
                                     rotation = kitty.Main.specialobjectsdecorations[i].animation1 - 1.5707964f;
-                                    value = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype * 24, 393, 22, 23);
+                                    sourcerect = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype * 24, 393, 22, 23);
                                     if (kitty.Main.specialobjectsdecorations[i].pos1.X % 2 == 0)
                                     {
                                         effects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
@@ -461,7 +461,7 @@ namespace kitty
                                         // platformtype % 3 keeps the frame inside three columns.
                                         // Values of 3 and above reuse the first frames and skip
                                         // the back layer drawn below.
-                                        value = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype % 3 * 24, 393, 11, 23);
+                                        sourcerect = new Microsoft.Xna.Framework.Rectangle(138 + kitty.Main.specialobjectsdecorations[i].platformtype % 3 * 24, 393, 11, 23);
                                         if (kitty.Main.specialobjectsdecorations[i].pos1.X % 2 == 0)
                                         {
                                             effects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
@@ -487,7 +487,7 @@ namespace kitty
                                                 {
                                                     position += AngleToVector(kitty.Main.specialobjectsdecorations[i].animation1) * -6f;
                                                 }
-                                                value = new Microsoft.Xna.Framework.Rectangle(210 + (kitty.Main.specialobjectsdecorations[i].platformtype - 6) * 24, 417, 22, 23);
+                                                sourcerect = new Microsoft.Xna.Framework.Rectangle(210 + (kitty.Main.specialobjectsdecorations[i].platformtype - 6) * 24, 417, 22, 23);
                                                 if (kitty.Main.specialobjectsdecorations[i].platformtype == 6)
                                                 {
                                                     origin.Y = 16f;
@@ -505,7 +505,7 @@ namespace kitty
                                                 // Types 0 to 5 form a 3×2 grid of half-height
                                                 // (11-pixel) frames, so the pivot is halved to
                                                 // match.
-                                                value = new Microsoft.Xna.Framework.Rectangle(138 + platformtype % 3 * 24, 417 + platformtype / 3 * 12, 22, 11);
+                                                sourcerect = new Microsoft.Xna.Framework.Rectangle(138 + platformtype % 3 * 24, 417 + platformtype / 3 * 12, 22, 11);
                                                 origin.Y /= 2f;
                                                 origin.Y -= 1f;
                                             }
@@ -518,7 +518,7 @@ namespace kitty
                                         {
                                             origin = Microsoft.Xna.Framework.Vector2.Zero;
                                             rotation = 0f;
-                                            value = Microsoft.Xna.Framework.Rectangle.Empty;
+                                            sourcerect = Microsoft.Xna.Framework.Rectangle.Empty;
                                         }
                                     }
                                 }
@@ -546,22 +546,22 @@ namespace kitty
                             // pass, because this branch already excludes broken decorations.
                             if (kitty.Main.specialobjectsdecorations[i].type == 101 && !kitty.Main.specialobjectsdecorations[i].broken)
                             {
-                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(value), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(color2, kitty.Main.specialobjectsdecorations[i].animation3) : color2, rotation + 3.14159274f, origin, scale * new Microsoft.Xna.Framework.Vector2(1f, 0.8f), effects, 0f);
+                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(sourcerect), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(backcolor101, kitty.Main.specialobjectsdecorations[i].animation3) : backcolor101, rotation + 3.14159274f, origin, scale * new Microsoft.Xna.Framework.Vector2(1f, 0.8f), effects, 0f);
                             }
                             if (kitty.Main.specialobjectsdecorations[i].type == 104 && !kitty.Main.specialobjectsdecorations[i].broken && kitty.Main.specialobjectsdecorations[i].platformtype < 3)
                             {
-                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(value), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(color2, kitty.Main.specialobjectsdecorations[i].animation3) : color4, rotation + 3.14159274f, origin, scale * new Microsoft.Xna.Framework.Vector2(1f, 0.8f), effects, 0f);
+                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(sourcerect), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(backcolor101, kitty.Main.specialobjectsdecorations[i].animation3) : backcolor104, rotation + 3.14159274f, origin, scale * new Microsoft.Xna.Framework.Vector2(1f, 0.8f), effects, 0f);
                             }
-                            // Type 104 takes colour3 for its front layer, and every other type
+                            // Type 104 takes frontcolor104 for its front layer, and every other type
                             // takes the base colour. A broken decoration's alpha follows
                             // animation3.
                             if (kitty.Main.specialobjectsdecorations[i].type == 104)
                             {
-                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(value), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(color3, kitty.Main.specialobjectsdecorations[i].animation3) : color3, rotation, origin, scale, effects, 0f);
+                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(sourcerect), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(frontcolor104, kitty.Main.specialobjectsdecorations[i].animation3) : frontcolor104, rotation, origin, scale, effects, 0f);
                             }
                             else
                             {
-                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(value), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(color, kitty.Main.specialobjectsdecorations[i].animation3) : color, rotation, origin, scale, effects, 0f);
+                                this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(sourcerect), kitty.Main.specialobjectsdecorations[i].broken ? new Microsoft.Xna.Framework.Graphics.Color(basecolor, kitty.Main.specialobjectsdecorations[i].animation3) : basecolor, rotation, origin, scale, effects, 0f);
                             }
                         }
                     }
@@ -588,50 +588,50 @@ namespace kitty
             {
                 return;
             }
-            bool flag = false;
+            bool batchbegun = false;
             // These are the endpoints already drawn this frame. Platforms that share an anchor
             // would otherwise add their additive sprites twice and look brighter.
-            List<Microsoft.Xna.Framework.Point> list = new List<Microsoft.Xna.Framework.Point>();
+            List<Microsoft.Xna.Framework.Point> drawnends = new List<Microsoft.Xna.Framework.Point>();
             checked
             {
                 for (int i = 0; i < System.Linq.Enumerable.Count<kitty.Main.SpecialTile>(kitty.Main.specialobjects); i++)
                 {
                     if (kitty.Main.specialobjects[i].type == 4 && (kitty.Main.specialobjects[i].conveyordirection != 0 || kitty.Main.specialobjects[i].platformtype != 0) && kitty.Main.specialobjects[i].draw && kitty.Main.specialobjects[i].link == null)
                     {
-                        if (!flag)
+                        if (!batchbegun)
                         {
                             this.spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.Additive, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, this.cameramatrix);
-                            flag = true;
+                            batchbegun = true;
                         }
-                        bool flag2 = false;
-                        for (int j = 0; j < System.Linq.Enumerable.Count<Microsoft.Xna.Framework.Point>(list); j++)
+                        bool alreadydrawn = false;
+                        for (int j = 0; j < System.Linq.Enumerable.Count<Microsoft.Xna.Framework.Point>(drawnends); j++)
                         {
-                            if (list[j] == kitty.Main.specialobjects[i].GetPlatformPos1())
+                            if (drawnends[j] == kitty.Main.specialobjects[i].GetPlatformPos1())
                             {
-                                flag2 = true;
+                                alreadydrawn = true;
                             }
                         }
-                        if (!flag2)
+                        if (!alreadydrawn)
                         {
-                            list.Add(kitty.Main.specialobjects[i].GetPlatformPos1());
+                            drawnends.Add(kitty.Main.specialobjects[i].GetPlatformPos1());
                             kitty.Main.specialobjects[i].DrawGirder(this.spriteBatch, kitty.Main.specialobjects[i].GetPlatformPos1(), this.specialtiles, kitty.Main.specialobjects[i].girderlength1);
                         }
-                        flag2 = false;
-                        for (int k = 0; k < System.Linq.Enumerable.Count<Microsoft.Xna.Framework.Point>(list); k++)
+                        alreadydrawn = false;
+                        for (int k = 0; k < System.Linq.Enumerable.Count<Microsoft.Xna.Framework.Point>(drawnends); k++)
                         {
-                            if (list[k] == kitty.Main.specialobjects[i].GetPlatformPos2())
+                            if (drawnends[k] == kitty.Main.specialobjects[i].GetPlatformPos2())
                             {
-                                flag2 = true;
+                                alreadydrawn = true;
                             }
                         }
-                        if (!flag2)
+                        if (!alreadydrawn)
                         {
-                            list.Add(kitty.Main.specialobjects[i].GetPlatformPos2());
+                            drawnends.Add(kitty.Main.specialobjects[i].GetPlatformPos2());
                             kitty.Main.specialobjects[i].DrawGirder(this.spriteBatch, kitty.Main.specialobjects[i].GetPlatformPos2(), this.specialtiles, kitty.Main.specialobjects[i].girderlength2);
                         }
                     }
                 }
-                if (flag)
+                if (batchbegun)
                 {
                     this.spriteBatch.End();
                 }
@@ -681,18 +681,18 @@ namespace kitty
                         // animation3 is truncated to pick the frame, and each step moves 22 pixels
                         // left from X 235. The start screen and Shadow always use the frame at X
                         // 147.
-                        int num = (int)kitty.Main.specialobjects[i].animation3;
-                        Microsoft.Xna.Framework.Rectangle value;
-                        value = new Microsoft.Xna.Framework.Rectangle(235 - 22 * num, 196, 21, 60);
+                        int spikeframe = (int)kitty.Main.specialobjects[i].animation3;
+                        Microsoft.Xna.Framework.Rectangle sourcerect;
+                        sourcerect = new Microsoft.Xna.Framework.Rectangle(235 - 22 * spikeframe, 196, 21, 60);
                         if (inStartScreen)
                         {
-                            value.X = 147;
+                            sourcerect.X = 147;
                         }
                         if (kitty.Main.bg.backgroundType == kitty.Main.BackgroundType.Shadow)
                         {
-                            value.X = 147;
+                            sourcerect.X = 147;
                         }
-                        this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(value), color, rotation, origin, 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(this.specialtiles, position, new System.Nullable<Microsoft.Xna.Framework.Rectangle>(sourcerect), color, rotation, origin, 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
                     }
                 }
                 this.spriteBatch.End();
@@ -706,17 +706,17 @@ namespace kitty
         public static void DrawLine(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Vector2 pos1, Microsoft.Xna.Framework.Vector2 pos2, Microsoft.Xna.Framework.Graphics.Color c1, Microsoft.Xna.Framework.Graphics.Color c2)
         {
             float rotation = kitty.Main.AngleTo(pos1, pos2);
-            float num = (float)System.Math.Sqrt((double)kitty.Main.DistanceSq(pos1, pos2));
-            float num2 = 3f;
-            float y = 1f;
+            float linelength = (float)System.Math.Sqrt((double)kitty.Main.DistanceSq(pos1, pos2));
+            float outerthickness = 3f;
+            float corethickness = 1f;
             if (!kitty.Main.editmode)
             {
-                num2 = 7f;
-                y = 3f;
+                outerthickness = 7f;
+                corethickness = 3f;
             }
             // The origin Y of 0.5 centres the stroke on the line between the two points.
-            spriteBatch.Draw(kitty.Main.whitepixel, pos1, null, c1, rotation, new Microsoft.Xna.Framework.Vector2(0f, 0.5f), new Microsoft.Xna.Framework.Vector2(num, num2), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
-            spriteBatch.Draw(kitty.Main.whitepixel, pos1, null, c2, rotation, new Microsoft.Xna.Framework.Vector2(0f, 0.5f), new Microsoft.Xna.Framework.Vector2(num, y), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+            spriteBatch.Draw(kitty.Main.whitepixel, pos1, null, c1, rotation, new Microsoft.Xna.Framework.Vector2(0f, 0.5f), new Microsoft.Xna.Framework.Vector2(linelength, outerthickness), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+            spriteBatch.Draw(kitty.Main.whitepixel, pos1, null, c2, rotation, new Microsoft.Xna.Framework.Vector2(0f, 0.5f), new Microsoft.Xna.Framework.Vector2(linelength, corethickness), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
         }
         /// <summary>
         /// Returns how many foreground colour choices the current foreground type offers. Any type
