@@ -205,18 +205,18 @@ namespace kitty
                                 // (0.8 * 120). Each later index waits longer, 0.6 frames per
                                 // index. For example, index 10 starts pulling after 102 frames,
                                 // and at frame 120 its pull is (1 - 0.8 - 0.05) * 1.4 = 0.21.
-                                float num = (((float)p.currentframe / 120f) - 0.8f) - (((float)a / 200));
+                                float homingpull = (((float)p.currentframe / 120f) - 0.8f) - (((float)a / 200));
 
-                                if (num < 0)
+                                if (homingpull < 0)
                                 {
-                                    num = 0;
+                                    homingpull = 0;
                                 }
                                 else
                                 {
-                                    num = num * 1.4f;
+                                    homingpull = homingpull * 1.4f;
                                 }
 
-                                p.speed += AngleToVector(AngleTo(p.position, player.positioncenter())) * num;
+                                p.speed += AngleToVector(AngleTo(p.position, player.positioncenter())) * homingpull;
 
                                 // A particle is caught when its distance to the player is under
                                 // about 1.73 times its current speed. This stops fast particles
@@ -242,22 +242,22 @@ namespace kitty
                                     p.delete = true;
                                     particlecollided = true;
 
-                                    // num2 counts the particles already consumed, so the pulse
+                                    // consumedcount counts the particles already consumed, so the pulse
                                     // pitch rises toward 1 as the set is used up. The remaining
                                     // particles are pushed away from the catch point.
-                                    int num2 = 0;
+                                    int consumedcount = 0;
                                     for (int i = 0; i < darkparticles.Count(); i++)
                                     {
                                         if (darkparticles[i].delete)
                                         {
-                                            num2++;
+                                            consumedcount++;
                                         }
                                         else
                                         {
                                             darkparticles[i].speed += AngleToVector(AngleTo(p.position, darkparticles[i].position)) * 2;
                                         }
                                     }
-                                    Sound.Play("pulse", 0.5f, ((float)num2 / (float)darkparticles.Count()));
+                                    Sound.Play("pulse", 0.5f, ((float)consumedcount / (float)darkparticles.Count()));
                                 }
                             }
                         }
@@ -288,17 +288,17 @@ namespace kitty
                                 p.speed *= 0.95f;
                                 // This uses the same staggered homing ramp as the dark particles
                                 // (see above).
-                                float num = (((float)p.currentframe / 120f) - 0.8f) - (((float)a / 200f));
+                                float homingpull = (((float)p.currentframe / 120f) - 0.8f) - (((float)a / 200f));
 
-                                if (num < 0)
+                                if (homingpull < 0)
                                 {
-                                    num = 0;
+                                    homingpull = 0;
                                 }
                                 else
                                 {
-                                    num = num * 1.4f;
+                                    homingpull = homingpull * 1.4f;
                                 }
-                                p.speed += AngleToVector(AngleTo(p.position, player.positioncenter())) * num;
+                                p.speed += AngleToVector(AngleTo(p.position, player.positioncenter())) * homingpull;
 
 
                                 if (DistanceSq(p.position, player.positioncenter()) < DistanceSq(Vector2.Zero, p.speed) * 3 && despawnanimtime > brickheight)
@@ -322,12 +322,12 @@ namespace kitty
                                     p.delete = true;
                                     particlecollided = true;
 
-                                    int num2 = 0;
+                                    int consumedcount = 0;
                                     for (int i = 0; i < lightparticles.Count(); i++)
                                     {
                                         if (lightparticles[i].delete)
                                         {
-                                            num2++;
+                                            consumedcount++;
                                         }
                                         else
                                         {
@@ -336,7 +336,7 @@ namespace kitty
                                     }
                                     // The light pulse pitch is shifted up by 0.5 compared with the
                                     // dark pulse.
-                                    Sound.Play("pulse", 0.5f, ((float)num2 / (float)lightparticles.Count()) + 0.5f);
+                                    Sound.Play("pulse", 0.5f, ((float)consumedcount / (float)lightparticles.Count()) + 0.5f);
                                     
                                 }
                             }
@@ -347,9 +347,9 @@ namespace kitty
                     // state every frame until the active set is fully consumed.
                     if (particlecollided)
                     {
-                        int num2 = 0;
+                        int consumedcount = 0;
                         int max;
-                        // max and num2 only count the set that actually homes: light when aek is
+                        // max and consumedcount only count the set that actually homes: light when aek is
                         // true, dark otherwise. Checking the other set would never finish.
                         if (aek)
                         {
@@ -358,7 +358,7 @@ namespace kitty
                             {
                                 if (lightparticles[i].delete)
                                 {
-                                    num2++;
+                                    consumedcount++;
                                 }
                             }
                         }
@@ -369,7 +369,7 @@ namespace kitty
                             {
                                 if (darkparticles[i].delete)
                                 {
-                                    num2++;
+                                    consumedcount++;
                                 }
                             }
                         }
@@ -388,7 +388,7 @@ namespace kitty
                             player.SetPlayerColor(26 + spell, 0);
                             // The player's colours fade from yellow toward the target colours as
                             // more light particles are consumed.
-                            var al = (float)num2 / (float)lightparticles.Count();
+                            var al = (float)consumedcount / (float)lightparticles.Count();
                             player.color1 = Color.Lerp(Color.Yellow, player.color1target, al);
                             player.color2 = Color.Lerp(Color.Yellow, player.color2target, al);
                             player.color3 = Color.Lerp(Color.Yellow, player.color3target, al);    
@@ -432,7 +432,7 @@ namespace kitty
 
                         // Handover only happens once every particle of the active set is consumed.
                         // spawning = false ends the despawn, so this block runs only once.
-                        if (num2 == max)
+                        if (consumedcount == max)
                         {
                             if (aek)
                             {
