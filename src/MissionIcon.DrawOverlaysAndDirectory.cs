@@ -36,12 +36,12 @@ namespace kitty
                 int h = GetHeight2();
                 // Grey border shade falls from 200 to 0 as focus rises; at focuspercent 0.5 it is
                 // 100.
-                byte color = (byte)(200 - 200f * focuspercent);
+                byte shade = (byte)(200 - 200f * focuspercent);
                 if (empty)
                 {
-                    // Empty slots lose up to half of that shade as they open, so at color 200 and
+                    // Empty slots lose up to half of that shade as they open, so at shade 200 and
                     // openpercent 1 the shade becomes 100.
-                    color = (byte)(color - (color / 2) * openpercent);
+                    shade = (byte)(shade - (shade / 2) * openpercent);
                 }
 
                 if (isworldmarker || isdirectory)
@@ -52,7 +52,7 @@ namespace kitty
                     alpha = (byte)(alpha * MathHelper.Clamp((1 - openpercent) * 4, 0, 1));
                 }
 
-                Color bordercolor = new Color(color,color,color, alpha);
+                Color bordercolor = new Color(shade,shade,shade, alpha);
 
                 // Only inside the pack builder, when the menu is still, does a file whose trimmed
                 // name is in the pack glow green. The name is trimmed of its last four characters
@@ -78,23 +78,23 @@ namespace kitty
                         float mod2 = TriangleWaveSin(mod * 3.14159f);
                         mod2 = Math.Max(0, 1 - mod2 * 1.3f);
 
-                        Color color3;
+                        Color glowcolor;
                         if (createcroppedlevel)
                         {
                             // The glow colour marks the kind of tile: green-led for levels picked
                             // for the pack, blue-led for hidden levels, red or orange for other
                             // extra missions.
-                            color3 = new Color(mod * 1.5f - 0.5f, 1, mod2, mod * mod);
+                            glowcolor = new Color(mod * 1.5f - 0.5f, 1, mod2, mod * mod);
                         }
                         else if (IsLevelHidden(missionnum - 1, true))
                         {
-                            color3 = new Color(mod2, mod * 1.5f - 0.5f, 1, mod * mod);
+                            glowcolor = new Color(mod2, mod * 1.5f - 0.5f, 1, mod * mod);
                         }
                         else
                         {
-                            color3 = new Color(1, mod * 1.5f - 0.5f, mod2, mod * mod);
+                            glowcolor = new Color(1, mod * 1.5f - 0.5f, mod2, mod * mod);
                         }
-                        DrawBorder(spriteBatch, whitepixel, color3, 1, (int)position.X, (int)position.Y, (int)w + thickness, (int)h + thickness);
+                        DrawBorder(spriteBatch, whitepixel, glowcolor, 1, (int)position.X, (int)position.Y, (int)w + thickness, (int)h + thickness);
                     }
                 }
 
@@ -145,8 +145,8 @@ namespace kitty
 
                 // From here bordercolor brightens with focus (190 to 255) and is used for caption
                 // text, not the frame.
-                color = (byte)(190 + 65f * focuspercent);
-                bordercolor = new Color(color, color, color, alpha);
+                shade = (byte)(190 + 65f * focuspercent);
+                bordercolor = new Color(shade, shade, shade, alpha);
 
                 if (locked == false)
                 {
@@ -392,8 +392,8 @@ namespace kitty
                                         bool onlyhardmode = data.WasBeatenButNowUpdatedHardModeOnly();
                                         font.UseAltFont(1);
 
-                                        string text1 = "updated!";
-                                        string text2 = "hard mode";
+                                        string updatedtext = "updated!";
+                                        string hardmodetext = "hard mode";
 
                                         Vector2 From = position + new Vector2(-width, height) / 2;
                                         Vector2 To = position - new Vector2(-width, height) / 2;
@@ -415,8 +415,8 @@ namespace kitty
                                         // Each line is pulled back by half its width along its own
                                         // angle so the slanted text stays centred. The hard-mode
                                         // variant spreads the two lines apart vertically.
-                                        posoffset1 -= AngleToVector(angle1) * Font.GetStringWidth(text1, txt1size) / 2 * openpercent;
-                                        posoffset2 -= AngleToVector(angle2) * Font.GetStringWidth(text2, txt2size) / 2 * openpercent;
+                                        posoffset1 -= AngleToVector(angle1) * Font.GetStringWidth(updatedtext, txt1size) / 2 * openpercent;
+                                        posoffset2 -= AngleToVector(angle2) * Font.GetStringWidth(hardmodetext, txt2size) / 2 * openpercent;
 
                                         // i = 1 draws the black shadow 2 pixels down-right first,
                                         // then i = 0 draws white over it.
@@ -424,12 +424,12 @@ namespace kitty
                                         {
                                             if (onlyhardmode)
                                             {
-                                                font.DrawStringOneFrame(text2
+                                                font.DrawStringOneFrame(hardmodetext
                                                     , position + posoffset2 + (Vector2.One * 2 * i), i == 0 ? Color.White : Color.Black
                                                 , (int)((txt2size) * textsize), (int)(txt2size * openpercent * textsize), angle2);
                                             }
 
-                                            font.DrawStringOneFrame(text1
+                                            font.DrawStringOneFrame(updatedtext
                                                 , position + posoffset1 + (Vector2.One * 2 * i), i == 0 ? Color.White : Color.Black
                                                 , (int)((txt1size) * textsize), (int)(txt1size * openpercent * textsize), angle1);
                                         }
