@@ -95,22 +95,22 @@ namespace kitty
                     // and move inward, forming the guard shield.
                     if (frame % 5 == 0)
                     {
-                        var num = 0f;
-                        var num2 = 0.07f;
-                        var num3 = 50f;
-                        var num4 = 0.4f;
+                        var ringangle = 0f;
+                        var thinscale = 0.07f;
+                        var ringradius = 50f;
+                        var endscale = 0.4f;
                         var color = new Color((byte)rand.Next(100, 200), (byte)rand.Next(150, 255), 255);
                         for (int i = 0; i < 6; i++)
                         {
                             // Chord between neighbouring ring points: 2 * 50 * sin(30 degrees) =
                             // 50. Scaled by 0.68 and divided by 32 this gives about 1.06, so the
                             // particles roughly touch.
-                            var num5 = 2f * num3 * (float)Math.Sin(0.5235987755982988);
-                            num5 *= 0.68f;
-                            num5 /= 32f;
-                            var particle = new Particle(position + AngleToVector(num) * num3, -AngleToVector(num) * num3 * (1f - num4) / 15f, 5, num5, num5, color, color, 0f, 15, new Vector2(num2, 1f), new Vector2(num2, num4), num);
+                            var particlesize = 2f * ringradius * (float)Math.Sin(0.5235987755982988);
+                            particlesize *= 0.68f;
+                            particlesize /= 32f;
+                            var particle = new Particle(position + AngleToVector(ringangle) * ringradius, -AngleToVector(ringangle) * ringradius * (1f - endscale) / 15f, 5, particlesize, particlesize, color, color, 0f, 15, new Vector2(thinscale, 1f), new Vector2(thinscale, endscale), ringangle);
                             particle.draw = true;
-                            num += 1.0471976f;
+                            ringangle += 1.0471976f;
                         }
                     }
                     guardtimer--;
@@ -125,37 +125,37 @@ namespace kitty
                         if (hitdamage == 0 && !HixantExists())
                         {
                             new ParticleGuard(position + AngleToVector(RandAngle()) * RandUnit() * 20f, 1f, ParticleGuard.PType.Reflect);
-                            var vector = Vector2.Zero;
+                            var launchdir = Vector2.Zero;
                             // One reflected shot per 3 points of damage above 3, with a minimum of
                             // 1. For example, fullhitdamage 12 gives (12-3)/3 = 3 shots, and 4
                             // gives 1.
-                            var num6 = (int)((fullhitdamage - 3) / 3f);
-                            if (num6 < 1)
+                            var shotcount = (int)((fullhitdamage - 3) / 3f);
+                            if (shotcount < 1)
                             {
-                                num6 = 1;
+                                shotcount = 1;
                             }
                             if (Enemy.Randomized)
                             {
                                 // In randomized mode the reflection is a single pandemonium shot
-                                // whose strength is num6-1, instead of num6 separate shots.
-                                PandemoniumShot(1, num6 - 1, position, AngleTo(Vector2.Zero, hitfrom) + (float)(rand.NextDouble() - 0.5), true);
+                                // whose strength is shotcount-1, instead of shotcount separate shots.
+                                PandemoniumShot(1, shotcount - 1, position, AngleTo(Vector2.Zero, hitfrom) + (float)(rand.NextDouble() - 0.5), true);
                             }
                             else
                             {
-                                for (var j = 0; j < num6; j++)
+                                for (var j = 0; j < shotcount; j++)
                                 {
                                     // Each shot goes back along the hit direction with up to ±0.5
                                     // rad of spread and a speed between 2 and 6.
-                                    var num7 = AngleTo(Vector2.Zero, hitfrom) + (float)(rand.NextDouble() - 0.5);
-                                    vector = new Vector2((float)Math.Cos(num7), (float)Math.Sin(num7));
-                                    new LeetheeShot(1, position + vector * 20f, vector * (float)(rand.NextDouble() * 4.0 + 2.0), this);
+                                    var returnangle = AngleTo(Vector2.Zero, hitfrom) + (float)(rand.NextDouble() - 0.5);
+                                    launchdir = new Vector2((float)Math.Cos(returnangle), (float)Math.Sin(returnangle));
+                                    new LeetheeShot(1, position + launchdir * 20f, launchdir * (float)(rand.NextDouble() * 4.0 + 2.0), this);
                                 }
                             }
-                            var num8 = AngleTo(Vector2.Zero, hitfrom);
+                            var recoilangle = AngleTo(Vector2.Zero, hitfrom);
                             // The recoil speed is proportional to the damage. The added gravity/2
                             // gives it a vertical push that depends on which way gravity points.
-                            vector = new Vector2((float)Math.Cos(num8), (float)Math.Sin(num8) + gravity / 2);
-                            speed = vector * (float)fullhitdamage / 1.5f;
+                            launchdir = new Vector2((float)Math.Cos(recoilangle), (float)Math.Sin(recoilangle) + gravity / 2);
+                            speed = launchdir * (float)fullhitdamage / 1.5f;
                             Sound.Play("reflect", 0.9f, 0.5f, true, position);
                         }
                         hit = false;
@@ -336,7 +336,7 @@ namespace kitty
                     animationnum = 1;
                     // Bob factor from 0 to 1 that peaks at animframe 10 of the walk cycle. The
                     // beam origins sway with the gait.
-                    var num9 = 1f - Math.Abs(10 - animframe) / 10f;
+                    var bobamount = 1f - Math.Abs(10 - animframe) / 10f;
                     speed.X = traveldirection * 0.5f;
                     // All four beams start from the next-frame position, converted into camera
                     // space.
@@ -344,7 +344,7 @@ namespace kitty
                     laser2.position = AddCameraMovement(position + speed);
                     laser3.position = AddCameraMovement(position + speed);
                     laser4.position = AddCameraMovement(position + speed);
-                    laser1.position.X += traveldirection * (10f + num9 * 5f);
+                    laser1.position.X += traveldirection * (10f + bobamount * 5f);
                     laser1.position.Y += gravity * 10;
                     laser1.position2 = laser1.position;
                     // The main beam extends away from the floor, upward under normal gravity. Its
@@ -362,43 +362,43 @@ namespace kitty
                     laser3.position2 = laser1.position2;
                     // Beams 3 and 4 are copies of beam 1, moved back 40 units toward the floor and
                     // sideways, so the three beams stand parallel.
-                    laser3.position.X -= (5f + 5f * num9) * traveldirection;
+                    laser3.position.X -= (5f + 5f * bobamount) * traveldirection;
                     laser3.position.Y -= 40 * gravity;
                     laser3.position2.X = laser3.position.X;
                     laser4.position = laser1.position;
                     laser4.position2 = laser1.position2;
-                    laser4.position.X -= (8f + 10f * num9) * traveldirection;
+                    laser4.position.X -= (8f + 10f * bobamount) * traveldirection;
                     laser4.position.Y -= 40 * gravity;
                     laser4.position2.X = laser4.position.X;
                     // Beam 2 is a short slanted stub near the body, used as a muzzle and not
                     // checked for hits.
                     laser2.position2 = laser2.position;
-                    laser2.position.X += traveldirection * (20f - 10f * num9);
+                    laser2.position.X += traveldirection * (20f - 10f * bobamount);
                     laser2.position.Y -= gravity * 4;
-                    laser2.position2.X -= traveldirection * (15f - 15f * num9);
+                    laser2.position2.X -= traveldirection * (15f - 15f * bobamount);
                     laser2.position2.Y -= gravity * 6;
                     // Touching the enemy hurts the player while it fires.
                     CollisionRadiusPlayer(position, 20, 10f, this);
                     // Each flag records whether a beam was cut short by a barrier, a shield or the
                     // screen edge. A cut beam is where side shots spawn.
-                    var flag = false;
-                    var flag2 = false;
-                    var flag3 = false;
-                    flag |= OffsetLaserBarriers(laser1);
-                    flag2 |= OffsetLaserBarriers(laser3);
-                    flag3 |= OffsetLaserBarriers(laser4);
+                    var cut1 = false;
+                    var cut3 = false;
+                    var cut4 = false;
+                    cut1 |= OffsetLaserBarriers(laser1);
+                    cut3 |= OffsetLaserBarriers(laser3);
+                    cut4 |= OffsetLaserBarriers(laser4);
                     // A player shield above 50 absorbs the beams using the stronger shield.
                     // Without a shield and without reflection, the beams damage the player.
                     if (player.shield1 > 50f || player.shield2 > 50f)
                     {
-                        var num10 = player.shield1;
+                        var shieldstrength = player.shield1;
                         if (player.shield2 > player.shield1)
                         {
-                            num10 = player.shield2;
+                            shieldstrength = player.shield2;
                         }
-                        flag |= OffsetLaser(laser1, num10);
-                        flag2 |= OffsetLaser(laser3, num10);
-                        flag3 |= OffsetLaser(laser4, num10);
+                        cut1 |= OffsetLaser(laser1, shieldstrength);
+                        cut3 |= OffsetLaser(laser3, shieldstrength);
+                        cut4 |= OffsetLaser(laser4, shieldstrength);
                     }
                     else if (player.reflecttime == 0)
                     {
@@ -411,7 +411,7 @@ namespace kitty
                     // while reflecting counts.
                     if (player.reflecttime > 0 || (player is Savant))
                     {
-                        var flag4 = false;
+                        var laserreflected = false;
                         if (player is Savant)
                         {
                             Rectangle rect;
@@ -427,7 +427,7 @@ namespace kitty
                             {
                                 if (playershots[i].reflecttime > 0 && CollisionAABB(rect, playershots[i].position, 40f))
                                 {
-                                    flag4 = true;
+                                    laserreflected = true;
                                 }
                             }
                         }
@@ -437,17 +437,17 @@ namespace kitty
                             {
                                 if (CollisionAABBPlayer(new Rectangle((int)position.X - 30, (int)position.Y - laserlength - 30, brickheight, laserlength + brickheight), 0f, true, true, this) > 0)
                                 {
-                                    flag4 = true;
+                                    laserreflected = true;
                                 }
                             }
                             else if (CollisionAABBPlayer(new Rectangle((int)position.X - 30, (int)position.Y - 30, brickheight, laserlength + brickheight), 0f, true, true, this) > 0)
                             {
-                                flag4 = true;
+                                laserreflected = true;
                             }
                         }
                         // Version 3 survives a reflected laser. It takes the explosion and area
                         // damage, and its laser ends.
-                        if (flag4 && version == 3)
+                        if (laserreflected && version == 3)
                         {
                             lasertimer = 0;
                             DestroyTerrainCircle(position, 190, 150f, 12);
@@ -461,7 +461,7 @@ namespace kitty
 							    -1
 							}, false, 5f, Vector2.Zero);
                         }
-                        else if (flag4)
+                        else if (laserreflected)
                         {
                             Sound.Play("konthetlaser", 1f, 1f);
                             DestroyTerrainCircle(position, 190, 150f, 12);
@@ -500,33 +500,33 @@ namespace kitty
                     // camera-relative elsewhere) counts as cut and can spawn side shots.
                     if (gravity > 0)
                     {
-                        float num11;
+                        float topedge;
                         if (gamemode == GameMode.Mission)
                         {
-                            num11 = 10f;
+                            topedge = 10f;
                         }
                         else
                         {
-                            num11 = 10 + cameray;
+                            topedge = 10 + cameray;
                         }
-                        flag |= laser1.position2.Y < num11;
-                        flag2 |= laser3.position2.Y < num11;
-                        flag3 |= laser4.position2.Y < num11;
+                        cut1 |= laser1.position2.Y < topedge;
+                        cut3 |= laser3.position2.Y < topedge;
+                        cut4 |= laser4.position2.Y < topedge;
                     }
                     else
                     {
-                        float num12;
+                        float bottomedge;
                         if (gamemode == GameMode.Mission)
                         {
-                            num12 = playheight - 10;
+                            bottomedge = playheight - 10;
                         }
                         else
                         {
-                            num12 = screenheight - 10 + cameray;
+                            bottomedge = screenheight - 10 + cameray;
                         }
-                        flag |= laser1.position2.Y > num12;
-                        flag2 |= laser3.position2.Y > num12;
-                        flag3 |= laser4.position2.Y > num12;
+                        cut1 |= laser1.position2.Y > bottomedge;
+                        cut3 |= laser3.position2.Y > bottomedge;
+                        cut4 |= laser4.position2.Y > bottomedge;
                     }
                     // Version 2 and up: each beam may fire side shots at its cut point, staggered
                     // 10 frames apart in a 30-frame cycle.
@@ -534,21 +534,21 @@ namespace kitty
                     {
                         if (lasertimer % 30 == 0)
                         {
-                            if (flag)
+                            if (cut1)
                             {
                                 ShootLaserSideShots(laser1.position2);
                             }
                         }
                         if (lasertimer % 30 == 10)
                         {
-                            if (flag2)
+                            if (cut3)
                             {
                                 ShootLaserSideShots(laser3.position2);
                             }
                         }
                         if (lasertimer % 30 == 20)
                         {
-                            if (flag3)
+                            if (cut4)
                             {
                                 ShootLaserSideShots(laser4.position2);
                             }
@@ -606,21 +606,21 @@ namespace kitty
                     }
                     numlasersideshots = 0;
                     Color color;
-                    float num13;
+                    float beamwidth;
                     if (version == 3)
                     {
                         color = Color.Red;
-                        num13 = 3f;
+                        beamwidth = 3f;
                     }
                     else if (version == 2)
                     {
                         color = new Color((byte)255, (byte)0, (byte)0);
-                        num13 = 2.5f;
+                        beamwidth = 2.5f;
                     }
                     else
                     {
                         color = new Color((byte)0, (byte)255, (byte)0);
-                        num13 = 1.5f;
+                        beamwidth = 1.5f;
                     }
                     laseractive = true;
                     laser1 = new ParticleSp(ParticleSpType.Laser);
@@ -628,28 +628,28 @@ namespace kitty
                     laser1.position2 = new Vector2(0f, -100f);
                     laser1.particlepercent = 0.05f;
                     laser1.customlasercolor = true;
-                    laser1.laserwidth = num13;
+                    laser1.laserwidth = beamwidth;
                     laser1.colortarget = color;
                     laser2 = new ParticleSp(ParticleSpType.Laser);
                     laser2.position = new Vector2(0f, -100f);
                     laser2.position2 = new Vector2(0f, -100f);
                     laser2.particlepercent = 0.05f;
                     laser2.customlasercolor = true;
-                    laser2.laserwidth = num13;
+                    laser2.laserwidth = beamwidth;
                     laser2.colortarget = color;
                     laser3 = new ParticleSp(ParticleSpType.Laser);
                     laser3.position = new Vector2(0f, -100f);
                     laser3.position2 = new Vector2(0f, -100f);
                     laser3.particlepercent = 0.05f;
                     laser3.customlasercolor = true;
-                    laser3.laserwidth = num13;
+                    laser3.laserwidth = beamwidth;
                     laser3.colortarget = color;
                     laser4 = new ParticleSp(ParticleSpType.Laser);
                     laser4.position = new Vector2(0f, -100f);
                     laser4.position2 = new Vector2(0f, -100f);
                     laser4.particlepercent = 0.05f;
                     laser4.customlasercolor = true;
-                    laser4.laserwidth = num13;
+                    laser4.laserwidth = beamwidth;
                     laser4.colortarget = color;
                     laserlength = 40;
                     lasertimer = 400;
@@ -667,8 +667,8 @@ namespace kitty
                         {
                             color2 = new Color((byte)rand.Next(0, 255), (byte)255, (byte)rand.Next(0, 255), (byte)rand.Next(150, 255));
                         }
-                        var particle2 = new Particle(position, AngleToVector(RandAngle()) * (float)rand.NextDouble() * 10f, 2, 2f, 0f, color2, color2, 0f, rand.Next(10, brickheight));
-                        var particle3 = new Particle(position + AngleToVector(RandAngle()) * rand.Next(0, 30), new Vector2(0f, (float)rand.NextDouble() * -20f * gravity), 2, 2f, 0f, color2, color2, 0f, rand.Next(10, brickheight));
+                        var burstspark = new Particle(position, AngleToVector(RandAngle()) * (float)rand.NextDouble() * 10f, 2, 2f, 0f, color2, color2, 0f, rand.Next(10, brickheight));
+                        var risespark = new Particle(position + AngleToVector(RandAngle()) * rand.Next(0, 30), new Vector2(0f, (float)rand.NextDouble() * -20f * gravity), 2, 2f, 0f, color2, color2, 0f, rand.Next(10, brickheight));
                     }
                 }
                 else if (timeuntillaser <= 120)
@@ -692,7 +692,7 @@ namespace kitty
                     speed.X = 0f;
                     if (timeuntillaser % 20 == 0 && timeuntillaser >= 40)
                     {
-                        var particle4 = new Particle(position, Vector2.Zero, 3, 4f, 0f, Color.Black, (version >= 2) ? new Color((byte)255, (byte)100, (byte)100) : new Color((byte)100, (byte)255, (byte)100), 2f, timeuntillaser);
+                        var chargeglow = new Particle(position, Vector2.Zero, 3, 4f, 0f, Color.Black, (version >= 2) ? new Color((byte)255, (byte)100, (byte)100) : new Color((byte)100, (byte)255, (byte)100), 2f, timeuntillaser);
                     }
                     LaserEffect();
                     timeuntillaser--;
@@ -711,8 +711,8 @@ namespace kitty
                         timeuntillaser--;
                     }
                     // Shot detection box, 140x80, placed ahead of the body on the side it faces.
-                    var rect2 = new Rectangle((int)position.X - (-traveldirection + 1) * 70, (int)position.Y - 40 + gravity * 10, 140, 80);
-                    shotlist = DetectShotsRectangle(rect2);
+                    var shotbox = new Rectangle((int)position.X - (-traveldirection + 1) * 70, (int)position.Y - 40 + gravity * 10, 140, 80);
+                    shotlist = DetectShotsRectangle(shotbox);
                     // Incoming shots get a response only when the enemy is not already flashing
                     // from damage. Type 2 above version 0 also responds to any hit, or always
                     // inside the database.
@@ -902,12 +902,12 @@ namespace kitty
                                 {
                                     if (enemytype != 2)
                                     {
-                                        var num14 = AngleTo(position, GetNearestPlayer(position));
+                                        var aimangle = AngleTo(position, GetNearestPlayer(position));
                                         if (!Enemy.Randomized)
                                         {
                                             if (version > 0)
                                             {
-                                                new PirhibytShot(0, position, num14, this);
+                                                new PirhibytShot(0, position, aimangle, this);
                                                 Sound.Play("shot2", 1f, 0f, true, position);
                                                 Sound.Play("shot2", 1f, 1f, true, position);
                                             }
@@ -915,13 +915,13 @@ namespace kitty
                                             {
                                                 Sound.Play("shot0", 0.9f, 0f, true, position);
                                                 // Version 0 shots get ±13 degrees of random spread.
-                                                num14 += MathHelper.ToRadians(rand.Next(-13, 14));
-                                                new LeetheeShot(0, position, new Vector2((float)Math.Cos(num14) * 3.5f, (float)Math.Sin(num14) * 3.5f), this);
+                                                aimangle += MathHelper.ToRadians(rand.Next(-13, 14));
+                                                new LeetheeShot(0, position, new Vector2((float)Math.Cos(aimangle) * 3.5f, (float)Math.Sin(aimangle) * 3.5f), this);
                                             }
                                         }
                                         else
                                         {
-                                            PandemoniumShot(0, version / 2, position, num14, true);
+                                            PandemoniumShot(0, version / 2, position, aimangle, true);
                                         }
                                     }
                                 }
@@ -958,33 +958,33 @@ namespace kitty
                         }
                         else
                         {
-                            Vector3 vector2;
+                            Vector3 targetcolor;
                             // Charged type 2 flashes white faster and longer as totalenergy rises.
                             // The period is 60 - 55*energy frames, and the flash covers 20% to 60%
                             // of it. The colour eases 2/3 of the way to its target each frame.
                             if (totalenergy > 0f && frame / (60f - totalenergy * 55f) % 1f < 0.2f + totalenergy * 0.4f)
                             {
-                                vector2 = new Vector3(255f, 255f, 255f);
+                                targetcolor = new Vector3(255f, 255f, 255f);
                             }
                             else
                             {
-                                vector2 = HSV(prismcolor, 0.77f, 0.2f, 1f).ToVector3() * 255f;
+                                targetcolor = HSV(prismcolor, 0.77f, 0.2f, 1f).ToVector3() * 255f;
                             }
-                            color += (vector2 - color) / 1.5f;
+                            color += (targetcolor - color) / 1.5f;
                         }
                     }
                     // Sparkle rate from version: every 4, 3, 2 or 1 frames for versions 0 to 3.
                     // Version 4 or higher would divide by zero here.
                     if (frame % (4 - version) == 0)
                     {
-                        var num15 = (float)MathHelper.ToRadians(rand.Next(0, 360));
-                        var vector3 = new Vector2((float)Math.Cos(num15), (float)Math.Sin(num15));
-                        var particle5 = new Particle(position + vector3 * (float)rand.NextDouble() * 30f, vector3 * (float)rand.NextDouble() * 2f, 2, 0.4f, 0f, Color.White, HSV(prismcolor, 1f, 1f, 1f), (float)(rand.NextDouble() - 0.5) * 2f, 20);
+                        var sparkangle = (float)MathHelper.ToRadians(rand.Next(0, 360));
+                        var sparkdir = new Vector2((float)Math.Cos(sparkangle), (float)Math.Sin(sparkangle));
+                        var prismspark = new Particle(position + sparkdir * (float)rand.NextDouble() * 30f, sparkdir * (float)rand.NextDouble() * 2f, 2, 0.4f, 0f, Color.White, HSV(prismcolor, 1f, 1f, 1f), (float)(rand.NextDouble() - 0.5) * 2f, 20);
                     }
                     if (frame % 1 == 0)
                     {
-                        var num16 = RandAngle();
-                        var particle6 = new Particle(position + AngleToVector(num16) * 32f, Vector2.Zero, 2, 2f, 2f, HSV(prismcolor, 0.3f, 1f, 1f), Color.Black, 0f, 10, new Vector2(1f, 0.3f), new Vector2(1f, 0f), num16, 3);
+                        var glowangle = RandAngle();
+                        var edgeglow = new Particle(position + AngleToVector(glowangle) * 32f, Vector2.Zero, 2, 2f, 2f, HSV(prismcolor, 0.3f, 1f, 1f), Color.Black, 0f, 10, new Vector2(1f, 0.3f), new Vector2(1f, 0f), glowangle, 3);
                     }
                 }
                 if (enemytype == 3 && version < 3)
@@ -995,32 +995,32 @@ namespace kitty
                     }
                     if (frame % 3 == 0)
                     {
-                        var particleSp = new ParticleSp(ParticleSpType.PlasmaWind);
-                        particleSp.position = position;
-                        particleSp.position2 = position;
-                        particleSp.particlepercent = 0.05f;
-                        particleSp.customlasercolor = true;
+                        var plasmawind = new ParticleSp(ParticleSpType.PlasmaWind);
+                        plasmawind.position = position;
+                        plasmawind.position2 = position;
+                        plasmawind.particlepercent = 0.05f;
+                        plasmawind.customlasercolor = true;
                         if (version == 2)
                         {
-                            particleSp.laserwidth = 3f;
-                            particleSp.colortarget = new Color((byte)0, (byte)255, (byte)255);
+                            plasmawind.laserwidth = 3f;
+                            plasmawind.colortarget = new Color((byte)0, (byte)255, (byte)255);
                         }
                         else
                         {
-                            particleSp.laserwidth = 1f;
-                            particleSp.colortarget = new Color((byte)255, (byte)0, (byte)255);
+                            plasmawind.laserwidth = 1f;
+                            plasmawind.colortarget = new Color((byte)255, (byte)0, (byte)255);
                         }
-                        particleSp.speed = AngleToVector(RandAngle()) * 2f;
-                        particleSp.speed2 = particleSp.speed * -1f;
-                        var value = speed;
+                        plasmawind.speed = AngleToVector(RandAngle()) * 2f;
+                        plasmawind.speed2 = plasmawind.speed * -1f;
+                        var bodyspeed = speed;
                         if (onground)
                         {
-                            value.Y = 0f;
+                            bodyspeed.Y = 0f;
                         }
-                        particleSp.speed += value / 2f;
-                        particleSp.speed2 += value / 2f;
-                        particleSp.layer = 0;
-                        particleSp.deletetime = 1;
+                        plasmawind.speed += bodyspeed / 2f;
+                        plasmawind.speed2 += bodyspeed / 2f;
+                        plasmawind.layer = 0;
+                        plasmawind.deletetime = 1;
                     }
                 }
                 if (lasersound != null)
@@ -1064,42 +1064,42 @@ namespace kitty
                 }
                 if (frame % 3 == 0 && enemytype == 0 && version > 0)
                 {
-                    var particle7 = new Particle(position, AngleToVector(RandAngle()) + (oldposition - position) / 2f, 5, 0.6f, 0f, new Color((byte)rand.Next(50, 125), (byte)rand.Next(50, 125), (byte)125), Color.TransparentBlack, rand.Next(-2, 3), 50, 3);
+                    var trailbit = new Particle(position, AngleToVector(RandAngle()) + (oldposition - position) / 2f, 5, 0.6f, 0f, new Color((byte)rand.Next(50, 125), (byte)rand.Next(50, 125), (byte)125), Color.TransparentBlack, rand.Next(-2, 3), 50, 3);
                 }
                 // Pulse period: 60 - 50*energy frames, so 60 when empty and 10 when full.
                 // totalenergy must stay below 1.2 or the period reaches zero and the modulo
                 // throws.
-                var num17 = (int)(60f - totalenergy * 50f);
+                var pulseperiod = (int)(60f - totalenergy * 50f);
                 // Energy aura rings (white, black, white) are spawned once per pulse and kept
                 // centred on the body.
                 if ((enemytype == 2 && version > 0) || (version == 3 && rest))
                 {
-                    if (totalenergy > 0f && frame % num17 == 0)
+                    if (totalenergy > 0f && frame % pulseperiod == 0)
                     {
                         for (var j = 0; j < 3; j++)
                         {
-                            var color3 = Color.White;
+                            var ringcolor = Color.White;
                             if (j == 1)
                             {
-                                color3 = Color.Black;
+                                ringcolor = Color.Black;
                             }
-                            var particle8 = new Particle(position, speed / 2f, 11, 1f + totalenergy * 4f * (1f - j * 0.1f), 0f, new Color(color3, 0f), new Color(color3, 1f), 3f, num17 * 2 - j, Vector2.One, Vector2.One, 1f, 5);
-                            particle8.colorbias = 2f;
-                            particle8.draw = true;
+                            var auraring = new Particle(position, speed / 2f, 11, 1f + totalenergy * 4f * (1f - j * 0.1f), 0f, new Color(ringcolor, 0f), new Color(ringcolor, 1f), 3f, pulseperiod * 2 - j, Vector2.One, Vector2.One, 1f, 5);
+                            auraring.colorbias = 2f;
+                            auraring.draw = true;
                             if (auraparticles == null)
                             {
                                 auraparticles = new List<Particle>();
                             }
-                            auraparticles.Add(particle8);
+                            auraparticles.Add(auraring);
                         }
                     }
                 }
                 // The pulse sound grows louder, higher and audible from further away with energy
                 // and with time since the mirror was raised.
-                if (mirrorsoundtimer % num17 == 0 && totalenergy > 0f)
+                if (mirrorsoundtimer % pulseperiod == 0 && totalenergy > 0f)
                 {
-                    var num18 = Math.Min(mirrorsoundtimer / 120f, 1f);
-                    Sound.Play("pulse", Sound.GetVolumeMultPlayerProximity(position, 300f - num18 * 100f, 1400f - 700f * num18) * (0.5f + totalenergy * 0.5f), -1f + totalenergy * 1.5f, true, position);
+                    var mirrorramp = Math.Min(mirrorsoundtimer / 120f, 1f);
+                    Sound.Play("pulse", Sound.GetVolumeMultPlayerProximity(position, 300f - mirrorramp * 100f, 1400f - 700f * mirrorramp) * (0.5f + totalenergy * 0.5f), -1f + totalenergy * 1.5f, true, position);
                 }
                 mirrorsoundtimer++;
                 if (auraparticles != null)
@@ -1132,12 +1132,12 @@ namespace kitty
                     {
                         mirrorpercent += (0f - mirrorpercent) / 10f;
                     }
-                    var vector4 = position + AngleToVector(mirrorangle - 0.9f * mirrorpercent) * 110f;
-                    var vector5 = position + AngleToVector(mirrorangle + 0.9f * mirrorpercent) * 110f;
-                    mirror.nextpos1 = new Point((int)vector4.X - camera, (int)vector4.Y);
-                    mirror.nextpos2 = new Point((int)vector5.X - camera, (int)vector5.Y);
-                    var num19 = AngleTo(position, GetNearestPlayer(position));
-                    mirrorangle += Math.Sign(MathHelper.WrapAngle(num19 - mirrorangle)) * 0.01f;
+                    var mirrorend1 = position + AngleToVector(mirrorangle - 0.9f * mirrorpercent) * 110f;
+                    var mirrorend2 = position + AngleToVector(mirrorangle + 0.9f * mirrorpercent) * 110f;
+                    mirror.nextpos1 = new Point((int)mirrorend1.X - camera, (int)mirrorend1.Y);
+                    mirror.nextpos2 = new Point((int)mirrorend2.X - camera, (int)mirrorend2.Y);
+                    var playerangle = AngleTo(position, GetNearestPlayer(position));
+                    mirrorangle += Math.Sign(MathHelper.WrapAngle(playerangle - mirrorangle)) * 0.01f;
                     // Once nearly closed during its cooldown, the barrier is removed from the
                     // world and the mirror reference cleared.
                     if (mirrorpercent < 0.1f && mirrortime > 0)
@@ -1161,14 +1161,14 @@ namespace kitty
                     {
                         for (var j = 0; j < 3; j++)
                         {
-                            var color4 = Color.White;
+                            var ringcolor = Color.White;
                             if (j == 1)
                             {
-                                color4 = Color.Black;
+                                ringcolor = Color.Black;
                             }
-                            var particle9 = new Particle(position, Vector2.Zero, 11, 0f, 13f * (1f - j * 0.1f), new Color(color4, 1f), new Color(color4, 0f), 3f, 10 + i * 10, Vector2.One, Vector2.One, i, 5);
-                            particle9.isHitEffect = true;
-                            particle9.draw = true;
+                            var flashring = new Particle(position, Vector2.Zero, 11, 0f, 13f * (1f - j * 0.1f), new Color(ringcolor, 1f), new Color(ringcolor, 0f), 3f, 10 + i * 10, Vector2.One, Vector2.One, i, 5);
+                            flashring.isHitEffect = true;
+                            flashring.draw = true;
                         }
                     }
                     Sound.Play("harshlaser", 1f, -1f, true, position);
