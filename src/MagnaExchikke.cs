@@ -154,9 +154,9 @@ namespace kitty
 
 			public override void DeSpawning()
 			{
-				for (int num = spawnedenemies.Count() - 1; num >= 0; num--)
+				for (int i = spawnedenemies.Count() - 1; i >= 0; i--)
 				{
-					spawnedenemies[num].invincible = false;
+					spawnedenemies[i].invincible = false;
 				}
 				spawnedenemies.Clear();
 				BossDespawning();
@@ -168,7 +168,7 @@ namespace kitty
 				{
 					if (version > 0)
 					{
-						Vector2 vector = AngleToVector(RandAngle()) * 5f;
+						Vector2 sparkspeed = AngleToVector(RandAngle()) * 5f;
 						Color color;
 						if (shadowmetal && bg.fgtype == ForegroundType.Noise)
 						{
@@ -178,13 +178,13 @@ namespace kitty
 						{
 							color = new Color(1f, 0f, (float)rand.NextDouble());
 						}
-						new Particle(position, vector, 5, 1f, 0f, color, Color.Black, 0f, 40, 5).acceleration = vector / -40f;
+						new Particle(position, sparkspeed, 5, 1f, 0f, color, Color.Black, 0f, 40, 5).acceleration = sparkspeed / -40f;
 					}
 					// The element cycles fire, water and air, one step per emission.
 					element = (element + 1) % 3;
 					if (element == 0)
 					{
-						ParticleSp obj = new ParticleSp(ParticleSpType.Fire)
+						ParticleSp fireaura = new ParticleSp(ParticleSpType.Fire)
 						{
 							position = position,
 							scale = Vector2.One * 2.8f,
@@ -193,12 +193,12 @@ namespace kitty
 							layer = 0,
 							wrap = true
 						};
-						obj.speed = AngleToVector(RandAngle()) * RandUnit();
-						auraparticles.Add(obj);
+						fireaura.speed = AngleToVector(RandAngle()) * RandUnit();
+						auraparticles.Add(fireaura);
 					}
 					if (element == 1)
 					{
-						ParticleSp obj2 = new ParticleSp(ParticleSpType.Water)
+						ParticleSp wateraura = new ParticleSp(ParticleSpType.Water)
 						{
 							position = position,
 							scale = Vector2.One * 0.28f,
@@ -207,24 +207,24 @@ namespace kitty
 							layer = 0,
 							wrap = true
 						};
-						obj2.speed = AngleToVector(RandAngle()) * RandUnit();
-						obj2.speed.X *= 3f;
-						obj2.speed.Y += 1f;
-						auraparticles.Add(obj2);
+						wateraura.speed = AngleToVector(RandAngle()) * RandUnit();
+						wateraura.speed.X *= 3f;
+						wateraura.speed.Y += 1f;
+						auraparticles.Add(wateraura);
 					}
 					if (element == 2)
 					{
 						for (int i = 0; i < 2; i++)
 						{
-							Color color6 = ElementColor(1f);
+							Color aircolor = ElementColor(1f);
 							float radians = (float)(rand.Next(0, 2) * 2 - 1) * ((float)Math.PI / 4f);
 							// The random value above is overwritten, so the spin angle follows
 							// frame.
 							radians = frame;
-							ParticleTornado item = new ParticleTornado(position, radians, brickheight, 1.2f, color6, true);
-							item.particlewidth *= 0.8f;
-							item.spinwidth = 0.75f;
-							auraparticles.Add(item);
+							ParticleTornado airaura = new ParticleTornado(position, radians, brickheight, 1.2f, aircolor, true);
+							airaura.particlewidth *= 0.8f;
+							airaura.spinwidth = 0.75f;
+							auraparticles.Add(airaura);
 						}
 					}
 				}
@@ -244,8 +244,8 @@ namespace kitty
 				{
 					if (sparktimer % 3 == 0)
 					{
-						Vector2 vector5 = new Vector2((float)rand.NextDouble(), 1f);
-						new Particle(position, Vector2.Zero, 3, 5f + (float)rand.NextDouble() * 5f - chargepercent * 5f, 0f, HSV((float)(sparktimer) / 20f, 0.5f, 1f, 0.5f), Color.Black, 0f, 20, vector5, vector5, RandAngle(), 3);
+						Vector2 chargescale = new Vector2((float)rand.NextDouble(), 1f);
+						new Particle(position, Vector2.Zero, 3, 5f + (float)rand.NextDouble() * 5f - chargepercent * 5f, 0f, HSV((float)(sparktimer) / 20f, 0.5f, 1f, 0.5f), Color.Black, 0f, 20, chargescale, chargescale, RandAngle(), 3);
 					}
 					if (version > 0)
 					{
@@ -344,26 +344,26 @@ namespace kitty
 					speed *= 0.6f;
 				}
 				speed += knockback * 0.15f;
-				Vector2 vector6 = speed;
+				Vector2 savedspeed = speed;
 				// Speed is zeroed across base.Update so the base does not move the boss. Movement
 				// happens in the substeps below.
 				speed = Vector2.Zero;
 				base.Update();
-				speed = vector6;
-				int num = 3;
+				speed = savedspeed;
+				int substeps = 3;
 				// Three substeps stop a fast dash from passing through thin terrain.
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < substeps; i++)
 				{
-					position += speed / (float)num;
+					position += speed / (float)substeps;
 					for (int j = 0; j < hitbox.Count(); j++)
 					{
 						if (TerrainCheckCamera(position + hitbox[j]) && !HixantSucking())
 						{
-							Vector2 unit = position + hitbox[j];
-							Vector2 v = FindSpawnPoint(position + hitbox[j]);
+							Vector2 contactpoint = position + hitbox[j];
+							Vector2 freespot = FindSpawnPoint(position + hitbox[j]);
 							// Pushes the boss out of the terrain so the hitbox point sits on the
 							// free spot found.
-							position = v - hitbox[j];
+							position = freespot - hitbox[j];
 							if (couldnotspawn)
 							{
 								DestroyTerrainCircle(position, collisionradius[0] + 10, 3f, 2);
@@ -388,7 +388,7 @@ namespace kitty
 							else
 							{
 								// When roaming, the boss bounces away from the contact point.
-								traveldirection = AngleTo(unit, position);
+								traveldirection = AngleTo(contactpoint, position);
 								speedraw = new Vector2((float)Math.Cos(traveldirection), (float)Math.Sin(traveldirection));
 							}
 						}
@@ -438,70 +438,70 @@ namespace kitty
 				graphic += (graphictarget - graphic) / 15f;
 				// Aura particles follow the boss. During a dash they move against it, so they
 				// trail behind.
-				for (int num2 = auraparticles.Count() - 1; num2 >= 0; num2--)
+				for (int auraindex = auraparticles.Count() - 1; auraindex >= 0; auraindex--)
 				{
-					Vector2 vector7 = speed;
+					Vector2 auradrift = speed;
 					if (dashpercent > 0f)
 					{
-						vector7 = -vector7;
+						auradrift = -auradrift;
 					}
-					auraparticles[num2].position += vector7;
-					if (auraparticles[num2] is ParticleTornado)
+					auraparticles[auraindex].position += auradrift;
+					if (auraparticles[auraindex] is ParticleTornado)
 					{
-						((ParticleTornado)auraparticles[num2]).centerpos += vector7;
+						((ParticleTornado)auraparticles[auraindex]).centerpos += auradrift;
 					}
 					else
 					{
-						auraparticles[num2].speed.Y -= 0.15f;
+						auraparticles[auraindex].speed.Y -= 0.15f;
 					}
-					if (auraparticles[num2].delete)
+					if (auraparticles[auraindex].delete)
 					{
-						auraparticles.RemoveAt(num2);
+						auraparticles.RemoveAt(auraindex);
 					}
 				}
-				for (int num3 = smokepos.Count() - 1; num3 >= 0; num3--)
+				for (int smokeindex = smokepos.Count() - 1; smokeindex >= 0; smokeindex--)
 				{
-					Vector2 vector8 = smokepos[num3];
-					Vector4 vector9 = smokespeed[num3];
-					vector8.X += vector9.X + cameramove;
-					vector8.Y += vector9.Y;
-					vector9.Y -= 0.1f;
+					Vector2 puffpos = smokepos[smokeindex];
+					Vector4 puffspeed = smokespeed[smokeindex];
+					puffpos.X += puffspeed.X + cameramove;
+					puffpos.Y += puffspeed.Y;
+					puffspeed.Y -= 0.1f;
 					// Smoke puffs live 30 frames, until Z reaches 1.
-					vector9.Z += 1f / 30f;
-					vector9.W += 4f;
-					if ((double)vector9.Z < 1.0)
+					puffspeed.Z += 1f / 30f;
+					puffspeed.W += 4f;
+					if ((double)puffspeed.Z < 1.0)
 					{
-						smokepos[num3] = vector8;
-						smokespeed[num3] = vector9;
+						smokepos[smokeindex] = puffpos;
+						smokespeed[smokeindex] = puffspeed;
 						continue;
 					}
-					smokepos.RemoveAt(num3);
-					smokespeed.RemoveAt(num3);
+					smokepos.RemoveAt(smokeindex);
+					smokespeed.RemoveAt(smokeindex);
 				}
 				timesincespawn++;
-				int num4 = 0;
+				int spawninterval = 0;
 				if (version == 0)
 				{
-					num4 = 140;
+					spawninterval = 140;
 				}
 				else
 				{
-					num4 = 100;
+					spawninterval = 100;
 				}
 				// Helpers spawn every 140 frames, or every 100 when upgraded. Spawn must reset
 				// timesincespawn.
-				if (timesincespawn > num4)
+				if (timesincespawn > spawninterval)
 				{
 					Spawn();
 				}
-				for (int num5 = spawnedenemies.Count() - 1; num5 >= 0; num5--)
+				for (int helperindex = spawnedenemies.Count() - 1; helperindex >= 0; helperindex--)
 				{
 					// Helpers lose spawn invincibility after 80 frames and are then no longer
 					// tracked.
-					if (spawnedenemies[num5].frame > 80)
+					if (spawnedenemies[helperindex].frame > 80)
 					{
-						spawnedenemies[num5].invincible = false;
-						spawnedenemies.RemoveAt(num5);
+						spawnedenemies[helperindex].invincible = false;
+						spawnedenemies.RemoveAt(helperindex);
 					}
 				}
 			}
