@@ -191,21 +191,21 @@ namespace kitty {
             }
 
             public int GetFontSize() {
-                int num = 30;
-                string text = name;
+                int fontsize = 30;
+                string trimmedname = name;
                 // Spaces are trimmed in pairs only, and only while both ends have one. Uneven
                 // padding is measured with the extra spaces left on.
-                while (text.Length > 0 && text[0] == ' ' && text[text.Length - 1] == ' ') {
-                    text = text.Remove(text.Length - 1).Remove(0, 1);
+                while (trimmedname.Length > 0 && trimmedname[0] == ' ' && trimmedname[trimmedname.Length - 1] == ' ') {
+                    trimmedname = trimmedname.Remove(trimmedname.Length - 1).Remove(0, 1);
                 }
 
                 // This shrinks the size one step at a time until the text fits in 300 pixels.
                 // There is no lower bound, so the loop relies on GetStringWidth eventually
                 // returning 300 or less.
-                for (; Font.GetStringWidth(text, num) > 300; num--) {
+                for (; Font.GetStringWidth(trimmedname, fontsize) > 300; fontsize--) {
                 }
 
-                return num;
+                return fontsize;
             }
 
             public void Update(int menucursor, short clicked, Input input, string newname) {
@@ -234,9 +234,9 @@ namespace kitty {
                     }
                 }
 
-                float num = 1f;
+                float sizescale = 1f;
                 if (editpage == 1) {
-                    num = 0.9f;
+                    sizescale = 0.9f;
                 }
 
                 // Font slot index+2 holds the inactive label and is redrawn only when the text
@@ -251,26 +251,26 @@ namespace kitty {
 
                     name = newname;
                     active = false;
-                    var text = name;
-                    while (text.Length > 0 && text[0] == ' ') {
-                        text = text.Remove(0, 1);
+                    var trimmedname = name;
+                    while (trimmedname.Length > 0 && trimmedname[0] == ' ') {
+                        trimmedname = trimmedname.Remove(0, 1);
                     }
 
-                    while (text.Length > 0 && text[text.Length - 1] == ' ') {
-                        text = text.Remove(text.Length - 1, 1);
+                    while (trimmedname.Length > 0 && trimmedname[trimmedname.Length - 1] == ' ') {
+                        trimmedname = trimmedname.Remove(trimmedname.Length - 1, 1);
                     }
 
-                    var text2 = "";
-                    string text3 = "";
+                    var inactiveleft = "";
+                    string inactiveright = "";
                     if (arrows) {
-                        text2 = font.L() + " ";
-                        text3 = " " + font.R();
+                        inactiveleft = font.L() + " ";
+                        inactiveright = " " + font.R();
                     }
 
                     font.EraseStrings(fontlayer, index + 2, effect, 0f);
-                    font.DrawStringCenter(fontlayer, index + 2, text2 + text + text3,
+                    font.DrawStringCenter(fontlayer, index + 2, inactiveleft + trimmedname + inactiveright,
                         new Vector2(screenwidth / 2 + xoffset, screenheight / 2 + yoffset), inactivecolor,
-                        (int) (GetFontSize() * num), (int) (30f * num), effect, 0f, middleeffect);
+                        (int) (GetFontSize() * sizescale), (int) (30f * sizescale), effect, 0f, middleeffect);
                 }
 
                 if (menucursor != index) {
@@ -287,16 +287,16 @@ namespace kitty {
                 // Slot 0 is cleared before drawing, so only one highlighted item is shown at a
                 // time.
                 font.EraseStrings(fontlayer, 0, effect, 0f);
-                var text4 = "";
-                string text5 = "";
+                var activeleft = "";
+                string activeright = "";
                 if (arrows) {
-                    text4 = font.L() + " ";
-                    text5 = " " + font.R();
+                    activeleft = font.L() + " ";
+                    activeright = " " + font.R();
                 }
 
-                font.DrawStringCenter(fontlayer, 0, text4 + name + text5,
+                font.DrawStringCenter(fontlayer, 0, activeleft + name + activeright,
                     new Vector2(screenwidth / 2 + xoffset, screenheight / 2 + yoffset), color,
-                    (int) (GetFontSize() * num), (int) (30f * num), effect, 0f, fonteffect);
+                    (int) (GetFontSize() * sizescale), (int) (30f * sizescale), effect, 0f, fonteffect);
                 active = true;
             }
         }
@@ -350,19 +350,19 @@ namespace kitty {
                 // shot. The mods for 4 and 9 are taken from their positions in weapons, and the
                 // last match wins.
                 if (typesb[0] && typesb[4] && typesb[9]) {
-                    int num = 0;
-                    int num2 = 0;
+                    int plasmamod = 0;
+                    int wavemod = 0;
                     for (int j = 0; j < fullweapons.Length; j++) {
                         if (weapons[j] == 4) {
-                            num2 = weaponsmod[j];
+                            wavemod = weaponsmod[j];
                         }
 
                         if (weapons[j] == 9) {
-                            num = weaponsmod[j];
+                            plasmamod = weaponsmod[j];
                         }
                     }
 
-                    var lightningChaser = new LightningChaser(position, fullweapons, num, num2);
+                    var lightningChaser = new LightningChaser(position, fullweapons, plasmamod, wavemod);
                     delete = true;
                     framesuntilshot = -1;
                     // Underwater (unless the water is lava) or in rain, a second chaser is
@@ -370,7 +370,7 @@ namespace kitty {
                     // apart.
                     if (IsUnderWater(player.positioncenter()) && !waterIsLava || IsWeather(WeatherEffect.Rain)) {
                         lightningChaser.speed2 = RotateVectorAroundPoint(lightningChaser.speed2, Vector2.Zero, 0.2f);
-                        lightningChaser = new LightningChaser(position, fullweapons, num, num2);
+                        lightningChaser = new LightningChaser(position, fullweapons, plasmamod, wavemod);
                         delete = true;
                         framesuntilshot = -1;
                         lightningChaser.speed2 = RotateVectorAroundPoint(lightningChaser.speed2, Vector2.Zero, -0.2f);
@@ -392,7 +392,7 @@ namespace kitty {
                 }
 
                 if (typesb[1] && typesb[5] && !typesb[7]) {
-                    int num3 = 0;
+                    int swordmod = 0;
                     int i;
                     // This finds the first of the player's three slots that holds a weapon other
                     // than 1 or 5. Its mod goes to the Sword. If every slot is empty, 1 or 5, the
@@ -402,10 +402,10 @@ namespace kitty {
                     }
 
                     if (i < 3) {
-                        num3 = player.weaponmod[i];
+                        swordmod = player.weaponmod[i];
                     }
 
-                    new Sword(Vector2.Zero, 0, weapons, fullweapons, num3);
+                    new Sword(Vector2.Zero, 0, weapons, fullweapons, swordmod);
                     delete = true;
                     framesuntilshot = -1;
                     noplayeranim = true;
@@ -422,10 +422,10 @@ namespace kitty {
                     // Two combinations trigger the shockwave: 6+0+2 and 6+5+9. Including weapon 9
                     // delays the shot by 40 frames and draws 4 rings (i = 1 to 4) instead of 2.
                     if (typesb[6] && typesb[0] && typesb[2] || typesb[6] && typesb[5] && typesb[9]) {
-                        var num = 3;
+                        var ringlimit = 3;
                         if (typesb[9]) {
                             spawndelay = 40;
-                            num = 5;
+                            ringlimit = 5;
                         }
                         else {
                             Sound.LoadAndPlay("zerynexroar", 1f, -1f);
@@ -446,47 +446,47 @@ namespace kitty {
                         // Ring i scales its speed by 1/i, or by i/5 when weapon 9 is present. For
                         // example, ring 2 moves at half speed without weapon 9, or at 0.4 speed
                         // with it.
-                        for (int i = 1; i < num; i++) {
+                        for (int i = 1; i < ringlimit; i++) {
                             // Each ring spawns brickheight particles, but the angle step assumes
                             // 60 per circle. The ring only closes exactly when brickheight is 60.
                             for (int j = 0; j < brickheight; j++) {
-                                float num2 = 1f / i;
+                                float ringspeed = 1f / i;
                                 if (typesb[9]) {
                                     // With weapon 9 the hue cycles once every 30 particles, which
                                     // gives two rainbow bands on a ring of 60.
                                     color = Main.HSV(j / 30f, 0.7f, 1f, 1f);
-                                    num2 = i / 5f;
+                                    ringspeed = i / 5f;
                                 }
 
-                                var vector = AngleToVector(6.28318548f * j / 60f);
-                                var particleSp = new ParticleSp(ParticleSpType.Wind) {
+                                var winddir = AngleToVector(6.28318548f * j / 60f);
+                                var ringparticle = new ParticleSp(ParticleSpType.Wind) {
                                     position = position,
                                     position2 = position,
-                                    speed = vector * 30f * num2
+                                    speed = winddir * 30f * ringspeed
                                 };
                                 if (typesb[0]) {
-                                    particleSp.speed2 = vector * 15f * num2;
+                                    ringparticle.speed2 = winddir * 15f * ringspeed;
                                 }
                                 else {
-                                    particleSp.speed2 = vector * 28f * num2;
+                                    ringparticle.speed2 = winddir * 28f * ringspeed;
                                 }
 
-                                particleSp.customlasercolor = true;
+                                ringparticle.customlasercolor = true;
                                 // colortarget is the inverted colour. For example, orange
                                 // (255,128,0) becomes roughly (0,0.5,1).
-                                particleSp.colortarget = new Color(1f - color.R / 255f, 1f - color.G / 255f,
+                                ringparticle.colortarget = new Color(1f - color.R / 255f, 1f - color.G / 255f,
                                     1f - color.B / 255f);
-                                particleSp.wrap = false;
-                                particleSp.deletetime = 1;
+                                ringparticle.wrap = false;
+                                ringparticle.deletetime = 1;
                                 if (typesb[0]) {
-                                    particleSp.laserwidth *= 10f;
+                                    ringparticle.laserwidth *= 10f;
                                     // With weapon 0, outer rings fade faster: ring 1 fades over 40
                                     // steps and ring 2 over 80.
-                                    particleSp.deletespeed = 1f / (40 * i);
+                                    ringparticle.deletespeed = 1f / (40 * i);
                                 }
                                 else {
-                                    particleSp.laserwidth *= 5f;
-                                    particleSp.deletespeed = 0.025f;
+                                    ringparticle.laserwidth *= 5f;
+                                    ringparticle.deletespeed = 0.025f;
                                 }
                             }
                         }
