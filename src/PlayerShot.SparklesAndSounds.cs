@@ -316,7 +316,7 @@ namespace kitty
                                 col2 = new Color(0f, 1f, 1f);
                             }
 
-                            Vector2 vector = new Vector2(1, 0);
+                            Vector2 arcendscale = new Vector2(1, 0);
                             Color col3 = Color.Black;
                             // On about half of the frames, unless typesb[0] is set, the arc fades
                             // to transparent and lives 10 frames instead of 30. On the other
@@ -325,7 +325,7 @@ namespace kitty
                             {
                                 col3 = Color.TransparentBlack;
                                 stayframes /= 3;
-                                vector = new Vector2(1, 0.5f);
+                                arcendscale = new Vector2(1, 0.5f);
                             }
                             else
                             {
@@ -344,7 +344,7 @@ namespace kitty
                                 amountToChange: 0f, //amount to fade/animate per frame
                                 frames: stayframes, //frames the Particle stays alive for
                                 vector: new Vector2(1f, 0.7f),
-                                vector2: vector,
+                                vector2: arcendscale,
                                 angle: RandAngle(),
                                 draworder: 5
                             );
@@ -814,10 +814,10 @@ namespace kitty
                     // from the shot's heading.
                     if (Main.rand.Next(0, 3) == 0)
                     {
-                        Vector2 vector2 = Main.AngleToVector(angle + MathHelper.PiOver2);
+                        Vector2 sidedir = Main.AngleToVector(angle + MathHelper.PiOver2);
 
                         new Particle(
-                            position + vector2 * Main.RandUnit() * 30, //position
+                            position + sidedir * Main.RandUnit() * 30, //position
                             Main.AngleToVector(AngleTo(Vector2.Zero, speed)) * 3,
                             drawType: 5, //texture
                             size: 0.5f, //size
@@ -907,7 +907,7 @@ namespace kitty
             public void LightningWaterParticle(Vector2 pos, int frames, float size)
             {
                 float rot = RandAngle();
-                Vector2 vector = new Vector2(1f, 0.5f);
+                Vector2 streakscale = new Vector2(1f, 0.5f);
                 new Particle(
                     position: pos, //position
                     speed: AngleToVector(rot) * 2f,
@@ -918,8 +918,8 @@ namespace kitty
                     initialColor2: Color.White,
                     amountToChange: 0f,
                     frames: frames, //frames the Particle stays alive for
-                    vector: vector,
-                    vector2: vector,
+                    vector: streakscale,
+                    vector2: streakscale,
                     angle: rot
                 );
             }
