@@ -71,13 +71,13 @@ namespace kitty
                             endpos = dir * (walldist2 - 20f);
                         }
 
-                        int num = 0;
+                        int shotindex = 0;
                         for (int j = 0; j < finalframe - traveltime; j += shotfreq)
                         {
-                            Main.ExchikkeFrozenOrb exchikkeFrozenOrb2 = new Main.ExchikkeFrozenOrb(position, position + endpos, numshots, owner);
-                            exchikkeFrozenOrb2.currentshot = num;
-                            exchikkeFrozenOrb2.baseshot = this;
-                            num++;
+                            Main.ExchikkeFrozenOrb childorb = new Main.ExchikkeFrozenOrb(position, position + endpos, numshots, owner);
+                            childorb.currentshot = shotindex;
+                            childorb.baseshot = this;
+                            shotindex++;
                             numtotalshots++;
                         }
                     }
@@ -104,13 +104,13 @@ namespace kitty
                                 bool[] series = new bool[numshots];
                                 for (int i = 0; i < numshots * numothers / numtotalshots; i++)
                                 {
-                                    int num;
+                                    int slot;
                                     do
                                     {
-                                        num = rand.Next(0, numshots);
+                                        slot = rand.Next(0, numshots);
                                     }
-                                    while (num == -1 ||  series[num]);
-                                    series[num] = true;
+                                    while (slot == -1 ||  series[slot]);
+                                    series[slot] = true;
                                 }
                                 for (int k = 0; k < numshots; k++)
                                 {
@@ -137,16 +137,16 @@ namespace kitty
 
                             for (int n = 0; n < 2; n++)
                             {
-                                Main.ParticleSp particleSp2 = new Main.ParticleSp(Main.ParticleSpType.Water);
-                                particleSp2.position = position;
-                                particleSp2.scale = Vector2.One * 2f * (float)numothers / (float)numtotalshots;
-                                particleSp2.angle = Main.RandAngle();
-                                particleSp2.scaleadd = Vector2.One / 2f * (float)numothers / (float)numtotalshots;
-                                particleSp2.deletetime = 10;
-                                particleSp2.deletespeed *= 2f;
+                                Main.ParticleSp splash = new Main.ParticleSp(Main.ParticleSpType.Water);
+                                splash.position = position;
+                                splash.scale = Vector2.One * 2f * (float)numothers / (float)numtotalshots;
+                                splash.angle = Main.RandAngle();
+                                splash.scaleadd = Vector2.One / 2f * (float)numothers / (float)numtotalshots;
+                                splash.deletetime = 10;
+                                splash.deletespeed *= 2f;
                                 if (n == 0)
                                 {
-                                    particleSp2.graphics.Y += 80;
+                                    splash.graphics.Y += 80;
                                 }
                             }
                         }
@@ -163,17 +163,17 @@ namespace kitty
                     {
                         baseshot.processed = true;
 
-                        Main.ParticleSp particleSp = new ParticleSp(Main.ParticleSpType.Water);
-                        particleSp.position = position;
-                        particleSp.angle = RandAngle();
-                        particleSp.scale = new Vector2(5f, 5f) * (float)frame / (float)finalframe;
-                        particleSp.deletetime = 10;
-                        particleSp.scaleadd = new Vector2(particleSp.scale.X / (float)(-particleSp.deletetime), particleSp.scale.Y / (float)particleSp.deletetime);
+                        Main.ParticleSp burst = new ParticleSp(Main.ParticleSpType.Water);
+                        burst.position = position;
+                        burst.angle = RandAngle();
+                        burst.scale = new Vector2(5f, 5f) * (float)frame / (float)finalframe;
+                        burst.deletetime = 10;
+                        burst.scaleadd = new Vector2(burst.scale.X / (float)(-burst.deletetime), burst.scale.Y / (float)burst.deletetime);
                         if (frame % 2 == 0)
                         {
-                            particleSp.graphics.Y += 80;
+                            burst.graphics.Y += 80;
                         }
-                        Main.CollisionRadiusPlayer(position, (int)(particleSp.scale.X * 15f), 10f, owner);
+                        Main.CollisionRadiusPlayer(position, (int)(burst.scale.X * 15f), 10f, owner);
                     }
                 }
 
@@ -200,8 +200,8 @@ namespace kitty
                     timesshot++;
                     if (timesshot == currentshot + 1)
                     {
-                        Vector2 vector = AngleToVector(startdir + (1f - npos) * dirrotate * 5f);
-                        Vector2 vector2 = AngleToVector(startdir + (1f - opos) * dirrotate * 5f);
+                        Vector2 swaydir = AngleToVector(startdir + (1f - npos) * dirrotate * 5f);
+                        Vector2 oldswaydir = AngleToVector(startdir + (1f - opos) * dirrotate * 5f);
                         if (frametemp == 0)
                         {
                             Sound.Play("shot2", 1f, 0.3f, true, position);
@@ -213,32 +213,32 @@ namespace kitty
                         {
                             reflectable = true;
                             piercing = false;
-                            Vector2 vector3 = position + endpos * MathHelper.Lerp(npos, 1f, npos * (float)frame / (float)finalframe);
-                            float num2 = (float)Math.Sin((double)(npos * 3.1415927f));
-                            vector3 += vector * num2 * 60f;
-                            Vector2 vector4 = position + endpos * MathHelper.Lerp(opos, 1f, opos * (float)frame / (float)finalframe);
-                            float num3 = (float)Math.Sin((double)(opos * 3.1415927f));
-                            vector4 += vector2 * num3 * 60f;
+                            Vector2 newpoint = position + endpos * MathHelper.Lerp(npos, 1f, npos * (float)frame / (float)finalframe);
+                            float sway = (float)Math.Sin((double)(npos * 3.1415927f));
+                            newpoint += swaydir * sway * 60f;
+                            Vector2 oldpoint = position + endpos * MathHelper.Lerp(opos, 1f, opos * (float)frame / (float)finalframe);
+                            float oldsway = (float)Math.Sin((double)(opos * 3.1415927f));
+                            oldpoint += oldswaydir * oldsway * 60f;
                             if (frametemp % 2 == 0)
                             {
-                                Main.ParticleSp particleSp3 = new Main.ParticleSp(Main.ParticleSpType.Water);
-                                particleSp3.position = position;
-                                particleSp3.angle = Main.AngleTo(vector4, vector3);
-                                particleSp3.scale = new Vector2(Main.Distance(vector4, vector3) / 8f, 0.5f);
-                                particleSp3.deletetime = 1;
-                                particleSp3.deletespeed *= 2f;
-                                particleSp3.graphics.Y += 80;
+                                Main.ParticleSp icestreak = new Main.ParticleSp(Main.ParticleSpType.Water);
+                                icestreak.position = position;
+                                icestreak.angle = Main.AngleTo(oldpoint, newpoint);
+                                icestreak.scale = new Vector2(Main.Distance(oldpoint, newpoint) / 8f, 0.5f);
+                                icestreak.deletetime = 1;
+                                icestreak.deletespeed *= 2f;
+                                icestreak.graphics.Y += 80;
                             }
                             else
                             {
-                                Main.ParticleSp particleSp = new Main.ParticleSp(Main.ParticleSpType.Water);
-                                particleSp.position = position;
-                                particleSp.angle = Main.RandAngle();
-                                particleSp.scale = new Vector2(2f);
-                                particleSp.deletetime = 3;
-                                particleSp.deletespeed *= 8f;
+                                Main.ParticleSp icepuff = new Main.ParticleSp(Main.ParticleSpType.Water);
+                                icepuff.position = position;
+                                icepuff.angle = Main.RandAngle();
+                                icepuff.scale = new Vector2(2f);
+                                icepuff.deletetime = 3;
+                                icepuff.deletespeed *= 8f;
                             }
-                            position += vector3 - vector4;
+                            position += newpoint - oldpoint;
                             Main.CollisionRadiusPlayer(position, 10, 10f, owner);
                         }
                     }
@@ -300,14 +300,14 @@ namespace kitty
                         }
                     }
                     this.framesuntilshot = -60;
-                    float num = MathHelper.ToRadians((float)Main.rand.Next(0, 360));
-                    int num2 = 0;
+                    float spawnangle = MathHelper.ToRadians((float)Main.rand.Next(0, 360));
+                    int spawnradius = 0;
                     while (Main.TerrainCheckCamera(this.position) && ((this.position.Y > 0f && this.position.Y < Main.playheight) || Main.loopvertically) && !this.HixantSucking())
                     {
-                        num = MathHelper.ToRadians((float)Main.rand.Next(0, 360));
-                        this.position.X = spawnposition.X + (float)Math.Cos((double)num) * (float)num2;
-                        this.position.Y = spawnposition.Y + (float)Math.Sin((double)num) * (float)num2;
-                        num2 += 2;
+                        spawnangle = MathHelper.ToRadians((float)Main.rand.Next(0, 360));
+                        this.position.X = spawnposition.X + (float)Math.Cos((double)spawnangle) * (float)spawnradius;
+                        this.position.Y = spawnposition.Y + (float)Math.Sin((double)spawnangle) * (float)spawnradius;
+                        spawnradius += 2;
                     }
                     this.huechange = true;
                     if (this.enemytype == 1)
@@ -335,9 +335,9 @@ namespace kitty
                             this.weapondrop = this.weapondroplist[Main.rand.Next(0, this.weapondroplist.Length)];
                         }
                         Main.Waihnt waihnt = this;
-                        int[] array = new int[2];
-                        array[1] = 1;
-                        waihnt.replacedshots = array;
+                        int[] replacements = new int[2];
+                        replacements[1] = 1;
+                        waihnt.replacedshots = replacements;
                         this.weapondropsublist = new int[]
                         {
                         1,
@@ -403,11 +403,11 @@ namespace kitty
                         }
                         if (this.version == 3)
                         {
-                            Main.Waihnt waihnt2 = this;
-                            int[] array = new int[3];
-                            array[1] = 1;
-                            array[2] = 2;
-                            waihnt2.replacedshots = array;
+                            Main.Waihnt waihnt = this;
+                            int[] replacements = new int[3];
+                            replacements[1] = 1;
+                            replacements[2] = 2;
+                            waihnt.replacedshots = replacements;
                         }
                     }
                     if (this.enemytype == 0)
@@ -451,14 +451,14 @@ namespace kitty
                 }
                 this.traveldirection = MathHelper.ToRadians((float)Main.rand.Next(0, 360));
                 this.graphicangle = 1.5707964f;
-                float num = (float)Main.rand.NextDouble() * 0.5f;
+                float startspeed = (float)Main.rand.NextDouble() * 0.5f;
                 if (this.enemytype == 0 && this.version >= 2)
                 {
                     this.speed = Main.AngleToVector(RandAngle()) * 1.5f;
                 }
                 else
                 {
-                    this.speed = new Vector2((float)Math.Cos((double)this.traveldirection), (float)Math.Sin((double)this.traveldirection)) * num;
+                    this.speed = new Vector2((float)Math.Cos((double)this.traveldirection), (float)Math.Sin((double)this.traveldirection)) * startspeed;
                 }
                 if (!Main.editmode)
                 {
