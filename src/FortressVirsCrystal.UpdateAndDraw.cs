@@ -21,17 +21,17 @@ namespace kitty
                         shatterpercent = 0f;
                     }
                 }
-                // num2 is the stage that current health calls for: 1 by default, 2 below 3/8 of
+                // targetstage is the stage that current health calls for: 1 by default, 2 below 3/8 of
                 // max hitpoints and 3 below 2/8. The stage only changes at the check further down,
-                // where num2 is compared with stage.
-                int num2 = 1;
+                // where targetstage is compared with stage.
+                int targetstage = 1;
                 if ((float)hitpoints < (float)hitpointmax * 3f / 8f)
                 {
-                    num2++;
+                    targetstage++;
                 }
                 if ((float)hitpoints < (float)hitpointmax * 2f / 8f)
                 {
-                    num2++;
+                    targetstage++;
                 }
                 if (laserpercent > 0f)
                 {
@@ -52,65 +52,65 @@ namespace kitty
                         {
                             continue;
                         }
-                        float num4;
+                        float beamangle;
                         Color color;
                         if (i == 0)
                         {
-                            num4 = laserangle;
+                            beamangle = laserangle;
                             color = Color.Red;
                         }
                         else
                         {
                             color = new Color(0, 255, 0);
-                            // num3 eases 0 to 1 and back to 0 over one full split cycle (cos
+                            // splitease eases 0 to 1 and back to 0 over one full split cycle (cos
                             // curve). The side beams therefore leave the main angle, swing to
                             // their split angles and return by the time lasersplitpercent reaches
                             // 1.
-                            float num3 = (float)Math.Cos((double)(lasersplitpercent * (float)Math.PI * 2f)) * -0.5f + 0.5f;
-                            float num5 = MathHelper.WrapAngle(laserangle);
+                            float splitease = (float)Math.Cos((double)(lasersplitpercent * (float)Math.PI * 2f)) * -0.5f + 0.5f;
+                            float swingfrom = MathHelper.WrapAngle(laserangle);
                             if (version > 0)
                             {
                                 // From version 1 up, the side beams are spread ±π/7 from the main
                                 // angle, so they stay apart even outside a split.
-                                num5 += (float)i * ((float)Math.PI / 7f);
+                                swingfrom += (float)i * ((float)Math.PI / 7f);
                             }
                             // Split target angle: straight up (-π/2) for i = -1, straight down
                             // (+π/2) for i = 1, each tilted by the random lasersplitangle (range
                             // -1..1) scaled by 0.8 and by a fixed ∓0.4.
-                            float num6 = -(float)Math.PI / 2f + (float)Math.PI * (float)i + lasersplitangle * 0.8f - (float)i * 0.4f;
-                            num4 = MathHelper.Lerp(num5, num6, num3);
+                            float swingto = -(float)Math.PI / 2f + (float)Math.PI * (float)i + lasersplitangle * 0.8f - (float)i * 0.4f;
+                            beamangle = MathHelper.Lerp(swingfrom, swingto, splitease);
                         }
-                        Vector2 vector = position;
-                        Vector2 vector2 = AngleToVector(num4);
-                        Vector2 vector3 = vector;
+                        Vector2 beamorigin = position;
+                        Vector2 beamstep = AngleToVector(beamangle);
+                        Vector2 beamtip = beamorigin;
                         // The beam is stepped one unit at a time, up to 300 units at full charge,
                         // until it meets terrain. Impact sparks appear at the hit point, and the
                         // loop breaks there.
                         for (int j = 0; (float)j < laserpercent * 300f; j++)
                         {
-                            if (!TerrainCheckCamera(vector3))
+                            if (!TerrainCheckCamera(beamtip))
                             {
                                 // Player damage is tested only every 10th step and only once the
                                 // beam is at least 90% charged, so a growing beam is harmless.
                                 if (j % 10 == 0 && laserpercent >= 0.9f)
                                 {
-                                    CollisionRadiusPlayer(vector3, 5, 10f, this);
+                                    CollisionRadiusPlayer(beamtip, 5, 10f, this);
                                 }
-                                vector3 += vector2;
+                                beamtip += beamstep;
                                 continue;
                             }
-                            float radians = num4 + (float)Math.PI + RandUnit() * 0.7f;
-                            new Particle(vector3 + AngleToVector(radians) * 3f, AngleToVector(radians) * (float)(2 + stage), 5, 0.5f, 1f, Color.White, color, 0f, 20, new Vector2(1f, 0.3f), new Vector2(1f, 0f), radians);
+                            float radians = beamangle + (float)Math.PI + RandUnit() * 0.7f;
+                            new Particle(beamtip + AngleToVector(radians) * 3f, AngleToVector(radians) * (float)(2 + stage), 5, 0.5f, 1f, Color.White, color, 0f, 20, new Vector2(1f, 0.3f), new Vector2(1f, 0f), radians);
                             break;
                         }
                         if (frame % 6 == 0)
                         {
                             // Volume is the louder of the beam tip's proximity and half the
                             // proximity of the boss itself.
-                            float num7 = Math.Max(Sound.GetVolumeMultPlayerProximity(vector3, 100f, 300f), Sound.GetVolumeMultPlayerProximity(vector, 100f, 300f) / 2f);
-                            if (num7 > 0f)
+                            float drillvolume = Math.Max(Sound.GetVolumeMultPlayerProximity(beamtip, 100f, 300f), Sound.GetVolumeMultPlayerProximity(beamorigin, 100f, 300f) / 2f);
+                            if (drillvolume > 0f)
                             {
-                                Sound.Play("drill", num7, 1f + (float)i * 0.2f, true, vector);
+                                Sound.Play("drill", drillvolume, 1f + (float)i * 0.2f, true, beamorigin);
                             }
                         }
                         if (frame % 3 == 0)
@@ -132,8 +132,8 @@ namespace kitty
                                 particleSp = new ParticleSp(ParticleSpType.Laser);
                                 particleSp.colortarget = color;
                             }
-                            particleSp.position = vector;
-                            particleSp.position2 = vector3;
+                            particleSp.position = beamorigin;
+                            particleSp.position2 = beamtip;
                             particleSp.wrap = false;
                             particleSp.deletetime = 1;
                             particleSp.laserwidth *= 1.5f + (float)stage;
@@ -143,29 +143,29 @@ namespace kitty
                         {
                             for (int k = -1; k <= 1; k += 2)
                             {
-                                ParticleSp particleSp2 = new ParticleSp(ParticleSpType.Laser);
-                                particleSp2.colortarget = Color.White;
-                                Vector2 vector4 = AngleToVector(num4 + (float)k * ((float)Math.PI / 2f)) * 10f;
-                                particleSp2.position = vector;
-                                particleSp2.position2 = vector3 + vector4;
-                                particleSp2.wrap = false;
-                                particleSp2.deletetime = 1;
-                                particleSp2.deletespeed = 0.3333333f;
-                                particleSp2.laserwidth = 4f;
-                                particleSp2.noflash = true;
-                                particleSp2.customlasercolor = true;
+                                ParticleSp edgebeam = new ParticleSp(ParticleSpType.Laser);
+                                edgebeam.colortarget = Color.White;
+                                Vector2 edgeoffset = AngleToVector(beamangle + (float)k * ((float)Math.PI / 2f)) * 10f;
+                                edgebeam.position = beamorigin;
+                                edgebeam.position2 = beamtip + edgeoffset;
+                                edgebeam.wrap = false;
+                                edgebeam.deletetime = 1;
+                                edgebeam.deletespeed = 0.3333333f;
+                                edgebeam.laserwidth = 4f;
+                                edgebeam.noflash = true;
+                                edgebeam.customlasercolor = true;
                             }
                         }
                     }
                     // Sweep speed per frame in radians: laserdirection times (1.1 + 0.5·stage) /
                     // 100. At stage 2 that is 0.021. The sweep is frozen during a split and eased
                     // in by lasermovemult.
-                    float num8 = (float)laserdirection * (1.1f + (float)stage * 0.5f) / 100f;
+                    float sweepspeed = (float)laserdirection * (1.1f + (float)stage * 0.5f) / 100f;
                     if (lasersplitpercent == 0f)
                     {
-                        laserangle += num8 * lasermovemult;
+                        laserangle += sweepspeed * lasermovemult;
                     }
-                    bool flag = false;
+                    bool splitstarted = false;
                     // The split countdown runs only while the beam points within 60° of straight
                     // up, or once a split has begun.
                     if (Math.Abs(MathHelper.WrapAngle(laserangle - (0f - (float)Math.PI / 2f))) < (float)Math.PI / 3f || lasersplitpercent > 0f)
@@ -176,12 +176,12 @@ namespace kitty
                         if (timebeforelasersplit < 0f && lasersplitpercent == 0f)
                         {
                             lasersplitangle = RandUnit();
-                            flag = true;
+                            splitstarted = true;
                             new Particle(position, Vector2.Zero, 1, 5f, 10f, GetDistortionColor(0f), Color.Black, 2f, 20);
                             new Particle(position, Vector2.Zero, 1, 5f, 10f, GetDistortionColor((float)Math.PI), Color.Black, -2f, 20);
                             Sound.Play("teleport");
                         }
-                        if (flag || lasersplitpercent > 0f)
+                        if (splitstarted || lasersplitpercent > 0f)
                         {
                             if (frame % 3 == 0)
                             {
@@ -208,19 +208,19 @@ namespace kitty
                     }
                     // Stage advances are held back during a split so the guard spawn and the reset
                     // of timebeforelasersplit do not interrupt a beam that is splitting.
-                    if (num2 > stage && lasersplitpercent == 0f)
+                    if (targetstage > stage && lasersplitpercent == 0f)
                     {
-                        if (num2 == 1)
+                        if (targetstage == 1)
                         {
                             // The first move from stage 0 to 1 restarts frame, and with it the
                             // 1200-frame damage ramp in Damage.
                             frame = 0;
                         }
-                        if (num2 > 1)
+                        if (targetstage > 1)
                         {
-                            Vector2 vector5 = AngleToVector(RandAngle());
-                            vector5.X *= 8f;
-                            vector5.Y *= 8f;
+                            Vector2 guardspeed = AngleToVector(RandAngle());
+                            guardspeed.X *= 8f;
+                            guardspeed.Y *= 8f;
                             if (version > 0)
                             {
                                 // nextversion is set before the Konthet is built so the guard
@@ -234,7 +234,7 @@ namespace kitty
                             Konthet konthet = new Konthet(1, 0, position, false);
                             konthet.type = 27;
                             konthet.SetEnemyToProtect(this);
-                            konthet.spawnspeed = vector5;
+                            konthet.spawnspeed = guardspeed;
                             konthet.healthchance = 0;
                             konthet.ammochance = 0;
                             konthet.shadowmetal = true;
@@ -249,14 +249,14 @@ namespace kitty
                             timebeforelasersplit = 0.3f;
                         }
                         lasermovemult = 0f;
-                        stage = num2;
+                        stage = targetstage;
                         BigExplosion(position, 50, 0f, 1f, Color.Red);
                         Sound.Play("lasercharge", 0.7f, 1f);
-                        float num9 = RandAngle();
+                        float ringstart = RandAngle();
                         for (int l = 0; l < 40; l++)
                         {
-                            Vector2 vector6 = AngleToVector(MathHelper.ToRadians((float)l * 360f / 40f) + num9) * 300f;
-                            new Particle(position + vector6, -vector6 / 60f, 5, 2f, 2f, Color.White, Color.Red, 0f, brickheight, new Vector2(1f, 0.2f), new Vector2(1f, 0f), AngleTo(Vector2.Zero, vector6));
+                            Vector2 ringoffset = AngleToVector(MathHelper.ToRadians((float)l * 360f / 40f) + ringstart) * 300f;
+                            new Particle(position + ringoffset, -ringoffset / 60f, 5, 2f, 2f, Color.White, Color.Red, 0f, brickheight, new Vector2(1f, 0.2f), new Vector2(1f, 0f), AngleTo(Vector2.Zero, ringoffset));
                         }
                     }
                 }
@@ -265,14 +265,14 @@ namespace kitty
                 // fire.
                 if (lasersplitpercent == 0f && version > 0 && frame % 180 == 0 && laserpercent > 0f)
                 {
-                    float num10 = RandAngle();
-                    int num11 = 4 + stage;
-                    for (int m = 0; m < num11; m++)
+                    float firstangle = RandAngle();
+                    int lasercount = 4 + stage;
+                    for (int m = 0; m < lasercount; m++)
                     {
-                        float num12 = (float)Math.PI * 2f * (float)m / (float)num11 + num10;
-                        if (AngleToVector(num12).Y >= 0f)
+                        float sideangle = (float)Math.PI * 2f * (float)m / (float)lasercount + firstangle;
+                        if (AngleToVector(sideangle).Y >= 0f)
                         {
-                            new KrijylLaser(position, num12, 500f, 80, 10, this);
+                            new KrijylLaser(position, sideangle, 500f, 80, 10, this);
                         }
                     }
                     Sound.Play("laser4", 0.8f, 0f, true, position);
@@ -291,14 +291,14 @@ namespace kitty
                     particleSp = new ParticleSp(ParticleSpType.PlasmaWind);
                     particleSp.position = position + new Vector2(RandUnit() * 20f, 0f);
                     particleSp.position2 = particleSp.position;
-                    int num14 = rand.Next(30, 40);
-                    particleSp.speed = new Vector2(0f, 200f / (float)num14);
+                    int risetime = rand.Next(30, 40);
+                    particleSp.speed = new Vector2(0f, 200f / (float)risetime);
                     if (frame % 6 == 0)
                     {
                         particleSp.speed.Y *= -1f;
                     }
-                    particleSp.deletetime = num14 / 2;
-                    particleSp.deletespeed = 2f / (float)num14;
+                    particleSp.deletetime = risetime / 2;
+                    particleSp.deletespeed = 2f / (float)risetime;
                     particleSp.endparticle = false;
                     particleSp.customlasercolor = true;
                     particleSp.colortarget = new Color(0f, 1f, 1f);
@@ -326,19 +326,19 @@ namespace kitty
 
             public override DamageRet Damage(Vector2 hitposition, int damage, int shotid, int[] shottype, bool piercedefense, float hitintensity, bool hitdistort, float hitknockback, Vector2 knockbackdir, int hitboxid)
             {
-                float num = 1f;
+                float damageramp = 1f;
                 if (stage == 0)
                 {
-                    num = 0f;
+                    damageramp = 0f;
                 }
                 else if ((float)frame < 1200f)
                 {
-                    num = (float)frame / 1200f;
+                    damageramp = (float)frame / 1200f;
                 }
                 // Damage scales from 0.5x up to 0.85x plus 0.02x per version level as frame climbs
                 // from 0 to 1200; at stage 0 it stays at 0.5x. At version 2 and frame 600, for
                 // example, the factor is Lerp(0.5, 0.89, 0.5) = 0.695.
-                damage = (int)((float)damage * MathHelper.Lerp(0.5f, 0.85f + (float)version * 0.08f / 4f, num));
+                damage = (int)((float)damage * MathHelper.Lerp(0.5f, 0.85f + (float)version * 0.08f / 4f, damageramp));
                 // Piercing hits, and hits landed while the player controls an enemy, lose 2 and
                 // are then halved, unless a kick or stomp collision is active. Every other hit is
                 // cut to a third, with a floor of 1.
@@ -380,35 +380,35 @@ namespace kitty
 
             public void DrawSpecial2(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Matrix cameramatrix, bool isInBackground)
             {
-                Vector2 vector = position;
+                Vector2 drawcenter = position;
                 if (shatterpercent > 0f)
                 {
-                    vector += AngleToVector(frame * 100) * shatterpercent * 10f;
+                    drawcenter += AngleToVector(frame * 100) * shatterpercent * 10f;
                 }
                 // Fixed seeds give the same sequence every frame, so per-ring jitter and spin stay
                 // stable instead of flickering.
-                Random random = new Random(512);
-                int num = frame / 5 % 4;
+                Random ringrandom = new Random(512);
+                int spriteframe = frame / 5 % 4;
                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                 float scale;
                 // Rings expand from a scale that cycles through 0..0.3, stepping by 0.3 up to 1.
                 // New rings keep appearing while older ones fade by 1 - scale.
                 for (scale = (float)frame / 150f % 0.3f; scale < 1f; scale += 0.3f)
                 {
-                    DrawBasic(spriteBatch, tex, vector, new Rectangle(num * 80, 520, 80, 159), (float)(random.NextDouble() * 2.0 - 1.0) * shatterpercent * 10f * (inDatabase ? 0 : 1), Vector2.One * scale * (2f + shatterpercent * 2f), new Color(1f, 1f, 1f, (1f - scale) * (1f - shatterpercent)));
+                    DrawBasic(spriteBatch, tex, drawcenter, new Rectangle(spriteframe * 80, 520, 80, 159), (float)(ringrandom.NextDouble() * 2.0 - 1.0) * shatterpercent * 10f * (inDatabase ? 0 : 1), Vector2.One * scale * (2f + shatterpercent * 2f), new Color(1f, 1f, 1f, (1f - scale) * (1f - shatterpercent)));
                 }
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
-                Random random2 = new Random(139);
+                Random flarerandom = new Random(139);
                 for (int i = 0; i < 5; i++)
                 {
-                    float num2 = (float)Math.Sin((double)(frame * (float)(random2.NextDouble() * 2.0 - 1.0) * 0.1f)) * 0.5f + 0.5f;
-                    float num3 = ((float)i / 5f + (float)frame / 55f) % 1f;
-                    DrawBasic(spriteBatch, whitepixel, vector, new Rectangle(0, 0, 64, 64), frame * (float)(random2.NextDouble() * 2.0 - 1.0) * 0.1f, new Vector2(1f, (float)Math.Sin((double)(frame * (float)(random2.NextDouble() * 2.0 - 1.0) * 0.1f)) * 0.5f + 0.5f) * (1.5f - (float)i / 5f * 0.5f) * 2f * num3 * (1f + shatterpercent), new Color(1f, num2, num2, (2f - num3 * 2f) * (1f - shatterpercent) * laserpercent));
+                    float whiteness = (float)Math.Sin((double)(frame * (float)(flarerandom.NextDouble() * 2.0 - 1.0) * 0.1f)) * 0.5f + 0.5f;
+                    float flareage = ((float)i / 5f + (float)frame / 55f) % 1f;
+                    DrawBasic(spriteBatch, whitepixel, drawcenter, new Rectangle(0, 0, 64, 64), frame * (float)(flarerandom.NextDouble() * 2.0 - 1.0) * 0.1f, new Vector2(1f, (float)Math.Sin((double)(frame * (float)(flarerandom.NextDouble() * 2.0 - 1.0) * 0.1f)) * 0.5f + 0.5f) * (1.5f - (float)i / 5f * 0.5f) * 2f * flareage * (1f + shatterpercent), new Color(1f, whiteness, whiteness, (2f - flareage * 2f) * (1f - shatterpercent) * laserpercent));
                 }
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
-                DrawBasic(spriteBatch, tex, vector, new Rectangle(num * 80, 520, 80, 159), 0f, Vector2.One, new Color(0f, 0f, 0f, 0.5f * (1f - shatterpercent)));
+                DrawBasic(spriteBatch, tex, drawcenter, new Rectangle(spriteframe * 80, 520, 80, 159), 0f, Vector2.One, new Color(0f, 0f, 0f, 0.5f * (1f - shatterpercent)));
                 spriteBatch.End();
                 Color color;
                 if (shatterpercent > 0f)
@@ -421,8 +421,8 @@ namespace kitty
                 }
                 else if (stage == 2)
                 {
-                    float num4 = (float)Math.Sin((double)((float)frame * 0.2f)) * 0.5f + 0.5f;
-                    color = new Color(1f, 0f, num4, GetColorChangeAlpha());
+                    float bluepulse = (float)Math.Sin((double)((float)frame * 0.2f)) * 0.5f + 0.5f;
+                    color = new Color(1f, 0f, bluepulse, GetColorChangeAlpha());
                 }
                 else
                 {
@@ -436,7 +436,7 @@ namespace kitty
                     enemyEffectH.Begin();
                     enemyEffectH.CurrentTechnique.Passes[0].Begin();
                 }
-                DrawBasic(spriteBatch, tex, vector, new Rectangle(num * 80, 520, 80, 159), 0f, Vector2.One * (1f - shatterpercent), color);
+                DrawBasic(spriteBatch, tex, drawcenter, new Rectangle(spriteframe * 80, 520, 80, 159), 0f, Vector2.One * (1f - shatterpercent), color);
                 if (shatterpercent == 0f)
                 {
                     enemyEffectH.CurrentTechnique.Passes[0].End();
@@ -570,90 +570,90 @@ namespace kitty
                 {
                     // nextversion is set so both halves are built at the parent's upgrade level.
                     nextversion = version;
-                    Nabbel nabbel = new Nabbel(0, 1, position + new Vector2(0f, GetHeadOffset()), layer: false);
-                    Nabbel nabbel2 = new Nabbel(0, 2, position + new Vector2(0f, GetPantsOffset()), layer: false);
-                    nabbel.willdropweapon = willdropweapon;
-                    nabbel2.willdropweapon = willdropweapon;
-                    nabbel.weapondrop = weapondrop;
-                    nabbel2.weapondrop = weapondrop;
+                    Nabbel headhalf = new Nabbel(0, 1, position + new Vector2(0f, GetHeadOffset()), layer: false);
+                    Nabbel pantshalf = new Nabbel(0, 2, position + new Vector2(0f, GetPantsOffset()), layer: false);
+                    headhalf.willdropweapon = willdropweapon;
+                    pantshalf.willdropweapon = willdropweapon;
+                    headhalf.weapondrop = weapondrop;
+                    pantshalf.weapondrop = weapondrop;
                     // Ammo and score are shared by integer halving, so an odd amount loses 1.
-                    nabbel.ammodrop = ammodrop / 2;
-                    nabbel2.ammodrop = ammodrop / 2;
-                    nabbel.animframe = animframe;
-                    nabbel2.animframe = animframe;
-                    nabbel.phasenum = phasenum;
-                    nabbel2.phasenum = phasenum;
+                    headhalf.ammodrop = ammodrop / 2;
+                    pantshalf.ammodrop = ammodrop / 2;
+                    headhalf.animframe = animframe;
+                    pantshalf.animframe = animframe;
+                    headhalf.phasenum = phasenum;
+                    pantshalf.phasenum = phasenum;
                     // spawnframe 19 ends the halves' spawn phase on their next Spawning tick.
-                    nabbel.spawnframe = 19;
-                    nabbel2.spawnframe = 19;
-                    nabbel.other = nabbel2;
-                    nabbel2.other = nabbel;
-                    nabbel.hitby = hitby;
-                    nabbel2.hitby = hitby;
-                    nabbel.hittime = hittime;
-                    nabbel2.hittime = hittime;
-                    nabbel.flip = flip;
-                    nabbel2.flip = flip;
-                    nabbel.score = score / 2;
-                    nabbel2.score = score / 2;
-                    nabbel.type = type;
-                    nabbel2.type = type;
+                    headhalf.spawnframe = 19;
+                    pantshalf.spawnframe = 19;
+                    headhalf.other = pantshalf;
+                    pantshalf.other = headhalf;
+                    headhalf.hitby = hitby;
+                    pantshalf.hitby = hitby;
+                    headhalf.hittime = hittime;
+                    pantshalf.hittime = hittime;
+                    headhalf.flip = flip;
+                    pantshalf.flip = flip;
+                    headhalf.score = score / 2;
+                    pantshalf.score = score / 2;
+                    headhalf.type = type;
+                    pantshalf.type = type;
                     // The halves walk in opposite directions and are knocked apart vertically.
-                    nabbel.direction = -direction;
-                    nabbel2.direction = direction;
-                    nabbel.isTarget = isTarget;
-                    nabbel2.isTarget = isTarget;
-                    nabbel.isBoss = isBoss;
-                    nabbel2.isBoss = isBoss;
-                    nabbel.stoptime = stoptime;
-                    nabbel2.stoptime = stoptime;
-                    nabbel.burntime = burntime;
-                    nabbel2.burntime = burntime;
-                    nabbel.burntype = burntype;
-                    nabbel2.burntype = burntype;
-                    nabbel.knockback.Y = -5f;
-                    nabbel2.knockback.Y = 5f;
+                    headhalf.direction = -direction;
+                    pantshalf.direction = direction;
+                    headhalf.isTarget = isTarget;
+                    pantshalf.isTarget = isTarget;
+                    headhalf.isBoss = isBoss;
+                    pantshalf.isBoss = isBoss;
+                    headhalf.stoptime = stoptime;
+                    pantshalf.stoptime = stoptime;
+                    headhalf.burntime = burntime;
+                    pantshalf.burntime = burntime;
+                    headhalf.burntype = burntype;
+                    pantshalf.burntype = burntype;
+                    headhalf.knockback.Y = -5f;
+                    pantshalf.knockback.Y = 5f;
                     if (version == 3 && gamemode != GameMode.Mission)
                     {
                         smallerdeatheffect = true;
                         base.Death();
                         if (gamemode != GameMode.Mission)
                         {
-                            nabbel.CreateHealthBar("Nabbel " + Font.Greek(3) + " Head", hasOmega: false, 1);
-                            nabbel2.CreateHealthBar("Nabbel " + Font.Greek(3) + " Pants", hasOmega: false, 0);
+                            headhalf.CreateHealthBar("Nabbel " + Font.Greek(3) + " Head", hasOmega: false, 1);
+                            pantshalf.CreateHealthBar("Nabbel " + Font.Greek(3) + " Pants", hasOmega: false, 0);
                         }
                         // At version 3, outside missions, each half gets max hitpoints / 1.8 and
                         // its own health bar. Loot is turned off for both.
-                        nabbel.hitpointmax = (int)((float)hitpointmax / 1.8f);
-                        nabbel2.hitpointmax = (int)((float)hitpointmax / 1.8f);
-                        nabbel.hitpoints = nabbel.hitpointmax;
-                        nabbel2.hitpoints = nabbel2.hitpointmax;
-                        nabbel.willdropweapon = false;
-                        nabbel2.willdropweapon = false;
-                        nabbel.healthchance = 0;
-                        nabbel2.healthchance = 0;
-                        nabbel.ammochance = 0;
-                        nabbel2.ammochance = 0;
+                        headhalf.hitpointmax = (int)((float)hitpointmax / 1.8f);
+                        pantshalf.hitpointmax = (int)((float)hitpointmax / 1.8f);
+                        headhalf.hitpoints = headhalf.hitpointmax;
+                        pantshalf.hitpoints = pantshalf.hitpointmax;
+                        headhalf.willdropweapon = false;
+                        pantshalf.willdropweapon = false;
+                        headhalf.healthchance = 0;
+                        pantshalf.healthchance = 0;
+                        headhalf.ammochance = 0;
+                        pantshalf.ammochance = 0;
                     }
                     spawning = false;
                     delete = true;
                     if (hitdamage > 65530)
                     {
-                        nabbel.hitpoints = 0;
-                        nabbel2.hitpoints = 0;
-                        nabbel.Death();
-                        nabbel2.Death();
+                        headhalf.hitpoints = 0;
+                        pantshalf.hitpoints = 0;
+                        headhalf.Death();
+                        pantshalf.Death();
                     }
                     return;
                 }
                 platformCollisionPoint = new Vector2[0];
                 deathframe++;
-                int num = 1;
+                int falldir = 1;
                 // Fall speed starts at -3 (rising) and grows by 0.1 per frame, so the body rises
                 // briefly before dropping off screen.
-                float num2 = (float)(deathframe - 30) * (float)num * 0.1f;
+                float fallspeed = (float)(deathframe - 30) * (float)falldir * 0.1f;
                 ParticleSp particleSp = new ParticleSp(ParticleSpType.Wind);
-                particleSp.speed2.Y = num2;
+                particleSp.speed2.Y = fallspeed;
                 particleSp.position = position + AngleToVector(RandAngle()) * 40f * RandUnit();
                 particleSp.position2 = particleSp.position;
                 particleSp.deletetime = 1;
@@ -662,7 +662,7 @@ namespace kitty
                 particleSp.deletespeed = 1f / 35f;
                 particleSp.layer = 0;
                 particleSp.laserwidth *= 0.2f;
-                position.Y += num2;
+                position.Y += fallspeed;
                 if ((!loopvertically && position.Y > (float)playheight + 150f) || (loopvertically && position.Y > cameray + (float)screenheight / camerazoom + 30f))
                 {
                     spawning = false;
@@ -711,46 +711,46 @@ namespace kitty
                     {
                         if (!Randomized)
                         {
-                            int num2 = version;
+                            int shotlevel = version;
                             // Shot level is capped at 2, while the shots still receive the full
                             // version.
-                            if (num2 > 2)
+                            if (shotlevel > 2)
                             {
-                                num2 = 2;
+                                shotlevel = 2;
                             }
                             if (isHead && isPants)
                             {
-                                new NabbelShot(position + new Vector2(30f, -50f), new Vector2(1f, -1f) * 3f, version, num2, this, sound: true);
-                                new NabbelShot(position + new Vector2(-30f, -50f), new Vector2(-1f, -1f) * 3f, version, num2, this, sound: false);
+                                new NabbelShot(position + new Vector2(30f, -50f), new Vector2(1f, -1f) * 3f, version, shotlevel, this, sound: true);
+                                new NabbelShot(position + new Vector2(-30f, -50f), new Vector2(-1f, -1f) * 3f, version, shotlevel, this, sound: false);
                             }
                             else if (isHead)
                             {
-                                new NabbelShot(position + new Vector2(0f, 20f), new Vector2(0f, 1f) * 3f, version, num2, this, sound: true);
+                                new NabbelShot(position + new Vector2(0f, 20f), new Vector2(0f, 1f) * 3f, version, shotlevel, this, sound: true);
                             }
                             else if (isPants)
                             {
-                                new NabbelShot(position + new Vector2(0f, -20f), new Vector2(0f, -1f) * 3f, version, num2, this, sound: true);
+                                new NabbelShot(position + new Vector2(0f, -20f), new Vector2(0f, -1f) * 3f, version, shotlevel, this, sound: true);
                             }
                         }
                         else
                         {
-                            int num3 = version;
+                            int pandemoniumlevel = version;
                             if (version == 3)
                             {
-                                num3 = 5;
+                                pandemoniumlevel = 5;
                             }
                             if (isHead && isPants)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(30f, -50f), AngleTo(Vector2.Zero, new Vector2(1f, -1f)), sound: false);
-                                PandemoniumShot(0, num3, position + new Vector2(-30f, -50f), AngleTo(Vector2.Zero, new Vector2(-1f, -1f)), sound: true);
+                                PandemoniumShot(0, pandemoniumlevel, position + new Vector2(30f, -50f), AngleTo(Vector2.Zero, new Vector2(1f, -1f)), sound: false);
+                                PandemoniumShot(0, pandemoniumlevel, position + new Vector2(-30f, -50f), AngleTo(Vector2.Zero, new Vector2(-1f, -1f)), sound: true);
                             }
                             else if (isHead)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(0f, 20f), (float)Math.PI / 2f, sound: true);
+                                PandemoniumShot(0, pandemoniumlevel, position + new Vector2(0f, 20f), (float)Math.PI / 2f, sound: true);
                             }
                             else if (isPants)
                             {
-                                PandemoniumShot(0, num3, position + new Vector2(0f, -20f), -(float)Math.PI / 2f, sound: true);
+                                PandemoniumShot(0, pandemoniumlevel, position + new Vector2(0f, -20f), -(float)Math.PI / 2f, sound: true);
                             }
                         }
                     }
@@ -763,32 +763,32 @@ namespace kitty
                         Sound.Play("maraca", 0.7f, 1f, true, position);
                     }
                 }
-                int num4 = 0;
-                float num5 = Math.Min((float)animframe / (float)phaselength, 1f);
-                // num5 drives the 0..1 bounce of the collision offset. Odd phases and phase 6 play
+                int slotindex = 0;
+                float bounceease = Math.Min((float)animframe / (float)phaselength, 1f);
+                // bounceease drives the 0..1 bounce of the collision offset. Odd phases and phase 6 play
                 // it in reverse, and phase 5 holds it at 1.
                 if (phasenum % 2 == 1 || phasenum == 6)
                 {
-                    num5 = 1f - num5;
+                    bounceease = 1f - bounceease;
                 }
                 if (phasenum == 5)
                 {
-                    num5 = 1f;
+                    bounceease = 1f;
                 }
-                // num4 walks the collision slots, so a lone half always uses slot 0.
+                // slotindex walks the collision slots, so a lone half always uses slot 0.
                 if (isHead)
                 {
-                    collisionradius[num4] = 40;
-                    collisionoffset[num4] = new Vector2(0f, 15f + num5 * -15f + GetHeadOffset());
-                    CollisionRadiusPlayer(position + collisionoffset[num4], 15, 10f, this);
-                    num4++;
+                    collisionradius[slotindex] = 40;
+                    collisionoffset[slotindex] = new Vector2(0f, 15f + bounceease * -15f + GetHeadOffset());
+                    CollisionRadiusPlayer(position + collisionoffset[slotindex], 15, 10f, this);
+                    slotindex++;
                 }
                 if (isPants)
                 {
-                    collisionradius[num4] = 30;
-                    collisionoffset[num4] = new Vector2(0f, 5f + num5 * -15f + GetPantsOffset());
-                    CollisionRadiusPlayer(position + collisionoffset[num4], 15, 10f, this);
-                    num4++;
+                    collisionradius[slotindex] = 30;
+                    collisionoffset[slotindex] = new Vector2(0f, 5f + bounceease * -15f + GetPantsOffset());
+                    CollisionRadiusPlayer(position + collisionoffset[slotindex], 15, 10f, this);
+                    slotindex++;
                 }
                 // One wind strand per body part, plus one more at version 2.
                 for (int i = 0; i < ((isHead && isPants) ? 2 : 1) + ((version == 2) ? 1 : 0); i++)
@@ -842,28 +842,28 @@ namespace kitty
                 speed += knockback;
                 collidedleft = false;
                 collidedright = false;
-                Rectangle rectangle;
+                Rectangle bodybox;
                 if (isHead && isPants)
                 {
-                    rectangle = new Rectangle(-20, -40, 40, 90);
+                    bodybox = new Rectangle(-20, -40, 40, 90);
                 }
                 else if (isHead)
                 {
-                    rectangle = new Rectangle(-20, -30, 40, 50);
+                    bodybox = new Rectangle(-20, -30, 40, 50);
                 }
                 else
                 {
-                    rectangle = new Rectangle(-20, -20, 40, 45);
+                    bodybox = new Rectangle(-20, -20, 40, 45);
                 }
-                StandardCollision(rectangle, 2);
-                InWallCheck(rectangle);
-                perbegHitbox = rectangle;
+                StandardCollision(bodybox, 2);
+                InWallCheck(bodybox);
+                perbegHitbox = bodybox;
                 // When pinned between walls on both sides, the enemy breaks out by destroying
                 // terrain in an enlarged box every 15 frames.
                 if (collidedleft && collidedright && frame % 15 == 0)
                 {
-                    rectangle.Inflate(20, 2);
-                    DestroyTerrainBox(position, rectangle);
+                    bodybox.Inflate(20, 2);
+                    DestroyTerrainBox(position, bodybox);
                 }
                 speed -= knockback;
             }
