@@ -305,7 +305,7 @@ namespace kitty
                 storeweapons = (int[])Main.player.weapon.Clone();
                 Main.player.weapon = Main.player.weaponrandom;
             }
-            float rotation2 = MathHelper.ToRadians(-90);
+            float barangle = MathHelper.ToRadians(-90);
             float barper = 1;
             if (Main.player.enemycontrolling != null || Main.CutsceneMaster is Main.ArikanD)
                 barper = .2f;
@@ -325,11 +325,11 @@ namespace kitty
                 float alpha = barper * (type == 3 || i == Main.player.currentweapon ? 1 : 0.6f);
                 int weapon = Main.player.weapon[i];
                 int ammo = 256 * Main.player.ammo[i] / Main.maxammo;
-                spriteBatch.Draw(graphic, pos, new Rectangle(384, 256, 32, 256), new Color(1, 1, 1, alpha), rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                spriteBatch.Draw(graphic, pos, new Rectangle(384, 256, 32, 256), new Color(1, 1, 1, alpha), barangle, Vector2.Zero, slotscale, SpriteEffects.None, 0);
                 Color color = new Color(GetBarColor(weapon), alpha);
                 Color color2 = new Color(GetBarColor2(weapon), alpha);
-                spriteBatch.Draw(graphic, pos, new Rectangle(384, 0, 32, ammo), color, rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
-                spriteBatch.Draw(graphic, pos, new Rectangle(GetBarX(weapon), GetBarY(weapon) - 256, 32, ammo), color2, rotation2, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                spriteBatch.Draw(graphic, pos, new Rectangle(384, 0, 32, ammo), color, barangle, Vector2.Zero, slotscale, SpriteEffects.None, 0);
+                spriteBatch.Draw(graphic, pos, new Rectangle(GetBarX(weapon), GetBarY(weapon) - 256, 32, ammo), color2, barangle, Vector2.Zero, slotscale, SpriteEffects.None, 0);
                 if (weapon >= 0)
                 {
                     font.UseAltFont(4);
@@ -338,7 +338,7 @@ namespace kitty
                 }
                 if (DoesWeaponCombine(i) && full)
                 {
-                    spriteBatch.Draw(graphic, pos, new Rectangle(288, 225, 32, 32), new Color(1, 1, 1, alpha * (0.5f + 0.5f * (float)Math.Sin(flashtimer * Math.PI * 4))), rotation2, new Vector2(0, -320), slotscale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(graphic, pos, new Rectangle(288, 225, 32, 32), new Color(1, 1, 1, alpha * (0.5f + 0.5f * (float)Math.Sin(flashtimer * Math.PI * 4))), barangle, new Vector2(0, -320), slotscale, SpriteEffects.None, 0);
                 }
                 DrawNumberBasic(pos + new Vector2(288, -16) * slotscale, (int)Math.Ceiling(Main.player.ammo[i] * 100.0 / Main.maxammo), spriteBatch, false, alpha);
             }
@@ -388,12 +388,12 @@ namespace kitty
         }
         public void DrawBasic(SpriteBatch spriteBatch, Font font, Input input, bool inweaponmenu)
         {
-            Vector2 v = position;
+            Vector2 barorigin = position;
             // While paused (outside submenu 1), layout 4 eases its Y into [-20, 10] by the pause
             // fraction so the bar stays on screen.
             if (Main.pausepercent2 > 0 && PauseMenu.submenu != 1 && displaytype == 4)
             {
-                v += (new Vector2(v.X, MathHelper.Clamp(v.Y, -20f, 10f)) - v) * Main.pausepercent2;
+                barorigin += (new Vector2(barorigin.X, MathHelper.Clamp(barorigin.Y, -20f, 10f)) - barorigin) * Main.pausepercent2;
             }
             scaleresolution = .525f;
             int[] storeweapons = new int[]{};
@@ -419,12 +419,12 @@ namespace kitty
             Vector2 pos;
             // Every bar sprite is drawn rotated -90 degrees, so a source rectangle's height
             // becomes on-screen width. That is why ammo and HP lengths are offsets along X.
-            float rotation2 = MathHelper.ToRadians(-90 * 1f);
-            int num2;
-            int effect2 = 0;
+            float barangle = MathHelper.ToRadians(-90 * 1f);
+            int trailhp;
+            int barshiftx = 0;
             if (Main.player is Main.Savant)
             {
-                effect2 = -302;
+                barshiftx = -302;
             }
             int disp = 0;
             int cmb = 0;
@@ -453,7 +453,7 @@ namespace kitty
                 {
                     // Layout 4 stacks the slots vertically with cmb=1; other layouts spread them
                     // horizontally with disp=1. The current slot is nudged 20 units outward.
-                    pos = v + (new Vector2(60 + (i * 380 + 380) * disp, 50 + (i * 48 + 46) * cmb)) * scale * scaleresolution;
+                    pos = barorigin + (new Vector2(60 + (i * 380 + 380) * disp, 50 + (i * 48 + 46) * cmb)) * scale * scaleresolution;
                     if (Main.player.currentweapon == i)
                         pos.X += 20 * scale * scaleresolution;
                 }
@@ -463,7 +463,7 @@ namespace kitty
                     if (Main.player.currentweapon == i)
                         pos.Y += 21 * scale * scaleresolution;
                 }
-                spriteBatch.Draw(graphic, pos, new Rectangle(384 + effect2, 256, 32, 256), new Color(1, 1, 1, barper), rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(384 + barshiftx, 256, 32, 256), new Color(1, 1, 1, barper), barangle,
                                  new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 // The slot's weapon id selects both fill colours. Index i % 3 matches i because i
                 // only runs 0 to 2.
@@ -483,19 +483,19 @@ namespace kitty
                 }
                 color.A = (byte)(255 * barper);
                 color2.A = (byte)(255 * barper);
-                Color color3 = new Color(1f, 1f, 1f, barper);
+                Color overlaycolor = new Color(1f, 1f, 1f, barper);
                 if (Main.player.rainbowtimer > 0)
                 {
-                    color3 = Main.HSV(Main.player.invincanim, .7f, 1f, barper);
+                    overlaycolor = Main.HSV(Main.player.invincanim, .7f, 1f, barper);
                 }
                 // Ammo maps onto the 256-pixel bar. Half of maxammo gives 128.
                 int ammo = 256 * Main.player.ammo[i % 3] / Main.maxammo;
-                spriteBatch.Draw(graphic, pos, new Rectangle(384 + effect2, 0, 32, ammo), color, rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(384 + barshiftx, 0, 32, ammo), color, barangle,
                             new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
-                spriteBatch.Draw(graphic, pos, new Rectangle(GetBarX(Main.player.weapon[i % 3]), GetBarY(Main.player.weapon[i % 3]) - 256, 32, ammo), color2, rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(GetBarX(Main.player.weapon[i % 3]), GetBarY(Main.player.weapon[i % 3]) - 256, 32, ammo), color2, barangle,
                                  new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
-                spriteBatch.Draw(graphic, pos + new Vector2(ammo, 0) * scale * scaleresolution, new Rectangle(384 + effect2, 256, 32, 2), new Color(1, 1, 1, barper),
-                                 rotation2, new Vector2(0, 0), new Vector2(1f, 2f) * scale * scaleresolution, SpriteEffects.None
+                spriteBatch.Draw(graphic, pos + new Vector2(ammo, 0) * scale * scaleresolution, new Rectangle(384 + barshiftx, 256, 32, 2), new Color(1, 1, 1, barper),
+                                 barangle, new Vector2(0, 0), new Vector2(1f, 2f) * scale * scaleresolution, SpriteEffects.None
                                  , 0);
                 if (DoesWeaponCombine(i % 3))
                 {
@@ -504,37 +504,37 @@ namespace kitty
                     float alpha = .5f + (float)Math.Sin(flashtimer * Math.PI * 2 * 2);
                     if (displaytype == 4)
                     {
-                        spriteBatch.Draw(graphic, pos, new Rectangle(288, 225, 32, 32), color3, rotation2,
+                        spriteBatch.Draw(graphic, pos, new Rectangle(288, 225, 32, 32), overlaycolor, barangle,
                                  new Vector2(0, -320), scale * scaleresolution, SpriteEffects.None, 0);
                     }
                 }
-                int num3 = Main.player.weapon[i % 3];
-                int num4 = num3;
-                int num5 = 0;
-                // num5 picks the frame overlay: 0 for ids 0 to 9, 22 and 26 to 28; 1 for other ids
+                int slotweapon = Main.player.weapon[i % 3];
+                int frameweapon = slotweapon;
+                int framestyle = 0;
+                // framestyle picks the frame overlay: 0 for ids 0 to 9, 22 and 26 to 28; 1 for other ids
                 // from 10 up; 2 for 19 to 21; -1, meaning none, for empty slots.
-                if (num4 >= 10 && (num4 < 26 || num4 > 28) && num4 != 22)
+                if (frameweapon >= 10 && (frameweapon < 26 || frameweapon > 28) && frameweapon != 22)
                 {
-                    num5 = 1;
+                    framestyle = 1;
                 }
-                if (num4 < 0)
+                if (frameweapon < 0)
                 {
-                    num5 = -1;
+                    framestyle = -1;
                 }
-                if (num4 >= 19 && num4 <= 21)
+                if (frameweapon >= 19 && frameweapon <= 21)
                 {
-                    num5 = 2;
+                    framestyle = 2;
                 }
 
-                Color color4 = new Color(1, 1, 1, barper);
-                if (num5 >= 0)
+                Color framecolor = new Color(1, 1, 1, barper);
+                if (framestyle >= 0)
                 {
-                    spriteBatch.Draw(graphic, pos + new Vector2(0, 0) * scale * scaleresolution, new Rectangle(202 + num5 * 64, 521, 48, 272), color4,
-                                 rotation2, new Vector2(8, 8), scale * scaleresolution, SpriteEffects.None, 0);
+                    spriteBatch.Draw(graphic, pos + new Vector2(0, 0) * scale * scaleresolution, new Rectangle(202 + framestyle * 64, 521, 48, 272), framecolor,
+                                 barangle, new Vector2(8, 8), scale * scaleresolution, SpriteEffects.None, 0);
                 }
                 if (Main.player.rainbowtimer > 0)
                 {
-                    spriteBatch.Draw(graphic, pos, new Rectangle(480, 512, 32, 256), color3, rotation2,
+                    spriteBatch.Draw(graphic, pos, new Rectangle(480, 512, 32, 256), overlaycolor, barangle,
                                  new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 }
                 int currweapon = Main.player.weapon[i % 3];
@@ -557,25 +557,25 @@ namespace kitty
                 else if (currweapon == 26 || currweapon == 27 || currweapon == 28)
                 {
                     font.UseAltFont(3);
-                    string name2 = "";
+                    string elementname = "";
                     if (currweapon == 26)
-                        name2 = "TREE";
+                        elementname = "TREE";
                     if (currweapon == 27)
-                        name2 = "WIND";
+                        elementname = "WIND";
                     if (currweapon == 28)
-                        name2 = "AEGIS";
-                    float offset2 = (name2.Length - 1) / 2f;
+                        elementname = "AEGIS";
+                    float letteroffset = (elementname.Length - 1) / 2f;
                     // Drawn twice: first black, shifted by 0, then white, shifted 3 units up-left,
                     // giving a drop shadow.
                     for (int k = 0; k < 2; k++)
-                        font.DrawStringOneFrame(name2, pos + new Vector2(296 - k * 3 - offset2 * 40 - 180, -32 - k * 3) * scale * scaleresolution, new Color(k, k, k, 1), (int)(40 * scale * scaleresolution), (int)(40 * scale * scaleresolution), 0);
+                        font.DrawStringOneFrame(elementname, pos + new Vector2(296 - k * 3 - letteroffset * 40 - 180, -32 - k * 3) * scale * scaleresolution, new Color(k, k, k, 1), (int)(40 * scale * scaleresolution), (int)(40 * scale * scaleresolution), 0);
                     font.UseAltFont(0);
                 }
-                else if (num3 < 19 || num3 > 21)
+                else if (slotweapon < 19 || slotweapon > 21)
                 {
-                    if (!(num3 >= 26 && num3 <= 28) && num3 >= 0)
+                    if (!(slotweapon >= 26 && slotweapon <= 28) && slotweapon >= 0)
                     {
-                        string text = Main.GetWeaponNameOnBar(num3, Main.player.weaponmod[i % 3]);
+                        string text = Main.GetWeaponNameOnBar(slotweapon, Main.player.weaponmod[i % 3]);
                         float opacity = barper;
                         font.UseAltFont(4);
                         for (int k = 0; k < text.Length; k++)
@@ -592,9 +592,9 @@ namespace kitty
                 // Dim every slot except the current one.
                 if (i != Main.player.currentweapon)
                 {
-                    spriteBatch.Draw(graphic, pos, new Rectangle(384, 0, 32, 256), new Color(0f, 0f, 0f, 0.4f * barper), rotation2, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
+                    spriteBatch.Draw(graphic, pos, new Rectangle(384, 0, 32, 256), new Color(0f, 0f, 0f, 0.4f * barper), barangle, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 }
-                spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), new Color(1, 1, 1, barper), rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), new Color(1, 1, 1, barper), barangle,
                                  new Vector2(0, -256), scale * scaleresolution, SpriteEffects.None, 0);
 
 
@@ -604,15 +604,15 @@ namespace kitty
             }
             if (displaytype != 5)
             {
-                pos = v + new Vector2(60, 50) * scale * scaleresolution;
+                pos = barorigin + new Vector2(60, 50) * scale * scaleresolution;
             }
             else
             {
                 pos = GetType6Position(3);
             }
-            spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), Color.White, rotation2,
+            spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), Color.White, barangle,
                              new Vector2(0, -256), scale * scaleresolution, SpriteEffects.None, 0);
-            spriteBatch.Draw(graphic, pos, new Rectangle(384, 256, 32, 256), Color.White, rotation2,
+            spriteBatch.Draw(graphic, pos, new Rectangle(384, 256, 32, 256), Color.White, barangle,
                              new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
             // Health fill length is capped at the full 256 even if hitpoints exceed max.
             var barhp = (int)(256 * Math.Min((float)hitpoints / GetMaxHitpoints(), 1));
@@ -620,19 +620,19 @@ namespace kitty
             if (!Main.player.alive)
                 barhp = 0;
             Color barcolor = new Color(255, 10, 10, 200);
-            int effect1 = 0;
-            int effect3 = 0;
+            int hpcolumn = 0;
+            int hprow = 0;
             if (Main.player is Main.Savant)
             {
                 barcolor = new Color(255, 100, 255, 200);
             }
-            // Controlled Virs and Dengrahx bars use another sprite row. effect1 also switches the
-            // label to "Armor", and effect2 is cleared so the Savant offset doesn't apply.
+            // Controlled Virs and Dengrahx bars use another sprite row. hpcolumn also switches the
+            // label to "Armor", and barshiftx is cleared so the Savant offset doesn't apply.
             if (Main.player.enemycontrolling is Main.Virs || Main.player.enemycontrolling is Main.FortressVirs)
             {
-                effect2 = 0;
-                effect1 = 1;
-                effect3 = 1;
+                barshiftx = 0;
+                hpcolumn = 1;
+                hprow = 1;
                 if (Main.player.enemycontrolling.version == 0)
                 {
                     barcolor = new Color(255, 230, 164);
@@ -642,9 +642,9 @@ namespace kitty
             }
             else if (Main.player.enemycontrolling is Main.Dengrahx || Main.player.enemycontrolling is Main.GigaDengrahx)
             {
-                effect2 = 0;
-                effect1 = -3;
-                effect3 = 1;
+                barshiftx = 0;
+                hpcolumn = -3;
+                hprow = 1;
                 barcolor = new Color(255, 255, 255);
             }
             if (Main.player.Powerup(4) || Cheats.Active(Cheat.Invincible))
@@ -658,27 +658,27 @@ namespace kitty
             {
                 barcolor = new Color(255, 255, 128);
             }
-            spriteBatch.Draw(graphic, pos, new Rectangle(384 + effect1 * 32 + effect2, effect3 * 256, 32, barhp), barcolor,
-                         rotation2, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
+            spriteBatch.Draw(graphic, pos, new Rectangle(384 + hpcolumn * 32 + barshiftx, hprow * 256, 32, barhp), barcolor,
+                         barangle, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
 
             // The white segment spans from the current fill to the trailing value. Its height is
             // negative while refilling, since the trailing value is lower then.
             if (barhitpoints != GetHitpoints())
             {
-                num2 = (int)(256f * barhitpoints / GetMaxHitpoints());
-                spriteBatch.Draw(graphic, pos + new Vector2(barhp, 0) * scale * scaleresolution, new Rectangle(384 + effect1 * 32 + effect2, barhp + effect3 * 256, 32, num2 - barhp),
-                                 new Color(255, 255, 255, 128), rotation2, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
+                trailhp = (int)(256f * barhitpoints / GetMaxHitpoints());
+                spriteBatch.Draw(graphic, pos + new Vector2(barhp, 0) * scale * scaleresolution, new Rectangle(384 + hpcolumn * 32 + barshiftx, barhp + hprow * 256, 32, trailhp - barhp),
+                                 new Color(255, 255, 255, 128), barangle, new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
             }
             if (!dark)
             {
                 string what = "Vitality";
-                float opacity2 = 1;
-                if (effect1 != 0) what = "Armor";
+                float labelopacity = 1;
+                if (hpcolumn != 0) what = "Armor";
                 font.UseAltFont(4);
                 for (int i = 0; i < what.Length; i++)
                 {
-                    float offset2 = i - (float)(what.Length - 1) / 2f;
-                    font.DrawStringCenterOneFrameShadow("" + what[i], pos + new Vector2(64f + offset2 * 10, -15) * scale * scaleresolution * 2, new Color(1f, 1f, 1f, opacity2), new Color(0f, 0f, 0f, opacity2), (int)(33 * scale * scaleresolution), (int)(30 * scale * scaleresolution), 1, 1);
+                    float letteroffset = i - (float)(what.Length - 1) / 2f;
+                    font.DrawStringCenterOneFrameShadow("" + what[i], pos + new Vector2(64f + letteroffset * 10, -15) * scale * scaleresolution * 2, new Color(1f, 1f, 1f, labelopacity), new Color(0f, 0f, 0f, labelopacity), (int)(33 * scale * scaleresolution), (int)(30 * scale * scaleresolution), 1, 1);
                 }
                 font.UseAltFont(0);
             }
@@ -691,11 +691,11 @@ namespace kitty
                 int glitchwidth = newrand.Next(0, 32);
                 for (int m = 0; m < 1; m++)
                 {
-                    spriteBatch.Draw(graphic, pos, new Rectangle(newrand.Next(0, 1024), newrand.Next(0, 1024), 32, 256), Color.White, rotation2,
+                    spriteBatch.Draw(graphic, pos, new Rectangle(newrand.Next(0, 1024), newrand.Next(0, 1024), 32, 256), Color.White, barangle,
                         new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 }
                 spriteBatch.Draw(graphic, pos, new Rectangle(992, 768, glitchwidth, 256),
-                    Color.White, rotation2,
+                    Color.White, barangle,
                     new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 // Additive drawing with a reverse-subtract blend needs its own batch. The default
                 // alpha-blend batch is restored afterwards so later drawing isn't tinted.
@@ -704,11 +704,11 @@ namespace kitty
                 spriteBatch.GraphicsDevice.RenderState.BlendFunction = BlendFunction.ReverseSubtract;
                 spriteBatch.Draw(Main.stainedglass, pos, 
                     new Rectangle(512 * 24 + newrand.Next(0, 800), 0, 32, barhp), 
-                    Color.White, rotation2,
+                    Color.White, barangle,
                     new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 spriteBatch.Draw(Main.stainedglass, pos, 
                     new Rectangle(512 * 24 + newrand.Next(0, 800), 0, 32, barhp), 
-                    new Color(0f, 1f, 0f), rotation2,
+                    new Color(0f, 1f, 0f), barangle,
                     new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
@@ -718,8 +718,8 @@ namespace kitty
                 hitpoints = 0;
             if (stainedglass)
             {
-                int num = 11;
-                spriteBatch.Draw(graphic, pos + new Vector2(288, -16) * scale * scaleresolution, new Rectangle(num % 3 * 64, 768 + num / 3 * 64, 64, 64), new Color(1f, 1f, 1f, 1f), 0, new Vector2(32, 32), scale * scaleresolution * .75f * new Vector2(1, 1), SpriteEffects.None, 0);
+                int symbolcell = 11;
+                spriteBatch.Draw(graphic, pos + new Vector2(288, -16) * scale * scaleresolution, new Rectangle(symbolcell % 3 * 64, 768 + symbolcell / 3 * 64, 64, 64), new Color(1f, 1f, 1f, 1f), 0, new Vector2(32, 32), scale * scaleresolution * .75f * new Vector2(1, 1), SpriteEffects.None, 0);
             }
             else if (dark)
             {
@@ -777,13 +777,13 @@ namespace kitty
                 {
                     pos += new Vector2(0, 186) * scale * scaleresolution;
                 }
-                spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), Color.White, rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(300, 0, 32, 64), Color.White, barangle,
                                  new Vector2(0, -256), scale * scaleresolution, SpriteEffects.None, 0);
-                spriteBatch.Draw(graphic, pos, new Rectangle(fuel ? 178 : (512 - 32), 256, 32, 256), Color.White, rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(fuel ? 178 : (512 - 32), 256, 32, 256), Color.White, barangle,
                                  new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 // 252 rather than 256 so the bar fits inside the frame after the 2-unit shift
                 // below.
-                int num = (int)(252 * airpercent);
+                int airwidth = (int)(252 * airpercent);
                 Color color = Color.Aqua;
                 if (fuel)
                 {
@@ -795,7 +795,7 @@ namespace kitty
                     color = Color.Red;
                 }
                 pos.X += 2 * scale * scaleresolution;
-                spriteBatch.Draw(graphic, pos, new Rectangle(fuel ? 146 : 512 - 64, 256, 32, num), color, rotation2,
+                spriteBatch.Draw(graphic, pos, new Rectangle(fuel ? 146 : 512 - 64, 256, 32, airwidth), color, barangle,
                                  new Vector2(0, 0), scale * scaleresolution, SpriteEffects.None, 0);
                 // Flickers only when HP is exactly 1, reusing the HP flag, not anything about air.
                 DrawNumberBasic(pos + new Vector2(288, -16) * scale * scaleresolution, (int)(airpercent * 100), spriteBatch, hitpoints == 1, 1);
@@ -804,14 +804,14 @@ namespace kitty
 
 
                     string what = "Air";
-                    float opacity2 = 1;
+                    float labelopacity = 1;
                     if (fuel)
                         what = "Fuel";
                     font.UseAltFont(4);
                     for (int i = 0; i < what.Length; i++)
                     {
-                        float offset2 = i - (float)(what.Length - 1) / 2f;
-                        font.DrawStringCenterOneFrameShadow("" + what[i], pos + new Vector2(64f + offset2 * 10, -15) * scale * scaleresolution * 2, new Color(1f, 1f, 1f, opacity2), new Color(0f, 0f, 0f, opacity2), (int)(33 * scale * scaleresolution), (int)(30 * scale * scaleresolution), 1, 1);
+                        float letteroffset = i - (float)(what.Length - 1) / 2f;
+                        font.DrawStringCenterOneFrameShadow("" + what[i], pos + new Vector2(64f + letteroffset * 10, -15) * scale * scaleresolution * 2, new Color(1f, 1f, 1f, labelopacity), new Color(0f, 0f, 0f, labelopacity), (int)(33 * scale * scaleresolution), (int)(30 * scale * scaleresolution), 1, 1);
                     }
                     font.UseAltFont(0);
                 }
@@ -833,34 +833,34 @@ namespace kitty
         public void DrawNumberBasic(Vector2 pos, int number, SpriteBatch spriteBatch, bool flicker, float opacity)
         {
             float widthscale = 1f;
-            int num = 1;
+            int digitcount = 1;
             // The digit count supports up to 4 digits. Four digits squeeze to 70% width, and
             // numbers of 10000 or more lose their leading digits.
             if (number >= 10)
             {
-                num++;
+                digitcount++;
             }
             if (number >= 100)
             {
-                num++;
+                digitcount++;
             }
             if (number >= 1000)
             {
-                num++;
+                digitcount++;
                 widthscale = 0.7f;
             }
-            float num2 = 0f;
-            num2 = ((float)num - 1f) / 2f;
-            // Digits are drawn from least significant to most, starting at the right. num2 begins
+            float digitx = 0f;
+            digitx = ((float)digitcount - 1f) / 2f;
+            // Digits are drawn from least significant to most, starting at the right. digitx begins
             // at (count-1)/2, so the number is centred on pos.
-            while (num > 0)
+            while (digitcount > 0)
             {
-                int num3 = number % 10;
+                int lowdigit = number % 10;
                 if (!flicker)
                 {
                     spriteBatch.Draw(graphic,
-                                     new Vector2(num2 * 20 * widthscale * scale * scaleresolution + pos.X, pos.Y),
-                                     new Rectangle(num3 % 3 * 64, 768 + num3 / 3 * 64, 64, 64), new Color(1f, 1f, 1f, opacity), 0,
+                                     new Vector2(digitx * 20 * widthscale * scale * scaleresolution + pos.X, pos.Y),
+                                     new Rectangle(lowdigit % 3 * 64, 768 + lowdigit / 3 * 64, 64, 64), new Color(1f, 1f, 1f, opacity), 0,
                                      new Vector2(32, 32),
                                      scale * scaleresolution * 0.5f * new Vector2(widthscale, 1), SpriteEffects.None, 0);
                 }
@@ -868,7 +868,7 @@ namespace kitty
                 if (flickertimer % 4 < 2 || flickertimer < 0)
                 {
                     // A flickering lone "1" alternates with "0" via onedisplay.
-                    int digit = num3;
+                    int digit = lowdigit;
                     if (number == 1)
                     {
                         digit = onedisplay;
@@ -876,46 +876,46 @@ namespace kitty
                     // Flickering digits are split at row splity into two halves, each shifted
                     // sideways independently, which gives a torn look.
                     spriteBatch.Draw(graphic,
-                                     new Vector2(num2 * 20 * scale * scaleresolution + pos.X + splitx1, pos.Y),
+                                     new Vector2(digitx * 20 * scale * scaleresolution + pos.X + splitx1, pos.Y),
                                      new Rectangle(digit % 3 * 64, 768 + digit / 3 * 64, 64, splity),
                                      new Color(1f, 1f, 1f, opacity), 0, new Vector2(32, 32), scale * scaleresolution * 0.5f,
                                      SpriteEffects.None, 0);
                     spriteBatch.Draw(graphic,
-                                     new Vector2(num2 * 20 * scale * scaleresolution + pos.X + splitx2, pos.Y),
+                                     new Vector2(digitx * 20 * scale * scaleresolution + pos.X + splitx2, pos.Y),
                                      new Rectangle(digit % 3 * 64, 768 + digit / 3 * 64 + splity, 64,
                                                    64 - splity), new Color(1f, 1f, 1f, opacity), 0, new Vector2(32, 32 - splity),
                                      scale * scaleresolution * 0.5f, SpriteEffects.None, 0);
                 }
 
                 number /= 10;
-                num2 -= 1f;
-                num--;
+                digitx -= 1f;
+                digitcount--;
             }
         }
         public void DrawNumberBasic(int posx, int posy, int number, SpriteBatch spriteBatch, bool flicker)
         {
-            int num = 1;
+            int digitcount = 1;
             if (number >= 10)
             {
-                num++;
+                digitcount++;
             }
             if (number >= 100)
             {
-                num++;
+                digitcount++;
             }
-            float num2 = 0f;
-            num2 = ((float)num - 1f) / 2f;
-            while (num > 0)
+            float digitx = 0f;
+            digitx = ((float)digitcount - 1f) / 2f;
+            while (digitcount > 0)
             {
-                int num3 = number % 10;
+                int lowdigit = number % 10;
                 // This overload draws from row 512, not 768, and places digits relative to
                 // position.
                 if (!flicker)
                 {
                     spriteBatch.Draw(graphic,
-                                     position + new Vector2(346 * 1f + num2 * 20 + posx, (34 + posy * 1))
+                                     position + new Vector2(346 * 1f + digitx * 20 + posx, (34 + posy * 1))
                                      * scale * scaleresolution,
-                                     new Rectangle(num3 % 3 * 64, 512 + num3 / 3 * 64, 64, 64), new Color(1f, 1f, 1f), 0,
+                                     new Rectangle(lowdigit % 3 * 64, 512 + lowdigit / 3 * 64, 64, 64), new Color(1f, 1f, 1f), 0,
                                      new Vector2(32, 32),
                                      scale * scaleresolution * 0.5f, SpriteEffects.None, 0);
                 }
@@ -923,14 +923,14 @@ namespace kitty
                 if (flickertimer % 4 < 2 || flickertimer < 0)
                 {
                     spriteBatch.Draw(graphic,
-                                     position + new Vector2(346 * 1 + num2 * 20 + splitx1 + posx, (34 + posy * 1))
+                                     position + new Vector2(346 * 1 + digitx * 20 + splitx1 + posx, (34 + posy * 1))
                                      * scale * scaleresolution,
                                      new Rectangle(onedisplay % 3 * 64, 512 + onedisplay / 3 * 64, 64, splity),
                                      new Color(1, 1, 1), 0, new Vector2(32, 32), scale * scaleresolution * 0.5f,
                                      SpriteEffects.None, 0);
                     spriteBatch.Draw(graphic,
                                      position +
-                                     new Vector2(346 * 1 + num2 * 20 - splitx2 + posx, (34 + posy * 1)) *
+                                     new Vector2(346 * 1 + digitx * 20 - splitx2 + posx, (34 + posy * 1)) *
                                      scale * scaleresolution,
                                      new Rectangle(onedisplay % 3 * 64, 512 + onedisplay / 3 * 64 + splity, 64,
                                                    64 - splity), new Color(1, 1, 1), 0, new Vector2(32, 32 - splity),
@@ -938,8 +938,8 @@ namespace kitty
                 }
 
                 number /= 10;
-                num2 -= 1f;
-                num--;
+                digitx -= 1f;
+                digitcount--;
             }
         }
 
