@@ -20,38 +20,38 @@ namespace kitty
                 // Offsets come in grid units of 25 pixels.
                 xoffset *= 25;
                 yoffset *= 25;
-                float num = 0.85f;
-                bool flag = false;
+                float medalscale = 0.85f;
+                bool otherbeaten = false;
                 // A savant mission swaps which medal frame stands for this save and which for the
                 // other save.
-                bool flag2 = this.data.id.IndexOf("/savant") >= 0;
-                // flag means the linked save for the other mode has been beaten. On hard, this
+                bool issavant = this.data.id.IndexOf("/savant") >= 0;
+                // otherbeaten means the linked save for the other mode has been beaten. On hard, this
                 // does not count when that mission has no hard mode.
                 if (hardmode == 0 && this.data.other != null && this.data.other.IsBeaten(false))
                 {
-                    flag = true;
+                    otherbeaten = true;
                 }
                 if (hardmode == 1 && this.data.other != null && this.data.other.IsBeatenOnHard(false) && !Main.NoHardMode(this.missionnum, 1 - Main.currentCharacter))
                 {
-                    flag = true;
+                    otherbeaten = true;
                 }
-                if ((beaten || flag) && yoffset > 0)
+                if ((beaten || otherbeaten) && yoffset > 0)
                 {
                     // Beaten icons in lower rows move down 2 pixels. This is checked after
                     // scaling, so it only applies when the row is above 0.
                     yoffset += 2;
                 }
-                if ((flag2 && flag) || (!flag2 && beaten))
+                if ((issavant && otherbeaten) || (!issavant && beaten))
                 {
-                    spriteBatch.Draw(happyfunmedal, this.position + new Vector2((float)(-this.width / 2 + xoffset), (float)(-this.height / 2 + yoffset)), new Rectangle?(new Rectangle(128, 0, 64, 64)), color, 0f, Vector2.One * 32f, 0.6f * openpercent * num, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(happyfunmedal, this.position + new Vector2((float)(-this.width / 2 + xoffset), (float)(-this.height / 2 + yoffset)), new Rectangle?(new Rectangle(128, 0, 64, 64)), color, 0f, Vector2.One * 32f, 0.6f * openpercent * medalscale, SpriteEffects.None, 0f);
                 }
-                if ((!flag2 && flag) || (flag2 && beaten))
+                if ((!issavant && otherbeaten) || (issavant && beaten))
                 {
-                    spriteBatch.Draw(happyfunmedal, this.position + new Vector2((float)(-this.width / 2 + xoffset), (float)(-this.height / 2 + yoffset)), new Rectangle?(new Rectangle(128, 64, 64, 64)), color, 0f, Vector2.One * 32f, 0.6f * openpercent * num, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(happyfunmedal, this.position + new Vector2((float)(-this.width / 2 + xoffset), (float)(-this.height / 2 + yoffset)), new Rectangle?(new Rectangle(128, 64, 64, 64)), color, 0f, Vector2.One * 32f, 0.6f * openpercent * medalscale, SpriteEffects.None, 0f);
                 }
                 if (!beaten)
                 {
-                    if (flag)
+                    if (otherbeaten)
                     {
                         // The black copy drawn behind, slightly larger, outlines the empty medal
                         // when only the other save is beaten.
@@ -70,21 +70,21 @@ namespace kitty
             {
                 if (this.error != "")
                 {
-                    int num = 28;
+                    int fontsize = 28;
                     // The box is the text width plus 15 wide and the font size plus 5 tall. With
                     // size 28 it is 33 pixels high.
-                    int num2 = Font.GetStringWidth(this.error, num) + 15;
-                    int num3 = (int)(0 + (float)num + 5f);
-                    Vector2 vector;
+                    int boxwidth = Font.GetStringWidth(this.error, fontsize) + 15;
+                    int boxheight = (int)(0 + (float)fontsize + 5f);
+                    Vector2 boxcenter;
                     // The X is clamped so the whole box, plus a margin equal to the font size,
                     // stays on screen.
-                    vector.X = (int)MathHelper.Clamp(this.position.X, (float)(num2 / 2 + num), (float)(Main.screenwidth - num2 / 2 - num));
-                    vector.Y = (int)(0 + position.Y);
+                    boxcenter.X = (int)MathHelper.Clamp(this.position.X, (float)(boxwidth / 2 + fontsize), (float)(Main.screenwidth - boxwidth / 2 - fontsize));
+                    boxcenter.Y = (int)(0 + position.Y);
                     if (this.isworldmarker)
                     {
-                        vector.Y = vector.Y - 7f;
+                        boxcenter.Y = boxcenter.Y - 7f;
                     }
-                    Rectangle destinationRectangle = new Rectangle((int)(0 + (float)(int)vector.X) - num2 / 2, (int)(0 + (float)(int)vector.Y) - num3 / 2, num2, num3);
+                    Rectangle destinationRectangle = new Rectangle((int)(0 + (float)(int)boxcenter.X) - boxwidth / 2, (int)(0 + (float)(int)boxcenter.Y) - boxheight / 2, boxwidth, boxheight);
                     spriteBatch.Draw(whitepixel, destinationRectangle, new Color(Color.White, this.focuspercent));
                     // Each inset by 1 pixel leaves a white outer line, then a border line, then
                     // the fill with its gradient.
@@ -93,7 +93,7 @@ namespace kitty
                     destinationRectangle.Inflate(-1, -1);
                     spriteBatch.Draw(whitepixel, destinationRectangle, new Color(this.errorcolor1, this.focuspercent));
                     spriteBatch.Draw(gradienttrans, destinationRectangle, new Color(this.errorcolor2, this.focuspercent));
-                    font.DrawStringCenterOneFrame(this.error, vector + new Vector2(0f, (float)(-(float)num) / 2f), new Color(Color.White, this.focuspercent), num, num);
+                    font.DrawStringCenterOneFrame(this.error, boxcenter + new Vector2(0f, (float)(-(float)fontsize) / 2f), new Color(Color.White, this.focuspercent), fontsize, fontsize);
                 }
             }
 
@@ -140,17 +140,17 @@ namespace kitty
                 this.damageH = DamageH;
                 this.targetdamage = 0;
                 this.missionnum = -1;
-                int num = 0;
-                int num2 = Main.levels.Count<string>();
-                while (num < num2)
+                int levelindex = 0;
+                int levelcount = Main.levels.Count<string>();
+                while (levelindex < levelcount)
                 {
                     // The ID must start with "/" plus a level name. The last matching index wins.
                     // levelsboki and levelssavant must hold at least as many entries as levels.
-                    if (ID.IndexOf("/" + Main.levelsboki[num]) == 0 || ID.IndexOf("/" + Main.levelssavant[num]) == 0)
+                    if (ID.IndexOf("/" + Main.levelsboki[levelindex]) == 0 || ID.IndexOf("/" + Main.levelssavant[levelindex]) == 0)
                     {
-                        this.missionnum = num;
+                        this.missionnum = levelindex;
                     }
-                    num++;
+                    levelindex++;
                 }
                 if (save)
                 {
@@ -162,15 +162,15 @@ namespace kitty
 
             public bool IsBeatenOnHard(bool includecheats = false)
             {
-                int num = 0;
+                int charnum = 0;
                 // This is true only when the ID ends in "/savant", which is 7 characters long.
                 if (this.id.IndexOf("/savant") == this.id.Length - 7)
                 {
-                    num = 1;
+                    charnum = 1;
                 }
                 // When a mission has no hard mode, a normal clear counts. IsBeaten does the
                 // reverse, so a mission with neither mode would recurse without end.
-                if (Main.NoHardMode(this.missionnum + 1, num))
+                if (Main.NoHardMode(this.missionnum + 1, charnum))
                 {
                     return this.IsBeaten(includecheats);
                 }
@@ -185,12 +185,12 @@ namespace kitty
 
             public bool IsBeaten(bool includecheats)
             {
-                int num = 0;
+                int charnum = 0;
                 if (this.id.IndexOf("/savant") == this.id.Length - 7)
                 {
-                    num = 1;
+                    charnum = 1;
                 }
-                if (Main.NoNormalMode(this.missionnum + 1, num))
+                if (Main.NoNormalMode(this.missionnum + 1, charnum))
                 {
                     return this.IsBeatenOnHard(includecheats);
                 }
@@ -237,12 +237,12 @@ namespace kitty
                     // beaten on hard.
                     return this.IsPerfect(0, normal, hard, includeOther) && this.IsPerfect(1, normal, hard, includeOther) && this.IsPerfect(2, normal, hard, includeOther) && this.IsPerfect(3, normal, hard, includeOther) && this.IsBeatenOnHard(false);
                 }
-                bool[] array = this.GetPerfectArray(normal, hard);
+                bool[] goals = this.GetPerfectArray(normal, hard);
                 if (this.other != null && includeOther)
                 {
-                    return array[i] || this.other.GetPerfectArray(normal, hard)[i];
+                    return goals[i] || this.other.GetPerfectArray(normal, hard)[i];
                 }
-                return array[i];
+                return goals[i];
             }
 
             public bool[] GetPerfectArray(Timer time, int score, int kills, int damage, bool normal, bool hard)
@@ -251,25 +251,25 @@ namespace kitty
                 hard = false;
                 if (normal && hard)
                 {
-                    bool[] array = this.GetPerfectArray(time, score, kills, damage, true, false);
-                    bool[] array2 = this.GetPerfectArray(time, score, kills, damage, false, true);
-                    for (int i = 0; i < array.Length; i++)
+                    bool[] normalgoals = this.GetPerfectArray(time, score, kills, damage, true, false);
+                    bool[] hardgoals = this.GetPerfectArray(time, score, kills, damage, false, true);
+                    for (int i = 0; i < normalgoals.Length; i++)
                     {
-                        if (array2[i])
+                        if (hardgoals[i])
                         {
-                            array[i] = true;
+                            normalgoals[i] = true;
                         }
                     }
-                    return array;
+                    return normalgoals;
                 }
-                bool flag = hard && this.IsBeatenOnHard(false);
-                bool flag2 = normal && this.IsBeaten(false);
+                bool hardbeaten = hard && this.IsBeatenOnHard(false);
+                bool normalbeaten = normal && this.IsBeaten(false);
                 return new bool[]
                 {
-                    (time.LessThan(this.targettime, true) && flag2) || (time.LessThan(this.targettime, true) && flag) || this.targettime.AllRemaining(0) == 0L,
-                    (score >= this.targetscore && flag2) || (score >= this.targetscore && flag) || this.targetscore == 0,
-                    (kills >= this.killmax && flag2) || (kills >= this.killmaxH && flag),
-                    (damage <= this.targetdamage && flag2) || (damage <= this.targetdamage && flag)
+                    (time.LessThan(this.targettime, true) && normalbeaten) || (time.LessThan(this.targettime, true) && hardbeaten) || this.targettime.AllRemaining(0) == 0L,
+                    (score >= this.targetscore && normalbeaten) || (score >= this.targetscore && hardbeaten) || this.targetscore == 0,
+                    (kills >= this.killmax && normalbeaten) || (kills >= this.killmaxH && hardbeaten),
+                    (damage <= this.targetdamage && normalbeaten) || (damage <= this.targetdamage && hardbeaten)
                 };
             }
 
@@ -277,29 +277,29 @@ namespace kitty
             {
                 if (normal && hard)
                 {
-                    bool[] array = this.GetPerfectArray(true, false);
-                    bool[] array2 = this.GetPerfectArray(false, true);
-                    for (int i = 0; i < array.Length; i++)
+                    bool[] normalgoals = this.GetPerfectArray(true, false);
+                    bool[] hardgoals = this.GetPerfectArray(false, true);
+                    for (int i = 0; i < normalgoals.Length; i++)
                     {
-                        if (array2[i])
+                        if (hardgoals[i])
                         {
-                            array[i] = true;
+                            normalgoals[i] = true;
                         }
                     }
-                    return array;
+                    return normalgoals;
                 }
-                bool flag = hard && this.IsBeatenOnHard(false);
+                bool hardbeaten = hard && this.IsBeatenOnHard(false);
                 // Any time of zero or less in a checked mode makes all four false.
-                if ((normal && this.time.AllRemaining(0) <= 0L) || (flag && this.timeH.AllRemaining(0) <= 0L))
+                if ((normal && this.time.AllRemaining(0) <= 0L) || (hardbeaten && this.timeH.AllRemaining(0) <= 0L))
                 {
                     return new bool[4];
                 }
                 return new bool[]
                 {
-                    (this.time.LessThan(this.targettime, true) && normal) || (this.timeH.LessThan(this.targettime, true) && flag) || this.targettime.AllRemaining(0) == 0L,
-                    (this.score >= this.targetscore && normal) || (this.scoreH >= this.targetscore && flag) || this.targetscore == 0,
-                    (this.kills >= this.killmax && normal) || (this.killsH >= this.killmaxH && flag),
-                    (this.damage <= this.targetdamage && normal) || (this.damageH <= this.targetdamage && flag)
+                    (this.time.LessThan(this.targettime, true) && normal) || (this.timeH.LessThan(this.targettime, true) && hardbeaten) || this.targettime.AllRemaining(0) == 0L,
+                    (this.score >= this.targetscore && normal) || (this.scoreH >= this.targetscore && hardbeaten) || this.targetscore == 0,
+                    (this.kills >= this.killmax && normal) || (this.killsH >= this.killmaxH && hardbeaten),
+                    (this.damage <= this.targetdamage && normal) || (this.damageH <= this.targetdamage && hardbeaten)
                 };
             }
 
@@ -444,15 +444,15 @@ namespace kitty
                 {
                     // Lazily computed once: a negative randomhue means not yet chosen, so the
                     // cached value must be reset below zero to force a new pick.
-                    Random random = new Random(Main.Enemy.Randomseed + this.typesub * 225 + this.type * 439 + this.enemytype * 703);
-                    random.NextDouble();
+                    Random seedrandom = new Random(Main.Enemy.Randomseed + this.typesub * 225 + this.type * 439 + this.enemytype * 703);
+                    seedrandom.NextDouble();
                     // The hue comes from a second generator seeded partly by the first one's
                     // second draw; the first draw is discarded on purpose, so removing it changes
                     // every enemy's hue for a given Randomseed.
-                    Random random2 = new Random(this.type * 139 + this.enemytype * 603 + this.typesub * 105 + (int)(random.NextDouble() * 2000.0) + Main.Enemy.Randomseed);
+                    Random huerandom = new Random(this.type * 139 + this.enemytype * 603 + this.typesub * 105 + (int)(seedrandom.NextDouble() * 2000.0) + Main.Enemy.Randomseed);
                     // NextDouble gives a value in [0, 1), so the cached hue is always non-negative
                     // after this and is never recomputed.
-                    this.randomhue = (float)random2.NextDouble();
+                    this.randomhue = (float)huerandom.NextDouble();
                 }
                 return this.randomhue;
             }
@@ -477,75 +477,75 @@ namespace kitty
                 power = this.GetPowerMod(power);
                 // Each generator is seeded only from Randomseed, type, subtype, enemytype and id,
                 // so the same enemy and slot always get the same shot for a given seed.
-                Random random = new Random(Main.Enemy.Randomseed + this.typesub * 225 + this.type * 439 + this.enemytype * 703 + id * 70);
+                Random seedrandom = new Random(Main.Enemy.Randomseed + this.typesub * 225 + this.type * 439 + this.enemytype * 703 + id * 70);
                 // This generator does not depend on id. It picks which single slot, from 0 to 2,
                 // may use the restricted shot groups below.
-                Random random2 = new Random(Main.Enemy.Randomseed + this.typesub * 625 + this.type * 339 + this.enemytype * 603);
-                random.NextDouble();
-                Random random3 = new Random(this.type * 139 + this.enemytype * 603 + this.typesub * 105 + (int)(random.NextDouble() * 2000.0) + Main.Enemy.Randomseed + id * 20);
+                Random slotrandom = new Random(Main.Enemy.Randomseed + this.typesub * 625 + this.type * 339 + this.enemytype * 603);
+                seedrandom.NextDouble();
+                Random shotrandom = new Random(this.type * 139 + this.enemytype * 603 + this.typesub * 105 + (int)(seedrandom.NextDouble() * 2000.0) + Main.Enemy.Randomseed + id * 20);
                 // Shot ids range from 0 to 55. Each rejection below retries with id + 139, which
                 // gives a new seed, so the choice stays reproducible. Retries pass through the
                 // two-argument overload, so alwaysrandomize is dropped for them.
-                int num = random3.Next(0, 56);
+                int pickedshot = shotrandom.Next(0, 56);
                 // Shot 3 is always rejected, so it is never returned from the random path.
-                if (num == 3)
+                if (pickedshot == 3)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // A coin flip from the same stream rejects about half of these shots. Drawing
                 // order matters, because each extra Next call moves every later draw.
-                if (num == 24 && random3.Next(0, 2) != 0)
+                if (pickedshot == 24 && shotrandom.Next(0, 2) != 0)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // Shot 42 is only halved for versions below 3; from version 3 on it is always
                 // kept.
-                if (num == 42 && random3.Next(0, 2) != 0 && this.version < 3)
+                if (pickedshot == 42 && shotrandom.Next(0, 2) != 0 && this.version < 3)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
-                if ((num == 43 || num == 44) && random3.Next(0, 2) != 0)
+                if ((pickedshot == 43 || pickedshot == 44) && shotrandom.Next(0, 2) != 0)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
-                if ((num == 34 || num == 51) && random3.Next(0, 2) != 0)
+                if ((pickedshot == 34 || pickedshot == 51) && shotrandom.Next(0, 2) != 0)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
-                if ((num == 9 || num == 55) && random3.Next(0, 2) != 0)
+                if ((pickedshot == 9 || pickedshot == 55) && shotrandom.Next(0, 2) != 0)
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
-                // Shots 38 to 40 are allowed only in the one slot chosen by random2. They also
+                // Shots 38 to 40 are allowed only in the one slot chosen by slotrandom. They also
                 // need a modified power of at least 2, unless the version is exactly 3, and are
                 // barred when noforbiddenattacks is set.
-                if ((num == 38 || num == 39 || num == 40) && (random2.Next(0, 3) != id || (power < 2f && this.version != 3) || this.noforbiddenattacks))
+                if ((pickedshot == 38 || pickedshot == 39 || pickedshot == 40) && (slotrandom.Next(0, 3) != id || (power < 2f && this.version != 3) || this.noforbiddenattacks))
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // Shots 52 to 54 follow the same single-slot, power and noforbiddenattacks rule as
                 // 38 to 40.
-                if ((num == 52 || num == 53 || num == 54) && (random2.Next(0, 3) != id || (power < 2f && this.version != 3) || this.noforbiddenattacks))
+                if ((pickedshot == 52 || pickedshot == 53 || pickedshot == 54) && (slotrandom.Next(0, 3) != id || (power < 2f && this.version != 3) || this.noforbiddenattacks))
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // Shots whose event flags contain 'S' are never given to a random super.
-                if (this.israndomsuper && this.GetRandShotInfo(num, Main.Enemy.RandShotInfoType.eventflags).Contains('S'))
+                if (this.israndomsuper && this.GetRandShotInfo(pickedshot, Main.Enemy.RandShotInfoType.eventflags).Contains('S'))
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // Shots flagged 'P' are only allowed when randomization is on.
-                if (!Main.Enemy.Randomized && this.GetRandShotInfo(num, Main.Enemy.RandShotInfoType.eventflags).Contains('P'))
+                if (!Main.Enemy.Randomized && this.GetRandShotInfo(pickedshot, Main.Enemy.RandShotInfoType.eventflags).Contains('P'))
                 {
                     return this.GetRandShotId(id + 139, power);
                 }
                 // A JumboExchikke that rolls 34 gets 51 instead. This swap happens only after 34
                 // has passed the coin-flip check above.
-                if (this is Main.JumboExchikke && num == 34)
+                if (this is Main.JumboExchikke && pickedshot == 34)
                 {
                     return 51;
                 }
-                return num;
+                return pickedshot;
             }
 
             public static bool IsSuperPower(int type, int subtype, int version)
@@ -568,58 +568,58 @@ namespace kitty
                 {
                     return new List<int>();
                 }
-                List<int> list = new List<int>();
+                List<int> properties = new List<int>();
                 // The seed uses multipliers other than the shot pick's, so property rolls do not
                 // follow the shot rolls. The three branches are exclusive, and each 1-in-50 roll
                 // is skipped for bosses.
-                Random random = new Random(Main.Enemy.Randomseed + this.typesub * 125 + this.type * 539 + this.enemytype * 203);
+                Random proprandom = new Random(Main.Enemy.Randomseed + this.typesub * 125 + this.type * 539 + this.enemytype * 203);
                 if (this.israndomsuper)
                 {
-                    list.Add(109);
+                    properties.Add(109);
                 }
-                else if (random.Next(0, 50) == 0 && !this.isBoss)
+                else if (proprandom.Next(0, 50) == 0 && !this.isBoss)
                 {
                     // The speed change is applied here as a side effect, and GetPowerMod then
                     // halves power when basespeed is above 1.
                     this.basespeed = 2;
-                    list.Add(101);
+                    properties.Add(101);
                 }
-                else if (random.Next(0, 50) == 0 && !this.isBoss)
+                else if (proprandom.Next(0, 50) == 0 && !this.isBoss)
                 {
                     this.basespeed = 0;
-                    list.Add(102);
+                    properties.Add(102);
                 }
                 if (this is Main.Gomotra || this is Main.Kazaader)
                 {
-                    list.Add(106);
+                    properties.Add(106);
                 }
                 if (this is Main.Leethee && this.enemytype == 2)
                 {
-                    list.Add(14);
+                    properties.Add(14);
                 }
                 if (this is Main.Gehligrukai && this.enemytype != 2)
                 {
                     // This can add 102 a second time if the random roll already added it, so the
                     // list may hold duplicates.
-                    list.Add(102);
+                    properties.Add(102);
                 }
                 if (this is Main.Gehligrukai && this.enemytype == 2)
                 {
-                    list.Add(103);
+                    properties.Add(103);
                 }
                 if (this is Main.Inensi && this.enemytype == 1)
                 {
-                    list.Add(105);
+                    properties.Add(105);
                 }
                 if (this is Main.Waihnt && this.enemytype == 0 && this.version > 0)
                 {
-                    list.Add(105);
+                    properties.Add(105);
                 }
                 if (this is Main.Fwaffen)
                 {
-                    list.Add(24);
+                    properties.Add(24);
                 }
-                return list;
+                return properties;
             }
 
             public float GetPowerMod(float m)
