@@ -167,24 +167,24 @@ namespace kitty
                 // While death particles exist, only they are drawn and the body is skipped.
                 if (deathparticles.Count() > 0)
                 {
-                    int num = 0;
-                    int num2 = 24;
+                    int particlesheet = 0;
+                    int particlecolumn = 24;
                     // The default sheet row depends on graphictype; enemytype 3 uses texture 27 at
                     // column 1, row 3, or row 7 for any nonzero version.
-                    int num3 = 1 + graphictype * 2;
+                    int particlerow = 1 + graphictype * 2;
                     if (enemytype == 3)
                     {
-                        num = 27;
-                        num2 = 1;
-                        num3 = 3;
+                        particlesheet = 27;
+                        particlecolumn = 1;
+                        particlerow = 3;
                         if (version > 0)
                         {
-                            num3 = 7;
+                            particlerow = 7;
                         }
                     }
                     for (int i = 0; i < deathparticles.Count(); i++)
                     {
-                        float num4 = 1f;
+                        float particlescale = 1f;
                         Color defaultColor = GetDefaultColor();
                         defaultColor.A = 255;
                         if (huechange)
@@ -195,7 +195,7 @@ namespace kitty
                         {
                             defaultColor = new Color(1f, 0.9f, 0.9f, 1);
                         }
-                        DrawBasic(spriteBatch, texture[num], deathparticles[i].position, new Rectangle(64 * (num2 + deathparticles[i].graphic), num3 * 64, 64, 64), deathparticles[i].angle, Vector2.One * num4, defaultColor);
+                        DrawBasic(spriteBatch, texture[particlesheet], deathparticles[i].position, new Rectangle(64 * (particlecolumn + deathparticles[i].graphic), particlerow * 64, 64, 64), deathparticles[i].angle, Vector2.One * particlescale, defaultColor);
                     }
                     return;
                 }
@@ -205,7 +205,7 @@ namespace kitty
                     // Converts the graphic offset, assumed to run from -3 to 3 on each axis, into
                     // a cell index on a 7-wide grid of 64 px cells. For example, a graphic of
                     // (0,0) gives (3 + 3*7)*64 = 1536, the same frame DrawInEditor uses.
-                    int num5 = (int)((Math.Round((double)graphic.X) + 3.0) * 64.0 + (Math.Round((double)graphic.Y) + 3.0) * 64.0 * 7.0);
+                    int framecell = (int)((Math.Round((double)graphic.X) + 3.0) * 64.0 + (Math.Round((double)graphic.Y) + 3.0) * 64.0 * 7.0);
                     if (graphictype < 5)
                     {
                         // The alpha version of enemytype 2 flashes on half the frames, switching
@@ -225,38 +225,38 @@ namespace kitty
                             // The vertical scale starts at 8 and eases to 1 while the horizontal
                             // scale grows from 0 to 1 as spawnframe goes from 0 to 20, which
                             // stretches the sprite as it spawns.
-                            DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color);
+                            DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color);
                             return;
                         }
                         if (shadow)
                         {
                             if (shadowmetaldrawoverride || !shadowmetal)
                             {
-                                Color color2 = Color.Red;
+                                Color passcolor = Color.Red;
                                 if (grayscaled)
                                 {
-                                    color2 = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
+                                    passcolor = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
                                 }
                                 else if (element == (int)elementtype.ice)
                                 {
                                     // Ice shadow enemies cycle hue over a 180-frame period.
-                                    color2 = HSV(1 - ((((int)(totalframes % (240 - 60))) * 2 - 40) / 360f), 1, 1, 1);
+                                    passcolor = HSV(1 - ((((int)(totalframes % (240 - 60))) * 2 - 40) / 360f), 1, 1, 1);
                                 }
                                 else if (Randomized)
-                                    color2 = HSV(GetRandomHue(), 1, 1, 1);
+                                    passcolor = HSV(GetRandomHue(), 1, 1, 1);
                                 // The outline pass is drawn 1.2 times larger in the glow colour,
                                 // then the body is drawn on top at normal size in black, or a
                                 // pulsing metallic colour for shadowmetal.
-                                color2.A = 0;
-                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f) * 1.2f, color2);
-                                color2 = Color.Black;
+                                passcolor.A = 0;
+                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f) * 1.2f, passcolor);
+                                passcolor = Color.Black;
                                 if (shadowmetal)
                                 {
-                                    color2 = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
-                                    color2 = Color.Lerp(color2, HSV(frame / 60f, 1, 1, 1), 0.1f);
+                                    passcolor = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
+                                    passcolor = Color.Lerp(passcolor, HSV(frame / 60f, 1, 1, 1), 0.1f);
                                 }
-                                color2.A = 0;
-                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color2);
+                                passcolor.A = 0;
+                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), passcolor);
                                 return;
                             }
                         }
@@ -267,52 +267,52 @@ namespace kitty
                             if (shadowmetaldrawoverride || !shadowmetal)
                             {
 
-                                Color color2 = Color.Yellow;
+                                Color passcolor = Color.Yellow;
                                 if (grayscaled)
                                 {
-                                    color2 = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
+                                    passcolor = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
                                 }
                                 else if (element == (int)elementtype.ice)
                                 {
-                                    color2 = HSV(1 - ((((int)(totalframes % (240 - 60))) * 2 - 40) / 360f), 1, 1, 1);
+                                    passcolor = HSV(1 - ((((int)(totalframes % (240 - 60))) * 2 - 40) / 360f), 1, 1, 1);
                                 }
                                 else if (Randomized)
-                                    color2 = HSV(GetRandomHue(), 1, 1, 1);
-                                color2.A = 0;
-                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f) * 1.2f, color2);
-                                color2 = Color.White;
+                                    passcolor = HSV(GetRandomHue(), 1, 1, 1);
+                                passcolor.A = 0;
+                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f) * 1.2f, passcolor);
+                                passcolor = Color.White;
                                 if (shadowmetal)
                                 {
-                                    color2 = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
-                                    color2 = Color.Lerp(color2, HSV(frame / 60f, 1, 1, 1), 0.1f);
+                                    passcolor = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
+                                    passcolor = Color.Lerp(passcolor, HSV(frame / 60f, 1, 1, 1), 0.1f);
                                 }
-                                color2.A = 0;
-                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color2);
+                                passcolor.A = 0;
+                                DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), passcolor);
                                 return;
                             }
                         }
                         if (huechange)
                         {
-                            Color color2 = this.color;
+                            Color huecolor = this.color;
                             if (grayscaled)
                             {
-                                color2 = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
+                                huecolor = new Color(1, 0.9f, 0.9f, GetColorChangeAlpha());
                             }
-                            DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), new Color(color2, GetColorChangeAlpha()));
+                            DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), new Color(huecolor, GetColorChangeAlpha()));
                             return;
                         }
-                        DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), GetDefaultColor());
+                        DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), GetDefaultColor());
                         return;
                     }
                     // Graphictypes of 5 and above use sheet 27, which is 1024 px wide, with four
                     // rows per version.
-                    DrawBasic(spriteBatch, texture[27], RoundVector(position + offset), new Rectangle(-1 + num5 % 1024, (num5 / 1024 + version * 4) * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), GetDefaultColor());
+                    DrawBasic(spriteBatch, texture[27], RoundVector(position + offset), new Rectangle(-1 + framecell % 1024, (framecell / 1024 + version * 4) * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), GetDefaultColor());
                 }
             }
             public override void DrawInEditor(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, float size, Effect effect)
             {
                 // The editor always shows the neutral frame, matching a graphic of (0,0).
-                int num = 1536;
+                int framecell = 1536;
                 if (graphictype < 5)
                 {
                     // The outline needs enemyEffect, so the editor's effect and batch are ended
@@ -330,27 +330,27 @@ namespace kitty
                         enemyEffect.Begin();
                         enemyEffect.CurrentTechnique.Passes[0].Begin();
 
-                        Color C = Color.Red;
+                        Color passcolor = Color.Red;
                         if (exalted)
                         {
-                            C = Color.Yellow;
+                            passcolor = Color.Yellow;
                         }
                         if (Randomized)
                         {
-                            C = HSV(GetRandomHue(), 1, 1, 1);
+                            passcolor = HSV(GetRandomHue(), 1, 1, 1);
                         }
                         
-                        C.A = 0;
-                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + num % 1600, graphictype * 128 + num / 1600 * 64, 64, 64), 0, new Vector2(1.1f) * size, C);
-                        C = exalted ? Color.White : Color.Black;
+                        passcolor.A = 0;
+                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0, new Vector2(1.1f) * size, passcolor);
+                        passcolor = exalted ? Color.White : Color.Black;
                         if (shadowmetal)
                         {
-                            C = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
-                            C = Color.Lerp(C, HSV(frame / 60f, 1, 1, 1), 0.1f);
+                            passcolor = Color.Lerp(Color.Black, new Color(1, 1, 0.5f), (float)Math.Sin(frame / 4f) * 0.5f + 0.5f);
+                            passcolor = Color.Lerp(passcolor, HSV(frame / 60f, 1, 1, 1), 0.1f);
 
                         }
-                        C.A = 0;
-                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + num % 1600, graphictype * 128 + num / 1600 * 64, 64, 64), 0, Vector2.One * size, C);
+                        passcolor.A = 0;
+                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0, Vector2.One * size, passcolor);
 
                         //note: this is terrible but work with me
                         enemyEffect.CurrentTechnique.Passes[0].End();
@@ -363,13 +363,13 @@ namespace kitty
                     }
                     if (huechange)
                     {
-                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + num % 1600, graphictype * 128 + num / 1600 * 64, 64, 64), 0, Vector2.One * size, new Color(color, GetColorChangeAlpha()));
+                        DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0, Vector2.One * size, new Color(color, GetColorChangeAlpha()));
                         return;
                     }
-                    DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + num % 1600, graphictype * 128 + num / 1600 * 64, 64, 64), 0, Vector2.One * size, GetDefaultColor());
+                    DrawBasic(spriteBatch, texture[0], position + offset, new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0, Vector2.One * size, GetDefaultColor());
                     return;
                 }
-                DrawBasic(spriteBatch, texture[27], position + offset, new Rectangle(-1 + num % 1024, (num / 1024 + version * 4) * 64, 64, 64), 0, Vector2.One * size, GetDefaultColor());
+                DrawBasic(spriteBatch, texture[27], position + offset, new Rectangle(-1 + framecell % 1024, (framecell / 1024 + version * 4) * 64, 64, 64), 0, Vector2.One * size, GetDefaultColor());
             }
             /// <summary>
             /// A point on a circle of exploderadius; index -1 gives the same point as totalnum - 1,
@@ -400,9 +400,9 @@ namespace kitty
                         spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                         DrawBasic(spriteBatch, particlegraphics, position, new Rectangle(257, 1, 62, 62), 0, Vector2.One * 3f, new Color(1, 1, 1, spawnframe / 20f));
                         spriteBatch.End();
-                        int num5 = (int)((Math.Round((double)graphic.X) + 3.0) * 64.0 + (Math.Round((double)graphic.Y) + 3.0) * 64.0 * 7.0);
+                        int framecell = (int)((Math.Round((double)graphic.X) + 3.0) * 64.0 + (Math.Round((double)graphic.Y) + 3.0) * 64.0 * 7.0);
                         spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
-                        DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + num5 % 1600, graphictype * 128 + num5 / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), Color.Black);
+                        DrawBasic(spriteBatch, texture[0], RoundVector(position + offset), new Rectangle(-1 + framecell % 1600, graphictype * 128 + framecell / 1600 * 64, 64, 64), 0f, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), Color.Black);
                         spriteBatch.End();
                     }
                 }
