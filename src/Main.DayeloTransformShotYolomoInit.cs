@@ -40,10 +40,10 @@ namespace kitty
 				// growing at the new one. Each copy loses alpha to damage flashing and to the
 				// teleport progress times 3. The old copy is fully hidden once teleporttimer
 				// reaches 1/3, and the new one only shows after 2/3.
-				Color value = new Color(1f, 1f, 1f, MathHelper.Clamp(1f - this.damagecolor / 255f - this.teleporttimer * 3f, 0f, 1f));
-				this.DrawDayelo(spriteBatch, texture, this.position, new Vector2(1f - this.teleporttimer), value, value, 1f);
-				value = new Color(1f, 1f, 1f, MathHelper.Clamp(1f - this.damagecolor / 255f - (1f - this.teleporttimer) * 3f, 0f, 1f));
-				this.DrawDayelo(spriteBatch, texture, this.teleportposition, new Vector2(this.teleporttimer), value, value, 1f);
+				Color fadecolor = new Color(1f, 1f, 1f, MathHelper.Clamp(1f - this.damagecolor / 255f - this.teleporttimer * 3f, 0f, 1f));
+				this.DrawDayelo(spriteBatch, texture, this.position, new Vector2(1f - this.teleporttimer), fadecolor, fadecolor, 1f);
+				fadecolor = new Color(1f, 1f, 1f, MathHelper.Clamp(1f - this.damagecolor / 255f - (1f - this.teleporttimer) * 3f, 0f, 1f));
+				this.DrawDayelo(spriteBatch, texture, this.teleportposition, new Vector2(this.teleporttimer), fadecolor, fadecolor, 1f);
 			}
 			public override void DrawSpecial(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Matrix cameramatrix, bool isInBackground)
 			{
@@ -52,18 +52,18 @@ namespace kitty
 			{
 				// The five points are spaced 72 degrees apart around pentagoncenter, offset by
 				// pentagramrotation.
-				float num = MathHelper.ToRadians(72f);
-				return this.pentagoncenter + Main.AngleToVector((float)i * num + this.pentagramrotation) * (float)this.teleportradius;
+				float pointstep = MathHelper.ToRadians(72f);
+				return this.pentagoncenter + Main.AngleToVector((float)i * pointstep + this.pentagramrotation) * (float)this.teleportradius;
 			}
 			public void DrawLine(int index1, int index2, SpriteBatch spriteBatch, int alpha)
 			{
-				Vector2 point = this.GetPoint(index1);
-				Vector2 point2 = this.GetPoint(index2);
+				Vector2 linestart = this.GetPoint(index1);
+				Vector2 lineend = this.GetPoint(index2);
 				// Line thickness shrinks as |hixantpercent| grows and vanishes at 1.
-				float num = 1f - Math.Abs(Main.hixantpercent);
+				float thickness = 1f - Math.Abs(Main.hixantpercent);
 				// The origin (0, 0.5) anchors the line at its start point, centred across its
-				// thickness, so the X scale equal to the distance stretches it exactly to point2.
-				this.DrawBasic(spriteBatch, Main.gradienttrans, point, new Rectangle(0, alpha, 1, 1), Main.AngleTo(point, point2), new Vector2(Main.Distance(point, point2), num), Color.White, SpriteEffects.None, new Vector2(0f, 0.5f));
+				// thickness, so the X scale equal to the distance stretches it exactly to lineend.
+				this.DrawBasic(spriteBatch, Main.gradienttrans, linestart, new Rectangle(0, alpha, 1, 1), Main.AngleTo(linestart, lineend), new Vector2(Main.Distance(linestart, lineend), thickness), Color.White, SpriteEffects.None, new Vector2(0f, 0.5f));
 			}
 			public override void DrawInEditor(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, float size, Effect effect)
 			{
@@ -256,30 +256,30 @@ namespace kitty
 					this.transformtimer--;
 				}
 				this.movepercent += 0.0085f;
-				Vector2 vector = Main.AngleToVector(this.angle);
-				// Near an edge, the vector component pointing outward is flipped inward.
+				Vector2 heading = Main.AngleToVector(this.angle);
+				// Near an edge, the heading component pointing outward is flipped inward.
 				// Horizontal bounds are applied only in Mission mode and are relative to the
 				// camera.
 				if (!Main.loopvertically)
 				{
 					if (this.position.Y < 20f)
 					{
-						vector.Y = Math.Abs(vector.Y);
+						heading.Y = Math.Abs(heading.Y);
 					}
 					if ((double)this.position.Y > (double)Main.playheight - 20.0)
 					{
-						vector.Y = -Math.Abs(vector.Y);
+						heading.Y = -Math.Abs(heading.Y);
 					}
 					if (Main.gamemode == Main.GameMode.Mission && (double)this.position.X < 20.0 + (double)Main.camera)
 					{
-						vector.X = Math.Abs(vector.X);
+						heading.X = Math.Abs(heading.X);
 					}
 					if (Main.gamemode == Main.GameMode.Mission && (double)this.position.X > (double)Main.playwidth - 20.0 + (double)Main.camera)
 					{
-						vector.X = -Math.Abs(vector.X);
+						heading.X = -Math.Abs(heading.X);
 					}
 				}
-				this.angle = Main.AngleTo(Vector2.Zero, vector);
+				this.angle = Main.AngleTo(Vector2.Zero, heading);
 				// Speed follows a sine over the phase: it is 0 at the start, peaks at maxspeed
 				// halfway through, and returns to 0 at the end. The field angleadd is set but not
 				// read here.
@@ -314,44 +314,44 @@ namespace kitty
 				this.delete = true;
 				this.donotspawnitems = true;
 				this.nodeatheffect = true;
-				bool flag = true;
-				Main.Enemy enemy = this;
-				while (flag)
+				bool searching = true;
+				Main.Enemy replacement = this;
+				while (searching)
 				{
 					// Candidates rejected by DoNotSpawn are redrawn. If every pair is rejected,
 					// this loop never ends.
-					int num = Main.rand.Next(0, Enumerable.Count<int>(Main.DayeloTransform.enemytypes));
-					while (Main.DoNotSpawn(Main.DayeloTransform.enemytypes[num], Main.DayeloTransform.enemysubtypes[num]))
+					int pickindex = Main.rand.Next(0, Enumerable.Count<int>(Main.DayeloTransform.enemytypes));
+					while (Main.DoNotSpawn(Main.DayeloTransform.enemytypes[pickindex], Main.DayeloTransform.enemysubtypes[pickindex]))
 					{
-						num = Main.rand.Next(0, Enumerable.Count<int>(Main.DayeloTransform.enemytypes));
+						pickindex = Main.rand.Next(0, Enumerable.Count<int>(Main.DayeloTransform.enemytypes));
 					}
-					int num2 = Main.DayeloTransform.enemytypes[num];
+					int picktype = Main.DayeloTransform.enemytypes[pickindex];
 					// Outside Debug and Mission modes, an enemy whose minimum wave is later than
 					// the current wave is skipped and another is picked. The outer loop also
 					// retries whenever a spawn reports couldnotspawn, so it can spin forever if
 					// nothing is eligible.
-					if (Main.gamemode == Main.GameMode.Debug || Main.gamemode == Main.GameMode.Mission || Main.minwave[num2, Main.DayeloTransform.enemysubtypes[num]] <= Main.wavenum)
+					if (Main.gamemode == Main.GameMode.Debug || Main.gamemode == Main.GameMode.Mission || Main.minwave[picktype, Main.DayeloTransform.enemysubtypes[pickindex]] <= Main.wavenum)
 					{
 						// nextversion must be set before SpawnAuto so the new enemy's constructor
 						// takes this enemy's upgrade version.
 						Main.Enemy.nextversion = this.version;
-						enemy = Main.Enemy.SpawnAuto(num2, Main.DayeloTransform.enemysubtypes[num], this.threat, this.position, true, true);
-						enemy.hitpoints = this.hitpoints;
-						enemy.weapondrop = this.weapondrop;
-						enemy.ammodrop = this.ammodrop;
-						enemy.healthchance = this.healthchance;
-						enemy.ammochance = this.ammochance;
-						enemy.willdropweapon = this.willdropweapon;
-						enemy.isDayelo = true;
-						enemy.position = this.position;
-						enemy.threat = this.threat;
-						enemy.isTarget = this.isTarget;
-						enemy.score = this.score;
-						enemy.dayeloVersion = this.version;
+						replacement = Main.Enemy.SpawnAuto(picktype, Main.DayeloTransform.enemysubtypes[pickindex], this.threat, this.position, true, true);
+						replacement.hitpoints = this.hitpoints;
+						replacement.weapondrop = this.weapondrop;
+						replacement.ammodrop = this.ammodrop;
+						replacement.healthchance = this.healthchance;
+						replacement.ammochance = this.ammochance;
+						replacement.willdropweapon = this.willdropweapon;
+						replacement.isDayelo = true;
+						replacement.position = this.position;
+						replacement.threat = this.threat;
+						replacement.isTarget = this.isTarget;
+						replacement.score = this.score;
+						replacement.dayeloVersion = this.version;
 						this.donotspawnitems = true;
-						if (!enemy.couldnotspawn)
+						if (!replacement.couldnotspawn)
 						{
-							flag = false;
+							searching = false;
 						}
 					}
 				}
@@ -369,8 +369,8 @@ namespace kitty
 					// Four rainbow ghost copies orbit at radius 2, with their hue cycling over 120
 					// frames.
 					Color color = Main.HSV((float)i / 4f + (float)this.frame / 120f, 1f, 1f, 0f);
-					Vector2 vector = Main.AngleToVector((float)i * 3.14159274f / 2f + (float)this.frame / 2f) * 2f;
-					this.DrawDayelo(spriteBatch, texture, this.position + vector, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f), color, color, 0f);
+					Vector2 orbitoffset = Main.AngleToVector((float)i * 3.14159274f / 2f + (float)this.frame / 2f) * 2f;
+					this.DrawDayelo(spriteBatch, texture, this.position + orbitoffset, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f), color, color, 0f);
 				}
 				this.DrawDayelo(spriteBatch, texture, this.position, new Vector2((float)this.spawnframe / 20f, 8f - (float)this.spawnframe / 20f * 7f), this.GetDefaultColor(), this.GetDefaultColor(), 1f);
 			}
@@ -421,7 +421,7 @@ namespace kitty
 				}
 				// Pure black means "no override". Any other overridecolor replaces the default
 				// colour scheme.
-				bool flag = this.overridecolor != Color.Black;
+				bool hasoverride = this.overridecolor != Color.Black;
 				this.position += this.speed;
 				if (!this.isPlayerControlled)
 				{
@@ -435,18 +435,18 @@ namespace kitty
 				{
 					Main.CollisionRadiusEnemy(this.position, 5, 15, this.shotid, this.shottypes, false, 1f, Vector2.Zero);
 				}
-				int num = 1;
+				int lifemult = 1;
 				// On the last live frame, particles last three times longer and the main particle
 				// moves at a third of the speed.
 				if (this.timer == this.deletetime)
 				{
-					num = 3;
+					lifemult = 3;
 				}
 				if (this.shottype == 1)
 				{
 					if (this.timer == this.deletetime)
 					{
-						new Main.Particle(this.position, Vector2.Zero, 7, 0.5f, 0.9f, Color.White, Color.TransparentWhite, (float)Main.rand.Next(-3, 4), 3 * num, Vector2.One, Vector2.One, this.rotation)
+						new Main.Particle(this.position, Vector2.Zero, 7, 0.5f, 0.9f, Color.White, Color.TransparentWhite, (float)Main.rand.Next(-3, 4), 3 * lifemult, Vector2.One, Vector2.One, this.rotation)
 						{
 							draw = true
 						};
@@ -455,10 +455,10 @@ namespace kitty
 					{
 						// Trail particle size scales with shot speed: a speed of 10 gives a size
 						// of 0.5.
-						float num2 = Main.Distance(Vector2.Zero, this.speed);
-						if (flag)
+						float speedlength = Main.Distance(Vector2.Zero, this.speed);
+						if (hasoverride)
 						{
-							new Main.Particle(this.position, Vector2.Zero, 5, num2 / 20f, num2 / 20f, Color.Lerp(this.overridecolor, Color.White, 0.5f), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
+							new Main.Particle(this.position, Vector2.Zero, 5, speedlength / 20f, speedlength / 20f, Color.Lerp(this.overridecolor, Color.White, 0.5f), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
 							new Main.Particle(this.position, this.speed / 2f, 7, 0.6f, 0.3f, Color.White, this.overridecolor, (float)Main.rand.Next(-3, 4), 6, Vector2.One, Vector2.One, this.rotation)
 							{
 								draw = true
@@ -469,14 +469,14 @@ namespace kitty
 						}
 						if (this.color)
 						{
-							new Main.Particle(this.position, Vector2.Zero, 5, num2 / 20f, num2 / 20f, new Color(255, 150, 150), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
+							new Main.Particle(this.position, Vector2.Zero, 5, speedlength / 20f, speedlength / 20f, new Color(255, 150, 150), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
 							new Main.Particle(this.position, this.speed / 2f, 7, 0.6f, 0.3f, Color.White, new Color(255, 0, 0, 0), (float)Main.rand.Next(-3, 4), 6, Vector2.One, Vector2.One, this.rotation)
 							{
 								draw = true
 							};
 							return;
 						}
-						new Main.Particle(this.position, Vector2.Zero, 5, num2 / 20f, num2 / 20f, new Color(200, 255, 200), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
+						new Main.Particle(this.position, Vector2.Zero, 5, speedlength / 20f, speedlength / 20f, new Color(200, 255, 200), Color.Black, 0f, 30, new Vector2(1f, 0.3f), new Vector2(1f, 0f), Main.AngleTo(Vector2.Zero, this.speed), 3);
 						new Main.Particle(this.position, this.speed / 2f, 7, 0.6f, 0.3f, Color.White, new Color(0, 255, 0, 0), (float)Main.rand.Next(-3, 4), 6, Vector2.One, Vector2.One, this.rotation)
 						{
 							draw = true
@@ -486,28 +486,28 @@ namespace kitty
 				}
 				else
 				{
-					Vector2 v = new Vector2(0.5f, 1f);
-					Color white;
-					Color color;
-					if (flag)
+					Vector2 puffscale = new Vector2(0.5f, 1f);
+					Color sparkcolor;
+					Color puffcolor;
+					if (hasoverride)
 					{
-						white = this.overridecolor;
-						color = this.overridecolor;
+						sparkcolor = this.overridecolor;
+						puffcolor = this.overridecolor;
 					}
 					else
 					{
 						if (!this.color)
 						{
-							white = new Color(255, 255, 0, 0);
-							color = new Color(255, 70, 0, 0);
+							sparkcolor = new Color(255, 255, 0, 0);
+							puffcolor = new Color(255, 70, 0, 0);
 						}
 						else
 						{
-							white = new Color(100, 100, 255, 0);
-							color = new Color(100, 255, 255, 0);
+							sparkcolor = new Color(100, 100, 255, 0);
+							puffcolor = new Color(100, 255, 255, 0);
 						}
 					}
-					new Main.Particle(this.position, this.speed / (float)num, 3, 0.5f, 0.3f * (float)num, Color.White, white, (float)Main.rand.Next(-3, 4), 3 * num, Vector2.One, Vector2.One, this.rotation)
+					new Main.Particle(this.position, this.speed / (float)lifemult, 3, 0.5f, 0.3f * (float)lifemult, Color.White, sparkcolor, (float)Main.rand.Next(-3, 4), 3 * lifemult, Vector2.One, Vector2.One, this.rotation)
 					{
 						draw = true
 					};
@@ -515,7 +515,7 @@ namespace kitty
 					{
 						// A trail puff is placed 5 units behind the shot every third frame,
 						// drifting backwards at a quarter of the speed.
-						new Main.Particle(this.position + Main.AngleToVector(Main.AngleTo(Vector2.Zero, this.speed)) * -5f, -this.speed / 4f, 3, 0.3f, 0.2f, Color.White, color, 0f, 20, v, v, Main.AngleTo(Vector2.Zero, this.speed), 3);
+						new Main.Particle(this.position + Main.AngleToVector(Main.AngleTo(Vector2.Zero, this.speed)) * -5f, -this.speed / 4f, 3, 0.3f, 0.2f, Color.White, puffcolor, 0f, 20, puffscale, puffscale, Main.AngleTo(Vector2.Zero, this.speed), 3);
 					}
 					this.rotation += 0.3f;
 					this.flip += 0.71f;
