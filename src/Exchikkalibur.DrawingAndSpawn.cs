@@ -118,12 +118,12 @@ namespace kitty
                 // the effect and the sprite batch, or the next Begin fails.
                 for (int i = 0; i < 3; i++)
                 {
-                    Vector2 vector = RoundVector(position) + offset;
-                    Vector2 one = new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20 * 7f);
+                    Vector2 drawpos = RoundVector(position) + offset;
+                    Vector2 drawscale = new Vector2((float)spawnframe / 20f, 8f - (float)spawnframe / 20 * 7f);
                     // Maps graphic X and Y, each assumed to lie in -3..3, onto a 7-wide grid.
                     // Example: graphic (0,0) gives 3 + 3*7 = 24. A value outside that range lands
                     // on a neighbouring row's cell.
-                    int num = (int)(Math.Round((double)graphic.X) + 3.0 + (Math.Round((double)graphic.Y) + 3.0) * 7.0);
+                    int cell = (int)(Math.Round((double)graphic.X) + 3.0 + (Math.Round((double)graphic.Y) + 3.0) * 7.0);
                     Color color = GetDefaultColor();
                     // Spawn sequence: frames 0-120 draw three pieces (103, 106, 107) that slide
                     // together. Pieces 1 and 2 only appear from frame 20 and fade and squash in up
@@ -142,34 +142,34 @@ namespace kitty
                             }
                             if (spawntimer <= 40)
                             {
-                                one = new Vector2((float)(1.0 - Math.Pow((double)(1f - (float)(spawntimer - 20) / 20f), 3.0)), 1f);
-                                one.Y = 5f - one.X * 4f;
-                                color = new Color(1f, 1f, 1f, one.X);
+                                drawscale = new Vector2((float)(1.0 - Math.Pow((double)(1f - (float)(spawntimer - 20) / 20f), 3.0)), 1f);
+                                drawscale.Y = 5f - drawscale.X * 4f;
+                                color = new Color(1f, 1f, 1f, drawscale.X);
                             }
                         }
                         if (i == 0)
                         {
-                            num = 103;
+                            cell = 103;
                         }
                         if (i == 1)
                         {
-                            num = 106;
+                            cell = 106;
                         }
                         if (i == 2)
                         {
-                            num = 107;
+                            cell = 107;
                         }
                         // Horizontal spread of the side pieces. It starts at 100px at frame 0 and
                         // shrinks to 0 at frame 120 because (1 - t^6) reaches 0. Example: at frame
                         // 60, t = 0.5 and the offset is about 0.984 * 250 * 0.5, roughly 123px.
-                        float num2 = (float)((1f - Math.Pow((double)(spawntimer / 120f), 6f)) * (double)(200f + 100 * spawntimer / 120f) * 0.5);
+                        float spreadx = (float)((1f - Math.Pow((double)(spawntimer / 120f), 6f)) * (double)(200f + 100 * spawntimer / 120f) * 0.5);
                         if (i == 1)
                         {
-                            vector.X -= num2;
+                            drawpos.X -= spreadx;
                         }
                         if (i == 2)
                         {
-                            vector.X += num2;
+                            drawpos.X += spreadx;
                         }
                     }
                     else if (spawntimer < 240)
@@ -186,7 +186,7 @@ namespace kitty
                         {
                             // The cell steps from 102 down to 98 while amount*8-3 is in 0..1, that
                             // is for amount between 0.375 and 0.5, or frames 165-180.
-                            num = (int)MathHelper.Lerp(102f, 98f, MathHelper.Clamp(amount * 8f - 3f, 0f, 1f));
+                            cell = (int)MathHelper.Lerp(102f, 98f, MathHelper.Clamp(amount * 8f - 3f, 0f, 1f));
                         }
                     }
                     else if (transforming && transformtimer < 0.5f)
@@ -200,7 +200,7 @@ namespace kitty
                         }
                         if (form == Forms.Shield)
                         {
-                            num = (int)MathHelper.Lerp(98f, 102f, MathHelper.Clamp(transformtimer * 10f - 2f, 0f, 1f));
+                            cell = (int)MathHelper.Lerp(98f, 102f, MathHelper.Clamp(transformtimer * 10f - 2f, 0f, 1f));
                         }
                     }
                     else if (i > 0)
@@ -214,24 +214,24 @@ namespace kitty
                     {
                         // The Super sheet sits 49 cells after the normal one, one full 7x7 grid.
                         // This also covers a Shield transform once it is past its midpoint.
-                        num += 49;
+                        cell += 49;
                     }
                     if (shattering)
                     {
-                        num = 104;
+                        cell = 104;
                     }
                     if (shattering && shatterdirection > 0)
                     {
-                        num = 105;
+                        cell = 105;
                     }
-                    int num3 = 0;
-                    // Splits the combined cell number into a texture page (num3) and a cell within
+                    int sheetpage = 0;
+                    // Splits the combined cell number into a texture page (sheetpage) and a cell within
                     // the page. Each tex[] page holds 36 cells of 170px, six per row. Any number
                     // of 36 or more must be reduced here before the rectangle is built.
-                    while (num >= 36)
+                    while (cell >= 36)
                     {
-                        num3++;
-                        num -= 36;
+                        sheetpage++;
+                        cell -= 36;
                     }
                     // Between spawn frames 120 and 240 the body is replaced by a 512px window
                     // sprite, drawn once normally and once through windowEffect in additive mode.
@@ -240,10 +240,10 @@ namespace kitty
                     // AlphaBlend with enemyEffect.
                     if (i == 0 && spawntimer >= 120 && spawntimer < 240)
                     {
-                        float num4 = (float)(spawntimer - 120) / 120f;
-                        float num5 = 1.2f + num4 / 4f;
-                        Vector2 vb3 = new Vector2(0f, -30f * num5);
-                        DrawBasic(spriteBatch, tex[4], position + vb3, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * num5, Color.White);
+                        float windowprogress = (float)(spawntimer - 120) / 120f;
+                        float windowscale = 1.2f + windowprogress / 4f;
+                        Vector2 windowoffset = new Vector2(0f, -30f * windowscale);
+                        DrawBasic(spriteBatch, tex[4], position + windowoffset, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * windowscale, Color.White);
                         enemyEffect.CurrentTechnique.Passes[0].End();
                         enemyEffect.End();
                         spriteBatch.End();
@@ -258,10 +258,10 @@ namespace kitty
                         }
                         windowEffect.Begin();
                         windowEffect.CurrentTechnique.Passes[0].Begin();
-                        DrawBasic(spriteBatch, tex[4], position + vb3, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * num5, Color.White);
+                        DrawBasic(spriteBatch, tex[4], position + windowoffset, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * windowscale, Color.White);
                         if (version > 0)
                         {
-                            DrawBasic(spriteBatch, tex[4], position + vb3, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * num5, new Color(1f, num4, num4));
+                            DrawBasic(spriteBatch, tex[4], position + windowoffset, new Rectangle(0, 0, 512, 512), 0f, Vector2.One * windowscale, new Color(1f, windowprogress, windowprogress));
                         }
                         windowEffect.CurrentTechnique.Passes[0].End();
                         windowEffect.End();
@@ -275,10 +275,10 @@ namespace kitty
                     }
                     else
                     {
-                        // Sheet index num3 counts whole 36-cell pages and num is the cell within
+                        // Sheet index sheetpage counts whole 36-cell pages and cell is the cell within
                         // that page, laid out 6 across in 170px cells. Example: 107 gives page 2,
                         // cell 35, which is column 5, row 5.
-                        DrawBasic(spriteBatch, tex[num3], vector, new Rectangle(num % 6 * 170, num / 6 * 170, 170, 170), 0f, one, color);
+                        DrawBasic(spriteBatch, tex[sheetpage], drawpos, new Rectangle(cell % 6 * 170, cell / 6 * 170, 170, 170), 0f, drawscale, color);
                         if (version > 0 && !shattering)
                         {
                             // For version > 0 the sprite is drawn again with a red subtractive
@@ -294,7 +294,7 @@ namespace kitty
                                 enemyEffect.Begin();
                                 enemyEffect.CurrentTechnique.Passes[0].Begin();
                                 device.RenderState.BlendFunction = BlendFunction.Subtract;
-                                DrawBasic(spriteBatch, tex[num3], vector, new Rectangle(num % 6 * 170, num / 6 * 170, 170, 170), 0f, one, new Color(1f, 0f, 0f, 0f));
+                                DrawBasic(spriteBatch, tex[sheetpage], drawpos, new Rectangle(cell % 6 * 170, cell / 6 * 170, 170, 170), 0f, drawscale, new Color(1f, 0f, 0f, 0f));
                                 enemyEffect.CurrentTechnique.Passes[0].End();
                                 enemyEffect.End();
                                 spriteBatch.End();
@@ -302,7 +302,7 @@ namespace kitty
                                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                                 enemyEffect.Begin();
                                 enemyEffect.CurrentTechnique.Passes[0].Begin();
-                                DrawBasic(spriteBatch, tex[num3], vector, new Rectangle(num % 6 * 170, num / 6 * 170, 170, 170), 0f, one, new Color(damagecolor, damagecolor, damagecolor, (byte)0));
+                                DrawBasic(spriteBatch, tex[sheetpage], drawpos, new Rectangle(cell % 6 * 170, cell / 6 * 170, 170, 170), 0f, drawscale, new Color(damagecolor, damagecolor, damagecolor, (byte)0));
                                 enemyEffect.CurrentTechnique.Passes[0].End();
                                 enemyEffect.End();
                                 spriteBatch.End();
@@ -318,16 +318,16 @@ namespace kitty
                     // around each frame.
                     if (shattering && shatterpercent < 1f)
                     {
-                        int num6 = 69;
+                        int shattercell = 69;
                         if (shatterdirection < 0)
                         {
-                            num6 = 63;
+                            shattercell = 63;
                         }
-                        int num7 = 0;
-                        while (num6 >= 36)
+                        int shatterpage = 0;
+                        while (shattercell >= 36)
                         {
-                            num7++;
-                            num6 -= 36;
+                            shatterpage++;
+                            shattercell -= 36;
                         }
                         for (int j = 0; j < 2; j++)
                         {
@@ -350,47 +350,47 @@ namespace kitty
                             Random random = new Random(4995);
                             for (int k = 0; k < 150; k++)
                             {
-                                Vector2 vb4 = position;
-                                vb4.Y = defeatedypos;
-                                float num8 = shatterpercent * ((float)random.NextDouble() + 1f);
-                                Rectangle rectangle = new Rectangle(num6 % 6 * 170, num6 / 6 * 170, 170, 170);
-                                Rectangle rectangle2 = new Rectangle(random.Next(0, rectangle.Width - 5), random.Next(0, rectangle.Height - 5), 0, 0);
-                                rectangle2.Width = random.Next(0, rectangle.Width - rectangle2.X);
-                                if (rectangle2.Width > 50)
+                                Vector2 piecepos = position;
+                                piecepos.Y = defeatedypos;
+                                float pieceprogress = shatterpercent * ((float)random.NextDouble() + 1f);
+                                Rectangle cellrect = new Rectangle(shattercell % 6 * 170, shattercell / 6 * 170, 170, 170);
+                                Rectangle piecerect = new Rectangle(random.Next(0, cellrect.Width - 5), random.Next(0, cellrect.Height - 5), 0, 0);
+                                piecerect.Width = random.Next(0, cellrect.Width - piecerect.X);
+                                if (piecerect.Width > 50)
                                 {
-                                    rectangle2.Width = 50;
+                                    piecerect.Width = 50;
                                 }
                                 // Height is limited by the width minus X, not by the height minus
                                 // Y. The Y clamp that follows keeps the rectangle inside the cell.
-                                rectangle2.Height = random.Next(0, rectangle.Width - rectangle2.X);
-                                if (rectangle2.Height > 50)
+                                piecerect.Height = random.Next(0, cellrect.Width - piecerect.X);
+                                if (piecerect.Height > 50)
                                 {
-                                    rectangle2.Height = 50;
+                                    piecerect.Height = 50;
                                 }
-                                if (rectangle2.X + rectangle2.Width > rectangle.Width)
+                                if (piecerect.X + piecerect.Width > cellrect.Width)
                                 {
-                                    rectangle2.Width = rectangle.Width - rectangle2.X;
+                                    piecerect.Width = cellrect.Width - piecerect.X;
                                 }
-                                if (rectangle2.Y + rectangle2.Height > rectangle.Height)
+                                if (piecerect.Y + piecerect.Height > cellrect.Height)
                                 {
-                                    rectangle2.Height = rectangle.Height - rectangle2.Y;
+                                    piecerect.Height = cellrect.Height - piecerect.Y;
                                 }
-                                rectangle2.X += rectangle.X;
-                                rectangle2.Y += rectangle.Y;
-                                // A piece shrinks as num8 grows and is skipped once num8 reaches
+                                piecerect.X += cellrect.X;
+                                piecerect.Y += cellrect.Y;
+                                // A piece shrinks as pieceprogress grows and is skipped once pieceprogress reaches
                                 // 1. With a random factor of 1..2, the last pieces vanish by
                                 // shatterpercent 1 and the first by 0.5.
-                                float num9 = 1f - num8 * num8;
-                                vb4 += AngleToVector((float)random.NextDouble() * (float)Math.PI * 2f) * shatterpercent * (float)random.NextDouble() * 200f;
-                                vb4.X += (float)shatterdirection * shatterpercent * -200f * (float)random.NextDouble();
-                                vb4.Y += shatterpercent * 500f * (float)(rectangle2.Y - rectangle.Y - rectangle.Height / 2) / (float)rectangle.Height;
-                                float ran = ((float)random.NextDouble() * 2f - 1f) * shatterpercent * 1f;
-                                if (num9 > 0f)
+                                float piecescale = 1f - pieceprogress * pieceprogress;
+                                piecepos += AngleToVector((float)random.NextDouble() * (float)Math.PI * 2f) * shatterpercent * (float)random.NextDouble() * 200f;
+                                piecepos.X += (float)shatterdirection * shatterpercent * -200f * (float)random.NextDouble();
+                                piecepos.Y += shatterpercent * 500f * (float)(piecerect.Y - cellrect.Y - cellrect.Height / 2) / (float)cellrect.Height;
+                                float piecerotation = ((float)random.NextDouble() * 2f - 1f) * shatterpercent * 1f;
+                                if (piecescale > 0f)
                                 {
                                     // The origin points back to the centre of the full cell, so
                                     // pieces rotate and scale around the sprite's centre rather
                                     // than their own.
-                                    DrawBasic(spriteBatch, tex[num7], vb4, rectangle2, ran, Vector2.One * num9, (j == 1) ? new Color(1f, 0f, 0f, 0f) : Color.White, SpriteEffects.None, new Vector2((float)(rectangle.X - rectangle2.X + rectangle.Width / 2), (float)(rectangle.Y - rectangle2.Y + rectangle.Height / 2)));
+                                    DrawBasic(spriteBatch, tex[shatterpage], piecepos, piecerect, piecerotation, Vector2.One * piecescale, (j == 1) ? new Color(1f, 0f, 0f, 0f) : Color.White, SpriteEffects.None, new Vector2((float)(cellrect.X - piecerect.X + cellrect.Width / 2), (float)(cellrect.Y - piecerect.Y + cellrect.Height / 2)));
                                 }
                             }
                             if (j == 1)
@@ -410,35 +410,35 @@ namespace kitty
                         for (int l = 0; l < shieldpos.Count(); l++)
                         {
                             // Maps the shield angle onto one of 16 rotation frames. WrapAngle
-                            // gives -pi..pi, which becomes 0..1 and then 0..16. num12 is the
+                            // gives -pi..pi, which becomes 0..1 and then 0..16. framefraction is the
                             // leftover fraction, used as a small extra rotation. Example: angle 0
                             // gives 0.5*16 = 8, so frame 8.
-                            float num10 = MathHelper.WrapAngle(shieldangle[l]) / 6.28318548f + 0.5f;
-                            num10 = (num10 + 1f) * 16f % 16f;
-                            int num11 = (int)Math.Round((double)num10) % 16;
-                            float num12 = num10 - (float)num11;
-                            Vector2 one2 = Vector2.One;
+                            float shieldframepos = MathHelper.WrapAngle(shieldangle[l]) / 6.28318548f + 0.5f;
+                            shieldframepos = (shieldframepos + 1f) * 16f % 16f;
+                            int shieldframe = (int)Math.Round((double)shieldframepos) % 16;
+                            float framefraction = shieldframepos - (float)shieldframe;
+                            Vector2 shieldscale = Vector2.One;
                             if (transforming && form == Forms.Shield)
                             {
                                 // Shields pop in one after another during a Shield transform.
                                 // Shield l starts scaling at transformtimer l/4 and finishes 1/8
                                 // later.
-                                one2.X = MathHelper.Clamp(transformtimer * 8f - (float)l * 2, 0f, 1f);
-                                one2.Y = 4f - one2.X * 3f;
+                                shieldscale.X = MathHelper.Clamp(transformtimer * 8f - (float)l * 2, 0f, 1f);
+                                shieldscale.Y = 4f - shieldscale.X * 3f;
                             }
                             Color color2 = Color.White;
-                            Vector2 vb5 = position + shieldpos[l] * 40f;
-                            bool flag = false;
+                            Vector2 shielddrawpos = position + shieldpos[l] * 40f;
+                            bool superflash = false;
                             if (shieldblocktime[l] > 0)
                             {
                                 // Jitter is seeded from frame/3, so the shake changes only every 3
                                 // frames and is the same for all shields.
-                                vb5 += AngleToVector((float)new Random(frame / 3 * 1000).NextDouble() * 3.14159274f * 2f) * 3f;
+                                shielddrawpos += AngleToVector((float)new Random(frame / 3 * 1000).NextDouble() * 3.14159274f * 2f) * 3f;
                                 if (shieldblocktime[l] % 6 < 3)
                                 {
                                     if (form == Forms.Super)
                                     {
-                                        flag = true;
+                                        superflash = true;
                                         color2 = new Color(1f, 0f, 0f, 0.1f);
                                     }
                                     else
@@ -449,40 +449,40 @@ namespace kitty
                             }
                             else
                             {
-                                color2.A = (byte)(one2.X * 255f);
+                                color2.A = (byte)(shieldscale.X * 255f);
                             }
-                            if (num12 > 0.5f)
+                            if (framefraction > 0.5f)
                             {
-                                num12 = 16f - num12;
+                                framefraction = 16f - framefraction;
                             }
                             SpriteEffects effects = SpriteEffects.None;
                             // Odd shields are mirrored, so their frame index is reflected through
                             // (23 - n) mod 16 to keep the facing consistent.
                             if (l % 2 == 1)
                             {
-                                num11 = (16 + 7 - num11) % 16;
+                                shieldframe = (16 + 7 - shieldframe) % 16;
                                 effects = SpriteEffects.FlipHorizontally;
                             }
                             if (shieldbreaking[l] == 0f)
                             {
                                 if (version == 0)
                                 {
-                                    for (float num13 = frame / 40f % 1f / 2f; num13 < 1f; num13 += 0.5f)
+                                    for (float echophase = frame / 40f % 1f / 2f; echophase < 1f; echophase += 0.5f)
                                     {
-                                        DrawBasic(spriteBatch, tex[3], vb5, new Rectangle(num11 % 6 * 170, (num11 / 6 + 3) * 170, 170, 170), num12 * 0.1f, (1f + num13 / 2f - num13 * num13) * one2, new Color(1f, 1f, 1f, 0f), effects);
+                                        DrawBasic(spriteBatch, tex[3], shielddrawpos, new Rectangle(shieldframe % 6 * 170, (shieldframe / 6 + 3) * 170, 170, 170), framefraction * 0.1f, (1f + echophase / 2f - echophase * echophase) * shieldscale, new Color(1f, 1f, 1f, 0f), effects);
                                     }
                                 }
                                 else
                                 {
-                                    for (float num14 = frame / 40f % 1f / 9f; num14 < 1f; num14 += 1f / 9f)
+                                    for (float risephase = frame / 40f % 1f / 9f; risephase < 1f; risephase += 1f / 9f)
                                     {
-                                        DrawBasic(spriteBatch, tex[3], vb5 + new Vector2((float)Math.Sin((double)(num14 * 20f)) * 20f, num14 * -50f), new Rectangle(num11 % 6 * 170, (num11 / 6 + 3) * 170, 170, 170), num12 * 0.1f, new Vector2(1f - num14, 1f) * one2, new Color(0.3f, (1f - num14) * 0.3f, 0f, 0f), effects);
+                                        DrawBasic(spriteBatch, tex[3], shielddrawpos + new Vector2((float)Math.Sin((double)(risephase * 20f)) * 20f, risephase * -50f), new Rectangle(shieldframe % 6 * 170, (shieldframe / 6 + 3) * 170, 170, 170), framefraction * 0.1f, new Vector2(1f - risephase, 1f) * shieldscale, new Color(0.3f, (1f - risephase) * 0.3f, 0f, 0f), effects);
                                     }
                                 }
                                 // The Super block flash is drawn alpha-blended, so the batch is
                                 // switched to AlphaBlend for this one draw and then back to
                                 // Additive.
-                                if (flag && version > 0)
+                                if (superflash && version > 0)
                                 {
                                     enemyEffect.CurrentTechnique.Passes[0].End();
                                     enemyEffect.End();
@@ -492,8 +492,8 @@ namespace kitty
                                     enemyEffect.Begin();
                                     enemyEffect.CurrentTechnique.Passes[0].Begin();
                                 }
-                                DrawBasic(spriteBatch, tex[3], vb5, new Rectangle(num11 % 6 * 170, (num11 / 6 + 3) * 170, 170, 170), num12 * 0.1f, one2, (version > 0 && !flag) ? new Color(1f, 1f, 1f, 0.5f) : color2, effects);
-                                if (flag && version > 0)
+                                DrawBasic(spriteBatch, tex[3], shielddrawpos, new Rectangle(shieldframe % 6 * 170, (shieldframe / 6 + 3) * 170, 170, 170), framefraction * 0.1f, shieldscale, (version > 0 && !superflash) ? new Color(1f, 1f, 1f, 0.5f) : color2, effects);
+                                if (superflash && version > 0)
                                 {
                                     enemyEffect.CurrentTechnique.Passes[0].End();
                                     enemyEffect.End();
@@ -511,48 +511,48 @@ namespace kitty
                                 Random random2 = new Random(4995);
                                 for (int m = 0; m < 150; m++)
                                 {
-                                    Vector2 vb6 = vb5;
-                                    Rectangle rectangle3 = new Rectangle(num11 % 6 * 170, (num11 / 6 + 3) * 170, 170, 170);
-                                    Rectangle rectangle4 = new Rectangle(random2.Next(0, rectangle3.Width - 5), random2.Next(0, rectangle3.Height - 5), 0, 0);
-                                    rectangle4.Width = random2.Next(0, rectangle3.Width - rectangle4.X);
-                                    if (rectangle4.Width > 50)
+                                    Vector2 fragmentpos = shielddrawpos;
+                                    Rectangle shieldcellrect = new Rectangle(shieldframe % 6 * 170, (shieldframe / 6 + 3) * 170, 170, 170);
+                                    Rectangle fragmentrect = new Rectangle(random2.Next(0, shieldcellrect.Width - 5), random2.Next(0, shieldcellrect.Height - 5), 0, 0);
+                                    fragmentrect.Width = random2.Next(0, shieldcellrect.Width - fragmentrect.X);
+                                    if (fragmentrect.Width > 50)
                                     {
-                                        rectangle4.Width = 50;
+                                        fragmentrect.Width = 50;
                                     }
-                                    rectangle4.Height = random2.Next(0, rectangle3.Width - rectangle4.X);
-                                    if (rectangle4.Height > 50)
+                                    fragmentrect.Height = random2.Next(0, shieldcellrect.Width - fragmentrect.X);
+                                    if (fragmentrect.Height > 50)
                                     {
-                                        rectangle4.Height = 50;
+                                        fragmentrect.Height = 50;
                                     }
-                                    if (rectangle4.X + rectangle4.Width > rectangle3.Width)
+                                    if (fragmentrect.X + fragmentrect.Width > shieldcellrect.Width)
                                     {
-                                        rectangle4.Width = rectangle3.Width - rectangle4.X;
+                                        fragmentrect.Width = shieldcellrect.Width - fragmentrect.X;
                                     }
-                                    if (rectangle4.Y + rectangle4.Height > rectangle3.Height)
+                                    if (fragmentrect.Y + fragmentrect.Height > shieldcellrect.Height)
                                     {
-                                        rectangle4.Height = rectangle3.Height - rectangle4.Y;
+                                        fragmentrect.Height = shieldcellrect.Height - fragmentrect.Y;
                                     }
-                                    rectangle4.X += rectangle3.X;
-                                    rectangle4.Y += rectangle3.Y;
+                                    fragmentrect.X += shieldcellrect.X;
+                                    fragmentrect.Y += shieldcellrect.Y;
                                     // Each fragment has its own progress, offset by -0.1 and
                                     // scaled 1.2 to 2.2. It is clamped at 0 and hidden once it
                                     // passes 1.
-                                    float num15 = shieldbreaking[l] * ((float)random2.NextDouble() * 1f + 1.2f) - 0.1f;
-                                    if (num15 < 0f)
+                                    float fragmentprogress = shieldbreaking[l] * ((float)random2.NextDouble() * 1f + 1.2f) - 0.1f;
+                                    if (fragmentprogress < 0f)
                                     {
-                                        num15 = 0f;
+                                        fragmentprogress = 0f;
                                     }
-                                    float num16 = 1f + (float)Math.Sin((double)(num15 * 3.14159274f * 1.5f));
-                                    if (num16 > 1f)
+                                    float fragmentscale = 1f + (float)Math.Sin((double)(fragmentprogress * 3.14159274f * 1.5f));
+                                    if (fragmentscale > 1f)
                                     {
-                                        num16 = MathHelper.Lerp(num16, 1f, 0.8f);
+                                        fragmentscale = MathHelper.Lerp(fragmentscale, 1f, 0.8f);
                                     }
-                                    if (num15 > 1f)
+                                    if (fragmentprogress > 1f)
                                     {
-                                        num16 = 0f;
+                                        fragmentscale = 0f;
                                     }
-                                    vb6 += AngleToVector((float)random2.NextDouble() * 3.14159274f * 2f) * num15 * 150f;
-                                    DrawBasic(spriteBatch, tex[3], vb6, rectangle4, ((float)random2.NextDouble() * 2f - 1f) * shieldbreaking[l], Vector2.One * num16, (version > 0) ? Color.TransparentWhite : new Color(1f, 1f, 1f, (float)Math.Sin((double)(num15 * 80f + (float)m)) * 0.5f + 0.5f), effects, new Vector2((float)(rectangle3.X - rectangle4.X + rectangle3.Width / 2), (float)(rectangle3.Y - rectangle4.Y + rectangle3.Height / 2)));
+                                    fragmentpos += AngleToVector((float)random2.NextDouble() * 3.14159274f * 2f) * fragmentprogress * 150f;
+                                    DrawBasic(spriteBatch, tex[3], fragmentpos, fragmentrect, ((float)random2.NextDouble() * 2f - 1f) * shieldbreaking[l], Vector2.One * fragmentscale, (version > 0) ? Color.TransparentWhite : new Color(1f, 1f, 1f, (float)Math.Sin((double)(fragmentprogress * 80f + (float)m)) * 0.5f + 0.5f), effects, new Vector2((float)(shieldcellrect.X - fragmentrect.X + shieldcellrect.Width / 2), (float)(shieldcellrect.Y - fragmentrect.Y + shieldcellrect.Height / 2)));
                                 }
                             }
                         }
@@ -593,7 +593,7 @@ namespace kitty
                 ExchikkaliburWeaponEnemy item;
                 // The type is taken before lastspawned is incremented, so the first spawn uses
                 // spawntypes[0].
-                int spawntype2 = lastspawned % 5;
+                int spawnindex = lastspawned % 5;
                 lastspawned++;
                 //SPAWN-----------------------------
                 Sound.Play("teleport", 1, 1, true, position);
@@ -632,9 +632,9 @@ namespace kitty
                 }
                 // Read before the minion is built. It is true once the first shield has started
                 // breaking.
-                bool flag = shieldbreaking.Count() > 0 && shieldbreaking[0] > 0;
+                bool shieldbreakstarted = shieldbreaking.Count() > 0 && shieldbreaking[0] > 0;
                 // Variant code: +1 for gold and +2 for version > 0, so values run 0..3.
-                item = new ExchikkaliburWeaponEnemy((gold ? 1 : 0) + ((version > 0) ? 2 : 0), spawntypes[spawntype2], position + topposition() * 0.8f, false, this);
+                item = new ExchikkaliburWeaponEnemy((gold ? 1 : 0) + ((version > 0) ? 2 : 0), spawntypes[spawnindex], position + topposition() * 0.8f, false, this);
                 item.nokillincrement = true;
                 if (form == Forms.Super)
                 {
@@ -653,7 +653,7 @@ namespace kitty
                     // equal.
                     item.hitpointmax = item.hitpoints;
                 }
-                if (!flag && !gold && lastspawned < 6)
+                if (!shieldbreakstarted && !gold && lastspawned < 6)
                 {
                     item.targetsizeoverride = 2;
                 }
