@@ -107,10 +107,10 @@ namespace kitty {
                         10, 5f, master);
                     // Ten small hit circles, at 0%, 10% … 90% of the radius, cover the length of
                     // the arm.
-                    for (float num = 0f; num < 1f; num += 0.1f) {
+                    for (float armfraction = 0f; armfraction < 1f; armfraction += 0.1f) {
                         CollisionRadiusPlayer(center.position +
                                               AngleToVector(angle + angleoffset - 1.5707964f) *
-                                              (splitradius * num), 3, 5f, master);
+                                              (splitradius * armfraction), 3, 5f, master);
                     }
 
                     base.Update();
@@ -122,17 +122,17 @@ namespace kitty {
                 homingoffset = RotateVectorAroundPoint(homingoffset, Vector2.Zero, 0.02f * direction);
                 if (!shoot) {
                     Vector2 target = master.position;
-                    Vector2 vector = target;
+                    Vector2 nearesttarget = target;
                     // Checks the target mirrored one playwidth left and right, so the shot
                     // approaches whichever copy is nearest across the wrap.
                     for (int i = -1; i <= 1; i += 2) {
                         if (DistanceSq(position, target + new Vector2(playwidth * i, 0f)) <
                             DistanceSq(position, target)) {
-                            vector = target + new Vector2(playwidth * i, 0f);
+                            nearesttarget = target + new Vector2(playwidth * i, 0f);
                         }
                     }
 
-                    target = vector;
+                    target = nearesttarget;
                     // Eases 1/20 of the gap per frame toward the target Y, plus a ±10 bob that
                     // completes 1.5 cycles every 240 actiontimer ticks. X eases at 1/50, toward a
                     // point 70 units to the side.
@@ -156,11 +156,11 @@ namespace kitty {
                         knockback = new Vector2(direction, -2f) * 4f;
                     }
 
-                    float num2 = 0f;
-                    float num3 = 60f;
-                    int num4;
+                    float openness = 0f;
+                    float maxsplitradius = 60f;
+                    int easeframes;
                     if (mode == Mode.In) {
-                        num2 = 0f;
+                        openness = 0f;
                         // After 700 shot frames the starfish stops opening and only flees.
                         if (frame > 700) {
                             fleeing = true;
@@ -175,23 +175,23 @@ namespace kitty {
                             modetimer = 0;
                         }
                     } else if (mode == Mode.Out) {
-                        num2 = 1f;
+                        openness = 1f;
                         modetimer++;
                         if (modetimer >= 120) {
                             mode = Mode.OutToIn;
                             modetimer = 0;
                         }
                     } else {
-                        // Cosine easing over 120 frames. For OutToIn, num2 runs 1 → 0.5 at frame
+                        // Cosine easing over 120 frames. For OutToIn, openness runs 1 → 0.5 at frame
                         // 60 → 0 at frame 120. InToOut flips this to 0 → 1, so splitradius eases
                         // between 0 and 60.
-                        num4 = 120;
-                        num2 = (float)Math.Cos(modetimer * 3.1415927f / num4) * 0.5f + 0.5f;
+                        easeframes = 120;
+                        openness = (float)Math.Cos(modetimer * 3.1415927f / easeframes) * 0.5f + 0.5f;
                         if (mode == Mode.InToOut) {
-                            num2 = 1f - num2;
+                            openness = 1f - openness;
                         }
 
-                        splitradius = num3 * num2;
+                        splitradius = maxsplitradius * openness;
                         modetimer++;
                         if (modetimer >= 120) {
                             if (mode == Mode.InToOut) {
@@ -207,18 +207,18 @@ namespace kitty {
                     // While fleeing, X speed decays by half and Y is pushed 1.5 away from the
                     // nearest player's height. Speed eases toward this at 1/20 per frame.
                     if (fleeing) {
-                        Vector2 vector2 = speed;
-                        vector2.X /= 2f;
+                        Vector2 fleespeed = speed;
+                        fleespeed.X /= 2f;
                         if (position.Y < GetNearestPlayer(position).Y) {
-                            vector2.Y -= 1.5f;
+                            fleespeed.Y -= 1.5f;
                         } else {
-                            vector2.Y += 1.5f;
+                            fleespeed.Y += 1.5f;
                         }
 
-                        speed += (vector2 - speed) / 20f;
+                        speed += (fleespeed - speed) / 20f;
                         // Once the center is off screen, with a margin of the 60-unit split radius
                         // plus 30, it flags itself and every arm that points to it.
-                        if (!OnScreen(position, (int)num3 + 30)) {
+                        if (!OnScreen(position, (int)maxsplitradius + 30)) {
                             delete = true;
                             foreach (EnemyShot enemyShot in enemyshots) {
                                 if (enemyShot is Main.PyphoraStarfish &&
@@ -230,22 +230,22 @@ namespace kitty {
                     } else {
                         // Homing speed is 2.5 when closed and 1 when fully open, scaled by 1 +
                         // enemytype. For example, enemytype 1 gives 5 → 2.
-                        float num5 = MathHelper.Lerp(2.5f, 1f, num2);
-                        num5 *= 1 + master.enemytype;
+                        float homingspeed = MathHelper.Lerp(2.5f, 1f, openness);
+                        homingspeed *= 1 + master.enemytype;
                         speed += (AngleToVector(AngleTo(position,
-                                      GetNearestPlayer(position))) * num5 + homingoffset / 500f * num5 -
+                                      GetNearestPlayer(position))) * homingspeed + homingoffset / 500f * homingspeed -
                                   speed) / 20f;
                         // Spin per frame runs from 1/300 rad when closed to 1/50 rad when fully
                         // open.
-                        angle += direction / MathHelper.Lerp(300f, 50f, num2);
+                        angle += direction / MathHelper.Lerp(300f, 50f, openness);
                     }
 
                     // Only the center plays the sound, once every 12 mode frames. Volume and pitch
                     // rise with openness; pitch goes from -1 when closed to +1 when open.
-                    if (modetimer % 12 == 0 && center == this && num2 > 0.01f) {
+                    if (modetimer % 12 == 0 && center == this && openness > 0.01f) {
                         Sound.Play("gloopup",
-                            Sound.GetVolumeMultPlayerProximity(position, 100f, 500f) * num2,
-                            -1f + num2 * 2f, true, position);
+                            Sound.GetVolumeMultPlayerProximity(position, 100f, 500f) * openness,
+                            -1f + openness * 2f, true, position);
                     }
 
                     frame++;
@@ -280,10 +280,10 @@ namespace kitty {
                 center.kicked = true;
                 // The speed after base.ShieldCollision is used only to set the center's knockback.
                 // This arm's own speed is then restored.
-                Vector2 vector = speed;
+                Vector2 savedspeed = speed;
                 base.ShieldCollision();
                 center.knockback = speed * 2f;
-                speed = vector;
+                speed = savedspeed;
             }
 
             public override void Reflect(int[] newshottype, Vector2 reflectpoint) {
@@ -305,9 +305,9 @@ namespace kitty {
                     return;
                 }
 
-                Vector2 vector = position;
+                Vector2 hubpos = position;
                 SpriteEffects effects = SpriteEffects.None;
-                Vector2 vector2 = new Vector2(32f, 32f);
+                Vector2 spriteorigin = new Vector2(32f, 32f);
                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None,
                     cameramatrix);
                 enemyEffectH.Begin();
@@ -315,25 +315,25 @@ namespace kitty {
                 for (int i = 0; i < 2; i++) {
                     // The second layer plays 8 frames, half the 16-frame cycle, out of phase with
                     // the first.
-                    int num2 = (int)(animframe + 8f) % 16;
+                    int offsetframe = (int)(animframe + 8f) % 16;
                     // The frame height shrinks with InPortalPercent, so the part inside the portal
                     // is cut off.
                     DrawBasicLooped(spriteBatch, tex, position,
                         new Rectangle((int)animframe * 64, 0, 64,
                             (int)(64f - 64f * InPortalPercent())), center.angle + angleoffset + 3.1415927f,
                         new Vector2(0.4f - i * 0.25f, splitradius / 25f) * size / 128f,
-                        new Color(c.R, c.B, c.G), effects, vector2);
+                        new Color(c.R, c.B, c.G), effects, spriteorigin);
                     DrawBasicLooped(spriteBatch, tex, position,
-                        new Rectangle(num2 * 64, 0, 64, (int)(64f - 64f * InPortalPercent())),
+                        new Rectangle(offsetframe * 64, 0, 64, (int)(64f - 64f * InPortalPercent())),
                         center.angle + angleoffset + 3.1415927f,
                         new Vector2(0.4f - i * 0.25f, splitradius / 25f) * size / 128f,
-                        new Color(c.R, c.B, c.G), effects, vector2);
+                        new Color(c.R, c.B, c.G), effects, spriteorigin);
                 }
 
-                DrawBasicLooped(spriteBatch, tex, vector,
+                DrawBasicLooped(spriteBatch, tex, hubpos,
                     new Rectangle((int)animframe * 64, 0, 64, (int)(64f - 64f * InPortalPercent())),
                     center.angle + angleoffset, Vector2.One * size / 128f, new Color(c.R, c.B, c.G),
-                    effects, vector2);
+                    effects, spriteorigin);
                 enemyEffectH.End();
                 enemyEffectH.CurrentTechnique.Passes[0].End();
                 spriteBatch.End();
@@ -391,16 +391,16 @@ namespace kitty {
             }
 
             public override void Update() {
-                bool flag = false;
-                Vector2 vector = position;
-                float num = 7f;
-                num *= 1 + master.enemytype;
+                bool mightbegone = false;
+                Vector2 prevheadpos = position;
+                float chasespeed = 7f;
+                chasespeed *= 1 + master.enemytype;
                 if (!shoot) {
                     // The trail drifts diagonally away from the direction of travel before the
                     // shot. With length 28 the step is (-direction/2, 1).
-                    Vector2 vector2 = new Vector2(-direction / 2f, 1f) * 28f / length;
+                    Vector2 driftstep = new Vector2(-direction / 2f, 1f) * 28f / length;
                     for (int i = 0; i < positions.Count<Vector2>(); i++) {
-                        positions[i] = positions[i] + vector2;
+                        positions[i] = positions[i] + driftstep;
                         // Trail points are clamped so none falls below the portal line.
                         if (positions[i].Y + position.Y > master.portaly) {
                             positions[i] = new Vector2(positions[i].X, master.portaly - position.Y);
@@ -414,15 +414,15 @@ namespace kitty {
                     }
 
                     Vector2 target = master.position;
-                    Vector2 vector3 = target;
+                    Vector2 nearesttarget = target;
                     for (int i = -1; i <= 1; i += 2) {
                         if (DistanceSq(position, target + new Vector2(playwidth * i, 0f)) <
                             DistanceSq(position, target)) {
-                            vector3 = target + new Vector2(playwidth * i, 0f);
+                            nearesttarget = target + new Vector2(playwidth * i, 0f);
                         }
                     }
 
-                    target = vector3;
+                    target = nearesttarget;
                     position.Y += (target.Y - 50f +
                                    (float)Math.Sin(master.actiontimer / 240f * 3.1415927f * 3f) * 10f -
                                    position.Y) / 20f;
@@ -445,49 +445,49 @@ namespace kitty {
                         firstframeshot = true;
                         // Launch speed is twice the homing speed, along the current facing. frame
                         // restarts here, so the 600-frame homing window counts from the shot.
-                        speed = AngleToVector(angle) * num * 2f;
+                        speed = AngleToVector(angle) * chasespeed * 2f;
                         frame = 0;
                     }
 
                     animspeed = 0.5f;
-                    Vector2 vector4 = speed;
+                    Vector2 desiredspeed = speed;
                     if (frame < 600) {
                         position = Loop(position);
                         Vector2 nearestPlayer = GetNearestPlayer(position);
-                        vector4 = nearestPlayer - position;
-                        vector4 = AngleToVector(AngleTo(Vector2.Zero, vector4)) * num;
+                        desiredspeed = nearestPlayer - position;
+                        desiredspeed = AngleToVector(AngleTo(Vector2.Zero, desiredspeed)) * chasespeed;
                         // Adds a unit wobble whose direction turns 1/40 rad per frame. The wobble
                         // turns the other way for direction -1.
-                        vector4 += AngleToVector(1.5707964f + frame / 40f * direction) * 1f;
-                        vector4 += homingoffset / 100f;
+                        desiredspeed += AngleToVector(1.5707964f + frame / 40f * direction) * 1f;
+                        desiredspeed += homingoffset / 100f;
                     } else {
-                        // After 600 frames the eel flees. flag marks the eel as possibly gone, to
+                        // After 600 frames the eel flees. mightbegone marks the eel as possibly gone, to
                         // be cleared if any body point is still in the vertical play band.
-                        vector4 = AngleToVector(AngleTo(Vector2.Zero, vector4)) * num;
-                        vector4.X /= 2f;
+                        desiredspeed = AngleToVector(AngleTo(Vector2.Zero, desiredspeed)) * chasespeed;
+                        desiredspeed.X /= 2f;
                         if (position.Y < GetNearestPlayer(position).Y) {
-                            vector4.Y -= num / 2f;
+                            desiredspeed.Y -= chasespeed / 2f;
                         } else {
-                            vector4.Y += num / 2f;
+                            desiredspeed.Y += chasespeed / 2f;
                         }
 
-                        flag = true;
+                        mightbegone = true;
                     }
 
                     // Steering eases at 1/60 of the gap. Right after a shield block the divisor is
                     // 180, and it relaxes back as blocktime decays 2% per frame.
-                    speed += (vector4 - speed) / (60f + blocktime * 120f);
+                    speed += (desiredspeed - speed) / (60f + blocktime * 120f);
                     blocktime *= 0.98f;
-                    // 1.44 is 1.2². Speed is kept between 1.2 and num/2, for example between 1.2
+                    // 1.44 is 1.2². Speed is kept between 1.2 and chasespeed/2, for example between 1.2
                     // and 3.5 at enemytype 0.
                     if (DistanceSq(Vector2.Zero, speed) < 1.44f) {
                         speed.Normalize();
                         speed *= 1.2f;
                     }
 
-                    if (DistanceSq(Vector2.Zero, speed) > num / 2f * (num / 2f)) {
+                    if (DistanceSq(Vector2.Zero, speed) > chasespeed / 2f * (chasespeed / 2f)) {
                         speed.Normalize();
-                        speed *= num / 2f;
+                        speed *= chasespeed / 2f;
                     }
 
                     angle = AngleTo(Vector2.Zero, speed);
@@ -502,7 +502,7 @@ namespace kitty {
                 // Trail points are stored relative to the head. Subtracting the head's movement
                 // this frame keeps them fixed in world space.
                 for (int j = 0; j < positions.Count<Vector2>(); j++) {
-                    positions[j] = positions[j] - (position - vector);
+                    positions[j] = positions[j] - (position - prevheadpos);
                 }
 
                 // A new point is added at the head every 4 frames, and the oldest is dropped once
@@ -526,8 +526,8 @@ namespace kitty {
                 // If part of the body crosses playwidth, both meshes move left one playwidth, so p
                 // and p2 together draw the body on both sides of the wrap.
                 for (int j = 0; j < positions.Count<Vector2>(); j++) {
-                    Vector2 vector5 = positions[j] + position + p.position;
-                    if (vector5.X > playwidth) {
+                    Vector2 pointpos = positions[j] + position + p.position;
+                    if (pointpos.X > playwidth) {
                         p.position.X -= playwidth;
                         p2.position.X -= playwidth;
                     }
@@ -535,20 +535,20 @@ namespace kitty {
 
                 // Fractional offset of 0.75 → 0 across the 4 frames between inserts. The body
                 // slides smoothly instead of jumping one point at a time.
-                float num2 = (frequency - 1 - frame % frequency) / (float)frequency;
+                float slideoffset = (frequency - 1 - frame % frequency) / (float)frequency;
                 for (int j = 0; j < length; j += 1) {
                     // The perpendicular to the heading, 16 units long, gives the strip a
                     // half-width of 16.
-                    Vector2 vector6 = RotateVectorAroundPoint(GetMovement(j + num2),
+                    Vector2 sideoffset = RotateVectorAroundPoint(GetMovement(j + slideoffset),
                         Vector2.Zero, 1.5707964f) * 16f;
                     Vector2 zero = new Vector2(0f, 0f);
                     // The wave amplitude follows sin(πj/length). It is 0 at the head and tail and
                     // largest at mid-body.
-                    float num3 = (float)Math.Sin(j * 3.1415927f * 1f / length);
-                    Vector2 vector7 = (float)Math.Sin((frame - j * frequency) / 4f) *
-                                      vector6 * num3 * 0.4f;
-                    Vector3 position2 =
-                        new Vector3(position + GetPos(j + num2) + vector6 + zero + vector7, 0f);
+                    float waveamp = (float)Math.Sin(j * 3.1415927f * 1f / length);
+                    Vector2 bodywave = (float)Math.Sin((frame - j * frequency) / 4f) *
+                                      sideoffset * waveamp * 0.4f;
+                    Vector3 vertexpos =
+                        new Vector3(position + GetPos(j + slideoffset) + sideoffset + zero + bodywave, 0f);
                     // U runs from pixel 66 to 1024 of the texture along the body. A negative
                     // direction flips V, so the sprite mirrors.
                     Vector2 texturecoordinate = new Vector2(
@@ -558,16 +558,16 @@ namespace kitty {
                         texturecoordinate.Y = 1f;
                     }
 
-                    p.vertices[j * 2] = new VertexPositionColorTexture(position2, Color.White,
+                    p.vertices[j * 2] = new VertexPositionColorTexture(vertexpos, Color.White,
                         texturecoordinate);
-                    p2.vertices[j * 2] = new VertexPositionColorTexture(position2, Color.White,
+                    p2.vertices[j * 2] = new VertexPositionColorTexture(vertexpos, Color.White,
                         texturecoordinate);
-                    position2 = new Vector3(
-                        position + GetPos(j + num2) - vector6 + zero + vector7, 0f);
+                    vertexpos = new Vector3(
+                        position + GetPos(j + slideoffset) - sideoffset + zero + bodywave, 0f);
                     texturecoordinate.Y = 1f - texturecoordinate.Y;
-                    p.vertices[j * 2 + 1] = new VertexPositionColorTexture(position2, Color.White,
+                    p.vertices[j * 2 + 1] = new VertexPositionColorTexture(vertexpos, Color.White,
                         texturecoordinate);
-                    p2.vertices[j * 2 + 1] = new VertexPositionColorTexture(position2, Color.White,
+                    p2.vertices[j * 2 + 1] = new VertexPositionColorTexture(vertexpos, Color.White,
                         texturecoordinate);
                     // Hit circles and lightning skip the head and the last three trail points.
                     // Damage applies only after the shot.
@@ -575,7 +575,7 @@ namespace kitty {
                         j < positions.Count<Vector2>() - 3) {
                         if (shoot) {
                             collisioninfo.Add("electric:1");
-                            CollisionRadiusPlayer(position + GetPos(j + num2) + vector7, 5, 10f,
+                            CollisionRadiusPlayer(position + GetPos(j + slideoffset) + bodywave, 5, 10f,
                                 master);
                         }
 
@@ -584,9 +584,9 @@ namespace kitty {
                         if (frame % 40 == j % 40 && j < positions.Count<Vector2>() - 6 &&
                             rand.Next(0, 4) == 0) {
                             ParticleSp particleSp = new ParticleSp(ParticleSpType.Lightning);
-                            particleSp.position = position + GetPos(j + num2) + vector7;
+                            particleSp.position = position + GetPos(j + slideoffset) + bodywave;
                             particleSp.position2 = particleSp.position;
-                            Vector2 movement = GetMovement(j + num2);
+                            Vector2 movement = GetMovement(j + slideoffset);
                             if (!shoot) {
                                 movement /= 2f;
                             }
@@ -608,15 +608,15 @@ namespace kitty {
                         }
                     }
 
-                    if (flag) {
-                        Vector2 vector8 = position + GetPos(j + num2) + vector7;
-                        if (vector8.Y > -16f && vector8.Y < playheight + 16) {
-                            flag = false;
+                    if (mightbegone) {
+                        Vector2 bodypoint = position + GetPos(j + slideoffset) + bodywave;
+                        if (bodypoint.Y > -16f && bodypoint.Y < playheight + 16) {
+                            mightbegone = false;
                         }
                     }
                 }
 
-                if (flag) {
+                if (mightbegone) {
                     Delete();
                     delete = true;
                 }
@@ -745,90 +745,90 @@ namespace kitty {
                 noaura = true;
                 ignorerandomcolor = true;
 
-                bool flag = false;
+                bool weaponsvalid = false;
                 weapons = new int[3];
                 colors = new Color[weapons.Length];
                 // Draws three weapons until every one is valid for SetUpEndlessBossShot and at
                 // least 1. Index 0 is rejected as well.
-                while (!flag) {
-                    int[] array = new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+                while (!weaponsvalid) {
+                    int[] weaponpool = new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
                     for (int i = 0; i < weapons.Length; i++) {
-                        bool flag2 = true;
-                        int num = 50;
+                        bool reroll = true;
+                        int triesleft = 50;
                         // Up to 50 draws per slot. If all fail, the slot is set to -1, which
                         // forces the outer loop to start over.
-                        while (flag2 && num > 0) {
-                            num--;
-                            weapons[i] = array[rand.Next(0, array.Length)];
+                        while (reroll && triesleft > 0) {
+                            triesleft--;
+                            weapons[i] = weaponpool[rand.Next(0, weaponpool.Length)];
                             colors[i] = Items.GetItemColor(weapons[i]);
-                            Color color = colors[i];
-                            byte b = byte.MaxValue;
-                            byte b2 = 0;
-                            if (colors[i].R > b2) {
-                                b2 = colors[i].R;
+                            Color originalcolor = colors[i];
+                            byte minchannel = byte.MaxValue;
+                            byte maxchannel = 0;
+                            if (colors[i].R > maxchannel) {
+                                maxchannel = colors[i].R;
                             }
 
-                            if (colors[i].G > b2) {
-                                b2 = colors[i].G;
+                            if (colors[i].G > maxchannel) {
+                                maxchannel = colors[i].G;
                             }
 
-                            if (colors[i].B > b2) {
-                                b2 = colors[i].B;
+                            if (colors[i].B > maxchannel) {
+                                maxchannel = colors[i].B;
                             }
 
-                            if (colors[i].R < b) {
-                                b = colors[i].R;
+                            if (colors[i].R < minchannel) {
+                                minchannel = colors[i].R;
                             }
 
-                            if (colors[i].G < b) {
-                                b = colors[i].G;
+                            if (colors[i].G < minchannel) {
+                                minchannel = colors[i].G;
                             }
 
-                            if (colors[i].B < b) {
-                                b = colors[i].B;
+                            if (colors[i].B < minchannel) {
+                                minchannel = colors[i].B;
                             }
 
                             // Stretches the color so its smallest channel becomes 0 and its
                             // largest 255, then blends it halfway back. Example: (100,150,200) →
                             // (0,127,255) → about (50,138,227). Gray colors, where the channels
                             // are equal, skip the stretch.
-                            if (b2 != b) {
-                                colors[i].R -= b;
-                                colors[i].G -= b;
-                                colors[i].B -= b;
-                                colors[i].R = (byte)(colors[i].R * (int)byte.MaxValue / (b2 - b));
-                                colors[i].G = (byte)(colors[i].G * (int)byte.MaxValue / (b2 - b));
-                                colors[i].B = (byte)(colors[i].B * (int)byte.MaxValue / (b2 - b));
+                            if (maxchannel != minchannel) {
+                                colors[i].R -= minchannel;
+                                colors[i].G -= minchannel;
+                                colors[i].B -= minchannel;
+                                colors[i].R = (byte)(colors[i].R * (int)byte.MaxValue / (maxchannel - minchannel));
+                                colors[i].G = (byte)(colors[i].G * (int)byte.MaxValue / (maxchannel - minchannel));
+                                colors[i].B = (byte)(colors[i].B * (int)byte.MaxValue / (maxchannel - minchannel));
                             }
 
-                            colors[i] = Color.Lerp(colors[i], color, 0.5f);
-                            flag2 = false;
+                            colors[i] = Color.Lerp(colors[i], originalcolor, 0.5f);
+                            reroll = false;
                             for (int j = 0; j < i; j++) {
                                 // Duplicate weapons are allowed only when Randomized. Colors must
                                 // still differ from every earlier slot in either case.
                                 if (weapons[j] == weapons[i] && !Randomized) {
-                                    flag2 = true;
+                                    reroll = true;
                                 }
 
                                 if (ColorsTooClose(colors[i], colors[j])) {
-                                    flag2 = true;
+                                    reroll = true;
                                 }
                             }
                         }
 
-                        if (num == 0) {
+                        if (triesleft == 0) {
                             weapons[i] = -1;
                         }
                     }
 
-                    flag = true;
+                    weaponsvalid = true;
                     for (int i = 0; i < weapons.Length; i++) {
-                        flag = flag & SetUpEndlessBossShot(new List<int>() { weapons[i] }, i, false,
+                        weaponsvalid = weaponsvalid & SetUpEndlessBossShot(new List<int>() { weapons[i] }, i, false,
                                   true);
                     }
 
                     for (int i = 0; i < weapons.Length; i++) {
-                        flag = flag & weapons[i] >= 1;
+                        weaponsvalid = weaponsvalid & weapons[i] >= 1;
                     }
                 }
 
