@@ -246,41 +246,41 @@ namespace kitty
                     case 13: newnumshots = (int)(4f + power); break;
                     case 14:
                         {
-                            // For example, power 1 gives num 2, and the loop below fires 2*num+1
+                            // For example, power 1 gives halfcount 2, and the loop below fires 2*halfcount+1
                             // shots.
-                            int num = (int)(power * 1.5f + 1f);
-                            float var = 0f;
-                            // Guards the division below against num 0, which happens for power
+                            int halfcount = (int)(power * 1.5f + 1f);
+                            float stepdeg = 0f;
+                            // Guards the division below against halfcount 0, which happens for power
                             // under 0.67.
-                            if (num > 0)
+                            if (halfcount > 0)
                             {
                                 // Integer division, so 45/2 is 22, not 22.5. The step is in
                                 // degrees.
-                                var = 45 / num;
+                                stepdeg = 45 / halfcount;
                             }
-                            // Larger volleys widen the spacing: num 2 adds 0, num 4 adds 20.
-                            var += (num - 2) * 10;
+                            // Larger volleys widen the spacing: halfcount 2 adds 0, halfcount 4 adds 20.
+                            stepdeg += (halfcount - 2) * 10;
                             if (important)
                             {
-                                var /= 3;
+                                stepdeg /= 3;
                             }
-                            // Symmetric fan from -num to +num including the centre, so the count
+                            // Symmetric fan from -halfcount to +halfcount including the centre, so the count
                             // is always odd.
-                            for (int i = -num; i <= num; i++)
+                            for (int i = -halfcount; i <= halfcount; i++)
                             {
                                 // `Math.Abs(i) / 2` is integer division. Speeds are 4 at |i| 0-1,
                                 // 3 at |i| 2-3, and so on, and they reach 0 or less at |i| of 8 or
                                 // more.
-                                new GomotraShot(1, position, AngleToVector(angle + MathHelper.ToRadians(i * var)) * (4 - Math.Abs(i) / 2), this)
+                                new GomotraShot(1, position, AngleToVector(angle + MathHelper.ToRadians(i * stepdeg)) * (4 - Math.Abs(i) / 2), this)
                                 {
                                     shotid = shotid
                                 };
                             }
                             if (sound)
                             {
-                                for (int i = 0; i < num; i++)
+                                for (int i = 0; i < halfcount; i++)
                                 {
-                                    // Sound pairs are staggered 3 frames apart, one pair per num.
+                                    // Sound pairs are staggered 3 frames apart, one pair per halfcount.
                                     Sound.PlayDelayed("shot3", 0.7f, 0f, true, position, false, false, i * 3);
                                     Sound.PlayDelayed("shot3", 0.7f, 1f, true, position, false, false, i * 3);
                                 }
@@ -329,18 +329,18 @@ namespace kitty
                         {
                             // For example, power 1 gives 6, so 12 shots are fired in total: 6 at
                             // full speed every 60°, and 6 half-speed ones between them.
-                            int mnum = (int)(3f + power * 3f);
+                            int ringcount = (int)(3f + power * 3f);
                             if (sound)
                             {
                                 Sound.Play("shot2", 1f, -1f, true, position);
                                 Sound.Play("shot2", 1f, 0f, true, position);
                             }
-                            for (int i = 0; i < mnum; i++)
+                            for (int i = 0; i < ringcount; i++)
                             {
-                                new PirhibytShot(2, position, i * MathHelper.ToRadians(360f / mnum) + angle, this) { shotid = shotid };
+                                new PirhibytShot(2, position, i * MathHelper.ToRadians(360f / ringcount) + angle, this) { shotid = shotid };
                                 // Offset by half a step so the slow ring fills the gaps of the
                                 // fast ring.
-                                var extra = new PirhibytShot(2, position, (i + 0.5f) * MathHelper.ToRadians(360f / mnum) + angle, this);
+                                var extra = new PirhibytShot(2, position, (i + 0.5f) * MathHelper.ToRadians(360f / ringcount) + angle, this);
                                 extra.speed = extra.speed / 2;
                                 extra.shotid = shotid;
                             }
@@ -457,12 +457,12 @@ namespace kitty
                             }
                             // Adding 0.6 rounds power up from .4 upwards. For example, power 1.4
                             // gives 2.
-                            int num = (int)(power + 0.6f);
-                            new InensiShot(position, AngleToVector(angle) * 4f + new Vector2(0f, -2f), this, 1f, num);
-                            // The second, higher lob is skipped when num is 0 or 2.
-                            if (num == 1 || num >= 3)
+                            int lobtype = (int)(power + 0.6f);
+                            new InensiShot(position, AngleToVector(angle) * 4f + new Vector2(0f, -2f), this, 1f, lobtype);
+                            // The second, higher lob is skipped when lobtype is 0 or 2.
+                            if (lobtype == 1 || lobtype >= 3)
                             {
-                                new InensiShot(position, AngleToVector(angle) * 3f + new Vector2(0f, -4f), this, 1f, num);
+                                new InensiShot(position, AngleToVector(angle) * 3f + new Vector2(0f, -4f), this, 1f, lobtype);
                             }
                         }
                         break;
@@ -508,20 +508,20 @@ namespace kitty
                     case 28:
                         {
                             // One full shot per 0.72 of half the power, then a final shot sized by
-                            // the remainder. For example, power 3 gives like 1.5, which yields two
-                            // loop shots (like 1.5 and 0.78) and a last one at 0.06.
-                            float like = power / 2;
-                            while (like >= 0.72f)
+                            // the remainder. For example, power 3 gives shotbudget 1.5, which yields two
+                            // loop shots (shotbudget 1.5 and 0.78) and a last one at 0.06.
+                            float shotbudget = power / 2;
+                            while (shotbudget >= 0.72f)
                             {
                                 var ds = new DesouckShot(position, angle, 1f, 0, 0, this);
-                                ds.speed *= 0.5f + like * 0.8f;
+                                ds.speed *= 0.5f + shotbudget * 0.8f;
                                 // Lifetime is scaled by 0.5 plus 0.2 per power, capped at full
                                 // from power 2.5.
                                 ds.remainingtime = (int)(ds.remainingtime * Math.Min(0.5f + power * 0.2f, 1f));
-                                like -= 0.72f;
+                                shotbudget -= 0.72f;
                             }
                             var ds2 = new DesouckShot(position, angle, 1f, 0, 0, this);
-                            ds2.speed *= 0.5f + like * 0.8f;
+                            ds2.speed *= 0.5f + shotbudget * 0.8f;
                             ds2.remainingtime = (int)(ds2.remainingtime * Math.Min(0.5f + power * 0.2f, 1f));
                             if (sound)
                             {
@@ -601,20 +601,20 @@ namespace kitty
                         break;
                     case 34:
                         {
-                            // `num2` keeps the unclamped size. `num` is clamped to 1 for speed and
+                            // `rawsize` keeps the unclamped size. `speedscale` is clamped to 1 for speed and
                             // time, so from power 2.5 the shot keeps growing but no longer speeds
                             // up. Damage is capped at 20.
-                            float num = 0.5f + power * 0.2f;
-                            float num2 = num;
-                            if (num > 1f)
+                            float speedscale = 0.5f + power * 0.2f;
+                            float rawsize = speedscale;
+                            if (speedscale > 1f)
                             {
-                                num = 1f;
+                                speedscale = 1f;
                             }
-                            int num3 = 0;
-                            var ss = new VirsSuperShot(position, AngleToVector(angle) * 2f * num, this, num3);
-                            ss.size = num2;
-                            ss.timemult = num;
-                            ss.playerdamage = (int)(20f * Math.Min(num2, 1f));
+                            int shotpolarity = 0;
+                            var ss = new VirsSuperShot(position, AngleToVector(angle) * 2f * speedscale, this, shotpolarity);
+                            ss.size = rawsize;
+                            ss.timemult = speedscale;
+                            ss.playerdamage = (int)(20f * Math.Min(rawsize, 1f));
                             if (sound)
                             {
                                 Sound.Play("harshlaser", 1f, -1f, true, position);
@@ -847,12 +847,12 @@ namespace kitty
                                 Sound.Play("shot2", 1f, -1f, true, position);
                                 Sound.Play("crash", 1f, -1f, true, position);
                             }
-                            int num = (int)power + 1;
+                            int numdebris = (int)power + 1;
                             // Twenty fire particles spread evenly around a circle, each at a
                             // random speed factor of up to 2.
                             for (int i = 0; i < 20; i++)
                             {
-                                float f = RandUnit();
+                                float unusedroll = RandUnit();
                                 var s = new ParticleSp(ParticleSpType.Fire);
                                 s.position = position;
                                 s.speed = AngleToVector(i * (float)Math.PI * 2 / 20) * 2 * RandUnit();
@@ -861,7 +861,7 @@ namespace kitty
                                 s.scaleadd = new Vector2(0, s.scale.Y / s.deletetime);
                                 s.angle = AngleTo(Vector2.Zero, s.speed);
                             }
-                            for (int i = 0; i < num; i++)
+                            for (int i = 0; i < numdebris; i++)
                             {
                                 float speed = (float)(rand.NextDouble()) * 3f + 2f;
                                 var md = new MaszylgDebris(position, AngleToVector(angle) * speed + AngleToVector(RandAngle()) / 2f + new Vector2(0f, -3f));
@@ -908,8 +908,8 @@ namespace kitty
                                 Sound.Play("explode", 1f, 0f, true, position);
                                 Sound.Play("flame", 1f, -1f, true, position);
                             }
-                            int num = (int)power + 1;
-                            for (int i = 0; i < num; i++)
+                            int numnapalms = (int)power + 1;
+                            for (int i = 0; i < numnapalms; i++)
                             {
                                 float speed = (float)(rand.NextDouble()) * 3f + 2f;
                                 if (important)
@@ -973,23 +973,23 @@ namespace kitty
                     case 51:
                         {
                             // Same sizing as case 34.
-                            float num = 0.5f + power * 0.2f;
-                            float num2 = num;
-                            if (num > 1f)
+                            float speedscale = 0.5f + power * 0.2f;
+                            float rawsize = speedscale;
+                            if (speedscale > 1f)
                             {
-                                num = 1f;
+                                speedscale = 1f;
                             }
                             // The random sign is chosen from the hue. A JumboExchikke always uses
                             // -1.
-                            int num3 = (int)(GetRandomHue() * 40f) % 2;
-                            if (num3 == 0)
-                                num3 = -1;
+                            int shotpolarity = (int)(GetRandomHue() * 40f) % 2;
+                            if (shotpolarity == 0)
+                                shotpolarity = -1;
                             if (this is JumboExchikke)
-                                num3 = -1;
-                            var ss = new VirsSuperShot(position, AngleToVector(angle) * 2f * num, this, num3);
-                            ss.size = num2;
-                            ss.timemult = num;
-                            ss.playerdamage = (int)(20f * Math.Min(num2, 1f));
+                                shotpolarity = -1;
+                            var ss = new VirsSuperShot(position, AngleToVector(angle) * 2f * speedscale, this, shotpolarity);
+                            ss.size = rawsize;
+                            ss.timemult = speedscale;
+                            ss.playerdamage = (int)(20f * Math.Min(rawsize, 1f));
                             if (sound)
                             {
                                 Sound.Play("harshlaser", 1f, -1f, true, position);
