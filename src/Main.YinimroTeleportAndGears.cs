@@ -61,7 +61,7 @@ namespace kitty
 				// one random spot is always drawn. The spot must be 150 or more from the player,
 				// within the min/max distance of the current position, and clear of terrain. If
 				// every try fails, the last spot drawn is used anyway.
-				for (int i2 = 0; ((DistanceSq(newposition, player.positioncenter()) < 150f * 150f || DistanceSq(newposition, position) < distmin || DistanceSq(newposition, position) > distmax || TerrainCheckCamera(newposition) || !offscreen) && i2 < 1000); offscreen = true, i2++)
+				for (int tries = 0; ((DistanceSq(newposition, player.positioncenter()) < 150f * 150f || DistanceSq(newposition, position) < distmin || DistanceSq(newposition, position) > distmax || TerrainCheckCamera(newposition) || !offscreen) && tries < 1000); offscreen = true, tries++)
 				{
 					if (limitedrange)
 					{
@@ -136,13 +136,13 @@ namespace kitty
 			}
 			public Microsoft.Xna.Framework.Vector2 NewTeleportPos()
 			{
-				// f runs from 1 at stoptimer 0 down to 0 at stoptimer 120, so the jump shrinks
-				// from 400 to 100. For example, stoptimer 60 gives 250. Past 120, f goes negative
+				// jumpscale runs from 1 at stoptimer 0 down to 0 at stoptimer 120, so the jump shrinks
+				// from 400 to 100. For example, stoptimer 60 gives 250. Past 120, jumpscale goes negative
 				// and Lerp falls below 100.
-				float f = 1f - (float)stoptimer / 120f;
+				float jumpscale = 1f - (float)stoptimer / 120f;
 				// The angle is taken from speedraw and turned back into a vector, so the result
 				// has length equal to the Lerp value whatever the length of speedraw.
-				return AngleToVector(AngleTo(Microsoft.Xna.Framework.Vector2.Zero, speedraw)) * Microsoft.Xna.Framework.MathHelper.Lerp(100f, 400f, f);
+				return AngleToVector(AngleTo(Microsoft.Xna.Framework.Vector2.Zero, speedraw)) * Microsoft.Xna.Framework.MathHelper.Lerp(100f, 400f, jumpscale);
 			}
 			public override string[] GetAttackNames()
 			{
@@ -253,12 +253,12 @@ namespace kitty
 				// spawning shot deletes itself.
 				if (subtype == 1)
 				{
-					for (int i2 = -1; i2 <= 1; i2 += 2)
+					for (int splitside = -1; splitside <= 1; splitside += 2)
 					{
 						var gear = new YinimroGear();
-						// Only the gear with i2 == 1 plays a sound, so the split gives one sound
+						// Only the gear with splitside == 1 plays a sound, so the split gives one sound
 						// and not two.
-						gear.PlayerInit(newposition, newangle + 0.3f * i2, subtype, i2 == 1);
+						gear.PlayerInit(newposition, newangle + 0.3f * splitside, subtype, splitside == 1);
 						gear.isPlayerControlled = true;
 						gear.size /= 1.5f;
 						gear.reflectdamage /= 2;
@@ -301,7 +301,7 @@ namespace kitty
 				alphaadd = 0.06666667f;
 				// Pre-runs 20 frames of the speed-up so player gears leave at speed. accel2
 				// reaches 0.06 and accel reaches 0.63.
-				for (int i2 = 0; i2 < 20; i2++)
+				for (int prerunframe = 0; prerunframe < 20; prerunframe++)
 				{
 					accel2 += 0.003f;
 					accel += accel2;
@@ -370,10 +370,10 @@ namespace kitty
 					{
 						if (owner == null)
 						{
-							float angle2 = AngleTo(Microsoft.Xna.Framework.Vector2.Zero, speedraw);
+							float heading = AngleTo(Microsoft.Xna.Framework.Vector2.Zero, speedraw);
 							// Homing strength scales with alpha, so a gear still fading in steers
 							// weakly.
-							speedraw = RotateVectorAroundPoint(speedraw, Microsoft.Xna.Framework.Vector2.Zero, alpha * PlayerShot.HomingAngle(position, angle2, 0.5f, 150f, shotid) / 35f);
+							speedraw = RotateVectorAroundPoint(speedraw, Microsoft.Xna.Framework.Vector2.Zero, alpha * PlayerShot.HomingAngle(position, heading, 0.5f, 150f, shotid) / 35f);
 						}
 						gothit |= (CollisionRadiusEnemy(position, (int)(40f * size), reflectdamage, shotid, shottypes, true, 5f, AngleToVector(AngleTo(Microsoft.Xna.Framework.Vector2.Zero, speedraw))) == DamageRet.HitFull);
 					}
@@ -466,24 +466,24 @@ namespace kitty
 				// deleting gear always fades its trails, so delete can still happen.
 				if (deleting || !isPlayerControlled || !Cheats.Active(Cheat.Laserbeam))
 				{
-					var vector2 = default(Microsoft.Xna.Framework.Vector4);
+					var trailpoint = default(Microsoft.Xna.Framework.Vector4);
 					for (int i = trails.Count() - 1; i >= 0; i--)
 					{
-						vector2 = trails[i];
+						trailpoint = trails[i];
 						// Fade per frame is between 1/(brickheight-1) and 1/10. Rand.Next needs
 						// brickheight to be more than 10.
-						vector2.W -= 1f / rand.Next(10, brickheight);
-						vector2.X += (float)rand.NextDouble() * 8f - 4f;
-						vector2.Y += (float)rand.NextDouble() * 8f - 4f;
+						trailpoint.W -= 1f / rand.Next(10, brickheight);
+						trailpoint.X += (float)rand.NextDouble() * 8f - 4f;
+						trailpoint.Y += (float)rand.NextDouble() * 8f - 4f;
 						// Shifts trails with the camera so they keep their place on screen.
-						vector2.X += cameramove;
-						if (vector2.W <= 0f)
+						trailpoint.X += cameramove;
+						if (trailpoint.W <= 0f)
 						{
 							trails.RemoveAt(i);
 						}
 						else
 						{
-							trails[i] = vector2;
+							trails[i] = trailpoint;
 						}
 					}
 				}
@@ -506,11 +506,11 @@ namespace kitty
 			public override void DrawSpecial(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Graphics.Texture2D[] texture, Microsoft.Xna.Framework.Graphics.Texture2D shottexture, Microsoft.Xna.Framework.Matrix cameramatrix)
 			{
 				bool mirrored = false;
-				var colorr = Microsoft.Xna.Framework.Graphics.Color.White;
+				var gearcolor = Microsoft.Xna.Framework.Graphics.Color.White;
 				if (owner != null && owner.version == 3 && bg.backgroundType != BackgroundType.Shadow)
 				{
 					mirrored = true;
-					colorr = new Microsoft.Xna.Framework.Graphics.Color((byte)0, (byte)255, (byte)0);
+					gearcolor = new Microsoft.Xna.Framework.Graphics.Color((byte)0, (byte)255, (byte)0);
 					spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.Additive, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, cameramatrix);
 				}
 				else
@@ -538,33 +538,33 @@ namespace kitty
 						spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, cameramatrix);
 					}
 				}
-				var _val = 1f;
+				var trailstrength = 1f;
 				if (bg.backgroundType == BackgroundType.Shadow)
 				{
 					// The shadow background subtracts the trails instead of adding them, at 0.2
 					// strength. Blend is reset to Add after End.
 					device.RenderState.BlendFunction = Microsoft.Xna.Framework.Graphics.BlendFunction.ReverseSubtract;
-					_val = 0.2f;
+					trailstrength = 0.2f;
 				}
 				for (int i = 0; i < trails.Count(); i++)
 				{
-					var colorrr = Microsoft.Xna.Framework.Graphics.Color.White;
+					var trailtint = Microsoft.Xna.Framework.Graphics.Color.White;
 					if (isPlayerControlled)
 					{
 						if (player.Powerup(8) && player.Powerup(7))
 						{
-							colorrr = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.Yellow, Microsoft.Xna.Framework.Graphics.Color.White, (float)Math.Sin(trails[i].W * 25f));
+							trailtint = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.Yellow, Microsoft.Xna.Framework.Graphics.Color.White, (float)Math.Sin(trails[i].W * 25f));
 						}
 						else if (player.Powerup(8))
 						{
-							colorrr = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f - trails[i].W, 0f);
+							trailtint = new Microsoft.Xna.Framework.Graphics.Color(1f, 1f - trails[i].W, 0f);
 						}
 						else if (player.Powerup(7))
 						{
-							colorrr = new Microsoft.Xna.Framework.Graphics.Color(0f, trails[i].W, 1f);
+							trailtint = new Microsoft.Xna.Framework.Graphics.Color(0f, trails[i].W, 1f);
 						}
 					}
-					DrawBasicLooped(spriteBatch, shottexture, new Microsoft.Xna.Framework.Vector2(trails[i].X, trails[i].Y), graphic, trails[i].Z, new Microsoft.Xna.Framework.Vector2(0.5f * size), new Microsoft.Xna.Framework.Graphics.Color(colorrr, _val * trails[i].W / 2f));
+					DrawBasicLooped(spriteBatch, shottexture, new Microsoft.Xna.Framework.Vector2(trails[i].X, trails[i].Y), graphic, trails[i].Z, new Microsoft.Xna.Framework.Vector2(0.5f * size), new Microsoft.Xna.Framework.Graphics.Color(trailtint, trailstrength * trails[i].W / 2f));
 				}
 				spriteBatch.End();
 				device.RenderState.BlendFunction = Microsoft.Xna.Framework.Graphics.BlendFunction.Add;
@@ -576,7 +576,7 @@ namespace kitty
 				}
 				if (!deleting)
 				{
-					DrawBasicLooped(spriteBatch, shottexture, position, graphic, rotation, new Microsoft.Xna.Framework.Vector2(0.5f * size), new Microsoft.Xna.Framework.Graphics.Color(colorr, alpha));
+					DrawBasicLooped(spriteBatch, shottexture, position, graphic, rotation, new Microsoft.Xna.Framework.Vector2(0.5f * size), new Microsoft.Xna.Framework.Graphics.Color(gearcolor, alpha));
 					if (isPlayerControlled && player.Powerup(8) && (!player.Powerup(7) || (timer % 12) < 6))
 					{
 						DrawBasicLooped(spriteBatch, shottexture, position, graphic2, rotation, new Microsoft.Xna.Framework.Vector2(0.5f * size), new Microsoft.Xna.Framework.Graphics.Color(1f, color, color, alpha));
@@ -781,26 +781,26 @@ namespace kitty
 				}
 				if (deleting || !isPlayerControlled || !Cheats.Active(Cheat.Laserbeam))
 				{
-					var vector2 = default(Microsoft.Xna.Framework.Vector4);
+					var trailpoint = default(Microsoft.Xna.Framework.Vector4);
 					for (int i = trails.Count() - 1; i >= 0; i--)
 					{
-						vector2 = trails[i];
+						trailpoint = trails[i];
 						// While paused, the trails only follow the camera and do not fade, so they
 						// hold their shape.
 						if (!dstop)
 						{
-							vector2.W -= 1f / rand.Next(10, brickheight);
-							vector2.X += (float)rand.NextDouble() * 8f - 4f;
-							vector2.Y += (float)rand.NextDouble() * 8f - 4f;
+							trailpoint.W -= 1f / rand.Next(10, brickheight);
+							trailpoint.X += (float)rand.NextDouble() * 8f - 4f;
+							trailpoint.Y += (float)rand.NextDouble() * 8f - 4f;
 						}
-						vector2.X += cameramove;
-						if (vector2.W <= 0f)
+						trailpoint.X += cameramove;
+						if (trailpoint.W <= 0f)
 						{
 							trails.RemoveAt(i);
 						}
 						else
 						{
-							trails[i] = vector2;
+							trails[i] = trailpoint;
 						}
 					}
 				}
@@ -831,15 +831,15 @@ namespace kitty
 				{
 					spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, cameramatrix);
 				}
-				var _val = 1f;
+				var trailstrength = 1f;
 				if (bg.backgroundType == BackgroundType.Shadow)
 				{
 					device.RenderState.BlendFunction = Microsoft.Xna.Framework.Graphics.BlendFunction.ReverseSubtract;
-					_val = 0.4f;
+					trailstrength = 0.4f;
 				}
 				for (int i = 0; i < trails.Count(); i++)
 				{
-					DrawBasic(spriteBatch, shottexture, new Microsoft.Xna.Framework.Vector2(trails[i].X, trails[i].Y), graphic, trails[i].Z, new Microsoft.Xna.Framework.Vector2(scale / 3f), new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 1f, _val * trails[i].W / 2f));
+					DrawBasic(spriteBatch, shottexture, new Microsoft.Xna.Framework.Vector2(trails[i].X, trails[i].Y), graphic, trails[i].Z, new Microsoft.Xna.Framework.Vector2(scale / 3f), new Microsoft.Xna.Framework.Graphics.Color(1f, 1f, 1f, trailstrength * trails[i].W / 2f));
 				}
 				if (mirrored || bg.backgroundType == BackgroundType.Shadow)
 				{
