@@ -139,9 +139,9 @@ namespace kitty
                         // The list is indexed by levelpackstrings.Count(), but labels come from
                         // levelpackstringnames, so both lists are expected to have the same
                         // length.
-                        for (int page = packskip; page < levelpackstrings.Count(); page++)
+                        for (int entryindex = packskip; entryindex < levelpackstrings.Count(); entryindex++)
                         {
-                            string packlabel = levelpackstringnames[page];
+                            string packlabel = levelpackstringnames[entryindex];
                             // This strips everything up to the last backslash, leaving only the
                             // file name. Resetting i to -1 restarts the scan on the shortened
                             // string, so each backslash is found in turn.
@@ -155,7 +155,7 @@ namespace kitty
                             }
                             // Numbering uses the original index, so skipped entries do not
                             // renumber the visible ones.
-                            packlabel = (page + 1) + ". " + packlabel;
+                            packlabel = (entryindex + 1) + ". " + packlabel;
 
                             string ending = "";
                             // Characters are removed one at a time until the label plus "..." fits
@@ -265,13 +265,13 @@ namespace kitty
 
             // This value is 0 for a built-in page and 1 for a custom one. It is blended over the
             // page transition so that the grid geometry morphs smoothly.
-            float transiti1 = missionmenulastpage < missionmenunumbuiltinpages ? 0 : 1;
-            float transiti2 = missionmenupage < missionmenunumbuiltinpages ? 0 : 1;
+            float lastpagecustom = missionmenulastpage < missionmenunumbuiltinpages ? 0 : 1;
+            float pagecustom = missionmenupage < missionmenunumbuiltinpages ? 0 : 1;
 
-            float transitivitything = MathHelper.Lerp(transiti1, transiti2, missionmenutransitionpercent);
+            float customblend = MathHelper.Lerp(lastpagecustom, pagecustom, missionmenutransitionpercent);
 
             // Rows on custom pages are 4 px closer together.
-            int vspacinghere = missionmenuspacingy - (int)(transitivitything * 4);
+            int vspacinghere = missionmenuspacingy - (int)(customblend * 4);
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
             for (int i = 0; i < worldconnections.Length; i++)
@@ -299,13 +299,13 @@ namespace kitty
                     {
                         // On built-in pages the top row loses 2 px at its top edge. On custom
                         // pages this shrinks to 0.
-                        rect.Y += (int)(2f - transitivitything * 2f);
-                        rect.Height -= (int)(2f - transitivitything * 2f);
+                        rect.Y += (int)(2f - customblend * 2f);
+                        rect.Height -= (int)(2f - customblend * 2f);
                     }
                     if (row == 2)
                     {
                         // On custom pages, row 2 is shortened by up to 5 px.
-                        rect.Height -= (int)(transitivitything * 5f);
+                        rect.Height -= (int)(customblend * 5f);
                     }
                     byte connectbyte = worldconnections[i];
 
@@ -402,7 +402,7 @@ namespace kitty
                     // This runs a second time only when rect2 exists. On that pass it outlines the
                     // outside copy with top and bottom lines but no sides. The top line is left
                     // out on row 0.
-                    for (int jjj = 0; jjj < (rect2.Width > 0 ? 2 : 1); jjj++)
+                    for (int outlinepass = 0; outlinepass < (rect2.Width > 0 ? 2 : 1); outlinepass++)
                     {
                         if (pr)
                         {
@@ -646,20 +646,20 @@ namespace kitty
                         {
                             int width = 340;
                             int height = 240;
-                            int yy = -30;
+                            int windowyoffset = -30;
                             if (confirmationwindow)
                             {
                                 width = 300;
                                 height = 150;
-                                yy = 0;
+                                windowyoffset = 0;
                             }
-                            spriteBatch.Draw(whitepixel, new Rectangle(screenwidth / 2 - width / 2 + 10, screenheight / 2 - height / 2 + yy + 10, width, height), null, new Color(0, 0, 0, 128), 0, Vector2.Zero, SpriteEffects.None, 0);
+                            spriteBatch.Draw(whitepixel, new Rectangle(screenwidth / 2 - width / 2 + 10, screenheight / 2 - height / 2 + windowyoffset + 10, width, height), null, new Color(0, 0, 0, 128), 0, Vector2.Zero, SpriteEffects.None, 0);
 
                             // The border colour animation follows icons[0].frame with a 180-frame
                             // period, so icons must contain at least one entry.
-                            DrawBorderRainbow(spriteBatch, whitepixel, gradienttrans, gradientmirror, (icons[0].frame % 180) / 180f, 1, 1, 2, screenwidth / 2, screenheight / 2 + yy, width, height);
+                            DrawBorderRainbow(spriteBatch, whitepixel, gradienttrans, gradientmirror, (icons[0].frame % 180) / 180f, 1, 1, 2, screenwidth / 2, screenheight / 2 + windowyoffset, width, height);
 
-                            spriteBatch.Draw(whitepixel, new Rectangle(screenwidth / 2 - width / 2, screenheight / 2 - height / 2 + yy, width, height), null, new Color(0, 0, 0, 255), 0, Vector2.Zero, SpriteEffects.None, 0);
+                            spriteBatch.Draw(whitepixel, new Rectangle(screenwidth / 2 - width / 2, screenheight / 2 - height / 2 + windowyoffset, width, height), null, new Color(0, 0, 0, 255), 0, Vector2.Zero, SpriteEffects.None, 0);
 
                             spriteBatch.End();
 
@@ -673,7 +673,7 @@ namespace kitty
                             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, globaloffsetmatrix);
                             windowEffect.Begin();
                             windowEffect.CurrentTechnique.Passes[0].Begin();
-                            spriteBatch.Draw(gradient, new Rectangle(screenwidth / 2 - width / 2, screenheight / 2 - height / 2 + yy, width, height), null, new Color(0, 255, 255, 200), 0, Vector2.Zero, SpriteEffects.None, 0);
+                            spriteBatch.Draw(gradient, new Rectangle(screenwidth / 2 - width / 2, screenheight / 2 - height / 2 + windowyoffset, width, height), null, new Color(0, 255, 255, 200), 0, Vector2.Zero, SpriteEffects.None, 0);
                             windowEffect.CurrentTechnique.Passes[0].End();
                             windowEffect.End();
                             spriteBatch.End();
@@ -726,8 +726,8 @@ namespace kitty
                         {
                             // The dim overlay reaches full strength (0.8) once packmenudisplay
                             // reaches 1, and stays there for later pages.
-                            float a = Math.Min(packmenudisplay, 1);
-                            spriteBatch.Draw(whitepixel, new Rectangle(0, 0, screenwidth, screenheight), new Color(0f, 0f, 0f, a * 0.8f));
+                            float dimalpha = Math.Min(packmenudisplay, 1);
+                            spriteBatch.Draw(whitepixel, new Rectangle(0, 0, screenwidth, screenheight), new Color(0f, 0f, 0f, dimalpha * 0.8f));
 
                             // packoptiondisplay 0 fully highlights the first row. The value is
                             // flipped for the second row at the end of each pass.
@@ -759,17 +759,17 @@ namespace kitty
                                     icon.DrawLayer3(spriteBatch, whitepixel, gradienttrans, gradientmirror, happyfunmedal, font, (byte)(page2percent * 255.0));
 
                                     string text;
-                                    string text2;
+                                    string optiondescription;
 
                                     if (row == 0)
                                     {
                                         text = "auto-rename files";
-                                        text2 = "Anyone who downloads your pack will see the levels in the exact order you selected them. (Recommended!)";
+                                        optiondescription = "Anyone who downloads your pack will see the levels in the exact order you selected them. (Recommended!)";
                                     }
                                     else
                                     {
                                         text = "keep filenames";
-                                        text2 = "None of the level filenames will be altered, so they will appear in alphabetical order unless you manually changed them.";
+                                        optiondescription = "None of the level filenames will be altered, so they will appear in alphabetical order unless you manually changed them.";
                                     }
 
                                     Color textcolor = new Color(packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, page2percent);
@@ -779,10 +779,10 @@ namespace kitty
                                     font.UseAltFont(0);
                                     // The description is wrapped to 300 px at size 24, with 20 px
                                     // between lines.
-                                    var packlines2 = Font.SplitString(text2, 300, 24);
-                                    for (int j = 0; j < packlines2.Count(); j++)
+                                    var descriptionlines = Font.SplitString(optiondescription, 300, 24);
+                                    for (int j = 0; j < descriptionlines.Count(); j++)
                                     {
-                                        font.DrawStringCenterOneFrameShadow(packlines2[j], icon.position + new Vector2(0, -30 + j * 20), textcolor, new Color(0, 0, 0, 0.9f * page2percent), 24, 24, 2, 2);
+                                        font.DrawStringCenterOneFrameShadow(descriptionlines[j], icon.position + new Vector2(0, -30 + j * 20), textcolor, new Color(0, 0, 0, 0.9f * page2percent), 24, 24, 2, 2);
                                     }
 
                                     // The second row uses the complement of the first row's
@@ -795,27 +795,27 @@ namespace kitty
                             if (1 - Math.Abs(packmenudisplay - 2) > 0)
                             {
                                 int shift = -30;
-                                int b = 0;
+                                int hiddenrowshift = 0;
                                 // Without the local-tag option, row 1 is hidden and the rest moves
                                 // up 20 px. Option index 1 then refers to the "ok" row.
                                 if (!allowtotaglocals)
                                 {
                                     shift -= 20;
-                                    b = -20;
+                                    hiddenrowshift = -20;
                                 }
 
-                                float percent5 = MathHelper.Clamp(1 - Math.Abs(packmenudisplay - 2), 0, 1);
+                                float tagpagepercent = MathHelper.Clamp(1 - Math.Abs(packmenudisplay - 2), 0, 1);
                                 for (int row = 0; row < 3; row++)
                                 {
                                     if (!(row == 1 && !allowtotaglocals))
                                     {
                                         if (row == 2 && !allowtotaglocals)
                                         {
-                                            packpercent = (1 - Math.Abs(packoptiondisplay - 1)) * percent5;
+                                            packpercent = (1 - Math.Abs(packoptiondisplay - 1)) * tagpagepercent;
                                         }
                                         else
                                         {
-                                            packpercent = (1 - Math.Abs(packoptiondisplay - row)) * percent5;
+                                            packpercent = (1 - Math.Abs(packoptiondisplay - row)) * tagpagepercent;
                                         }
                                         packpercent = MathHelper.Clamp(packpercent, 0, 1);
 
@@ -833,26 +833,26 @@ namespace kitty
                                         if (row == 0)
                                         {
                                             // A focused icon shifts up to 2 px up and to the left.
-                                            icon.position = new Vector2(screenwidth / 2, 200 + b) + new Vector2(-2, -2) * icon.focuspercent;
+                                            icon.position = new Vector2(screenwidth / 2, 200 + hiddenrowshift) + new Vector2(-2, -2) * icon.focuspercent;
                                             icon.width = 180;
                                             icon.height = 70;
                                         }
                                         if (row == 1)
                                         {
-                                            icon.position = new Vector2(screenwidth / 2 - 165, 300 + shift + b) + new Vector2(-2, -2) * icon.focuspercent;
+                                            icon.position = new Vector2(screenwidth / 2 - 165, 300 + shift + hiddenrowshift) + new Vector2(-2, -2) * icon.focuspercent;
                                             icon.width = 40;
                                             icon.height = 40;
                                         }
                                         if (row == 2)
                                         {
-                                            icon.position = new Vector2(screenwidth / 2, 390 + shift * 2 + b) + new Vector2(-2, -2) * icon.focuspercent;
+                                            icon.position = new Vector2(screenwidth / 2, 390 + shift * 2 + hiddenrowshift) + new Vector2(-2, -2) * icon.focuspercent;
                                             icon.width = 100;
                                             icon.height = 40;
                                         }
 
-                                        icon.DrawLayer1(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(percent5 * 255.0));
-                                        icon.DrawLayer2(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(percent5 * 255.0), true);
-                                        icon.DrawLayer3(spriteBatch, whitepixel, gradienttrans, gradientmirror, happyfunmedal, font, (byte)(percent5 * 255.0));
+                                        icon.DrawLayer1(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(tagpagepercent * 255.0));
+                                        icon.DrawLayer2(spriteBatch, whitepixel, gradienttrans, gradientmirror, font, (byte)(tagpagepercent * 255.0), true);
+                                        icon.DrawLayer3(spriteBatch, whitepixel, gradienttrans, gradientmirror, happyfunmedal, font, (byte)(tagpagepercent * 255.0));
 
                                         if (row == 1)
                                         {
@@ -861,39 +861,39 @@ namespace kitty
                                                 // The check mark is two bars at ±45°. It is drawn
                                                 // first as a thicker black outline (20x3) and then
                                                 // as a lighter inner bar (19x2).
-                                                for (int stabstab = 0; stabstab <= 1; stabstab++)
+                                                for (int checklayer = 0; checklayer <= 1; checklayer++)
                                                 {
-                                                    for (int stabstab2 = -1; stabstab2 <= 1; stabstab2 += 2)
+                                                    for (int checkside = -1; checkside <= 1; checkside += 2)
                                                     {
-                                                        spriteBatch.Draw(whitepixel, icon.position, new Rectangle(0, 0, 2, 2), new Color((0.5f + packpercent / 2) * stabstab, (0.5f + packpercent / 2) * stabstab, (0.5f + packpercent / 2) * stabstab, percent5), stabstab2 * MathHelper.Pi / 4, Vector2.One, new Vector2(20 - stabstab, 3 - stabstab), SpriteEffects.None, 1f);
+                                                        spriteBatch.Draw(whitepixel, icon.position, new Rectangle(0, 0, 2, 2), new Color((0.5f + packpercent / 2) * checklayer, (0.5f + packpercent / 2) * checklayer, (0.5f + packpercent / 2) * checklayer, tagpagepercent), checkside * MathHelper.Pi / 4, Vector2.One, new Vector2(20 - checklayer, 3 - checklayer), SpriteEffects.None, 1f);
                                                     }
                                                 }
                                             }
                                             else
                                             {
                                                 // When unchecked, the box is filled dark instead.
-                                                spriteBatch.Draw(whitepixel, new Rectangle((int)icon.position.X - icon.width / 2, (int)icon.position.Y - icon.height / 2, icon.width, icon.height), new Color(0, 0, 0, percent5 * 0.7f));
+                                                spriteBatch.Draw(whitepixel, new Rectangle((int)icon.position.X - icon.width / 2, (int)icon.position.Y - icon.height / 2, icon.width, icon.height), new Color(0, 0, 0, tagpagepercent * 0.7f));
                                             }
                                         }
 
-                                        Color keycolor = new Color(packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, percent5);
+                                        Color keycolor = new Color(packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, packpercent * 0.5f + 0.5f, tagpagepercent);
 
                                         font.UseAltFont(1);
 
                                         if (row == 0)
                                         {
-                                            Color color6 = keycolor;
+                                            Color tagcolor = keycolor;
                                             if (input.enteringstring)
                                             {
                                                 // Halving blue gives the tag letters a yellow tint
                                                 // while the tag is being typed.
-                                                color6.B /= 2;
+                                                tagcolor.B /= 2;
                                             }
                                             // The tag is shown as a 4x2 grid holding up to 8
                                             // characters. A "-" marks an empty tag that is not
                                             // being edited. The cursor sits in the cell after the
                                             // last character.
-                                            for (int j2 = 0; j2 < 4; j2++)
+                                            for (int tagcol = 0; tagcol < 4; tagcol++)
                                             {
                                                 for (int k = 0; k < 2; k++)
                                                 {
@@ -903,59 +903,59 @@ namespace kitty
                                                         text = "-";
                                                     }
 
-                                                    if (k * 4 + j2 < tag.Length)
+                                                    if (k * 4 + tagcol < tag.Length)
                                                     {
-                                                        text = tag[k * 4 + j2].ToString();
+                                                        text = tag[k * 4 + tagcol].ToString();
                                                     }
-                                                    if (k * 4 + j2 == tag.Length && input.enteringstring)
+                                                    if (k * 4 + tagcol == tag.Length && input.enteringstring)
                                                     {
                                                         text = input.cursorflash <= 0.5f ? "_" : " ";
                                                     }
-                                                    font.DrawStringCenterOneFrameShadow(text, icon.position + new Vector2(((float)j2 - 1.5f) * 30, -37 + k * 35), color6, new Color(0, 0, 0, 0.5f * percent5), 38, 38, 4, 4);
+                                                    font.DrawStringCenterOneFrameShadow(text, icon.position + new Vector2(((float)tagcol - 1.5f) * 30, -37 + k * 35), tagcolor, new Color(0, 0, 0, 0.5f * tagpagepercent), 38, 38, 4, 4);
 
                                                     // With all 8 characters filled there is no free
                                                     // cell, so the flashing cursor is drawn over the
                                                     // last one.
-                                                    if (tag.Length == 8 && j2 == 3 && k == 1 && input.enteringstring)
+                                                    if (tag.Length == 8 && tagcol == 3 && k == 1 && input.enteringstring)
                                                     {
-                                                        font.DrawStringCenterOneFrameShadow(input.cursorflash <= 0.5f ? "_" : " ", icon.position + new Vector2(((float)j2 - 1.5f) * 30, -37 + k * 35), color6, new Color(0, 0, 0, 0.5f * percent5), 38, 38, 4, 4);
+                                                        font.DrawStringCenterOneFrameShadow(input.cursorflash <= 0.5f ? "_" : " ", icon.position + new Vector2(((float)tagcol - 1.5f) * 30, -37 + k * 35), tagcolor, new Color(0, 0, 0, 0.5f * tagpagepercent), 38, 38, 4, 4);
                                                     }
                                                 }
                                             }
                                         }
                                         if (row == 2)
                                         {
-                                            font.DrawStringCenterOneFrameShadow("ok", icon.position + new Vector2(0, -21), keycolor, new Color(0f, 0f, 0f, 1f * percent5), 40, 40, 1, 1);
+                                            font.DrawStringCenterOneFrameShadow("ok", icon.position + new Vector2(0, -21), keycolor, new Color(0f, 0f, 0f, 1f * tagpagepercent), 40, 40, 1, 1);
                                         }
 
                                         font.UseAltFont(0);
 
                                         if (row == 0)
                                         {
-                                            font.DrawStringCenterOneFrameShadow("Enter tag:", icon.position + new Vector2(-40, -70), keycolor, new Color(0, 0, 0, 0.5f * percent5), 32, 32, 4, 4);
+                                            font.DrawStringCenterOneFrameShadow("Enter tag:", icon.position + new Vector2(-40, -70), keycolor, new Color(0, 0, 0, 0.5f * tagpagepercent), 32, 32, 4, 4);
                                         }
 
                                         if (row == 1)
                                         {
-                                            font.DrawStringOneFrameShadow("Apply tag to local copies too?", icon.position + new Vector2(30, -17), keycolor, new Color(0, 0, 0, 0.5f * percent5), 30, 30, 4, 4);
+                                            font.DrawStringOneFrameShadow("Apply tag to local copies too?", icon.position + new Vector2(30, -17), keycolor, new Color(0, 0, 0, 0.5f * tagpagepercent), 30, 30, 4, 4);
                                         }
                                     }
                                 }
 
                                 // The note box sits at the bottom of the page. It moves up by 20
                                 // px when the local-tag row is hidden.
-                                Rectangle sillythingborder = new Rectangle(screenwidth / 2 - 200, 370 + b, 400, 128);
-                                spriteBatch.Draw(whitepixel, sillythingborder, new Color(0, 0.1f, 0, 0.5f * percent5));
-                                DrawBorder(spriteBatch, whitepixel, new Color(1f, 1f, 1f, 0.8f * percent5), 1, sillythingborder.Center.X, sillythingborder.Center.Y, sillythingborder.Width, sillythingborder.Height);
+                                Rectangle noteborder = new Rectangle(screenwidth / 2 - 200, 370 + hiddenrowshift, 400, 128);
+                                spriteBatch.Draw(whitepixel, noteborder, new Color(0, 0.1f, 0, 0.5f * tagpagepercent));
+                                DrawBorder(spriteBatch, whitepixel, new Color(1f, 1f, 1f, 0.8f * tagpagepercent), 1, noteborder.Center.X, noteborder.Center.Y, noteborder.Width, noteborder.Height);
 
-                                var someotherlines = Font.SplitString("The tag appears on the level select screen for anyone who downloads the file. It's highly recommended to tag level packs to keep the folder neat!", 260, 24);
-                                for (int j = 0; j < someotherlines.Count(); j++)
+                                var notelines = Font.SplitString("The tag appears on the level select screen for anyone who downloads the file. It's highly recommended to tag level packs to keep the folder neat!", 260, 24);
+                                for (int j = 0; j < notelines.Count(); j++)
                                 {
                                     // Text starts 140 px into the box, leaving room for the
                                     // picture at its left edge.
-                                    font.DrawStringOneFrameShadow(someotherlines[j], new Vector2(sillythingborder.X + 140, sillythingborder.Top + j * 20), new Color(1f, 1f, 1f, percent5), new Color(0f, 0f, 0f, 0.9f * percent5), 24, 24, 2, 2);
+                                    font.DrawStringOneFrameShadow(notelines[j], new Vector2(noteborder.X + 140, noteborder.Top + j * 20), new Color(1f, 1f, 1f, tagpagepercent), new Color(0f, 0f, 0f, 0.9f * tagpagepercent), 24, 24, 2, 2);
                                 }
-                                spriteBatch.Draw(Content.Load<Texture2D>("meowcat"), new Vector2(sillythingborder.Left + 4, sillythingborder.Top - 4), new Color(1f, 1f, 1f, percent5));
+                                spriteBatch.Draw(Content.Load<Texture2D>("meowcat"), new Vector2(noteborder.Left + 4, noteborder.Top - 4), new Color(1f, 1f, 1f, tagpagepercent));
                             }
                         }
                         // This closes the batch opened for the scroll arrows. Everything on both
