@@ -131,17 +131,17 @@ namespace kitty {
 		}
 		static void CreatePictureList() {
 			pictureobjfade = pictureobj;
-			Picture[] list = new Picture[numperpage];
+			Picture[] pagecells = new Picture[numperpage];
 			for (int i = 0; i < numperpage; i++) {
 				int pictureindex = i + menuz * numperpage;
 				if (i + menuz * numperpage < pictures.Count()) {
-					list[i] = new Picture(pictures[pictureindex], pictureindex, i % numperrow, i / numperrow);
+					pagecells[i] = new Picture(pictures[pictureindex], pictureindex, i % numperrow, i / numperrow);
 				}
 				else {
-					list[i] = new Picture(i, i % numperrow, i / numperrow);
+					pagecells[i] = new Picture(i, i % numperrow, i / numperrow);
 				}
 			}
-			pictureobj = list;
+			pictureobj = pagecells;
 			pageturndirection = Math.Sign(menuz - menuzlast);
 			menuzlast = menuz;
 		}
@@ -277,36 +277,36 @@ namespace kitty {
 				if (input.Grab() == input.push && !isScreenshotMode) {
 					// This index is relative to the page, because it addresses pictureobj, which
 					// only holds the current page's 12 cells.
-					int num = menux + menuy * numperrow;
+					int cellindex = menux + menuy * numperrow;
 					unlockscreen = true;
-					if (pictureobj[num].unlockname == "None") unlocktext = @"Unlock Challenge: " + pictureobj[num].unlockname;
-					else unlocktext = @"Unlock Challenge: """ + pictureobj[num].unlockname + @"""";
-					unlocktext2 = pictureobj[num].unlockstring;
-					unlocktext3 = pictureobj[num].unlockprogress;
+					if (pictureobj[cellindex].unlockname == "None") unlocktext = @"Unlock Challenge: " + pictureobj[cellindex].unlockname;
+					else unlocktext = @"Unlock Challenge: """ + pictureobj[cellindex].unlockname + @"""";
+					unlocktext2 = pictureobj[cellindex].unlockstring;
+					unlocktext3 = pictureobj[cellindex].unlockprogress;
 				}
 				else if (input.Select() == input.push) {
-					int num = menux + menuy * numperrow;
-					if (pictureobj[num].locked) {
+					int cellindex = menux + menuy * numperrow;
+					if (pictureobj[cellindex].locked) {
 						unlockscreen = true;
-						if (pictureobj[num].unlockname == "None") unlocktext = @"Unlock Challenge: " + pictureobj[num].unlockname;
-						else unlocktext = @"Unlock Challenge: """ + pictureobj[num].unlockname + @"""";
-						unlocktext2 = pictureobj[num].unlockstring;
-						unlocktext3 = pictureobj[num].unlockprogress;
+						if (pictureobj[cellindex].unlockname == "None") unlocktext = @"Unlock Challenge: " + pictureobj[cellindex].unlockname;
+						else unlocktext = @"Unlock Challenge: """ + pictureobj[cellindex].unlockname + @"""";
+						unlocktext2 = pictureobj[cellindex].unlockstring;
+						unlocktext3 = pictureobj[cellindex].unlockprogress;
 					}
 					else {
-						// num is a page-relative index, but it is compared with the total picture
+						// cellindex is a page-relative index, but it is compared with the total picture
 						// count here.
-						if (num < numpictures)
+						if (cellindex < numpictures)
 						{
 							// The visible page's screenshot is loaded on this thread so the
 							// full-size view does not open on the placeholder white pixel.
-							if (isScreenshotMode) LoadScreenshot(num + numperpage * menuz);
+							if (isScreenshotMode) LoadScreenshot(cellindex + numperpage * menuz);
 							Sound.Play("menuselect", 1f);
-							currentpic[1] = num + menuz * numperpage;
+							currentpic[1] = cellindex + menuz * numperpage;
 							viewingpic = true;
 							scrolldirection = 0;
 							descactive = true;
-							pictureobj[num].SetViewed();
+							pictureobj[cellindex].SetViewed();
 							UpdateTextWidth();
 						}
 					}
@@ -518,19 +518,19 @@ namespace kitty {
 			for (int i = 0; i < pictureobjfade.Length; i++) {
 				pictureobjfade[i].Draw(spriteBatch, whitepixel, gradienttrans, gradientmirror, imgnew, font);
 			}
-			int y, x, num;
+			int y, x, cellindex;
 			// The loop runs one cell past the page so that the focused cell is drawn a second
 			// time, last, on top of its neighbours while it is enlarged.
 			for (int k = 0; k < numperpage + 1; k++) {
-				num = k;
+				cellindex = k;
 				x = k % numperrow;
 				y = k / numperrow;
 				if (k == numperpage) {
 					x = menux;
 					y = menuy;
-					num = x + y * numperrow;
+					cellindex = x + y * numperrow;
 				}
-				pictureobj[num].Draw(spriteBatch, whitepixel, gradienttrans, gradientmirror, imgnew, font);
+				pictureobj[cellindex].Draw(spriteBatch, whitepixel, gradienttrans, gradientmirror, imgnew, font);
 			}
 			#endregion
 			#region Draw Scrollbar
@@ -691,12 +691,12 @@ namespace kitty {
 					color1 = new Color((byte)128, (byte)128, (byte)128);
 					color2 = new Color((byte)0, (byte)64, (byte)128);
 				}
-				Rectangle rect2 = rect;
+				Rectangle circuitsource = rect;
 				// Two overlapping samples of the circuit texture, 200×150 pixels apart, pulse at
 				// different rates. The alpha byte wraps every 128 and 256 frames.
-				spriteBatch.Draw(circuitgraphic, rect, rect2, new Color(color1, (byte)(frame * 2 % 256)));
-				rect2.Offset(200, 150);
-				spriteBatch.Draw(circuitgraphic, rect, rect2, new Color(color2, (byte)(frame % 256)));
+				spriteBatch.Draw(circuitgraphic, rect, circuitsource, new Color(color1, (byte)(frame * 2 % 256)));
+				circuitsource.Offset(200, 150);
+				spriteBatch.Draw(circuitgraphic, rect, circuitsource, new Color(color2, (byte)(frame % 256)));
 				spriteBatch.End();
 				circuitEffect2.CurrentTechnique.Passes[0].End();
 				circuitEffect2.End();
