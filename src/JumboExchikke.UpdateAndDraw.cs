@@ -174,13 +174,13 @@ namespace kitty
 
                                 // The ring grows by 4 shots for each enemytype, e.g. 13 shots at
                                 // type 2, spaced evenly from a random start angle.
-                                int num = 5 + enemytype*4;
+                                int ringshots = 5 + enemytype*4;
 
                                 float tempang = RandAngle();
 
-                                for (int i = 0; i < num; i ++)
+                                for (int i = 0; i < ringshots; i ++)
                                 {
-                                    ExchikkeHomingShot temps = new ExchikkeHomingShot(0, bullspawnpos, AngleToVector(i*MathHelper.Pi*2/num+tempang)*4, this, false);
+                                    ExchikkeHomingShot temps = new ExchikkeHomingShot(0, bullspawnpos, AngleToVector(i*MathHelper.Pi*2/ringshots+tempang)*4, this, false);
                                     temps.passthroughwalls = true;
 
                                     // The negative timer staggers the shots so they start homing
@@ -250,15 +250,15 @@ namespace kitty
 
                         attacktimer ++;
 
-                        int num = 2;
+                        int attackdelay = 2;
 
                         if (enemytype == 0)
                         {
-                            num = 3;
+                            attackdelay = 3;
                         }
 
                         // Type 0 drifts 4 steps before attacking, the others 3.
-                        if (attacktimer > num)
+                        if (attacktimer > attackdelay)
                         {
                             attacking = true;
                             attacked = false;
@@ -351,14 +351,14 @@ namespace kitty
                     {
                         Color tempcol2 = new Color((float)rand.NextDouble(), 1, (float)rand.NextDouble());
 
-                        float num = rand.Next(0, 2)*2-1;
+                        float tornadoangle = rand.Next(0, 2)*2-1;
 
-                        num *= MathHelper.Pi/4;
+                        tornadoangle *= MathHelper.Pi/4;
                         // The side and quarter-turn angle worked out above are replaced by frame,
                         // so only frame sets the tornado angle.
-                        num = frame;
+                        tornadoangle = frame;
 
-                        ParticleTornado tempp2 = new ParticleTornado(position, num, brickheight, GetSize()*3, tempcol2);
+                        ParticleTornado tempp2 = new ParticleTornado(position, tornadoangle, brickheight, GetSize()*3, tempcol2);
                         tempp2.particlewidth *= 3;
                         tempp2.spinwidth = 0.75f;
                         // Moved to the under-layer list so the wind aura draws behind the boss.
@@ -374,13 +374,13 @@ namespace kitty
                     {
                         Vector2 tempspeed = AngleToVector(RandAngle())*3;
 
-                        int num = 1;
+                        int particlecount = 1;
                         if (extype == ExType.ElemFire)
                         {
-                            num = 2;
+                            particlecount = 2;
                         }
 
-                        for (int i = 0; i < num; i ++)
+                        for (int i = 0; i < particlecount; i ++)
                         {
                             ParticleSp temppart;
                             if (extype == ExType.ElemFire)
