@@ -84,13 +84,13 @@ namespace kitty
                                         if ((newinenemyinfo && opt == 0) || (newincheats && opt == 3) || (newingallery && opt == 1) || AskBoki.newunlocks && opt == 7) {
                                                 int width = Font.GetStringWidth(menuoptions[l], 50) / 2;
                                                 font.UseAltFont(1);
-                                                string str = '\x1D'.ToString();
+                                                string newglyph = '\x1D'.ToString();
                                                 // While the title is fading in (titlefadepercent
                                                 // below zero), the glyph is padded with spaces,
                                                 // which changes how the appear animation spreads
                                                 // over the text.
-                                                if (titlefadepercent < 0.0f) str = "   " + str + "   ";
-                                                font.DrawStringCenter(0, 139, str, new Vector2(400 + width + 45, MenuOptionYPos(l) + 2) + GetMenuOffset(), Color.Yellow, 30, 30, AppearEffect.StretchHorizontal, 25, FontEffect.Boss);
+                                                if (titlefadepercent < 0.0f) newglyph = "   " + newglyph + "   ";
+                                                font.DrawStringCenter(0, 139, newglyph, new Vector2(400 + width + 45, MenuOptionYPos(l) + 2) + GetMenuOffset(), Color.Yellow, 30, 30, AppearEffect.StretchHorizontal, 25, FontEffect.Boss);
                                                 font.UseAltFont(0);
                                         }
                                 }
