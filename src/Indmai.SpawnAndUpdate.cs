@@ -149,7 +149,7 @@ namespace kitty
                             // 90/16 degrees per animframe, arms spaced evenly and starting
                             // straight up.
                             float angle = MathHelper.ToRadians(rotdir * animframe * 90 / 16 + 360 * (i / (float)numlightningarms) - 90);
-                            float radius1 = radius;
+                            float armradius = radius;
                             float innerradius = 29;
                             {
                                 float timeOnCharge = frame;
@@ -157,16 +157,16 @@ namespace kitty
                                 // radius, so 150 takes 150 frames.
                                 float fullycharged = timeOnCharge / radius;
                                 fullycharged = MathHelper.Min(fullycharged, 1);
-                                radius1 = MathHelper.Lerp(innerradius, radius1, fullycharged);
+                                armradius = MathHelper.Lerp(innerradius, armradius, fullycharged);
                                 // Topping up the timer keeps the arm from expiring.
                                 if (wires[i].timer < 6) { wires[i].timer += 9; }
                             }
-                            Vector2 newpos1 = this.position + AngleToVector(angle) * innerradius;
-                            Vector2 newpos2 = this.position + AngleToVector(angle) * radius1;
-                            float wireangle1 = AngleTo(wires[i].GetPos(), wires[i].GetPos2());
-                            float wireangle2 = AngleTo(newpos1, newpos2);
-                            wires[i].MoveStartPosition(newpos1 - wires[i].GetPos());
-                            wires[i].MoveEndPosition(newpos2 - wires[i].GetPos2());
+                            Vector2 armstart = this.position + AngleToVector(angle) * innerradius;
+                            Vector2 armend = this.position + AngleToVector(angle) * armradius;
+                            float oldwireangle = AngleTo(wires[i].GetPos(), wires[i].GetPos2());
+                            float newwireangle = AngleTo(armstart, armend);
+                            wires[i].MoveStartPosition(armstart - wires[i].GetPos());
+                            wires[i].MoveEndPosition(armend - wires[i].GetPos2());
                         }
                     }
                 }
