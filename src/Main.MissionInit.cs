@@ -356,17 +356,17 @@ namespace kitty
                 // subtracted until the mission falls inside one range. For example, with counts 5
                 // and 4, mission 7 gives 7 - 5 = 2, then 2 - 4 = -2, which selects the second
                 // triple. A mission of 0 or below keeps the first triple.
-                int temp = mission, num = 0;
-                while (temp > 0)
+                int missionsleft = mission, musicrow = 0;
+                while (missionsleft > 0)
                 {
-                    temp -= musicnums[num * 3 + 2];
-                    if (temp > 0)
+                    missionsleft -= musicnums[musicrow * 3 + 2];
+                    if (missionsleft > 0)
                     {
-                        num++;
+                        musicrow++;
                     }
                 }
-                nextmusic = musicnums[num * 3];
-                nextmusicvariation = musicnums[num * 3 + 1];
+                nextmusic = musicnums[musicrow * 3];
+                nextmusicvariation = musicnums[musicrow * 3 + 1];
             }
             // With no break, the last matching music choice sets musictype. If none match,
             // musictype keeps its earlier value.
@@ -698,7 +698,7 @@ namespace kitty
                 // The camera starts centred on the player, clamped to the range from 0 to
                 // -(playwidth - screenwidth). cameramove is then recomputed as the clamped change
                 // so the other cameras move by the same amount.
-                int temp = camera;
+                int oldcamera = camera;
                 camera += cameramove;
                 if (camera > 0)
                 {
@@ -708,7 +708,7 @@ namespace kitty
                 {
                     camera = -playwidth + screenwidth;
                 }
-                cameramove = camera - temp;
+                cameramove = camera - oldcamera;
                 cameraunlimited += cameramove;
                 camera2 += cameramove * GetBGScrollSpeed();
                 // Adding screenwidth before the modulo keeps camera2 non-negative when the move
