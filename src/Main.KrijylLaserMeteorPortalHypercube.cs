@@ -484,7 +484,7 @@ namespace kitty
                 Sound.Play("harshlaser", 1, -1);
                 Sound.Play("hixant2", 1, 1);
                 Sound.Play("kumalolaser", 1, -1);
-                int num = 20;
+                int raycount = 20;
                 int width = 3;
                 // The spawn burst has two speed rings (i = 1, 2), 3 widths and 20 directions,
                 // which makes 120 particles. Base speeds per width are 10, 7.33 and 4.67, doubled
@@ -493,7 +493,7 @@ namespace kitty
                 {
                     for (int j = 0; j < width; j++)
                     {
-                        for (int k = 0; k < num; k++)
+                        for (int k = 0; k < raycount; k++)
                         {
                             ParticleSp p = new ParticleSp(ParticleSpType.PlasmaWind);
                             p.deletespeed = i / 30f;
@@ -501,10 +501,10 @@ namespace kitty
                             p.position = position;
                             p.position2 = position;
                             float speed = 10f * (1 - (float)j / width * 0.8f);
-                            p.speed = AngleToVector(6.2831855f * k / num) * speed * i;
+                            p.speed = AngleToVector(6.2831855f * k / raycount) * speed * i;
                             // The second point is two steps ahead around the ring (k + 2 of 20,
                             // 36°), so each streak is drawn as a curved arc.
-                            p.speed2 = AngleToVector(6.2831855f * (k + 2) / num) * speed * i;
+                            p.speed2 = AngleToVector(6.2831855f * (k + 2) / raycount) * speed * i;
                             p.wrap = false;
                             p.laserwidth *= 2;
                             p.colortarget = new Color(0, 0, 255);
