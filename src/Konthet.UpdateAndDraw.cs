@@ -26,10 +26,10 @@ namespace kitty
                     for (int i = 0; i < 2; i++)
                     {
                         nextversion = 3;
-                        Konthet e = new Konthet(1, 0, position, false);
-                        e.SetEnemyToProtect(this);
-                        e.shadowmetal = true;
-                        e.version = GetUpgradeVersion(nextversion);
+                        Konthet satellite = new Konthet(1, 0, position, false);
+                        satellite.SetEnemyToProtect(this);
+                        satellite.shadowmetal = true;
+                        satellite.version = GetUpgradeVersion(nextversion);
                     }
                 }
                 if (enemytype == 1)
@@ -120,12 +120,12 @@ namespace kitty
                 {
                     for (int j = 0; j < 200; j++)
                     {
-                        Vector2 v = AngleToVector(j * 80);
-                        if (TerrainCheckSpecific(Loop(position + v * j * 5 - new Vector2(camera, 0))) < 2)
+                        Vector2 probedir = AngleToVector(j * 80);
+                        if (TerrainCheckSpecific(Loop(position + probedir * j * 5 - new Vector2(camera, 0))) < 2)
                         {
                             if (j > 0)
                             {
-                                position += v * 0.3f;
+                                position += probedir * 0.3f;
                             }
                             break;
                         }
@@ -145,14 +145,14 @@ namespace kitty
                         // The radio link is hidden for the whole firing phase.
                         radioanimation = 0;
                         // For the first 30 frames of firing the satellite drifts along the laser
-                        // angle. Its speed eases from 2 down to 0 along a sine curve, so at t =
+                        // angle. Its speed eases from 2 down to 0 along a sine curve, so at driftpercent =
                         // 0.5 it is about 0.59.
-                        float t = lasertimer / 30f;
-                        if (t < 1)
+                        float driftpercent = lasertimer / 30f;
+                        if (driftpercent < 1)
                         {
                             speed = AngleToVector(laserangle);
                             speed.Normalize();
-                            speed *= (1 - (float)Math.Sin(t * MathHelper.PiOver2)) * 2;
+                            speed *= (1 - (float)Math.Sin(driftpercent * MathHelper.PiOver2)) * 2;
                         }
                         else
                         {
@@ -235,7 +235,7 @@ namespace kitty
                                     // earlier in the enemy list. Alternate satellites then orbit
                                     // in opposite directions. The count is redone every 300
                                     // frames, at offset 10.
-                                    int num = 0;
+                                    int satellitesbefore = 0;
                                     for (int i = 0; i < enemies.Count(); i++)
                                     {
                                         if (enemies[i] is Konthet && enemies[i].enemytype == 1)
@@ -246,11 +246,11 @@ namespace kitty
                                             }
                                             if ((enemies[i] as Konthet).protecting == protecting)
                                             {
-                                                num++;
+                                                satellitesbefore++;
                                             }
                                         }
                                     }
-                                    if (num % 2 == 0)
+                                    if (satellitesbefore % 2 == 0)
                                     {
                                         orbitdir = 1;
                                     }
@@ -265,13 +265,13 @@ namespace kitty
                                 // The orbit point leads the current angle by about 0.13 rad, at a
                                 // distance clamped to 150–300. The satellite closes 1% of the gap
                                 // each frame.
-                                float h = 0.2f * 0.65f;
-                                float angle = AngleTo(protecting.position, position) + h * orbitdirfloat;
+                                float leadangle = 0.2f * 0.65f;
+                                float angle = AngleTo(protecting.position, position) + leadangle * orbitdirfloat;
                                 float dist = Distance(protecting.position, position);
                                 dist = MathHelper.Clamp(dist, 150, 300);
-                                Vector2 target2 = protecting.position + AngleToVector(angle) * dist;
-                                position += (target2 - position) * 0.01f;
-                                driftangle += MathHelper.WrapAngle(AngleTo(position, target2) - driftangle) * 0.01f;
+                                Vector2 orbitpoint = protecting.position + AngleToVector(angle) * dist;
+                                position += (orbitpoint - position) * 0.01f;
+                                driftangle += MathHelper.WrapAngle(AngleTo(position, orbitpoint) - driftangle) * 0.01f;
                             }
                             if (protecting != null)
                             {
@@ -379,10 +379,10 @@ namespace kitty
                     // (95 - spintime) change over the spiral.
                     if (spintime % 4 == 0 && spintime > 30 && !HixantExists())
                     {
-                        Vector2 d = AngleToVector(AngleTo(Vector2.Zero, looktarget) + MathHelper.ToRadians(drawangle));
+                        Vector2 laserdir = AngleToVector(AngleTo(Vector2.Zero, looktarget) + MathHelper.ToRadians(drawangle));
                         if (Enemy.Randomized && spintime <= 140 && spintime % 28 == 0)
                         {
-                            PandemoniumShot(0, version / 2f, position + d, AngleTo(Vector2.Zero, d), true);
+                            PandemoniumShot(0, version / 2f, position + laserdir, AngleTo(Vector2.Zero, laserdir), true);
                         }
                         Color color;
                         if (Enemy.Randomized == true)
@@ -407,17 +407,17 @@ namespace kitty
                         }
                         if (dengrahx != null)
                         {
-                            new KonthetLaser(position + d * 15 * Distance(Vector2.Zero, looktarget), d * 8, new Color(0, (float)rand.NextDouble(), 1), (int)(spintime / 4f), 8, 95 - spintime, this, 1);
+                            new KonthetLaser(position + laserdir * 15 * Distance(Vector2.Zero, looktarget), laserdir * 8, new Color(0, (float)rand.NextDouble(), 1), (int)(spintime / 4f), 8, 95 - spintime, this, 1);
                         }
                         else
                         {
                             if (Enemy.Randomized == true)
                             {
-                                new KonthetLaser(position + d * 3 * Distance(Vector2.Zero, looktarget), d * 4, color, 180, 8, 0, this, 0);
+                                new KonthetLaser(position + laserdir * 3 * Distance(Vector2.Zero, looktarget), laserdir * 4, color, 180, 8, 0, this, 0);
                             }
                             else
                             {
-                                new KonthetLaser(position + d * 3 * Distance(Vector2.Zero, looktarget), d * 4, color, (int)(spintime / 4f), 8, 95 - spintime, this, 0);
+                                new KonthetLaser(position + laserdir * 3 * Distance(Vector2.Zero, looktarget), laserdir * 4, color, (int)(spintime / 4f), 8, 95 - spintime, this, 0);
                             }
                         }
                         if (version < 2)
@@ -436,17 +436,17 @@ namespace kitty
                     {
                         // While spinning, the aim closes 1/100 of its angular gap to the target
                         // each frame, or 1/50 when tied to dengrahx.
-                        float f = AngleTo(position, target);
-                        float c = AngleTo(Vector2.Zero, looktarget) + MathHelper.ToRadians(drawangle);
+                        float targetangle = AngleTo(position, target);
+                        float aimangle = AngleTo(Vector2.Zero, looktarget) + MathHelper.ToRadians(drawangle);
                         if (dengrahx != null)
                         {
-                            c += MathHelper.WrapAngle(f - c) / 50;
+                            aimangle += MathHelper.WrapAngle(targetangle - aimangle) / 50;
                         }
                         else
                         {
-                            c += MathHelper.WrapAngle(f - c) / 100;
+                            aimangle += MathHelper.WrapAngle(targetangle - aimangle) / 100;
                         }
-                        looktarget = CircleToSquare(AngleToVector(c - MathHelper.ToRadians(drawangle))) * 5;
+                        looktarget = CircleToSquare(AngleToVector(aimangle - MathHelper.ToRadians(drawangle))) * 5;
                     }
                 }
                 else
@@ -591,19 +591,19 @@ namespace kitty
             }
             public void DrawRadioThing(SpriteBatch spriteBatch, Vector2 position, Vector2 pos2, float radioanimation, int spacing, int mindistance, int frame)
             {
-                float d = Distance(Vector2.Zero, pos2);
+                float linklength = Distance(Vector2.Zero, pos2);
                 float angle = AngleTo(pos2, Vector2.Zero);
                 {
                     // Link dots sit 48 units apart and scroll 2 units per frame. They shrink to
                     // nothing within 90 units of either end.
-                    int f = frame * 2 % spacing;
-                    while (f < d)
+                    int dotdist = frame * 2 % spacing;
+                    while (dotdist < linklength)
                     {
-                        float p = (float)f / d;
-                        float rad = Math.Min((float)f / mindistance, 1);
-                        rad *= Math.Min((d - f) / mindistance, 1);
-                        DrawBasic(spriteBatch, particlegraphics, position + pos2 * (1 - p), new Rectangle(145, 262, 53, 53), angle, new Vector2(0.5f * rad, 0.5f * Math.Min(radioanimation, 1)) * (TriangleWaveSin(f / 10f) * 0.3f + 0.7f), new Color(0, 1, 0, 0.5f * Math.Min(1 - hixantpercent, 1)));
-                        f += spacing;
+                        float dotpercent = (float)dotdist / linklength;
+                        float rad = Math.Min((float)dotdist / mindistance, 1);
+                        rad *= Math.Min((linklength - dotdist) / mindistance, 1);
+                        DrawBasic(spriteBatch, particlegraphics, position + pos2 * (1 - dotpercent), new Rectangle(145, 262, 53, 53), angle, new Vector2(0.5f * rad, 0.5f * Math.Min(radioanimation, 1)) * (TriangleWaveSin(dotdist / 10f) * 0.3f + 0.7f), new Color(0, 1, 0, 0.5f * Math.Min(1 - hixantpercent, 1)));
+                        dotdist += spacing;
                     }
                 }
             }
@@ -616,20 +616,20 @@ namespace kitty
                 // Each component of look is rounded onto a 0–10 grid, which gives 121 eye frames
                 // indexed by y + x*11 and laid out 16 per row. For example, look (0,0) gives 60,
                 // which is column 12, row 3.
-                int f = (int)MathHelper.Clamp((float)Math.Round(look.Y + 5), 0, 10) + (int)MathHelper.Clamp((float)Math.Round(look.X + 5), 0, 10) * 11;
-                int g = f % 16;
-                int h = (int)f / 16;
+                int eyeframe = (int)MathHelper.Clamp((float)Math.Round(look.Y + 5), 0, 10) + (int)MathHelper.Clamp((float)Math.Round(look.X + 5), 0, 10) * 11;
+                int eyecolumn = eyeframe % 16;
+                int eyerow = (int)eyeframe / 16;
                 if (spawning == true && dead == false && enemytype == 0)
                 {
                     // During spawning, the outer ring is revealed over the first half of
                     // spawnpercent, and the core and eye over the second half.
-                    int t = (int)(spawnpercent * 128);
-                    int t2 = (int)(spawnpercent * 128) - 64;
-                    t = (int)MathHelper.Clamp(t, 0, 64);
-                    t2 = (int)MathHelper.Clamp(t2, 0, 64);
-                    DrawSection(spriteBatch, texture, position, 9, 7, t2, t, MathHelper.ToRadians(drawangle), Vector2.One);
-                    DrawSection(spriteBatch, texture, position, 10 + coreoffset, 7, 0, t2, 0, Vector2.One);
-                    DrawSection(spriteBatch, texture, position, g, h, 0, t2, MathHelper.ToRadians(drawangle), Vector2.One);
+                    int ringreveal = (int)(spawnpercent * 128);
+                    int corereveal = (int)(spawnpercent * 128) - 64;
+                    ringreveal = (int)MathHelper.Clamp(ringreveal, 0, 64);
+                    corereveal = (int)MathHelper.Clamp(corereveal, 0, 64);
+                    DrawSection(spriteBatch, texture, position, 9, 7, corereveal, ringreveal, MathHelper.ToRadians(drawangle), Vector2.One);
+                    DrawSection(spriteBatch, texture, position, 10 + coreoffset, 7, 0, corereveal, 0, Vector2.One);
+                    DrawSection(spriteBatch, texture, position, eyecolumn, eyerow, 0, corereveal, MathHelper.ToRadians(drawangle), Vector2.One);
                     return;
                 }
                 if (enemytype == 1)
@@ -652,22 +652,22 @@ namespace kitty
 
                 }
                 DrawSection(spriteBatch, texture, position, 10 + coreoffset, 7, 0, (int)(64 - despawnanim * 64), coreangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7));
-                DrawSection(spriteBatch, texture, position, g, h, 0, 64, MathHelper.ToRadians(drawangle), new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7));
+                DrawSection(spriteBatch, texture, position, eyecolumn, eyerow, 0, 64, MathHelper.ToRadians(drawangle), new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7));
                 if (exclamationpercent > 0 && dead == false)
                 {
                     // The warning mark pops in: its width reaches full almost at once, and its
-                    // scale shrinks from 3 to 1 over the first 10 units of z.
-                    float z = (1 - exclamationpercent) * 90;
-                    float y = (float)Math.Sin(z / 90 * 3.1415926536f) * 4;
-                    y = Math.Min(y * 3, 1);
-                    float r = 3 - z / 5;
-                    if (r < 1)
+                    // scale shrinks from 3 to 1 over the first 10 units of poptime.
+                    float poptime = (1 - exclamationpercent) * 90;
+                    float markwidth = (float)Math.Sin(poptime / 90 * 3.1415926536f) * 4;
+                    markwidth = Math.Min(markwidth * 3, 1);
+                    float markscale = 3 - poptime / 5;
+                    if (markscale < 1)
                     {
-                        r = 1;
+                        markscale = 1;
                     }
                     if (enemytype == 0)
                     {
-                        r *= 0.8f;
+                        markscale *= 0.8f;
                     }
                     if (exclamationpercent > 0)
                     {
@@ -680,7 +680,7 @@ namespace kitty
                         {
                             side = exclamationside;
                         }
-                        DrawBasic(spriteBatch, texture[32], RoundVector(position + new Vector2(side * 20, -20)), new Rectangle(960, 448, 64, 64), 0, new Vector2(y, 1) * r, Color.White);
+                        DrawBasic(spriteBatch, texture[32], RoundVector(position + new Vector2(side * 20, -20)), new Rectangle(960, 448, 64, 64), 0, new Vector2(markwidth, 1) * markscale, Color.White);
                     }
                 }
             }
@@ -712,12 +712,12 @@ namespace kitty
                 {
                     return;
                 }
-                int j = 26;
+                int sheetindex = 26;
                 if (enemytype == 1)
                 {
-                    j = 32;
+                    sheetindex = 32;
                 }
-                DrawBasic(spriteBatch, texture[j], position, new Rectangle(x * 64 + leftborder, y * 64, rightborder - leftborder, 64), angle, scale, color, SpriteEffects.None, new Vector2(32 - leftborder, 32));
+                DrawBasic(spriteBatch, texture[sheetindex], position, new Rectangle(x * 64 + leftborder, y * 64, rightborder - leftborder, 64), angle, scale, color, SpriteEffects.None, new Vector2(32 - leftborder, 32));
             }
             public override string GetName()
             {
@@ -731,11 +731,11 @@ namespace kitty
             {
                 // This is a two-row component table that uses the same type in both rows, with the
                 // second row flagged 1.
-                int[,] a = new int[2, 2];
-                a[0, 0] = type;
-                a[1, 0] = type;
-                a[1, 1] = 1;
-                return a;
+                int[,] componenttypes = new int[2, 2];
+                componenttypes[0, 0] = type;
+                componenttypes[1, 0] = type;
+                componenttypes[1, 1] = 1;
+                return componenttypes;
             }
             public override string[] GetAttackNames()
             {
