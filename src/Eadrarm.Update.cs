@@ -38,14 +38,14 @@ namespace kitty
 
                     // Body length grows with enemytype, for example 7 segments at type 0 and 13 at
                     // type 2.
-                    int num = 7 + enemytype * 3;
+                    int segmentcount = 7 + enemytype * 3;
                     segments = new List<Eadrarm>();
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < segmentcount; i++)
                     {
                         Eadrarm segment = new Eadrarm(this);
                         // Integer division drops the remainder, so the segments' combined HP can
                         // be a little below the head's starting hitpoints.
-                        segment.hitpoints = hitpoints / num;
+                        segment.hitpoints = hitpoints / segmentcount;
                         segment.position = position;
                         segment.angle = angle;
                         segment.bosscombothreshold = 0;
@@ -62,9 +62,9 @@ namespace kitty
                         // behind the head.
                         segment.actions.Add(new Action(0, 0, (i + 1) * 180));
                         // Each segment starts its offset behind the head (angle plus pi), tilted
-                        // by a sine over the body length, and scaled by i/num, so segment 0 has no
+                        // by a sine over the body length, and scaled by i/segmentcount, so segment 0 has no
                         // offset and the last one has almost a full unit.
-                        segment.startingmoveoffset = AngleToVector(angle + 3.1415926535f + (float)Math.Sin(i * 3.1415926535f * 2 / num) / 4) * ((float)i / num);
+                        segment.startingmoveoffset = AngleToVector(angle + 3.1415926535f + (float)Math.Sin(i * 3.1415926535f * 2 / segmentcount) / 4) * ((float)i / segmentcount);
                         segment.startingmovetime = 0;
                         // Later segments take longer to settle; brickheight is used only as a
                         // per-index step here.
@@ -162,9 +162,9 @@ namespace kitty
                         if (exploding)
                         {
                             steps = 40;
-                            float anglee = AngleTo(position, GetNearestPlayer(position));
+                            float playerangle = AngleTo(position, GetNearestPlayer(position));
 
-                            Action action = new Action(Microsoft.Xna.Framework.MathHelper.WrapAngle(anglee - angle) / 2 / steps, randspeed, steps);
+                            Action action = new Action(Microsoft.Xna.Framework.MathHelper.WrapAngle(playerangle - angle) / 2 / steps, randspeed, steps);
 
                             actions.Add(action);
                             foreach(Eadrarm seg in segments)
@@ -297,35 +297,35 @@ namespace kitty
                     // maxsegment+1 is a closing arc past the last live segment.
                     for (int i = frame % 5; i <= maxsegment + 1; i += 5)
                     {
-                        Eadrarm s;
+                        Eadrarm thisseg;
                         if (i == 0)
                         {
-                            s = this;
+                            thisseg = this;
                         }
                         else
                         {
-                            s = segments[i - 1];
+                            thisseg = segments[i - 1];
                         }
-                        Eadrarm s2;
+                        Eadrarm nextseg;
                         if (i <= maxsegment)
                         {
-                            s2 = segments[i];
+                            nextseg = segments[i];
                         }
                         else
                         {
-                            s2 = segments[i - 1];
+                            nextseg = segments[i - 1];
                         }
-                        Vector2 thisspeed = AngleToVector(AngleTo(Vector2.Zero, s.speed));
-                        Vector2 s2speed = AngleToVector(AngleTo(Vector2.Zero, s2.speed));
-                        Vector2 thispos = s.position - thisspeed * 16;
-                        Vector2 s2pos = s2.position + s2speed * 64;
-                        // On the closing arc s2 equals s, so the end point is pulled back behind
+                        Vector2 thisspeed = AngleToVector(AngleTo(Vector2.Zero, thisseg.speed));
+                        Vector2 nextspeed = AngleToVector(AngleTo(Vector2.Zero, nextseg.speed));
+                        Vector2 thispos = thisseg.position - thisspeed * 16;
+                        Vector2 nextpos = nextseg.position + nextspeed * 64;
+                        // On the closing arc nextseg equals thisseg, so the end point is pulled back behind
                         // the last segment instead of ahead of it.
                         if(i > maxsegment)
                         {
-                            s2pos = s2.position - s2speed * 64;
+                            nextpos = nextseg.position - nextspeed * 64;
                         }
-                        Vector2 midpos = (s.position - thisspeed * 100 + (s2.position + s2speed * 100)) / 2;
+                        Vector2 midpos = (thisseg.position - thisspeed * 100 + (nextseg.position + nextspeed * 100)) / 2;
                         midpos = Vector2.Lerp(midpos, thispos, 0.2f);
                         // Only j == 0 ever runs, so the start point is always thispos.
                         for (int j = 0; j < 1; j++)
@@ -337,9 +337,9 @@ namespace kitty
                             }
                             else
                             {
-                                electric.position = s2pos;
+                                electric.position = nextpos;
                             }
-                            electric.position2 = s2pos;
+                            electric.position2 = nextpos;
                             Vector2 closest = electric.position2;
                             // Of the nine wrapped copies of the end point, keeps the nearest one
                             // so arcs cross the wrapping arena edge rather than spanning the whole
@@ -398,7 +398,7 @@ namespace kitty
                     // previous body part.
                     for (int i = 0; i <= maxsegment; i++)
                     {
-                        Vector2 pos2 = segments[i].position;
+                        Vector2 segpos = segments[i].position;
                         Vector2 closesttarget;
                         if (i == 0)
                         {
@@ -414,7 +414,7 @@ namespace kitty
                             for (int k = -1; k <= 1; k++)
                             {
                                 Vector2 pos = closesttarget + new Vector2(playwidth * t, playheight * k);
-                                if (DistanceSq(pos2, closestwarped) > DistanceSq(pos2, pos))
+                                if (DistanceSq(segpos, closestwarped) > DistanceSq(segpos, pos))
                                 {
                                     closestwarped = pos;
                                 }
@@ -423,7 +423,7 @@ namespace kitty
                         for(float ti = 0; ti <= 1; ti += 0.2f)
                         {
                             collisioninfo.Add("electric:1");
-                            CollisionRadiusPlayer(pos2 + (closestwarped - pos2) * ti, 15, 10, this);
+                            CollisionRadiusPlayer(segpos + (closestwarped - segpos) * ti, 15, 10, this);
                         }
                     }
                 }
@@ -585,8 +585,8 @@ namespace kitty
                             // Two stage bolts aimed halfway between facing and the nearest player;
                             // the bool argument is the only difference between them. Their
                             // strength and length grow with enemytype.
-                            StageLightning shocky1 = new StageLightning(position, angle + MathHelper.WrapAngle(randomangle - angle) * pcnt, 1.5f, 8 + enemytype * 6, 800 + enemytype * 800, 45, true, this);
-                            StageLightning shocky2 = new StageLightning(position, angle + MathHelper.WrapAngle(randomangle - angle) * pcnt, 1.5f, 8 + enemytype * 6, 800 + enemytype * 800, 45, false, this);
+                            StageLightning rootbolt = new StageLightning(position, angle + MathHelper.WrapAngle(randomangle - angle) * pcnt, 1.5f, 8 + enemytype * 6, 800 + enemytype * 800, 45, true, this);
+                            StageLightning nonrootbolt = new StageLightning(position, angle + MathHelper.WrapAngle(randomangle - angle) * pcnt, 1.5f, 8 + enemytype * 6, 800 + enemytype * 800, 45, false, this);
                         }
                     }
                     else
@@ -629,20 +629,20 @@ namespace kitty
 
                     if (!exploding)
                     {
-                        int count = 0;
+                        int destroyedcount = 0;
                         for(int i = 0; i < segments.Count(); i++)
                         {
                             if (segments[i].destroyed)
                             {
-                                count++;
+                                destroyedcount++;
                             }
                         }
                         // Each destroyed segment moves the palette on by one color, wrapping
                         // around; the color stays fixed in the final phase.
-                        count %= colors.Count();
-                        if (count != currentcolor)
+                        destroyedcount %= colors.Count();
+                        if (destroyedcount != currentcolor)
                         {
-                            currentcolor = count;
+                            currentcolor = destroyedcount;
                             foreach (Eadrarm e in segments)
                             {
                                 e.currentcolor = currentcolor;
