@@ -55,20 +55,20 @@ namespace kitty
 								int count = ownedbyenemy == false ? 20 : 11;
 								for (int j = 0; j < count; j++)
 								{
-									ExchikkeIcicle c;
-									c = new ExchikkeIcicle(position, AngleToVector(shootangle + j * MathHelper.ToRadians(360f / count)), 1f, arikan);
-									c.shottypes = originalshottypes;
-									c.freezes = false;
+									ExchikkeIcicle icicle;
+									icicle = new ExchikkeIcicle(position, AngleToVector(shootangle + j * MathHelper.ToRadians(360f / count)), 1f, arikan);
+									icicle.shottypes = originalshottypes;
+									icicle.freezes = false;
 									if (ownedbyenemy == false)
 									{
-										c.isPlayerControlled = true;
-										c.shotid = shootid;
-										c.reflectdamage = 25;
+										icicle.isPlayerControlled = true;
+										icicle.shotid = shootid;
+										icicle.reflectdamage = 25;
 									}
 									else
 									{
-										c.graphicoffset = 10 * -16;
-										c.color = Color.Orange;
+										icicle.graphicoffset = 10 * -16;
+										icicle.color = Color.Orange;
 									}
 								}
 							}
@@ -109,14 +109,14 @@ namespace kitty
 							opacity = (float)Math.Sin(p / 30 - time * 50);
 							for (int j = -1; j <= 1; j+=2) // outside lines
 							{
-								Color c;
+								Color linecolor;
 								if (!ownedbyenemy)
 								{
-									c = new Color(0, 0.5f + j * 0.5f, 1f, percentage);
+									linecolor = new Color(0, 0.5f + j * 0.5f, 1f, percentage);
 								}else{
-									c = new Color(1, 0.5f + j * 0.5f, 0, percentage);
+									linecolor = new Color(1, 0.5f + j * 0.5f, 0, percentage);
 								}
-								new Particle(position + offset * j + new Vector2(opacity * 25 * j, -p * i), new Vector2(0, (float)rand.NextDouble() * -5 * i), 5, 0.8f, 0.8f, new Color(1f, 1f, 1f, percentage * 0.6f), c, 0, 25, new Vector2(0.3f, 1), new Vector2(0, 0.5f));
+								new Particle(position + offset * j + new Vector2(opacity * 25 * j, -p * i), new Vector2(0, (float)rand.NextDouble() * -5 * i), 5, 0.8f, 0.8f, new Color(1f, 1f, 1f, percentage * 0.6f), linecolor, 0, 25, new Vector2(0.3f, 1), new Vector2(0, 0.5f));
 							}
 						}
 					}
