@@ -761,23 +761,23 @@ namespace kitty {
 			if (picnum >= info.Length) return "";
 			// A trailing '|' is added so that the last field is also ended by a separator and the
 			// scan cannot run off the end.
-			string thing = info[picnum] + "|";
-			int a = -1;
-			// a ends on the '|' just before the wanted field. It starts at -1, so field 0 begins
+			string infoline = info[picnum] + "|";
+			int sepbefore = -1;
+			// sepbefore ends on the '|' just before the wanted field. It starts at -1, so field 0 begins
 			// at index 0.
 			for (int i = 0; i < typeint; i++) {
-				a++;
-				while (thing[a] != '|') {
-					a++;
+				sepbefore++;
+				while (infoline[sepbefore] != '|') {
+					sepbefore++;
 				}
 			}
-			int b = a + 1;
-			while (thing[b] != '|') {
-				b++;
+			int sepafter = sepbefore + 1;
+			while (infoline[sepafter] != '|') {
+				sepafter++;
 			}
-			// This strips everything up to and including a, then keeps the b - a - 1 characters of
+			// This strips everything up to and including sepbefore, then keeps the sepafter - sepbefore - 1 characters of
 			// the field.
-			return thing.Remove(0, a + 1).Remove(b - a - 1);
+			return infoline.Remove(0, sepbefore + 1).Remove(sepafter - sepbefore - 1);
 		}
 		/// <summary>
 		/// Each entry is filename|name|description|artist|unlock. An empty unlock field means the
