@@ -109,9 +109,9 @@ namespace kitty
                                         // thrown.
                                         for (int i = enemytype; i > 0; i --)
                                         {
-                                            ExchikkeBoulder b = new ExchikkeBoulder(bullspawnpos, AngleToVector(shootangle)*3+AngleToVector(tempang)*1.5f + new Vector2(0, -3), this);
+                                            ExchikkeBoulder boulder = new ExchikkeBoulder(bullspawnpos, AngleToVector(shootangle)*3+AngleToVector(tempang)*1.5f + new Vector2(0, -3), this);
 
-                                            b.acceleration = new Vector2(0, 0.05f);
+                                            boulder.acceleration = new Vector2(0, 0.05f);
 
                                             tempang += MathHelper.TwoPi/enemytype;
                                         }
@@ -145,13 +145,13 @@ namespace kitty
 
                                     if (shottimer == 0)
                                     {
-                                        ExchikkeTornado t = new ExchikkeTornado(1, bullspawnpos, AngleToVector(AngleTo(bullspawnpos, GetNearestPlayer(position)))*7, this, false);
-                                        t.super = true;
+                                        ExchikkeTornado tornado = new ExchikkeTornado(1, bullspawnpos, AngleToVector(AngleTo(bullspawnpos, GetNearestPlayer(position)))*7, this, false);
+                                        tornado.super = true;
 
                                         // Explode time is the distance to the player over the
                                         // tornado speed, so it bursts near where the player stood,
                                         // e.g. 700 units at speed 7 gives 100 frames.
-                                        t.explodeframes = (int)(Distance(bullspawnpos, GetNearestPlayer(position))/Distance(Vector2.Zero, t.speed));
+                                        tornado.explodeframes = (int)(Distance(bullspawnpos, GetNearestPlayer(position))/Distance(Vector2.Zero, tornado.speed));
 
                                         InvertExplosion(0.4f, 20);
 
