@@ -191,16 +191,16 @@ namespace kitty
                 {
                     if (hascollision == true)
                     {
-                        ParticleSp pp = new ParticleSp(ParticleSpType.Fire);
-                        pp.position = position;
-                        pp.angle = AngleTo(Vector2.Zero, speed);
-                        pp.speed = size * speed * -1 + AngleToVector(RandAngle()) / 4;
-                        pp.scale = new Vector2(5, 5) * size;
-                        pp.deletetime = rand.Next(10, 20);
-                        pp.angle = AngleTo(Vector2.Zero, speed);
+                        ParticleSp trailfire = new ParticleSp(ParticleSpType.Fire);
+                        trailfire.position = position;
+                        trailfire.angle = AngleTo(Vector2.Zero, speed);
+                        trailfire.speed = size * speed * -1 + AngleToVector(RandAngle()) / 4;
+                        trailfire.scale = new Vector2(5, 5) * size;
+                        trailfire.deletetime = rand.Next(10, 20);
+                        trailfire.angle = AngleTo(Vector2.Zero, speed);
                         // Larger meteors make their trail puffs fade more slowly.
-                        pp.deletespeed /= size;
-                        pp.layer = 0;
+                        trailfire.deletespeed /= size;
+                        trailfire.layer = 0;
                         float dist = Distance(position, GetNearestPlayer(position));
                         // Volume is full within 200 units of the nearest player and falls to zero
                         // at 700. An extra half of (brickheight - frame) / 60 is added while frame
@@ -489,7 +489,7 @@ namespace kitty
                 // The spawn burst has two speed rings (i = 1, 2), 3 widths and 20 directions,
                 // which makes 120 particles. Base speeds per width are 10, 7.33 and 4.67, doubled
                 // on ring 2, which also lives half as long.
-                for (int l = 2, i = 1; i < l + 1; i++)
+                for (int ringcount = 2, i = 1; i < ringcount + 1; i++)
                 {
                     for (int j = 0; j < width; j++)
                     {
