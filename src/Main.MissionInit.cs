@@ -135,39 +135,39 @@ namespace kitty
         public static Vector2 GetPointWhereLineIntersectsRectangle(
             Rectangle r, Vector2 p, Vector2 t, float threshold)
         {
-            float a = AngleTo(p, t);
+            float rayangle = AngleTo(p, t);
             float posx = p.X, posy = p.Y;
             int l = r.Left, ri = r.Right, top = r.Top, bot = r.Bottom;
             // The top sector lies between the angles to the top-left and top-right corners. The X
-            // offset uses tan(a + 90°), which is -cot(a), so a ray pointing straight up (a = -90°)
+            // offset uses tan(rayangle + 90°), which is -cot(rayangle), so a ray pointing straight up (rayangle = -90°)
             // gives tan(0) = 0 and keeps X equal to posx.
-            if (a >= Math.Atan2(top - posy, l - posx) &&
-                a <= Math.Atan2(top - posy, ri - posx)) // top
+            if (rayangle >= Math.Atan2(top - posy, l - posx) &&
+                rayangle <= Math.Atan2(top - posy, ri - posx)) // top
             {
                 return new Vector2(posx - (top - posy) *
-                    (float)Math.Tan(a + MathHelper.ToRadians(90)), top);
+                    (float)Math.Tan(rayangle + MathHelper.ToRadians(90)), top);
             }
-            else if (a >= Math.Atan2(top - posy, ri - posx) &&
-                a <= Math.Atan2(bot - posy, ri - posx)) // right
+            else if (rayangle >= Math.Atan2(top - posy, ri - posx) &&
+                rayangle <= Math.Atan2(bot - posy, ri - posx)) // right
             {
                 // In the right sector the hit is on x = ri, and Y moves by the horizontal distance
-                // times the slope tan(a).
-                return new Vector2(ri, posy + (ri - posx) * (float)Math.Tan(a));
+                // times the slope tan(rayangle).
+                return new Vector2(ri, posy + (ri - posx) * (float)Math.Tan(rayangle));
             }
-            else if (a >= Math.Atan2(bot - posy, ri - posx) &&
-                a <= Math.Atan2(bot - posy, l - posx)) // bottom
+            else if (rayangle >= Math.Atan2(bot - posy, ri - posx) &&
+                rayangle <= Math.Atan2(bot - posy, l - posx)) // bottom
             {
                 // The bottom sector runs from the bottom-right corner angle to the bottom-left
                 // one, so it relies on the bottom-left angle being larger, which holds while p
                 // lies inside r.
                 return new Vector2(posx - (bot - posy) *
-                    (float)Math.Tan(a - MathHelper.ToRadians(90)), bot);
+                    (float)Math.Tan(rayangle - MathHelper.ToRadians(90)), bot);
             }
-            else if (a > Math.Atan2(bot - posy, l - posx) ||
-                a < Math.Atan2(top - posy, l - posx)) // left
+            else if (rayangle > Math.Atan2(bot - posy, l - posx) ||
+                rayangle < Math.Atan2(top - posy, l - posx)) // left
             {
                 return new Vector2(l, posy + (l - posx) *
-                    (float)Math.Tan(a + MathHelper.ToRadians(180)));
+                    (float)Math.Tan(rayangle + MathHelper.ToRadians(180)));
             }
             else
             {
