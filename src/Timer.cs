@@ -28,20 +28,20 @@ namespace kitty {
 		/// 2 minutes gives 60 + 7200 = 7260 frames.
 		/// </summary>
 		public Timer(int seconds, int minutes) {
-			int num = seconds * 60 + minutes * 60 * 60;
+			int remaining = seconds * 60 + minutes * 60 * 60;
 			int i = 0;
-			while (num > 0) {
-				time[i] = num % conversion[i];
-				num /= conversion[i];
+			while (remaining > 0) {
+				time[i] = remaining % conversion[i];
+				remaining /= conversion[i];
 				i++;
 			}
 		}
 		public Timer(int frames, int seconds, int minutes) {
-			int num = frames + seconds * 60 + minutes * 60 * 60;
+			int remaining = frames + seconds * 60 + minutes * 60 * 60;
 			int i = 0;
-			while (num > 0) {
-				time[i] = num % conversion[i];
-				num /= conversion[i];
+			while (remaining > 0) {
+				time[i] = remaining % conversion[i];
+				remaining /= conversion[i];
 				i++;
 			}
 		}
@@ -116,11 +116,11 @@ namespace kitty {
 					i++;
 				}
 			}
-			int nump = 0;
+			int commacount = 0;
 			for (int j = 0; j < str.Length; j++) {
 				if (str[j] == ',') {
-					nump++;
-					if (nump >= maxdepth) {
+					commacount++;
+					if (commacount >= maxdepth) {
 						return str.Substring(0, j);
 					}
 				}
@@ -130,24 +130,24 @@ namespace kitty {
 
 		public string NumericTime() {
 			// Frames are converted to hundredths: 30 frames gives 50.
-			int num = (int)(time[0] * 100f / 60f);
-			string numericstring = num.ToString();
-			if (num < 10)
+			int unitvalue = (int)(time[0] * 100f / 60f);
+			string numericstring = unitvalue.ToString();
+			if (unitvalue < 10)
 				numericstring = "0" + numericstring;
 			numericstring = '.' + numericstring;
 
-			num = time[1];
-			numericstring = num.ToString() + numericstring;
-			if (num < 10)
+			unitvalue = time[1];
+			numericstring = unitvalue.ToString() + numericstring;
+			if (unitvalue < 10)
 				numericstring = "0" + numericstring;
 			numericstring = ':' + numericstring;
 
-			num = time[2];
-			numericstring = num.ToString() + numericstring;
+			unitvalue = time[2];
+			numericstring = unitvalue.ToString() + numericstring;
 
 			long oversize = AllRemaining(3);
 			if (oversize > 0) {
-				if (num < 10)
+				if (unitvalue < 10)
 					numericstring = "0" + numericstring;
 				numericstring = ':' + numericstring;
 				numericstring = oversize.ToString() + numericstring;
