@@ -539,22 +539,22 @@ namespace kitty
                 font.UseAltFont(1);
                 // The banner is as wide as the name at size 32 plus 20 pixels of margin, and grows
                 // in height around y = screenheight - 32.
-                int x = Font.GetStringWidth(names[achievementgotten[0]], 32) + 20;
+                int bannerwidth = Font.GetStringWidth(names[achievementgotten[0]], 32) + 20;
                 int height = (int)(32 * achievementheightpercent);
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
                 // Hue follows the timer, so the banner colour shifts as it runs down; the gradient
                 // is offset 0.1 from the base.
-                spriteBatch.Draw(Main.whitepixel, new Rectangle(Main.screenwidth / 2 - (x / 2), Main.screenheight -
-                    32 - height / 2, x, height), Main.HSV(achievementwindowtimer * 2, 1, 0.3f, 1));
-                spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 - (x / 2), Main.screenheight -
-                    32 - height / 2, x, height), Main.HSV(achievementwindowtimer * 2 - 0.1f, 1, 0.3f, 1));
-                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (x / 2), Main.screenheight -
-                    32 - height / 2, x, 1), Color.White);
-                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (x / 2), Main.screenheight -
-                    32 + height / 2, x, 1), Color.White);
-                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (x / 2), Main.screenheight -
+                spriteBatch.Draw(Main.whitepixel, new Rectangle(Main.screenwidth / 2 - (bannerwidth / 2), Main.screenheight -
+                    32 - height / 2, bannerwidth, height), Main.HSV(achievementwindowtimer * 2, 1, 0.3f, 1));
+                spriteBatch.Draw(Main.gradienttrans, new Rectangle(Main.screenwidth / 2 - (bannerwidth / 2), Main.screenheight -
+                    32 - height / 2, bannerwidth, height), Main.HSV(achievementwindowtimer * 2 - 0.1f, 1, 0.3f, 1));
+                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (bannerwidth / 2), Main.screenheight -
+                    32 - height / 2, bannerwidth, 1), Color.White);
+                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (bannerwidth / 2), Main.screenheight -
+                    32 + height / 2, bannerwidth, 1), Color.White);
+                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 - (bannerwidth / 2), Main.screenheight -
                     32 - height / 2, 1, height), Color.White);
-                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 + (x / 2), Main.screenheight -
+                spriteBatch.Draw(whitepixel, new Rectangle(Main.screenwidth / 2 + (bannerwidth / 2), Main.screenheight -
                     32 - height / 2, 1, height), Color.White);
 
                 font.DrawStringCenterOneFrameShadow("Challenge completed!", new Vector2(Main.screenwidth / 2,
