@@ -53,11 +53,11 @@ namespace kitty
                 // The probe half-width grows with speed, so a fast penguin looks far enough to
                 // catch what it is about to pass through. At speed 6 it is ceil(3 + 2) = 5, an
                 // 11x11 grid.
-                int n = (int)Math.Ceiling(speedmagnitude / 2 + 2);
+                int probehalfwidth = (int)Math.Ceiling(speedmagnitude / 2 + 2);
                 int total = 0;
-                for (int i = -n; i < n + 1; i++)
+                for (int i = -probehalfwidth; i < probehalfwidth + 1; i++)
                 {
-                    for (int j = -n; j < n + 1; j++)
+                    for (int j = -probehalfwidth; j < probehalfwidth + 1; j++)
                     {
                         if (TerrainCheckCamera(position + offset + new Vector2(i, j)))
                         {
@@ -152,13 +152,13 @@ namespace kitty
                             {
                                 // In the laser level, each threshold crossed clears the
                                 // metal-target flag on enemies locked to type-0 tiles.
-                                foreach (SpecialTile o in specialobjects)
+                                foreach (SpecialTile tile in specialobjects)
                                 {
-                                    if (o.type == 0)
+                                    if (tile.type == 0)
                                     {
-                                        if (o.lockenemy != null)
+                                        if (tile.lockenemy != null)
                                         {
-                                            o.lockenemy.isMetalTarget = false;
+                                            tile.lockenemy.isMetalTarget = false;
                                         }
                                     }
                                 }
@@ -206,11 +206,11 @@ namespace kitty
                         Random weakpointrand = new Random(0);
                         for (int i = 0; i < 4; i++)
                         {
-                            float ix = (float)Math.Sin(((base.frame * weakpointrand.Next(5, 10))) / 30) * 0.03f + 1;
-                            float iy = (float)Math.Sin(((base.frame * weakpointrand.Next(5, 10))) / 120) * 0.2f;
-                            ix -= (float)i / 20;
+                            float bubblescale = (float)Math.Sin(((base.frame * weakpointrand.Next(5, 10))) / 30) * 0.03f + 1;
+                            float bubbleangle = (float)Math.Sin(((base.frame * weakpointrand.Next(5, 10))) / 120) * 0.2f;
+                            bubblescale -= (float)i / 20;
                             Vector2 bubblepos = AngleToVector((i * MathHelper.Pi * 2 / 4) + (base.frame / 4)) * 4;
-                            DrawBasic(spriteBatch, texture[13], position + weakpointpos + bubblepos, new Rectangle(0, 660, 340, 370), iy, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * 1.6f * ix, new Color(1f, (((float)i) / 3), 0, 0), ((i + base.frame / 2) % 2 == 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None, new Vector2(170, 210));
+                            DrawBasic(spriteBatch, texture[13], position + weakpointpos + bubblepos, new Rectangle(0, 660, 340, 370), bubbleangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * 1.6f * bubblescale, new Color(1f, (((float)i) / 3), 0, 0), ((i + base.frame / 2) % 2 == 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None, new Vector2(170, 210));
                         }
                     }
                     for (int i = 0; i < 3; i++)
@@ -229,16 +229,16 @@ namespace kitty
 
                             // Sheet column 1 is the normal big penguin and column 2 the laser
                             // form.
-                            int op = 1;
+                            int sheetcolumn = 1;
                             if (laserpenguin)
                             {
-                                op = 2;
+                                sheetcolumn = 2;
                             }
 
-                            DrawBasic(spriteBatch, texture[13], position + weakpointpos, new Rectangle(340 * op, 320, 340, 340), drawangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (1.1f - i * 0.05f), drawcolor, spriteeffect);
+                            DrawBasic(spriteBatch, texture[13], position + weakpointpos, new Rectangle(340 * sheetcolumn, 320, 340, 340), drawangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (1.1f - i * 0.05f), drawcolor, spriteeffect);
                             if (laserpenguin && i == 2 && lasertimer >= 0)
                             {
-                                DrawBasic(spriteBatch, texture[13], position + weakpointpos, new Rectangle(340 * op, 660, 340, 160), drawangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (1.1f - i * 0.05f), drawcolor, spriteeffect, new Vector2(170, 170));
+                                DrawBasic(spriteBatch, texture[13], position + weakpointpos, new Rectangle(340 * sheetcolumn, 660, 340, 160), drawangle, new Vector2(spawnframe / 20f, 8 - spawnframe / 20f * 7) * (1.1f - i * 0.05f), drawcolor, spriteeffect, new Vector2(170, 170));
                             }
                         }
                     }
@@ -264,15 +264,15 @@ namespace kitty
                 else
                 {
                     DrawBasic(spriteBatch, texture[13], position, new Rectangle(0, 320, 340, 340), 0, Vector2.One * editsize, GetDefaultColor(), SpriteEffects.None);
-                    int op = 1;
+                    int sheetcolumn = 1;
                     if (laserpenguin)
                     {
-                        op = 2;
+                        sheetcolumn = 2;
                     }
-                    DrawBasic(spriteBatch, texture[13], position, new Rectangle(340 * op, 320, 340, 340), 0, Vector2.One * editsize, GetDefaultColor(), spriteeffect);
+                    DrawBasic(spriteBatch, texture[13], position, new Rectangle(340 * sheetcolumn, 320, 340, 340), 0, Vector2.One * editsize, GetDefaultColor(), spriteeffect);
                     if (laserpenguin)
                     {
-                        DrawBasic(spriteBatch, texture[13], position, new Rectangle(340 * op, 660, 340, 160), 0, Vector2.One * editsize, GetDefaultColor(), spriteeffect, new Vector2(170, 170));
+                        DrawBasic(spriteBatch, texture[13], position, new Rectangle(340 * sheetcolumn, 660, 340, 160), 0, Vector2.One * editsize, GetDefaultColor(), spriteeffect, new Vector2(170, 170));
                     }
                 }
             }
@@ -365,9 +365,9 @@ namespace kitty
 
             public override List<EnemyProperty> GetPropertyList()
             {
-                List<EnemyProperty> list = base.GetPropertyList();
-                list.Add(new EnemyProperty("Is a penguin", true));
-                return list;
+                List<EnemyProperty> propertylist = base.GetPropertyList();
+                propertylist.Add(new EnemyProperty("Is a penguin", true));
+                return propertylist;
             }
 
             public override string[] GetUpgradeStrings()
