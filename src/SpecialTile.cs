@@ -315,8 +315,8 @@ namespace kitty
 							jerkmove = (float)System.Math.Sin((x + Main.totalframes * 2) / 30) * 10 * flexmove;
 							if (vineburntime < 0)
 							{
-								var sillyness = MathHelper.Clamp(vineburntime / -60f, 0f, 1f);
-								jerkmove *= sillyness * sillyness * sillyness * 2 + 1;
+								var burnboost = MathHelper.Clamp(vineburntime / -60f, 0f, 1f);
+								jerkmove *= burnboost * burnboost * burnboost * 2 + 1;
 							}
 						}
 						return YOnLineFromX(p1, p2, x, p1.Y) + MathHelper.Lerp(flexmove, 1f, movemod) * flexheight + jerkmove;
@@ -352,21 +352,21 @@ namespace kitty
 				{
 					if(System.Math.Abs(conveyordirection) > 5)
 					{
-						var conveyormod = System.Math.Abs(conveyordirection * conveyorspeed);
-						var conveyor = Vector2.Zero;
+						var conveyormagnitude = System.Math.Abs(conveyordirection * conveyorspeed);
+						var conveyorshake = Vector2.Zero;
 						// Fast conveyors shake the girder in a circle; speeds of 4 or less do not.
-						if(conveyormod > 4)
-							conveyor = AngleToVector(conveyoranim) * (conveyormod - 4) / 4;
-						drawpos += RoundVector(conveyor);
+						if(conveyormagnitude > 4)
+							conveyorshake = AngleToVector(conveyoranim) * (conveyormagnitude - 4) / 4;
+						drawpos += RoundVector(conveyorshake);
 					}
 				}
 
 				byte greenness = 200;
-				byte greenness2 = brickheight;
+				byte mingreenness = brickheight;
 				if (platformtype == 0 || platformtype == 2)
 				{
 					greenness = 140;
-					greenness2 = 30;
+					mingreenness = 30;
 				}
 				while (maxlength > 0)
 				{
@@ -396,8 +396,8 @@ namespace kitty
 					}
 					// Each lower slice darkens by 20 down to the floor shade.
 					greenness -= 20;
-					if (greenness < greenness2)
-						greenness = greenness2;
+					if (greenness < mingreenness)
+						greenness = mingreenness;
 					maxlength -= 32;
 				}
 			}
