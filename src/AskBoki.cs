@@ -84,7 +84,7 @@ namespace kitty
 
             public int GetNumPages()
             {
-                int a = 0;
+                int pagecount = 0;
 
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -93,11 +93,11 @@ namespace kitty
                     // Every data line must be non-empty, or the [0] index throws.
                     if (data[i][0] == '\\')
                     {
-                        a++;
+                        pagecount++;
                     }
                 }
 
-                return a;
+                return pagecount;
             }
 
             /// <summary>
@@ -133,32 +133,32 @@ namespace kitty
 
             public void Update(bool selected, bool active, Input input, ContentManager content, Font font)
             {
-                bool s = false;
+                bool rebuilddialog = false;
                 bool end = false;
                 bool mousewheelhapappenen = false;
 
                 this.selected = selected;
 
-                float goal1 = selected ? 1 : 0;
-                float goal2 = active ? 1 : 0;
+                float selectedgoal = selected ? 1 : 0;
+                float activegoal = active ? 1 : 0;
 
-                float p1 = 1f / 9f;
-                float p2 = 1f / 15f;
+                float selectstep = 1f / 9f;
+                float activestep = 1f / 15f;
 
                 // Moves linearly toward the target and snaps once it is within one step. Selecting
                 // takes 9 frames and opening takes 15.
-                if (Math.Abs(goal1 - selectedpercent) < p1)
+                if (Math.Abs(selectedgoal - selectedpercent) < selectstep)
                 {
-                    selectedpercent = goal1;
+                    selectedpercent = selectedgoal;
                 }
                 else
                 {
-                    selectedpercent += Math.Sign(goal1 - selectedpercent) * p1;
+                    selectedpercent += Math.Sign(selectedgoal - selectedpercent) * selectstep;
                 }
 
-                if (Math.Abs(goal2 - activepercent) < p2)
+                if (Math.Abs(activegoal - activepercent) < activestep)
                 {
-                    activepercent = goal2;
+                    activepercent = activegoal;
                 }
                 else
                 {
@@ -170,7 +170,7 @@ namespace kitty
                         pagefloat = 0;
                     }
 
-                    activepercent += Math.Sign(goal2 - activepercent) * p2;
+                    activepercent += Math.Sign(activegoal - activepercent) * activestep;
                 }
 
                 if (activepercent > 0.01f)
@@ -217,7 +217,7 @@ namespace kitty
                             page++;
                             Sound.Play("menumove");
 
-                            s = true;
+                            rebuilddialog = true;
                         }
                     }
 
@@ -226,7 +226,7 @@ namespace kitty
                         page++;
                         Sound.Play("menumove");
 
-                        s = true;
+                        rebuilddialog = true;
                     }
 
                     if (input.Left() == input.push && page > 0 && !mousewheelhapappenen)
@@ -234,7 +234,7 @@ namespace kitty
                         page--;
                         Sound.Play("menumove");
 
-                        s = true;
+                        rebuilddialog = true;
                     }
                 }
 
@@ -242,10 +242,10 @@ namespace kitty
                 // builds the current page's captions.
                 if (active && dialog.Count == 0)
                 {
-                    s = true;
+                    rebuilddialog = true;
                 }
 
-                if (s)
+                if (rebuilddialog)
                 {
                     if (selected && !end)
                     {
@@ -296,7 +296,7 @@ namespace kitty
                                 }
                             }
 
-                            DialogueBox d = new DialogueBox(
+                            DialogueBox box = new DialogueBox(
                                 datasplit[3],
                                 font,
                                 new Vector2(int.Parse(datasplit[0]), int.Parse(datasplit[1])),
@@ -309,16 +309,16 @@ namespace kitty
                             // Within one page, only the first box for each speaker shows its name.
                             if (dialognames.Contains(name))
                             {
-                                d.showname = false;
+                                box.showname = false;
                             }
                             else
                             {
                                 dialognames.Add(name);
                             }
 
-                            d.textspeed *= 0.5f;
+                            box.textspeed *= 0.5f;
 
-                            dialog.Add(d);
+                            dialog.Add(box);
                         }
                     }
                 }
@@ -380,29 +380,29 @@ namespace kitty
 
                 if (level != "")
                 {
-                    string l = level;
+                    string levelbase = level;
                     bool hard = false;
                     // A level string ending in "hard" requires a hard-mode clear of the name
                     // without that suffix. The string needs at least 4 characters, or Substring
                     // throws.
-                    if (l.Substring(l.Length - 4) == "hard")
+                    if (levelbase.Substring(levelbase.Length - 4) == "hard")
                     {
                         hard = true;
-                        l = l.Substring(0, l.Length - 4);
+                        levelbase = levelbase.Substring(0, levelbase.Length - 4);
                     }
 
                     for (int i = 0; i < Main.levels.Length; i++)
                     {
                         if (hard)
                         {
-                            if (Main.levelsboki[i] == l && Main.levelsbeatenhardb[i])
+                            if (Main.levelsboki[i] == levelbase && Main.levelsbeatenhardb[i])
                             {
                                 return true;
                             }
                         }
                         else
                         {
-                            // Compares the whole level string, which is the same as l here because
+                            // Compares the whole level string, which is the same as levelbase here because
                             // the suffix is stripped only on the hard path.
                             if (Main.levelsboki[i] == level && Main.levelsbeatenb[i])
                             {
@@ -419,20 +419,20 @@ namespace kitty
 
             public void Draw(SpriteBatch spriteBatch, Font font, float ypos)
             {
-                int h = height;
+                int rowheight = height;
 
-                Rectangle b = new Rectangle(80 + (int)(40 * selectedpercent), 20 + this.ypos + (int)ypos, 600, h);
+                Rectangle panel = new Rectangle(80 + (int)(40 * selectedpercent), 20 + this.ypos + (int)ypos, 600, rowheight);
                 Rectangle fullscreen = new Rectangle(0, 0, 800, 600);
 
                 // activepercent 0 gives the list row and 1 gives the full 800x600 screen, and
                 // values in between blend the two.
-                b.X = (int)Microsoft.Xna.Framework.MathHelper.Lerp(b.X, fullscreen.X, activepercent);
-                b.Y = (int)Microsoft.Xna.Framework.MathHelper.Lerp(b.Y, fullscreen.Y, activepercent);
-                b.Width = (int)Microsoft.Xna.Framework.MathHelper.Lerp(b.Width, fullscreen.Width, activepercent);
-                b.Height = (int)Microsoft.Xna.Framework.MathHelper.Lerp(b.Height, fullscreen.Height, activepercent);
+                panel.X = (int)Microsoft.Xna.Framework.MathHelper.Lerp(panel.X, fullscreen.X, activepercent);
+                panel.Y = (int)Microsoft.Xna.Framework.MathHelper.Lerp(panel.Y, fullscreen.Y, activepercent);
+                panel.Width = (int)Microsoft.Xna.Framework.MathHelper.Lerp(panel.Width, fullscreen.Width, activepercent);
+                panel.Height = (int)Microsoft.Xna.Framework.MathHelper.Lerp(panel.Height, fullscreen.Height, activepercent);
 
-                float p = 1f - pagefloat;
-                p = Microsoft.Xna.Framework.MathHelper.Clamp(p, 0f, 1f);
+                float firstpagefade = 1f - pagefloat;
+                firstpagefade = Microsoft.Xna.Framework.MathHelper.Clamp(firstpagefade, 0f, 1f);
 
                 float brightness = 0.7f;
                 if (identifier == "exgal")
@@ -440,113 +440,113 @@ namespace kitty
                     brightness = 0f;
                 }
 
-                spriteBatch.Draw(Main.whitepixel, b, Color.Lerp(new Color(0, 0, 0, 0), new Color(brightness, brightness, brightness, 0.8f), activepercent));
+                spriteBatch.Draw(Main.whitepixel, panel, Color.Lerp(new Color(0, 0, 0, 0), new Color(brightness, brightness, brightness, 0.8f), activepercent));
 
                 if (activepercent > 0.01f)
                 {
-                    for (int i = 0; i < b.Height; i += 20)
+                    for (int i = 0; i < panel.Height; i += 20)
                     {
-                        spriteBatch.Draw(Main.whitepixel, new Rectangle(b.X, b.Y + i, b.Width, 2), Color.Lerp(new Color(0, 0, 0, 0), new Color(0, 0, 1f, 0.2f), activepercent));
+                        spriteBatch.Draw(Main.whitepixel, new Rectangle(panel.X, panel.Y + i, panel.Width, 2), Color.Lerp(new Color(0, 0, 0, 0), new Color(0, 0, 1f, 0.2f), activepercent));
                     }
                 }
 
-                Color c = Color.Lerp(new Color(0, 0, 0, 0.8f), new Color(0, 0, 0, 0.9f * p), activepercent);
+                Color rowcolor = Color.Lerp(new Color(0, 0, 0, 0.8f), new Color(0, 0, 0, 0.9f * firstpagefade), activepercent);
 
                 // Unread entries flash at a period of 50 frames, 25 on and 25 off, while closed.
                 if (frame % 50 < 25)
                 {
                     if (!isviewed && activepercent < 0.1f)
                     {
-                        c.R = 10;
-                        c.G = 10;
+                        rowcolor.R = 10;
+                        rowcolor.G = 10;
                     }
                 }
 
                 if (!CanSelect())
                 {
-                    c.R = 40;
+                    rowcolor.R = 40;
                 }
 
-                spriteBatch.Draw(Main.whitepixel, new Rectangle(b.X, b.Y, b.Width, h), c);
-                Color v = Color.White;
-                v = Color.Lerp(v, Color.DimGray, 1f - selectedpercent);
+                spriteBatch.Draw(Main.whitepixel, new Rectangle(panel.X, panel.Y, panel.Width, rowheight), rowcolor);
+                Color bordercolor = Color.White;
+                bordercolor = Color.Lerp(bordercolor, Color.DimGray, 1f - selectedpercent);
 
                 if (frame % 50 < 25)
                 {
                     if (!isviewed)
                     {
-                        v = new Color(200, 200, 150, 255);
+                        bordercolor = new Color(200, 200, 150, 255);
                     }
                 }
 
                 if (selected)
                 {
-                    Main.DrawBorderRainbow(spriteBatch, Main.whitepixel, Main.gradienttrans, Main.gradientmirror, (float)frame / 240, 1, 1, 5, b.Center.X, b.Center.Y, b.Width, b.Height);
-                    Main.DrawBorder(spriteBatch, Main.whitepixel, v, 2, b.Center.X, b.Center.Y, b.Width, b.Height);
+                    Main.DrawBorderRainbow(spriteBatch, Main.whitepixel, Main.gradienttrans, Main.gradientmirror, (float)frame / 240, 1, 1, 5, panel.Center.X, panel.Center.Y, panel.Width, panel.Height);
+                    Main.DrawBorder(spriteBatch, Main.whitepixel, bordercolor, 2, panel.Center.X, panel.Center.Y, panel.Width, panel.Height);
                 }
                 else
                 {
-                    Main.DrawBorder(spriteBatch, Main.whitepixel, v, 1, b.Center.X, b.Center.Y, b.Width, b.Height);
+                    Main.DrawBorder(spriteBatch, Main.whitepixel, bordercolor, 1, panel.Center.X, panel.Center.Y, panel.Width, panel.Height);
 
                 }
 
                 // Centres the text lines vertically around the row's middle. For example, three
                 // lines give offsets of -2, -1 and 0 rows.
-                float questionylol = (question.Count - 1) / -2f - 1;
+                float questionrowoffset = (question.Count - 1) / -2f - 1;
 
-                Color d = Color.Lerp(Color.Gray, Color.White, selectedpercent);
-                d = Color.Lerp(d, Color.TransparentWhite, activepercent * (1f - p));
+                Color textcolor = Color.Lerp(Color.Gray, Color.White, selectedpercent);
+                textcolor = Color.Lerp(textcolor, Color.TransparentWhite, activepercent * (1f - firstpagefade));
 
-                char chefff = '?';
+                char iconchar = '?';
 
-                spriteBatch.Draw(Main.fontgraphic, new Vector2(b.X + 40 + 3, b.Top + h / 2 + 3), new Rectangle(chefff % 16 * 64, chefff / 16 * 64, 64, 64), new Color(0, 0, 0, 0.4f * p), selected ? selectedpercent * (float)Math.PI * 0f : 0f, Vector2.One * 32, 1, SpriteEffects.None, 0);
-                spriteBatch.Draw(Main.fontgraphic, new Vector2(b.X + 40, b.Top + h / 2), new Rectangle(chefff % 16 * 64, chefff / 16 * 64, 64, 64), CanSelect() ? d : Color.Red, selected ? selectedpercent * (float)Math.PI * 0f : 0f, Vector2.One * 32, 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(Main.fontgraphic, new Vector2(panel.X + 40 + 3, panel.Top + rowheight / 2 + 3), new Rectangle(iconchar % 16 * 64, iconchar / 16 * 64, 64, 64), new Color(0, 0, 0, 0.4f * firstpagefade), selected ? selectedpercent * (float)Math.PI * 0f : 0f, Vector2.One * 32, 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(Main.fontgraphic, new Vector2(panel.X + 40, panel.Top + rowheight / 2), new Rectangle(iconchar % 16 * 64, iconchar / 16 * 64, 64, 64), CanSelect() ? textcolor : Color.Red, selected ? selectedpercent * (float)Math.PI * 0f : 0f, Vector2.One * 32, 1, SpriteEffects.None, 0);
 
                 if (!isviewed && activepercent < 0.1f)
                 {
-                    chefff = '\u001D';
-                    spriteBatch.Draw(Main.fontgraphicalt, new Vector2(b.X + 40, b.Top + h / 2), new Rectangle(chefff % 16 * 64 - 64, chefff / 16 * 64, 64 * 3, 64), selected ? Color.Yellow : new Color(200, 200, 50), 0, new Vector2(96, 32), 1f / 2 * (selected ? 2 - selectedpercent : 1), SpriteEffects.None, 0);
+                    iconchar = '\u001D';
+                    spriteBatch.Draw(Main.fontgraphicalt, new Vector2(panel.X + 40, panel.Top + rowheight / 2), new Rectangle(iconchar % 16 * 64 - 64, iconchar / 16 * 64, 64 * 3, 64), selected ? Color.Yellow : new Color(200, 200, 50), 0, new Vector2(96, 32), 1f / 2 * (selected ? 2 - selectedpercent : 1), SpriteEffects.None, 0);
                 }
 
-                Color cool = d;
+                Color accentcolor = textcolor;
 
-                float coolscale = 0.9f;
+                float accentscale = 0.9f;
 
                 if (CanSelect())
                 {
-                    d.B = 0;
+                    textcolor.B = 0;
 
-                    cool.R = (byte)(cool.R * coolscale);
-                    cool.G = (byte)(cool.G * coolscale);
-                    cool.B = (byte)(cool.B * coolscale);
+                    accentcolor.R = (byte)(accentcolor.R * accentscale);
+                    accentcolor.G = (byte)(accentcolor.G * accentscale);
+                    accentcolor.B = (byte)(accentcolor.B * accentscale);
                 }
                 else
                 {
-                    d.G /= 2;
-                    d.B /= 2;
+                    textcolor.G /= 2;
+                    textcolor.B /= 2;
 
-                    cool.B = 0;
+                    accentcolor.B = 0;
                 }
 
                 for (int i = 0; i < question.Count; i++)
                 {
-                    font.EnableColorSwitch(new List<Color>() { cool, d });
-                    font.DrawStringOneFrameShadow(question[i], new Vector2(b.X + 80, b.Top + h / 2 + 8 + 20 * (i + questionylol)), d, new Color(0, 0, 0, 0.8f * p), 24, 24* 1, 2, 2);
+                    font.EnableColorSwitch(new List<Color>() { accentcolor, textcolor });
+                    font.DrawStringOneFrameShadow(question[i], new Vector2(panel.X + 80, panel.Top + rowheight / 2 + 8 + 20 * (i + questionrowoffset)), textcolor, new Color(0, 0, 0, 0.8f * firstpagefade), 24, 24* 1, 2, 2);
                 }
 
                 if (activepercent > 0.01f)
                 {
-                    Vector2 askedshit = new Vector2(100, 0) * (1f - activepercent);
-                    font.DrawStringRightOneFrameShadow("Asked by:", new Vector2(b.X + 750, b.Top + h - 50) + askedshit, cool, new Color(0, 0, 0, 0.8f * p), 24, 24 * 1, 2, 2);
-                    font.DrawStringRightOneFrameShadow(asker, new Vector2(b.X + 750, b.Top + h - 30) + askedshit, cool, new Color(0, 0, 0, 0.8f * p), 24, 24 * 1, 2, 2);
+                    Vector2 askedslide = new Vector2(100, 0) * (1f - activepercent);
+                    font.DrawStringRightOneFrameShadow("Asked by:", new Vector2(panel.X + 750, panel.Top + rowheight - 50) + askedslide, accentcolor, new Color(0, 0, 0, 0.8f * firstpagefade), 24, 24 * 1, 2, 2);
+                    font.DrawStringRightOneFrameShadow(asker, new Vector2(panel.X + 750, panel.Top + rowheight - 30) + askedslide, accentcolor, new Color(0, 0, 0, 0.8f * firstpagefade), 24, 24 * 1, 2, 2);
                 }
 
 
-                int ina = (int)Math.Floor(pagefloat);
+                int lowerpage = (int)Math.Floor(pagefloat);
 
                 // Draws only the two pages on either side of pagefloat, each faded by its distance
                 // from it. Pages whose textures are not loaded yet are skipped.
-                for (int i = ina; i < ina + 2; i++)
+                for (int i = lowerpage; i < lowerpage + 2; i++)
                 {
                     if (activepercent > 0.01f)
                     {
@@ -558,62 +558,62 @@ namespace kitty
                             }
 
                             float aspect = (float)textures[i].Height / textures[i].Width;
-                            int texturespotY = b.Top;
+                            int texturespotY = panel.Top;
 
                             if (i == 0)
                             {
-                                texturespotY += h;
+                                texturespotY += rowheight;
                             }
                             else
                             {
-                                texturespotY += (int)(h * (1f - activepercent));
+                                texturespotY += (int)(rowheight * (1f - activepercent));
                             }
 
-                            int texturealam = b.Bottom - texturespotY;
+                            int textureheight = panel.Bottom - texturespotY;
 
                             int padding = 20;
                             texturespotY += padding / 2;
-                            texturealam -= padding;
+                            textureheight -= padding;
 
-                            int oof = (int)((pagefloat - i) * (-100));
-                            int ashrm = (int)(textures[i].Height * activepercent);
+                            int slidex = (int)((pagefloat - i) * (-100));
+                            int sourceheight = (int)(textures[i].Height * activepercent);
                             // Dividing by activepercent is safe because this path requires
                             // activepercent > 0.01.
-                            int newwidth = (int)(texturealam / aspect / activepercent);
+                            int newwidth = (int)(textureheight / aspect / activepercent);
 
-                            int poiewor = 4;
+                            int outlinecopies = 4;
 
                             // Four copies offset by one pixel, at 90 degrees apart, form the dark
                             // outline behind the page image.
-                            for (int u = 0; u < poiewor; u++)
+                            for (int u = 0; u < outlinecopies; u++)
                             {
-                                Vector2 jfioaef = Main.AngleToVector((u * (float)Math.PI * 2) / poiewor) * 1;
+                                Vector2 outlineoffset = Main.AngleToVector((u * (float)Math.PI * 2) / outlinecopies) * 1;
 
-                                spriteBatch.Draw(textures[i], new Rectangle(b.Center.X - newwidth / 2 + oof + (int)jfioaef.X, texturespotY + (int)jfioaef.Y, newwidth, texturealam), new Rectangle(0, 0, textures[i].Width, ashrm), new Color(0, 0, 0, (1 - Math.Abs(i - pagefloat)) / 2));
+                                spriteBatch.Draw(textures[i], new Rectangle(panel.Center.X - newwidth / 2 + slidex + (int)outlineoffset.X, texturespotY + (int)outlineoffset.Y, newwidth, textureheight), new Rectangle(0, 0, textures[i].Width, sourceheight), new Color(0, 0, 0, (1 - Math.Abs(i - pagefloat)) / 2));
                             }
 
-                            spriteBatch.Draw(textures[i], new Rectangle(b.Center.X - newwidth / 2 + oof, texturespotY, newwidth, texturealam), new Rectangle(0, 0, textures[i].Width, ashrm), new Color(1f, 1f, 1f, 1 - Math.Abs(i - pagefloat)));
+                            spriteBatch.Draw(textures[i], new Rectangle(panel.Center.X - newwidth / 2 + slidex, texturespotY, newwidth, textureheight), new Rectangle(0, 0, textures[i].Width, sourceheight), new Color(1f, 1f, 1f, 1 - Math.Abs(i - pagefloat)));
                         }
                     }
                 }
 
                 {
-                    float ahaha = (frame / 8f) % 8;
-                    float shadowthinggoofset = (frame / 10f);
+                    float arrowframe = (frame / 8f) % 8;
+                    float arrowphase = (frame / 10f);
 
-                    float hk = Microsoft.Xna.Framework.MathHelper.Clamp(pagefloat, 0f, 1f);
+                    float leftarrowalpha = Microsoft.Xna.Framework.MathHelper.Clamp(pagefloat, 0f, 1f);
                     // The right arrow fades out on the last page and the left arrow on the first
                     // page.
-                    float ter = Microsoft.Xna.Framework.MathHelper.Clamp(GetNumPages() - 1 - pagefloat, 0f, 1f);
+                    float rightarrowalpha = Microsoft.Xna.Framework.MathHelper.Clamp(GetNumPages() - 1 - pagefloat, 0f, 1f);
 
-                    hk *= activepercent;
-                    ter *= activepercent;
+                    leftarrowalpha *= activepercent;
+                    rightarrowalpha *= activepercent;
 
-                    spriteBatch.Draw(Main.pauseborder, new Vector2(750 + (int)Math.Round(Math.Sin(shadowthinggoofset) * 3), 300), new Rectangle((int)ahaha * 32, 400, 32, 86), new Color(Color.White, ter), 0, new Vector2(0, 43), 1, SpriteEffects.None, 0);
-                    spriteBatch.Draw(Main.pauseborder, new Vector2(50 - (int)Math.Round(Math.Sin(shadowthinggoofset) * 3), 300), new Rectangle((int)ahaha * 32, 400, 32, 86), new Color(Color.White, hk), (float)Math.PI, new Vector2(0, 43), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(Main.pauseborder, new Vector2(750 + (int)Math.Round(Math.Sin(arrowphase) * 3), 300), new Rectangle((int)arrowframe * 32, 400, 32, 86), new Color(Color.White, rightarrowalpha), 0, new Vector2(0, 43), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(Main.pauseborder, new Vector2(50 - (int)Math.Round(Math.Sin(arrowphase) * 3), 300), new Rectangle((int)arrowframe * 32, 400, 32, 86), new Color(Color.White, leftarrowalpha), (float)Math.PI, new Vector2(0, 43), 1, SpriteEffects.None, 0);
 
-                    spriteBatch.Draw(Main.pauseborder, new Vector2(750 + (int)Math.Round(Math.Sin(shadowthinggoofset) * 3), 300), new Rectangle((int)(((ahaha + 1) % 8)) * 32, 400, 32, 86), new Color(Color.White, ter * (ahaha % 1)), 0, new Vector2(0, 43), 1, SpriteEffects.None, 0);
-                    spriteBatch.Draw(Main.pauseborder, new Vector2(50 - (int)Math.Round(Math.Sin(shadowthinggoofset) * 3), 300), new Rectangle((int)(((ahaha + 1) % 8)) * 32, 400, 32, 86), new Color(Color.White, hk * (ahaha % 1)), (float)Math.PI, new Vector2(0, 43), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(Main.pauseborder, new Vector2(750 + (int)Math.Round(Math.Sin(arrowphase) * 3), 300), new Rectangle((int)(((arrowframe + 1) % 8)) * 32, 400, 32, 86), new Color(Color.White, rightarrowalpha * (arrowframe % 1)), 0, new Vector2(0, 43), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(Main.pauseborder, new Vector2(50 - (int)Math.Round(Math.Sin(arrowphase) * 3), 300), new Rectangle((int)(((arrowframe + 1) % 8)) * 32, 400, 32, 86), new Color(Color.White, leftarrowalpha * (arrowframe % 1)), (float)Math.PI, new Vector2(0, 43), 1, SpriteEffects.None, 0);
 
                     for (int i = 0; i < dialog.Count; i++)
                     {
@@ -741,9 +741,9 @@ namespace kitty
 
             // Keeps the cursor's row near mid-screen, limited to the list's extent. For example, a
             // row at ypos 500 with height 60 gives 500+30-300+50 = 280.
-            float camerayoyo = Microsoft.Xna.Framework.MathHelper.Clamp(asks[cursor].ypos + asks[cursor].height / 2 - 600 / 2 + 50, 0, Ask.totalheight - 600 + 50);
+            float cameratarget = Microsoft.Xna.Framework.MathHelper.Clamp(asks[cursor].ypos + asks[cursor].height / 2 - 600 / 2 + 50, 0, Ask.totalheight - 600 + 50);
 
-            camera += (camerayoyo - camera) / 5f;
+            camera += (cameratarget - camera) / 5f;
 
             if (input.Back() == input.push && Main.menumessages.Count() == 0)
             {
@@ -811,17 +811,17 @@ namespace kitty
 
             if (asks[num].level != "")
             {
-                string l = asks[num].level;
+                string levelbase = asks[num].level;
                 bool hard = false;
-                if (l.Substring(l.Length - 4) == "hard")
+                if (levelbase.Substring(levelbase.Length - 4) == "hard")
                 {
                     hard = true;
-                    l = l.Substring(0, l.Length - 4);
+                    levelbase = levelbase.Substring(0, levelbase.Length - 4);
                 }
 
                 int i = 0;
 
-                while (Main.levelsboki[i] != l)
+                while (Main.levelsboki[i] != levelbase)
                 {
                     i++;
                 }
@@ -842,17 +842,17 @@ namespace kitty
                 levelname = Main.ReadTextFile("NA", "Level Name");
 
                 // Level numbers shown to the player start at 1, hence i + 1.
-                string num2 = Main.GetLevelNumString(i + 1, false);
+                string levelnumstring = Main.GetLevelNumString(i + 1, false);
 
                 if (hard)
                 {
                     unlockmessage1 = "Unlock Mission: \"" + levelname + " - Hard\"";
-                    unlockmessage2 = "Beat " + num2 + " on hard mode as Boki!";
+                    unlockmessage2 = "Beat " + levelnumstring + " on hard mode as Boki!";
                 }
                 else
                 {
                     unlockmessage1 = "Unlock Mission: \"" + levelname + "\"";
-                    unlockmessage2 = "Beat " + num2 + " as Boki!";
+                    unlockmessage2 = "Beat " + levelnumstring + " as Boki!";
                 }
 
                 unlockmessage3 = "";
@@ -938,7 +938,7 @@ namespace kitty
 
             fileStream.Close();
 
-            List<string> input = new List<string>();
+            List<string> recordlines = new List<string>();
 
             stop = false;
             for (int j = 0; j < data.Count(); j++)
@@ -951,40 +951,40 @@ namespace kitty
                     // The first separator finds an empty list, so no Ask is built for it. Any
                     // record that reaches here must have at least five lines, or the array size
                     // below goes negative.
-                    if (input.Count() > 1)
+                    if (recordlines.Count() > 1)
                     {
                         // Record layout: identifier, question, asker, achievement, level, then the
                         // caption lines. Seven lines in the record give two caption lines.
-                        string[] captionstuff = new string[input.Count() - 5];
+                        string[] captionlines = new string[recordlines.Count() - 5];
 
-                        for (int i = 0; i < captionstuff.Length; i++)
+                        for (int i = 0; i < captionlines.Length; i++)
                         {
-                            captionstuff[i] = input[i + 5];
+                            captionlines[i] = recordlines[i + 5];
                         }
 
                         // The literal "none" in the achievement or level slot becomes "", which
                         // CanSelect and SetUnlockMessage read as "no condition".
-                        if (input[3] == "none")
+                        if (recordlines[3] == "none")
                         {
-                            input[3] = "";
+                            recordlines[3] = "";
                         }
 
-                        if (input[4] == "none")
+                        if (recordlines[4] == "none")
                         {
-                            input[4] = "";
+                            recordlines[4] = "";
                         }
 
-                        asks.Add(new Ask(input[0], input[1], input[2], captionstuff, input[3], input[4]));
+                        asks.Add(new Ask(recordlines[0], recordlines[1], recordlines[2], captionlines, recordlines[3], recordlines[4]));
                     }
 
-                    input = new List<string>();
+                    recordlines = new List<string>();
 
                     j++;
                 }
 
                 if (j < data.Count())
                 {
-                    input.Add(data[j]);
+                    recordlines.Add(data[j]);
                 }
             }
         }
