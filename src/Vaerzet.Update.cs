@@ -328,15 +328,15 @@ namespace kitty
                 if (action == Action.DashAim && DistanceSq(Vector2.Zero, speed) < 0.01f && Math.Abs(-direction - dirfloat) < 0.1f)
                 {
                     regenstarted = true;
-                    int len = 8;
-                    Vector2 pos = position + RotateVectorAroundPoint(new Vector2(-70 * dirfloat, 0), Vector2.Zero, angle);
+                    int vinestep = 8;
+                    Vector2 vinebase = position + RotateVectorAroundPoint(new Vector2(-70 * dirfloat, 0), Vector2.Zero, angle);
                     //Create vines
                     if (actiontimer == 0)
                     {
                         Sound.Play("leaf", 0.7f, 0, true, position);
                         Sound.Play("maraca", 1f, 0, true, position);
-                        Point mainpt = new Point((int)pos.X, (int)pos.Y);
-                        platform = new SpecialTile(4, mainpt, mainpt, Rectangle.Empty);
+                        Point basepoint = new Point((int)vinebase.X, (int)vinebase.Y);
+                        platform = new SpecialTile(4, basepoint, basepoint, Rectangle.Empty);
                         if (version == 0)
                         {
                             platform.platformtype = 1;
@@ -355,42 +355,42 @@ namespace kitty
                         for (int i = 0; i < brickheight; i++)
                         {
                             platformangle = (2 * (float)Math.PI * (i + RandUnit() / 2)) / 60;
-                            Vector2 angle2 = AngleToVector(platformangle);
+                            Vector2 trydir = AngleToVector(platformangle);
                             // Skips near-vertical angles where |Y| is more than 1.2 times |X|.
-                            if (Math.Abs(angle2.X * 1.2f) < Math.Abs(angle2.Y))
+                            if (Math.Abs(trydir.X * 1.2f) < Math.Abs(trydir.Y))
                             {
                                 continue;
                             }
                             // Skips the diagonal used by the previous vine so two vines in a row
                             // do not go the same way.
-                            if (Math.Sign(angle2.X * angle2.Y) == lastvinedir && numvines == 1)
+                            if (Math.Sign(trydir.X * trydir.Y) == lastvinedir && numvines == 1)
                             {
                                 continue;
                             }
                             // Skips near-horizontal angles.
-                            if (Math.Abs(angle2.Y) < 0.1f)
+                            if (Math.Abs(trydir.Y) < 0.1f)
                             {
                                 continue;
                             }
                             Vector2 normal = AngleToVector(platformangle + (float)Math.PI / 2);
-                            int length2 = 5;
+                            int reachsteps = 5;
                             bool success = false;
-                            // Walks outward in steps of len (8) pixels, checking a 9-point strip
+                            // Walks outward in steps of vinestep (8) pixels, checking a 9-point strip
                             // 40 pixels wide across the line, until terrain is hit or length
                             // reaches 3000.
-                            for (; !success && length2 < 3000; length2++)
+                            for (; !success && reachsteps < 3000; reachsteps++)
                             {
                                 for (int i2 = -4; i2 <= 4; i2++)
                                 {
-                                    if (TerrainCheckCamera(pos + angle2 * length2 * len + normal * i2 * 5))
+                                    if (TerrainCheckCamera(vinebase + trydir * reachsteps * vinestep + normal * i2 * 5))
                                     {
                                         success = true;
                                     }
                                 }
                             }
-                            if (length2 > maxlen)
+                            if (reachsteps > maxlen)
                             {
-                                maxlen = length2;
+                                maxlen = reachsteps;
                                 maxangle = platformangle;
                             }
                         }
@@ -420,12 +420,12 @@ namespace kitty
                         {
                             platform.nextpos1.X = 1;
                         }
-                        int yd = -1;
+                        int slopesign = -1;
                         if (AngleToVector(platformangle).Y > 0)
                         {
-                            yd = 1;
+                            slopesign = 1;
                         }
-                        platform.nextpos1.Y = yd;
+                        platform.nextpos1.Y = slopesign;
                     }
                     headangletarget = platformangle;
                     actiontimer++;
@@ -433,36 +433,36 @@ namespace kitty
                     {
                         Sound.Play("leaf", 0.4f, (float)rand.NextDouble() * 0.5f + 0.5f, true, position);
                     }
-                    Vector2 save = AngleToVector(platformangle);
-                    // The vine tip grows len (8) pixels per frame along the chosen angle.
-                    Vector2 save2 = pos + save * actiontimer * len;
+                    Vector2 vinedir = AngleToVector(platformangle);
+                    // The vine tip grows vinestep (8) pixels per frame along the chosen angle.
+                    Vector2 vinetip = vinebase + vinedir * actiontimer * vinestep;
                     if (rotdirection == 1)
                     {
                         // Endpoints are stored in screen space, so the camera offset is
                         // subtracted.
-                        platform.pos1 = new Point((int)save2.X - camera, (int)save2.Y);
-                        platform.pos2 = new Point((int)pos.X - camera, (int)pos.Y);
+                        platform.pos1 = new Point((int)vinetip.X - camera, (int)vinetip.Y);
+                        platform.pos2 = new Point((int)vinebase.X - camera, (int)vinebase.Y);
                     }
                     else
                     {
-                        platform.pos2 = new Point((int)save2.X - camera, (int)save2.Y);
-                        platform.pos1 = new Point((int)pos.X - camera, (int)pos.Y);
+                        platform.pos2 = new Point((int)vinetip.X - camera, (int)vinetip.Y);
+                        platform.pos1 = new Point((int)vinebase.X - camera, (int)vinebase.Y);
                     }
                     platform.rolldown = 0;
-                    new Particle(pos, AngleToVector(platformangle) * 2 + AngleToVector(RandAngle()) * RandUnit(), 0, 1f, 1f, Color.White, version == 0 ? Color.Green : Color.Orange, RandUnit() * 5, 20).rect = Particle.LeafRect();
+                    new Particle(vinebase, AngleToVector(platformangle) * 2 + AngleToVector(RandAngle()) * RandUnit(), 0, 1f, 1f, Color.White, version == 0 ? Color.Green : Color.Orange, RandUnit() * 5, 20).rect = Particle.LeafRect();
                     byte randcol = (byte)rand.Next(50, 200);
-                    Color cl;
+                    Color leafcolor;
                     if (version == 0)
                     {
-                        cl = new Color((byte)(randcol + rand.Next(0, 55)), 255, (byte)(randcol + rand.Next(0, 55)), 200);
+                        leafcolor = new Color((byte)(randcol + rand.Next(0, 55)), 255, (byte)(randcol + rand.Next(0, 55)), 200);
                     }
                     else
                     {
-                        cl = new Color(200, (byte)rand.Next(20, 200), (byte)rand.Next(0, 20), 200);
+                        leafcolor = new Color(200, (byte)rand.Next(20, 200), (byte)rand.Next(0, 20), 200);
                     }
-                    Particle part = new Particle(pos, AngleToVector(platformangle) * 6 + AngleToVector(RandAngle()) * RandUnit(), 0, 1f, 1f, cl, new Color(cl, 0), RandUnit() * 5, 30, 4);
+                    Particle part = new Particle(vinebase, AngleToVector(platformangle) * 6 + AngleToVector(RandAngle()) * RandUnit(), 0, 1f, 1f, leafcolor, new Color(leafcolor, 0), RandUnit() * 5, 30, 4);
                     part.rect = Particle.LeafRect();
-                    platformmove += save * len;
+                    platformmove += vinedir * vinestep;
                     // Moves the burn center one whole pixel at a time for the integer part of the
                     // growth, only while the vine is burning.
                     while ((int)platformmove.X != 0)
@@ -477,15 +477,15 @@ namespace kitty
                     platform.rightstand = platform.pos2.X;
                     // The dash starts once the tip touches terrain and the vine is over 5 frames
                     // long.
-                    if (TerrainCheckCamera(save2) && actiontimer > 5)
+                    if (TerrainCheckCamera(vinetip) && actiontimer > 5)
                     {
-                        dashlen = Distance(pos, save2);
+                        dashlen = Distance(vinebase, vinetip);
                         action = Action.Dash;
                         platformmove = Vector2.Zero;
                         actiontimer = 0;
                     }
                 }
-                int orig = (int)bodyanimation;
+                int oldbodyframe = (int)bodyanimation;
                 //Perform DASH attack
                 if (action == Action.Dash)
                 {
@@ -499,35 +499,35 @@ namespace kitty
                     // angle.
                     if (rotdirection == 1 && !TerrainCheck(platform.pos2) || rotdirection == 2 && !TerrainCheck(platform.pos1))
                     {
-                        Vector2 ato = AngleToVector(platformangle);
+                        Vector2 vinedir = AngleToVector(platformangle);
                         headangle = platformangle;
                         headangletarget = platformangle;
-                        platformmove -= ato * 3;
-                        int mointx = (int)platformmove.X;
-                        int mointy = (int)platformmove.Y;
-                        if (mointx != 0)
+                        platformmove -= vinedir * 3;
+                        int wholemovex = (int)platformmove.X;
+                        int wholemovey = (int)platformmove.Y;
+                        if (wholemovex != 0)
                         {
                             if (rotdirection == 1)
                             {
-                                platform.pos2.X += mointx;
+                                platform.pos2.X += wholemovex;
                             }
                             if (rotdirection == 2)
                             {
-                                platform.pos1.X += mointx;
+                                platform.pos1.X += wholemovex;
                             }
                             // Only a single pixel of the leftover is spent per frame, so the
                             // remainder builds up across frames.
                             platformmove.X -= Math.Sign(platformmove.X);
                         }
-                        if (mointy != 0)
+                        if (wholemovey != 0)
                         {
                             if (rotdirection == 1)
                             {
-                                platform.pos2.Y += mointy;
+                                platform.pos2.Y += wholemovey;
                             }
                             if (rotdirection == 2)
                             {
-                                platform.pos1.Y += mointy;
+                                platform.pos1.Y += wholemovey;
                             }
                             platformmove.Y -= Math.Sign(platformmove.Y);
                         }
@@ -554,18 +554,18 @@ namespace kitty
                             dashlen = 0;
                         }
                     }
-                    Vector2 ato2 = RotateVectorAroundPoint(new Vector2(0, -1), Vector2.Zero, targetangle);
+                    Vector2 bodyup = RotateVectorAroundPoint(new Vector2(0, -1), Vector2.Zero, targetangle);
                     // Raises the ride height by up to 50 pixels along the body normal over the
                     // first 10 frames.
-                    height += 50 * ato2.Y * MathHelper.Clamp(actiontimer / 10f, 0, 1);
-                    float differ = (height - center.Y) * 0.2f;
+                    height += 50 * bodyup.Y * MathHelper.Clamp(actiontimer / 10f, 0, 1);
+                    float heightgap = (height - center.Y) * 0.2f;
                     if (action == Action.Walk)
                     {
                         speed.Y += 3f;
                     }
                     else
                     {
-                        position.Y += differ;
+                        position.Y += heightgap;
                     }
                     bodyanimation += 1;
                     if (bodyanimation >= 12)
@@ -574,7 +574,7 @@ namespace kitty
                     }
                     // While the body is still more than 3 pixels off the vine, the timer is held
                     // at 4 to keep the ramp from advancing.
-                    if (Math.Abs(differ) > 3 && actiontimer < 7 && actiontimer >= 4)
+                    if (Math.Abs(heightgap) > 3 && actiontimer < 7 && actiontimer >= 4)
                     {
                         actiontimer = 4;
                     }
@@ -618,24 +618,24 @@ namespace kitty
                     actiontimer++;
                     if (tailextend)
                     {
-                        Vector2 getnewspoton = tplayer.positioncenter() - position;
-                        getnewspoton = RotateVectorAroundPoint(getnewspoton, Vector2.Zero, -angle);
-                        getnewspoton = Vector2.Lerp(new Vector2(0, -200), getnewspoton, 0.6f);
+                        Vector2 playeroffset = tplayer.positioncenter() - position;
+                        playeroffset = RotateVectorAroundPoint(playeroffset, Vector2.Zero, -angle);
+                        playeroffset = Vector2.Lerp(new Vector2(0, -200), playeroffset, 0.6f);
                         // The orb moves from its rest spot toward a point 60 percent of the way
                         // from overhead to the player over 1.5 seconds, at no more than 5 pixels
                         // per frame.
-                        Vector2 newspoton = Vector2.Lerp(targetspot, getnewspoton, MathHelper.Clamp(actiontimer / (FPS * 1.5f), 0, 1));
-                        if (DistanceSq(orbtarget, newspoton) < 5)
+                        Vector2 orbgoal = Vector2.Lerp(targetspot, playeroffset, MathHelper.Clamp(actiontimer / (FPS * 1.5f), 0, 1));
+                        if (DistanceSq(orbtarget, orbgoal) < 5)
                         {
-                            orbtarget = newspoton;
+                            orbtarget = orbgoal;
                         }
                         else
                         {
-                            orbtarget += AngleToVector(AngleTo(orbtarget, newspoton)) * 5;
+                            orbtarget += AngleToVector(AngleTo(orbtarget, orbgoal)) * 5;
                         }
-                        float a1 = angle - (float)Math.PI / 2;
-                        float a2 = AngleTo(position, tplayer.positioncenter());
-                        float dif = MathHelper.WrapAngle(a2 - a1);
+                        float facingangle = angle - (float)Math.PI / 2;
+                        float playerangle = AngleTo(position, tplayer.positioncenter());
+                        float dif = MathHelper.WrapAngle(playerangle - facingangle);
                         // Aims the orb at the player at double the angle difference, clamped to a
                         // quarter turn either way.
                         orbangletarget = MathHelper.Clamp(dif * 2, -(float)Math.PI / 2, (float)Math.PI / 2);
@@ -655,22 +655,22 @@ namespace kitty
                 {
                     regenstarted = true;
                     actiontimer++;
-                    int time = FPS * 2;
+                    int attacktime = FPS * 2;
                     if (hitpoints < hitpointmax / 2 && version == 0)
                     {
-                        time = 80;
+                        attacktime = 80;
                     }
                     if (secondcycle && version > 0)
                     {
                         // In the second cycle of later versions, the wind-up lasts brickheight
                         // frames.
-                        time = brickheight;
+                        attacktime = brickheight;
                     }
-                    if (headextend && actiontimer < time)
+                    if (headextend && actiontimer < attacktime)
                     {
                         BiggerHeadSize = true;
                     }
-                    if (actiontimer % 2 == 0 && actiontimer < time)
+                    if (actiontimer % 2 == 0 && actiontimer < attacktime)
                     {
                         if (tailextend)
                         {
@@ -691,7 +691,7 @@ namespace kitty
                         {
                             // Four waves of 6 whips, 10 frames apart, each wave turned a quarter
                             // of a ray gap and alternating head and tail colours.
-                            if (actiontimer == time + gap * i)
+                            if (actiontimer == attacktime + gap * i)
                             {
                                 int rays = 6;
                                 int headcol = 8;
@@ -702,12 +702,12 @@ namespace kitty
                                 }
                             }
                         }
-                        if (actiontimer == time + waves * gap + 70 && tailextend && !inDatabase)
+                        if (actiontimer == attacktime + waves * gap + 70 && tailextend && !inDatabase)
                         {
                             Items.WeaponPickup newpickup = new Items.WeaponPickup(position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle), 11, maxammo / 3);
                             Sound.Play("gravity", 1, 1, true, position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle));
                         }
-                        if (actiontimer >= time + waves * gap + 140)
+                        if (actiontimer >= attacktime + waves * gap + 140)
                         {
                             action = Action.TailRetract;
                             // The retract timer starts at the orb's distance from rest and drops 8
@@ -719,28 +719,28 @@ namespace kitty
                     {
                         if (headextend)
                         {
-                            int wavesf = 5;
-                            int gapf = FPS / 6;
-                            for (int i = 0; i < wavesf; i++)
+                            int bubblecount = 5;
+                            int bubblegap = FPS / 6;
+                            for (int i = 0; i < bubblecount; i++)
                             {
                                 // Five acid bubbles fire in the frames before the attack time,
                                 // FPS/6 apart, counting back from the attack time.
-                                if (actiontimer == time - gapf * i)
+                                if (actiontimer == attacktime - bubblegap * i)
                                 {
-                                    float savea = headangle;
-                                    float ato = AngleTo(position + collisionoffset[1], tplayer.positioncenter());
-                                    float dif = MathHelper.WrapAngle(ato - savea);
-                                    AcidBubble bub = new AcidBubble(position + collisionoffset[1], AngleToVector(savea) * 5 + AngleToVector(RandAngle()) * 2 + new Vector2(0, -2), true, AcidBubble.BubbleType.Normal, this);
+                                    float aimangle = headangle;
+                                    float playerangle = AngleTo(position + collisionoffset[1], tplayer.positioncenter());
+                                    float dif = MathHelper.WrapAngle(playerangle - aimangle);
+                                    AcidBubble bubble = new AcidBubble(position + collisionoffset[1], AngleToVector(aimangle) * 5 + AngleToVector(RandAngle()) * 2 + new Vector2(0, -2), true, AcidBubble.BubbleType.Normal, this);
                                 }
                             }
                         }
-                        int counts = 3;
-                        int gaps = FPS / 6;
-                        for (int s = 0; s < counts; s++)
+                        int burstcount = 3;
+                        int burstgap = FPS / 6;
+                        for (int s = 0; s < burstcount; s++)
                         {
                             // Three bursts FPS/6 apart starting at the attack time, plus a warning
                             // pass 30 frames early.
-                            if (actiontimer == time + s * gaps || actiontimer == time - 30 && s == 0)
+                            if (actiontimer == attacktime + s * burstgap || actiontimer == attacktime - 30 && s == 0)
                             {
                                 if (tailextend)
                                 {
@@ -748,77 +748,77 @@ namespace kitty
                                     // speed) and even rays go up to 700 pixels.
                                     for (int t = 0; t < 24; t++)
                                     {
-                                        float length3 = 0;
-                                        Vector2 start2 = RotateVectorAroundPoint(orbtarget, Vector2.Zero, angle) + position;
-                                        Vector2 spd = AngleToVector(2 * (float)Math.PI * t / 24);
-                                        bool lightning2 = t % 2 != 0;
-                                        start2 += spd * 20;
-                                        length3 += 20;
-                                        Vector2 loc = start2;
-                                        start2 += spd * 20;
-                                        length3 += 20;
+                                        float raylength = 0;
+                                        Vector2 rayend = RotateVectorAroundPoint(orbtarget, Vector2.Zero, angle) + position;
+                                        Vector2 raydir = AngleToVector(2 * (float)Math.PI * t / 24);
+                                        bool shortray = t % 2 != 0;
+                                        rayend += raydir * 20;
+                                        raylength += 20;
+                                        Vector2 raystart = rayend;
+                                        rayend += raydir * 20;
+                                        raylength += 20;
                                         float maxlength = 700;
-                                        float speed2 = 18;
-                                        if (lightning2)
+                                        float boltspeed = 18;
+                                        if (shortray)
                                         {
                                             maxlength = 200;
-                                            speed2 /= 2;
+                                            boltspeed /= 2;
                                         }
                                         // Passes through any terrain the ray starts in, then goes
                                         // on to the next terrain surface or max length.
-                                        while (TerrainCheckCamera(start2) && length3 < maxlength)
+                                        while (TerrainCheckCamera(rayend) && raylength < maxlength)
                                         {
-                                            start2 += spd * 3;
-                                            length3 += 3;
+                                            rayend += raydir * 3;
+                                            raylength += 3;
                                         }
-                                        while (!TerrainCheckCamera(start2) && length3 < maxlength)
+                                        while (!TerrainCheckCamera(rayend) && raylength < maxlength)
                                         {
-                                            start2 += spd * 3;
-                                            length3 += 3;
+                                            rayend += raydir * 3;
+                                            raylength += 3;
                                         }
                                         // Before the attack time only blue, black and cyan warning
                                         // lines are drawn; bolts fire at or after it.
-                                        if (actiontimer >= time)
+                                        if (actiontimer >= attacktime)
                                         {
                                             if (t == 0)
                                             {
                                                 ShakeScreen(10, 10f);
-                                                Sound.Play("lightning", 1f, 0f, true, loc);
-                                                Sound.Play("lightning", 1f, -1, true, loc);
+                                                Sound.Play("lightning", 1f, 0f, true, raystart);
+                                                Sound.Play("lightning", 1f, -1, true, raystart);
                                             }
                                             // Bolt lifetime is the distance divided by speed, so
                                             // 700 pixels at 18 per frame lasts 38 frames.
-                                            new KrijylBolt(loc, start2, (int)(Distance(loc, start2) / speed2), true, true, false, this);
-                                            new KrijylBolt(loc, start2, (int)(Distance(loc, start2) / speed2), true, false, true, this);
+                                            new KrijylBolt(raystart, rayend, (int)(Distance(raystart, rayend) / boltspeed), true, true, false, this);
+                                            new KrijylBolt(raystart, rayend, (int)(Distance(raystart, rayend) / boltspeed), true, false, true, this);
                                         }
                                         else
                                         {
                                             if (t == 0)
                                             {
-                                                Sound.Play("laser1", 1, 0, true, loc);
-                                                Sound.Play("laser1", 1, -1, true, loc);
+                                                Sound.Play("laser1", 1, 0, true, raystart);
+                                                Sound.Play("laser1", 1, -1, true, raystart);
                                             }
                                             for (int ds = 0; ds < 3; ds++)
                                             {
-                                                var par = new ParticleSp(ParticleSpType.Lightning);
-                                                Vector2 sub = loc - start2;
-                                                par.position = start2 - sub * 0.1f;
-                                                par.position2 = loc + sub * 0.1f;
-                                                par.wrap = false;
-                                                par.deletetime = 20;
-                                                par.laserwidth *= 0.5f;
-                                                par.customlasercolor = true;
+                                                var warnline = new ParticleSp(ParticleSpType.Lightning);
+                                                Vector2 span = raystart - rayend;
+                                                warnline.position = rayend - span * 0.1f;
+                                                warnline.position2 = raystart + span * 0.1f;
+                                                warnline.wrap = false;
+                                                warnline.deletetime = 20;
+                                                warnline.laserwidth *= 0.5f;
+                                                warnline.customlasercolor = true;
                                                 if (ds == 0)
                                                 {
-                                                    par.colortarget = new Color(0f, 0f, 1f);
+                                                    warnline.colortarget = new Color(0f, 0f, 1f);
                                                 }
                                                 else if (ds == 1)
                                                 {
-                                                    par.colortarget = Color.Black;
+                                                    warnline.colortarget = Color.Black;
                                                 }
                                                 else
                                                 {
-                                                    par.colortarget = new Color(0f, 1f, 1f);
+                                                    warnline.colortarget = new Color(0f, 1f, 1f);
                                                 }
                                             }
                                         }
@@ -826,7 +826,7 @@ namespace kitty
                                 }
                             }
                         }
-                        if (actiontimer == time + 50 && !inDatabase)
+                        if (actiontimer == attacktime + 50 && !inDatabase)
                         {
                             if (tailextend)
                             {
@@ -839,7 +839,7 @@ namespace kitty
                                 Sound.Play("gravity", 1, 1, true, position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle));
                             }
                         }
-                        if (actiontimer > time + 80)
+                        if (actiontimer > attacktime + 80)
                         {
                             action = Action.TailRetract;
                             // Retract length here is the head's distance from its rest point.
@@ -857,24 +857,24 @@ namespace kitty
                         distfrombase *= 200;
                     }
                     Vector2 neckside = RotateVectorAroundPoint(new Vector2(-70 * dirfloat, -20), Vector2.Zero, angle);
-                    int variant = actiontimer;
+                    int extendtime = actiontimer;
                     if (action == Action.TailAttack)
                     {
-                        variant = 300;
+                        extendtime = 300;
                     }
-                    Vector2 newheadspot = Vector2.Lerp(new Vector2(-dirfloat, 0) * variant * 5, distfrombase, MathHelper.Clamp(variant / 90f, 0, 1));
-                    float leng = 5;
+                    Vector2 newheadspot = Vector2.Lerp(new Vector2(-dirfloat, 0) * extendtime * 5, distfrombase, MathHelper.Clamp(extendtime / 90f, 0, 1));
+                    float headstep = 5;
                     if (action != Action.TailExtend)
                     {
-                        leng = 3;
+                        headstep = 3;
                     }
-                    if (DistanceSq(headtarget, newheadspot) < leng)
+                    if (DistanceSq(headtarget, newheadspot) < headstep)
                     {
                         headtarget = newheadspot;
                     }
                     else
                     {
-                        headtarget += AngleToVector(AngleTo(headtarget, newheadspot)) * leng;
+                        headtarget += AngleToVector(AngleTo(headtarget, newheadspot)) * headstep;
                     }
                     headangletarget = AngleTo(position + neckside + RotateVectorAroundPoint(headpos, Vector2.Zero, angle), tplayer.positioncenter());
                 }
@@ -916,15 +916,15 @@ namespace kitty
                     {
                         if (tailextend)
                         {
-                            Vector2 separathro = orbpos - targetspot;
-                            separathro.Normalize();
-                            orbtarget = targetspot + separathro * actiontimer;
+                            Vector2 orbretractdir = orbpos - targetspot;
+                            orbretractdir.Normalize();
+                            orbtarget = targetspot + orbretractdir * actiontimer;
                         }
                         if (headextend)
                         {
-                            Vector2 separathro2 = headpos;
-                            separathro2.Normalize();
-                            headtarget = separathro2 * actiontimer;
+                            Vector2 headretractdir = headpos;
+                            headretractdir.Normalize();
+                            headtarget = headretractdir * actiontimer;
                         }
                     }
                 }
@@ -956,44 +956,44 @@ namespace kitty
                 }
                 radius += 5;
                 List<Vector2> collisions = new List<Vector2>();
-                List<Vector2> collisions2 = new List<Vector2>();
+                List<Vector2> rollcollisions = new List<Vector2>();
                 // Probes 20 points on a 40 pixel ring; when flinching or dead, walls push the body
                 // out 5 pixels and cap speed into them.
                 for (int i = 0; i < 20; i++)
                 {
-                    Vector2 ato = AngleToVector(2 * (float)Math.PI * i / 20) * radius;
+                    Vector2 probe = AngleToVector(2 * (float)Math.PI * i / 20) * radius;
                     if (action == Action.Flinch || action == Action.Dead)
                     {
-                        if (TerrainCheckCamera(position + ato))
+                        if (TerrainCheckCamera(position + probe))
                         {
-                            if (ato.X > 20)
+                            if (probe.X > 20)
                             {
                                 position.X -= 5;
-                                int num = -1;
+                                int speedcap = -1;
                                 if (action == Action.Dead)
                                 {
-                                    num = 0;
+                                    speedcap = 0;
                                 }
-                                if (speed.X > num)
+                                if (speed.X > speedcap)
                                 {
-                                    speed.X = num;
+                                    speed.X = speedcap;
                                 }
                             }
-                            if (ato.X < -20)
+                            if (probe.X < -20)
                             {
                                 position.X += 5;
-                                int num = 1;
+                                int speedcap = 1;
                                 if (action == Action.Dead)
                                 {
-                                    num = 0;
+                                    speedcap = 0;
                                 }
 
-                                if (speed.X < num)
+                                if (speed.X < speedcap)
                                 {
-                                    speed.X = num;
+                                    speed.X = speedcap;
                                 }
                             }
-                            if (ato.Y < -20)
+                            if (probe.Y < -20)
                             {
                                 position.Y += 5;
                                 if (speed.Y < 1)
@@ -1005,10 +1005,10 @@ namespace kitty
                     }
                     // The regen branch set regenstarted, and then no terrain contacts are
                     // recorded, so the boss stays pinned.
-                    if (TerrainCheckCamera(position + ato) && !regenstarted)
+                    if (TerrainCheckCamera(position + probe) && !regenstarted)
                     {
-                        collisions.Add(ato);
-                        collisions2.Add(ato);
+                        collisions.Add(probe);
+                        rollcollisions.Add(probe);
                     }
                 }
                 if (action != Action.Flinch && action != Action.Dead)
@@ -1017,10 +1017,10 @@ namespace kitty
                     {
                         // Extra probes around the tail end feed only the rolling direction, not
                         // the sticking.
-                        Vector2 ato2 = AngleToVector(2 * (float)Math.PI * i / 10) * 20 + AngleToVector(angle) * -70 * dirfloat;
-                        if (TerrainCheckCamera(position + ato2))
+                        Vector2 tailprobe = AngleToVector(2 * (float)Math.PI * i / 10) * 20 + AngleToVector(angle) * -70 * dirfloat;
+                        if (TerrainCheckCamera(position + tailprobe))
                         {
-                            collisions2.Add(ato2);
+                            rollcollisions.Add(tailprobe);
                         }
                     }
                 }
@@ -1037,8 +1037,8 @@ namespace kitty
                 Vector2 avg = Vector2.Zero;
                 for (int i = 0; i < collisions.Count(); i++)
                 {
-                    Vector2 ato = AngleToVector(GetWallAngle(position + collisions[i], 5));
-                    avg += ato;
+                    Vector2 wallnormal = AngleToVector(GetWallAngle(position + collisions[i], 5));
+                    avg += wallnormal;
                 }
                 if (regenstarted)
                 {
@@ -1078,24 +1078,24 @@ namespace kitty
                     }
                 }
                 //ROLLING DIRECTION
-                if (collisions2.Count() > 0 && action != Action.Flinch && action != Action.Dead)
+                if (rollcollisions.Count() > 0 && action != Action.Flinch && action != Action.Dead)
                 {
                     Vector2 dir = Vector2.Zero;
-                    for (int i = 0; i < collisions2.Count(); i++)
+                    for (int i = 0; i < rollcollisions.Count(); i++)
                     {
-                        Vector2 ato = collisions2[i];
-                        ato.Normalize();
-                        dir += ato;
+                        Vector2 contact = rollcollisions[i];
+                        contact.Normalize();
+                        dir += contact;
                     }
                     if (dir != Vector2.Zero && action != Action.Flinch)
                     {
                         dir.Normalize();
                         float goal = AngleTo(Vector2.Zero, dir) - (float)Math.PI / 2;
                         float dif = MathHelper.WrapAngle(goal - angle);
-                        float dif2 = 0.05f;
+                        float turnstep = 0.05f;
                         // Attacks are chosen only once the body is fully lined up with the
                         // surface.
-                        if (Math.Abs(dif) < dif2)
+                        if (Math.Abs(dif) < turnstep)
                         {
                             angle = goal;
                             if (action == Action.Walk && actiontimer <= 0 && !HixantExists())
@@ -1128,7 +1128,7 @@ namespace kitty
                         }
                         else
                         {
-                            angle += Math.Sign(dif) * dif2;
+                            angle += Math.Sign(dif) * turnstep;
                             // If it has to turn within the first third of a second of extend, the
                             // tail attack is cancelled and the counter is undone.
                             if (action == Action.TailExtend && actiontimer < FPS * 1 / 3)
@@ -1198,10 +1198,10 @@ namespace kitty
                         // always drops health, the rest drop nothing.
                         for (int i = 0; i < 60 / 10; i++) //6
                         {
-                            Vector2 ato = AngleToVector(i * 2 * (float)Math.PI / 6) * 4;
+                            Vector2 launchdir = AngleToVector(i * 2 * (float)Math.PI / 6) * 4;
                             Gertar gert = new Gertar(0, 2, shootoutorb, true);
-                            gert.position = shootoutorb + ato * 10;
-                            gert.speed = ato;
+                            gert.position = shootoutorb + launchdir * 10;
+                            gert.speed = launchdir;
                             gert.notplantedyet = true;
                             gert.spawnframe = 19;
                             gert.popuptimer = rand.Next((int)(FPS * 3), (int)(FPS * 4));
@@ -1288,11 +1288,11 @@ namespace kitty
                         damagecolor = 0;
                         speed = RotateVectorAroundPoint(new Vector2(dirfloat * 4, -4), Vector2.Zero, angle);
                         actiontimer++;
-                        Vector2 shoutout = position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle);
+                        Vector2 orbspot = position + RotateVectorAroundPoint(orbpos, Vector2.Zero, angle);
                         orbregenanimation = 0;
                         if (!inDatabase)
                         {
-                            Items.WeaponPickup newpickup = new Items.WeaponPickup(shoutout, 24, maxammo * 2 / 3, false, 1);
+                            Items.WeaponPickup newpickup = new Items.WeaponPickup(orbspot, 24, maxammo * 2 / 3, false, 1);
                             newpickup.timer += FPS * 20;
                         }
                         Sound.Play("shot2", 1, 1,true,position);
@@ -1300,17 +1300,17 @@ namespace kitty
                         Sound.Play("squish", 1, -1, true, position);
                         for (int i2 = 0; i2 < brickheight; i2++)
                         {
-                            Color cl;
+                            Color sparkcolor;
                             if (version == 0)
                             {
-                                cl = new Color((float)rand.NextDouble(), 1f, (float)rand.NextDouble(), 1f);
+                                sparkcolor = new Color((float)rand.NextDouble(), 1f, (float)rand.NextDouble(), 1f);
                             }
                             else
                             {
-                                cl = new Color(1f, (float)rand.NextDouble() * 0.3f + 0.7f, (float)rand.NextDouble(), 1f);
+                                sparkcolor = new Color(1f, (float)rand.NextDouble() * 0.3f + 0.7f, (float)rand.NextDouble(), 1f);
                             }
-                            ParticleIthirandh part2 = new ParticleIthirandh(shoutout, rand.Next(10, 30) / 10f, rand.Next(8, 15), 1, true, rand.Next((int)(FPS * 0.5f), (int)(FPS * 2f)), cl, true, SpriteBlendMode.Additive);
-                            part2.isHitEffect = true;
+                            ParticleIthirandh spark = new ParticleIthirandh(orbspot, rand.Next(10, 30) / 10f, rand.Next(8, 15), 1, true, rand.Next((int)(FPS * 0.5f), (int)(FPS * 2f)), sparkcolor, true, SpriteBlendMode.Additive);
+                            spark.isHitEffect = true;
                         }
                         Color particolors;
                         if (version == 0)
@@ -1321,11 +1321,11 @@ namespace kitty
                         {
                             particolors = new Color(1f, 0f, 0f, 0f);
                         }
-                        Particle part = new Particle(shoutout, Vector2.Zero, 3, 1f, 5f, Color.White, particolors, 0, FPS / 2);
+                        Particle part = new Particle(orbspot, Vector2.Zero, 3, 1f, 5f, Color.White, particolors, 0, FPS / 2);
                         part.draw = true;
                         part.rect = new Rectangle(961, 385, 62, 62);
                         part.isHitEffect = true;
-                        part = new Particle(shoutout, Vector2.Zero, 3, 4f, 0f, Color.White, particolors, FPS / 6, FPS / 2);
+                        part = new Particle(orbspot, Vector2.Zero, 3, 4f, 0f, Color.White, particolors, FPS / 6, FPS / 2);
                         part.draw = true;
                         part.rect = new Rectangle(961, 449, 62, 62);
                         part.isHitEffect = true;
@@ -1422,8 +1422,8 @@ namespace kitty
                 collisionoffset[1] = RotateVectorAroundPoint(new Vector2(-65 * dirfloat, -10) + headpos, Vector2.Zero, angle);
                 // This is the same list, so the head circle is moved 10 pixels along the head
                 // angle.
-                var savething = collisionoffset;
-                savething[1] += AngleToVector(headangle) * 10;
+                var offsetlist = collisionoffset;
+                offsetlist[1] += AngleToVector(headangle) * 10;
                 if (collisionradius.Count() == 3)
                 {
                     collisionradius[2] = 45;
@@ -1451,12 +1451,12 @@ namespace kitty
                     }
                 }
                 //Walking sounds
-                if ((int)bodyanimation != orig)
+                if ((int)bodyanimation != oldbodyframe)
                 {
                     if (collisions.Count() > 0 || action == Action.Dash)
                     {
                         // Footstep on the last frame of each 6-frame half of the cycle.
-                        if (orig % 6 == 5 && !HixantSucking())
+                        if (oldbodyframe % 6 == 5 && !HixantSucking())
                         {
                             if (action == Action.Dash)
                             {
@@ -1474,14 +1474,14 @@ namespace kitty
                 {
                     float goal = headangletarget;
                     float dif = MathHelper.WrapAngle(goal - headangle);
-                    float dif2 = 0.1f;
-                    if (Math.Abs(dif) < dif2)
+                    float turnstep = 0.1f;
+                    if (Math.Abs(dif) < turnstep)
                     {
                         headangle += dif;
                     }
                     else
                     {
-                        headangle += Math.Sign(dif) * dif2;
+                        headangle += Math.Sign(dif) * turnstep;
                     }
                 }
                 // Facing eases a tenth of the way to -direction each frame.
@@ -1508,13 +1508,13 @@ namespace kitty
                 }
 
                 //Pushy when a tail is attached
-                Vector2 posvalleft = position + RotateVectorAroundPoint(orbpos - targetspot / 2, Vector2.Zero, angle);
-                Vector2 posvalright = oldpos + RotateVectorAroundPoint(oldorbpos - targetspot / 2, Vector2.Zero, oldangle);
+                Vector2 orbanchor = position + RotateVectorAroundPoint(orbpos - targetspot / 2, Vector2.Zero, angle);
+                Vector2 oldorbanchor = oldpos + RotateVectorAroundPoint(oldorbpos - targetspot / 2, Vector2.Zero, oldangle);
                 if (action != Action.TailAttack && action != Action.TailExtend && action != Action.TailRetract)
                 {
                     // Drags the orb back by half of the body's motion, so it trails when no limb
                     // is attacking.
-                    orbpos += RotateVectorAroundPoint((posvalright - posvalleft) / 2, Vector2.Zero, -angle);
+                    orbpos += RotateVectorAroundPoint((oldorbanchor - orbanchor) / 2, Vector2.Zero, -angle);
                 }
 
                 if (servo != null)
@@ -1524,13 +1524,13 @@ namespace kitty
                     {
                         // The servo is loudest while limbs move; full volume at 2 pixels of
                         // movement per frame.
-                        servotarget = MathHelper.Clamp(Distance(posvalleft, posvalright) / 2, 0, 1);
+                        servotarget = MathHelper.Clamp(Distance(orbanchor, oldorbanchor) / 2, 0, 1);
                         if (headextend)
                         {
-                            float servotarget2 = MathHelper.Clamp(Distance(headpos, oldheadpos) / 2, 0, 1);
-                            if (servotarget2 > servotarget)
+                            float headservotarget = MathHelper.Clamp(Distance(headpos, oldheadpos) / 2, 0, 1);
+                            if (headservotarget > servotarget)
                             {
-                                servotarget = servotarget2;
+                                servotarget = headservotarget;
                             }
                         }
                     }
@@ -1538,7 +1538,7 @@ namespace kitty
                     servo.Volume = servovolume * Sound.soundvolume;
                     // Pitch follows volume, from -0.5 when silent to 0.5 at full.
                     servo.Pitch = servovolume - 0.5f;
-                    servo.Pan = Sound.GetPan(posvalleft);
+                    servo.Pan = Sound.GetPan(orbanchor);
                 }
             }
         }
