@@ -49,23 +49,23 @@ namespace kitty
             }
             public override List<Vector2> GetPositionList()
             {
-                List<Vector2> hold = new List<Vector2>();
+                List<Vector2> outline = new List<Vector2>();
                 // The outline is sampled every 2 pixels along the edges of a 40 by 90 box around
                 // the position.
-                var offset = new Rectangle(-20, -40, 40, 90);
-                for (int i = offset.Left; i <= offset.Right; i += 2)
+                var bounds = new Rectangle(-20, -40, 40, 90);
+                for (int i = bounds.Left; i <= bounds.Right; i += 2)
                 {
-                    hold.Add(new Vector2(i, offset.Top));
-                    hold.Add(new Vector2(i, offset.Bottom));
+                    outline.Add(new Vector2(i, bounds.Top));
+                    outline.Add(new Vector2(i, bounds.Bottom));
                 }
-                for (int i = offset.Top; i <= offset.Bottom; i += 2)
+                for (int i = bounds.Top; i <= bounds.Bottom; i += 2)
                 {
-                    hold.Add(new Vector2(offset.Left, i));
-                    hold.Add(new Vector2(offset.Right, i));
+                    outline.Add(new Vector2(bounds.Left, i));
+                    outline.Add(new Vector2(bounds.Right, i));
                 }
 
 
-                return hold;
+                return outline;
             }
             public override void Delete()
             {
@@ -150,7 +150,7 @@ namespace kitty
 
             public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
-                float hited = 0f;
+                float deathspin = 0f;
                 // Each phase plays up to five frames from animstart, clamped at step 4, moving in
                 // the direction animdir gives.
                 var frame = animstart[phasenum] + (int)Math.Min(animframe * 4f / phaselength, 4) * animdir[phasenum];
@@ -169,7 +169,7 @@ namespace kitty
                 {
                     // Death cycles frames 4 to 11, changing every 3 frames.
                     frame = deathframe / 3 % 8 + 4;
-                    hited = deathframe / 8f;
+                    deathspin = deathframe / 8f;
                 }
 
             
@@ -195,12 +195,12 @@ namespace kitty
 
                 if (isHead)
                 {
-                    DrawBasic(spriteBatch, texture[38], RoundVector(position + new Vector2(0, GetHeadOffset()) + offset), new Rectangle(frame % 8 * 128, frame / 8 * 128, 128, 128), hited, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color,
+                    DrawBasic(spriteBatch, texture[38], RoundVector(position + new Vector2(0, GetHeadOffset()) + offset), new Rectangle(frame % 8 * 128, frame / 8 * 128, 128, 128), deathspin, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color,
                     flip);
                 }
                 if (isPants)
                 {
-                    DrawBasic(spriteBatch, texture[38], RoundVector(position + new Vector2(0, GetPantsOffset()) + offset), new Rectangle(frame % 8 * 128, frame / 8 * 64 + 256 + 32, 128, 64), hited, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color,
+                    DrawBasic(spriteBatch, texture[38], RoundVector(position + new Vector2(0, GetPantsOffset()) + offset), new Rectangle(frame % 8 * 128, frame / 8 * 64 + 256 + 32, 128, 64), deathspin, new Vector2(spawnframe / 20f, 8f - spawnframe / 20f * 7f), color,
                  flip);
                 }
 
@@ -383,18 +383,18 @@ namespace kitty
 
             public void DrawNabbelShot(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Color c)
             {
-                Rectangle offset;
+                Rectangle sourcerect;
                 if (splittimes >= 2)
                 {
-                    offset = new Rectangle(608 + frame / 4 % 4 * 64, 128, 64, 36);
+                    sourcerect = new Rectangle(608 + frame / 4 % 4 * 64, 128, 64, 36);
                 }
                 else if (splittimes == 1)
                 {
-                    offset = new Rectangle(512, 128, 64, 32);
+                    sourcerect = new Rectangle(512, 128, 64, 32);
                 }
                 else
                 {
-                    offset = new Rectangle(576, 128, 32, 32);
+                    sourcerect = new Rectangle(576, 128, 32, 32);
 
                 }
 
@@ -402,54 +402,54 @@ namespace kitty
                 // each flash cycle.
                 if (flashtimer >= 0.5f)
                 {
-                    offset.Y += 40;
+                    sourcerect.Y += 40;
                 }
 
                 DrawBasicLooped(spriteBatch, texture[38], position,
-                    offset, AngleTo(Vector2.Zero, speed) + MathHelper.PiOver2, Vector2.One,
+                    sourcerect, AngleTo(Vector2.Zero, speed) + MathHelper.PiOver2, Vector2.One,
                     c);
             }
 
             public override void DrawSpecial(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Matrix cameramatrix)
             {
-                Color c;
+                Color drawcolor;
 
 
-                int color = shotcolor;
+                int colorindex = shotcolor;
                 if (isPlayerControlled)
                 {
                     // Player-controlled shots always use colour 3, whatever shotcolor was given.
-                    color = 3;  
+                    colorindex = 3;  
                 }
                 else if (splittimes > 2 || owner != null && owner.version == 3)
                 {
                     // Shots with more than two splits, or shots from a version 3 owner, cycle
                     // through all four colours, changing every 10 frames.
-                    color = (frame / 10 % 4);
+                    colorindex = (frame / 10 % 4);
                 }
 
-                if (color == 1)
+                if (colorindex == 1)
                 {
-                    c = new Color(0f, 1f, 0f);
+                    drawcolor = new Color(0f, 1f, 0f);
                 }
-                else if (color == 2)
+                else if (colorindex == 2)
                 {
-                    c = new Color(0f, 0f, 1f);
+                    drawcolor = new Color(0f, 0f, 1f);
                 }
-                else if (color == 3)
+                else if (colorindex == 3)
                 {
-                    c = new Color(0f, 1f, 1f);
+                    drawcolor = new Color(0f, 1f, 1f);
                 }
                 else
                 {
-                    c = new Color(1f, 0f, 0f);
+                    drawcolor = new Color(1f, 0f, 0f);
                 }
 
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                 enemyEffectH.Begin();
                 enemyEffectH.CurrentTechnique.Passes[0].Begin();
 
-                DrawNabbelShot(spriteBatch, texture, shottexture, c);
+                DrawNabbelShot(spriteBatch, texture, shottexture, drawcolor);
                 enemyEffectH.CurrentTechnique.Passes[0].End();
                 enemyEffectH.End();
 
@@ -457,42 +457,42 @@ namespace kitty
             }
             public override void DrawTrail(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 positionadd)
             {
-                int color = shotcolor;
-                Color c;
+                int colorindex = shotcolor;
+                Color drawcolor;
                 if (isPlayerControlled)
                 {
-                    color = 3;
+                    colorindex = 3;
                 }
                 else if (splittimes > 2 || owner != null && owner.version == 3)
                 {
-                    color = (frame / 10 % 4);
+                    colorindex = (frame / 10 % 4);
                 }
 
-                if (color == 1)
+                if (colorindex == 1)
                 {
-                    c = new Color(0f, 1f, 1f);
+                    drawcolor = new Color(0f, 1f, 1f);
                 }
-                else if (color == 2)
+                else if (colorindex == 2)
                 {
-                    c = new Color(1f, 1f, 0f);
+                    drawcolor = new Color(1f, 1f, 0f);
                 }
-                else if (color == 3)
+                else if (colorindex == 3)
                 {
-                    c = new Color(0f, 0.5f, 0f);
+                    drawcolor = new Color(0f, 0.5f, 0f);
                 }
                 else
                 {
-                    c = new Color(1f, 0f, 1f);
+                    drawcolor = new Color(1f, 0f, 1f);
                 }
                 // The trail is drawn at an offset position with the flash off, and both values are
                 // put back afterwards so the trail leaves the shot's state unchanged.
                 var oldposition = position;
-                var old = flashtimer;
+                var oldflashtimer = flashtimer;
                 position += positionadd;
                 flashtimer = 0;
-                DrawNabbelShot(spriteBatch, texture, shottexture, c);
+                DrawNabbelShot(spriteBatch, texture, shottexture, drawcolor);
                 position = oldposition;
-                flashtimer = old;
+                flashtimer = oldflashtimer;
 
             }
         }
@@ -688,12 +688,12 @@ namespace kitty
                     smallmouthhitid[i] = NewShotID();
                     mouthattackpercent[i] = 0;
                     chainretracting[i] = true;
-                    Rectangle rect = new Rectangle(522, 728, brickheight, 49);
-                    Rectangle rect2 = rect;
-                    rect2.Y += 49;
+                    Rectangle evenlink = new Rectangle(522, 728, brickheight, 49);
+                    Rectangle oddlink = evenlink;
+                    oddlink.Y += 49;
 
                     // Chain 0 has 15 links and the others have 14.
-                    chains[i] = new Tentacle(position + defaultheadpos, whitepixel, rect, rect2, rect, i == 0 ? 15 : 14, 0.1f, 0.005f, 0.02f, true, false, false);
+                    chains[i] = new Tentacle(position + defaultheadpos, whitepixel, evenlink, oddlink, evenlink, i == 0 ? 15 : 14, 0.1f, 0.005f, 0.02f, true, false, false);
                     // Chains are removed from the 3D particle list, so the boss keeps them to
                     // itself.
                     particle3d.Remove(chains[i].particle);
