@@ -75,10 +75,10 @@ namespace kitty
 					animtimer++;
 					if (animtimer > 2)
 					{
-						// f goes from 0 to 1 over the first half of the rise. It is used to widen
+						// stretchpercent goes from 0 to 1 over the first half of the rise. It is used to widen
 						// the particle's stretch.
-						float f = MathHelper.Clamp((1f - throneappeartime) * 2, 0, 1);
-						Particle particle = new Particle(position, new Vector2(RandUnit(), RandUnit()), 5, 50, 50, new Color(255, 255, 255, 50), new Color(255, 255, 0, 0), 0, brickheight, new Vector2(0, 1), new Vector2(7f / 100f * f, 1), 0, 3)
+						float stretchpercent = MathHelper.Clamp((1f - throneappeartime) * 2, 0, 1);
+						Particle particle = new Particle(position, new Vector2(RandUnit(), RandUnit()), 5, 50, 50, new Color(255, 255, 255, 50), new Color(255, 255, 0, 0), 0, brickheight, new Vector2(0, 1), new Vector2(7f / 100f * stretchpercent, 1), 0, 3)
 						{
 							draw = true
 						};
@@ -94,10 +94,10 @@ namespace kitty
 						// The flares grow to full size over the first quarter of the rise. A burst
 						// of 4 flares comes every 6 frames.
 						float scale = MathHelper.Clamp((1f - throneappeartime) * 4, 0, 1);
-						float offset = frame + RandUnit() / 2f;
+						float startangle = frame + RandUnit() / 2f;
 						for (int i = 0; i < 4; i++)
 						{
-							Particle flare = new Particle(position, Vector2.Zero, -1, 2f * scale, 2f * scale, Color.White, new Color(1f, 1f, 0.5f, 0f), RandUnit() * 0.1f, rand.Next(30, 40), new Vector2(0.5f, 0f), new Vector2(1f, 0.5f), (i * MathHelper.Pi * 2 / 4 + offset))
+							Particle flare = new Particle(position, Vector2.Zero, -1, 2f * scale, 2f * scale, Color.White, new Color(1f, 1f, 0.5f, 0f), RandUnit() * 0.1f, rand.Next(30, 40), new Vector2(0.5f, 0f), new Vector2(1f, 0.5f), (i * MathHelper.Pi * 2 / 4 + startangle))
 							{
 								draw = true,
 								colorbias = 0.4f,
@@ -127,12 +127,12 @@ namespace kitty
 						Sound.Play("risepulse", 1, 1);
 						Sound.Play("risepulse", 1, 0.8f);
 						Sound.Play("risepulse", 1, 0.6f);
-						float offset = RandAngle();
+						float startangle = RandAngle();
 						// 30 flares are spread evenly around a circle from a random starting
 						// angle, then pushed outward at speed 3.
 						for (int i = 0; i < 30; i++)
 						{
-							Particle flare = new Particle(position, Vector2.Zero, -1, 4, 4, Color.White, new Color(1f, 1f, 0.5f, 0f), RandUnit() * 0.1f, rand.Next(30, 40), new Vector2(0.3f, 0.8f), new Vector2(0.7f, 0f), (i * MathHelper.Pi * 2 / 30 + offset))
+							Particle flare = new Particle(position, Vector2.Zero, -1, 4, 4, Color.White, new Color(1f, 1f, 0.5f, 0f), RandUnit() * 0.1f, rand.Next(30, 40), new Vector2(0.3f, 0.8f), new Vector2(0.7f, 0f), (i * MathHelper.Pi * 2 / 30 + startangle))
 							{
 								draw = true,
 								colorbias = 0.4f,
@@ -389,7 +389,7 @@ namespace kitty
 						if (enemytype == 0 && (!inDatabase || !willtransform))
 						{
 							Vector2 movetoward = new Vector2();
-							float minxy = -1;
+							float nearestdistsq = -1;
 							foreach (Enemy enemy in enemies)
 							{
 								if (this.GetType() != enemy.GetType() && shield.GetType() != enemy.GetType() && enemy.isEnemy && !(enemy is Tasbeht || enemy is Perbeg || enemy is Ulsev || enemy is Aekros))
@@ -397,13 +397,13 @@ namespace kitty
 									// Distance is squared, with the vertical part halved. Dividing
 									// by threat (at least 1) makes high-threat enemies seem
 									// closer.
-									float xy = (float)(Math.Pow(enemy.position.X - position.X, 2) + Math.Pow(enemy.position.Y - position.Y, 2) / 2);
-									xy *= 1 / Math.Max(enemy.threat, 1);
+									float enemydistsq = (float)(Math.Pow(enemy.position.X - position.X, 2) + Math.Pow(enemy.position.Y - position.Y, 2) / 2);
+									enemydistsq *= 1 / Math.Max(enemy.threat, 1);
 									if (this.GetType() != enemy.GetType() && shield.GetType() != enemy.GetType())
 									{
-										if (minxy == -1 || xy < minxy)
+										if (nearestdistsq == -1 || enemydistsq < nearestdistsq)
 										{
-											minxy = xy;
+											nearestdistsq = enemydistsq;
 											// Picks a random offset around the chosen enemy,
 											// trying again while the terrain check is true, up to
 											// 100 tries.
@@ -426,11 +426,11 @@ namespace kitty
 										// Outside missions X wraps around playwidth. Both
 										// positions are shifted by half the width before the
 										// modulo, so enemies across the seam still count as near.
-										xy = (float)(Math.Pow(((enemy.position.X + (playwidth / 2)) % playwidth) - ((position.X + (playwidth / 2)) % playwidth), 2) + Math.Pow(enemy.position.Y - position.Y, 2) / 2);
+										enemydistsq = (float)(Math.Pow(((enemy.position.X + (playwidth / 2)) % playwidth) - ((position.X + (playwidth / 2)) % playwidth), 2) + Math.Pow(enemy.position.Y - position.Y, 2) / 2);
 									}
-									if (minxy == -1 || xy < minxy)
+									if (nearestdistsq == -1 || enemydistsq < nearestdistsq)
 									{
-										minxy = xy;
+										nearestdistsq = enemydistsq;
 										movetoward = enemy.position - position;
 										if (gamemode != GameMode.Mission)
 										{
@@ -439,11 +439,11 @@ namespace kitty
 									}
 								}
 							}
-							float dist = 30;
+							float wanderradius = 30;
 							// An enemy is only followed if its weighted squared distance is below
 							// 250000, which is a distance of 500. Otherwise the boss heads for the
 							// player when throned, or wanders up to 500 from where it is.
-							if (minxy > -1 && minxy < 250000)
+							if (nearestdistsq > -1 && nearestdistsq < 250000)
 							{
 								targetpos.X = movetoward.X;
 								targetpos.Y = movetoward.Y;
@@ -455,16 +455,16 @@ namespace kitty
 							else
 							{
 								targetpos = Vector2.Zero;
-								dist = 500;
+								wanderradius = 500;
 							}
 							float angle = 0;
-							float dist2 = 0;
+							float wanderdist = 0;
 							angle = (float)MathHelper.ToRadians(rand.Next(0, 360));
-							dist2 = (float)(rand.NextDouble() * (dist / 2f) + dist / 2f);
-							targetpos.X += (float)Math.Cos(angle) * dist2;
+							wanderdist = (float)(rand.NextDouble() * (wanderradius / 2f) + wanderradius / 2f);
+							targetpos.X += (float)Math.Cos(angle) * wanderdist;
 							// Vertical jitter is half the horizontal, so the wander area is a flat
 							// ellipse.
-							targetpos.Y += (float)Math.Sin(angle) * (dist2 / 2f);
+							targetpos.Y += (float)Math.Sin(angle) * (wanderdist / 2f);
 							if (enemytype < 2)
 							{
 								waittimer = rand.Next(brickheight, 180);
@@ -476,7 +476,7 @@ namespace kitty
 							// Moves that would end within 30 of the top or bottom edge are
 							// cancelled when the field does not wrap vertically. waittimer 1 makes
 							// a new move get picked on the next frame.
-							if (targetpos.Y + oldpos.Y >= playheight - 30 || targetpos.Y + oldpos.Y <= 30 || dist2 == 0)
+							if (targetpos.Y + oldpos.Y >= playheight - 30 || targetpos.Y + oldpos.Y <= 30 || wanderdist == 0)
 							{
 								if (!loopvertically)
 								{
@@ -507,12 +507,12 @@ namespace kitty
 							{
 								targetpos = new Vector2(rand.Next(100, playwidth - 100) + camera, rand.Next(50, playheight - 50)) - position;
 							}
-							float dist = DistanceSq(position, targetpos + position);
+							float targetdistsq = DistanceSq(position, targetpos + position);
 							if (!OnScreen(position, 500))
 							{
 								targetpos = Vector2.Zero;
 							}
-							else if (dist > 90000 || !player.alive)
+							else if (targetdistsq > 90000 || !player.alive)
 							{
 								// A target farther than 300, or any target when the player is
 								// dead, is cut to 300 in the same direction.
@@ -628,21 +628,21 @@ namespace kitty
 						float angle = RandAngle();
 						if (Randomized)
 						{
-							int num = 3;
-							for (int i = 0; i < num; i++)
+							int shotcount = 3;
+							for (int i = 0; i < shotcount; i++)
 							{
-								PandemoniumShot(0, 2f, position, i * MathHelper.ToRadians(360f / num) + angle, i == 0);
+								PandemoniumShot(0, 2f, position, i * MathHelper.ToRadians(360f / shotcount) + angle, i == 0);
 							}
 						}
 						else
 						{
-							int num = 10;
+							int shotcount = 10;
 							Sound.Play("shot2", 1, -1, true, position);
 							Sound.Play("shot2", 1, 0, true, position);
-							for (int i = 0; i < num; i++)
+							for (int i = 0; i < shotcount; i++)
 							{
-								new PirhibytShot(2, position, i * MathHelper.ToRadians(360f / num) + angle, this);
-								new PirhibytShot(2, position, (i + 0.5f) * MathHelper.ToRadians(360f / num) + angle, this).speed /= 2f;
+								new PirhibytShot(2, position, i * MathHelper.ToRadians(360f / shotcount) + angle, this);
+								new PirhibytShot(2, position, (i + 0.5f) * MathHelper.ToRadians(360f / shotcount) + angle, this).speed /= 2f;
 							}
 						}
 					}
@@ -762,8 +762,8 @@ namespace kitty
 											{
 												if (i == 0 || gamemode != GameMode.Mission)
 												{
-													Vector2 enemypos = position + new Vector2(i * playwidth, j * playheight);
-													if (DistanceSq(enemy.position, enemypos) < throneradius * throneradius)
+													Vector2 auracenter = position + new Vector2(i * playwidth, j * playheight);
+													if (DistanceSq(enemy.position, auracenter) < throneradius * throneradius)
 													{
 														// The flash and sound only play when the enemy was
 														// not already inside the aura recently; otherwise it
@@ -783,8 +783,8 @@ namespace kitty
 							}
 						}
 					}
-					int segts = 20;
-					float dst = 30;
+					int segments = 20;
+					float bandhalfwidth = 30;
 					int numscreens = 1;
 					int yscreens = 1;
 					if (gamemode != GameMode.Mission)
@@ -794,7 +794,7 @@ namespace kitty
 					if (throneeffect == null)
 					{
 						// One strip per horizontal screen copy, each with (20 + 1) × 2 vertices.
-						throneeffect = new Particle3D(whitepixel, PrimitiveType.TriangleStrip, SpriteBlendMode.Additive, (segts * 2 + 2) * numscreens * yscreens, Color.White, false);
+						throneeffect = new Particle3D(whitepixel, PrimitiveType.TriangleStrip, SpriteBlendMode.Additive, (segments * 2 + 2) * numscreens * yscreens, Color.White, false);
 					}
 					throneeffect.position = position;
 					if (numscreens > 1)
@@ -807,31 +807,31 @@ namespace kitty
 					throneeffect.position = Vector2.Zero;
 					int onyscreen = 0;
 					float oldxpos = 0;
-					float vtexpos = 3 / (float)segts;
+					float vtexpos = 3 / (float)segments;
 					for (int xscreen = 0; xscreen < numscreens; xscreen++)
 					{
 						for (int yscreen = 0; yscreen < yscreens; yscreen++)
 						{
-							for (int i = 0; i < segts + 1; i++)
+							for (int i = 0; i < segments + 1; i++)
 							{
 								// Ring vertices are placed at the radius and pushed 30 in and out
 								// along the same angle, making a band 60 wide. The texture U value
 								// scrolls by frame/260.
-								Vector2 pos = AngleToVector(i * MathHelper.Pi * 2 / segts + oldxpos) * (throneradius + 0);
-								pos.X += xscreen * playwidth;
-								pos.Y += (yscreen + onyscreen) * playheight;
-								pos += position;
+								Vector2 ringpoint = AngleToVector(i * MathHelper.Pi * 2 / segments + oldxpos) * (throneradius + 0);
+								ringpoint.X += xscreen * playwidth;
+								ringpoint.Y += (yscreen + onyscreen) * playheight;
+								ringpoint += position;
 								if (position.X < -throneradius || position.X > screenwidth - throneradius)
 								{
 									if (gamemode != GameMode.Mission)
 									{
-										pos.X -= playwidth;
+										ringpoint.X -= playwidth;
 									}
 								}
-								Vector2 offset = AngleToVector(i * MathHelper.Pi * 2 / segts + oldxpos) * dst;
-								float xvalue = frame / 260f;
-								throneeffect.vertices[i * 2 + xscreen * (segts * 2 + 2)] = new VertexPositionColorTexture(new Vector3(pos + offset, 0), Color.White, new Vector2(vtexpos * i + xvalue, 0.8203125f));
-								throneeffect.vertices[i * 2 + xscreen * (segts * 2 + 2) + 1] = new VertexPositionColorTexture(new Vector3(pos - offset, 0), Color.White, new Vector2(vtexpos * i + xvalue, 1f));
+								Vector2 bandoffset = AngleToVector(i * MathHelper.Pi * 2 / segments + oldxpos) * bandhalfwidth;
+								float uscroll = frame / 260f;
+								throneeffect.vertices[i * 2 + xscreen * (segments * 2 + 2)] = new VertexPositionColorTexture(new Vector3(ringpoint + bandoffset, 0), Color.White, new Vector2(vtexpos * i + uscroll, 0.8203125f));
+								throneeffect.vertices[i * 2 + xscreen * (segments * 2 + 2) + 1] = new VertexPositionColorTexture(new Vector3(ringpoint - bandoffset, 0), Color.White, new Vector2(vtexpos * i + uscroll, 1f));
 							}
 						}
 					}
