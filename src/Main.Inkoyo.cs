@@ -79,16 +79,16 @@ namespace kitty
                 if (isMaster)
                 {
                     Vector2 target = GetNearestPlayer(position);
-                    float ang = AngleTo(position, target);
+                    float heading = AngleTo(position, target);
                     // Distance is normalised against 500 and clamped to 0..1 so the steering terms
                     // below stay bounded.
                     float dist = Distance(position, target) / 500f;
                     dist = MathHelper.Clamp(dist, 0, 1);
-                    facingtarget = AngleToVector(ang) * 2f;
+                    facingtarget = AngleToVector(heading) * 2f;
                     // The heading is bent away from the player by up to sin(0.7*pi) radians, which
                     // makes the core circle rather than charge; at distance 0 there is no bend.
-                    ang -= (float)Math.Sin(dist * pi * 0.7f);
-                    target = AngleToVector(ang) * MathHelper.Clamp(dist * 2f, 0f, 1f);
+                    heading -= (float)Math.Sin(dist * pi * 0.7f);
+                    target = AngleToVector(heading) * MathHelper.Clamp(dist * 2f, 0f, 1f);
                     // Speed eases a tenth of the way to the target each frame, so the top speed is
                     // 1 when the player is 250 or more away.
                     speed.X += (target.X - speed.X) / 10f;
@@ -182,10 +182,10 @@ namespace kitty
                                     lparticle.wrap = true;
                                     lparticle.laserwidth *= 2;
 
-                                    LParticle lvar = new LParticle();
-                                    lvar.p = lparticle;
-                                    lvar.attachednum = i;
-                                    lparticles.Add(lvar);
+                                    LParticle attachedbolt = new LParticle();
+                                    attachedbolt.p = lparticle;
+                                    attachedbolt.attachednum = i;
+                                    lparticles.Add(attachedbolt);
                                 }
                             }
                         }
@@ -194,11 +194,11 @@ namespace kitty
                         Vector2 rotatetarget = GetNearestPlayer(satellites[attackingsatellite].position);
                         // Subtracting the satellite's angular slot makes the ring turn until the
                         // attacking satellite faces the nearest player.
-                        float o = AngleTo(position, rotatetarget) - attackingsatellite * pi * 2 / weapons.Length;
-                        float d2 = Microsoft.Xna.Framework.MathHelper.WrapAngle(o - rotation);
+                        float targetrotation = AngleTo(position, rotatetarget) - attackingsatellite * pi * 2 / weapons.Length;
+                        float rotationdiff = Microsoft.Xna.Framework.MathHelper.WrapAngle(targetrotation - rotation);
                         // Turning is capped at 0.015 radians per frame so the ring cannot snap
                         // around.
-                        rotation += MathHelper.Clamp(d2 / 25, -0.015f, 0.015f);
+                        rotation += MathHelper.Clamp(rotationdiff / 25, -0.015f, 0.015f);
 
                         //Charge effect
                         if (attacktimer == shotwaittime - 30)
@@ -272,16 +272,16 @@ namespace kitty
                             attacktimer = shotwaittime;
                         }
                         attacktimer++;
-                        int shladfgh = shotwaittime * 2;
+                        int volleytime = shotwaittime * 2;
                         shadowmetal = false;
-                        // shotwaittime is scaled only after the volley threshold shladfgh has
+                        // shotwaittime is scaled only after the volley threshold volleytime has
                         // already been taken from it.
                         shotwaittime = (int)((float)shotwaittime * 1.5f);
-                        float lol = (float)frame / (float)shotwaittime;
-                        int lal = (int)lol;
-                        lal %= satellites.Length;
+                        float cycles = (float)frame / (float)shotwaittime;
+                        int cycleslot = (int)cycles;
+                        cycleslot %= satellites.Length;
                         // The core charges every weapon 40 frames before the combined volley.
-                        if (attacktimer == shladfgh - 40)
+                        if (attacktimer == volleytime - 40)
                         {
                             for (int i = 0; i < weapons.Length; i++)
                             {
@@ -290,7 +290,7 @@ namespace kitty
                         }
                         // Every weapon fires from the core toward its facing, then the timer
                         // restarts at 1.
-                        if (attacktimer >= shladfgh)
+                        if (attacktimer >= volleytime)
                         {
                             for (int i = 0; i < weapons.Length; i++)
                             {
@@ -306,10 +306,10 @@ namespace kitty
                 }
                 else
                 {
-                    float sin1 = (float)Math.Sin((double)(frame / 10f)) * 0.5f + 0.5f;
+                    float pulse = (float)Math.Sin((double)(frame / 10f)) * 0.5f + 0.5f;
                     // Satellite particles pulse between the two bar colours of the satellite's
                     // weapon with a period of about 63 frames.
-                    Color bulletcolor = Color.Lerp(WeaponBar.GetBarColor(weapons[num]), WeaponBar.GetBarColor2(weapons[num]), sin1);
+                    Color bulletcolor = Color.Lerp(WeaponBar.GetBarColor(weapons[num]), WeaponBar.GetBarColor2(weapons[num]), pulse);
                     if (frame % 2 == 0)
                     {
                         centerparticles.Add(new Particle(position, Vector2.Zero, 3, 0, 1.6f, Color.Black, bulletcolor, 0f, 10, 3));
@@ -332,14 +332,14 @@ namespace kitty
                     {
                         // Each lightning bolt runs from 70 units out of the core to 32 units short
                         // of its satellite.
-                        Vector2 toshot = satellites[lparticles[i].attachednum].position - position;
-                        toshot.Normalize();
-                        lparticles[i].p.position = position + toshot * 70;
+                        Vector2 tosatellite = satellites[lparticles[i].attachednum].position - position;
+                        tosatellite.Normalize();
+                        lparticles[i].p.position = position + tosatellite * 70;
 
                         lparticles[i].p.position2 = satellites[lparticles[i].attachednum].position;
-                        Vector2 towards = position - lparticles[i].p.position2;
-                        towards.Normalize();
-                        lparticles[i].p.position2 += towards * 32;
+                        Vector2 tocore = position - lparticles[i].p.position2;
+                        tocore.Normalize();
+                        lparticles[i].p.position2 += tocore * 32;
                         // Both ends are shifted left by playwidth until neither is past the right
                         // screen edge, so the bolt wraps as one piece.
                         while (lparticles[i].p.position.X > screenwidth / camerazoom || lparticles[i].p.position2.X > screenwidth / camerazoom)
@@ -417,11 +417,11 @@ namespace kitty
                 position = Loop(position);
                 Vector2 start = Vector2.Zero;
                 int particlecount = 5;
-                float multiply = 2f;
+                float sizestep = 2f;
                 if (isMaster)
                 {
                     particlecount = 5;
-                    multiply = 2f;
+                    sizestep = 2f;
                     start = AngleToVector(weaponnum * pi * 2 / weapons.Length + frame) * 90;
                 }
                 for (int i = 1; i < particlecount; i++)
@@ -431,7 +431,7 @@ namespace kitty
                     Color color2 = Color.Lerp(Items.GetItemColor(weapons[weaponnum]), Color.White, (float)rand.NextDouble() / 4 + 0.25f);
                     // The start velocity is -start/time*0.8, so each particle covers 80% of the
                     // gap to the centre over its life.
-                    Particle particle = new Particle(position + start, -start / (float)time * 0.8f, 3, i * multiply, 0, color1, color2, RandUnit() * 8 + 8, time);
+                    Particle particle = new Particle(position + start, -start / (float)time * 0.8f, 3, i * sizestep, 0, color1, color2, RandUnit() * 8 + 8, time);
                     particle.draw = true;
                     trackingparticles.Add(particle);
                 }
@@ -451,7 +451,7 @@ namespace kitty
                     shadowmetalguardinsteadofimmune = true;
                 }
 
-                DamageRet ans = base.Damage(hitposition, damage, shotid, shottype, piercedefense, hitintensity, hitdistort, hitknockback, knockbackdir, hitboxid);
+                DamageRet result = base.Damage(hitposition, damage, shotid, shottype, piercedefense, hitintensity, hitdistort, hitknockback, knockbackdir, hitboxid);
 
                 // Only clear shadowmetal if this call set it, so a value set elsewhere is left
                 // alone.
@@ -460,21 +460,21 @@ namespace kitty
                     shadowmetal = false;
                 }
 
-                return ans;
+                return result;
             }
 
             public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
             {
                 Vector2 spot = RoundVector(position);
-                float hm = 1;
+                float barriersize = 1;
                 if (isMaster)
                 {
                     // A size of 0 means the shield is hidden this frame, either fully gone or in a
                     // blink of the break animation.
-                    hm = GetBarrierSize();
+                    barriersize = GetBarrierSize();
 
                     int frame = 25;
-                    if (hm > 0)
+                    if (barriersize > 0)
                     {
                         float destroyAnim = GetBarrierDestroyAnimation();
                         Color addColor = new Color(lightningcolor, 0f);
@@ -483,7 +483,7 @@ namespace kitty
                         {
                             // Three shield copies spin around the core and spread as the break
                             // animation runs.
-                            DrawBasic(spriteBatch, tex, spot + AngleToVector(pi * 2 / 3 * i + (float)this.frame / 4) * (3 + destroyAnim * 3), new Rectangle(frame % 8 * 128, frame / 8 * 128, 128, 128), i * destroyAnim * 5, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * hm, addColor);
+                            DrawBasic(spriteBatch, tex, spot + AngleToVector(pi * 2 / 3 * i + (float)this.frame / 4) * (3 + destroyAnim * 3), new Rectangle(frame % 8 * 128, frame / 8 * 128, 128, 128), i * destroyAnim * 5, new Vector2((float)spawnframe / 20, 8 - (float)spawnframe / 20 * 7) * barriersize, addColor);
                         }
                     }
                 }
@@ -535,9 +535,9 @@ namespace kitty
                 {
                     // Rounded facing runs -2..2 on each axis, so frame picks one cell of a 5 by 5
                     // grid of directions.
-                    int zerotheight = (int)Math.Round(facing.X) + 2;//not actually pixel offsets, used to recycle code for spreadsheet
-                    int oneheight = (int)Math.Round(facing.Y) + 2;//not actually pixel offsets, used to recycle code for spreadsheet
-                    int frame = zerotheight + oneheight * 5;
+                    int facingcol = (int)Math.Round(facing.X) + 2;//not actually pixel offsets, used to recycle code for spreadsheet
+                    int facingrow = (int)Math.Round(facing.Y) + 2;//not actually pixel offsets, used to recycle code for spreadsheet
+                    int frame = facingcol + facingrow * 5;
                     if (!HasBarrier())
                     {
                         spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
@@ -547,12 +547,12 @@ namespace kitty
                         {
                             // The coloured afterimages are offset by frame so the weapon colours
                             // shift as the facing changes.
-                            int srcj = (i + frame) % weapons.Length;
-                            Color color1 = Items.GetItemColor(weapons[srcj]);
+                            int colorslot = (i + frame) % weapons.Length;
+                            Color color1 = Items.GetItemColor(weapons[colorslot]);
                             Color color2 = Color.White;
                             for (int j = 0; j < 3; j++)
                             {
-                                Vector2 drawadd = AngleToVector(srcj * pi * 2 / weapons.Length + (float)this.frame / 20 - j / 2f) * 5;
+                                Vector2 drawadd = AngleToVector(colorslot * pi * 2 / weapons.Length + (float)this.frame / 20 - j / 2f) * 5;
                                 if (j == 0)
                                 {
                                     color2 = Color.Lerp(color1, Color.TransparentWhite, 0.8f);
@@ -596,31 +596,31 @@ namespace kitty
             /// </summary>
             private float GetBarrierDestroyAnimation()
             {
-                float ans = ((float)shielddowntime - 30f) / 50f;
-                if (ans < 0)
+                float progress = ((float)shielddowntime - 30f) / 50f;
+                if (progress < 0)
                 {
-                    ans = 0;
+                    progress = 0;
                 }
 
                 // In the break animation the shield is hidden 3 frames out of every 6, which gives
                 // the blink.
-                if ((ans > 0 && frame % 6 < 3) || ans >= 1)
+                if ((progress > 0 && frame % 6 < 3) || progress >= 1)
                 {
                     return -1f;
                 }
-                return ans;
+                return progress;
             }
 
             private float GetBarrierSize()
             {
-                float ans = GetBarrierDestroyAnimation();
-                if (ans < 0)
+                float progress = GetBarrierDestroyAnimation();
+                if (progress < 0)
                 {
                     return 0;
                 }
 
                 // Size runs from 1.3 at the start of the break toward 4.3 at the end.
-                return 1.3f + MathHelper.Lerp(ans, 1, ans) * 3;
+                return 1.3f + MathHelper.Lerp(progress, 1, progress) * 3;
             }
 
 
