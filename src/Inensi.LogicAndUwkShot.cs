@@ -731,13 +731,13 @@ namespace kitty
         public partial class UwkShot : Enemy
         {
             /// <summary>
-            /// Spinning triangle shot. num goes from 0 to 1 over the first 15 frames and controls
+            /// Spinning triangle shot. settlepercent goes from 0 to 1 over the first 15 frames and controls
             /// the initial burst: larger triangle arms, thicker lines and doubled speed, all
-            /// settling down as num reaches 1.
+            /// settling down as settlepercent reaches 1.
             /// </summary>
             public override void Update()
             {
-                float num = MathHelper.Clamp(particletimer / 15f, 0f, 1f);
+                float settlepercent = MathHelper.Clamp(particletimer / 15f, 0f, 1f);
                 for (int i = 0; i < 3; i++)
                 {
                     // The triangle and center particles get their lifetime refreshed every frame,
@@ -764,14 +764,14 @@ namespace kitty
                 for (int i = 0; i < 3; i++)
                 {
                     tri[i].position = position;
-                    tri[i].position2 = position + (AngleToVector(angle + MathHelper.ToRadians(i * 120 + 120)) * 20f * sizepercent * (1.5f - num * 0.5f));
-                    tri[i].laserwidth = 7f - num * 4f;
+                    tri[i].position2 = position + (AngleToVector(angle + MathHelper.ToRadians(i * 120 + 120)) * 20f * sizepercent * (1.5f - settlepercent * 0.5f));
+                    tri[i].laserwidth = 7f - settlepercent * 4f;
                 }
                 angle += 0.3f;
                 particletimer++;
                 // The speed decays as percentage falls by 1/360 per frame. The shot deletes itself
                 // at 0.5, which is about 180 frames after starting from 1.
-                speed = speed2 * percentage * (2f - num);
+                speed = speed2 * percentage * (2f - settlepercent);
                 percentage -= 0.0027777778f;
                 if (percentage < 0.5f)
                 {
