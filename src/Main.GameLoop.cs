@@ -129,9 +129,9 @@ namespace kitty
                 {
                     Sound.Play("teleport", .5f);
                     new Particle(player.positioncenter(), Vector2.Zero, 3, 0, 6, GetDistortionColor(-MathHelper.Pi / 2, .5f), Color.Black, 4, 80, Vector2.One, Vector2.One, 0, 7);
-                    int awidth = 50;
-                    int aheight = 80;
-                    new SavantKick(new Rectangle((int)player.position.X - awidth, (int)player.positioncenter().Y - aheight, awidth * 2, aheight * 2), false, 20, false);
+                    int kickhalfwidth = 50;
+                    int kickhalfheight = 80;
+                    new SavantKick(new Rectangle((int)player.position.X - kickhalfwidth, (int)player.positioncenter().Y - kickhalfheight, kickhalfwidth * 2, kickhalfheight * 2), false, 20, false);
                     player.spawnsound = false;
                 }
                 if (player is Boki && player.spawnanimationtime < .7f && player.spawnsound && player.enemycontrolling == null && player.alive)
@@ -341,11 +341,11 @@ namespace kitty
                             //automatically switch to non-empty weapon
                             if (input.AutoSwitch())
                             {
-                                int num = player.currentweapon;
-                                // This scans (num+2)%3 and then (num+1)%3, and the last match
-                                // wins. The next slot up is preferred. For example, with num=0 and
+                                int fromslot = player.currentweapon;
+                                // This scans (fromslot+2)%3 and then (fromslot+1)%3, and the last match
+                                // wins. The next slot up is preferred. For example, with fromslot=0 and
                                 // slots 1 and 2 both armed, slot 1 is picked.
-                                for (int j = num + 2; j > num; j--)
+                                for (int j = fromslot + 2; j > fromslot; j--)
                                 {
                                     if (player.weapon[j % 3] >= 0)
                                         player.currentweapon = j % 3;
@@ -357,26 +357,26 @@ namespace kitty
                     if (player.animation == 45 && player.GetNumEvilWeapons() == 0 && player.weapon[player.currentweapon] == -1)
                         player.SetPlayerColor(15, player.weaponmod[player.currentweapon]);
 
-                    int count = 0;
+                    int armedcount = 0;
 
                     for (int i = 0; i < 3; i++)
                     {
                         if (player.weapon[i] >= 0)
-                            count++;
+                            armedcount++;
                     }
 
                     //when the drop button is pressed, drop the current weapon
                     if (player.input != null)
                         if (player.input.Drop() == input.push && player.control && player.alive && player.enemycontrolling == null && !Cheats.Active(Cheat.KungFu))
                         {
-                            int tt = player.weapon[player.currentweapon]; //weapon type
+                            int droptype = player.weapon[player.currentweapon]; //weapon type
                             // In Mission mode, weapon types 19, 20, 21, 26, 27 and 28 cannot be
                             // dropped. Type 18 cannot be dropped on the two arikan levels. Both
                             // empty branches swallow the drop press.
-                            if (gamemode == GameMode.Mission && (tt == 19 || tt == 20 || tt == 21 || tt == 26 || tt == 27 || tt == 28))
+                            if (gamemode == GameMode.Mission && (droptype == 19 || droptype == 20 || droptype == 21 || droptype == 26 || droptype == 27 || droptype == 28))
                             {
                             }
-                            else if (tt == 18 && (IsLevel(mission, "*arikan") || IsLevel(mission, "*arikan-s")))
+                            else if (droptype == 18 && (IsLevel(mission, "*arikan") || IsLevel(mission, "*arikan-s")))
                             {
                             }
                             else
@@ -522,9 +522,9 @@ namespace kitty
             if (!loopvertically)
             {
                 //faster camera catch-up
-                int camray = cameray;
+                int targety = cameray;
                 // The camera closes at most 5 pixels per frame toward cameray.
-                cameraysquare += (int)MathHelper.Clamp((float)(camray - cameraysquare), -5, 5);
+                cameraysquare += (int)MathHelper.Clamp((float)(targety - cameraysquare), -5, 5);
             }
             else
             {
@@ -627,7 +627,7 @@ namespace kitty
                         int height = 24;
                         int ypos = 20 + i * 23;
                         bool flowing = true;
-                        Color clr = Color.White;
+                        Color namecolor = Color.White;
                         if (Enemy.healthbardisplay[i] is GigaDengrahx || Enemy.healthbardisplay[i] is FortressVirs || Enemy.healthbardisplay[i] is GigaDengrahxCrystal || Enemy.healthbardisplay[i] is FortressVirsCrystal)
                         {
                             width = 30;
@@ -664,7 +664,7 @@ namespace kitty
                             flowing = false;
                             font.DrawStringCenter(0, 2000 + i, "", Vector2.Zero, Color.Black, 0, 0);
                             font.UseAltFont(2);
-                            clr = Color.Red;
+                            namecolor = Color.Red;
                         }
                         if (Enemy.healthbardisplay[i] is Aekros)
                         {
@@ -675,14 +675,14 @@ namespace kitty
                             flowing = false;
                             font.DrawStringCenter(0, 2000 + i, "", Vector2.Zero, Color.Black, 0, 0);
                             font.UseAltFont(3);
-                            clr = Color.Yellow;
+                            namecolor = Color.Yellow;
                         }
                         // A slot that was empty draws its title with 2 as this argument. Replacing
                         // an existing title uses .5.
                         if (Enemy.healthbardisplayold[i] == null)
-                            font.DrawStringCenter(0, 2000 + i, (flowing ? Font.AllColorSwitch(Enemy.healthbarname[i]) : Enemy.healthbarname[i]), new Vector2(screenwidth / 2, screenheight - (ypos)), clr, width, height, AppearEffect.StretchVertical, 2, effect);
+                            font.DrawStringCenter(0, 2000 + i, (flowing ? Font.AllColorSwitch(Enemy.healthbarname[i]) : Enemy.healthbarname[i]), new Vector2(screenwidth / 2, screenheight - (ypos)), namecolor, width, height, AppearEffect.StretchVertical, 2, effect);
                         else
-                            font.DrawStringCenter(0, 2000 + i, (flowing ? Font.AllColorSwitch(Enemy.healthbarname[i]) : Enemy.healthbarname[i]), new Vector2(screenwidth / 2, screenheight - (ypos)), clr, width, height, AppearEffect.StretchVertical, .5f, effect);
+                            font.DrawStringCenter(0, 2000 + i, (flowing ? Font.AllColorSwitch(Enemy.healthbarname[i]) : Enemy.healthbarname[i]), new Vector2(screenwidth / 2, screenheight - (ypos)), namecolor, width, height, AppearEffect.StretchVertical, .5f, effect);
                     }
                     // Recording the shown enemy stops the next frame from reloading again.
                     Enemy.healthbardisplayold[i] = Enemy.healthbardisplay[i];
@@ -726,28 +726,28 @@ namespace kitty
                         if (!TerrainCheckCamera(pos))
                         {
                             //drop until it hits terrain or goes too far (which means no terrain above the screen)
-                            int count = 5;
+                            int stepsleft = 5;
                             // The drop falls in 10-pixel steps, at most 5 of them, about 50
-                            // pixels. count above 0 afterwards means terrain was hit.
-                            while (count > 0 && !TerrainCheckCamera(pos))
+                            // pixels. stepsleft above 0 afterwards means terrain was hit.
+                            while (stepsleft > 0 && !TerrainCheckCamera(pos))
                             {
                                 pos.Y += 10;
-                                count--;
+                                stepsleft--;
                             }
-                            if (count > 0)
+                            if (stepsleft > 0)
                             {
                                 //raise until it doesnt hit terrain
-                                count = 3;
+                                stepsleft = 3;
 
                                 // The drop then rises in 4-pixel steps, at most 3, until it clears
                                 // the terrain. If it never clears, no raindrop is placed.
-                                while (count > 0 && TerrainCheckCamera(pos))
+                                while (stepsleft > 0 && TerrainCheckCamera(pos))
                                 {
                                     pos.Y -= 4;
-                                    count--;
+                                    stepsleft--;
                                 }
 
-                                if (count > 0)
+                                if (stepsleft > 0)
                                     if (!IsUnderWater(pos))
                                     {
                                         //place raindrop
@@ -813,12 +813,12 @@ namespace kitty
                 // ReadTextFile reads from the textfilepath field, so the field is pointed at the
                 // level file for the new background and restored afterwards. Clearing
                 // backgroundtochangeto makes this a one-shot load.
-                string temp = textfilepath;
+                string oldtextfilepath = textfilepath;
                 textfilepath = Content.RootDirectory + "\\levels\\" + backgroundtochangeto + ".txt";
                 ReadTextFile(true);
                 SetMidground(Main.bg.midgroundtype, Main.bg.midgroundseed);
                 InitBackground(this.Content, false);
-                textfilepath = temp;
+                textfilepath = oldtextfilepath;
                 backgroundtochangeto = "";
             }
             
@@ -889,21 +889,21 @@ namespace kitty
 
             if (giftracking)
             {
-                Vector2 wep = new Vector2(player.position.X, player.position.Y - cameray); //weapon pos
-                Vector2 cen = new Vector2(400, 390); //center of display
-                Vector2 offset = cen - wep; //pixel offset (relative to the active weapon on the ground)
-                float factor1 = 5;
-                float factor2 = 5;
+                Vector2 weaponpos = new Vector2(player.position.X, player.position.Y - cameray); //weapon pos
+                Vector2 displaycenter = new Vector2(400, 390); //center of display
+                Vector2 offset = displaycenter - weaponpos; //pixel offset (relative to the active weapon on the ground)
+                float xdamping = 5;
+                float ydamping = 5;
                 if (totalframes >= 415 && totalframes <= 415 + 60) //text 2 appears
-                    factor2 = 300;
+                    ydamping = 300;
                 if (totalframes >= 445 + 360 && totalframes <= 445 + 400) //text 3 appears
-                    factor2 = 300;
+                    ydamping = 300;
                 if (totalframes >= 445 + 360 && totalframes <= 445 + 400) //text 3 appears
-                    factor2 = 300;
+                    ydamping = 300;
                 if (totalframes >= 475 + 360 && totalframes <= 475 + 360 + 70) //raise back up for end of text
-                    factor1 = 30;
+                    xdamping = 30;
                 //interpolate to that position from the center of the screen
-                screenoffset += (offset - screenoffset) / new Vector2(factor1, factor2);
+                screenoffset += (offset - screenoffset) / new Vector2(xdamping, ydamping);
                 //cloud scrolling
                 cloudscroll += mainmenuspeed * 2;
                 cloudscroll2 += mainmenuspeed;
