@@ -23,26 +23,26 @@ namespace kitty
                 {
                     bg.decorationtype = DecorationType.Flowers;
                 }
-                Rectangle ncollrect1 = new Rectangle(-10, -10, 20, 20);
-                Rectangle ncollrect2 = new Rectangle(-40, -30, 80, brickheight);
-                ncollrect1.X = (int)MathHelper.Lerp(collrect1.X, ncollrect1.X, falloverpercent);
-                ncollrect1.Y = (int)MathHelper.Lerp(collrect1.Y, ncollrect1.Y, falloverpercent);
-                ncollrect1.Width = (int)MathHelper.Lerp(collrect1.Width, ncollrect1.Width, falloverpercent);
+                Rectangle wheelrect = new Rectangle(-10, -10, 20, 20);
+                Rectangle bodyrect = new Rectangle(-40, -30, 80, brickheight);
+                wheelrect.X = (int)MathHelper.Lerp(collrect1.X, wheelrect.X, falloverpercent);
+                wheelrect.Y = (int)MathHelper.Lerp(collrect1.Y, wheelrect.Y, falloverpercent);
+                wheelrect.Width = (int)MathHelper.Lerp(collrect1.Width, wheelrect.Width, falloverpercent);
                 if (helicoptermode)
                 {
-                    ncollrect1.Height = (int)MathHelper.Lerp(20, ncollrect1.Height, falloverpercent);
+                    wheelrect.Height = (int)MathHelper.Lerp(20, wheelrect.Height, falloverpercent);
                 }
                 else
                 {
-                    ncollrect1.Height = (int)MathHelper.Lerp(collrect1.Height, ncollrect1.Height, falloverpercent);
+                    wheelrect.Height = (int)MathHelper.Lerp(collrect1.Height, wheelrect.Height, falloverpercent);
                 }
-                ncollrect2.X = (int)MathHelper.Lerp(collrect2.X, ncollrect2.X, falloverpercent);
-                ncollrect2.Y = (int)MathHelper.Lerp(collrect2.Y, ncollrect2.Y, falloverpercent);
-                ncollrect2.Width = (int)MathHelper.Lerp(collrect2.Width, ncollrect2.Width, falloverpercent);
-                ncollrect2.Height = (int)MathHelper.Lerp(collrect2.Height, ncollrect2.Height, falloverpercent);
+                bodyrect.X = (int)MathHelper.Lerp(collrect2.X, bodyrect.X, falloverpercent);
+                bodyrect.Y = (int)MathHelper.Lerp(collrect2.Y, bodyrect.Y, falloverpercent);
+                bodyrect.Width = (int)MathHelper.Lerp(collrect2.Width, bodyrect.Width, falloverpercent);
+                bodyrect.Height = (int)MathHelper.Lerp(collrect2.Height, bodyrect.Height, falloverpercent);
                 if (helicoptermode)
                 {
-                    ncollrect2.Y -= (int)(20 * (1 - falloverpercent));
+                    bodyrect.Y -= (int)(20 * (1 - falloverpercent));
                 }
                 // Peaks at 1 when helicoptertimer is 600 and falls linearly to 0 at 0 and at 1200,
                 // e.g. 300 or 900 gives 0.5. Outside that window the camera override is left
@@ -107,9 +107,9 @@ namespace kitty
                                     {
                                         tilex -= playwidth;
                                     }
-                                    if (tilex > ncollrect2.Left + position.X - 4 && tilex < ncollrect2.Right + position.X + 4)
+                                    if (tilex > bodyrect.Left + position.X - 4 && tilex < bodyrect.Right + position.X + 4)
                                     {
-                                        int centerx = ncollrect2.Center.X + (int)position.X;
+                                        int centerx = bodyrect.Center.X + (int)position.X;
                                         // The body is nudged one unit per frame away from an edge
                                         // that falls inside it, so it settles clear of the tile
                                         // instead of resting across it.
@@ -154,12 +154,12 @@ namespace kitty
                     numcollisions = 0;
                     collidedthisframe = false;
                     iswheelcollision = true;
-                    StandardCollision(ncollrect1, 2);
-                    InWallCheck(ncollrect1);
+                    StandardCollision(wheelrect, 2);
+                    InWallCheck(wheelrect);
                     iswheelcollision = false;
                     isstandardcollision = true;
-                    StandardCollision(ncollrect2, 2);
-                    InWallCheck(ncollrect2);
+                    StandardCollision(bodyrect, 2);
+                    InWallCheck(bodyrect);
                     isstandardcollision = false;
                     // More than 40 collisions in one frame means the body is wedged in terrain. If
                     // carving a circle removes nothing, the body is moved to a fresh spawn point.
@@ -356,15 +356,15 @@ namespace kitty
                 numcollisions = 0;
                 collidedthisframe = false;
                 iswheelcollision = true;
-                StandardCollision(ncollrect1, 2);
-                InWallCheck(ncollrect1);
+                StandardCollision(wheelrect, 2);
+                InWallCheck(wheelrect);
                 // This records whether the small wheel rectangle hit anything before the body pass
                 // reuses the flag. The ledge check below depends on it.
                 bool wheelcollided = collidedthisframe;
                 iswheelcollision = false;
                 isstandardcollision = true;
-                StandardCollision(ncollrect2, 2);
-                InWallCheck(ncollrect2);
+                StandardCollision(bodyrect, 2);
+                InWallCheck(bodyrect);
                 isstandardcollision = false;
                 if (numcollisions > 40 && DestroyTerrainCircle(position, brickheight, 2f, 3) == 0)
                 {
