@@ -264,10 +264,10 @@ namespace kitty
 				int lowpostition = 0;
 				for (int i = 0; i < particleswater.Count(); i++)
 				{
-					float num = 1f - (float)particleswater[i].currentframe / (float)particleswater[i].frames;
-					if (num < lownum)
+					float lifeleft = 1f - (float)particleswater[i].currentframe / (float)particleswater[i].frames;
+					if (lifeleft < lownum)
 					{
-						lownum = num;
+						lownum = lifeleft;
 						lowpostition = i;
 					}
 				}
