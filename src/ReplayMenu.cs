@@ -66,17 +66,17 @@ namespace kitty
 			Main.player.hitpoints = Main.player.GetMaxHP();
 			// Only files ending in ".replaykitty" (12 characters) are kept; the list index becomes
 			// each replay's initial order and its slot in replayloaded.
-			List<string> a = Directory.GetFiles(Main.datapath + "\\replays\\").ToList();
-			for(int i=a.Count()-1; i>=0; i--)
+			List<string> replayfiles = Directory.GetFiles(Main.datapath + "\\replays\\").ToList();
+			for(int i=replayfiles.Count()-1; i>=0; i--)
 			{
 				// The length check is 11 while the suffix is 12 characters, so an 11-character
 				// path reaches Substring with a negative start and throws.
-				if(a[i].Length < 11 || a[i].Substring(a[i].Length-12) != ".replaykitty")
+				if(replayfiles[i].Length < 11 || replayfiles[i].Substring(replayfiles[i].Length-12) != ".replaykitty")
 				{
-					a.RemoveAt(i);
+					replayfiles.RemoveAt(i);
 				}
 			}
-			replaynames = a.ToArray();
+			replaynames = replayfiles.ToArray();
 			numreplays = replaynames.Length;
 			replayloaded = new bool[numreplays];
 			menux = 0;
@@ -122,12 +122,12 @@ namespace kitty
 		/// </summary>
 		static void CreateReplayLists(Input input)
 		{
-			bool flag;
+			bool isautoreplay;
 			numautoreplays = 0;
 			replays = new List<Replay>(numreplays);
 			for(int i=0; i<numreplays; i++)
 			{
-				flag = false;
+				isautoreplay = false;
 				for(int j=0; j<10; j++)
 				{
 					// Substring(Length - 13) and (Length - 14) assume a full path; a name shorter
@@ -135,10 +135,10 @@ namespace kitty
 					if(replaynames[i].Substring(replaynames[i].Length - 13) == j + ".replaykitty" && (replaynames[i].Substring(replaynames[i].Length - 14, 1) == "\\" || replaynames[i].Substring(replaynames[i].Length - 14, 1) == "/"))
 					{
 						numautoreplays ++;
-						flag = true;
+						isautoreplay = true;
 					}
 				}
-				replays.Add(new Replay(replaynames[i], File.GetLastWriteTime(replaynames[i]), i, flag, false));
+				replays.Add(new Replay(replaynames[i], File.GetLastWriteTime(replaynames[i]), i, isautoreplay, false));
 			}
 			for(int i=0; i<numreplays; i++)
 			{
@@ -147,10 +147,10 @@ namespace kitty
 			// Repeated exchange passes until nothing moves: automatic replays go before saved
 			// ones, and within each group a newer replay moves ahead of an older one. Only the
 			// order fields are exchanged, so list positions stay tied to replaynames.
-			bool b = true;
-			while(b)
+			bool swapped = true;
+			while(swapped)
 			{
-				b=false;
+				swapped=false;
 				for(int i=0; i<numreplays; i++)
 				{
 					for(int j=0; j<numreplays; j++)
@@ -161,7 +161,7 @@ namespace kitty
 								(replays[i].isAuto == replays[j].isAuto && replays[i].NewerThan(replays[j])))
 							{
 								replays[i].SwapPositions(replays[j]);
-								b=true;
+								swapped=true;
 							}
 						}
 					}
@@ -625,33 +625,33 @@ namespace kitty
 			{
 				return("Delete Replay");
 			}
-			string str;
+			string rowtext;
 			if(menutype == SubMenuType.AutoReplay)
 			{
-				str = submenustringleft[i];
+				rowtext = submenustringleft[i];
 				if(i == 0)
-					str = "Automatic Replay " + (menuy+1);
+					rowtext = "Automatic Replay " + (menuy+1);
 			}
 			else if(menutype == SubMenuType.SavedReplay)
 			{
-				str = submenustringright[i];
+				rowtext = submenustringright[i];
 				if(i == 0)
 				{
 					int savedreplaynumber = 0;
 					while(replays[savedreplaynumber].order != menuy)
 						savedreplaynumber++;
-					str = replays[savedreplaynumber].replayname;
+					rowtext = replays[savedreplaynumber].replayname;
 				}
 			}
 			else
 			{
-				str = nameentry[i];
+				rowtext = nameentry[i];
 				if(i == 0)
-					str = str + replayname;
+					rowtext = rowtext + replayname;
 				if(i == 1)
-					str = str + username;
+					rowtext = rowtext + username;
 			}
-			return str;
+			return rowtext;
 		}
 		
 		/// <summary>
