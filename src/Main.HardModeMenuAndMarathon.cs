@@ -645,10 +645,10 @@ namespace kitty
                 int savedversion = reader.ReadInt32();
                 int character = reader.ReadInt32();
                 bool isHard = reader.ReadBoolean();
-                int num = reader.ReadInt32();
+                int savedmission = reader.ReadInt32();
                 reader.Close();
                 stream.Close();
-                return num;
+                return savedmission;
             }
             catch
             {
