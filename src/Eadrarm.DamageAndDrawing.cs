@@ -198,13 +198,13 @@ namespace kitty
 
             private int GetNumSegmentsDestroyed()
             {
-                int num = 0;
+                int destroyedcount = 0;
                 for (int s = 0; s < segments.Count(); s++)
                 {
                     if (segments[s].destroyed)
-                        num++;
+                        destroyedcount++;
                 }
-                return num;
+                return destroyedcount;
             }
 
             private int GetNumSegmentsShouldBeDestroyed()
@@ -212,8 +212,8 @@ namespace kitty
                 float perc = GetHP() / (float)(GetMaxHP());
                 // Health lost maps onto segments over a range of count+1. For example, 10 segments
                 // at 40% health gives Lerp(0,11,0.6)=6.6, so 6 should have broken.
-                int num = (int)MathHelper.Lerp(0, segments.Count() + 1, 1 - perc);
-                return num;
+                int targetdestroyedcount = (int)MathHelper.Lerp(0, segments.Count() + 1, 1 - perc);
+                return targetdestroyedcount;
             }
 
             public override void Delete()
