@@ -57,20 +57,20 @@ namespace kitty
                 weapons = new int[type+3];
                 enemytype = type;
 
-                bool temp = false;
+                bool allshotsset = false;
 
                 // Draws weapon sets again until every slot sets up its endless boss shot.
-                while (!temp)
+                while (!allshotsset)
                 {
                     int[] possibleweaps = new int[]{0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 107, brickwidth};
 
                     for (int i = 0; i < weapons.Length; i ++)
                     {
-                        bool temp2 = true;
-                        while (temp2)
+                        bool isduplicate = true;
+                        while (isduplicate)
                         {
                             weapons[i] = possibleweaps[rand.Next(0, possibleweaps.Length)];
-                            temp2 = false;
+                            isduplicate = false;
 
                             for (int j = 0; j < i; j ++)
                             {
@@ -78,7 +78,7 @@ namespace kitty
                                 // repeats.
                                 if (weapons[j] == weapons[i] && !Randomized)
                                 {
-                                    temp2 = true;
+                                    isduplicate = true;
                                 }
                             }
                         }
@@ -91,10 +91,10 @@ namespace kitty
 
                     hitpoints = 800;
 
-                    temp = true;
+                    allshotsset = true;
                     for (int i = 0; i < weapons.Length; i ++)
                     {
-                        temp &= SetUpEndlessBossShot(new List<int>{weapons[i]}, i, false, true);
+                        allshotsset &= SetUpEndlessBossShot(new List<int>{weapons[i]}, i, false, true);
                     }
                 }
 
@@ -234,9 +234,9 @@ namespace kitty
                 // sequence.
                 if (!isMaster && deathdelay == 1)
                 {
-                    Items.HealthPickup tempp = new Items.HealthPickup(position, 10);
+                    Items.HealthPickup pickup = new Items.HealthPickup(position, 10);
                     // Adds 20 seconds at 60 frames per second to the pickup timer.
-                    tempp.timer += 20*60;
+                    pickup.timer += 20*60;
 
                     // Points the second health bar at the last living satellite in the array, so
                     // the display moves on once this one is gone.
