@@ -204,38 +204,38 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			// half-width and half-height are doubled into the rectangle.
 			if (enemycontrolling is Virs)
 			{
-				int lul = 50;
-				int lul2 = 75;
-				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - lul, (int)enemycontrolling.position.Y - lul2 - 15, lul * 2, lul2 * 2);
+				int xradius = 50;
+				int yradius = 75;
+				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - xradius, (int)enemycontrolling.position.Y - yradius - 15, xradius * 2, yradius * 2);
 			}
 			if (enemycontrolling is FortressVirs)
 			{
-				int lul = 150;
-				int lul2 = 400;
+				int xradius = 150;
+				int yradius = 400;
 				// Lowers the box by jumpcharge*200 pixels as the jump charges, which shrinks the
 				// exposed height.
-				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - lul, (int)enemycontrolling.position.Y - lul2 - 15 - 100 + (int)((enemycontrolling as FortressVirs).jumpcharge * 200), lul * 2, lul2 * 2);
+				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - xradius, (int)enemycontrolling.position.Y - yradius - 15 - 100 + (int)((enemycontrolling as FortressVirs).jumpcharge * 200), xradius * 2, yradius * 2);
 			}
 			if (enemycontrolling is GigaDengrahx)
 			{
 				// The pose cycles with frame modulo 3, each with its own box.
 				if ((enemycontrolling as GigaDengrahx).frame % 3 == 0)
 				{
-					int lul = 250;
-					int lul2 = 335;
-					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - lul - 40, (int)enemycontrolling.position.Y - lul2 - 35, lul * 2, lul2 * 2);
+					int xradius = 250;
+					int yradius = 335;
+					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - xradius - 40, (int)enemycontrolling.position.Y - yradius - 35, xradius * 2, yradius * 2);
 				}
 				else if ((enemycontrolling as GigaDengrahx).frame % 3 == 1)
 				{
-					int lul = 170;
-					int lul2 = 405;
-					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - lul - 40, (int)enemycontrolling.position.Y - lul2 - 85, lul * 2, lul2 * 2);
+					int xradius = 170;
+					int yradius = 405;
+					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - xradius - 40, (int)enemycontrolling.position.Y - yradius - 85, xradius * 2, yradius * 2);
 				}
 				else
 				{
-					int lul = 350;
-					int lul2 = 100;
-					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - lul + 50, (int)enemycontrolling.position.Y - lul2 + 225, lul * 2, lul2 * 2);
+					int xradius = 350;
+					int yradius = 100;
+					return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - xradius + 50, (int)enemycontrolling.position.Y - yradius + 225, xradius * 2, yradius * 2);
 				}
 			}
 			// Must follow the GigaDengrahx check, since an is-test on a base type would also match
@@ -271,27 +271,27 @@ public partial class Main : Microsoft.Xna.Framework.Game
 				int radius = (int)(enemycontrolling.collisionradius[0] * 0.75f);
 				return new Microsoft.Xna.Framework.Rectangle((int)enemycontrolling.position.X - radius, (int)enemycontrolling.position.Y - radius, radius * 2, radius * 2);
 			}
-			Microsoft.Xna.Framework.Rectangle r;
+			Microsoft.Xna.Framework.Rectangle herobox;
 			if (crouched == 0)
 			{
-				r = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitbox.X, (int)position.Y + damagehitbox.Y, damagehitbox.Width, damagehitbox.Height);
+				herobox = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitbox.X, (int)position.Y + damagehitbox.Y, damagehitbox.Width, damagehitbox.Height);
 			}
 			else if (crouched == 1)
 			{
-				r = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitboxcrouched.X + 5 * direction, (int)position.Y + damagehitboxcrouched.Y + 5, damagehitboxcrouched.Width, damagehitboxcrouched.Height);
+				herobox = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitboxcrouched.X + 5 * direction, (int)position.Y + damagehitboxcrouched.Y + 5, damagehitboxcrouched.Width, damagehitboxcrouched.Height);
 			}
 			else
 			{
-				r = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitboxdive.X, (int)position.Y + damagehitboxdive.Y, damagehitboxdive.Width, damagehitboxdive.Height);
+				herobox = new Microsoft.Xna.Framework.Rectangle((int)position.X + damagehitboxdive.X, (int)position.Y + damagehitboxdive.Y, damagehitboxdive.Width, damagehitboxdive.Height);
 			}
 			// At 1 HP the box shrinks by 6 pixels per side, but not under the OneHP cheat, where 1
 			// HP is the normal state.
 			if (hitpoints == 1 && !Cheats.Active(Cheat.OneHP))
 			{
-				r.Inflate(-6, -6);
+				herobox.Inflate(-6, -6);
 			}
 
-			return r;
+			return herobox;
 		}
 		#region flung
 		public bool IsFlung()
@@ -554,7 +554,7 @@ public partial class Main : Microsoft.Xna.Framework.Game
 					{
 						// Brightness and scale cap at level 2 and are shaded by depth: the factor
 						// runs from 0.6 at the back to 1.0 at the front.
-						float a = Math.Min(GetAstralPower(ref astralpower, i, false), 2) * 0.8f * astralpercent * (distance / 5 + 0.8f);
+						float gemscale = Math.Min(GetAstralPower(ref astralpower, i, false), 2) * 0.8f * astralpercent * (distance / 5 + 0.8f);
 						Microsoft.Xna.Framework.Graphics.Color gembgcolor = Microsoft.Xna.Framework.Graphics.Color.White;
 						if (GetAstralPower(ref astralpower, i, false) == 2)
 						{
@@ -583,14 +583,14 @@ public partial class Main : Microsoft.Xna.Framework.Game
 							// animation.
 							for (float j = astralanimation * 10 % 1 / 2f; j < 1; j += 1 / 2f)
 							{
-								spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 352 + gemgraphicset * 64, 32, 32)), new Microsoft.Xna.Framework.Graphics.Color(c, 1 - j), angle, Microsoft.Xna.Framework.Vector2.One * 16, a * (0.5f + j), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
+								spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 352 + gemgraphicset * 64, 32, 32)), new Microsoft.Xna.Framework.Graphics.Color(c, 1 - j), angle, Microsoft.Xna.Framework.Vector2.One * 16, gemscale * (0.5f + j), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
 							}
 						}
-						spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 352 + gemgraphicset * 64, 32, 32)), gembgcolor, angle, Microsoft.Xna.Framework.Vector2.One * 16, a / 2, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0); //bg (full power)
+						spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 352 + gemgraphicset * 64, 32, 32)), gembgcolor, angle, Microsoft.Xna.Framework.Vector2.One * 16, gemscale / 2, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0); //bg (full power)
 						//yellow overlay
 						if ((astralanimation * 50 + i / 5f) % 1 < 0.5f || GetAstralPower(ref astralpower, i, false) < 3)
 						{
-							spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 320 + gemgraphicset * 64, 32, 32)), new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, 1 - hixantpercent), angle, Microsoft.Xna.Framework.Vector2.One * 16, a / 2, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0); //fg
+							spriteBatch.Draw(particlegraphics, Loop(GetAstralGemPosition(i, astralanimation, astralpercent) + position), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(i * 32, 320 + gemgraphicset * 64, 32, 32)), new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, 1 - hixantpercent), angle, Microsoft.Xna.Framework.Vector2.One * 16, gemscale / 2, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0); //fg
 						}
 					}
 				}
@@ -605,17 +605,17 @@ public partial class Main : Microsoft.Xna.Framework.Game
 			{
 				return 0;
 			}
-			int r = 0;
+			int evilcount = 0;
 			// Only the first three of the four slots are counted; weapon ids 19 through 21 count
 			// as evil and 26 through 28 as holy.
 			for (int i = 0; i < 3; i++)
 			{
 				if (weapon[i] >= 19 && weapon[i] <= 21) //evil weapons
 				{
-					r++;
+					evilcount++;
 				}
 			}
-			return r;
+			return evilcount;
 		}
 
 		public int GetNumHolyWeapons()
@@ -626,15 +626,15 @@ public partial class Main : Microsoft.Xna.Framework.Game
 				return 0;
 			}
 
-			int r = 0;
+			int holycount = 0;
 			for (int i = 0; i < 3; i++)
 			{
 				if (weapon[i] >= 26 && weapon[i] <= 28) //holy weapons
 				{
-					r++;
+					holycount++;
 				}
 			}
-			return r;
+			return holycount;
 		}
 		#endregion
 		public virtual void SpawnPlayer(float delay, bool createspawn, Input input)
