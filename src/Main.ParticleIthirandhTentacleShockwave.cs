@@ -149,10 +149,10 @@ namespace kitty
                 particle.position = position;
                 position += speed * timefac;
                 speed.Y += 0.1f * timefac;
-                bool inground2 = TerrainCheckCamera(position);
+                bool ingroundnow = TerrainCheckCamera(position);
                 // Landing reaction, on the air-to-ground frame only. X speed is halved. Downward
                 // speed is cut to 1/7 so the blob sticks, and upward speed is halved.
-                if (inground2 == true && inground == false)
+                if (ingroundnow == true && inground == false)
                 {
                     speed.X /= 2;
                     if (speed.Y > 0)
@@ -168,7 +168,7 @@ namespace kitty
                 // Eases the wobble speed back toward 1 by 1/15 of the gap each frame, scaled by
                 // the slow-motion factor.
                 jigglespeed += timefac * ((1 - jigglespeed) / 15);
-                inground = inground2;
+                inground = ingroundnow;
                 frame++;
                 // Drips every tenth frame. The drip is created with drip false and num 1, so drips
                 // never drip themselves.
@@ -328,7 +328,7 @@ namespace kitty
                 {
                     // Spring force from both neighbours. Each pulls or pushes along the link in
                     // proportion to how far it is from the rest length.
-                    Vector2 ai = Vector2.Zero;
+                    Vector2 springforce = Vector2.Zero;
                     for (int j = i - 1; j <= i + 1; j++)
                     {
                         if (j >= 0 && j < segments && j != i)
@@ -341,9 +341,9 @@ namespace kitty
                                 newangle = new Vector2(0, 1);
                             }
                             float anglelength = Distance(Vector2.Zero, newangle);
-                            float length2 = anglelength - length;
+                            float extension = anglelength - length;
 
-                            ai += (newangle / anglelength) * length2;
+                            springforce += (newangle / anglelength) * extension;
                         }
                     }
                     // Pinned ends get zero speed, so only the free points move under springs and
@@ -358,7 +358,7 @@ namespace kitty
                     }
                     else
                     {
-                        speeds[i] = speeds[i] * (1 - dampening) + ai * movechange;
+                        speeds[i] = speeds[i] * (1 - dampening) + springforce * movechange;
                         speeds[i].Y += gravity;
                     }
                     newpos[i] = positions[i] + speeds[i];
@@ -411,7 +411,7 @@ namespace kitty
                     if (particle != null)
                     {
                         particle.position.X = 0;
-                        float thicc = Distance(positions[i], positions[i + 1]);
+                        float linklength = Distance(positions[i], positions[i + 1]);
 
                         Vector2[] textures = new Vector2[4];
                         // With a single box, each link takes the next box-height slice down the
