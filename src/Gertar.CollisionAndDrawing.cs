@@ -298,16 +298,16 @@ namespace kitty
                                 {
                                     float angle = AngleTo(speed, Vector2.Zero);
                                     angle += (float)Math.Sin((float)frame / 15 + i * MathHelper.Pi * 2 / 3) * 0.3f;
-                                    float mul2 = 1 / (i / 2f + 1);
-                                    mul2 *= myspeed;
-                                    mul2 *= 0.8f;
-                                    DrawBasic(spriteBatch, texture[42], TruncVector(position) + AngleToVector(angle) * (float)this.spawnframe * mul2, new Rectangle(0, 0, 128, 128), angle, new Vector2(spawnframe / 20f * mul2, spawnframe / 20f / 8) * (0.33f - 0.03f * j), (j == 1 ? color : Color.TransparentBlack), SpriteEffects.None);
+                                    float streamerscale = 1 / (i / 2f + 1);
+                                    streamerscale *= myspeed;
+                                    streamerscale *= 0.8f;
+                                    DrawBasic(spriteBatch, texture[42], TruncVector(position) + AngleToVector(angle) * (float)this.spawnframe * streamerscale, new Rectangle(0, 0, 128, 128), angle, new Vector2(spawnframe / 20f * streamerscale, spawnframe / 20f / 8) * (0.33f - 0.03f * j), (j == 1 ? color : Color.TransparentBlack), SpriteEffects.None);
                                     for (int k = 0; k < 3; k++)
                                     {
-                                        float angle2 = angle + (float)Math.Sin((float)frame / 7 + i + k * MathHelper.Pi * 2 / 3) * 0.5f;
-                                        float mul3 = 1 / (k / 2f + 1);
-                                        mul3 *= myspeed;
-                                        DrawBasic(spriteBatch, texture[42], TruncVector(position) + AngleToVector(angle) * (float)this.spawnframe * mul2 + AngleToVector(angle2) * this.spawnframe / 2f * mul3, new Rectangle(0, 0, 128, 128), angle2, new Vector2(spawnframe / 20f * mul3, spawnframe / 20f / 8) * (0.33f - 0.03f * j), (j == 1 ? color : Color.TransparentBlack), SpriteEffects.None);
+                                        float tendrilangle = angle + (float)Math.Sin((float)frame / 7 + i + k * MathHelper.Pi * 2 / 3) * 0.5f;
+                                        float tendrilscale = 1 / (k / 2f + 1);
+                                        tendrilscale *= myspeed;
+                                        DrawBasic(spriteBatch, texture[42], TruncVector(position) + AngleToVector(angle) * (float)this.spawnframe * streamerscale + AngleToVector(tendrilangle) * this.spawnframe / 2f * tendrilscale, new Rectangle(0, 0, 128, 128), tendrilangle, new Vector2(spawnframe / 20f * tendrilscale, spawnframe / 20f / 8) * (0.33f - 0.03f * j), (j == 1 ? color : Color.TransparentBlack), SpriteEffects.None);
                                     }
                                 }
                             }
