@@ -149,23 +149,23 @@ namespace kitty
                         lock_ = true;
                         s = s.Remove(s.Length - 1);
                     }
-                    int width1 = 30;
-                    int tot = 0;
+                    int labelsize = 30;
+                    int labelwidth = 0;
                     int extrawidth = 0;
                     bool downsizing = true;
                     // Only the label shrinks, and the value keeps size 30. The loop runs until
                     // label, space, value and any icon fit within 300 pixels.
                     while (downsizing)
                     {
-                        tot = Font.GetStringWidth(s.Remove(sep) + " ", width1);
+                        labelwidth = Font.GetStringWidth(s.Remove(sep) + " ", labelsize);
                         extrawidth = Font.GetStringWidth(s.Remove(0, sep + 1), 30);
                         if (lock_)
                         {
                             extrawidth += brickheight;
                         }
-                        if (tot + extrawidth > 300)
+                        if (labelwidth + extrawidth > 300)
                         {
-                            width1--;
+                            labelsize--;
                         }
                         else
                         {
@@ -174,19 +174,19 @@ namespace kitty
                     }
                     // This shifts the label/value split point so that the whole pair is centred.
                     // For example, a label of 180 and a value of 100 give an offset of +40.
-                    offset = (tot - extrawidth) / 2;
+                    offset = (labelwidth - extrawidth) / 2;
 
                     if (lock_)
                     {
-                        int w = Font.GetStringWidth(s.Remove(0, sep + 1), 30);
+                        int valuewidth = Font.GetStringWidth(s.Remove(0, sep + 1), 30);
                         font.UseAltFont(1);
-                        font.DrawString(2, 0, "" + (char)26, new Vector2(screenwidth / 2 + offset + w + 21, screenheight / 2 + increment * pitch - 20), Color.White, 15, 20, AppearEffect.StretchVertical, 0f, FontEffect.Highlight);
+                        font.DrawString(2, 0, "" + (char)26, new Vector2(screenwidth / 2 + offset + valuewidth + 21, screenheight / 2 + increment * pitch - 20), Color.White, 15, 20, AppearEffect.StretchVertical, 0f, FontEffect.Highlight);
                         font.UseAltFont(1);
-                        font.DrawString(2, 0, "" + (char)26, new Vector2(screenwidth / 2 + offset + w + 10, screenheight / 2 + increment * pitch - 18), Color.White, 25, 25, AppearEffect.StretchVertical, 0f, FontEffect.None);
+                        font.DrawString(2, 0, "" + (char)26, new Vector2(screenwidth / 2 + offset + valuewidth + 10, screenheight / 2 + increment * pitch - 18), Color.White, 25, 25, AppearEffect.StretchVertical, 0f, FontEffect.None);
                         font.UseAltFont(0);
                     }
 
-                    font.DrawStringRight(2, 0, s.Remove(sep) + " ", new Vector2(screenwidth / 2 + offset, screenheight / 2 + increment * pitch - 15), Color.White, width1, width1, AppearEffect.StretchVertical, 1.0f, FontEffect.None);
+                    font.DrawStringRight(2, 0, s.Remove(sep) + " ", new Vector2(screenwidth / 2 + offset, screenheight / 2 + increment * pitch - 15), Color.White, labelsize, labelsize, AppearEffect.StretchVertical, 1.0f, FontEffect.None);
                     // perfects is indexed one behind strings, so a label line can never be the
                     // first string.
                     font.DrawString(2, 0, s.Remove(0, sep + 1), new Vector2(screenwidth / 2 + offset, screenheight / 2 + increment * pitch - 15), perfects[i - 1] ? new Color(255, 255, 150) : new Color(255, 170, 220), 30, 30, AppearEffect.StretchVertical, 1.0f, perfects[i - 1] ? FontEffect.Gold : FontEffect.None);
@@ -254,8 +254,8 @@ namespace kitty
                 if (resultsmissiontocheckfor > 0)
                 {
                     font.EraseStrings(2, 1, AppearEffect.StretchHorizontal, 0.0f);
-                    bool could = CanSkipLevel(resultsmissiontocheckfor, currentCharacter);
-                    if (!could)
+                    bool canskip = CanSkipLevel(resultsmissiontocheckfor, currentCharacter);
+                    if (!canskip)
                     {
                         // The level may not be skipped, so the first answer is dropped and the
                         // rest move down one slot. The selected index is then adjusted by this
@@ -283,7 +283,7 @@ namespace kitty
                         // skipping is allowed. After this loop no answer contains a bar.
                         if (resultsstrings[i].IndexOf('|') >= 0)
                         {
-                            if (!could)
+                            if (!canskip)
                             {
                                 resultsstrings[i] = resultsstrings[i].Substring(resultsstrings[i].IndexOf('|') + 1);
                             }
