@@ -29,18 +29,18 @@ namespace kitty
 			/// </summary>
 			public void Init(Main.AstralBlade.SwordTypeOverride typeoverride, int powerOverride)
 			{
-				// num is the energy cost written to ammousageboki[19] at the end; each branch sets
+				// energycost is the cost written to ammousageboki[19] at the end; each branch sets
 				// it (Dash, Down, Up and Normal3 6, Beam 12) and it is halved when power is 0, so
 				// a cost of 6 becomes 3.
-				int num = 0;
-				// flag starts true only when a player owns the shot; any ArikanD or ArikanS alive
-				// clears it, and then the cost is written as 0 instead of num.
-				bool flag = this.player != null;
+				int energycost = 0;
+				// paysenergy starts true only when a player owns the shot; any ArikanD or ArikanS alive
+				// clears it, and then the cost is written as 0 instead of energycost.
+				bool paysenergy = this.player != null;
 				for (int i = 0; i < Enumerable.Count<Main.Enemy>(Main.enemies); i++)
 				{
 					if (Main.enemies[i] is Main.ArikanD || Main.enemies[i] is Main.ArikanS)
 					{
-						flag = false;
+						paysenergy = false;
 					}
 				}
 				this.originalshottypes = new int[]{19};
@@ -67,7 +67,7 @@ namespace kitty
 				{
 					if (typeoverride == Main.AstralBlade.SwordTypeOverride.Dash)
 					{
-						num = 6;
+						energycost = 6;
 						if (!this.ownedbyenemy)
 						{
 							this.power = this.player.GetAstralPower(ref this.player.astralpower, 4, true);
@@ -111,7 +111,7 @@ namespace kitty
 					{
 						if ((!this.ownedbyenemy && Main.input.Down() != 0 && this.player.onground && this.player.control) || (this.ownedbyenemy && typeoverride == Main.AstralBlade.SwordTypeOverride.Beam))
 						{
-							num = 12;
+							energycost = 12;
 							this.PlaySoundsBoki(new int[]{1, 5}, 1f);
 							if (!this.ownedbyenemy)
 							{
@@ -137,7 +137,7 @@ namespace kitty
 						{
 							if ((!this.ownedbyenemy && Main.input.Down() != 0 && !this.player.onground && this.player.control) || (this.ownedbyenemy && typeoverride == Main.AstralBlade.SwordTypeOverride.Down))
 							{
-								num = 6;
+								energycost = 6;
 								Sound.Play("pulse", 0.3f, 0f);
 								Sound.Play("pulse", 0.3f, -0.1f);
 								Sound.Play("charge", 1f, 1f);
@@ -160,7 +160,7 @@ namespace kitty
 							{
 								if ((!this.ownedbyenemy && Main.input.Up() != 0 && this.player.control) || (this.ownedbyenemy && typeoverride == Main.AstralBlade.SwordTypeOverride.Up))
 								{
-									num = 6;
+									energycost = 6;
 									if (!this.ownedbyenemy)
 									{
 										this.power = this.player.GetAstralPower(ref this.player.astralpower, 1, true);
@@ -326,7 +326,7 @@ namespace kitty
 				{
 					if (this.attacktype == Main.AstralBlade.SwordType.Normal3)
 					{
-						num = 6;
+						energycost = 6;
 						if (!this.ownedbyenemy)
 						{
 							this.SetCooldown(20f);
@@ -365,11 +365,11 @@ namespace kitty
 				this.poweroverride = powerOverride;
 				if (this.power == 0)
 				{
-					num /= 2;
+					energycost /= 2;
 				}
-				if (flag)
+				if (paysenergy)
 				{
-					Main.ammousageboki[19] = num;
+					Main.ammousageboki[19] = energycost;
 					return;
 				}
 				Main.ammousageboki[19] = 0;
