@@ -663,23 +663,23 @@ namespace kitty
             string path = screenshotpath;
             try
             {
-                int num = 0;
+                int filenum = 0;
                 int numinc = 20;
-                while (System.IO.File.Exists(path + "kitty" + NumberToString(num, 4) + ".png"))
+                while (System.IO.File.Exists(path + "kitty" + NumberToString(filenum, 4) + ".png"))
                 {
-                    num += numinc;
+                    filenum += numinc;
                 }
-                num -= numinc;
-                if (num < 0)
+                filenum -= numinc;
+                if (filenum < 0)
                 {
-                    num = 0;
+                    filenum = 0;
                 }
-                while (System.IO.File.Exists(path + "kitty" + NumberToString(num, 4) + ".png"))
+                while (System.IO.File.Exists(path + "kitty" + NumberToString(filenum, 4) + ".png"))
                 {
-                    num += 1;
+                    filenum += 1;
                 }
 
-                string finalpath = path + "kitty" + NumberToString(num, 4) + ".png";
+                string finalpath = path + "kitty" + NumberToString(filenum, 4) + ".png";
                 // When the window is not the 800-wide layout, has side borders, or the game is
                 // exiting, the image is taken from the final render target. Otherwise it comes
                 // from the back buffer, and the screen is then painted black.
