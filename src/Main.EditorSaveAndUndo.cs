@@ -79,14 +79,14 @@ namespace kitty
                 filename = levelpath + levelsubdirectory + CreateFileName(ticks, levelname);
                 string thispath = filename;
 
-                int num = 1;
+                int copynum = 1;
                 // The comparison with levelpathprevious lets a level overwrite its own earlier
                 // files instead of getting a numbered copy; any other existing .txt or .png bumps
                 // the suffix, e.g. "name", "name2", "name3".
                 while ((File.Exists(thispath + ".txt") || File.Exists(thispath + ".png")) && levelpathprevious != filename + ".")
                 {
-                    num++;
-                    thispath = filename + num;
+                    copynum++;
+                    thispath = filename + copynum;
                 }
                 // The trailing dot is part of the stored base name; later code appends "txt" or
                 // "png" directly.
@@ -114,68 +114,68 @@ namespace kitty
                 customlevelid = "";
                 for (int i = 0; i < 16; i++)
                 {
-                    int rand2 = rand.Next(0, 36);
-                    if (rand2 < 10)
-                        customlevelid += rand2;
+                    int randdigit = rand.Next(0, 36);
+                    if (randdigit < 10)
+                        customlevelid += randdigit;
                     else
-                        customlevelid += (char)('A' + rand2 - 10);
+                        customlevelid += (char)('A' + randdigit - 10);
                 }
                 streamWriter.WriteLine("ID," + customlevelid);
                 // The first pass always writes the normal background; the second runs only when a
                 // hard background exists and is prefixed by an HA marker.
                 for (int i = 0; i < 2; i++)
                 {
-                    Background t;
+                    Background savedbg;
                     if (i == 0)
-                        t = bg;
+                        savedbg = bg;
                     else if (hardbg != null)
                     {
                         streamWriter.WriteLine("HA,1");
-                        t = hardbg;
+                        savedbg = hardbg;
                     }
                     else
                         break;
-                    streamWriter.Write("FG," + t.groundtexnum + ",");
-                    streamWriter.Write(t.circuitcolor.R + "," + t.circuitcolor.G + "," + t.circuitcolor.B + ",");
-                    streamWriter.Write(t.circuitcolor2.R + "," + t.circuitcolor2.G + "," + t.circuitcolor2.B + ",");
+                    streamWriter.Write("FG," + savedbg.groundtexnum + ",");
+                    streamWriter.Write(savedbg.circuitcolor.R + "," + savedbg.circuitcolor.G + "," + savedbg.circuitcolor.B + ",");
+                    streamWriter.Write(savedbg.circuitcolor2.R + "," + savedbg.circuitcolor2.G + "," + savedbg.circuitcolor2.B + ",");
                     streamWriter.WriteLine();
-                    streamWriter.Write("BG," + t.bgpattern1 + ",");
-                    streamWriter.Write(t.bgcolor1.R + "," + t.bgcolor1.G + "," + t.bgcolor1.B + ",");
-                    streamWriter.Write(t.bgcolor2.R + "," + t.bgcolor2.G + "," + t.bgcolor2.B + ",");
-                    streamWriter.Write(t.particlecolor.R + "," + t.particlecolor.G + "," + t.particlecolor.B + ",");
-                    streamWriter.Write(t.bgpattern2 + "," + t.bgpatternscroll + ",");
+                    streamWriter.Write("BG," + savedbg.bgpattern1 + ",");
+                    streamWriter.Write(savedbg.bgcolor1.R + "," + savedbg.bgcolor1.G + "," + savedbg.bgcolor1.B + ",");
+                    streamWriter.Write(savedbg.bgcolor2.R + "," + savedbg.bgcolor2.G + "," + savedbg.bgcolor2.B + ",");
+                    streamWriter.Write(savedbg.particlecolor.R + "," + savedbg.particlecolor.G + "," + savedbg.particlecolor.B + ",");
+                    streamWriter.Write(savedbg.bgpattern2 + "," + savedbg.bgpatternscroll + ",");
                     streamWriter.WriteLine();
-                    streamWriter.Write("MG," + (int)t.midgroundtype + "," + t.midgroundseed + ",");
-                    streamWriter.Write(t.mgcolor1.R + "," + t.mgcolor1.G + "," + t.mgcolor1.B + ",");
-                    streamWriter.Write(t.mgcolor2.R + "," + t.mgcolor2.G + "," + t.mgcolor2.B + ",");
+                    streamWriter.Write("MG," + (int)savedbg.midgroundtype + "," + savedbg.midgroundseed + ",");
+                    streamWriter.Write(savedbg.mgcolor1.R + "," + savedbg.mgcolor1.G + "," + savedbg.mgcolor1.B + ",");
+                    streamWriter.Write(savedbg.mgcolor2.R + "," + savedbg.mgcolor2.G + "," + savedbg.mgcolor2.B + ",");
                     streamWriter.WriteLine();
-                    streamWriter.WriteLine("DEC," + (int)t.decorationtype);
-                    streamWriter.WriteLine("BGT," + (int)t.backgroundType);
-                    streamWriter.WriteLine("BGC," + (int)t.BGCurve());
-                    streamWriter.WriteLine("FGT2," + (int)t.fgtype + "," + t.fgtypecolor);
+                    streamWriter.WriteLine("DEC," + (int)savedbg.decorationtype);
+                    streamWriter.WriteLine("BGT," + (int)savedbg.backgroundType);
+                    streamWriter.WriteLine("BGC," + (int)savedbg.BGCurve());
+                    streamWriter.WriteLine("FGT2," + (int)savedbg.fgtype + "," + savedbg.fgtypecolor);
                     // Offsets and distortion values are scaled by editmultiply and truncated to
                     // int, so fractional parts below 1/editmultiply are lost.
-                    streamWriter.Write("BGE," + t.editbgtexture1 + "," + t.editbgtexture2 + "," + t.distorttexnum + "," +
-                           t.bgeffect + "," + (int)(t.bgoffsetx * editmultiply) + "," + (int)(t.bgoffsety * editmultiply) + "," + (int)(t.bgeffectx1 * editmultiply) + "," + (int)(t.bgeffecty1 * editmultiply) + "," +
-                           (int)(t.bgoffsetx2 * editmultiply) + "," + (int)(t.bgoffsety2 * editmultiply) + "," + (int)(t.bgeffectx2 * editmultiply) + "," + (int)(t.bgeffecty2 * editmultiply) + "," +
-                           (int)(t.distortspeed.X * editmultiply) + "," + (int)(t.distortspeed.Y * editmultiply) + "," + (int)(t.distortproportion.X * editmultiply) + "," + (int)(t.distortproportion.Y * editmultiply) + ","
-                           + (t.rotatedistorttexture ? 1 : 0));
+                    streamWriter.Write("BGE," + savedbg.editbgtexture1 + "," + savedbg.editbgtexture2 + "," + savedbg.distorttexnum + "," +
+                           savedbg.bgeffect + "," + (int)(savedbg.bgoffsetx * editmultiply) + "," + (int)(savedbg.bgoffsety * editmultiply) + "," + (int)(savedbg.bgeffectx1 * editmultiply) + "," + (int)(savedbg.bgeffecty1 * editmultiply) + "," +
+                           (int)(savedbg.bgoffsetx2 * editmultiply) + "," + (int)(savedbg.bgoffsety2 * editmultiply) + "," + (int)(savedbg.bgeffectx2 * editmultiply) + "," + (int)(savedbg.bgeffecty2 * editmultiply) + "," +
+                           (int)(savedbg.distortspeed.X * editmultiply) + "," + (int)(savedbg.distortspeed.Y * editmultiply) + "," + (int)(savedbg.distortproportion.X * editmultiply) + "," + (int)(savedbg.distortproportion.Y * editmultiply) + ","
+                           + (savedbg.rotatedistorttexture ? 1 : 0));
                     streamWriter.WriteLine();
-                    streamWriter.Write("AC," + t.acidcolor);
+                    streamWriter.Write("AC," + savedbg.acidcolor);
                     streamWriter.WriteLine();
-                    streamWriter.Write("LWC," + t.watercolor + "," + t.lavacolor);
+                    streamWriter.Write("LWC," + savedbg.watercolor + "," + savedbg.lavacolor);
                     streamWriter.WriteLine();
-                    streamWriter.Write("LT," + (int)t.lightingtype);
+                    streamWriter.Write("LT," + (int)savedbg.lightingtype);
                     streamWriter.WriteLine();
                     streamWriter.Write("PA,");
-                    for (int j = 0; j < t.fgeffect.Count(); j++)
-                        streamWriter.Write(t.fgeffect[j] + ",");
+                    for (int j = 0; j < savedbg.fgeffect.Count(); j++)
+                        streamWriter.Write(savedbg.fgeffect[j] + ",");
                     streamWriter.WriteLine();
-                    WriteShapeData("SH10", 0, streamWriter, t.bg10data);
-                    for (int j = 0; j < t.bg11data.Length; j++)
-                        WriteShapeData("SH11", j, streamWriter, t.bg11data[j]);
-                    for (int j = 0; j < t.bg12data.Length; j++)
-                        WriteShapeData("SH12", j, streamWriter, t.bg12data[j]);
+                    WriteShapeData("SH10", 0, streamWriter, savedbg.bg10data);
+                    for (int j = 0; j < savedbg.bg11data.Length; j++)
+                        WriteShapeData("SH11", j, streamWriter, savedbg.bg11data[j]);
+                    for (int j = 0; j < savedbg.bg12data.Length; j++)
+                        WriteShapeData("SH12", j, streamWriter, savedbg.bg12data[j]);
                                            
                 }
                 // Pads to exactly four digits before indexing, so changehash[2] always exists;
@@ -220,11 +220,11 @@ namespace kitty
                     streamWriter.Write("-1,");
     
                 streamWriter.WriteLine();
-                int i2 = -1;
-                // Counts from -1 up to the hard weather value, so i2 ends equal to that value;
+                int hardweathernum = -1;
+                // Counts from -1 up to the hard weather value, so hardweathernum ends equal to that value;
                 // this only stops if the value is -1 or greater.
-                for (; i2 != (int)weathersinmissionhard[(int)hardweather]; ++i2) ;
-                streamWriter.WriteLine("WCH," + i2);
+                for (; hardweathernum != (int)weathersinmissionhard[(int)hardweather]; ++hardweathernum) ;
+                streamWriter.WriteLine("WCH," + hardweathernum);
                 streamWriter.WriteLine("CF," + (int)camerafocustype);
                 if (lockedenemies)
                     streamWriter.WriteLine("LO,1");
@@ -297,7 +297,7 @@ namespace kitty
                 // The render target is play-area sized while each terrain tile is drawn at screen
                 // size, so the grid of tiles is laid out edge to edge.
                 RenderTarget2D texturecopy = new RenderTarget2D(device, playwidth, playheight, 1, SurfaceFormat.Color);
-                Rectangle rectangle = new Rectangle(0, 0, screenwidth, screenheight);
+                Rectangle tilerect = new Rectangle(0, 0, screenwidth, screenheight);
                 DepthStencilBuffer oldbuffer = device.DepthStencilBuffer;
                 // A depth buffer matching the render target size is swapped in and the old one
                 // restored afterwards.
@@ -310,13 +310,13 @@ namespace kitty
                 device.Clear(ClearOptions.Target, Color.Black, 1f, 0);
                 for (int x = 0; x < numterraingraphics; x++)
                 {
-                    rectangle.Y = 0;
+                    tilerect.Y = 0;
                     for (int y = 0; y < numterraingraphicsy; y++)
                     {
-                        spriteBatch.Draw(terraingraphics[x, y], rectangle, Color.White);
-                        rectangle.Y += screenheight;
+                        spriteBatch.Draw(terraingraphics[x, y], tilerect, Color.White);
+                        tilerect.Y += screenheight;
                     }
-                    rectangle.X += screenwidth;
+                    tilerect.X += screenwidth;
                 }
                 thresholdEffect.CurrentTechnique.Passes[0].End();
                 thresholdEffect.End();
@@ -436,9 +436,9 @@ namespace kitty
             foreach (var e in enemyqueue)
                 if (e.currentportal != null && e.currentportal.lockenemyqueue != null && e.currentportal.lockenemyqueue.inDeletingPortal)
                     e.inPortal = false;
-            int num = enemies.Count(p => p.isTarget && !p.delete && p.isEnemy && !p.noaddtoenemycounter) + // enemies
+            int outsideportalcount = enemies.Count(p => p.isTarget && !p.delete && p.isEnemy && !p.noaddtoenemycounter) + // enemies
                       enemyqueue.Count(p => p.target == 1 && !p.inPortal); // enemyqueue
-            targetsoutsideportals = num;
+            targetsoutsideportals = outsideportalcount;
             foreach (var e in enemies)
                 if (e is Perbeg)
                     (e as Perbeg).connectiondead = true;
