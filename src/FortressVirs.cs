@@ -119,16 +119,16 @@ namespace kitty
                 }
                 if (player.enemycontrolling != null)
                 {
-                    Rectangle rect2 = rect;
-                    rect2.Inflate(5, 5);
-                    Rectangle rect3 = rect;
-                    rect3.Inflate(30, 30);
+                    Rectangle pullrect = rect;
+                    pullrect.Inflate(5, 5);
+                    Rectangle farrect = rect;
+                    farrect.Inflate(30, 30);
                     bool contain = false;
-                    if (!rect3.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
+                    if (!farrect.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
                     {
                         contain = true;
                     }
-                    if (!rect2.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
+                    if (!pullrect.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
                     {
                         // When the controlled enemy is more than 30 pixels outside the inside
                         // area, the target becomes the rectangle shrunk by 20 so it lands well
@@ -136,10 +136,10 @@ namespace kitty
                         // only pulls it back to within 5 pixels of the edge.
                         if (contain)
                         {
-                            rect2 = rect;
-                            rect2.Inflate(-20, -20);
+                            pullrect = rect;
+                            pullrect.Inflate(-20, -20);
                         }
-                        Vector2 unit = new Vector2(rect2.Center.X, rect2.Center.Y) - player.enemycontrolling.position;
+                        Vector2 unit = new Vector2(pullrect.Center.X, pullrect.Center.Y) - player.enemycontrolling.position;
                         unit.Normalize();
                         if (float.IsNaN(unit.X))
                         {
@@ -149,7 +149,7 @@ namespace kitty
                         // loop moves at most one pixel per pass and always ends once the position
                         // is inside; the NaN check covers a zero-length vector when the position
                         // already sits on the centre.
-                        while (!rect2.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
+                        while (!pullrect.Contains(new Point((int)player.enemycontrolling.position.X, (int)player.enemycontrolling.position.Y)))
                         {
                             player.enemycontrolling.position += unit;
                         }
@@ -208,13 +208,13 @@ namespace kitty
                     {
                         if (core != null && !core.dead)
                         {
-                            Rectangle rect2 = GetInsideRect();
-                            rect2.Inflate(-5, -5);
-                            if (!rect2.Contains((int)enemies[i].position.X, (int)enemies[i].position.Y))
+                            Rectangle keeprect = GetInsideRect();
+                            keeprect.Inflate(-5, -5);
+                            if (!keeprect.Contains((int)enemies[i].position.X, (int)enemies[i].position.Y))
                             {
-                                enemies[i].position = GetPointWhereLineIntersectsRectangle(rect2, core.position, enemies[i].position, 0);
+                                enemies[i].position = GetPointWhereLineIntersectsRectangle(keeprect, core.position, enemies[i].position, 0);
                             }
-                            if (enemies[i].position.Y > rect2.Bottom - 120)
+                            if (enemies[i].position.Y > keeprect.Bottom - 120)
                             {
                                 enemies[i].position.Y -= 0.5f;
                             }
@@ -361,36 +361,36 @@ namespace kitty
                                         ParticleSp p = new ParticleSp(ParticleSpType.PlasmaWind);
                                         p.position = player.positioncenter() + new Vector2(RandUnit() * 20, 0);
                                         p.position2 = p.position;
-                                        int num2 = rand.Next(10, 20);
-                                        p.speed = new Vector2(0, 250f / num2);
+                                        int laserlife = rand.Next(10, 20);
+                                        p.speed = new Vector2(0, 250f / laserlife);
                                         if (i % 2 == 0)
                                         {
                                             p.speed.Y *= -1;
                                         }
-                                        p.deletetime = num2 / 2;
-                                        p.deletespeed = 2f / num2;
+                                        p.deletetime = laserlife / 2;
+                                        p.deletespeed = 2f / laserlife;
                                         p.endparticle = false;
                                         p.customlasercolor = true;
                                         p.colortarget = new Color(0, 0, 1f, 0.5f);
                                         p.particlepercent = 0;
                                     }
                                 }
-                                ParticleSp p7 = new ParticleSp(ParticleSpType.PlasmaWind);
-                                p7.position = player.positioncenter();
-                                p7.position2 = p7.position;
-                                p7.speed = AngleToVector(RandAngle()) * RandUnit() * new Vector2(30, 60) / 5;
+                                ParticleSp windparticle = new ParticleSp(ParticleSpType.PlasmaWind);
+                                windparticle.position = player.positioncenter();
+                                windparticle.position2 = windparticle.position;
+                                windparticle.speed = AngleToVector(RandAngle()) * RandUnit() * new Vector2(30, 60) / 5;
                                 if (powerf > 0)
                                 {
                                     // As power drops below half, the sideways spread of the
                                     // particles shrinks to zero, narrowing the effect to a
                                     // vertical column.
-                                    p7.speed.X *= Math.Max(powerf * 2 - 1, 0);
+                                    windparticle.speed.X *= Math.Max(powerf * 2 - 1, 0);
                                 }
-                                p7.speed2 = p7.speed / 2;
-                                p7.deletetime = rand.Next(30, brickheight);
-                                p7.endparticle = false;
-                                p7.customlasercolor = true;
-                                p7.colortarget = new Color(0, 0, 1f, 1f);
+                                windparticle.speed2 = windparticle.speed / 2;
+                                windparticle.deletetime = rand.Next(30, brickheight);
+                                windparticle.endparticle = false;
+                                windparticle.customlasercolor = true;
+                                windparticle.colortarget = new Color(0, 0, 1f, 1f);
                                 new Particle(player.positioncenter(), AngleToVector(RandAngle()) * RandUnit() * 7, 2, 4, 0, Color.White, Color.Yellow, RandUnit() * 10, rand.Next(30, brickheight));
                             }
                             corecutscenetimer++;
@@ -481,7 +481,7 @@ namespace kitty
                     // index; this level gets no robot and no checkpoint.
                     if(!(mission > 0 && mission <= levels.Length && levels[mission - 1] == "superpopper"))
                     {
-                        GigaDengrahx d = new GigaDengrahx(0, 0, position, true);
+                        GigaDengrahx robot = new GigaDengrahx(0, 0, position, true);
                         Checkpoint.Create("RobotFight");
                     }
                     marathonfulldeath = true;
@@ -502,14 +502,14 @@ namespace kitty
                 // Enemies follow a cycle of five types; for versions above 0, after the first
                 // three spawns the Thremnat/Virs slot is skipped by counting it as spawned.
                 int spawnnum = enemiesspawned;
-                int n = enemiesspawned % 5;
-                if (n == 1 && version > 0 && enemiesspawned > 2)
+                int cycleslot = enemiesspawned % 5;
+                if (cycleslot == 1 && version > 0 && enemiesspawned > 2)
                 {
                     enemiesspawned++;
-                    n++;
+                    cycleslot++;
                 }
                 nextversion = 0;
-                if (n == 0)//exchikke
+                if (cycleslot == 0)//exchikke
                 {
                     if (version == 0)
                     {
@@ -520,7 +520,7 @@ namespace kitty
                         e = new Exchikke(1, 0, pos, true);
                     }
                 }
-                else if (n == 1)//thremnat
+                else if (cycleslot == 1)//thremnat
                 {
                     if (version == 0)
                     {
@@ -534,13 +534,13 @@ namespace kitty
                         e = new Virs(0, 0, pos, true);
                     }
                 }
-                else if (n == 2)//grukai
+                else if (cycleslot == 2)//grukai
                 {
                     e = new Gehligrukai(1, 0, pos, true, false);
                     e.weapondrop = 5;//gassprayer
                     e.weapondrop2 = -1;
                 }
-                else if (n == 3)//thremnat 2
+                else if (cycleslot == 3)//thremnat 2
                 {
                     nextversion = 2;
                     e = new Thremnat(0, 0, pos, true);
