@@ -52,7 +52,7 @@ namespace kitty
                     freqcounter += tilefreq[i];
 
                 //place hexagons that each stem from a previous hexagon
-                for (int num = 0; num < (50f * (playwidth + playheight)) / (screenwidth + screenheight); num++)
+                for (int hexnum = 0; hexnum < (50f * (playwidth + playheight)) / (screenwidth + screenheight); hexnum++)
                 {
                     MgData mg = new MgData();
 
@@ -64,7 +64,7 @@ namespace kitty
                     int mheight = (int)((screenheight + ((playheight - screenheight) * framefactor)) / 92);
 
                     //start from edge of the screen
-                    if (num == 0)
+                    if (hexnum == 0)
                     {
                         // The first seed tile sits at the top, on the left or right edge depending
                         // on fadedest.
@@ -72,7 +72,7 @@ namespace kitty
                         mg.y = 0;
                         mg.invertcolor = false;
                     }
-                    else if (num == 1)
+                    else if (hexnum == 1)
                     {
                         // The second seed tile sits at the opposite corner, at the bottom.
                         mg.x = (short)((1 - fadedest) * mwidth);
@@ -199,9 +199,9 @@ namespace kitty
                             {
                                 if (mgdata[j].hasHighlight && mgdata[i].hasHighlight)
                                 {
-                                    MgData set = mgdata[i];
-                                    set.hasHighlight = false;
-                                    mgdata[i] = set;
+                                    MgData unhighlighted = mgdata[i];
+                                    unhighlighted.hasHighlight = false;
+                                    mgdata[i] = unhighlighted;
                                 }
 
                                 neighborcount++;
@@ -227,16 +227,16 @@ namespace kitty
                             biggestmissingwedge = missingwedge;
                     }
 
-                    MgData set2 = mgdata[i];
-                    set2.neighbors = (short)neighborcount;
+                    MgData updated = mgdata[i];
+                    updated.neighbors = (short)neighborcount;
                     // A largest run of odd length (1, 3 or 5) turns the tile into type 5.
                     // DrawMidground also treats type 5 specially when the layer is destroyed.
                     if (biggestmissingwedge == 1 ||
                         biggestmissingwedge == 3 ||
                         biggestmissingwedge == 5)
-                        set2.type = 5;
+                        updated.type = 5;
 
-                    mgdata[i] = set2;
+                    mgdata[i] = updated;
                 }
             }
             else if (bg.midgroundtype == MidgroundType.Pillar)
@@ -257,7 +257,7 @@ namespace kitty
                 // wide places 40 pillars.
                 float pillarfrequency = gen.Next(15, 30);
 
-                for (int num = 0; num < (pillarfrequency * playwidth) / screenwidth; num++)
+                for (int pillarnum = 0; pillarnum < (pillarfrequency * playwidth) / screenwidth; pillarnum++)
                 {
                     bool fail = true;
                     int i = 0;
@@ -331,7 +331,7 @@ namespace kitty
                     freqcounter += tilefreq[i];
 
                 //place hexagons that each stem from a previous hexagon
-                for (int num = 0; num < (50f * (playwidth + playheight)) / (screenwidth + screenheight); num++)
+                for (int bricknum = 0; bricknum < (50f * (playwidth + playheight)) / (screenwidth + screenheight); bricknum++)
                 {
                     MgData mg = new MgData();
 
@@ -342,13 +342,13 @@ namespace kitty
                     int mheight = (int)((screenheight + ((playheight - screenheight) * framefactor)) / brickheight);
 
                     //start from edge of the screen
-                    if (num == 0)
+                    if (bricknum == 0)
                     {
                         mg.x = (short)(fadedest * mwidth);
                         mg.y = 0;
                         mg.invertcolor = false;
                     }
-                    else if (num == 1)
+                    else if (bricknum == 1)
                     {
                         mg.x = (short)((1 - fadedest) * mwidth);
                         mg.y = (short)(mheight);
@@ -454,9 +454,9 @@ namespace kitty
                             {
                                 if (mgdata[j].hasHighlight && mgdata[i].hasHighlight)
                                 {
-                                    MgData set = mgdata[i];
-                                    set.hasHighlight = false;
-                                    mgdata[i] = set;
+                                    MgData unhighlighted = mgdata[i];
+                                    unhighlighted.hasHighlight = false;
+                                    mgdata[i] = unhighlighted;
                                 }
 
                                 neighborcount++;
@@ -466,18 +466,18 @@ namespace kitty
                         }
                     }
 
-                    MgData set2 = mgdata[i];
-                    set2.neighbors = (short)neighborcount;
+                    MgData updated = mgdata[i];
+                    updated.neighbors = (short)neighborcount;
 
                     // A brick with a neighbour only on its right may become end piece type 5; one
                     // with a neighbour only on its left may become type 4. Each happens with a 50%
                     // chance, and the gen calls run only when the condition holds.
                     if (neighborhas[0] == false && neighborhas[1] == true && gen.Next(0,2) == 0)
-                        set2.type = 5;
+                        updated.type = 5;
                     if (neighborhas[1] == false && neighborhas[0] == true && gen.Next(0, 2) == 0)
-                        set2.type = 4;
+                        updated.type = 4;
 
-                    mgdata[i] = set2;
+                    mgdata[i] = updated;
                 }
 
             }
