@@ -139,11 +139,11 @@ namespace kitty
                             // The segment is cut into pieces of one brick height each, with at
                             // least one piece. For example, 100 pixels with a brickheight of 16
                             // gives 6 pieces.
-                            int num = (int)Distance(point1, point2) / platthickness;
+                            int piececount = (int)Distance(point1, point2) / platthickness;
 
-                            if (num == 0)
+                            if (piececount == 0)
                             {
-                                num = 1;
+                                piececount = 1;
                             }
 
                             point1 = GetPos();
@@ -151,10 +151,10 @@ namespace kitty
 
                             // Alternate frames draw the odd-numbered and the even-numbered pieces,
                             // so each piece emits a particle every second frame.
-                            for (int j = frame % 2; j < num; j += 2)
+                            for (int j = frame % 2; j < piececount; j += 2)
                             {
-                                Vector2 pos1 = point1 + (point2 - point1) * ((float)j / num);
-                                Vector2 pos2 = point1 + (point2 - point1) * ((float)(j + 1) / num);
+                                Vector2 pos1 = point1 + (point2 - point1) * ((float)j / piececount);
+                                Vector2 pos2 = point1 + (point2 - point1) * ((float)(j + 1) / piececount);
                                 float s = Distance(pos1, pos2) / 50f;
                                 float r = AngleTo(pos1, pos2);
                                 float offset = RandUnit();
@@ -170,8 +170,8 @@ namespace kitty
 
                             // Scales the long glow particle to the length of the link. The 595
                             // divisor is kept as the sprite's length unit.
-                            float abc = Distance(point1, point2) / 595;
-                            new Particle((point1 + point2) / 2f, RotateVectorAroundPoint(new Vector2(0, RandUnit()), Vector2.Zero, AngleTo(point1, point2)), 5, 10f, 10f, new Color(0f, 1f, 0f, 0.8f), new Color(0f, 0f, 0f, 0f), 0f, 6, new Vector2(abc, 0f), new Vector2(abc, 1f / 100f), AngleTo(point1, point2), 5);
+                            float glowlength = Distance(point1, point2) / 595;
+                            new Particle((point1 + point2) / 2f, RotateVectorAroundPoint(new Vector2(0, RandUnit()), Vector2.Zero, AngleTo(point1, point2)), 5, 10f, 10f, new Color(0f, 1f, 0f, 0.8f), new Color(0f, 0f, 0f, 0f), 0f, 6, new Vector2(glowlength, 0f), new Vector2(glowlength, 1f / 100f), AngleTo(point1, point2), 5);
 
                             List<Vector2> spikecollision = new List<Vector2>();
 
@@ -884,35 +884,35 @@ namespace kitty
 
                 // Frame 7 is the resting sprite. Flips step through frames 0 to 7, with 8 added
                 // for odd fliptypes, and spinning wire nodes cycle through frames 15 to 22.
-                int fly = 7;
+                int spriteframe = 7;
 
                 if (fliptype != -1)
                 {
                     float cycle = 0.4f;
-                    float fly2;
+                    float flipprogress;
                     // The first 40% of the flip dips back slightly, at most a quarter of the
                     // range, and then the rest runs linearly to the end. Negative values wrap
                     // around, which reverses the sequence for fliptype 2 and up.
                     if (flipframe < cycle)
                     {
-                        fly2 = -(float)Math.Sin((flipframe / cycle) * Math.PI) * 0.25f;
+                        flipprogress = -(float)Math.Sin((flipframe / cycle) * Math.PI) * 0.25f;
                     }
                     else
                     {
-                        fly2 = (flipframe - cycle) / (1f - cycle);
+                        flipprogress = (flipframe - cycle) / (1f - cycle);
                     }
                     if (fliptype >= 2)
                     {
-                        fly2 *= -1;
+                        flipprogress *= -1;
                     }
-                    if (fly2 < 0)
+                    if (flipprogress < 0)
                     {
-                        fly2 = 1 + fly2;
+                        flipprogress = 1 + flipprogress;
                     }
-                    fly = (int)(fly2 * 7f);
+                    spriteframe = (int)(flipprogress * 7f);
                     if (fliptype % 2 == 1)
                     {
-                        fly += 8;
+                        spriteframe += 8;
                     }
                 }
 
@@ -920,13 +920,13 @@ namespace kitty
 
                 if (isSpinning && type == 2)
                 {
-                    fly = (framesuntilflip / 3) % 8;
-                    fly += 15;
+                    spriteframe = (framesuntilflip / 3) % 8;
+                    spriteframe += 15;
                 }
 
                 // The sheet row is 512 plus 64 times type. The 15th cell of the row is the eye
                 // overlay. The rotation makes a full turn as spawnpercent approaches 1.
-                DrawBasic(spriteBatch, texture[32], GetPos(), new Rectangle((fly % 15) * 64, (fly / 15) * 64 + 512 + 64 * type, 64, 64), spawnpercent * 3.1415926535897931f * 2f, new Vector2((float)(spawnframe) / 20f, 8f - (float)spawnframe / 20f * 7f), GetDefaultColor());
+                DrawBasic(spriteBatch, texture[32], GetPos(), new Rectangle((spriteframe % 15) * 64, (spriteframe / 15) * 64 + 512 + 64 * type, 64, 64), spawnpercent * 3.1415926535897931f * 2f, new Vector2((float)(spawnframe) / 20f, 8f - (float)spawnframe / 20f * 7f), GetDefaultColor());
 
                 if (isSpinning)
                 {
