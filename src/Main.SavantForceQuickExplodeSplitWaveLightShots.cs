@@ -13,36 +13,36 @@ namespace kitty
   public partial class SavantKick : PlayerShot {
    public override void Draw(SpriteBatch spriteBatch, Texture2D shotgraphics, Matrix cameraMatrix, Effect effect3d){
     if(texture!=null){
-     // Percent runs 0 to 1 over the first 40 frames; percent2 stays 0 until frame 40, then climbs
+     // Percent runs 0 to 1 over the first 40 frames; borderfade stays 0 until frame 40, then climbs
      // to 1 by frame 48, which fades the border out after the picture is gone.
      float percent = frame/40f;
      float width = GetWidth();
      // Width is only capped above at 1; a negative value keeps its sign so the picture can flip,
      // and its magnitude sets the horizontal squash.
      width=Math.Min(width,1);
-     float percent2 = (percent-1)/0.2f;
-     percent2=Math.Max(percent2,0);
-     Rectangle rect2 = rect;
-     rect2.X+=(int)(position.X);
-     {int rect2_19 = (int)(percent*expand); rect2.Inflate(rect2_19,rect2_19);}
-     Vector2 pos = new Vector2(rect2.Center.X,rect2.Center.Y);
+     float borderfade = (percent-1)/0.2f;
+     borderfade=Math.Max(borderfade,0);
+     Rectangle drawrect = rect;
+     drawrect.X+=(int)(position.X);
+     {int growth = (int)(percent*expand); drawrect.Inflate(growth,growth);}
+     Vector2 pos = new Vector2(drawrect.Center.X,drawrect.Center.Y);
      spriteBatch.Begin(SpriteBlendMode.AlphaBlend,SpriteSortMode.Deferred,SaveStateMode.None,cameraMatrix);
      try{
       // The picture stops drawing at frame 30 while the border keeps going, so the frame outlives
       // the image.
       if(percent<0.75f){
-       spriteBatch.Draw(texture,pos,null,Color.White,0,new Vector2(rect.Width/2,rect.Height/2),new Vector2(Math.Abs(width),1)*rect2.Width/rect.Width,width>0?SpriteEffects.None:SpriteEffects.FlipHorizontally,0);
+       spriteBatch.Draw(texture,pos,null,Color.White,0,new Vector2(rect.Width/2,rect.Height/2),new Vector2(Math.Abs(width),1)*drawrect.Width/rect.Width,width>0?SpriteEffects.None:SpriteEffects.FlipHorizontally,0);
       }
-      if(percent2==0){
+      if(borderfade==0){
        // Black bars cover the strip the squashed picture leaves uncovered on each side, e.g. a 100
        // wide rect at width 0.6 gives 20 pixel bars.
-       int inflate = (int)(rect2.Width*(1-Math.Abs(width))/2);
-       spriteBatch.Draw(whitepixel,new Rectangle(rect2.X,rect2.Y,inflate,rect2.Height),Color.Black);
-       spriteBatch.Draw(whitepixel,new Rectangle(rect2.Right-inflate,rect2.Y,inflate,rect2.Height),Color.Black);
-       DrawBorder(spriteBatch,whitepixel,new Color(1f,1f,1f,1f-percent2),2,(int)pos.X,(int)pos.Y,(int)Math.Abs(rect2.Width*width),rect2.Height);
+       int inflate = (int)(drawrect.Width*(1-Math.Abs(width))/2);
+       spriteBatch.Draw(whitepixel,new Rectangle(drawrect.X,drawrect.Y,inflate,drawrect.Height),Color.Black);
+       spriteBatch.Draw(whitepixel,new Rectangle(drawrect.Right-inflate,drawrect.Y,inflate,drawrect.Height),Color.Black);
+       DrawBorder(spriteBatch,whitepixel,new Color(1f,1f,1f,1f-borderfade),2,(int)pos.X,(int)pos.Y,(int)Math.Abs(drawrect.Width*width),drawrect.Height);
       }
-      else if(percent2<=1){
-       DrawBorder(spriteBatch,whitepixel,new Color(1f,1f,1f,1f-percent2),2,(int)pos.X,(int)pos.Y,Math.Abs(rect2.Width),rect2.Height);
+      else if(borderfade<=1){
+       DrawBorder(spriteBatch,whitepixel,new Color(1f,1f,1f,1f-borderfade),2,(int)pos.X,(int)pos.Y,Math.Abs(drawrect.Width),drawrect.Height);
       }
      }
      catch(Exception ex){
@@ -71,7 +71,7 @@ namespace kitty
     // target instead of a snap.
     this.angle+=HomingAngle(position,angle,0.8f,150f,-1,0f,shotid)/2f;
     damage=(int)(8);
-    {float speed2 = 10f*1f; this.speed=(AngleToVector(this.angle)*speed2);}
+    {float launchspeed = 10f*1f; this.speed=(AngleToVector(this.angle)*launchspeed);}
     this.bluractive=(true);
     this.scale2=Vector2.One*0.35f;
     ForceShotEffect();
@@ -83,23 +83,23 @@ namespace kitty
    public override void Update(){
     reaimtimer--;
     if(reaimtimer<=0){
-     float angle2 = HomingAngle(position,angle,1.0f,150f,-1,0f,shotid)*0.8f;
+     float turnangle = HomingAngle(position,angle,1.0f,150f,-1,0f,shotid)*0.8f;
      // Gives -1 or +1, alternating each re-aim and offset by shotnum, so neighbouring bolts weave
      // in opposite directions.
      float dir = (bustertimer+shotnum)%2*2-1;
-     // With no target a larger sideways nudge is used, so the bolt still zigzags; angle2 can then
+     // With no target a larger sideways nudge is used, so the bolt still zigzags; turnangle can then
      // never be 0 unless the homing term cancels the nudge.
-     if( angle2==0f){
-      angle2+=dir*0.4f;
+     if( turnangle==0f){
+      turnangle+=dir*0.4f;
      }
      else{
-      angle2+=dir*0.3f;
+      turnangle+=dir*0.3f;
      }
-     if(angle2!=0){
+     if(turnangle!=0){
       // The current speed magnitude is kept so turning changes direction only.
-      float speed2 = Distance(Vector2.Zero,speed);
-      angle+=angle2;
-      {float speed0 = speed2*1f; speed=(AngleToVector(angle)*speed0);}
+      float speedsize = Distance(Vector2.Zero,speed);
+      angle+=turnangle;
+      {float keptspeed = speedsize*1f; speed=(AngleToVector(angle)*keptspeed);}
      }
      reaimtimer = rand.Next(10,15);
      new Particle(position,Vector2.Zero,5,0.3f,0f,trailcolor,trailcolor,0,10,Vector2.One,Vector2.One,angle);
@@ -152,7 +152,7 @@ namespace kitty
     // Odd and even shotnum push the shot 10 pixels to opposite sides of the aim line, so the twins
     // fly side by side.
     this.position+=AngleToVector(angle+MathHelper.ToRadians(90))*10*(shotnum%2*2-1);
-    {float speed2 = 15f*1f; this.speed=(AngleToVector(this.angle)*speed2);}
+    {float launchspeed = 15f*1f; this.speed=(AngleToVector(this.angle)*launchspeed);}
     this.color = Color.Lerp(new Color((byte)(255*1f),(byte)(255*1f),(byte)(200*1f)),new Color((byte)(200*1f),(byte)(200*1f),(byte)(255*1f)),(float)rand.NextDouble());
     this.nolaser = true;
    }
@@ -204,7 +204,7 @@ namespace kitty
     this.originalshottypes = new int[]{2};
     base.Init();
     this.damage=(int)(15);
-    {float speed2 = 7f*1f; this.speed=(AngleToVector(this.angle)*speed2);}
+    {float launchspeed = 7f*1f; this.speed=(AngleToVector(this.angle)*launchspeed);}
     ExplodeShotEffect();
     graphic = new Rectangle(0,0,0,0);
     // Only a full size shot splits, and the children have size 0.5, so splitting stops after one
@@ -441,33 +441,33 @@ namespace kitty
    public override void Update(){
     Particle particle = new Particle(position,AngleToVector(RandAngle())*RandUnit()*2+speed/2f,1,3.5f,1.5f,new Color(1f,1f,1f,1f),new Color(1f,1f,0f,0f),RandUnit()*4,10);
     particle.draw=true;
-    ParticleSp psp = new ParticleSp(ParticleSpType.Lightning);
+    ParticleSp bolt = new ParticleSp(ParticleSpType.Lightning);
     Vector2 pos = AngleToVector(RandAngle())*70f;
-    psp.position=(position+pos);
-    psp.position2=(position-pos);
-    psp.deletetime=(10);
-    psp.laserwidth*=10;
+    bolt.position=(position+pos);
+    bolt.position2=(position-pos);
+    bolt.deletetime=(10);
+    bolt.laserwidth*=10;
     for(int i = 1;i<5;i++){
-     psp = new ParticleSp(ParticleSpType.Lightning);
-     psp.position=(position);
-     psp.position2=(position);
+     bolt = new ParticleSp(ParticleSpType.Lightning);
+     bolt.position=(position);
+     bolt.position2=(position);
      float angle = RandAngle();
-     psp.speed=(AngleToVector(angle)*((float)rand.NextDouble()*2+2));
-     psp.speed2=(AngleToVector(angle+0.4f*i)*((float)rand.NextDouble()*2f+2));
+     bolt.speed=(AngleToVector(angle)*((float)rand.NextDouble()*2+2));
+     bolt.speed2=(AngleToVector(angle+0.4f*i)*((float)rand.NextDouble()*2f+2));
      // Even branches are placed at their end points and left still, odd ones grow outward; all
      // then drift at half the shot speed.
      if(i%2==0){
-      psp.position+=(psp.speed*25f);
-      psp.position2+=(psp.speed2*25);
-      psp.speed2=(Vector2.Zero);
-      psp.speed=(Vector2.Zero);
+      bolt.position+=(bolt.speed*25f);
+      bolt.position2+=(bolt.speed2*25);
+      bolt.speed2=(Vector2.Zero);
+      bolt.speed=(Vector2.Zero);
      }
-     psp.speed+=(speed/2f);
-     psp.speed2+=(speed/2f);
-     psp.laserwidth*=2;
-     psp.colortarget=(new Color((byte)(0*1f),(byte)(0*1f),(byte)(255*1f)));
-     psp.deletetime=(5);
-     psp.deletespeed*=2;
+     bolt.speed+=(speed/2f);
+     bolt.speed2+=(speed/2f);
+     bolt.laserwidth*=2;
+     bolt.colortarget=(new Color((byte)(0*1f),(byte)(0*1f),(byte)(255*1f)));
+     bolt.deletetime=(5);
+     bolt.deletespeed*=2;
     }
     collisioninfo.Add("electric:1");
     base.Update();
@@ -508,9 +508,9 @@ namespace kitty
     typesb[6]=true;
     this.originalshottypes = new int[]{6};
     base.Init();
-    float speed2 = 5f;
+    float launchspeed = 5f;
     damage=(int)(20);
-    this.speed=(AngleToVector(angle)*speed2);
+    this.speed=(AngleToVector(angle)*launchspeed);
     graphic = new Rectangle(0,0,0,0);
     this.collidedparts = new bool[5];
    }
