@@ -235,14 +235,14 @@ namespace kitty
 
                                 if (version > 0)
                                 {
-                                    int num = 0;
+                                    int indmaicount = 0;
                                     for (int j = 0; j < enemies.Count; j++)
                                         if (enemies[j] is Indmai)
-                                            num++;
+                                            indmaicount++;
                                     // Each new move phase of the invert boss adds a 10 HP Indmai
                                     // that drops weapon 7, up to 5 Indmai alive at once.
                                     // nextversion is reset so the minion spawns unupgraded.
-                                    if (num < 5)
+                                    if (indmaicount < 5)
                                     {
                                         nextversion = 0;
                                         Indmai im = new Indmai(1, 0, position, true);
@@ -331,9 +331,9 @@ namespace kitty
                                             List<Vector2> checkpositions = new List<Vector2>();
                                             checkpositions.Add(player.positioncenter());
 
-                                            Vector2 mt = movetarget;
-                                            mt.X += camera;
-                                            Vector2 vec = mt - position;
+                                            Vector2 worldtarget = movetarget;
+                                            worldtarget.X += camera;
+                                            Vector2 vec = worldtarget - position;
                                             float dist = Distance(Vector2.Zero, vec);
                                             vec = AngleToVector(AngleTo(Vector2.Zero, vec));
 
@@ -509,11 +509,11 @@ namespace kitty
                                         if (version > 0)
                                             if (timer == 50)
                                             {
-                                                int num = 0;
+                                                int disarocount = 0;
                                                 foreach (Enemy e in enemies)
                                                     if (e is Disaro && e.enemytype == 1 && e.hitpoints > 0)
-                                                        num++;
-                                                if (num < 2)
+                                                        disarocount++;
+                                                if (disarocount < 2)
                                                     dospawn = true;
                                             }
 
@@ -877,20 +877,20 @@ namespace kitty
                         return;
 
                     // percent stays at 1 until fusepercent / 1.15 passes 0.8, then drops to 0 at
-                    // 1.0. percent2 = 2 - percent pushes the offset out as the sprite shrinks.
+                    // 1.0. spreadscale = 2 - percent pushes the offset out as the sprite shrinks.
                     float percent = fusepercent / 1.15f;
                     percent = 1 - MathHelper.Clamp(percent * 5 - 4, 0, 1);
-                    float percent2 = 2 - percent;
+                    float spreadscale = 2 - percent;
                     float numoffsets = 5 + Math.Abs(hixantpercent) * 30;
                     if (!inDatabase)
                     {
                         // Drawn oldest first, the trail frames are 3 frames apart and fade toward
                         // transparent. Trail length grows with |hixantpercent|.
                         for (int i = (int)numoffsets; i >= 1; i--)
-                            DrawBasic(spriteBatch, texture[44], RoundVector(position + GetOverclockPos(frame - i * 3) * percent2 + new Vector2(0, -10)),
+                            DrawBasic(spriteBatch, texture[44], RoundVector(position + GetOverclockPos(frame - i * 3) * spreadscale + new Vector2(0, -10)),
                                 new Rectangle(frameX * 128, frameY * 128, 128, 128), 0, Vector2.One * percent, new Color(1, 1, 0, 1 - i / (numoffsets - 1)));
                     }
-                    DrawBasic(spriteBatch, texture[44], RoundVector(position + GetOverclockPos(frame) * percent2 + new Vector2(0, -10)),
+                    DrawBasic(spriteBatch, texture[44], RoundVector(position + GetOverclockPos(frame) * spreadscale + new Vector2(0, -10)),
                         new Rectangle(frameX * 128, frameY * 128, 128, 128), 0, Vector2.One * percent, Color.White);
                 }
                 else
