@@ -38,32 +38,32 @@ public partial class KrijylBoltWarning : EnemyShot
             Sound.Play("shot0", 1, -1, true, position);
 
             //Find the first busted block
-            int f = 0;
+            int scany = 0;
             // Both scans stop at playheight, so a column that is solid or open all the way down
-            // still ends the loop. The f they find is not used afterwards.
-            while(TerrainCheckCamera(new Vector2(position.X, f)) && f < playheight)
+            // still ends the loop. The scany they find is not used afterwards.
+            while(TerrainCheckCamera(new Vector2(position.X, scany)) && scany < playheight)
             {
-                f++;
+                scany++;
             }
             
             //Find the last busted block if the first busted block happened on the level's top
-            while(!TerrainCheckCamera(new Vector2(position.X, f)) && f < playheight)
+            while(!TerrainCheckCamera(new Vector2(position.X, scany)) && scany < playheight)
             {
-                f++;
+                scany++;
             }
 
             //Laser
 
-            ParticleSp p = new ParticleSp(ParticleSpType.Laser);
-            p.position = new Vector2(position.X, 0);
-            p.position2 = new Vector2(position.X, playheight);
-            p.wrap = false;
-            p.particlepercent = 0;
+            ParticleSp warningbeam = new ParticleSp(ParticleSpType.Laser);
+            warningbeam.position = new Vector2(position.X, 0);
+            warningbeam.position2 = new Vector2(position.X, playheight);
+            warningbeam.wrap = false;
+            warningbeam.particlepercent = 0;
             // The extra 15 frames keep the beam visible until after the bolt spawns at delay +
             // warningtime + 1.
-            p.deletetime = warningtime + 15;
-            p.customlasercolor = true;
-            p.colortarget = new Color((byte)255, (byte)255, (byte)255);
+            warningbeam.deletetime = warningtime + 15;
+            warningbeam.customlasercolor = true;
+            warningbeam.colortarget = new Color((byte)255, (byte)255, (byte)255);
         }
 
         // The check is strict, so the strike happens on frame delay + warningtime + 1. Because
@@ -75,25 +75,25 @@ public partial class KrijylBoltWarning : EnemyShot
             //Spawn bolt, delete self
 
             //Find the first busted block
-            int f = 0;
-            while(TerrainCheckCamera(new Vector2(position.X, f)) && f < playheight)
+            int scany = 0;
+            while(TerrainCheckCamera(new Vector2(position.X, scany)) && scany < playheight)
             {
-                f++;
+                scany++;
             }
             
             //Find the last busted block if the first busted block happened on the level's top
-            while(!TerrainCheckCamera(new Vector2(position.X, f)) && f < playheight)
+            while(!TerrainCheckCamera(new Vector2(position.X, scany)) && scany < playheight)
             {
-                f++;
+                scany++;
             }
 
             //Laser
-            KrijylBolt k = new KrijylBolt(new Vector2(position.X, 0), new Vector2(position.X, playheight), 20, true, true, true, owner);
+            KrijylBolt bolt = new KrijylBolt(new Vector2(position.X, 0), new Vector2(position.X, playheight), 20, true, true, true, owner);
             // The reflect state is copied so a warning that started as a player shot produces a
             // bolt that hurts enemies.
-            k.isPlayerControlled = isPlayerControlled;
-            k.shotid = shotid;
-            k.shottypes = shottypes;
+            bolt.isPlayerControlled = isPlayerControlled;
+            bolt.shotid = shotid;
+            bolt.shottypes = shottypes;
             delete = true;
         }
 
@@ -119,26 +119,26 @@ public class KrijylElectrocuteMetalBlock : EnemyShot
     {
         // Working on a copy keeps the stored rect unchanged. Adding camera turns level coordinates
         // into screen coordinates each frame.
-        Rectangle r = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
-        r.X += camera;
+        Rectangle blockrect = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
+        blockrect.X += camera;
 
         // The outline is redrawn every other frame. Each line lives 15 frames, so successive
         // outlines overlap.
         if(electrocutetimer % 2 == 0)
         {
-            LightningLine(new Vector2(r.Left, r.Top), new Vector2(r.Right, r.Top));
-            LightningLine(new Vector2(r.Left, r.Bottom), new Vector2(r.Right, r.Bottom));
-            LightningLine(new Vector2(r.Left, r.Top), new Vector2(r.Left, r.Bottom));
-            LightningLine(new Vector2(r.Right, r.Top), new Vector2(r.Right, r.Bottom));
+            LightningLine(new Vector2(blockrect.Left, blockrect.Top), new Vector2(blockrect.Right, blockrect.Top));
+            LightningLine(new Vector2(blockrect.Left, blockrect.Bottom), new Vector2(blockrect.Right, blockrect.Bottom));
+            LightningLine(new Vector2(blockrect.Left, blockrect.Top), new Vector2(blockrect.Left, blockrect.Bottom));
+            LightningLine(new Vector2(blockrect.Right, blockrect.Top), new Vector2(blockrect.Right, blockrect.Bottom));
         }
 
         // The hitbox reaches 5 px above the block, so a player standing on top is also caught.
-        r.Y -= 5;
-        r.Height += 5;
+        blockrect.Y -= 5;
+        blockrect.Height += 5;
             
         // Damage can only be dealt during the first 10 frames. The visual effect lasts until the
         // shot is deleted after frame 20.
-        if(electrocutetimer < 10)CollisionAABBPlayer(r, 15, owner);
+        if(electrocutetimer < 10)CollisionAABBPlayer(blockrect, 15, owner);
             
         electrocutetimer++;
         if(electrocutetimer > 20)delete = true;
@@ -146,28 +146,28 @@ public class KrijylElectrocuteMetalBlock : EnemyShot
 
     private void LightningLine(Vector2 pos1, Vector2 pos2)
     {
-        ParticleSp l = new ParticleSp(ParticleSpType.Lightning);
-        l.position = pos1;
-        l.position2 = pos2;
-        l.speed = AngleToVector(RandAngle()) * RandUnit() * 1;
-        l.speed2 = AngleToVector(RandAngle()) * RandUnit() * 1;
-        l.laserwidth = 2;
-        l.frame = rand.Next(0, 1000);
-        l.wrap = false;
-        l.deletetime = 15;
+        ParticleSp strand = new ParticleSp(ParticleSpType.Lightning);
+        strand.position = pos1;
+        strand.position2 = pos2;
+        strand.speed = AngleToVector(RandAngle()) * RandUnit() * 1;
+        strand.speed2 = AngleToVector(RandAngle()) * RandUnit() * 1;
+        strand.laserwidth = 2;
+        strand.frame = rand.Next(0, 1000);
+        strand.wrap = false;
+        strand.deletetime = 15;
         // The colour is cyan with 1/3 chance, blue with 1/3, and black with 1/3.
         if(rand.Next(0, 3) == 0)
         {
-            l.colortarget = new Color((byte)0, (byte)255, (byte)255);
+            strand.colortarget = new Color((byte)0, (byte)255, (byte)255);
         }
         else
         if(rand.Next(0, 2) == 0)
         {
-            l.colortarget = new Color((byte)0, (byte)0, (byte)255);
+            strand.colortarget = new Color((byte)0, (byte)0, (byte)255);
         }
         else
         {
-            l.colortarget = new Color((byte)0, (byte)0, (byte)0);
+            strand.colortarget = new Color((byte)0, (byte)0, (byte)0);
         }
     }
 
@@ -763,10 +763,10 @@ public partial class Tasbeht : Enemy
             // play heights) is closest, so the creature never travels the long way round.
             for(int b = -2; b <= 2; b++)
             {
-                float f = Math.Abs(position.Y-finaly);
-                float f2 = Math.Abs(position.Y - (finaly+b*playheight));
+                float currentdist = Math.Abs(position.Y-finaly);
+                float copydist = Math.Abs(position.Y - (finaly+b*playheight));
 
-                if(f2 < f)
+                if(copydist < currentdist)
                 {
                     finaly += b*playheight;
                 }
@@ -783,24 +783,24 @@ public partial class Tasbeht : Enemy
         if(Math.Abs(position.Y-finaly) < 15 && gamemode != GameMode.Mission && TerrainCheckSpecific(position-new Vector2(camera,0)) >= 2)
         {
             //Find a nearby non-breakable block and force position on it
-            int f = 0;
-            while(f < 200)
+            int probe = 0;
+            while(probe < 200)
             {
-                Vector2 a = AngleToVector(f*0.1f);
-                if(TerrainCheckSpecific(Loop(position+a*f*5-new Vector2(camera, 0)))
+                Vector2 probedir = AngleToVector(probe*0.1f);
+                if(TerrainCheckSpecific(Loop(position+probedir*probe*5-new Vector2(camera, 0)))
                     < 2)
                 {
-                    if(f > 0)
+                    if(probe > 0)
                     {
                         // The move is only 0.3 px per frame, so the creature slides gradually
                         // toward the spot it found.
-                        position += a * 0.3f;
-                        finaly += a.Y * 0.3f;
+                        position += probedir * 0.3f;
+                        finaly += probedir.Y * 0.3f;
                     }
-                    f = 201;
+                    probe = 201;
                 }
 
-                f++;
+                probe++;
             }
         }
 
@@ -907,10 +907,10 @@ public partial class Tasbeht : Enemy
         else
         {
             // Edit mode is forced on only for this draw call, then the previous value is put back.
-            bool a = editmode;
+            bool wasediting = editmode;
             editmode = true;
             Draw(spriteBatch, texture, shottexture, position, size, null);
-            editmode = a;
+            editmode = wasediting;
         }
     }
     public override void Draw(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Font font)
