@@ -112,28 +112,28 @@ namespace kitty
                 Random rand = new Random(0);
                 // Pass 0 draws the melt. Pass 1 adds the materialize wave and runs only while
                 // materializedelay is above zero.
-                for (int a = 0; a < 2; a++)
+                for (int meltpass = 0; meltpass < 2; meltpass++)
                 {
-                    if (a == 1 && materializedelay <= 0)
+                    if (meltpass == 1 && materializedelay <= 0)
                         continue;
                     {
-                        for (int b = 0; b < sourcerect.Width; b += meltmod)
+                        for (int stripx = 0; stripx < sourcerect.Width; stripx += meltmod)
                         {
                             float meltamount;
-                            if (a == 1)
+                            if (meltpass == 1)
                                 meltamount = 1.8f - (rand.Next(0, 100) / 100f) * 0.8f;
                             else if (version == 0)
                                 meltamount = meltpercent * 1.2f - (rand.Next(0, 100) / 100f) * 0.2f;
                             else
                                 meltamount = meltpercent * 1.8f - (rand.Next(0, 100) / 100f) * 0.8f;
                             float matdelay;
-                            if (a == 1)
+                            if (meltpass == 1)
                             {
                                 // The wave moves from left to right across the part. A strip is
                                 // raised by a sine bump while 0 < matdelay < 1, so it starts to
                                 // show as the wave reaches it.
                                 matdelay = materializedelay * 2 - 1;
-                                matdelay = matdelay + (float)b / (float)sourcerect.Width;
+                                matdelay = matdelay + (float)stripx / (float)sourcerect.Width;
                                 if (matdelay > 0 && matdelay < 1)
                                 {
                                     meltamount -= (float)Math.Sin(matdelay * Math.PI);
@@ -156,23 +156,23 @@ namespace kitty
                             // while the squash keeps growing up to 1.
                             float realskewpercent = (float)(Math.Sin(MathHelper.Clamp(meltamount * 2, 0, 1) * Math.PI / 2));
                             float heightscale = 1 - meltamount;
-                            if (a == 1)
+                            if (meltpass == 1)
                                 heightscale *= 2;
                             int sourceyoffset = 0;
                             float ypositionskew = 1 - (float)(Math.Cos(MathHelper.Clamp(meltamount * 1 - 0f, 0, 1) * Math.PI / 2));
                             float yyposition = position.Y + (sourcerect.Height - origin.Y) * scale.Y * heightscale;
                             int sourcexoffset;
                             if (flip == SpriteEffects.None)
-                                sourcexoffset = -b;
+                                sourcexoffset = -stripx;
                             else
-                                sourcexoffset = b - sourcerect.Width + 2;
+                                sourcexoffset = stripx - sourcerect.Width + 2;
                             Vector2 newscale = scale * new Vector2(1 + ypositionskew / 2, heightscale);
                             Vector2 neworigin = origin + new Vector2(sourcexoffset, -sourceyoffset);
                             // Melted strips widen their source slice up to 5 times and shift it
                             // left. With meltmod 2 and full skew, the slice is 10 pixels wide and
                             // starts 4 pixels early.
                             int sourcewidth = (int)(meltmod * (1 + ypositionskew * 4));
-                            int sourcexoffset2 = (int)(meltmod * -(ypositionskew * 2));
+                            int slicexshift = (int)(meltmod * -(ypositionskew * 2));
                             Vector2 positionofsourcerectcenter = position + (new Vector2(sourcewidth, sourcerect.Height / 2) - neworigin) * newscale;
                             // The ground height under each strip decides where that strip sinks
                             // to. NaN means there is no ground, so the strip sinks 75 below the
@@ -194,7 +194,7 @@ namespace kitty
                             yyposition = position.Y + (sourcerect.Height - origin.Y) * scale.Y * heightscale;
                             // Rotation eases to zero as the melt goes on, so melted parts lie
                             // flat.
-                            DrawBasic(spriteBatch, texture, position + new Vector2(0, (destinationpoint - yyposition) * realskewpercent), new Rectangle(sourcerect.X + b + sourcexoffset2, sourcerect.Y + sourceyoffset, sourcewidth, sourcerect.Height - sourceyoffset), MathHelper.Lerp(rotation, 0f, meltpercent), newscale, color, flip, neworigin);
+                            DrawBasic(spriteBatch, texture, position + new Vector2(0, (destinationpoint - yyposition) * realskewpercent), new Rectangle(sourcerect.X + stripx + slicexshift, sourcerect.Y + sourceyoffset, sourcewidth, sourcerect.Height - sourceyoffset), MathHelper.Lerp(rotation, 0f, meltpercent), newscale, color, flip, neworigin);
                         }
                     }
                 }
@@ -255,18 +255,18 @@ namespace kitty
                     {
                         // Passes 0 to 3 draw black copies moved 2 pixels in each direction as an
                         // outline. Pass 4 draws the yellow arrow on top.
-                        for (int a = 0; a <= 4; a++)
+                        for (int outlinepass = 0; outlinepass <= 4; outlinepass++)
                         {
-                            Color c;
-                            if (a < 4)
-                                c = Color.Black;
+                            Color arrowcolor;
+                            if (outlinepass < 4)
+                                arrowcolor = Color.Black;
                             else
-                                c = new Color(1f, 1f, 0f);
-                            Vector2 o = AngleToVector(a * (float)Math.PI * 2 / 4) * 2;
-                            if (a == 4)
-                                o = Vector2.Zero;
-                            spriteBatch.Draw(whitepixel, position + AngleToVector(arrowangle) * i * 21 * size + o, new Rectangle(0, 0, 2, 20), c, arrowangle + 0.7853981639f, new Vector2(2, 0), Vector2.One, SpriteEffects.None, 0);
-                            spriteBatch.Draw(whitepixel, position + AngleToVector(arrowangle) * i * 21 * size + o, new Rectangle(0, 0, 2, 20), c, arrowangle - 0.7853981639f, new Vector2(2, 20), Vector2.One, SpriteEffects.None, 0);
+                                arrowcolor = new Color(1f, 1f, 0f);
+                            Vector2 outlineoffset = AngleToVector(outlinepass * (float)Math.PI * 2 / 4) * 2;
+                            if (outlinepass == 4)
+                                outlineoffset = Vector2.Zero;
+                            spriteBatch.Draw(whitepixel, position + AngleToVector(arrowangle) * i * 21 * size + outlineoffset, new Rectangle(0, 0, 2, 20), arrowcolor, arrowangle + 0.7853981639f, new Vector2(2, 0), Vector2.One, SpriteEffects.None, 0);
+                            spriteBatch.Draw(whitepixel, position + AngleToVector(arrowangle) * i * 21 * size + outlineoffset, new Rectangle(0, 0, 2, 20), arrowcolor, arrowangle - 0.7853981639f, new Vector2(2, 20), Vector2.One, SpriteEffects.None, 0);
                         }
                     }
                     spriteBatch.End();
