@@ -42,18 +42,18 @@ namespace kitty {
 				enemyEffectH.End();
 				spriteBatch.End();
 
-				for (int num = 0; num < 3; num++) {
+				for (int sawlayer = 0; sawlayer < 3; sawlayer++) {
 					// Layer 1 is the blend frame, which is drawn only outside the lowest graphic
 					// mode, outside clean screenshots, and while the spin is at least 0.35.
-					if(num != 1 || (GetGraphicMode() != 0 && !IsCleanScreenshot() && !(Math.Abs(sawspinspeed) < 0.35f))) {
-						if (num == 1) {
+					if(sawlayer != 1 || (GetGraphicMode() != 0 && !IsCleanScreenshot() && !(Math.Abs(sawspinspeed) < 0.35f))) {
+						if (sawlayer == 1) {
 							// The fractional part of animframe fades in the next frame, so the
 							// spin animates smoothly between whole frames.
 							enemyEffectH.Parameters["alpha"].SetValue(animframe - (int)animframe);
 						} else {
 							enemyEffectH.Parameters["alpha"].SetValue(1);
 						}
-						if (num == 2) {
+						if (sawlayer == 2) {
 							spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
 							enemyEffectH.Begin();
 							enemyEffectH.CurrentTechnique.Passes[0].Begin();
@@ -65,7 +65,7 @@ namespace kitty {
 
 							// There are 7 spin frames on a 4-wide grid of 256-pixel cells; e.g.
 							// use 5 is column 1, row 1.
-							int use = (int)(animframe + num) % 7;
+							int use = (int)(animframe + sawlayer) % 7;
 
 							spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
 							enemyEffectH.Begin();
