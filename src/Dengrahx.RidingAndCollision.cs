@@ -274,12 +274,12 @@ namespace kitty
             }
             void Flamethrower(bool outOfFuel)
             {
-                float w = 1;
-                // Upgraded versions double w. That widens particle spread fourfold (10·w·w: 10 →
-                // 40 px) and enemy hit radius from 70 to 140.
+                float flamewidth = 1;
+                // Upgraded versions double flamewidth. That widens particle spread fourfold
+                // (10·flamewidth·flamewidth: 10 → 40 px) and enemy hit radius from 70 to 140.
                 if (version > 0)
                 {
-                    w = 2;
+                    flamewidth = 2;
                 }
                 // A ridden flame is full length at once. A wild one grows 1/120 per frame, taking
                 // 120 frames to reach full reach.
@@ -323,10 +323,10 @@ namespace kitty
                     if (!outOfFuel && (!IsUnderWater(defaultheadpos + scale * (i / 10f)) || waterIsLava))
                     {
                         ParticleSp part = new ParticleSp(ParticleSpType.Fire);
-                        part.position = defaultheadpos + scale * (i / 10f) * flamethrowerlength + Main.AngleToVector(Main.RandAngle()) * 10 * w * w * Main.RandUnit();
+                        part.position = defaultheadpos + scale * (i / 10f) * flamethrowerlength + Main.AngleToVector(Main.RandAngle()) * 10 * flamewidth * flamewidth * Main.RandUnit();
                         part.deletetime = rand.Next(10, 30);
                         part.angle = headangle;
-                        part.scale = new Vector2(2, 1 * w);
+                        part.scale = new Vector2(2, 1 * flamewidth);
                         // Over its lifetime a particle's X scale doubles while its Y scale shrinks
                         // to zero.
                         part.scaleadd = new Vector2(1, -1) * part.scale / part.deletetime;
@@ -357,7 +357,7 @@ namespace kitty
                         else
                         {
                             collisioninfo.Add("dengrahx:1");
-                            CollisionRadiusEnemy(defaultheadpos + scale * (i / 10f) * flamethrowerlength, (int)(70 * w), 30, flameshotid, new int[] { -1 }, true, 3, AngleToVector(headangle));
+                            CollisionRadiusEnemy(defaultheadpos + scale * (i / 10f) * flamethrowerlength, (int)(70 * flamewidth), 30, flameshotid, new int[] { -1 }, true, 3, AngleToVector(headangle));
                         }
                     }
                     else if (i < 5)
@@ -378,12 +378,12 @@ namespace kitty
                     parColor.R = parColor.G;
                     parColor.G = 255;
                 }
-                int i1 = 11;
+                int pardrawtype = 11;
                 if (rand.Next(0, 2) == 0)
                 {
-                    i1 = 8;
+                    pardrawtype = 8;
                 }
-                int i2 = rand.Next(15, 70);
+                int parframes = rand.Next(15, 70);
 
                 Vector2 pos1 = Vector2.Lerp(defaultheadpos, defaultheadpos + scale * flamethrowerlength, (float)rand.NextDouble());
                 if (!outOfFuel && (!IsUnderWater(pos1) || waterIsLava))
@@ -394,22 +394,22 @@ namespace kitty
                     }
 
                     Particle testpart = new Particle(pos1, AngleToVector(headangle) * 5 + AngleToVector(headangle + MathHelper.ToRadians(90)) * RandUnit() * 7,
-                        i1, 3, 0, parColor, Color.Black, 0, i2, Vector2.One, Vector2.One, RandAngle(), 3);
+                        pardrawtype, 3, 0, parColor, Color.Black, 0, parframes, Vector2.One, Vector2.One, RandAngle(), 3);
                     testpart.rect.Inflate(-2, -2);
                     // X acceleration of -2·speed/lifetime reverses the particle's horizontal
                     // motion by the end of its life. The slight negative Y makes it drift upward.
-                    testpart.acceleration = new Vector2(2 * testpart.speed.X / -i2, -0.1f);
+                    testpart.acceleration = new Vector2(2 * testpart.speed.X / -parframes, -0.1f);
 
                     testpart = new Particle(pos1, AngleToVector(headangle) * 5 + AngleToVector(headangle + MathHelper.ToRadians(90)) * RandUnit() * 4,
-                    i1 - 8, 2, 0, parColor, Color.Black, 0, i2, Vector2.One, Vector2.One, RandAngle(), 0);
-                    testpart.acceleration = AngleToVector(headangle) * -30 / i2;
+                    pardrawtype - 8, 2, 0, parColor, Color.Black, 0, parframes, Vector2.One, Vector2.One, RandAngle(), 0);
+                    testpart.acceleration = AngleToVector(headangle) * -30 / parframes;
                     testpart.rect.Inflate(-2, -2);
                 }
                 else
                 {
                     Particle testpart = new Particle(defaultheadpos - AngleToVector(headangle) * 25, AngleToVector(headangle) * (float)(rand.NextDouble() * 8 + 7) + AngleToVector(headangle + MathHelper.ToRadians(90)) * RandUnit() * 2,
-                        i1 - 8, 0.5f, 0, Color.Gray, Color.Black, 0, i2, Vector2.One, Vector2.One, RandAngle(), 0);
-                    testpart.acceleration = AngleToVector(headangle) * -20 / i2;
+                        pardrawtype - 8, 0.5f, 0, Color.Gray, Color.Black, 0, parframes, Vector2.One, Vector2.One, RandAngle(), 0);
+                    testpart.acceleration = AngleToVector(headangle) * -20 / parframes;
                     testpart.acceleration.Y -= 0.1f;
                     testpart.rect.Inflate(-2, -2);
 
