@@ -22,10 +22,10 @@ namespace kitty
 				// BossDespawning overwrites levelendexplosiontimer, so it is saved here and
 				// restored right after; without this the level-end timing would change whenever a
 				// Delta explosion plays.
-				int temp = levelendexplosiontimer;
+				int savedexplosiontimer = levelendexplosiontimer;
 				bossdespawntimer = 40;
 				BossDespawning();
-				levelendexplosiontimer = temp;
+				levelendexplosiontimer = savedexplosiontimer;
 				// Setting version to 3 before the particles are spawned makes DrawAura skip the
 				// random-super and boss auras from here on.
 				version = 3;
@@ -61,15 +61,15 @@ namespace kitty
 					// Example: with particlepercent 1 and mult 6, a roll of 300 gives a lifetime
 					// of 50 frames.
 					int lifetime = (int)(rand.Next(200, 360) * particlepercent) / mult;
-					Particle p = new Particle(position, AngleToVector(RandAngle()) * RandUnit() * 2f, 100,
+					Particle smoke = new Particle(position, AngleToVector(RandAngle()) * RandUnit() * 2f, 100,
 						0.5f, 1.1f, Color.White, HSV((float)rand.NextDouble(), 0.5f, 1f, 1f), 0f, lifetime, new Vector2(1f, 1f),
 						new Vector2(0, 0), 0f, 5);
-					p.rect = new Rectangle(rand.Next(0, 2) * 64, 256, 64, 64);
+					smoke.rect = new Rectangle(rand.Next(0, 2) * 64, 256, 64, 64);
 					// Acceleration is divided by the lifetime, so the total drift over a
 					// particle's life stays at most 1 unit per frame, whatever the lifetime. The
 					// lifetime must be non-zero here. With particlepercent 1, mult 6 and rolls of
 					// at least 200, it is at least 33.
-					p.acceleration = AngleToVector(RandAngle()) * RandUnit() * 1f / lifetime;
+					smoke.acceleration = AngleToVector(RandAngle()) * RandUnit() * 1f / lifetime;
 				}
 			}
 			#endregion
@@ -82,33 +82,33 @@ namespace kitty
 
     #region draw
 			/// <summary>
-			/// Draws num rings whose phases are offset by 1/num. Each ring grows from minscale to
-			/// maxscale over a 60-frame cycle. A coloured layer and a white layer share the same
-			/// rotation and scale.
+			/// Draws ringcount rings whose phases are offset by 1/ringcount. Each ring grows from
+			/// minscale to maxscale over a 60-frame cycle. A coloured layer and a white layer share
+			/// the same rotation and scale.
 			/// </summary>
 			public static void DrawSuperAura(SpriteBatch spriteBatch, Texture2D itemgraphic, Vector2 position, float alphamult, float minscale, float maxscale, int frame)
 			{
-				int num = 4;
-				Rectangle stand1 = new Rectangle(2 * 256, 7 * 256, 256, 256);
-				Rectangle stand2 = new Rectangle(3 * 256, 7 * 256, 256, 256);
-				for (int i = 0; i < num; i++)
+				int ringcount = 4;
+				Rectangle colorrect = new Rectangle(2 * 256, 7 * 256, 256, 256);
+				Rectangle whiterect = new Rectangle(3 * 256, 7 * 256, 256, 256);
+				for (int i = 0; i < ringcount; i++)
 				{
 					float alpha = alphamult;
 					// Example: at frame 30, ring i=1 has time 0.5 + 0.25 = 0.75.
-					float time = frame / 60f + (float)i / (float)num;
+					float time = frame / 60f + (float)i / (float)ringcount;
 					time = time % 1;
 					// The alpha fades in over the first quarter of the cycle. It is capped at
 					// alphamult, so callers can fade the whole aura with it.
 					alpha = Math.Min(time * 4, alpha);
 					Color c = HSV(time * .5f - frame / 40f, 1f, 1f, MathHelper.Clamp(2f - time * 2f, 0f, 1f) * alpha);
-					DrawBasicStatic(spriteBatch, itemgraphic, position, stand1, time * 3.1f - frame / 8f, Vector2.One * MathHelper.Lerp(minscale, maxscale, time), c, SpriteEffects.None, Vector2.One * 128);
+					DrawBasicStatic(spriteBatch, itemgraphic, position, colorrect, time * 3.1f - frame / 8f, Vector2.One * MathHelper.Lerp(minscale, maxscale, time), c, SpriteEffects.None, Vector2.One * 128);
 
 					c = new Color(1f, 1f, 1f, MathHelper.Clamp(4f - time * 4f, 0f, 1f) * alpha);
 					// On a Shadow background the white layer is drawn as fully opaque black
 					// instead, ignoring the fade.
 					if (kitty.Main.bg.backgroundType == kitty.Main.BackgroundType.Shadow)
 						c = Color.Black;
-					DrawBasicStatic(spriteBatch, itemgraphic, position, stand2, time * 3.1f - frame / 8f, Vector2.One * MathHelper.Lerp(minscale, maxscale, time), c, SpriteEffects.None, Vector2.One * 128);
+					DrawBasicStatic(spriteBatch, itemgraphic, position, whiterect, time * 3.1f - frame / 8f, Vector2.One * MathHelper.Lerp(minscale, maxscale, time), c, SpriteEffects.None, Vector2.One * 128);
 				}
 			}
 			public void DrawAura(SpriteBatch spriteBatch, Texture2D itemgraphic, Vector2 position)
@@ -170,9 +170,9 @@ namespace kitty
 								// Copies are spaced a quarter of a 70-frame pulse apart. Each copy
 								// grows from 0.5x to 1.5x, and its alpha is 0 at the start of its
 								// pulse and 1 at the midpoint.
-								float v = frame + (i * 70f / 4f);
+								float pulseframe = frame + (i * 70f / 4f);
 								DrawBasic(spriteBatch, itemgraphic, position + targetoffset, powerrect,
-									rotation + i, Vector2.One * aurasize * .2f * ((v % 70) / 70 + .5f), new Color(1f, 1f, 1f, ((float)Math.Cos(v * Math.PI * 2.0 / 70.0)) * -.5f + .5f));
+									rotation + i, Vector2.One * aurasize * .2f * ((pulseframe % 70) / 70 + .5f), new Color(1f, 1f, 1f, ((float)Math.Cos(pulseframe * Math.PI * 2.0 / 70.0)) * -.5f + .5f));
 							}
 						}
 				}
@@ -185,9 +185,9 @@ namespace kitty
 					rotation = frame / 30f;
 					for (int i = 0; i < 4; i++)
 					{
-						float v = frame + (i * 70f / 4f);
+						float pulseframe = frame + (i * 70f / 4f);
 						DrawBasic(spriteBatch, itemgraphic, position + targetoffset, powerrect,
-							rotation + i, Vector2.One * aurasize * .25f * ((v % 70) / 70 + .5f), new Color(1f, 1f, 1f, ((float)Math.Cos(v * Math.PI * 2.0 / 70.0)) * -.5f + .5f));
+							rotation + i, Vector2.One * aurasize * .25f * ((pulseframe % 70) / 70 + .5f), new Color(1f, 1f, 1f, ((float)Math.Cos(pulseframe * Math.PI * 2.0 / 70.0)) * -.5f + .5f));
 					}
 				}
 			}
@@ -232,18 +232,18 @@ namespace kitty
 			public void DrawInEditorBase(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, Effect enemyEffectH, Effect invincEffect, float size = 1f)
             {
 				spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-				Effect e = enemyEffect;
+				Effect editoreffect = enemyEffect;
 				if (version == 3)
-					e = enemyEffectS;
+					editoreffect = enemyEffectS;
 				else if (shadowmetal)
-					e = invincEffect;
+					editoreffect = invincEffect;
 				else if (huechange)
-					e = enemyEffectH;
-				e.Begin();
-				e.CurrentTechnique.Passes[0].Begin();
-				DrawInEditor(spriteBatch, texture, shottexture, position, size, e);
-				e.CurrentTechnique.Passes[0].End();
-				e.End();
+					editoreffect = enemyEffectH;
+				editoreffect.Begin();
+				editoreffect.CurrentTechnique.Passes[0].Begin();
+				DrawInEditor(spriteBatch, texture, shottexture, position, size, editoreffect);
+				editoreffect.CurrentTechnique.Passes[0].End();
+				editoreffect.End();
 				spriteBatch.End();
 			}
 			public virtual void DrawInEditor(SpriteBatch spriteBatch, Texture2D[] texture, Texture2D shottexture, Vector2 position, float size, Effect effect)
@@ -365,10 +365,10 @@ namespace kitty
                     // recomputed each time.
                     if (randomizedcolor == Color.Black)
                     {
-                        Random ro = new Random(Randomseed + version * 500 + typesub * 125 + type * 639 + enemytype * 303);
-                        ro.NextDouble();
-                        var r2o = new Random(type * 139 + enemytype * 653 + typesub * 125 + version * 200 + (int)(ro.NextDouble() * 300) + Randomseed);
-                        randomizedcolor = HSV((float)r2o.NextDouble(), 1f, 1f, 1f);
+                        Random seedrandom = new Random(Randomseed + version * 500 + typesub * 125 + type * 639 + enemytype * 303);
+                        seedrandom.NextDouble();
+                        var huerandom = new Random(type * 139 + enemytype * 653 + typesub * 125 + version * 200 + (int)(seedrandom.NextDouble() * 300) + Randomseed);
+                        randomizedcolor = HSV((float)huerandom.NextDouble(), 1f, 1f, 1f);
                     }
 					return new Color(randomizedcolor, GetColorChangeAlpha());
 				}
@@ -398,20 +398,21 @@ namespace kitty
 					}
 				}
 				
-				// Enemies with more HP start flashing later. Example: with hitpointmax 300, t is
-				// 0.5, so flashing begins below half health and reaches full intensity at 0 HP. t
-				// is capped at 0.8, which keeps 1/(1-t) finite.
-				float t = hitpointmax / 600f;
-				t = MathHelper.Clamp(t, 0f, .8f);
-				float chit = 1f - (float)hitpoints / (float)hitpointmax; ;
-				chit = MathHelper.Clamp((chit - t) * (1 / (1 - t)), 0f, 1f);
+				// Enemies with more HP start flashing later. Example: with hitpointmax 300,
+				// flashstart is 0.5, so flashing begins below half health and reaches full
+				// intensity at 0 HP. flashstart is capped at 0.8, which keeps 1/(1-flashstart)
+				// finite.
+				float flashstart = hitpointmax / 600f;
+				flashstart = MathHelper.Clamp(flashstart, 0f, .8f);
+				float hurtpercent = 1f - (float)hitpoints / (float)hitpointmax; ;
+				hurtpercent = MathHelper.Clamp((hurtpercent - flashstart) * (1 / (1 - flashstart)), 0f, 1f);
 				// The flash shows on alternating 2-frame steps during the first 8 frames of every
 				// 30. Lower health gives a lower alpha, with a minimum of 0.1.
 				if (frame % 30 < 8 && frame % 4 >= 2)
 				{
 					if (gamemode != GameMode.Mission || !editmode)
-						if (!spawning && chit > 0)
-							return new Color(1f, 0f, 0f, (1 - chit) * .9f + .1f);
+						if (!spawning && hurtpercent > 0)
+							return new Color(1f, 0f, 0f, (1 - hurtpercent) * .9f + .1f);
 				}
 
 				return Color.White;
@@ -432,17 +433,17 @@ namespace kitty
 				{
 					return 1f;
 				}
-				float t = hitpointmax / 600f;
-				t = MathHelper.Clamp(t, 0f, .8f);
-				float chit = 1f - (float)hitpoints / (float)hitpointmax; ;
-				chit = MathHelper.Clamp((chit - t) * (1 / (1 - t)), 0f, 1f);
+				float flashstart = hitpointmax / 600f;
+				flashstart = MathHelper.Clamp(flashstart, 0f, .8f);
+				float hurtpercent = 1f - (float)hitpoints / (float)hitpointmax; ;
+				hurtpercent = MathHelper.Clamp((hurtpercent - flashstart) * (1 / (1 - flashstart)), 0f, 1f);
 				if (alwaysflashred)
-					chit = 1f;
+					hurtpercent = 1f;
 				if (frame % 30 < 8 && frame % 4 >= 2)
 				{
 					if (gamemode != GameMode.Mission || !editmode)
-						if (!spawning && chit > 0)
-							return ((1 - chit) * .9f + .1f) / 2 + .5f; ;
+						if (!spawning && hurtpercent > 0)
+							return ((1 - hurtpercent) * .9f + .1f) / 2 + .5f; ;
 				}
 
 				return 1f;
@@ -561,11 +562,11 @@ namespace kitty
 				{
 					if (this is Vopila)
 					{
-						Vopila v = this as Vopila;
+						Vopila vopila = this as Vopila;
 						// The legs are shifted by the same amount as the body so that Vopila keeps
 						// its shape when it wraps to the top.
-						v.leg[0].Y += (-50 - position.Y);
-						v.leg[1].Y += (-50 - position.Y);
+						vopila.leg[0].Y += (-50 - position.Y);
+						vopila.leg[1].Y += (-50 - position.Y);
 					}
 					position.Y = -50;
 				}
