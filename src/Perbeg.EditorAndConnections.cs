@@ -266,37 +266,38 @@ namespace kitty
 				List<Perbeg> connectionsdown = new List<Perbeg>();
 				List<Perbeg> connectionsright = new List<Perbeg>();
 				List<Perbeg> connectionsup = new List<Perbeg>();
-				List<Enemy> list = enemies;
-				List<EnemyQueue> qlist = enemyqueue;
+				List<Enemy> enemylist = enemies;
+				List<EnemyQueue> queuelist = enemyqueue;
 				EnemyQueue currentqueue = null;
 				if (enemyqueue != null)
 				{
-					foreach (EnemyQueue q in enemyqueue)
+					foreach (EnemyQueue queueentry in enemyqueue)
 					{
-						if (q.enemy == this)
+						if (queueentry.enemy == this)
 						{
-							currentqueue = q;
+							currentqueue = queueentry;
 						}
 					}
 				}
 
-				// In the editor the lists are rebuilt from enemyqueue so list[i] and qlist[i]
-				// refer to the same entry, which the qlist[i] lookup further down depends on.
+				// In the editor the lists are rebuilt from enemyqueue so enemylist[i] and
+				// queuelist[i] refer to the same entry, which the queuelist[i] lookup further down
+				// depends on.
 				if (editmode)
 				{
-					list = new List<Enemy>();
-					qlist = new List<EnemyQueue>();
-					foreach (EnemyQueue q in enemyqueue)
+					enemylist = new List<Enemy>();
+					queuelist = new List<EnemyQueue>();
+					foreach (EnemyQueue queueentry in enemyqueue)
 					{
-						qlist.Add(q);
-						list.Add(q.enemy);
+						queuelist.Add(queueentry);
+						enemylist.Add(queueentry.enemy);
 					}
 				}
-				for (int i = 0; i < list.Count(); i++)
+				for (int i = 0; i < enemylist.Count(); i++)
 				{
-					if (list[i] is Perbeg && list[i] != this && !list[i].dead && !list[i].delete)
+					if (enemylist[i] is Perbeg && enemylist[i] != this && !enemylist[i].dead && !enemylist[i].delete)
 					{	
-						Perbeg perbeg = list[i] as Perbeg;
+						Perbeg perbeg = enemylist[i] as Perbeg;
 						if (CanMix(fillingtype, perbeg.fillingtype))
 						{
 							// Outside the editor, blocks only count as moving together when their
@@ -306,12 +307,12 @@ namespace kitty
 							if (editmode)
 							{
 								framesync = false;
-								EnemyQueue q = qlist[i];
+								EnemyQueue queueentry = queuelist[i];
 								// In the editor, blocks link only when both are outside portals,
 								// or both are inside portals that share the same lockenemyqueue.
-								if (q.inPortal == currentqueue.inPortal)
+								if (queueentry.inPortal == currentqueue.inPortal)
 								{
-									if (!q.inPortal || (q.currentportal != null && currentqueue.currentportal != null && q.currentportal.lockenemyqueue == currentqueue.currentportal.lockenemyqueue))
+									if (!queueentry.inPortal || (queueentry.currentportal != null && currentqueue.currentportal != null && queueentry.currentportal.lockenemyqueue == currentqueue.currentportal.lockenemyqueue))
 									{
 										framesync = true;
 									}
@@ -369,49 +370,49 @@ namespace kitty
 				}
 				if (connectionsdown.Count() > 0)
 				{
-					int rightclosest = 0;
+					int downclosest = 0;
 					for (int j = 0; j < connectionsdown.Count(); j++)
 					{
-						if (connectionsdown[j].position.Y < connectionsdown[rightclosest].position.Y)
+						if (connectionsdown[j].position.Y < connectionsdown[downclosest].position.Y)
 						{
-							rightclosest = j;
+							downclosest = j;
 						}
 					}
-					connections.Add(connectionsdown[rightclosest]);
+					connections.Add(connectionsdown[downclosest]);
 				}
 				if (connectionsleft.Count() > 0)
 				{
-					int rightclosest = 0;
+					int leftclosest = 0;
 					for (int j = 0; j < connectionsleft.Count(); j++)
 					{
-						if (connectionsleft[j].position.X > connectionsleft[rightclosest].position.X)
+						if (connectionsleft[j].position.X > connectionsleft[leftclosest].position.X)
 						{
-							rightclosest = j;
+							leftclosest = j;
 						}
 					}
 					// Left and up links are added only for blocks of a different type; a link
 					// between two blocks of the same type is already drawn by the other block
 					// through its right or down link, so a second line is avoided.
-					if (connectionsleft[rightclosest].fillingtype != fillingtype)
+					if (connectionsleft[leftclosest].fillingtype != fillingtype)
 					{
 						hasHorizontalConnection = true;
-						connections.Add(connectionsleft[rightclosest]);
+						connections.Add(connectionsleft[leftclosest]);
 					}
 				}
 				if (connectionsup.Count() > 0)
 				{
-					int rightclosest = 0;
+					int upclosest = 0;
 					for (int j = 0; j < connectionsup.Count(); j++)
 					{
-						if (connectionsup[j].position.Y > connectionsup[rightclosest].position.Y)
+						if (connectionsup[j].position.Y > connectionsup[upclosest].position.Y)
 						{
-							rightclosest = j;
+							upclosest = j;
 						}
 					}
-					if (connectionsup[rightclosest].fillingtype != fillingtype)
+					if (connectionsup[upclosest].fillingtype != fillingtype)
 					{
 						hasVerticalConnection = true;
-						connections.Add(connectionsup[rightclosest]);
+						connections.Add(connectionsup[upclosest]);
 					}
 				}
 				return connections;
