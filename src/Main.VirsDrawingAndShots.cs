@@ -46,14 +46,14 @@ namespace kitty
                         enemyEffect.Begin();
                         enemyEffect.CurrentTechnique.Passes[0].Begin();
                     }
-                    float t = 3;
-                    // v cycles from 0 to 1 every 20 frames, so each ghost copy starts a little
-                    // further along and the trail appears to drift.
-                    double v = (((double)frame) / 20) % 1;
-                    // With t = 3 the copies are spaced a third apart, starting at v / 3; the loop
-                    // only runs when disabledanimation is 1, so shade covers [0, 1) and gives
-                    // three copies.
-                    for (double shade = v / t; shade < disabledanimation; shade += 1 / t)
+                    float trailcopies = 3;
+                    // trailphase cycles from 0 to 1 every 20 frames, so each ghost copy starts a
+                    // little further along and the trail appears to drift.
+                    double trailphase = (((double)frame) / 20) % 1;
+                    // With trailcopies = 3 the copies are spaced a third apart, starting at
+                    // trailphase / 3; the loop only runs when disabledanimation is 1, so shade
+                    // covers [0, 1) and gives three copies.
+                    for (double shade = trailphase / trailcopies; shade < disabledanimation; shade += 1 / trailcopies)
                     {
                         // Red strength is (1 - shade) / 2, faded in over the first eighth of shade
                         // by Math.Min(shade * 8, 1). For example, shade 0.05 gives 0.475 * 0.4 =
@@ -107,19 +107,19 @@ namespace kitty
                     }
                     // The number of trail copies drops with the graphics mode: 10 normally, 8 in
                     // Simple and 3 in Ugly.
-                    float t = 10;
+                    float trailcopies = 10;
                     if (GetGraphicMode() == GraphicMode.Simple)
                     {
-                        t = 8;
+                        trailcopies = 8;
                     }
                     if (GetGraphicMode() == GraphicMode.Ugly)
                     {
-                        t = 3;
+                        trailcopies = 3;
                     }
-                    double v = (((double)frame) / 20) % 1;
+                    double trailphase = (((double)frame) / 20) % 1;
                     // The upper bound 1 - disabledanimation shrinks the trail as the disabled
                     // animation grows; at 1 no copies are drawn.
-                    for (double shade = v / t; shade < 1 - disabledanimation; shade += 1 / t)
+                    for (double shade = trailphase / trailcopies; shade < 1 - disabledanimation; shade += 1 / trailcopies)
                     {
                         DrawVirs(spriteBatch, texture, shottexture, position, 1, spawnframe, (float)shade, new Microsoft.Xna.Framework.Graphics.Color((float)((1 - shade) / 2 * Math.Min(shade * 8, 1)), 0, 0, GetDefaultAlpha()));
                     }
@@ -146,11 +146,11 @@ namespace kitty
             {
                 // The seed changes only every 23 frames, so the random widths and pixel speckles
                 // stay the same for 23 frames instead of flickering every frame.
-                Random r = new Random(((int)frame / 23) * 31);
+                Random specklerandom = new Random(((int)frame / 23) * 31);
                 // These draws only advance the generator; their results are thrown away.
-                r.Next(0, 65536);
-                r.Next(0, r.Next(0, 65535) + 1);
-                r.Next(0, r.Next(0, 65535) + 1);
+                specklerandom.Next(0, 65536);
+                specklerandom.Next(0, specklerandom.Next(0, 65535) + 1);
+                specklerandom.Next(0, specklerandom.Next(0, 65535) + 1);
 
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                 for (int i = 0; i < 4; i++)
@@ -193,7 +193,7 @@ namespace kitty
                         DrawLine(spriteBatch, startpoint + position, endpoint + position, new Color(1, 0, 1, alpha), new Color(1, 1, 1, alpha));
                     }
                     // Random.Next needs brickheight to be at least 40, or it throws.
-                    int width = r.Next(40, brickheight);
+                    int width = specklerandom.Next(40, brickheight);
                     if (i == 3)
                     {
                         width += 30;
@@ -203,9 +203,9 @@ namespace kitty
                     {
                         DrawLine(spriteBatch, startpoint + position, startpoint + position + new Vector2(width * Math.Sign(startpoint.X), 0), new Microsoft.Xna.Framework.Graphics.Color(1, 0, 1, alpha), new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, alpha));
                     }
-                    for (int b = 0; b < width - 3; b += 2)
+                    for (int specklex = 0; specklex < width - 3; specklex += 2)
                     {
-                        int x = (int)(startpoint.X + b + position.X);
+                        int x = (int)(startpoint.X + specklex + position.X);
                         int y = (int)(startpoint.Y + position.Y) - 9;
                         if (Math.Sign(startpoint.X) < 0)
                         {
@@ -213,12 +213,12 @@ namespace kitty
                             // covers the segment drawn toward negative x.
                             x -= width - 2;
                         }
-                        for (int c = 0; c < 3; c++)
+                        for (int specklerow = 0; specklerow < 3; specklerow++)
                         {
-                            if (r.Next(0, 2) == 0)
+                            if (specklerandom.Next(0, 2) == 0)
                             {
-                                spriteBatch.Draw(whitepixel, new Rectangle(x + 2, y + c * 2, 2, 3), new Microsoft.Xna.Framework.Graphics.Color(1, 0, 1, alpha));
-                                spriteBatch.Draw(whitepixel, new Rectangle(x, y + c * 2, 2, 3), new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, alpha));
+                                spriteBatch.Draw(whitepixel, new Rectangle(x + 2, y + specklerow * 2, 2, 3), new Microsoft.Xna.Framework.Graphics.Color(1, 0, 1, alpha));
+                                spriteBatch.Draw(whitepixel, new Rectangle(x, y + specklerow * 2, 2, 3), new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, alpha));
                             }
                         }
                     }
@@ -373,11 +373,11 @@ namespace kitty
         {
             for (int i = 0; i < brickheight; i++)
             {
-                Vector2 add = position + new Vector2(0, -60);
-                Vector2 p = AngleToVector(RandAngle()) * (float)rand.NextDouble() * 70;
+                Vector2 burstcenter = position + new Vector2(0, -60);
+                Vector2 debrisoffset = AngleToVector(RandAngle()) * (float)rand.NextDouble() * 70;
                 // Forces every debris particle into the upper half so the burst goes upward.
-                p.Y = -Math.Abs(p.Y);
-                Particle particle = new Particle(add + p, p * 0.05f, 2,
+                debrisoffset.Y = -Math.Abs(debrisoffset.Y);
+                Particle particle = new Particle(burstcenter + debrisoffset, debrisoffset * 0.05f, 2,
                     1, 1, Microsoft.Xna.Framework.Graphics.Color.White,
                     Microsoft.Xna.Framework.Graphics.Color.TransparentWhite,
                     RandUnit() * 18, rand.Next(brickheight, 120),
@@ -557,10 +557,10 @@ namespace kitty
                 }
                 for (int i = 0; i < 10; i++)
                 {
-                    Vector2 v = AngleToVector(RandAngle()) * RandUnit() * 7;
+                    Vector2 burstspeed = AngleToVector(RandAngle()) * RandUnit() * 7;
                     int time = rand.Next(5, 15);
-                    new Particle(position, v, 13, 1, 0, color, color, 0, time, 4);
-                    new Particle(position, v, 13, 0.7f, 0, Microsoft.Xna.Framework.Graphics.Color.Black, Microsoft.Xna.Framework.Graphics.Color.Black, 0, time, 4);
+                    new Particle(position, burstspeed, 13, 1, 0, color, color, 0, time, 4);
+                    new Particle(position, burstspeed, 13, 0.7f, 0, Microsoft.Xna.Framework.Graphics.Color.Black, Microsoft.Xna.Framework.Graphics.Color.Black, 0, time, 4);
                     if (impact)
                     {
                         new Particle(position, Vector2.Zero, 13, 4, 0, Microsoft.Xna.Framework.Graphics.Color.White, color, 0, rand.Next(5, 10), new Vector2(1, 0.03f), new Vector2(1, 0), RandAngle());
@@ -569,10 +569,10 @@ namespace kitty
 
                 for (int i = 0; i < 3; i++)
                 {
-                    Vector2 sca = new Vector2(1, (float)rand.NextDouble() * 0.3f + 0.3f);
+                    Vector2 ringscale = new Vector2(1, (float)rand.NextDouble() * 0.3f + 0.3f);
                     // The rings fade to the same colour at zero alpha, so they vanish without
                     // shifting hue.
-                    new Particle(position, Vector2.Zero, 3, 0, 2, color, new Microsoft.Xna.Framework.Graphics.Color(color, 0), 0, rand.Next(10, 20), sca, sca, RandAngle());
+                    new Particle(position, Vector2.Zero, 3, 0, 2, color, new Microsoft.Xna.Framework.Graphics.Color(color, 0), 0, rand.Next(10, 20), ringscale, ringscale, RandAngle());
                 }
                 Sound.Play("explode", 0.5f, RandUnit() * 0.2f, true, position);
                 if (impact)
