@@ -20,10 +20,10 @@ namespace kitty
             {
                 // Start spinning animation.
             float dist = Distance(startpos, endpos);
-			Vector2 p = Vector2.Lerp(startpos, endpos, percent) + follow.position;
+			Vector2 effectpos = Vector2.Lerp(startpos, endpos, percent) + follow.position;
             // The sideways bulge is sin(percent*pi): zero at both ends and largest at the
             // midpoint, where it is a quarter of the start-to-end distance.
-            p += AngleToVector(angleoffset) * (float)Math.Sin(percent * Math.PI) * dist / 4;
+            effectpos += AngleToVector(angleoffset) * (float)Math.Sin(percent * Math.PI) * dist / 4;
             // Holds 15 for the first half of percent, then falls linearly to 0 at percent 1. For
             // example, percent 0.75 gives 7.5.
             float particleadd = 15 * MathHelper.Clamp(2 - percent * 2, 0, 1);
@@ -32,46 +32,46 @@ namespace kitty
                 // Draw 3 times, one for each horizontal direction that it could be in.
                 for (int j = -1; j <= 1; j++)
                 {
-                    Vector2 p2 = Loop(p);
-                    p2.X += playwidth * j;
+                    Vector2 looppos = Loop(effectpos);
+                    looppos.X += playwidth * j;
                     // Skips copies more than 80 units outside the visible width, which is
                     // screenwidth / camerazoom in world units.
-                    if (p2.X + 80 < 0 || p2.X - 80 > screenwidth / camerazoom)
+                    if (looppos.X + 80 < 0 || looppos.X - 80 > screenwidth / camerazoom)
                     {
                         continue;
                     }
                     // Setup variables.
-                    int up = 1;
+                    int copycount = 1;
                     // Seeded by shotid so the scatter is the same every frame and for each of the
                     // three wrapped copies. The explosion then grows smoothly instead of
                     // jittering.
-                    Random rand2 = new Random(shotid);
+                    Random scatterrandom = new Random(shotid);
                     if (exploding)
                     {
-                        up = 5;
+                        copycount = 5;
                     }
                     // Draw multiple times if it's exploding.
-                    for (int i = 0; i < up; i++)
+                    for (int i = 0; i < copycount; i++)
                     {
                         float alpha = 1;
-                        float a = angle;
+                        float copyangle = angle;
                         if (exploding)
                         {
-                            // Offsets accumulate across the up iterations because p2 is not reset
-                            // inside this loop, so later copies scatter further.
-                            p2 += AngleToVector((float)rand2.NextDouble() * (float)Math.PI * 2) * (float)rand2.NextDouble() * 4 * particleadd * explodepercent;
+                            // Offsets accumulate across the copycount iterations because looppos
+                            // is not reset inside this loop, so later copies scatter further.
+                            looppos += AngleToVector((float)scatterrandom.NextDouble() * (float)Math.PI * 2) * (float)scatterrandom.NextDouble() * 4 * particleadd * explodepercent;
                             alpha = 1 - explodepercent;
-                            a += ((float)rand2.NextDouble() * 2 - 1) * (1 - explodepercent);
+                            copyangle += ((float)scatterrandom.NextDouble() * 2 - 1) * (1 - explodepercent);
                         }
                         Color lineColor;
-                        Color tempc = Color.Lerp(bg.circuitcolor, bg.circuitcolor2, colorindex);
+                        Color circuitblend = Color.Lerp(bg.circuitcolor, bg.circuitcolor2, colorindex);
                         if (terrainfadepercent < 1)
                         {
-                            tempc = Color.Lerp(Color.Black, tempc, terrainfadepercent);
+                            circuitblend = Color.Lerp(Color.Black, circuitblend, terrainfadepercent);
                         }
                         // The ring color is the inverse of the circuit color, so it contrasts with
                         // the terrain it flies over.
-                        lineColor = new Color(1 - tempc.R / 255f, 1 - tempc.G / 255f, 1 - tempc.B / 255f);
+                        lineColor = new Color(1 - circuitblend.R / 255f, 1 - circuitblend.G / 255f, 1 - circuitblend.B / 255f);
                         // Draw background.
                         device.Textures[1] = whitepixel;
                         device.Textures[2] = groundtexture[bg.groundtexnum];
@@ -83,16 +83,16 @@ namespace kitty
                         }
                         else
                         {
-                            circuitEffect.Parameters["color2"].SetValue(tempc.ToVector3());
+                            circuitEffect.Parameters["color2"].SetValue(circuitblend.ToVector3());
                         }
                         spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameraMatrix);
                         if (!exploding)
                         {
-                            // Rings spaced 0.2 apart scroll with timer. Larger j2 draws a bigger
-                            // ring that is more transparent.
-                            for (float j2 = ((300 - timer) / 50f) % .2f; j2 <= 1; j2 += 0.2f)
+                            // Rings spaced 0.2 apart scroll with timer. Larger ringsize draws a
+                            // bigger ring that is more transparent.
+                            for (float ringsize = ((300 - timer) / 50f) % .2f; ringsize <= 1; ringsize += 0.2f)
                             {
-                                spriteBatch.Draw(shottexture, p2, new Rectangle(256 + graphicindex * 64, 128, 64, 64), new Color(lineColor, 1 - j2), a, new Vector2(32), particleadd * j2 * 2 * alpha / 22, SpriteEffects.None, 0);
+                                spriteBatch.Draw(shottexture, looppos, new Rectangle(256 + graphicindex * 64, 128, 64, 64), new Color(lineColor, 1 - ringsize), copyangle, new Vector2(32), particleadd * ringsize * 2 * alpha / 22, SpriteEffects.None, 0);
                             }
                         }
                         spriteBatch.End();
@@ -100,15 +100,15 @@ namespace kitty
                         spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameraMatrix);
                         circuitEffect.Begin();
                         circuitEffect.CurrentTechnique.Passes[0].Begin();
-                        spriteBatch.Draw(shottexture, p2, new Rectangle(384 + graphicindex * 64, 512, 64, 64), Color.White, a, new Vector2(32), particleadd * alpha / 22, SpriteEffects.None, 0);
+                        spriteBatch.Draw(shottexture, looppos, new Rectangle(384 + graphicindex * 64, 512, 64, 64), Color.White, copyangle, new Vector2(32), particleadd * alpha / 22, SpriteEffects.None, 0);
                         circuitEffect.CurrentTechnique.Passes[0].End();
                         circuitEffect.End();
                         spriteBatch.End();
                         // Draw core.
                         spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameraMatrix);
-                        spriteBatch.Draw(shottexture, p2,
+                        spriteBatch.Draw(shottexture, looppos,
                                 new Rectangle(384 + graphicindex * 64, 512, 64, 64),
-                                new Color(tempc, (float)Math.Sin(timer / 2.0f + shotid * 10) * .5f + .5f), a, new Vector2(32), particleadd * alpha / 22, SpriteEffects.None, 0);
+                                new Color(circuitblend, (float)Math.Sin(timer / 2.0f + shotid * 10) * .5f + .5f), copyangle, new Vector2(32), particleadd * alpha / 22, SpriteEffects.None, 0);
                         spriteBatch.End();
                     }
                 }
@@ -208,14 +208,14 @@ namespace kitty
                 }
                 if (fire.frame % 3 == 0)
                 {
-                    ParticleSp theoldreliable = new ParticleSp(ParticleSpType.Fire);
-                    theoldreliable.position = fire.position;
-                    theoldreliable.speed = AngleToVector(RandAngle());
-                    theoldreliable.angle = fire.angle;
-                    theoldreliable.scale = fire.scale;
-                    theoldreliable.deletetime = 8;
-                    theoldreliable.scaleadd.X = -theoldreliable.scale.X / theoldreliable.deletetime;
-                    theoldreliable.graphics.Y = fire.graphics.Y;
+                    ParticleSp trailflame = new ParticleSp(ParticleSpType.Fire);
+                    trailflame.position = fire.position;
+                    trailflame.speed = AngleToVector(RandAngle());
+                    trailflame.angle = fire.angle;
+                    trailflame.scale = fire.scale;
+                    trailflame.deletetime = 8;
+                    trailflame.scaleadd.X = -trailflame.scale.X / trailflame.deletetime;
+                    trailflame.graphics.Y = fire.graphics.Y;
                 }
                 fire.position = position;
                 // Stretches the flame vertically with vertical speed, up to twice its height at a
@@ -347,12 +347,12 @@ namespace kitty
                 FreezeForFrames(3);
                 for (int i = 0; i < 40; i++)
                 {
-                    float a = RandAngle();
-                    Particle theoldreliable = new Particle(position - AngleToVector(graphicangle) * 18 + AngleToVector(RandAngle()) * RandUnit() * 5, AngleToVector(a) * RandUnit() * 5, -1, 1.5f, 0, new Color((float)rand.NextDouble() * .7f + .3f, (float)rand.NextDouble() * .4f + .6f, 1), Color.TransparentWhite, 0, rand.Next(30, brickheight));
-                    theoldreliable.rect = new Rectangle(640, 256, 64, 64);
-                    theoldreliable.rect.Inflate(-1, -1);
-                    theoldreliable.angle = a + (float)Math.PI / 2;
-                    theoldreliable.isHitEffect = true;
+                    float shardheading = RandAngle();
+                    Particle shardparticle = new Particle(position - AngleToVector(graphicangle) * 18 + AngleToVector(RandAngle()) * RandUnit() * 5, AngleToVector(shardheading) * RandUnit() * 5, -1, 1.5f, 0, new Color((float)rand.NextDouble() * .7f + .3f, (float)rand.NextDouble() * .4f + .6f, 1), Color.TransparentWhite, 0, rand.Next(30, brickheight));
+                    shardparticle.rect = new Rectangle(640, 256, 64, 64);
+                    shardparticle.rect.Inflate(-1, -1);
+                    shardparticle.angle = shardheading + (float)Math.PI / 2;
+                    shardparticle.isHitEffect = true;
                 }
                 base.Death();
             }
@@ -394,16 +394,16 @@ namespace kitty
                     movetime += movementadd;
                     if (movetime > 1)
                     {
-                        Vector2 td = Vector2.Zero;
-                        int atts = 0;
+                        Vector2 moveoffset = Vector2.Zero;
+                        int rollcount = 0;
                         // Picks a random offset of up to ±120 that keeps the new Y at least 30
-                        // from the top and bottom of the play area. atts == 0 forces at least one
-                        // roll, because td starts at zero.
-                        while (((td.Y + position.Y < 30) || (td.Y + position.Y > playheight - 30)) || atts == 0)
+                        // from the top and bottom of the play area. rollcount == 0 forces at least
+                        // one roll, because moveoffset starts at zero.
+                        while (((moveoffset.Y + position.Y < 30) || (moveoffset.Y + position.Y > playheight - 30)) || rollcount == 0)
                         {
-                            td = new Vector2(Main.rand.Next(-120, 120), Main.rand.Next(-120, 120));
-                            atts++;
-                            if (atts >= 30)
+                            moveoffset = new Vector2(Main.rand.Next(-120, 120), Main.rand.Next(-120, 120));
+                            rollcount++;
+                            if (rollcount >= 30)
                             {
                                 break;
                             }
@@ -411,22 +411,22 @@ namespace kitty
                         // After 30 failed rolls it gives up on random offsets and heads to an
                         // absolute Y of 30 or playheight-30, whichever edge is on the same half.
                         // MoveToTarget turns that into an offset from the current position.
-                        if (atts >= 30)
+                        if (rollcount >= 30)
                         {
                             if (position.Y > playheight / 2)
                             {
-                                td.Y = playheight - 30;
+                                moveoffset.Y = playheight - 30;
                             }
                             else
                             {
-                                td.Y = 30;
+                                moveoffset.Y = 30;
                             }
-                            td.X = 0;
-                            MoveToTarget(td, 90);
+                            moveoffset.X = 0;
+                            MoveToTarget(moveoffset, 90);
                         }
                         else
                         {
-                            Move(td, 90);
+                            Move(moveoffset, 90);
                         }
                     }
                     anglewave += .03f;
@@ -507,13 +507,13 @@ namespace kitty
                             {
                                 mode = 3;
                                 ShakeScreen(15, 5);
-                                // p takes the values 50 and 65, so two cracks start at the impact
-                                // point. Z holds each crack's lifetime in frames and W holds the
-                                // heading the cracks wander around.
-                                for (int p = 50; p < 80; p += 15)
+                                // cracklife takes the values 50 and 65, so two cracks start at the
+                                // impact point. Z holds each crack's lifetime in frames and W holds
+                                // the heading the cracks wander around.
+                                for (int cracklife = 50; cracklife < 80; cracklife += 15)
                                 {
                                     crackpositions.Add(position + speed * 32);
-                                    crackspeeds.Add(new Vector4(speed, p, graphicangle));
+                                    crackspeeds.Add(new Vector4(speed, cracklife, graphicangle));
                                 }
                                 shoottimer = 0;
                                 // The barrier is centered 22 units behind the body, opposite the
@@ -612,13 +612,13 @@ namespace kitty
                     if (shoottimer % 5 == 0 && frame > 30)
                     {
                         keeplooping = true;
-                        for (int w = -8; w <= 8 && keeplooping; w++)
+                        for (int probex = -8; probex <= 8 && keeplooping; probex++)
                         {
-                            for (int y = -8; y <= 8 && keeplooping; y++)
+                            for (int probey = -8; probey <= 8 && keeplooping; probey++)
                             {
                                 // Adds cameramove to X so the probe uses the terrain position
                                 // after this frame's scroll.
-                                if (TerrainCheckCamera(spikepos + new Vector2(w + cameramove, y)))
+                                if (TerrainCheckCamera(spikepos + new Vector2(probex + cameramove, probey)))
                                 {
                                     keeplooping = false;
                                 }
@@ -649,28 +649,28 @@ namespace kitty
                     // are kept the same length and order.
                     for (int k = crackpositions.Count() - 1; k >= 0; k--)
                     {
-                        Vector2 pos = crackpositions[k];
-                        Vector4 speed = crackspeeds[k];
-                        pos.X += speed.X / 2 + cameramove / 5;
-                        pos.Y += speed.Y / 2;
+                        Vector2 crackpos = crackpositions[k];
+                        Vector4 crackspeed = crackspeeds[k];
+                        crackpos.X += crackspeed.X / 2 + cameramove / 5;
+                        crackpos.Y += crackspeed.Y / 2;
                         // Every 20 frames the crack turns to a new heading within ±1 radian of its
                         // original angle W, which gives the jagged path.
-                        if (speed.Z % 20 == 0)
+                        if (crackspeed.Z % 20 == 0)
                         {
-                            speed = new Vector4(AngleToVector(speed.W + (float)(Main.rand.NextDouble() - .5f) * 2), speed.Z, speed.W);
+                            crackspeed = new Vector4(AngleToVector(crackspeed.W + (float)(Main.rand.NextDouble() - .5f) * 2), crackspeed.Z, crackspeed.W);
                         }
-                        speed.Z -= 1;
+                        crackspeed.Z -= 1;
                         // A crack ends when its lifetime runs out or when it reaches a spot with
                         // nothing left to destroy (DestroyTerrainBox returns 0).
-                        if (speed.Z < 0 || DestroyTerrainBox(pos, 0, 0, 1, 1) == 0)
+                        if (crackspeed.Z < 0 || DestroyTerrainBox(crackpos, 0, 0, 1, 1) == 0)
                         {
                             crackpositions.RemoveAt(k);
                             crackspeeds.RemoveAt(k);
                         }
                         else
                         {
-                            crackpositions[k] = pos;
-                            crackspeeds[k] = speed;
+                            crackpositions[k] = crackpos;
+                            crackspeeds[k] = crackspeed;
                         }
                     }
                 }
@@ -687,11 +687,11 @@ namespace kitty
             {
                 if (gamemode != GameMode.Mission)
                 {
-                    foreach (Vector2 a in lockedgroundpixels)
+                    foreach (Vector2 lockedpixel in lockedgroundpixels)
                     {
                         // Undoes the increments made when the barrier locked the ground. Adding
                         // playwidth before the modulo keeps a negative stored X inside the row.
-                        terrainnochanges[(int)a.Y * playwidth + (((int)a.X + playwidth) % playwidth)] -= 1;
+                        terrainnochanges[(int)lockedpixel.Y * playwidth + (((int)lockedpixel.X + playwidth) % playwidth)] -= 1;
                     }
                     // Replaced rather than kept, so a second call (from Delete after leaving mode
                     // 3) decrements nothing twice.
@@ -789,16 +789,16 @@ namespace kitty
             }
             private bool AdjustWallAngle(Vector2 position)
             {
-                bool lolderp;
-                bool derp;
-                graphicangle = GetWallAngleCircular(position, 15, out lolderp, out derp);
+                bool inair;
+                bool inwall;
+                graphicangle = GetWallAngleCircular(position, 15, out inair, out inwall);
                 // The wall angle is rejected if it faces the wrong way for the direction, if
                 // huechange is set and the angle is positive, or if either out flag is raised. On
                 // rejection the angle falls back to straight down (pi/2) or up (-pi/2) and it
                 // returns false.
                 if (verticaldirection == 1 && graphicangle < 0 ||
                         (huechange && graphicangle > 0) ||
-                           (lolderp || derp))
+                           (inair || inwall))
                 {
                     if (verticaldirection == 1)
                     {
