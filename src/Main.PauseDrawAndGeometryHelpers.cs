@@ -68,62 +68,62 @@ namespace kitty
             {
                 Color col = Color.White;
                 if (i == 0) col = Color.Black;
-                Vector2 colorplus = Vector2.Zero;
-                if (i == 0) colorplus = new Vector2(-2, 2);
+                Vector2 shadowshift = Vector2.Zero;
+                if (i == 0) shadowshift = new Vector2(-2, 2);
                 // Two arrow frames are drawn on top of each other. The second frame's alpha is the
                 // fractional part of scrollarrowframe, so the arrow cross-fades between frames.
                 // For example, frame 2.25 shows frame 2 at full alpha and frame 3 at 0.25 alpha.
-                spriteBatch.Draw(pauseborder, new Vector2((350 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + colorplus, new Rectangle((int)scrollarrowframe * 32, 400, 32, 86), new Color(col, scrollarrowr), 0, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(pauseborder, new Vector2((350 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + shadowshift, new Rectangle((int)scrollarrowframe * 32, 400, 32, 86), new Color(col, scrollarrowr), 0, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
                 // "% 8" wraps the next frame index from 7 back to 0, so the strip is taken to hold
                 // 8 frames, each 32 pixels wide.
-                spriteBatch.Draw(pauseborder, new Vector2((350 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + colorplus, new Rectangle(((int)(scrollarrowframe + 1) % 8) * 32, 400, 32, 86), new Color(col, scrollarrowr * (scrollarrowframe % 1)), 0, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(pauseborder, new Vector2((350 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + shadowshift, new Rectangle(((int)(scrollarrowframe + 1) % 8) * 32, 400, 32, 86), new Color(col, scrollarrowr * (scrollarrowframe % 1)), 0, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
                 // The left arrow is rotated by pi, so the shadow's X offset is negated to keep the
                 // shadow on the same screen side. It is negated again afterwards so the next draw
                 // gets the original offset.
-                colorplus.X *= -1;
+                shadowshift.X *= -1;
                 // The left arrow draws the next frame first and the current frame second, the
                 // reverse of the right arrow. It uses scrollarrowl for its alpha.
-                spriteBatch.Draw(pauseborder, new Vector2((50 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + colorplus, new Rectangle(((int)(scrollarrowframe + 1) % 8) * 32, 400, 32, 86), new Color(col, scrollarrowl * (scrollarrowframe % 1)), (float)Math.PI, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
-                spriteBatch.Draw(pauseborder, new Vector2((50 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + colorplus, new Rectangle((int)scrollarrowframe * 32, 400, 32, 86), new Color(col, scrollarrowl), (float)Math.PI, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
-                colorplus.X *= -1;
+                spriteBatch.Draw(pauseborder, new Vector2((50 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + shadowshift, new Rectangle(((int)(scrollarrowframe + 1) % 8) * 32, 400, 32, 86), new Color(col, scrollarrowl * (scrollarrowframe % 1)), (float)Math.PI, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(pauseborder, new Vector2((50 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3)), 130) + shadowshift, new Rectangle((int)scrollarrowframe * 32, 400, 32, 86), new Color(col, scrollarrowl), (float)Math.PI, new Vector2(0, 86 / 2), 1, SpriteEffects.None, 0);
+                shadowshift.X *= -1;
 
                 font.UseAltFont(1);
                 // A sine over the 8-frame cycle, mapped into the range 0..1. The +6 shifts its
                 // phase to line up with the arrow animation.
                 float animeatpercent = (float)Math.Sin((scrollarrowframe + 6) * (float)Math.PI * 2.0 / 8.0) * 0.5f + 0.5f;
-                for (int i2 = 0; i2 < 3; i2++)
+                for (int labelpage = 0; labelpage < 3; labelpage++)
                 {
                     // menuscroll.X / -250 is the current page position, so each label is brightest
                     // on its own page and fades with distance from it. For example, menuscroll.X =
-                    // -250 gives page 1, where i2 = 1 gets 1.0 and i2 = 0 or 2 gets -0.1, which
-                    // hides them. Halfway between two pages, both labels show at 0.45.
-                    float colpercent2 = 1 - (Math.Abs(i2 - (PauseMenu.menuscroll.X / -250))) * 1.1f;
-                    if (colpercent2 > 0)
+                    // -250 gives page 1, where labelpage = 1 gets 1.0 and labelpage = 0 or 2 gets
+                    // -0.1, which hides them. Halfway between two pages, both labels show at 0.45.
+                    float labelalpha = 1 - (Math.Abs(labelpage - (PauseMenu.menuscroll.X / -250))) * 1.1f;
+                    if (labelalpha > 0)
                     {
-                        string s2 = "";
-                        if (i2 == 0) s2 = "options";
-                        else if (i2 == 1) s2 = "controls";
+                        string labeltext = "";
+                        if (labelpage == 0) labeltext = "options";
+                        else if (labelpage == 1) labeltext = "controls";
 
                         // This tint is overwritten by black on the shadow pass, so only the top
                         // pass pulses.
                         col = new Color(1, (animeatpercent * 0.5f + 0.5f), 0.5f);
                         if (i == 0) col = Color.Black;
-                        int width2 = Font.GetStringWidth(s2, 26);
+                        int labelwidth = Font.GetStringWidth(labeltext, 26);
                         // The text is rotated by -pi/2, so half the string width is added to Y to
                         // centre it vertically on the arrow at y = 130.
-                        font.DrawStringOneFrame(s2, new Vector2((330 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3.0)), (130 + width2 / 2)) + colorplus, new Color(col, colpercent2 * scrollarrowr), 26, 28, (float)Math.PI / -2);
+                        font.DrawStringOneFrame(labeltext, new Vector2((330 + (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3.0)), (130 + labelwidth / 2)) + shadowshift, new Color(col, labelalpha * scrollarrowr), 26, 28, (float)Math.PI / -2);
                         // Flips the shadow offset for the opposite-side label, which is rotated
                         // the other way. The flip at the end of the block restores it.
-                        colorplus.X *= -1;
+                        shadowshift.X *= -1;
 
-                        s2 = "";
-                        if (i2 == 1) s2 = "menu";
-                        else if (i2 == 2) s2 = "options";
-                        width2 = Font.GetStringWidth(s2, 26);
+                        labeltext = "";
+                        if (labelpage == 1) labeltext = "menu";
+                        else if (labelpage == 2) labeltext = "options";
+                        labelwidth = Font.GetStringWidth(labeltext, 26);
                         // The label is rotated by +pi/2, so the half width is subtracted to centre
                         // it.
-                        font.DrawStringOneFrame(s2, new Vector2((70 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3.0)), (130 - width2 / 2)) + colorplus, new Color(col, colpercent2 * scrollarrowl), 26, 28, (float)Math.PI / 2);
-                        colorplus.X *= -1;
+                        font.DrawStringOneFrame(labeltext, new Vector2((70 - (int)Math.Round(Math.Sin(scrollarrowpos * 2) * 3.0)), (130 - labelwidth / 2)) + shadowshift, new Color(col, labelalpha * scrollarrowl), 26, 28, (float)Math.PI / 2);
+                        shadowshift.X *= -1;
                     }
                 }
             }
@@ -148,16 +148,16 @@ namespace kitty
         /// </summary>
         public static int CheckCollisionInfo(string info)
         {
-            int val = 0;
+            int largestvalue = 0;
             for (int i = 0; i < collisioninfo.Count(); i++)
             {
                 if (collisioninfo[i].Substring(0, collisioninfo[i].IndexOf(':')) == info)
                 {
-                    int value2 = int.Parse(collisioninfo[i].Substring(collisioninfo[i].IndexOf(':') + 1));
-                    if (value2 > val) val = value2;
+                    int entryvalue = int.Parse(collisioninfo[i].Substring(collisioninfo[i].IndexOf(':') + 1));
+                    if (entryvalue > largestvalue) largestvalue = entryvalue;
                 }
             }
-            return val;
+            return largestvalue;
         }
         public static int Loop(int value)
         {
@@ -343,11 +343,11 @@ namespace kitty
             int empty = 0;
             int full = 0;
             Vector2 direction = new Vector2(0, 0);
-            for (int i1 = -radius; i1 < radius + 1; i1++)
+            for (int cellx = -radius; cellx < radius + 1; cellx++)
             {
-                for (int i2 = -radius; i2 < radius + 1; i2++)
+                for (int celly = -radius; celly < radius + 1; celly++)
                 {
-                    if (TerrainCheckCamera(position + new Vector2(i1, i2))) { empty++; direction += new Vector2(i1, i2); }
+                    if (TerrainCheckCamera(position + new Vector2(cellx, celly))) { empty++; direction += new Vector2(cellx, celly); }
                     else { full++; }
                 }
             }
@@ -364,14 +364,14 @@ namespace kitty
             int empty = 0;
             int full = 0;
             Vector2 direction = new Vector2(0, 0);
-            for (int i1 = -radius; i1 < radius + 1; i1++)
+            for (int cellx = -radius; cellx < radius + 1; cellx++)
             {
-                for (int i2 = -radius; i2 < radius + 1; i2++)
+                for (int celly = -radius; celly < radius + 1; celly++)
                 {
                     // Uses a strict "<", so cells exactly at radius are left out of the disc.
-                    if (DistanceSq(Vector2.Zero, new Vector2(i1, i2)) < radius * radius)
+                    if (DistanceSq(Vector2.Zero, new Vector2(cellx, celly)) < radius * radius)
                     {
-                        if (TerrainCheckCamera(position + new Vector2(i1, i2))) { empty++; direction += new Vector2(i1, i2); }
+                        if (TerrainCheckCamera(position + new Vector2(cellx, celly))) { empty++; direction += new Vector2(cellx, celly); }
                         else { full++; }
                     }
                 }
@@ -433,7 +433,7 @@ namespace kitty
             // Folds the angle into 0..45 degrees, then stretches it by 1/cos so the circle maps
             // onto a square. For example, unit length at 45 degrees becomes (1, 1).
             Vector2 distancevector = AngleToVector(angle) * (1 / (float)Math.Cos(angle)) * distance;
-            if (flippedangle) { float f = distancevector.X; distancevector.X = distancevector.Y; distancevector.Y = f; }
+            if (flippedangle) { float swapx = distancevector.X; distancevector.X = distancevector.Y; distancevector.Y = swapx; }
             if (flipx) distancevector.X = -distancevector.X;
             if (flipy) distancevector.Y = -distancevector.Y;
             return distancevector;
@@ -563,10 +563,10 @@ namespace kitty
         }
         public static bool IsLevelFlippedVertically()
         {
-            bool check = Cheats.Active(Cheat.Flip);
+            bool isflipped = Cheats.Active(Cheat.Flip);
             // XOR with the FlipY hard option, so the Flip cheat and FlipY cancel each other out.
-            if (gamemode == GameMode.Mission && hardmode && !editmode && !training) { check ^= hardoptions.Contains("FlipY"); }
-            return check;
+            if (gamemode == GameMode.Mission && hardmode && !editmode && !training) { isflipped ^= hardoptions.Contains("FlipY"); }
+            return isflipped;
         }
         public static bool IsWaterFlippedVertically()
         {
