@@ -133,9 +133,9 @@ namespace kitty
                 savefile.Write(Scoring.deaths);
                 // A Timer serialises to six ints. Load rebuilds it from exactly six, so the length
                 // of ToArray must stay at 6.
-                int[] tempint = Main.playtime.ToArray();
-                for (int i = 0; i < tempint.Length; i++)
-                    savefile.Write(tempint[i]);
+                int[] timerparts = Main.playtime.ToArray();
+                for (int i = 0; i < timerparts.Length; i++)
+                    savefile.Write(timerparts[i]);
                 // Eleven flags are written here. Load reads the same fixed count.
                 for (int i = 0; i < 11; i++)
                     savefile.Write(WeaponGrid.used[i]);
@@ -259,18 +259,18 @@ namespace kitty
                 savefile.Write((byte)14);
                 savefile.Write(Scoring.mostenemieshitbyhat);
                 savefile.Write(Scoring.penguinskicked);
-                tempint = Scoring.virstime.ToArray();
-                for (int i = 0; i < tempint.Length; i++)
-                    savefile.Write(tempint[i]);
-                tempint = Scoring.dengrahxtime.ToArray();
-                for (int i = 0; i < tempint.Length; i++)
-                    savefile.Write(tempint[i]);
-                tempint = Scoring.inensitime.ToArray();
-                for (int i = 0; i < tempint.Length; i++)
-                    savefile.Write(tempint[i]);
-                tempint = Scoring.vopilatime.ToArray();
-                for (int i = 0; i < tempint.Length; i++)
-                    savefile.Write(tempint[i]);
+                timerparts = Scoring.virstime.ToArray();
+                for (int i = 0; i < timerparts.Length; i++)
+                    savefile.Write(timerparts[i]);
+                timerparts = Scoring.dengrahxtime.ToArray();
+                for (int i = 0; i < timerparts.Length; i++)
+                    savefile.Write(timerparts[i]);
+                timerparts = Scoring.inensitime.ToArray();
+                for (int i = 0; i < timerparts.Length; i++)
+                    savefile.Write(timerparts[i]);
+                timerparts = Scoring.vopilatime.ToArray();
+                for (int i = 0; i < timerparts.Length; i++)
+                    savefile.Write(timerparts[i]);
 
                 savefile.Write((byte)15);
                 savefile.Write(Main.resolution);
@@ -459,23 +459,23 @@ namespace kitty
                     Main.weapongridboki.viewkills = true;
                     // Before version 3 the primary and secondary key tables each had one entry
                     // fewer, so one binding fewer is read for them and their gamepad counterparts.
-                    int n = input.keyarray.Length, n2 = input.keyarray2.Length;
+                    int primarycount = input.keyarray.Length, secondarycount = input.keyarray2.Length;
                     if (saveversion < 3)
                     {
-                        n--;
-                        n2--;
+                        primarycount--;
+                        secondarycount--;
                     }
-                    for (int i = 0; i < n; i++)
+                    for (int i = 0; i < primarycount; i++)
                         input.keyarray[i] = (Microsoft.Xna.Framework.Input.Keys)savefile.ReadInt16();
                     for (int i = 0; i < input.shotarray.Length; i++)
                         input.shotarray[i] = (Microsoft.Xna.Framework.Input.Keys)savefile.ReadInt16();
-                    for (int i = 0; i < n2; i++)
+                    for (int i = 0; i < secondarycount; i++)
                         input.keyarray2[i] = (Microsoft.Xna.Framework.Input.Keys)savefile.ReadInt16();
-                    for (int i = 0; i < n; i++)
+                    for (int i = 0; i < primarycount; i++)
                         input.X360keyarray[i] = (Buttons)savefile.ReadInt32();
                     for (int i = 0; i < input.X360shotarray.Length; i++)
                         input.X360shotarray[i] = (Buttons)savefile.ReadInt32();
-                    for (int i = 0; i < n2; i++)
+                    for (int i = 0; i < secondarycount; i++)
                         input.X360keyarray2[i] = (Buttons)savefile.ReadInt32();
                     // Old layouts lacked the binding now at index 6 of the primary tables and
                     // index 10 of the secondary ones. The later entries are shifted up one place,
@@ -616,10 +616,10 @@ namespace kitty
                     Scoring.playerdamage = savefile.ReadInt64();
                     Scoring.enemydamage = savefile.ReadInt64();
                     Scoring.deaths = savefile.ReadInt64();
-                    int[] t = new int[6];
-                    for (int i = 0; i < t.Length; i++)
-                        t[i] = savefile.ReadInt32();
-                    Main.playtime = new Timer(t);
+                    int[] playtimeparts = new int[6];
+                    for (int i = 0; i < playtimeparts.Length; i++)
+                        playtimeparts[i] = savefile.ReadInt32();
+                    Main.playtime = new Timer(playtimeparts);
                     for (int i = 0; i < 11; i++)
                         WeaponGrid.used[i] = savefile.ReadBoolean();
 
@@ -664,10 +664,10 @@ namespace kitty
                             int kills = savefile.ReadInt32();
                             int killmax = savefile.ReadInt32();
                             int damage = savefile.ReadInt32();
-                            int[] tt = new int[6];
+                            int[] timeparts = new int[6];
                             for (int i = 0; i < 6; i++)
-                                tt[i] = savefile.ReadInt32();
-                            new Main.LevelSaveData(name, score, 0, 0, new Timer(tt), new Timer(), new Timer(), killmax, killmax, kills, 0, damage, -1, true);
+                                timeparts[i] = savefile.ReadInt32();
+                            new Main.LevelSaveData(name, score, 0, 0, new Timer(timeparts), new Timer(), new Timer(), killmax, killmax, kills, 0, damage, -1, true);
                         }
                         if (saveentry == 2)
                             for (int i = 0; i < Main.groundtexunlock.Length; i++)
@@ -689,23 +689,23 @@ namespace kitty
                         }
                         if (saveentry == 5)
                         {
-                            int num;
-                            num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount;
+                            entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 EnemyInfo.AddEnemyKill(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), -1);
-                            num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 EnemyInfo.SetEnemyViewed(savefile.ReadInt32(), savefile.ReadInt32());
-                            num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 EnemyInfo.AddEnemyDeath(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), 0, "");
                         }
                         if (saveentry == 6)
                             Startscreen.selection = savefile.ReadInt32();
                         if (saveentry == 7)
                         {
-                            int num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 EnemyInfo.AddEnemyKill(savefile.ReadInt32(), savefile.ReadInt32(), 0, savefile.ReadInt32());
                         }
                         if (saveentry == 8)
@@ -725,12 +725,12 @@ namespace kitty
                             int killmaxH = savefile.ReadInt32();
                             int damage = savefile.ReadInt32();
                             int damageH = savefile.ReadInt32();
-                            int[] dt = new int[6];
+                            int[] timeparts = new int[6];
                             for (int i = 0; i < 6; i++)
-                                dt[i] = savefile.ReadInt32();
-                            int[] tt = new int[6];
+                                timeparts[i] = savefile.ReadInt32();
+                            int[] hardtimeparts = new int[6];
                             for (int i = 0; i < 6; i++)
-                                tt[i] = savefile.ReadInt32();
+                                hardtimeparts[i] = savefile.ReadInt32();
                             // Hard scores stored before version 8 on this level are divided by 4,
                             // e.g. 8000 becomes 2000.
                             if (saveversion < 8 && name.IndexOf("/MiasmaMonster") >= 0)
@@ -744,7 +744,7 @@ namespace kitty
                             // emptied.
                             if (!exactmatch)
                             {
-                                Main.LevelSaveData levelsave = new Main.LevelSaveData(name, score, scoreH, 0, new Timer(dt), new Timer(tt), new Timer(), killmax, killmaxH, kills, killsH, damage, damageH, true);
+                                Main.LevelSaveData levelsave = new Main.LevelSaveData(name, score, scoreH, 0, new Timer(timeparts), new Timer(hardtimeparts), new Timer(), killmax, killmaxH, kills, killsH, damage, damageH, true);
 
                                 exactmatch = false;
                                 for (int i = 0; i < resetlevelshard.Count(); i++)
@@ -768,7 +768,7 @@ namespace kitty
                             }
                             else
                             {
-                                Main.LevelSaveData levelsave = new Main.LevelSaveData(name, score, scoreH, 0, new Timer(dt), new Timer(tt), new Timer(), killmax, killmaxH, kills, killsH, damage, damageH, true);
+                                Main.LevelSaveData levelsave = new Main.LevelSaveData(name, score, scoreH, 0, new Timer(timeparts), new Timer(hardtimeparts), new Timer(), killmax, killmaxH, kills, killsH, damage, damageH, true);
                                 levelsave.time = new Timer(new int[6] { -2, 0, 0, 0, 0, 0 });
                                 levelsave.timeH = new Timer();
                             }
@@ -792,12 +792,12 @@ namespace kitty
                             bool end = false;
                             while (!end)
                             {
-                                string ss = savefile.ReadString();
-                                if (ss == "")
+                                string cheatname = savefile.ReadString();
+                                if (cheatname == "")
                                     end = true;
                                 else
                                     for (int i = 0; i < Cheats.info.GetLength(0); i++)
-                                        if (Cheats.info[i, 0] == ss)
+                                        if (Cheats.info[i, 0] == cheatname)
                                             Cheats.enabled[i] = true;
                             }
                         }
@@ -811,23 +811,23 @@ namespace kitty
                             // the value still has to be read to keep position.
                             if (saveversion < 7)
                                 Scoring.mostenemieshitbyhat = 0;
-                            int[] tt;
-                            tt = new int[6];
-                            for (int i = 0; i < tt.Length; i++)
-                                tt[i] = savefile.ReadInt32();
-                            Scoring.virstime = new Timer(tt);
-                            tt = new int[6];
-                            for (int i = 0; i < tt.Length; i++)
-                                tt[i] = savefile.ReadInt32();
-                            Scoring.dengrahxtime = new Timer(tt);
-                            tt = new int[6];
-                            for (int i = 0; i < tt.Length; i++)
-                                tt[i] = savefile.ReadInt32();
-                            Scoring.inensitime = new Timer(tt);
-                            tt = new int[6];
-                            for (int i = 0; i < tt.Length; i++)
-                                tt[i] = savefile.ReadInt32();
-                            Scoring.vopilatime = new Timer(tt);
+                            int[] timeparts;
+                            timeparts = new int[6];
+                            for (int i = 0; i < timeparts.Length; i++)
+                                timeparts[i] = savefile.ReadInt32();
+                            Scoring.virstime = new Timer(timeparts);
+                            timeparts = new int[6];
+                            for (int i = 0; i < timeparts.Length; i++)
+                                timeparts[i] = savefile.ReadInt32();
+                            Scoring.dengrahxtime = new Timer(timeparts);
+                            timeparts = new int[6];
+                            for (int i = 0; i < timeparts.Length; i++)
+                                timeparts[i] = savefile.ReadInt32();
+                            Scoring.inensitime = new Timer(timeparts);
+                            timeparts = new int[6];
+                            for (int i = 0; i < timeparts.Length; i++)
+                                timeparts[i] = savefile.ReadInt32();
+                            Scoring.vopilatime = new Timer(timeparts);
                         }
                         if (saveentry == 15)
                         {
@@ -874,12 +874,12 @@ namespace kitty
                                 versionunlocked.Add("Kitera");
                                 versionunlocked.Add("Ploctite");
                             }
-                            int num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                             {
-                                string iname = savefile.ReadString();
-                                if (!versionunlocked.Contains(iname) && !EnemyInfo.encyclopediaviewed.Contains(iname))
-                                    EnemyInfo.encyclopediaviewed.Add(iname);
+                                string entryname = savefile.ReadString();
+                                if (!versionunlocked.Contains(entryname) && !EnemyInfo.encyclopediaviewed.Contains(entryname))
+                                    EnemyInfo.encyclopediaviewed.Add(entryname);
                             }
                         }
                         if (saveentry == 18)
@@ -926,35 +926,35 @@ namespace kitty
                             byte len = savefile.ReadByte();
                             for (int i = 0; i < len; i++)
                             {
-                                Main.MenuMessage mm = new Main.MenuMessage();
-                                mm.name = savefile.ReadString();
-                                mm.message = savefile.ReadString();
-                                mm.texturename = savefile.ReadString();
-                                mm.texturerect = new Rectangle(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32());
-                                mm.background = savefile.ReadInt32();
-                                mm.color1 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
-                                mm.color2 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
-                                mm.isYesNo = false;
-                                Main.menumessages.Add(mm);
+                                Main.MenuMessage storedmessage = new Main.MenuMessage();
+                                storedmessage.name = savefile.ReadString();
+                                storedmessage.message = savefile.ReadString();
+                                storedmessage.texturename = savefile.ReadString();
+                                storedmessage.texturerect = new Rectangle(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32());
+                                storedmessage.background = savefile.ReadInt32();
+                                storedmessage.color1 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
+                                storedmessage.color2 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
+                                storedmessage.isYesNo = false;
+                                Main.menumessages.Add(storedmessage);
                             }
                         }
                         if (saveentry == 24)
                         {
-                            int num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 AskBoki.viewed.Add(savefile.ReadString());
                         }
                         if (saveentry == 25)
                         {
-                            int num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                             {
-                                string th = savefile.ReadString();
+                                string exitname = savefile.ReadString();
                                 // Only as many exits are kept as the current array holds. Any
                                 // extra stored entries are still read, so the stream stays
                                 // aligned.
                                 if (i < Main.lastexits.Count())
-                                    Main.lastexits[i] = th;
+                                    Main.lastexits[i] = exitname;
                             }
                         }
                         if (saveentry == 26)
@@ -963,18 +963,18 @@ namespace kitty
                         // length.
                         if (saveentry == 27)
                         {
-                            int num = savefile.ReadInt32();
-                            int[] thi = new int[num];
-                            for (int i = 0; i < num; i++)
-                                thi[i] = savefile.ReadInt32();
-                            Downloads.viewednotifications = thi;
+                            int entrycount = savefile.ReadInt32();
+                            int[] notificationids = new int[entrycount];
+                            for (int i = 0; i < entrycount; i++)
+                                notificationids[i] = savefile.ReadInt32();
+                            Downloads.viewednotifications = notificationids;
                         }
                         if (saveentry == 28)
                             Scoring.savanttutorialplayed = savefile.ReadBoolean();
                         if (saveentry == 29)
                         {
-                            int num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 Main.achievements.newachievement[i] = savefile.ReadBoolean();
                         }
                         if (saveentry == 30)
@@ -982,16 +982,16 @@ namespace kitty
                             byte len = savefile.ReadByte();
                             for (int i = 0; i < len; i++)
                             {
-                                Main.MenuMessage mm = new Main.MenuMessage();
-                                mm.name = savefile.ReadString();
-                                mm.message = savefile.ReadString();
-                                mm.texturename = savefile.ReadString();
-                                mm.texturerect = new Rectangle(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32());
-                                mm.background = savefile.ReadInt32();
-                                mm.externalmessage = savefile.ReadBoolean();
-                                mm.color1 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
-                                mm.color2 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
-                                Main.menumessages.Add(mm);
+                                Main.MenuMessage storedmessage = new Main.MenuMessage();
+                                storedmessage.name = savefile.ReadString();
+                                storedmessage.message = savefile.ReadString();
+                                storedmessage.texturename = savefile.ReadString();
+                                storedmessage.texturerect = new Rectangle(savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32(), savefile.ReadInt32());
+                                storedmessage.background = savefile.ReadInt32();
+                                storedmessage.externalmessage = savefile.ReadBoolean();
+                                storedmessage.color1 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
+                                storedmessage.color2 = new Color(savefile.ReadByte(), savefile.ReadByte(), savefile.ReadByte());
+                                Main.menumessages.Add(storedmessage);
                             }
                         }
                         if (saveentry == 31)
@@ -1000,9 +1000,9 @@ namespace kitty
                             input.weaponswitchmenu = savefile.ReadInt16();
                         if (saveentry == 33)
                         {
-                            int num;
-                            num = savefile.ReadInt32();
-                            for (int i = 0; i < num; i++)
+                            int entrycount;
+                            entrycount = savefile.ReadInt32();
+                            for (int i = 0; i < entrycount; i++)
                                 Downloads.dismissedupdates.Add(savefile.ReadInt32());
                         }
                     }
@@ -1094,8 +1094,8 @@ namespace kitty
                     savedialog.FileName = commonbase;
                 savedialog.Title = "Save Level Pack";
                 savedialog.Filter = "Kitty level pack files (*.kittylevels)|*.kittylevels|All files (*.*)|*.*";
-                DialogResult res = savedialog.ShowDialog(windowhandle);
-                if (res == DialogResult.OK)
+                DialogResult saveresult = savedialog.ShowDialog(windowhandle);
+                if (saveresult == DialogResult.OK)
                 {
                     string[] savenames = new string[textfilestosave.Length];
                     // Automatic renaming numbers the levels using the chosen file name and a
@@ -1103,14 +1103,14 @@ namespace kitty
                     // first level.
                     if (autorename)
                     {
-                        string login = Path.GetFileNameWithoutExtension(savedialog.FileName);
+                        string packname = Path.GetFileNameWithoutExtension(savedialog.FileName);
                         for (int i = 0; i < textfilestosave.Count(); i += 2)
                         {
-                            string num = ((i / 2) + 1).ToString();
-                            while (num.Length < 4)
-                                num = "0" + num;
-                            savenames[i] = login + num + ".txt";
-                            savenames[i + 1] = login + num + ".png";
+                            string levelnumber = ((i / 2) + 1).ToString();
+                            while (levelnumber.Length < 4)
+                                levelnumber = "0" + levelnumber;
+                            savenames[i] = packname + levelnumber + ".txt";
+                            savenames[i + 1] = packname + levelnumber + ".png";
                         }
                     }
                     else
@@ -1132,12 +1132,12 @@ namespace kitty
                         ZipEntry entry = new ZipEntry(Path.GetFileName(savenames[i]));
                         entry.CompressionMethod = CompressionMethod.Deflated;
                         zipfile.PutNextEntry(entry);
-                        using (FileStream sfile = File.OpenRead(textfilestosave[i]))
+                        using (FileStream sourcefile = File.OpenRead(textfilestosave[i]))
                         {
                             int sourceBytes;
                             do
                             {
-                                sourceBytes = sfile.Read(buffer, 0, buffer.Length);
+                                sourceBytes = sourcefile.Read(buffer, 0, buffer.Length);
                                 // The last pass reads 0 bytes and writes nothing, which ends the
                                 // copy.
                                 zipfile.Write(buffer, 0, sourceBytes);
@@ -1184,54 +1184,54 @@ namespace kitty
                 opendialog.AddExtension = true;
                 opendialog.Title = "Import Level Pack";
                 opendialog.Filter = "Kitty level pack files (*.kittylevels, *.zip)|*.kittylevels;*.zip|All files (*.*)|*.*";
-                DialogResult res = opendialog.ShowDialog(windowhandle);
-                if (res == DialogResult.OK)
+                DialogResult openresult = opendialog.ShowDialog(windowhandle);
+                if (openresult == DialogResult.OK)
                 {
                     ZipInputStream zipintake = new ZipInputStream(File.OpenRead(opendialog.FileName));
                     List<string> filenames = new List<string>();
                     if (zipintake != null)
                     {
-                        ZipEntry ze = null;
+                        ZipEntry zipentry = null;
                         do
                         {
-                            ze = zipintake.GetNextEntry();
-                            if (ze != null)
-                                filenames.Add(ze.Name);
+                            zipentry = zipintake.GetNextEntry();
+                            if (zipentry != null)
+                                filenames.Add(zipentry.Name);
                         }
-                        while (ze != null);
+                        while (zipentry != null);
                         zipintake.Close();
                         // The target folder is named after the chosen file, without folder or
                         // extension: the text between the last separator and the last dot, e.g.
                         // "C:\dl\MyPack.kittylevels" gives "MyPack". If the name has no dot after
                         // the last separator, the full path is kept.
-                        string save = opendialog.FileName;
-                        int z = 0, z2 = 0;
-                        for (int z3 = 0; z3 < save.Length; z3++)
+                        string foldername = opendialog.FileName;
+                        int lastdot = 0, namestart = 0;
+                        for (int charindex = 0; charindex < foldername.Length; charindex++)
                         {
-                            if (save[z3] == '.')
-                                z = z3;
-                            if (save[z3] == '/' || save[z3] == '\\')
-                                z2 = z3 + 1;
+                            if (foldername[charindex] == '.')
+                                lastdot = charindex;
+                            if (foldername[charindex] == '/' || foldername[charindex] == '\\')
+                                namestart = charindex + 1;
                         }
-                        if (z > z2)
-                            save = save.Substring(z2, z - z2);
-                        string output = Main.levelpath + @save + @"\";
+                        if (lastdot > namestart)
+                            foldername = foldername.Substring(namestart, lastdot - namestart);
+                        string output = Main.levelpath + @foldername + @"\";
                         if (!Directory.Exists(output))
                             Directory.CreateDirectory(output);
-                        List<string> filenames2 = filenames;
-                        List<string> ignoreornot = new List<string>();
+                        List<string> zipentrynames = filenames;
+                        List<string> existinglevels = new List<string>();
                         filenames = new List<string>();
                         // A level is accepted only if a .txt entry has a matching .png entry and
                         // the resolved target path stays inside the output folder. The name is
                         // stored without its extension.
-                        for (int i = 0; i < filenames2.Count(); i++)
-                            if (filenames2[i].Length > 4 && filenames2[i].Substring(filenames2[i].Length - 4) == ".txt" && filenames2.Contains(filenames2[i].Substring(0, filenames2[i].Length - 4) + ".png") && StaysInFolder(output, output + filenames2[i]))
-                                filenames.Add(filenames2[i].Substring(0, filenames2[i].Length - 4));
+                        for (int i = 0; i < zipentrynames.Count(); i++)
+                            if (zipentrynames[i].Length > 4 && zipentrynames[i].Substring(zipentrynames[i].Length - 4) == ".txt" && zipentrynames.Contains(zipentrynames[i].Substring(0, zipentrynames[i].Length - 4) + ".png") && StaysInFolder(output, output + zipentrynames[i]))
+                                filenames.Add(zipentrynames[i].Substring(0, zipentrynames[i].Length - 4));
                         // Levels whose files already exist are collected only to warn the user.
                         // They are still overwritten if the import goes ahead.
                         for (int i = 0; i < filenames.Count(); i++)
                             if (File.Exists(output + filenames[i] + ".txt") || File.Exists(output + filenames[i] + ".png"))
-                                ignoreornot.Add(filenames[i]);
+                                existinglevels.Add(filenames[i]);
                         if (filenames.Count() == 0)
                         {
                             MessageBox.Show(windowhandle, "No levels found in zip file!", "Import Level Pack", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1239,21 +1239,21 @@ namespace kitty
                             return;
                         }
                         string importQuestion;
-                        if (ignoreornot.Count() == 0)
+                        if (existinglevels.Count() == 0)
                             importQuestion = "Okay to import " + filenames.Count() + " level" + Font.PluralString(filenames.Count()) + "?\n";
                         else
                         {
                             importQuestion = "Okay to import " + filenames.Count() + " level" + Font.PluralString(filenames.Count()) + "?\nThe following files already exist, and will be overwritten:\n";
                             // At most 15 conflicting names are listed, and the rest are summed up
                             // as "+ n more".
-                            int max = 15;
-                            for (int i = 0; i < ignoreornot.Count() && i < max; i++)
-                                importQuestion += "- " + ignoreornot[i] + '\n';
-                            if (ignoreornot.Count() > max)
-                                importQuestion += "+ " + (ignoreornot.Count() - max) + " more";
+                            int maxlisted = 15;
+                            for (int i = 0; i < existinglevels.Count() && i < maxlisted; i++)
+                                importQuestion += "- " + existinglevels[i] + '\n';
+                            if (existinglevels.Count() > maxlisted)
+                                importQuestion += "+ " + (existinglevels.Count() - maxlisted) + " more";
                         }
-                        DialogResult res2 = MessageBox.Show(windowhandle, importQuestion, "Import Level Pack", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
-                        if (res2 == DialogResult.Yes)
+                        DialogResult confirmresult = MessageBox.Show(windowhandle, importQuestion, "Import Level Pack", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                        if (confirmresult == DialogResult.Yes)
                         {
                             string[] exts = new string[] { ".txt", ".png" };
                             foreach (var filename in filenames)
@@ -1265,26 +1265,26 @@ namespace kitty
                                     zipintake = new ZipInputStream(File.OpenRead(opendialog.FileName));
                                     if (zipintake != null)
                                     {
-                                        ze = null;
+                                        zipentry = null;
                                         do
                                         {
-                                            ze = zipintake.GetNextEntry();
+                                            zipentry = zipintake.GetNextEntry();
                                         }
-                                        while (ze.Name != filename + exts[j]);
+                                        while (zipentry.Name != filename + exts[j]);
 
                                         byte[] data = new byte[4096];
-                                        FileStream sw = new FileStream(output + filename + exts[j], FileMode.Create);
-                                        BinaryWriter sr = new BinaryWriter(sw);
+                                        FileStream outstream = new FileStream(output + filename + exts[j], FileMode.Create);
+                                        BinaryWriter outwriter = new BinaryWriter(outstream);
                                         int size = 0;
                                         do
                                         {
                                             size = zipintake.Read(data, 0, data.Length);
-                                            sr.Write(data, 0, size);
+                                            outwriter.Write(data, 0, size);
                                         }
                                         while (size > 0);
                                         zipintake.CloseEntry();
-                                        sr.Close();
-                                        sw.Close();
+                                        outwriter.Close();
+                                        outstream.Close();
                                     }
                                     zipintake.Close();
                                 }
@@ -1341,14 +1341,14 @@ namespace kitty
             if (repath)
                 while (File.Exists(outputpath))
                     outputpath = outputpath.Insert(outputpath.Length - 4, "temp");
-            FileStream fs2 = new FileStream(outputpath, FileMode.Create);
-            StreamWriter sw = new StreamWriter(fs2);
-            FileStream fs = new FileStream(textfilepath, FileMode.Open);
-            StreamReader sr = new StreamReader(fs);
+            FileStream outputstream = new FileStream(outputpath, FileMode.Create);
+            StreamWriter writer = new StreamWriter(outputstream);
+            FileStream inputstream = new FileStream(textfilepath, FileMode.Open);
+            StreamReader reader = new StreamReader(inputstream);
             string line;
-            int tagcheck = 0;
+            int lineindex = 0;
             bool tagwriten = false;
-            while ((line = sr.ReadLine()) != null)
+            while ((line = reader.ReadLine()) != null)
             {
                 // Lines must be longer than three characters to be checked, so a bare "TAG" line
                 // is copied as it is.
@@ -1356,24 +1356,24 @@ namespace kitty
                 {
                     if (!tagwriten)
                     {
-                        sw.WriteLine("TAG," + tag);
+                        writer.WriteLine("TAG," + tag);
                         tagwriten = true;
                     }
                 }
-                else if (tagcheck == 2 && !tagwriten)
+                else if (lineindex == 2 && !tagwriten)
                 {
-                    sw.WriteLine("TAG," + tag);
+                    writer.WriteLine("TAG," + tag);
                     tagwriten = true;
-                    sw.WriteLine(line);
+                    writer.WriteLine(line);
                 }
                 else
-                    sw.WriteLine(line);
-                ++tagcheck;
+                    writer.WriteLine(line);
+                ++lineindex;
             }
-            sr.Close();
-            fs.Close();
-            sw.Close();
-            fs2.Close();
+            reader.Close();
+            inputstream.Close();
+            writer.Close();
+            outputstream.Close();
             if (repath)
             {
                 File.Copy(outputpath, textfilepath, true);
@@ -1390,31 +1390,31 @@ namespace kitty
             if (repath)
                 while (File.Exists(outputpath))
                     outputpath = outputpath.Insert(outputpath.Length - 4, "temp");
-            FileStream fs2 = new FileStream(outputpath, FileMode.Create);
-            StreamWriter sw = new StreamWriter(fs2);
-            FileStream fs = new FileStream(textfilepath, FileMode.Open);
-            StreamReader sr = new StreamReader(fs);
-            Random ran = new Random();
-            string defaultval = ran.Next(0, 10000).ToString();
+            FileStream outputstream = new FileStream(outputpath, FileMode.Create);
+            StreamWriter writer = new StreamWriter(outputstream);
+            FileStream inputstream = new FileStream(textfilepath, FileMode.Open);
+            StreamReader reader = new StreamReader(inputstream);
+            Random random = new Random();
+            string defaultval = random.Next(0, 10000).ToString();
             while (defaultval.Length < 4)
                 defaultval = "0" + defaultval;
             // The third digit of the four-digit AR value carries the lock flag: even means
             // edit-locked, odd means unlocked. For a locked level an odd third digit is swapped
             // for a random even one (0, 2, 4, 6 or 8), and the other digits stay random.
             if (editlocked && !(defaultval[2] == '0' || defaultval[2] == '2' || defaultval[2] == '4' || defaultval[2] == '6' || defaultval[2] == '8'))
-                defaultval = defaultval.Remove(2, 1).Insert(2, (ran.Next(0, 5) * 2).ToString());
+                defaultval = defaultval.Remove(2, 1).Insert(2, (random.Next(0, 5) * 2).ToString());
             // For an unlocked level, whole new values are drawn until the third digit is odd. For
             // example, 37 pads to "0037", whose third digit '3' is odd, so it is accepted.
             while (!editlocked && (defaultval[2] == '0' || defaultval[2] == '2' || defaultval[2] == '4' || defaultval[2] == '6' || defaultval[2] == '8'))
             {
-                defaultval = ran.Next(0, 10000).ToString();
+                defaultval = random.Next(0, 10000).ToString();
                 while (defaultval.Length < 4)
                     defaultval = "0" + defaultval;
             }
             string line;
-            int tagcheck = 0;
+            int lineindex = 0;
             bool tagwriten = false;
-            while ((line = sr.ReadLine()) != null)
+            while ((line = reader.ReadLine()) != null)
             {
                 // Levels get a scene version of at least 1114, because IsLevelLocked ignores the
                 // AR flag below 1114. Higher versions pass through unchanged.
@@ -1426,24 +1426,24 @@ namespace kitty
                 {
                     if (!tagwriten)
                     {
-                        sw.WriteLine("AR," + defaultval);
+                        writer.WriteLine("AR," + defaultval);
                         tagwriten = true;
                     }
                 }
                 else if (!tagwriten && line.Length > 3 && line.Substring(0, 2) == "PL")
                 {
-                    sw.WriteLine("AR," + defaultval);
+                    writer.WriteLine("AR," + defaultval);
                     tagwriten = true;
-                    sw.WriteLine(line);
+                    writer.WriteLine(line);
                 }
                 else
-                    sw.WriteLine(line);
-                ++tagcheck;
+                    writer.WriteLine(line);
+                ++lineindex;
             }
-            sr.Close();
-            fs.Close();
-            sw.Close();
-            fs2.Close();
+            reader.Close();
+            inputstream.Close();
+            writer.Close();
+            outputstream.Close();
             if (repath)
             {
                 File.Copy(outputpath, textfilepath, true);
@@ -1463,14 +1463,14 @@ namespace kitty
             // The defaults decide the answer for files without an AR line: "0000" has an even
             // third digit and reads as locked, "1111" has an odd one and reads as unlocked.
             // defaultret picks between them, but only takes effect when VE is at least 1114.
-            char t = Main.ReadTextFile("AR", defaultret ? "0000" : "1111")[2];
+            char lockdigit = Main.ReadTextFile("AR", defaultret ? "0000" : "1111")[2];
             int sceneversion = int.Parse(Main.ReadTextFile("VE", "0"));
             Main.textfilepath = filepath;
             // Files with a scene version below 1114 never count as locked, whatever their AR
             // value.
             if (sceneversion >= 1114)
             {
-                if (t == '0' || t == '2' || t == '4' || t == '6' || t == '8')
+                if (lockdigit == '0' || lockdigit == '2' || lockdigit == '4' || lockdigit == '6' || lockdigit == '8')
                     return true;
             }
             else
