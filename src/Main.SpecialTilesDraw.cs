@@ -33,9 +33,9 @@ namespace kitty
             // Collects indices of blocks whose lock-on enemy is gone or is no longer a metal
             // target. The lock-on outline pass further down draws only these, after the block
             // passes finish.
-            List<int> nebwaht_list = new List<int>();
+            List<int> unlockedblocks = new List<int>();
             // Portals are drawn before any block so the blocks cover them.
-            DrawPortals(nebwaht_list, false);
+            DrawPortals(unlockedblocks, false);
             // The Shadow background switches the device to additive blend and leaves it that way.
             // The later ReverseSubtract passes set it back to Add when they end.
             if (bg.backgroundType == BackgroundType.Shadow) device.RenderState.BlendFunction = BlendFunction.Add;
@@ -90,7 +90,7 @@ namespace kitty
                     {
                         if (specialobjects[i].lockenemy.delete || specialobjects[i].lockenemy.deleteimmediately || !specialobjects[i].lockenemy.isMetalTarget)
                         {
-                            nebwaht_list.Add(i);
+                            unlockedblocks.Add(i);
                         }
                     }
                     // The visibility flag is refreshed here once per frame. Every later pass, and
@@ -632,9 +632,9 @@ namespace kitty
                             {
                                 // The crystal shine sweeps across once animation1 reaches 1. Two
                                 // copies, offset by 1, make the sweep wrap around cleanly.
-                                for (int m = 0; m < 2; m++)
+                                for (int shinecopy = 0; shinecopy < 2; shinecopy++)
                                 {
-                                    float percent = (1f - specialobjects[i].animation4) + m;
+                                    float percent = (1f - specialobjects[i].animation4) + shinecopy;
                                     if (percent >= 0f && percent < 1f)
                                     {
                                         spriteBatch.Draw(specialtiles, rect, new
@@ -700,11 +700,11 @@ namespace kitty
                                     else
                                         onlycore = new Color(1f, 1f, 1f, 0.8f);
                                 }
-                                // This loop runs once, for d = 0 only, so the d == 1 branches
-                                // never run.
-                                for (int d = 0; d < 1; d++)
+                                // This loop runs once, for outlinepass = 0 only, so the
+                                // outlinepass == 1 branches never run.
+                                for (int outlinepass = 0; outlinepass < 1; outlinepass++)
                                 {
-                                    if (d == 1 && specialobjects[i].animation1 == 1f)
+                                    if (outlinepass == 1 && specialobjects[i].animation1 == 1f)
                                         continue;
                                     // The outline spikes outward as the block appears: (1 -
                                     // animation1) cubed times 60. At animation1 = 0.5 the outline
@@ -712,7 +712,7 @@ namespace kitty
                                     float spikefactor = 1f - specialobjects[i].animation1;
                                     spikefactor *= spikefactor * spikefactor * 60f;
                                     Rectangle expand = rect;
-                                    if (d == 0)
+                                    if (outlinepass == 0)
                                         expand.Inflate((int)spikefactor, (int)spikefactor / 2);
                                     else
                                         expand.Inflate(0, (int)spikefactor / 3);
@@ -827,7 +827,7 @@ namespace kitty
                         }
                         if (bg.fgtype != ForegroundType.Noise || bg.backgroundType == BackgroundType.Shadow)
                         {
-                            float offr = 0f; // rotation offset
+                            float cornerrotation = 0f; // rotation offset
                             // Corner pieces are 30x30 cells drawn around their centre (scale here
                             // is the origin argument, 15,15). They sit radius pixels outside each
                             // block corner.
@@ -838,10 +838,10 @@ namespace kitty
                                 cornerrect.X = 256 + 32;
                                 cornerrect.Y = 0;
                                 // Corner pieces on the crystal and cave sheet are rotated 90
-                                // degrees per corner. The main corner draw multiplies offr by 0,
-                                // so that rotation only affects the lock-on draw slots that use
-                                // offr * 0 as well.
-                                offr = (float)(Math.PI / 2);
+                                // degrees per corner. The main corner draw multiplies
+                                // cornerrotation by 0, so that rotation only affects the lock-on
+                                // draw slots that use cornerrotation * 0 as well.
+                                cornerrotation = (float)(Math.PI / 2);
                                 radius -= 5;
 
                                 if (specialobjects[i].lockenemyqueue != null || specialobjects[i].lockenemy != null)
@@ -949,16 +949,16 @@ namespace kitty
                                 for (int j = 0; j < highlightnum; j++)
                                 {
                                     spriteBatch.Draw(texture, new Vector2(rect.Left - radius, rect.Top - radius), cornerrect,
-                                        linecolor, cornernuance + offr * 0, scale, opacities[j],
+                                        linecolor, cornernuance + cornerrotation * 0, scale, opacities[j],
                                         SpriteEffects.None, 0);
                                     spriteBatch.Draw(texture, new Vector2(rect.Right + radius, rect.Top - radius), cornerrect,
-                                        linecolor, cornernuance + offr * 1, scale, opacities[j],
+                                        linecolor, cornernuance + cornerrotation * 1, scale, opacities[j],
                                         SpriteEffects.None, 0);
                                     spriteBatch.Draw(texture, new Vector2(rect.Right + radius, rect.Bottom + radius), cornerrect,
-                                        linecolor, cornernuance + offr * 2, scale, opacities[j],
+                                        linecolor, cornernuance + cornerrotation * 2, scale, opacities[j],
                                         SpriteEffects.None, 0);
                                     spriteBatch.Draw(texture, new Vector2(rect.Left - radius, rect.Bottom + radius), cornerrect,
-                                        linecolor, cornernuance + offr * 3, scale, opacities[j],
+                                        linecolor, cornernuance + cornerrotation * 3, scale, opacities[j],
                                         SpriteEffects.None, 0);
                                     if (specialobjects[i].crystalid > 0 || bg.backgroundType == BackgroundType.Shadow || bg.fgtype == ForegroundType.Cave || bg.fgtype == ForegroundType.CaveDark)
                                     {
@@ -975,13 +975,13 @@ namespace kitty
                                                 radius += 5;
                                                 opacities[0] *= 0.8f;
                                             }
-                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Left - radius, rect.Top - radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + offr * 0, new Vector2(15, 15), opacities[j],
+                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Left - radius, rect.Top - radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + cornerrotation * 0, new Vector2(15, 15), opacities[j],
                                                 SpriteEffects.None, 0);
-                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Right + radius, rect.Top - radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + offr * 0, new Vector2(15, 15), opacities[j],
+                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Right + radius, rect.Top - radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + cornerrotation * 0, new Vector2(15, 15), opacities[j],
                                                 SpriteEffects.None, 0);
-                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Right + radius, rect.Bottom + radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + offr * 0, new Vector2(15, 15), opacities[j],
+                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Right + radius, rect.Bottom + radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + cornerrotation * 0, new Vector2(15, 15), opacities[j],
                                                 SpriteEffects.None, 0);
-                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Left - radius, rect.Bottom + radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + offr * 0, new Vector2(15, 15), opacities[j],
+                                            spriteBatch.Draw(specialtiles, new Vector2(rect.Left - radius, rect.Bottom + radius), new Rectangle(256 + 128 + 1, 1, 30, 30), linecolor, cornernuance + cornerrotation * 0, new Vector2(15, 15), opacities[j],
                                                 SpriteEffects.None, 0);
                                         }
                                     }
@@ -996,63 +996,63 @@ namespace kitty
             // cursor. It is yellow for type-5 platforms and green otherwise.
             if (metalblocklocking != null)
             {
-                Vector2 v = new Vector2();
-                v.X = metalblocklocking.rect.Center.X + camera;
-                v.Y = metalblocklocking.rect.Center.Y;
+                Vector2 blockcenter = new Vector2();
+                blockcenter.X = metalblocklocking.rect.Center.X + camera;
+                blockcenter.Y = metalblocklocking.rect.Center.Y;
                 if (metalblocklocking.type == 5 && metalblocklocking.platformtype > 0)
-                    DrawLine(spriteBatch, v, editpos, new Color(1f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
+                    DrawLine(spriteBatch, blockcenter, editpos, new Color(1f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
                 else
-                    DrawLine(spriteBatch, v, editpos, new Color(0f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
+                    DrawLine(spriteBatch, blockcenter, editpos, new Color(0f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
             }
             spriteBatch.End();
             // Lock-on outlines collapse from the old lock position toward the block. On Shadow
             // they are subtracted so they show as dark lines.
-            if (nebwaht_list.Count() > 0)
+            if (unlockedblocks.Count() > 0)
             {
                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                 if (bg.backgroundType == BackgroundType.Shadow)
                     device.RenderState.BlendFunction = BlendFunction.ReverseSubtract;
 
-                for (int j = 0; j < nebwaht_list.Count(); j++)
+                for (int j = 0; j < unlockedblocks.Count(); j++)
                 {
-                    int i = nebwaht_list[j];
+                    int i = unlockedblocks[j];
                     // A pos1 of (0,0) means no lock position was recorded, and those blocks are
                     // skipped.
                     if (specialobjects[i].pos1.X != 0 || specialobjects[i].pos1.Y != 0)
                     {
-                        for (int p = 0; p < 3; p++)
+                        for (int outlineindex = 0; outlineindex < 3; outlineindex++)
                         {
                             // Three outlines trail each other by 0.1 of the animation. Each
                             // shrinks from the block to a 1x1 box at pos1, as animation1 goes from
                             // 0.5 to 1.
-                            float ptransition = specialobjects[i].animation1 + p * 0.1f;
-                            float animation1_1 = 2 - ptransition * 2;
-                            animation1_1 = MathHelper.Clamp(animation1_1, 0f, 1f);
+                            float ptransition = specialobjects[i].animation1 + outlineindex * 0.1f;
+                            float collapsepercent = 2 - ptransition * 2;
+                            collapsepercent = MathHelper.Clamp(collapsepercent, 0f, 1f);
                             // Line opacity goes from 0 to full over the first half of animation1.
-                            float animation1_2 = specialobjects[i].animation1 * 2;
-                            animation1_2 = MathHelper.Clamp(animation1_2, 0f, 1f);
-                            Rectangle destponypole = new Rectangle(specialobjects[i].pos1.X + camera, specialobjects[i].pos1.Y, 1, 1);
+                            float lineopacity = specialobjects[i].animation1 * 2;
+                            lineopacity = MathHelper.Clamp(lineopacity, 0f, 1f);
+                            Rectangle outlinerect = new Rectangle(specialobjects[i].pos1.X + camera, specialobjects[i].pos1.Y, 1, 1);
                             Rectangle targetrect = specialobjects[i].rect; targetrect.X += camera;
-                            destponypole.X += (int)((targetrect.X - destponypole.X) * animation1_1);
-                            destponypole.Y += (int)((targetrect.Y - destponypole.Y) * animation1_1);
-                            destponypole.Width += (int)((targetrect.Width - destponypole.Width) * animation1_1);
-                            destponypole.Height += (int)((targetrect.Height - destponypole.Height) * animation1_1);
-                            Color linecolor = new Color(0f, 1f, 0f, animation1_2);
+                            outlinerect.X += (int)((targetrect.X - outlinerect.X) * collapsepercent);
+                            outlinerect.Y += (int)((targetrect.Y - outlinerect.Y) * collapsepercent);
+                            outlinerect.Width += (int)((targetrect.Width - outlinerect.Width) * collapsepercent);
+                            outlinerect.Height += (int)((targetrect.Height - outlinerect.Height) * collapsepercent);
+                            Color linecolor = new Color(0f, 1f, 0f, lineopacity);
                             if (specialobjects[i].type == 5 && specialobjects[i].lockenemy == null)
-                                linecolor = new Color(Color.Red, animation1_2);
+                                linecolor = new Color(Color.Red, lineopacity);
                             if (specialobjects[i].type == 5 && specialobjects[i].platformtype > 0)
                             {
-                                linecolor = new Color(Color.Yellow, animation1_2);
+                                linecolor = new Color(Color.Yellow, lineopacity);
                             }
-                            Color linecolor2 = new Color(Color.White, animation1_2);
+                            Color linecolor2 = new Color(Color.White, lineopacity);
                             if (bg.backgroundType == BackgroundType.Shadow)
                             {
                                 linecolor = Color.TransparentBlack;
                             }
-                            DrawLine(spriteBatch, new Vector2(destponypole.X, destponypole.Y), new Vector2(destponypole.Right, destponypole.Y), linecolor, linecolor2);
-                            DrawLine(spriteBatch, new Vector2(destponypole.Right, destponypole.Y), new Vector2(destponypole.Right, destponypole.Bottom), linecolor, linecolor2);
-                            DrawLine(spriteBatch, new Vector2(destponypole.Right, destponypole.Bottom), new Vector2(destponypole.X, destponypole.Bottom), linecolor, linecolor2);
-                            DrawLine(spriteBatch, new Vector2(destponypole.X, destponypole.Bottom), new Vector2(destponypole.X, destponypole.Y), linecolor, linecolor2);
+                            DrawLine(spriteBatch, new Vector2(outlinerect.X, outlinerect.Y), new Vector2(outlinerect.Right, outlinerect.Y), linecolor, linecolor2);
+                            DrawLine(spriteBatch, new Vector2(outlinerect.Right, outlinerect.Y), new Vector2(outlinerect.Right, outlinerect.Bottom), linecolor, linecolor2);
+                            DrawLine(spriteBatch, new Vector2(outlinerect.Right, outlinerect.Bottom), new Vector2(outlinerect.X, outlinerect.Bottom), linecolor, linecolor2);
+                            DrawLine(spriteBatch, new Vector2(outlinerect.X, outlinerect.Bottom), new Vector2(outlinerect.X, outlinerect.Y), linecolor, linecolor2);
                         }
                     }
                 }
@@ -1089,36 +1089,36 @@ namespace kitty
                     pos2.Y = specialobjects[i].pos2.Y;
                     if (pos1.X > pos2.X)
                     {
-                        Vector2 temp = pos1;
+                        Vector2 swappos = pos1;
                         pos1 = pos2;
-                        pos2 = temp;
+                        pos2 = swappos;
                     }
                     float distance = (float)Math.Sqrt(DistanceSq(pos1, pos2));
                     float angle = AngleTo(pos1, pos2);
                     // Each rope opens its own batch.
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
-                    int w = 6;
-                    int w2 = 2;
-                    Color c1, c2;
+                    int ropewidth = 6;
+                    int corewidth = 2;
+                    Color ropecolor, corecolor;
                     if (bg.backgroundType == BackgroundType.Shadow)
                     {
-                        c1 = Color.Black;
-                        c2 = Color.Black;
+                        ropecolor = Color.Black;
+                        corecolor = Color.Black;
                     }
                     else if (specialobjects[i].link != null && specialobjects[i].link is Leethee)
                     {
-                        c1 = Color.White;
-                        c2 = Color.Black;
-                        w = 12;
-                        w2 = 6;
+                        ropecolor = Color.White;
+                        corecolor = Color.Black;
+                        ropewidth = 12;
+                        corewidth = 6;
                     }
                     else
                     {
-                        c1 = new Color(1f, .5f, 0f);
-                        c2 = Color.White;
+                        ropecolor = new Color(1f, .5f, 0f);
+                        corecolor = Color.White;
                         if (specialobjects[i].link != null && specialobjects[i].link is Perbeg)
                         {
-                            c1 = Color.Red;
+                            ropecolor = Color.Red;
                         }
                     }
                     // Outside Mission mode, copies one playwidth to either side are drawn when
@@ -1132,12 +1132,12 @@ namespace kitty
 
                                 Vector2 offset = new Vector2(playwidth * j, 0f);
                                 spriteBatch.Draw(whitepixel, pos1 + offset, new Rectangle(0, 0, 1, 1),
-                                new Color(c1, (float)Math.Sin(specialobjects[i].animation2 / 4) * 0.5f + 0.5f), angle - MathHelper.ToRadians(90),
-                                new Vector2(0.5f, 0), new Vector2(w, distance),
+                                new Color(ropecolor, (float)Math.Sin(specialobjects[i].animation2 / 4) * 0.5f + 0.5f), angle - MathHelper.ToRadians(90),
+                                new Vector2(0.5f, 0), new Vector2(ropewidth, distance),
                                 SpriteEffects.None, 0);
                                 spriteBatch.Draw(whitepixel, pos1 + offset, new Rectangle(0, 0, 1, 1),
-                                   c2, angle - MathHelper.ToRadians(90),
-                                   new Vector2(0.5f, 0), new Vector2(w2, distance),
+                                   corecolor, angle - MathHelper.ToRadians(90),
+                                   new Vector2(0.5f, 0), new Vector2(corewidth, distance),
                                    SpriteEffects.None, 0);
                             }
                         }
@@ -1266,15 +1266,15 @@ namespace kitty
                                 colormul1 *= terrainfadepercent;
                                 colormul2 *= terrainfadepercent;
                             }
-                            Vector2 a = AngleToVector(angle1 - MathHelper.ToRadians(90)) * vinesource.Height * colormul1 * 1.2f;
-                            Vector2 b = AngleToVector(angle2 - MathHelper.ToRadians(90)) * vinesource.Height * colormul2 * 1.2f;
+                            Vector2 startoffset = AngleToVector(angle1 - MathHelper.ToRadians(90)) * vinesource.Height * colormul1 * 1.2f;
+                            Vector2 endoffset = AngleToVector(angle2 - MathHelper.ToRadians(90)) * vinesource.Height * colormul2 * 1.2f;
                             // Points are converted into the 3D effect's normalised screen space.
                             // Each quad extends 0.25 of the offset above the path and 0.35 below
                             // it.
-                            Vector3 point1 = new Vector3(Particle3D.NormalizeX(points[j].X + camera + a.X * scaledup), Particle3D.NormalizeY(points[j].Y + a.Y * scaledup - cameray), 0);
-                            Vector3 point2 = new Vector3(Particle3D.NormalizeX(points[j + 1].X + camera + b.X * scaledup), Particle3D.NormalizeY(points[j + 1].Y + b.Y * scaledup - cameray), 0);
-                            Vector3 point3 = new Vector3(Particle3D.NormalizeX(points[j].X + camera + a.X * scaleddown), Particle3D.NormalizeY(points[j].Y + a.Y * scaleddown - cameray), 0);
-                            Vector3 point4 = new Vector3(Particle3D.NormalizeX(points[j + 1].X + camera + b.X * scaleddown), Particle3D.NormalizeY(points[j + 1].Y + b.Y * scaleddown - cameray), 0);
+                            Vector3 point1 = new Vector3(Particle3D.NormalizeX(points[j].X + camera + startoffset.X * scaledup), Particle3D.NormalizeY(points[j].Y + startoffset.Y * scaledup - cameray), 0);
+                            Vector3 point2 = new Vector3(Particle3D.NormalizeX(points[j + 1].X + camera + endoffset.X * scaledup), Particle3D.NormalizeY(points[j + 1].Y + endoffset.Y * scaledup - cameray), 0);
+                            Vector3 point3 = new Vector3(Particle3D.NormalizeX(points[j].X + camera + startoffset.X * scaleddown), Particle3D.NormalizeY(points[j].Y + startoffset.Y * scaleddown - cameray), 0);
+                            Vector3 point4 = new Vector3(Particle3D.NormalizeX(points[j + 1].X + camera + endoffset.X * scaleddown), Particle3D.NormalizeY(points[j + 1].Y + endoffset.Y * scaleddown - cameray), 0);
                             int swaypos;
                             if (specialobjects[l].vineburntime < 0)
                             {
@@ -1421,25 +1421,25 @@ namespace kitty
                                 {
                                     verticies[rung_count * 6 + k].Position += (dest - verticies[rung_count * 6 + k].Position) * (1f - specialobjects[i].animation3);
                                 }
-                                Color c1; Color c2;
+                                Color bottomcolor; Color topcolor;
                                 // Active Nebwaht strips are green and docile ones red. The top
                                 // vertices are transparent so the strip fades upward.
                                 if (!((Nebwaht)specialobjects[i].link).docile)
                                 {
-                                    c1 = new Color(128, 255, 128);
-                                    c2 = new Color(0, 255, 0, 0);
+                                    bottomcolor = new Color(128, 255, 128);
+                                    topcolor = new Color(0, 255, 0, 0);
                                 }
                                 else
                                 {
-                                    c1 = new Color(255, 128, 128);
-                                    c2 = new Color(255, 0, 0, 0);
+                                    bottomcolor = new Color(255, 128, 128);
+                                    topcolor = new Color(255, 0, 0, 0);
                                 }
-                                verticies[rung_count * 6 + 0].Color = c1;
-                                verticies[rung_count * 6 + 1].Color = c1;
-                                verticies[rung_count * 6 + 2].Color = c2;
-                                verticies[rung_count * 6 + 3].Color = c2;
-                                verticies[rung_count * 6 + 4].Color = c1;
-                                verticies[rung_count * 6 + 5].Color = c2;
+                                verticies[rung_count * 6 + 0].Color = bottomcolor;
+                                verticies[rung_count * 6 + 1].Color = bottomcolor;
+                                verticies[rung_count * 6 + 2].Color = topcolor;
+                                verticies[rung_count * 6 + 3].Color = topcolor;
+                                verticies[rung_count * 6 + 4].Color = bottomcolor;
+                                verticies[rung_count * 6 + 5].Color = topcolor;
                             }
                         }
                         else if (specialobjects[i].platformtype == 1 || specialobjects[i].platformtype == 3)
@@ -1452,46 +1452,46 @@ namespace kitty
                             bool red = true;
                             Random rand = null;
                             Vector2 last = Vector2.Zero;
-                            for (int u = 0; u < 2; u++)
+                            for (int leaflayer = 0; leaflayer < 2; leaflayer++)
                             {
                                 // Each layer seeds Random from the platform id, so the leaves look
-                                // the same every frame. The back layer (u == 0) is drawn only for
-                                // platformtype 3.
-                                rand = new Random(specialobjects[i].id + u * 20);
-                                if (u == 0 && specialobjects[i].platformtype != 3)
-                                    u++;
+                                // the same every frame. The back layer (leaflayer == 0) is drawn
+                                // only for platformtype 3.
+                                rand = new Random(specialobjects[i].id + leaflayer * 20);
+                                if (leaflayer == 0 && specialobjects[i].platformtype != 3)
+                                    leaflayer++;
                                 Vector2 offset = pos1 - new Vector2(specialobjects[i].pos1.X, specialobjects[i].pos1.Y);
                                 last = Vector2.Zero;
-                                bool ok = false;
-                                float desx, desy;
-                                desx = specialobjects[i].GetPlatformPos1().X;
-                                desy = specialobjects[i].GetPlatformPos2().X;
-                                float curx = desx;
+                                bool hasprevious = false;
+                                float startx, endx;
+                                startx = specialobjects[i].GetPlatformPos1().X;
+                                endx = specialobjects[i].GetPlatformPos2().X;
+                                float curx = startx;
                                 // Leaf spacing shrinks on steeper platforms: 30 minus 10 times the
                                 // slope. For a slope of 0.5 that gives 25, then times 0.35, or
                                 // 8.75 after the type-3 factor of 2.2 is applied first.
                                 float spikelength = 30 - Math.Abs(specialobjects[i].GetPlatformPos1().Y - specialobjects[i].GetPlatformPos2().Y)
-                                    / (desy - desx) * 10f;
+                                    / (endx - startx) * 10f;
 
                                 if (specialobjects[i].platformtype == 3)
                                     spikelength *= 2.2f;
                                 spikelength *= 0.35f;
-                                int num = 0;
+                                int leafindex = 0;
                                 while (curx < specialobjects[i].GetPlatformPos2().X - spikelength * .6f)
                                 {
-                                    if (curx != desx || ok)
+                                    if (curx != startx || hasprevious)
                                         curx += spikelength;
                                     if (curx > specialobjects[i].GetPlatformPos2().X)
                                         break;
-                                    float destxx = curx;
+                                    float leafx = curx;
                                     // A positive nextpos1.X mirrors leaf placement across the
                                     // platform.
                                     if (specialobjects[i].nextpos1.X > 0)
                                     {
-                                        destxx -= (int)desx; destxx = (int)desy - destxx;
+                                        leafx -= (int)startx; leafx = (int)endx - leafx;
                                     }
-                                    Vector2 vdest = new Vector2(destxx, specialobjects[i].GetPlatformHeight(destxx));
-                                    if (ok)
+                                    Vector2 leafpos = new Vector2(leafx, specialobjects[i].GetPlatformHeight(leafx));
+                                    if (hasprevious)
                                     {
                                         float opacity = 1f;
                                         Vector2 up = Vector2.Zero;
@@ -1501,22 +1501,22 @@ namespace kitty
                                             // each side of vineburncenter and lean away from it.
                                             int tflare = specialobjects[i].vineburncenter + specialobjects[i].vineburntime;
                                             int bflare = specialobjects[i].vineburncenter - specialobjects[i].vineburntime;
-                                            if (destxx < specialobjects[i].vineburncenter && destxx > tflare)
+                                            if (leafx < specialobjects[i].vineburncenter && leafx > tflare)
                                             {
-                                                opacity = 1f - (destxx - tflare) / 30f;
+                                                opacity = 1f - (leafx - tflare) / 30f;
                                             }
-                                            if (destxx > specialobjects[i].vineburncenter && destxx < bflare)
+                                            if (leafx > specialobjects[i].vineburncenter && leafx < bflare)
                                             {
-                                                opacity = 1f - (bflare - destxx) / 30f;
+                                                opacity = 1f - (bflare - leafx) / 30f;
                                             }
                                             opacity = MathHelper.Clamp(opacity, 0f, 1f);
-                                            up = (last - vdest) * (1f - opacity) * 1f;
-                                            if (vdest.X > specialobjects[i].vineburncenter)
+                                            up = (last - leafpos) * (1f - opacity) * 1f;
+                                            if (leafpos.X > specialobjects[i].vineburncenter)
                                                 up *= -1f;
                                         }
 
                                         int suffocation = 0;
-                                        if (num % 2 == 0)
+                                        if (leafindex % 2 == 0)
                                             suffocation = 1;
                                         byte blur = (byte)rand.Next(50, 200);
                                         Color clr;
@@ -1527,7 +1527,7 @@ namespace kitty
                                                 (byte)(blur + rand.Next(0, 55)), 200);
                                         else
                                             clr = new Color(200, (byte)rand.Next(20, 200), (byte)rand.Next(0, 20), 200);
-                                        if (u == 0)
+                                        if (leaflayer == 0)
                                             clr = Color.Lerp(clr, Color.Black, 0.5f);
                                         if (specialobjects[i].platformtype == 2)
                                         {
@@ -1539,7 +1539,7 @@ namespace kitty
                                         {
                                             opacity *= terrainfadepercent;
                                         }
-                                        float cangle = AngleTo(last, vdest);
+                                        float cangle = AngleTo(last, leafpos);
                                         if (red)
                                             cangle += (((float)rand.NextDouble() * 0.4f) - 0.2f) / 2;
                                         else
@@ -1547,15 +1547,15 @@ namespace kitty
                                         float oldangle = cangle;
                                         // About half the leaves are flipped 180 degrees.
                                         cangle += rand.Next(0, 2) * (float)Math.PI;
-                                        if (specialobjects[i].platformtype == 3 && u == 1)
+                                        if (specialobjects[i].platformtype == 3 && leaflayer == 1)
                                         {
                                             cangle += (float)Math.PI * (rand.Next(0, 2) * 2 + 1) / 4;
                                         }
-                                        if (GetGraphicMode() != GraphicMode.Shiny && u == 1)
+                                        if (GetGraphicMode() != GraphicMode.Shiny && leaflayer == 1)
                                             cangle += (float)Math.Sin(rand.NextDouble() * 3.1415 * 2 + totalframes / (float)40) * 0.2f;
-                                        if (u == 0)
+                                        if (leaflayer == 0)
                                         {
-                                            spriteBatch.Draw(specialtiles, (last + vdest) / 2 + offset, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
+                                            spriteBatch.Draw(specialtiles, (last + leafpos) / 2 + offset, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
                                             clr
                                             , cangle, new Vector2(16, 8),
                                             new Vector2(opacity * 1.5f, opacity * 3f / 4), SpriteEffects.None, 0f);
@@ -1563,7 +1563,7 @@ namespace kitty
                                         else if (red)
                                         {
                                             Vector2 ovaloffset = (suffocation == 0 ? new Vector2(rand.Next(-4, 5), rand.Next(-4, 5)) : Vector2.Zero) / 2;
-                                            spriteBatch.Draw(specialtiles, (last + vdest) / 2 + offset + ovaloffset + up, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
+                                            spriteBatch.Draw(specialtiles, (last + leafpos) / 2 + offset + ovaloffset + up, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
                                                clr
                                                 , cangle, new Vector2(16, 8),
                                                 opacity * .9f * new Vector2(1f, 0.8f), SpriteEffects.None, 0f);
@@ -1574,21 +1574,21 @@ namespace kitty
                                             int side = 8;
                                             if (specialobjects[i].nextpos1.X > 0)
                                                 side = -8;
-                                            if (specialobjects[i].platformtype == 1 && num % 2 == 0)
+                                            if (specialobjects[i].platformtype == 1 && leafindex % 2 == 0)
                                             {
-                                                spriteBatch.Draw(specialtiles, (last + vdest) / 2 + offset + up + ovaloffset + AngleToVector(oldangle +
+                                                spriteBatch.Draw(specialtiles, (last + leafpos) / 2 + offset + up + ovaloffset + AngleToVector(oldangle +
                                                     MathHelper.ToRadians(90)) * side, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
                                                    Color.Lerp(clr, new Color(0, 0, 0, clr.A), 0.3f), cangle + (float)Math.PI, new Vector2(16, 8),
                                                     opacity * 0.7f, SpriteEffects.None, 0f);
                                             }
-                                            spriteBatch.Draw(specialtiles, (last + vdest) / 2 + offset + ovaloffset + up, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
+                                            spriteBatch.Draw(specialtiles, (last + leafpos) / 2 + offset + ovaloffset + up, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14),
                                                clr, cangle, new Vector2(16, 8),
                                                 opacity * .9f, SpriteEffects.None, 0f);
                                         }
                                     }
-                                    last = vdest;
-                                    ok = true;
-                                    num++;
+                                    last = leafpos;
+                                    hasprevious = true;
+                                    leafindex++;
                                 }
                             }
                             // The end tufts re-seed from the id so they match frame to frame. They
@@ -1636,32 +1636,32 @@ namespace kitty
                             float destx = specialobjects[i].GetPlatformPos2().X;
                             float spikelength = 30 - Math.Abs(specialobjects[i].GetPlatformPos1().Y - specialobjects[i].GetPlatformPos2().Y)
                                 / (destx - curx) * 10f;
-                            int num = 0;
-                            for (int u = 0; u < 2; u++)
+                            int leafindex = 0;
+                            for (int leaflayer = 0; leaflayer < 2; leaflayer++)
                             {
-                                float cx = curx;
-                                bool ok2 = false;
-                                while (cx < specialobjects[i].GetPlatformPos2().X - spikelength * .6f)
+                                float leafx = curx;
+                                bool hasprevious = false;
+                                while (leafx < specialobjects[i].GetPlatformPos2().X - spikelength * .6f)
                                 {
-                                    if (cx != curx || ok2)
-                                        cx += spikelength * (1.5f + ((float)rand.NextDouble() - 0.5f) * 5 * .5f);
-                                    if (cx > specialobjects[i].GetPlatformPos2().X)
+                                    if (leafx != curx || hasprevious)
+                                        leafx += spikelength * (1.5f + ((float)rand.NextDouble() - 0.5f) * 5 * .5f);
+                                    if (leafx > specialobjects[i].GetPlatformPos2().X)
                                         break;
-                                    Vector2 dest = new Vector2(cx, specialobjects[i].GetPlatformHeight(cx));
-                                    if (ok2)
+                                    Vector2 dest = new Vector2(leafx, specialobjects[i].GetPlatformHeight(leafx));
+                                    if (hasprevious)
                                     {
                                         float opacity = 1f;
                                         if (specialobjects[i].vineburntime < 0)
                                         {
                                             int tflare = specialobjects[i].vineburncenter + specialobjects[i].vineburntime;
                                             int bflare = specialobjects[i].vineburncenter - specialobjects[i].vineburntime;
-                                            if (cx < specialobjects[i].vineburncenter && cx > tflare)
+                                            if (leafx < specialobjects[i].vineburncenter && leafx > tflare)
                                             {
-                                                opacity = 1f - (cx - tflare) / 30f;
+                                                opacity = 1f - (leafx - tflare) / 30f;
                                             }
-                                            if (cx > specialobjects[i].vineburncenter && cx < bflare)
+                                            if (leafx > specialobjects[i].vineburncenter && leafx < bflare)
                                             {
-                                                opacity = 1f - (bflare - cx) / 30f;
+                                                opacity = 1f - (bflare - leafx) / 30f;
                                             }
                                             opacity = MathHelper.Clamp(opacity, 0f, 1f);
                                         }
@@ -1669,13 +1669,13 @@ namespace kitty
                                         Color clr;
                                         if (burntvines)
                                             clr = new Color((byte)200, (byte)rand.Next(20, 200), (byte)rand.Next(0, 20), 200);
-                                        else if (u == 0)
+                                        else if (leaflayer == 0)
                                             clr = new Color((byte)(blur + rand.Next(0, 55)), (byte)255, (byte)(blur + rand.Next(0, 55)), 255);
                                         else
                                             clr = Color.White;
                                         if (bg.backgroundType == BackgroundType.Shadow)
                                             clr = Color.Black;
-                                        if (u == 0 || burntvines)
+                                        if (leaflayer == 0 || burntvines)
                                         {
                                             opacity *= rand.Next(35, 85) / 100f;
                                             spriteBatch.Draw(specialtiles, (last + dest) / 2 + offset, new Rectangle(rand.Next(0, 4) * 32, 256 + 96 + 1, 32, 14), clr,
@@ -1691,8 +1691,8 @@ namespace kitty
                                         }
                                     }
                                     last = dest;
-                                    ok2 = true;
-                                    num++;
+                                    hasprevious = true;
+                                    leafindex++;
                                 }
                             }
                             for (int k = 0; k < 6; k++)
@@ -1874,10 +1874,10 @@ namespace kitty
                         if (specialobjects[i].lockenemyqueue != null && specialobjects[i] != metalblocklocking)
                         {
 
-                            Vector2 v = new Vector2();
-                            v.X = specialobjects[i].rect.Center.X + camera;
-                            v.Y = specialobjects[i].rect.Center.Y;
-                            DrawLine(spriteBatch, v, specialobjects[i].lockenemyqueue.position + new Vector2(camera, 0), new Color(0f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
+                            Vector2 blockcenter = new Vector2();
+                            blockcenter.X = specialobjects[i].rect.Center.X + camera;
+                            blockcenter.Y = specialobjects[i].rect.Center.Y;
+                            DrawLine(spriteBatch, blockcenter, specialobjects[i].lockenemyqueue.position + new Vector2(camera, 0), new Color(0f, 1f, 0f, 0.4f), new Color(1f, 1f, 1f, 0.6f));
 
                         }
                     }
