@@ -844,6 +844,16 @@ namespace kitty
             LoadLevelThread();
         }
 
+        /// <summary>
+        /// The level file read last was made by a newer build: its "VE" version field, 0 when
+        /// absent, is above version. A non-numeric value is not treated as a newer version.
+        /// </summary>
+        static bool IsFromNewerVersion()
+        {
+            int levelversion;
+            return int.TryParse(ReadTextFile("VE", "0"), out levelversion) && levelversion > version;
+        }
+
         public void LoadLevelThread() // loads the level data for the icons on the current page
         {
             levelLoadFinished = false;
@@ -931,10 +941,7 @@ namespace kitty
                             String levelname2;
                             levelname2 = ReadTextFile("NA2", "");
 
-                            // The "VE" version field defaults to 0 when absent. A non-numeric
-                            // value is not treated as a newer version.
-                            int levelversion;
-                            if (int.TryParse(ReadTextFile("VE", "0"), out levelversion) && levelversion > version)
+                            if (IsFromNewerVersion())
                             {
                                 missionmessage = "Level was created in a newer version. Please update!";
                             }

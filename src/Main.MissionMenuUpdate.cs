@@ -903,8 +903,7 @@ namespace kitty
                                 levelname = ReadTextFile("NA", "Level Name");
                                 if (levelloadfail == mission)
                                     validlevel = false;
-                                int levelversion1;
-                                if (int.TryParse(ReadTextFile("VE", "0"), out levelversion1) && levelversion1 > version)
+                                if (IsFromNewerVersion())
                                     validlevel = false;
                                 Sound.Play("menuselect");
                                 missionmenulevelselected = true;
@@ -1060,8 +1059,7 @@ namespace kitty
                         RedrawMissionPreview();
                         if (levelloadfail == mission)
 							validlevel = false;
-						int levelversion2;
-						if (int.TryParse(ReadTextFile("VE", "0"), out levelversion2) && levelversion2 > version)
+						if (IsFromNewerVersion())
 							validlevel = false;
 						if (validlevel)
                         {
@@ -1175,8 +1173,7 @@ namespace kitty
                             levelname = ReadTextFile("NA", "Level Name");
                             if (levelloadfail == mission)
                                 validlevel = false;
-                            int levelversion3;
-                            if (int.TryParse(ReadTextFile("VE", "0"), out levelversion3) && levelversion3 > version)
+                            if (IsFromNewerVersion())
                                 validlevel = false;
                         }
                         if (!dontdraw)
