@@ -309,67 +309,32 @@ namespace kitty {
         /// top of it.
         /// </summary>
         public void DrawStringCenterOneFrameShadow(string str, Vector2 position, Color color, Color color2, int fontsizex, int fontsizey, int shadowx, int shadowy) { //one frame draw string (not stored in a class)
-
-            if (colorswitch) { //special case
-                List<Color> listsave = colorswitchlist;
-                colorswitchlist = new List<Color>();
-
-                for (int i = 0; i < listsave.Count; i++) { //fill the list with the right number of times
-                    colorswitchlist.Add(color2);
-                }
-                DrawStringCenterOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-                EnableColorSwitch(listsave);
-                DrawStringCenterOneFrame(str, position, color, fontsizex, fontsizey);
-            } else {
-                DrawStringCenterOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-                DrawStringCenterOneFrame(str, position, color, fontsizex, fontsizey);
-            }
+            DrawStringOneFrameShadow(str, position - new Vector2(GetOneFrameWidth(str, fontsizex) / 2, 0), color, color2, fontsizex, fontsizey, shadowx, shadowy);
         }
 
         public void DrawStringCenterOneFrame(string str, Vector2 position, Color color, int fontsizex, int fontsizey) { //one frame draw string (not stored in a class)
-            // Font 3 converts the string before drawing, so the width has to be measured on the
-            // converted text for the centring to match.
-            int width;
-            if (fontnum == 3) {
-                width = GetStringWidth(AngelFontConvert(str), fontsizex);
-            } else {
-                width = GetStringWidth(str, fontsizex);
-            }
-
-            position.X -= width / 2;
+            position.X -= GetOneFrameWidth(str, fontsizex) / 2;
 
             DrawStringOneFrame(str, position, color, fontsizex, fontsizey);
         }
 
 
         public void DrawStringRightOneFrameShadow(string str, Vector2 position, Color color, Color color2, int fontsizex, int fontsizey, int shadowx, int shadowy) { //one frame draw string (not stored in a class)
-
-            if (colorswitch) { //special case
-                List<Color> listsave = colorswitchlist;
-                colorswitchlist = new List<Color>();
-
-                for (int i = 0; i < listsave.Count; i++) { //fill the list with the right number of times
-                    colorswitchlist.Add(color2);
-                }
-                DrawStringRightOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-                EnableColorSwitch(listsave);
-                DrawStringRightOneFrame(str, position, color, fontsizex, fontsizey);
-            } else {
-                DrawStringRightOneFrame(str, position + new Vector2(shadowx, shadowy), color2, fontsizex, fontsizey);
-                DrawStringRightOneFrame(str, position, color, fontsizex, fontsizey);
-            }
+            DrawStringOneFrameShadow(str, position - new Vector2(GetOneFrameWidth(str, fontsizex), 0), color, color2, fontsizex, fontsizey, shadowx, shadowy);
         }
         public void DrawStringRightOneFrame(string str, Vector2 position, Color color, int fontsizex, int fontsizey) { //one frame draw string (not stored in a class)
-            int width;
-            if (fontnum == 3) {
-                width = GetStringWidth(AngelFontConvert(str), fontsizex);
-            } else {
-                width = GetStringWidth(str, fontsizex);
-            }
-
-            position.X -= width;
+            position.X -= GetOneFrameWidth(str, fontsizex);
 
             DrawStringOneFrame(str, position, color, fontsizex, fontsizey);
+        }
+
+        // Font 3 converts the string before drawing, so the width has to be measured on the
+        // converted text for centred and right-aligned text to line up.
+        int GetOneFrameWidth(string str, int fontsizex) {
+            if (fontnum == 3) {
+                return GetStringWidth(AngelFontConvert(str), fontsizex);
+            }
+            return GetStringWidth(str, fontsizex);
         }
 
         public void DrawStringOneFrameShadow(string str, Vector2 position, Color color, Color color2, int fontsizex, int fontsizey, int shadowx, int shadowy) { //one frame draw string (not stored in a class)
