@@ -37,9 +37,8 @@ namespace kitty
                         // Adding pi flips the wall angle, so flames point out of the surface
                         // rather than into it.
                         angle = Main.GetWallAngle(position, 5) + (float)Math.PI; //overrides the 'default upwards'
-                        // time starts at 0, so it drops below zero on the first stuck frame and
-                        // the shot is deleted at the end of that update. Shots only keep burning
-                        // if time is set higher elsewhere.
+                        // time is the burn time given to the constructor; each stuck frame
+                        // spends one, and the shot is deleted once it drops below zero.
                         time--;
                     }
                     else

@@ -252,8 +252,8 @@ namespace kitty
                             spriteBatch.Draw(shotgraphics, position, new Rectangle(frameid % 4 * 128 + 1, frameid / 4 * 128 + 577, 126, 126), new Color(hixantpercent, hixantpercent, hixantpercent, (byte)0), angle + MathHelper.PiOver4, new Vector2(63, 63), scale * spawnscale, SpriteEffects.None, 0.000f);
                         }
                     }
-                    enemyEffect.End();
                     enemyEffect.CurrentTechnique.Passes[0].End();
+                    enemyEffect.End();
                     spriteBatch.End();
                 }
             }

@@ -240,19 +240,6 @@ namespace kitty
                             attacktimer = 0;
 
                         }
-
-                        if (HasBarrier())
-                        {
-                            CollisionRadiusPlayer(position, 55, 10, this);
-                            collisionradius[0] = 80;
-                            ignoreHoming = true;
-                        }
-                        else
-                        {
-                            CollisionRadiusPlayer(position, 45, 10, this);
-                            collisionradius[0] = 45;
-                            ignoreHoming = false;
-                        }
                     }
                     else
                     {
@@ -298,6 +285,18 @@ namespace kitty
                             }
                             attacktimer = 1;
                         }
+                    }
+                    if (HasBarrier())
+                    {
+                        CollisionRadiusPlayer(position, 55, 10, this);
+                        collisionradius[0] = 80;
+                        ignoreHoming = true;
+                    }
+                    else
+                    {
+                        CollisionRadiusPlayer(position, 45, 10, this);
+                        collisionradius[0] = 45;
+                        ignoreHoming = false;
                     }
                     // Facing eases a twentieth of the way per frame; its rounded value picks the
                     // sprite frame in DrawSpecial.

@@ -366,10 +366,7 @@ namespace kitty
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, cameramatrix);
                     enemyEffect.Begin();
                     enemyEffect.CurrentTechnique.Passes[0].Begin();
-                    // The saved value is the square of slowpercent, not slowpercent itself.
-                    // Restoring it therefore changes player.slowpercent unless that value is 0 or
-                    // 1.
-                    var oldslowpercent = player.slowpercent * player.slowpercent;
+                    var oldslowpercent = player.slowpercent;
 
                     // Ring 0 runs only while flung; its radius follows xmomentum. Ring 1 runs only
                     // when the flicker strength is non-zero. Each ring draws three copies 120

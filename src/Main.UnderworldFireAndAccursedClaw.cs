@@ -66,6 +66,7 @@ namespace kitty
 					player.airnorefilltime = 30;
 				}
 
+				damage = 13;
 				if (e == null)
 				{
 					base.Init();
@@ -74,7 +75,6 @@ namespace kitty
 				{
 					damage /= 2;
 				}
-				damage = 13;
 
 				timeslowimmune = true;
 
